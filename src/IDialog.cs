@@ -1,0 +1,7 @@
+/// <summary>
+/// Implemented by dialogs that react to a continue button press.
+/// </summary>
+public interface IDialog
+{
+	void OnContinueClick();
+}
