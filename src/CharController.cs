@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UImouseEvent = UIEventListener.MouseEvent;
 using FighterID = System.Int32;
 using EnemyID = System.Int32;
 using BossPhaseValue = System.Single;

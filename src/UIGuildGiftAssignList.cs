@@ -1,9 +1,4 @@
-using EventDelegate = global::EventDelegate;
 using MiniJSON = global::MiniJSON;
-using UIGrid = global::UIGrid;
-using UIWrapContent = global::UIWrapContent;
-using UIPanel = global::UIPanel;
-using UIScrollBar = global::UIScrollBar;
 using global::System.Collections;
 using global::System.Collections.Generic;
 using global::System;

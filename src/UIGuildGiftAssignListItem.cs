@@ -1,4 +1,3 @@
-using EventDelegate = global::EventDelegate;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

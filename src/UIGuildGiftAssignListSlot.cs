@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using EventDelegate = global::EventDelegate;
 using System;
 
 public class UIGuildGiftAssignListSlot : MonoBehaviour {

@@ -1,15 +1,10 @@
 using MiniJSON = global::MiniJSON;
-using UIGrid = global::UIGrid;
-using UIWrapContent = global::UIWrapContent;
-using UIPanel = global::UIPanel;
-using UIScrollBar = global::UIScrollBar;
 using global::System.Collections;
 using global::System.Collections.Generic;
 using global::System;
 using global::System.Linq;
 using global::System.Text;
 using global::UnityEngine;
-using EventDelegate = global::EventDelegate;
 
 /// <summary>
 /// Member-side view of one gift item's queue: shows the queue and lets the player join it, leave
