@@ -49,7 +49,7 @@ public class SpringPanel : MonoBehaviour
         }
     }
 
-    public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
+    internal static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
     {
         SpringPanel sp = go.GetComponent<SpringPanel>();
         if (sp == null)

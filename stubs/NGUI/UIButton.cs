@@ -88,7 +88,7 @@ public class UIButton : UIButtonColor
         }
     }
 
-    public override void SetState(State newState)
+    protected override void SetState(State newState)
     {
         InitSprite();
         base.SetState(newState);

@@ -73,7 +73,7 @@ public class UIButtonColor : MonoBehaviour
         Init();
     }
 
-    public virtual void SetState(State newState)
+    protected virtual void SetState(State newState)
     {
         Init();
         mState = newState;

@@ -40,7 +40,7 @@ public class UIPanel : UIRect
         set { mClipOffset = value; }
     }
 
-    public bool hasClipping
+    private bool hasClipping
     {
         get { return mClipRange.z > 0f && mClipRange.w > 0f; }
     }

@@ -41,7 +41,7 @@ public class UIProgressBar : MonoBehaviour
     }
 
     // Shows the value: the fill of a filled foreground sprite, else the foreground's share of the background's width.
-    public void ForceUpdate()
+    private void ForceUpdate()
     {
         if (foregroundWidget == null)
         {

@@ -61,7 +61,7 @@ public abstract class UIRect : MonoBehaviour
     protected abstract void SetLocalEdges(float left, float bottom, float right, float top);
 
     // The rect's corners in world space: bottom-left, top-left, top-right, bottom-right.
-    public Vector3[] worldCorners
+    internal Vector3[] worldCorners
     {
         get
         {

@@ -14,7 +14,7 @@ public class UIRoot : MonoBehaviour
     public int manualHeight = 720;
 
     // The virtual height: the manual height when constrained, else the screen height.
-    public int activeHeight
+    internal int activeHeight
     {
         get
         {

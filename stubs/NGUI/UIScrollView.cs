@@ -47,7 +47,7 @@ public class UIScrollView : MonoBehaviour
     }
 
     // The content's bounds in this object's local space.
-    public Bounds bounds
+    internal Bounds bounds
     {
         get { return NGUIMath.CalculateRelativeWidgetBounds(transform, transform); }
     }
@@ -73,7 +73,7 @@ public class UIScrollView : MonoBehaviour
     }
 
     // Moves the content and shifts the clip offset back, so the clip region stays in place.
-    public void MoveRelative(Vector3 relative)
+    private void MoveRelative(Vector3 relative)
     {
         transform.localPosition += relative;
         UIPanel p = panel;
@@ -179,7 +179,7 @@ public class UIScrollView : MonoBehaviour
         return offset;
     }
 
-    public void Press(bool pressed)
+    internal void Press(bool pressed)
     {
         if (!enabled)
         {
@@ -209,7 +209,7 @@ public class UIScrollView : MonoBehaviour
         }
     }
 
-    public void Drag(Vector2 delta)
+    internal void Drag(Vector2 delta)
     {
         if (!enabled || !mPressed)
         {

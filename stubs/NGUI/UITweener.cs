@@ -40,7 +40,7 @@ public abstract class UITweener : MonoBehaviour
     protected float mFactor = 0f;
     protected float mAmountPerDelta = 1000f;
 
-    public float amountPerDelta
+    private float amountPerDelta
     {
         get
         {
@@ -53,11 +53,6 @@ public abstract class UITweener : MonoBehaviour
         }
     }
 
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp01(value); }
-    }
 
     protected void Update()
     {
@@ -127,7 +122,7 @@ public abstract class UITweener : MonoBehaviour
         }
     }
 
-    public void Sample(float factor, bool isFinished)
+    protected void Sample(float factor, bool isFinished)
     {
         float val = Mathf.Clamp01(factor);
         switch (method)
@@ -202,11 +197,6 @@ public abstract class UITweener : MonoBehaviour
     public void PlayForward()
     {
         Play(true);
-    }
-
-    public void PlayReverse()
-    {
-        Play(false);
     }
 
     // Back to the start of the current direction, delay included.

@@ -79,7 +79,7 @@ public class UIWidget : UIRect
     }
 
     // Where the pivot lies inside the rect: (0,0) bottom-left to (1,1) top-right.
-    public Vector2 pivotOffset
+    internal Vector2 pivotOffset
     {
         get
         {
