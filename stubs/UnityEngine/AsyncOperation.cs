@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.AsyncOperation: a level load in progress (Application.LoadLevelAsync), done once the level is loaded.
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; private set; }
+
+        public float progress { get; private set; }
+
+        internal void Finish()
+        {
+            progress = 1f;
+            isDone = true;
+        }
+    }
+}
