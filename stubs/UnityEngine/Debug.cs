@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public static partial class Debug
+    public static class Debug
     {
         // This stand-in runs as a release player, not a development build.
         public static bool isDebugBuild
@@ -51,6 +51,16 @@ namespace UnityEngine
             string condition = exception.GetType().Name + ": " + exception.Message;
             Console.Error.WriteLine("Exception: " + condition + Environment.NewLine + exception.StackTrace);
             Application.CallLogCallback(condition, exception.StackTrace ?? "", LogType.Exception);
+        }
+
+        // Lines show only in the editor's scene view; a player draws nothing, and neither does this one.
+        public static void DrawLine(Vector3 start, Vector3 end, Color color)
+        {
+            DrawLine(start, end, color, 0f);
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
+        {
         }
 
         private static void Write(LogType type, object message)

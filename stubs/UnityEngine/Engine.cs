@@ -341,7 +341,7 @@ namespace UnityEngine
             {
                 foreach (GameObject go in s_objects.ToArray())
                 {
-                    if (go && go.transform.parent == null && !go.m_dontDestroyOnLoad)
+                    if (go && go.transform.parent == null && !go.m_dontDestroyOnLoad && (go.hideFlags & HideFlags.DontSave) == 0)
                     {
                         go.DestroyNow();
                     }

@@ -432,10 +432,14 @@ namespace UnityEngine
             }
         }
 
-        // Calls the named method on every script of this object; true if one had it.
+        // Calls the named method on every script (enabled or not) of this active object; true if one had it.
         internal bool Deliver(string methodName, object value)
         {
             bool received = false;
+            if (!activeInHierarchy)
+            {
+                return false;
+            }
             foreach (Component c in m_components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
