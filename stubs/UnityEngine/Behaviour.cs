@@ -38,8 +38,13 @@ namespace UnityEngine
         }
 
         // The object became active in the hierarchy (or this joined an active object): Awake once, then OnEnable.
+        // While a scene is being built they wait until it is complete, as a loaded scene's objects do.
         internal void OnBecameActive()
         {
+            if (Engine.LoadingScene)
+            {
+                return;
+            }
             if (!m_awoken)
             {
                 m_awoken = true;

@@ -30,6 +30,9 @@ namespace UnityEngine
 
         internal static bool BuildingAsset;
 
+        // True while a scene builder runs: Awake and OnEnable wait until the scene is complete.
+        internal static bool LoadingScene;
+
         public static void RegisterScene(string name, Action build)
         {
             s_scenes.RemoveAll(s => s.Key == name);
@@ -348,7 +351,22 @@ namespace UnityEngine
                 }
                 Application.SetLoadedLevel(load.m_name);
             }
-            s_scenes[SceneIndex(load.m_name)].Value();
+            LoadingScene = true;
+            try
+            {
+                s_scenes[SceneIndex(load.m_name)].Value();
+            }
+            finally
+            {
+                LoadingScene = false;
+            }
+            foreach (GameObject go in s_objects.ToArray())
+            {
+                if (go && go.transform.parent == null && go.activeInHierarchy)
+                {
+                    go.ActivationChanged(true);
+                }
+            }
             load.m_operation.Finish();
             if (!load.m_additive)
             {

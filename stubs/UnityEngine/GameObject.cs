@@ -124,7 +124,7 @@ namespace UnityEngine
 
         // ---- components ----
 
-        private void Attach(Component c)
+        internal void Attach(Component c)
         {
             c.m_gameObject = this;
             m_components.Add(c);
@@ -172,19 +172,6 @@ namespace UnityEngine
                 b.OnRemoved();
             }
             m_components.Remove(c);
-        }
-
-        internal void AttachClone(Component c)
-        {
-            if (c is Transform)
-            {
-                m_components.Remove(m_transform);
-                m_transform = (Transform)c;
-                m_components.Insert(0, c);
-                c.m_gameObject = this;
-                return;
-            }
-            Attach(c);
         }
 
         private static bool Matches(Component c, Type type)
