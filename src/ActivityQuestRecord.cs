@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System;
-using Robust;
 using Algorithms;
-using Protocol;
 using UnityEngine;
-using Util;
 using WebService;
 
 public class ActivityQuestRecord

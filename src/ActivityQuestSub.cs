@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using SLOT;
 using MiniJSON;
 
 public class ActivityQuestSub

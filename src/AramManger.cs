@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using GLib;
-using GCData;
-using USGame;
 using UI;
-using ProtoBuf;
-using AINavgation;
 
 public class AramManger
 {

@@ -1,6 +1,4 @@
-using AnimationOrTween;
 using FightingBehavior;
-using FightingLogic;
 using System.Runtime.CompilerServices;
 using System.Collections;
 using System.Collections.Generic;

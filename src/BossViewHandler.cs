@@ -1,4 +1,3 @@
-using GameStructure;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

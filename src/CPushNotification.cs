@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Algorithms;
-using Util;
 
 /// <summary>
 /// Notifications are gathered in PushInfoList and handed to the device only when the app pauses or

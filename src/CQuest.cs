@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Util;
-using Protocol;
 
 /// <summary>
 /// One row of mQuestTable: the quest's texts, its appear and target conditions, its reward and its

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using Assets.Script;
-using USGame;
 using UI;
 using Algorithms;
 using WebService;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using NorroRo;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

@@ -1,18 +1,8 @@
 using System;
 using System.Collections.Generic;
 using GLib;
-using StatementController;
-using wxb;
-using DG.Tweening;
 using UnityEngine;
-using UnityEngine.UI;
 using MiniJSON;
-using DragonAttr = GNET.DragonAttr;
-using DragonField = GNET.DragonField;
-using DragonLevel = GNET.DragonLevel;
-using DragonNature = GNET.DragonNature;
-using DragonRank = GNET.DragonRank;
-using DragonType = GNET.DragonType;
 
 public class GamePost
 {

@@ -3,12 +3,6 @@ using System.Collections.Generic;
 using System;
 using MiniJSON;
 using GLib;
-using DragonAttr = GNET.DragonAttr;
-using DragonField = GNET.DragonField;
-using DragonLevel = GNET.DragonLevel;
-using DragonNature = GNET.DragonNature;
-using DragonRank = GNET.DragonRank;
-using DragonType = GNET.DragonType;
 
 public class Gift
 {

@@ -2,19 +2,7 @@ using System;
 using System.Collections.Generic;
 using GLib;
 
-using StatementController;
-using mission;
-using pk;
-using wxb;
-using DG.Tweening;
 using UnityEngine;
-using UnityEngine.UI;
-using DragonAttr = GNET.DragonAttr;
-using DragonField = GNET.DragonField;
-using DragonLevel = GNET.DragonLevel;
-using DragonNature = GNET.DragonNature;
-using DragonRank = GNET.DragonRank;
-using DragonType = GNET.DragonType;
 
 public class GrowingStamp
 {

@@ -2,9 +2,7 @@ using UnityEngine;
 
 
 using System;
-using Mod.DataCommon;
 
-using Protocol;
 
 
 /// <summary>

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 using System;
 
-using Mod.DataCommon;
 
-using Protocol;
 
 
 /// <summary>

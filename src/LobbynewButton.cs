@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalroZo;
 
 /// <summary>
 /// Lobby entry button. It opens either an activity quest window or a festival difficulty selection,

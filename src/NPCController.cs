@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CustomBscPose;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Module.Log;
 using MiniJSON;
 using WebService;
 using System.Text;
 using Game;
-using LevelGiftNew;
 using AppStore;
 using UnityEngine;
 /// <summary>

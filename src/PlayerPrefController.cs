@@ -4,7 +4,6 @@ using MiniJSON;
 using System.Collections.Generic;
 using Game;
 using System;
-using NetworkService;
 using FightingBehavior;
 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalroZo;
 
 /// <summary>
 /// Shows IconTexture and, on click, a message naming HeroID.

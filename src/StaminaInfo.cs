@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game;
-using GalroZo;
 
 /// <summary>
 /// Window showing stamina purchases left, time to the next point and time to full.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalroZo;
 
 public class TalkPrefab : MonoBehaviour
 {

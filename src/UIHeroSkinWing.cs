@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Requests;
 using WebService;
-using NetProtocol;
 using MiniJSON;
 using Utility;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Algorithms;
-using U3D_Render.Common;
 using MiniJSON;
 public class UIRelic : CUIWindow
 {

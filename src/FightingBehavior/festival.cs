@@ -5,7 +5,6 @@ using System.Collections;
 using FightingBehavior;
 using Manager;
 using Manager.GuildAdventure;
-using Util;
 
 namespace FightingBehavior
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using Facebook;
 using MiniJSON;
 using UnityEngine;
 using WebProtocol;
