@@ -26,12 +26,12 @@ public class UIButton : UIButtonColor
             {
                 return false;
             }
-            Collider col = collider;
+            Collider col = GetComponent<Collider>();
             return col == null || col.enabled;
         }
         set
         {
-            Collider col = collider;
+            Collider col = GetComponent<Collider>();
             if (col != null)
             {
                 col.enabled = value;
