@@ -9,12 +9,12 @@ namespace UnityEngine
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        private static readonly Dictionary<string, MethodInfo[]> s_cache = new Dictionary<string, MethodInfo[]>();
+        private static readonly Dictionary<(Type, string), MethodInfo[]> s_cache = new Dictionary<(Type, string), MethodInfo[]>();
 
         // Methods of that name on the script's class or its bases, nearest first.
         private static MethodInfo[] Candidates(Type type, string name)
         {
-            string key = type.AssemblyQualifiedName + "::" + name;
+            (Type, string) key = (type, name);
             MethodInfo[] found;
             if (s_cache.TryGetValue(key, out found))
             {
