@@ -65,7 +65,7 @@ namespace UnityEngine
             return Engine.QueueLoad(name, false);
         }
 
-        // Sends OnApplicationQuit to the scripts and asks the host to stop its frame loop.
+        // Sends OnApplicationQuit to the scripts, saves PlayerPrefs and asks the host to stop its frame loop.
         public static void Quit()
         {
             if (Engine.QuitRequested)
@@ -77,9 +77,10 @@ namespace UnityEngine
             {
                 go.Deliver("OnApplicationQuit", null);
             }
+            PlayerPrefs.Save();
         }
 
-        // There is no browser here: the request to open a page has no visible effect, as on a player without one.
+        // There is no browser here: the page is not opened, the request is only logged.
         public static void OpenURL(string url)
         {
             Debug.Log("OpenURL: " + url);
