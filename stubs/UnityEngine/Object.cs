@@ -135,19 +135,12 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Clone(original, null);
+            return Cloner.Clone(original);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            Object clone = Cloner.Clone(original, null);
-            Transform t = Cloner.TransformOf(clone);
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return clone;
+            return Cloner.Clone(original, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object
