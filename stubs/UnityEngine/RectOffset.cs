@@ -30,5 +30,10 @@ namespace UnityEngine
         {
             get { return top + bottom; }
         }
+
+        internal RectOffset Clone()
+        {
+            return new RectOffset(left, right, top, bottom);
+        }
     }
 }

@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.Event: an IMGUI event. OnGUI is never called here, so current stays null, as outside OnGUI in Unity.
+
+namespace UnityEngine
+{
+    public class Event
+    {
+        public static Event current { get; set; }
+
+        public EventType type { get; set; }
+
+        public KeyCode keyCode { get; set; }
+
+        public char character { get; set; }
+
+        public bool alt { get; set; }
+
+        // Marks the event used: later controls see it as Used.
+        public void Use()
+        {
+            type = EventType.Used;
+        }
+    }
+}

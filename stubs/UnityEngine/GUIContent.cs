@@ -1,0 +1,19 @@
+// Stand-in for UnityEngine.GUIContent: the text of an IMGUI control.
+
+namespace UnityEngine
+{
+    public class GUIContent
+    {
+        public GUIContent()
+        {
+            text = string.Empty;
+        }
+
+        public GUIContent(string text)
+        {
+            this.text = text;
+        }
+
+        public string text { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.TouchPhase: the stage of a touch.
+
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+}
