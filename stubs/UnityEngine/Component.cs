@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Component: a part attached to a GameObject; forwards lookups to its GameObject.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -69,6 +70,11 @@ namespace UnityEngine
             return m_gameObject.GetComponents<T>();
         }
 
+        public void GetComponents<T>(List<T> results)
+        {
+            m_gameObject.GetComponents<T>(results);
+        }
+
         public Component GetComponentInChildren(Type type)
         {
             return m_gameObject.GetComponentInChildren(type);
@@ -102,6 +108,16 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return m_gameObject.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public void GetComponentsInChildren<T>(List<T> results)
+        {
+            m_gameObject.GetComponentsInChildren<T>(results);
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
+        {
+            m_gameObject.GetComponentsInChildren<T>(includeInactive, result);
         }
 
         public Component GetComponentInParent(Type type)

@@ -221,6 +221,21 @@ namespace UnityEngine
             return Cast<T>(GetComponents(typeof(T)));
         }
 
+        public void GetComponents<T>(List<T> results)
+        {
+            Fill(GetComponents(typeof(T)), results);
+        }
+
+        // Clears the list and fills it, as Unity's list forms do.
+        private static void Fill<T>(Component[] components, List<T> results)
+        {
+            results.Clear();
+            foreach (Component c in components)
+            {
+                results.Add((T)(object)c);
+            }
+        }
+
         private void CollectComponents(Type type, List<Component> result)
         {
             foreach (Component c in m_components)
@@ -287,6 +302,16 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return Cast<T>(GetComponentsInChildren(typeof(T), includeInactive));
+        }
+
+        public void GetComponentsInChildren<T>(List<T> results)
+        {
+            GetComponentsInChildren<T>(false, results);
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
+        {
+            Fill(GetComponentsInChildren(typeof(T), includeInactive), result);
         }
 
         public Component GetComponentInParent(Type type)
