@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public class Behaviour : Component
     {
-        private bool m_enabled = true;
+        internal bool m_enabled = true;
         internal bool m_awoken;
         internal bool m_onEnableCalled;
 

@@ -78,7 +78,7 @@ namespace UnityEngine
             }
             if (m_gameObject == null || !m_gameObject.activeInHierarchy)
             {
-                Debug.LogWarning("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
             Coroutine coroutine = new Coroutine(this, routine, methodName);
