@@ -35,8 +35,15 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build)
         {
-            s_scenes.RemoveAll(s => s.Key == name);
-            s_scenes.Add(new KeyValuePair<string, Action>(name, build));
+            int index = SceneIndex(name);
+            if (index >= 0)
+            {
+                s_scenes[index] = new KeyValuePair<string, Action>(name, build);
+            }
+            else
+            {
+                s_scenes.Add(new KeyValuePair<string, Action>(name, build));
+            }
         }
 
         // Runs one frame: pending level load, Start, Update, coroutines, Invoke, LateUpdate, end of frame, destruction.
@@ -73,7 +80,7 @@ namespace UnityEngine
             RunDestroys();
         }
 
-        // Destroys every object and clears all state (for tests).
+        // Destroys every object and clears the running state (for tests); the registered scenes, PrefabResolver and folders stay.
         public static void Reset()
         {
             foreach (GameObject go in s_objects.ToArray())
@@ -95,12 +102,9 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_invokes.Clear();
             s_destroys.Clear();
-            s_scenes.Clear();
             s_assets.Clear();
             s_pendingLoad = null;
             QuitRequested = false;
-            PrefabResolver = null;
-            ResourcesFolder = null;
             Application.Reset();
             PlayerPrefs.Reset();
             Time.Reset();
