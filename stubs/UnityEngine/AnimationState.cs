@@ -49,6 +49,12 @@ namespace UnityEngine
             set { time = value * length; }
         }
 
+        // A state in a condition is true while it exists, as Unity's tracked references are.
+        public static implicit operator bool(AnimationState state)
+        {
+            return (object)state != null;
+        }
+
         // Stopping rewinds, as in Unity.
         internal void Stop()
         {

@@ -4,5 +4,9 @@ namespace UnityEngine
 {
     public class Font : Object
     {
+        // Puts the characters' glyphs in the font texture in Unity; there are no glyphs to make here.
+        public void RequestCharactersInTexture(string characters)
+        {
+        }
     }
 }
