@@ -1,6 +1,5 @@
 using JaldeLio;
 using JaldeLio.Table;
-using Obj;
 using UnityEngine;
 
 namespace Game

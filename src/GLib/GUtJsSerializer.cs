@@ -1,0 +1,9 @@
+namespace GLib
+{
+    /// <summary>
+    /// Writer handed to IWebMsg.Serialize.
+    /// </summary>
+    public class GUtJsSerializer
+    {
+    }
+}

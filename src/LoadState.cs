@@ -1,0 +1,13 @@
+/// <summary>
+/// Steps of a scene's loading.
+/// </summary>
+public static class LoadState
+{
+    /// <summary>
+    /// Readies the assets loaded for the scene before it starts.
+    /// </summary>
+    public static void PrepareLoadedAssets()
+    {
+        throw new System.NotImplementedException();
+    }
+}

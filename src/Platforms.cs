@@ -1,0 +1,11 @@
+/// <summary>
+/// The store a build sells through.
+/// </summary>
+public enum Platforms
+{
+    None,
+    iOS,
+    GooglePlay,
+    Hami,
+    TWM,
+}
