@@ -718,7 +718,7 @@ public class CommonData
             }
         }
     }
-    public void MakeAssociation(Action onFinish, bool async = true)
+    public void MakeAssociation(Action onFinish = null, bool async = true)
     {
         // Runs the lookup builders in list order, after the tables have been filled. The async
         // path yields one frame after each step to spread the work across frames. onFinish runs
