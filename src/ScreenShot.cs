@@ -1,7 +1,4 @@
 using System;
-using System.Collections;
-using System.IO;
-using UnityEngine;
 
 /// <summary>
 /// Takes a picture of the screen at the end of the frame, as PNG bytes and, when asked, a file in
@@ -21,26 +18,6 @@ public class ScreenShot : Singleton<ScreenShot>
     /// <param name="bSaveFile">Writes the picture to the file.</param>
     public void Capture(Action<Info> onCaptured, string fileName, bool bSaveFile)
     {
-        StartCoroutine(_Capture(onCaptured, string.IsNullOrEmpty(fileName) ? "ScreenShot.png" : fileName, bSaveFile));
-    }
-
-    private IEnumerator _Capture(Action<Info> onCaptured, string fileName, bool bSaveFile)
-    {
-        yield return new WaitForEndOfFrame();
-        Texture2D texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-        texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-        texture.Apply();
-        Info info = new Info();
-        info.TextureFile = texture.EncodeToPNG();
-        Destroy(texture);
-        if (bSaveFile)
-        {
-            info.TexturePath = Path.Combine(Application.persistentDataPath, fileName);
-            File.WriteAllBytes(info.TexturePath, info.TextureFile);
-        }
-        if (onCaptured != null)
-        {
-            onCaptured(info);
-        }
+        throw new NotImplementedException();
     }
 }

@@ -1,41 +1,23 @@
-using System.IO;
-using UnityEngine;
-
 /// <summary>
 /// Pictures kept as PNG files in the application's persistent data folder.
 /// </summary>
 public static class TextureSave
 {
-    private static string _FullPath(string fileName)
-    {
-        return Path.Combine(Application.persistentDataPath, fileName);
-    }
-
     /// <summary>
     /// The saved picture, or null when the file is missing or unreadable.
     /// </summary>
-    public static Texture LoadTextureFromFile(string fileName)
+    public static UnityEngine.Texture LoadTextureFromFile(string fileName)
     {
-        string path = _FullPath(fileName);
-        if (!File.Exists(path))
-        {
-            return null;
-        }
-        Texture2D texture = new Texture2D(2, 2);
-        return texture.LoadImage(File.ReadAllBytes(path)) ? texture : null;
+        throw new System.NotImplementedException();
     }
 
-    public static void SaveTextureToFile(Texture2D texture, string fileName)
+    public static void SaveTextureToFile(UnityEngine.Texture2D texture, string fileName)
     {
-        File.WriteAllBytes(_FullPath(fileName), texture.EncodeToPNG());
+        throw new System.NotImplementedException();
     }
 
     public static void RemoveClinetFile(string fileName)
     {
-        string path = _FullPath(fileName);
-        if (File.Exists(path))
-        {
-            File.Delete(path);
-        }
+        throw new System.NotImplementedException();
     }
 }
