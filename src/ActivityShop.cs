@@ -89,7 +89,7 @@ public class ActivityShop
     /// </summary>
     public void CheckShopID()
     {
-        m_ActivityShopList = Singleton<Main>.Instance.ActivityManager.GetActivityList(ActivityType.eShop, 0, 0);
+        m_ActivityShopList = Singleton<Main>.Instance.ActivityManager.GetActivityList((int)ActivityType.eShop, 0, 0);
     }
 
     public bool IsActivityShopHint()

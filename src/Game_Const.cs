@@ -84,6 +84,11 @@ public enum ItemType
 	Rune,
 	TreasureBox,
 	Fetter,
+	Unknown = None,
+	Currency = None,
+	MONEY = None,
+	UsingItem = Consumables,
+	ITEM_WINGOFLIFE = Wing,
 }
 
 public enum ChessType
@@ -373,6 +378,11 @@ public enum EPushNotification
 	/// eNum is 15, the number of notification kinds above it.
 	/// </summary>
 	eNum,
+	eGuildInviteExpired = eGuild,
+	eRankCantUpStar = eAramRankHero,
+	eGuildCantUpStar = eAramGuildHero,
+	eCantUpStar = eExpeditionHero,
+	eMaxNotify = eNum,
 }
 
 public enum EAreaPath

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Hero;
+using static Hero;
 
 public class Item : System.IComparable<Item>
 {
@@ -403,7 +403,7 @@ public class Item : System.IComparable<Item>
             SetEnchance(0, 0);
     }
 
-    public void SetEnchance(int level, int exp)
+    public void SetEnchance(int level, int exp = 0)
     {
         m_EnchanceLevel = level;
         m_EnchanceExp = exp;
@@ -593,6 +593,11 @@ public class Item : System.IComparable<Item>
     /// 获取属性,level:为强化等级
     /// </summary>
     /// <param name="level">强化等级</param>
+    public Dictionary<ItemAttribute, int> GetAttr()
+    {
+        return GetAttr(m_EnchanceLevel);
+    }
+
     public Dictionary<ItemAttribute, int> GetAttr(int level, bool returnEmpty = false)
     {
         // Returns null when no attributes are found unless returnEmpty is set. Callers that
@@ -1113,7 +1118,7 @@ public class Item : System.IComparable<Item>
         }
         return str;
     }
-    public string AttrString(string titleColor, string valueColor, string addValueColor, bool addValueChangeLine = false)
+    public string AttrString(string titleColor = "", string valueColor = "", string addValueColor = "", bool addValueChangeLine = false)
     {
         return _AttrString(GetAttr(0, true), GetAttr(m_EnchanceLevel, true), m_EnchanceLevel, titleColor, valueColor, addValueColor, addValueChangeLine);
     }

@@ -1,0 +1,7 @@
+/// <summary>
+/// Activity kinds of ActivityList.GetActivityList's type filter.
+/// </summary>
+public enum ACTIVITY_TYPE
+{
+    AT_FETTER,
+}

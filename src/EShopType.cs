@@ -1,0 +1,7 @@
+/// <summary>
+/// Row IDs of the ShopSetting table.
+/// </summary>
+public enum EShopType
+{
+    eDS = 1,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// State of one guild rank icon in UIGuildRankIcon's list.
+/// </summary>
+public enum EguildRankIconState
+{
+    canNotBuy,
+    canBuy,
+    have,
+}

@@ -1,0 +1,16 @@
+/// <summary>
+/// A mercenary offered by a guild member: the member's account, name and level, and the hero.
+/// </summary>
+public class GuildMercenary
+{
+    public int m_iAccountID;
+    public string m_Name = string.Empty;
+    public int m_Level;
+    public Hero m_Hero;
+
+    public GuildMercenary(int accountID, Hero hero)
+    {
+        m_iAccountID = accountID;
+        m_Hero = hero;
+    }
+}

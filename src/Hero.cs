@@ -1,0 +1,429 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// One hero the player owns (or an opponent's hero read from a server reply): its table data,
+/// level, rank, star, skills, skins, wings, equipment slots and parts.
+/// </summary>
+public class Hero : IComparable<Hero>
+{
+    /// <summary>
+    /// One equipment slot of the hero: whether it is filled and its enchance level and exp.
+    /// </summary>
+    public class Equipment
+    {
+        public bool m_bEquip;
+        public int m_iLevel;
+        public int m_iExp;
+    }
+
+    /// <summary>
+    /// One part slot of the hero: the item ID in it (empty when none) and its enchance level.
+    /// </summary>
+    public class Part
+    {
+        public string ID = string.Empty;
+        public int m_iLevel;
+        public int m_iExp;
+
+        public bool IsEquiped()
+        {
+            return !string.IsNullOrEmpty(ID) && ID != "0";
+        }
+
+        public Item GetItem()
+        {
+            if (!IsEquiped())
+            {
+                return null;
+            }
+            Item item = new Item(ID, 1);
+            item.SetEnchance(m_iLevel, m_iExp);
+            return item;
+        }
+    }
+
+    public int m_iHeroID;
+    public int m_iLevel = 1;
+    public int m_iEXP;
+    public int m_iRank = 1;
+    public int m_iStar = 1;
+    public int[] m_iSkillLevel = new int[4];
+    public int m_iNowskin;
+    public int m_iNowWing;
+    public List<int> m_iSkinState = new List<int>();
+    public List<int> m_iWing = new List<int>();
+    public string m_Title = string.Empty;
+    public int m_OtherAddPower;
+
+    public HeroData m_HeroData;
+    public HeroEquipment m_HeroEquipment;
+    public HeroParts m_HeroParts;
+    public HeroStarGrow m_HeroStarGrow;
+    public List<Equipment> m_listEquipment = new List<Equipment>();
+    public List<Part> m_listParts = new List<Part>();
+    public Dictionary<ItemAttribute, int> m_HeroOtherAddAttribute = new Dictionary<ItemAttribute, int>();
+
+    public Hero(int id)
+        : this(id, 1, 1, 0)
+    {
+    }
+
+    public Hero(int id, int rank, int level, int star)
+    {
+        m_iHeroID = id;
+        m_iRank = rank;
+        m_iLevel = level;
+        m_HeroData = new HeroData(id);
+        m_iStar = star > 0 ? star : m_HeroData.m_iStartStar;
+        for (int i = 0; i < m_iSkillLevel.Length; ++i)
+        {
+            m_iSkillLevel[i] = 1;
+        }
+        for (int i = 0; i < HeroEquipment.EQUIPMENT_COUNT; ++i)
+        {
+            m_listEquipment.Add(new Equipment());
+        }
+        _InitTables();
+    }
+
+    /// <summary>
+    /// Reads a hero map of a server reply: "id", "rk", "level", "star", and when present "exp",
+    /// "nowskin", "nowwing", "skill" (list of levels), "skin" and "wing" (lists of IDs).
+    /// </summary>
+    public Hero(Dictionary<string, object> dict)
+        : this(Convert.ToInt32(dict["id"]), _GetInt(dict, "rk", 1), _GetInt(dict, "level", 1), _GetInt(dict, "star", 0))
+    {
+        m_iEXP = _GetInt(dict, "exp", 0);
+        m_iNowskin = _GetInt(dict, "nowskin", 0);
+        m_iNowWing = _GetInt(dict, "nowwing", 0);
+        List<object> skills = dict.ContainsKey("skill") ? dict["skill"] as List<object> : null;
+        if (skills != null)
+        {
+            for (int i = 0; i < skills.Count && i < m_iSkillLevel.Length; ++i)
+            {
+                m_iSkillLevel[i] = Convert.ToInt32(skills[i]);
+            }
+        }
+        _ReadIntList(dict, "skin", m_iSkinState);
+        _ReadIntList(dict, "wing", m_iWing);
+    }
+
+    public Hero(Hero other)
+    {
+        m_iHeroID = other.m_iHeroID;
+        m_iLevel = other.m_iLevel;
+        m_iEXP = other.m_iEXP;
+        m_iRank = other.m_iRank;
+        m_iStar = other.m_iStar;
+        m_iSkillLevel = (int[])other.m_iSkillLevel.Clone();
+        m_iNowskin = other.m_iNowskin;
+        m_iNowWing = other.m_iNowWing;
+        m_iSkinState = new List<int>(other.m_iSkinState);
+        m_iWing = new List<int>(other.m_iWing);
+        m_Title = other.m_Title;
+        m_OtherAddPower = other.m_OtherAddPower;
+        m_HeroData = other.m_HeroData;
+        foreach (Equipment e in other.m_listEquipment)
+        {
+            m_listEquipment.Add(new Equipment { m_bEquip = e.m_bEquip, m_iLevel = e.m_iLevel, m_iExp = e.m_iExp });
+        }
+        foreach (Part p in other.m_listParts)
+        {
+            m_listParts.Add(new Part { ID = p.ID, m_iLevel = p.m_iLevel, m_iExp = p.m_iExp });
+        }
+        m_HeroOtherAddAttribute = new Dictionary<ItemAttribute, int>(other.m_HeroOtherAddAttribute);
+        _InitTables();
+    }
+
+    private void _InitTables()
+    {
+        m_HeroEquipment = new HeroEquipment(m_iHeroID, m_iRank);
+        m_HeroParts = new HeroParts(m_iHeroID);
+        m_HeroStarGrow = new HeroStarGrow(m_iHeroID, m_iStar);
+    }
+
+    private static int _GetInt(Dictionary<string, object> dict, string key, int defaultValue)
+    {
+        return dict.ContainsKey(key) && dict[key] != null ? Convert.ToInt32(dict[key]) : defaultValue;
+    }
+
+    private static void _ReadIntList(Dictionary<string, object> dict, string key, List<int> list)
+    {
+        List<object> values = dict.ContainsKey(key) ? dict[key] as List<object> : null;
+        if (values == null)
+        {
+            return;
+        }
+        foreach (object v in values)
+        {
+            list.Add(Convert.ToInt32(v));
+        }
+    }
+
+    public int CompareTo(Hero other)
+    {
+        if (other == null)
+        {
+            return -1;
+        }
+        if (Power != other.Power)
+        {
+            return other.Power.CompareTo(Power);
+        }
+        return m_iHeroID.CompareTo(other.m_iHeroID);
+    }
+
+    public string Name
+    {
+        get { return Localization.Get(m_HeroData.m_iNameID); }
+    }
+
+    public int SkinID
+    {
+        get { return m_iNowskin != 0 ? m_iNowskin : m_iHeroID; }
+    }
+
+    public string Title
+    {
+        get { return m_Title; }
+    }
+
+    public int Star
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int Power
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int HP
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int MP
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int OriSTR
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int OriAGI
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int OriINT
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int OriVIT
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int MaxExp
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int StarUpCost
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public int CreateSoulItemValue
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public Color Color
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public string ColorString
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public string ColorName
+    {
+        get { return ColorString + Name + "[-]"; }
+    }
+
+    public string MainAttrIconName
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public string ColorNamePlus(bool withRank = false, bool withTitle = false)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public ItemAttribute MainItemAttr()
+    {
+        switch (m_HeroData.m_eMainAttr)
+        {
+            case HeroData.EMainAttr.Agi:
+                return ItemAttribute.Dex;
+            case HeroData.EMainAttr.Int:
+                return ItemAttribute.Int;
+            case HeroData.EMainAttr.Vit:
+                return ItemAttribute.Vit;
+            default:
+                return ItemAttribute.Str;
+        }
+    }
+
+    public int MaxRank()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int MaxSkillLevel(int slot = 0)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Adds exp and levels up while the exp fills a level, up to maxLevel. Returns false when the
+    /// hero is already at maxLevel.
+    /// </summary>
+    public bool AddExp(int exp, int maxLevel)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void StarUp(int star)
+    {
+        m_iStar = star;
+        m_HeroStarGrow = new HeroStarGrow(m_iHeroID, m_iStar);
+    }
+
+    public void ChangeSKin(int skinID)
+    {
+        m_iNowskin = skinID;
+    }
+
+    public Item GetPart(int index)
+    {
+        return m_listParts[index].GetItem();
+    }
+
+    public int GetSummonCost()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int GetUsedSoulItem(int star)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int GetLevelTeamAddPower(int teamLevel)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public float GetOneTypeHeroAttrbute(ItemAttribute type, bool withOtherAdd = true)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void GetOtherAddAttrbute(bool formation)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void GetOtherAddAttrbute(int teamLevel, Dictionary<string, object> chessRecord, Dictionary<int, Relic> relicMap,
+        Dictionary<int, List<Fetter>> fetterRecord, bool formation)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int GetOtherAddPower()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int GetOtherAddPower(int teamLevel, int chessPower, Dictionary<int, Relic> relicMap)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void RefreshPower()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Dictionary<string, object> ToData()
+    {
+        Dictionary<string, object> data = new Dictionary<string, object>();
+        data.Add("id", m_iHeroID);
+        data.Add("rk", m_iRank);
+        data.Add("level", m_iLevel);
+        data.Add("star", m_iStar);
+        data.Add("exp", m_iEXP);
+        data.Add("nowskin", m_iNowskin);
+        data.Add("nowwing", m_iNowWing);
+        data.Add("skill", new List<object>(Array.ConvertAll(m_iSkillLevel, x => (object)x)));
+        data.Add("skin", m_iSkinState.ConvertAll(x => (object)x));
+        data.Add("wing", m_iWing.ConvertAll(x => (object)x));
+        return data;
+    }
+
+    public static int StarRank(int star)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static string GetHeroRankText(int rank, bool withColor = false)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static string GetHeroStarSpriteName(int star)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static string GetHeroStarTextureName(int star)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static string GetHeroStarBackgroundName(int star)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static string GetHeroStarTopRightName(int star)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static Dictionary<ItemAttribute, int> GetTeamPowerAttr(int teamLevel)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static Dictionary<ItemAttribute, int> GetFixedAttrForPower(HeroData.EMainAttr mainAttr, Dictionary<ItemAttribute, int> attr)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static float GetPowerByDict(Dictionary<ItemAttribute, int> attr, ItemAttribute mainType)
+    {
+        throw new System.NotImplementedException();
+    }
+}
