@@ -1,8 +1,8 @@
 /// <summary>
-/// Kind of a guild talk line.
+/// Kinds of a guild talk line, as TalkData.Type holds them: 0 a chat line, 1 a chip gift entry.
 /// </summary>
-public enum TalkType
+public static class TalkType
 {
-    Talk,
-    GiveChip,
+    public const int Talk = 0;
+    public const int GiveChip = 1;
 }
