@@ -1,7 +1,8 @@
 /// <summary>
-/// Quest target item kinds (QuestData.Condition.m_iType).
+/// Quest target kinds (QuestData.Condition.m_iType) that Quest.IsQuestFinish treats apart: a
+/// battle report rank is done when at or under the target (QuestType.ArenaBestRank).
 /// </summary>
 public enum ITEM_TYPE
 {
-    TYPE_BATTLEREPORT,
+    TYPE_BATTLEREPORT = 20,
 }

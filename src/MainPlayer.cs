@@ -1,0 +1,1217 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The signed-in player: account, level, VIP, money, stamina, items, heroes and teams, stage
+/// records, and the managers of each game system. ParseLoginData fills it from the game server's
+/// login reply; the systems' windows then read and change it.
+/// </summary>
+public class MainPlayer : Singleton<MainPlayer>
+{
+    /// <summary>
+    /// Money kinds; each number is the money's item table ID (see MoneyTypetoTable).
+    /// </summary>
+    public enum EMoney
+    {
+        eCoin = 1,
+        eGem = 2,
+        eArenaCoin = 4,
+        eExpeditionCoin = 5,
+        eGuildCoin = 6,
+        eAramCoin = 8,
+        eBlackCoin = 9,
+        eGachaCoin = 10,
+        eDust = 12,
+        eMelting = 13,
+        /// <summary>
+        /// Not a money: the count of kinds, and what TabletoMoneyType gives for other items.
+        /// </summary>
+        eCount,
+    }
+
+    #region Account
+    public int AccountID;
+    public string Username = string.Empty;
+    public string IconHero = string.Empty;
+    public int Level = 1;
+    public int EXP;
+    public int VIP;
+    public int ChargeMoney;
+    public int IsNewGuide;
+    public int FirstLogin;
+    public int ReNameCount;
+    public bool DailyGiftError;
+    public bool _newLobbyTempControl;
+    public Action fnUpdateUI;
+    public Action fnUpdateBossUI;
+    #endregion
+
+    #region Money
+    public uint Coin;
+    public uint Gem;
+    public uint ArenaCoin;
+    public uint ExpeditionCoin;
+    public uint GuildCoin;
+    public uint AramCoin;
+    public uint BlackCoin;
+    public uint GachaCoin;
+    public uint Dust;
+    public uint MeltingMoney;
+    #endregion
+
+    #region Stamina and timers
+    public uint Stamina;
+    public int stamina_recovery_count;
+    public uint noUpdateBossStamina;
+    public int boss_stamina_recovery_count;
+    public int SkillPoint = -1;
+    public DateTime SkillPointTime = DateTime.UtcNow;
+    public List<int> FreeStaminaRecord = new List<int>();
+
+    private DateTime m_StaminaTime = DateTime.UtcNow;
+    private DateTime m_BossStaminaTime = DateTime.UtcNow;
+    private DateTime m_BlackshipTime = DateTime.UtcNow;
+    private DateTime m_NormalGachaTime = DateTime.UtcNow;
+    private DateTime m_GemGachaTime = DateTime.UtcNow;
+    #endregion
+
+    #region Counters of the day
+    public int PVPCount;
+    public int PVPHighestRank;
+    public int pvpResetCount;
+    public int pvpResetCDCount;
+    public bool ShowPvPHint;
+    public int ResetExpeditionCount;
+    public int ExpeditionRecord;
+    public int Respect;
+    public int ReviveCount;
+    public int TodayGuildActive;
+    public int OldGuildID;
+    public int usedFreeTalk;
+    public int guildChipGiveCount;
+    public int guildgiftcount;
+    public int guildgiftassgin;
+    public string guildgiftitem = "0";
+    public bool _guildbegnotify;
+    public int gachaFree;
+    public int gachaone;
+    public int blackshipFree;
+    public int endlessLevel;
+    public int endlessoldLevel;
+    public int bestendlesslevel;
+    public int endlesscount;
+    public int endlessbuycount;
+    public int teamPowerLevel;
+    public int maxTeamPower;
+    public int HeroCountTeamPower;
+    public int GuideGiftCount;
+    public int guidegiftcount;
+    public int guidegiftstate;
+    public string newguidepic1 = string.Empty;
+    public string newguidepic2 = string.Empty;
+    public bool todayGamePost;
+    public bool isPrivilegeHint;
+    public int m_iQuestResetType;
+    #endregion
+
+    #region Trace back event
+    public bool traceBackOpen;
+    public bool traceBackBuy;
+    public bool traceBackReceive;
+    public int traceBackCharge;
+    public int traceBackDay;
+    public int traceBackLevel;
+    public DateTime traceBackStartTime = DateTime.UtcNow;
+    public TraceBackRecord traceBackRecord = new TraceBackRecord();
+    #endregion
+
+    #region Items, heroes, teams
+    private Dictionary<string, Item> m_ItemList = new Dictionary<string, Item>();
+    public Dictionary<string, Item> m_newGotItemList = new Dictionary<string, Item>();
+    public HeroManager Heros = new HeroManager();
+    public TeamManager HeroTeam = new TeamManager();
+    public List<Hero> HeroNewGuideList = new List<Hero>();
+    public List<Hero> HeroShowList = new List<Hero>();
+    public MercenaryManager Mercenarys = new MercenaryManager();
+    #endregion
+
+    #region Stages
+    /// <summary>
+    /// Level ID to its record: "Clear", "DailyClear" and "Rank".
+    /// </summary>
+    private Dictionary<int, Dictionary<string, int>> m_StageRecord = new Dictionary<int, Dictionary<string, int>>();
+    public Dictionary<Game.BattleType, List<int>> stageindex = new Dictionary<Game.BattleType, List<int>>();
+    public Dictionary<int, Dictionary<int, bool>> stagestarrecord = new Dictionary<int, Dictionary<int, bool>>();
+    #endregion
+
+    #region Shops, mail, rankings
+    public Dictionary<int, string> Shopcontent = new Dictionary<int, string>();
+    public List<string> Storecontent = new List<string>();
+    public Dictionary<string, int> Storehistory = new Dictionary<string, int>();
+    public List<Mail> MailList = new List<Mail>();
+    public List<GamePost> gamePostList = new List<GamePost>();
+    public Dictionary<int, VipDailyInfo> VipDailyGift = new Dictionary<int, VipDailyInfo>();
+    public Dictionary<string, Dictionary<int, RankBlock>> RankList = new Dictionary<string, Dictionary<int, RankBlock>>();
+    public Dictionary<int, Dictionary<string, string>> Rankcontent = new Dictionary<int, Dictionary<string, string>>();
+    #endregion
+
+    #region Systems
+    public GuildManager GuildInformation = new GuildManager();
+    public TalkManager TalkInformation = new TalkManager();
+    public QuestRecord questrecord = new QuestRecord();
+    public ActivityQuestRecord activityQuestRecord = new ActivityQuestRecord();
+    public StaticActivityQuest staticactivituquest = new StaticActivityQuest();
+    public ActivityShop m_ActivityShop = new ActivityShop();
+    public PlayerLevelGift PlayerLevelGiftData = new PlayerLevelGift();
+    public GiftsManager giftManager = new GiftsManager();
+    public GrowingStampRecord growingStampRecord = new GrowingStampRecord();
+    public RelicRecord relicRecord = new RelicRecord();
+    public ChessBoardManager ChessBoardList = new ChessBoardManager();
+    public FetterManager fetterManager = new FetterManager();
+    public AramManger aramManger = new AramManger();
+    public ExpeditionManager expeditionManager = new ExpeditionManager();
+    public FormationPVPManager FormationPVPInfor = new FormationPVPManager();
+    public MineManager mineManager = new MineManager();
+    public WorldBossManager worldBossManager = new WorldBossManager();
+    #endregion
+
+    #region Login reply
+    /// <summary>
+    /// Reads the game server's login reply. Keys absent from the reply leave their value as it
+    /// is. Read: "AccountID", "Name", "Icon", "Level", "EXP", "VIP", "ChargeMoney", "NewGuide",
+    /// "FirstLogin", "ReNameCount", the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
+    /// "GuildCoin", "AramCoin", "BlackCoin", "GachaCoin", "Dust", "MeltingMoney", "Stamina" with
+    /// "Staminatimer", "SkillPoint" with "SkillPointTimer", "PVPCount", "PVPHighestRank",
+    /// "ExpeditionRecord", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
+    /// (list of hero maps, see Hero), "Teams" (map of team group ID to a list of hero IDs by
+    /// slot) and "Stages" (map of level ID to {"Clear", "DailyClear", "Rank"}).
+    /// </summary>
+    public void ParseLoginData(Dictionary<string, object> data)
+    {
+        _Read(data, "AccountID", ref AccountID);
+        _Read(data, "Name", ref Username);
+        _Read(data, "Icon", ref IconHero);
+        _Read(data, "Level", ref Level);
+        _Read(data, "EXP", ref EXP);
+        _Read(data, "VIP", ref VIP);
+        _Read(data, "ChargeMoney", ref ChargeMoney);
+        _Read(data, "NewGuide", ref IsNewGuide);
+        _Read(data, "FirstLogin", ref FirstLogin);
+        _Read(data, "ReNameCount", ref ReNameCount);
+        _Read(data, "Coin", ref Coin);
+        _Read(data, "Gem", ref Gem);
+        _Read(data, "ArenaCoin", ref ArenaCoin);
+        _Read(data, "ExpeditionCoin", ref ExpeditionCoin);
+        _Read(data, "GuildCoin", ref GuildCoin);
+        _Read(data, "AramCoin", ref AramCoin);
+        _Read(data, "BlackCoin", ref BlackCoin);
+        _Read(data, "GachaCoin", ref GachaCoin);
+        _Read(data, "Dust", ref Dust);
+        _Read(data, "MeltingMoney", ref MeltingMoney);
+        _Read(data, "PVPCount", ref PVPCount);
+        _Read(data, "PVPHighestRank", ref PVPHighestRank);
+        _Read(data, "ExpeditionRecord", ref ExpeditionRecord);
+        _Read(data, "TeamPowerLevel", ref teamPowerLevel);
+        if (data.ContainsKey("Stamina"))
+        {
+            int timer = data.ContainsKey("Staminatimer") ? Convert.ToInt32(data["Staminatimer"]) : 0;
+            SetStamina(Convert.ToUInt32(data["Stamina"]), timer);
+        }
+        if (data.ContainsKey("SkillPoint"))
+        {
+            SkillPoint = Convert.ToInt32(data["SkillPoint"]);
+            int timer = data.ContainsKey("SkillPointTimer") ? Convert.ToInt32(data["SkillPointTimer"]) : 0;
+            SkillPointTime = DateTime.UtcNow.AddSeconds(timer);
+        }
+
+        List<object> items = data.ContainsKey("Items") ? data["Items"] as List<object> : null;
+        if (items != null)
+        {
+            m_ItemList.Clear();
+            foreach (object o in items)
+            {
+                Item item = new Item(o as Dictionary<string, object>);
+                if (item.Amount > 0)
+                {
+                    m_ItemList[item.ID] = item;
+                }
+            }
+        }
+
+        List<object> heros = data.ContainsKey("Heros") ? data["Heros"] as List<object> : null;
+        if (heros != null)
+        {
+            Heros.Clear();
+            foreach (object o in heros)
+            {
+                Heros.AddHero(new Hero(o as Dictionary<string, object>));
+            }
+        }
+
+        Dictionary<string, object> teams = data.ContainsKey("Teams") ? data["Teams"] as Dictionary<string, object> : null;
+        if (teams != null)
+        {
+            HeroTeam.m_GroupList.Clear();
+            foreach (KeyValuePair<string, object> pair in teams)
+            {
+                int groupID = Convert.ToInt32(pair.Key);
+                HeroGroup group = new HeroGroup(groupID);
+                List<object> ids = pair.Value as List<object>;
+                for (int i = 0; ids != null && i < ids.Count; ++i)
+                {
+                    group.m_Group[i] = new GroupInfo(Convert.ToInt32(ids[i]));
+                }
+                HeroTeam.m_GroupList[groupID] = group;
+            }
+        }
+
+        Dictionary<string, object> stages = data.ContainsKey("Stages") ? data["Stages"] as Dictionary<string, object> : null;
+        if (stages != null)
+        {
+            m_StageRecord.Clear();
+            foreach (KeyValuePair<string, object> pair in stages)
+            {
+                Dictionary<string, int> record = new Dictionary<string, int>();
+                foreach (KeyValuePair<string, object> value in pair.Value as Dictionary<string, object>)
+                {
+                    record[value.Key] = Convert.ToInt32(value.Value);
+                }
+                m_StageRecord[Convert.ToInt32(pair.Key)] = record;
+            }
+        }
+    }
+
+    private static void _Read(Dictionary<string, object> data, string key, ref int value)
+    {
+        if (data.ContainsKey(key))
+        {
+            value = Convert.ToInt32(data[key]);
+        }
+    }
+
+    private static void _Read(Dictionary<string, object> data, string key, ref uint value)
+    {
+        if (data.ContainsKey(key))
+        {
+            value = Convert.ToUInt32(data[key]);
+        }
+    }
+
+    private static void _Read(Dictionary<string, object> data, string key, ref string value)
+    {
+        if (data.ContainsKey(key))
+        {
+            value = Convert.ToString(data[key]);
+        }
+    }
+    #endregion
+
+    #region Account
+    public int MaxEXP
+    {
+        get { return CommonData.Instance.mUserLevelTable.GetValue<int>(Level, "EXP"); }
+    }
+
+    public int MaxVIPLevel
+    {
+        get
+        {
+            int max = 0;
+            foreach (int level in CommonData.Instance.mVIPTable.GetIDList())
+            {
+                max = Math.Max(max, level);
+            }
+            return max;
+        }
+    }
+
+    public bool IsMaxVIP
+    {
+        get { return VIP >= MaxVIPLevel; }
+    }
+
+    /// <summary>
+    /// Adds player exp, levelling up while it fills the level's exp. Each level gained gives the
+    /// stamina of the user table's StaminaRecovery for the level left (see CUIManager.ShowLevelUp).
+    /// </summary>
+    public void AddExp(int exp)
+    {
+        EXP += exp;
+        while (MaxEXP > 0 && EXP >= MaxEXP)
+        {
+            EXP -= MaxEXP;
+            Stamina += CommonData.Instance.mUserLevelTable.GetValue<uint>(Level, "StaminaRecovery");
+            ++Level;
+        }
+    }
+
+    public int IcontoInt()
+    {
+        int heroID;
+        int.TryParse(IconHero, out heroID);
+        return heroID;
+    }
+
+    public string GetIcon()
+    {
+        return CommonData.Instance.HeroIDtoIcon(IcontoInt());
+    }
+
+    /// <summary>
+    /// Sends the chosen icon to the server.
+    /// </summary>
+    public void SaveIcon()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Asks the server to rename the player, then calls onFinished.
+    /// </summary>
+    public void Rename(string name, Action onFinished)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsGM()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int NowGuildID()
+    {
+        return GuildInformation.GuildInfor.guildid;
+    }
+
+    /// <summary>
+    /// The VIP table's value of the service at the player's VIP level.
+    /// </summary>
+    public T GetVIPService<T>(string service)
+    {
+        return CommonData.Instance.mVIPTable.GetValue<T>(VIP, service);
+    }
+
+    /// <summary>
+    /// The lowest VIP level whose service value is over value, or MaxVIPLevel + 1 when none is.
+    /// </summary>
+    public int GetVIPServiceLevel(string service, int value)
+    {
+        List<int> levels = CommonData.Instance.mVIPTable.GetIDList();
+        levels.Sort();
+        foreach (int level in levels)
+        {
+            if (CommonData.Instance.mVIPTable.GetValue<int>(level, service) > value)
+            {
+                return level;
+            }
+        }
+        return MaxVIPLevel + 1;
+    }
+
+    /// <summary>
+    /// Whether the service is already at the value of the highest VIP level.
+    /// </summary>
+    public bool IsMaxVIPService(string service)
+    {
+        return GetVIPService<int>(service) >= CommonData.Instance.mVIPTable.GetValue<int>(MaxVIPLevel, service);
+    }
+
+    public int HeroMaxLevel()
+    {
+        return CommonData.Instance.mUserLevelTable.GetValue<int>(Level, "HeroMaxLevel");
+    }
+
+    /// <summary>
+    /// Asks the server to raise the team power level, then calls onFinished.
+    /// </summary>
+    public void TeamPowerLevelUp(int power, Action onFinished)
+    {
+        throw new System.NotImplementedException();
+    }
+    #endregion
+
+    #region Money
+    public static int MoneyTypetoTable(EMoney money)
+    {
+        return (int)money;
+    }
+
+    /// <summary>
+    /// The money of an item table ID, or eCount when the item is no money.
+    /// </summary>
+    public static EMoney TabletoMoneyType(int tableID)
+    {
+        if (tableID != (int)EMoney.eCount && Enum.IsDefined(typeof(EMoney), tableID))
+        {
+            return (EMoney)tableID;
+        }
+        return EMoney.eCount;
+    }
+
+    public uint GetMoney(EMoney money)
+    {
+        switch (money)
+        {
+            case EMoney.eCoin: return Coin;
+            case EMoney.eGem: return Gem;
+            case EMoney.eArenaCoin: return ArenaCoin;
+            case EMoney.eExpeditionCoin: return ExpeditionCoin;
+            case EMoney.eGuildCoin: return GuildCoin;
+            case EMoney.eAramCoin: return AramCoin;
+            case EMoney.eBlackCoin: return BlackCoin;
+            case EMoney.eGachaCoin: return GachaCoin;
+            case EMoney.eDust: return Dust;
+            case EMoney.eMelting: return MeltingMoney;
+            default: return 0;
+        }
+    }
+
+    public void SetMoney(EMoney money, uint value)
+    {
+        switch (money)
+        {
+            case EMoney.eCoin: Coin = value; break;
+            case EMoney.eGem: Gem = value; break;
+            case EMoney.eArenaCoin: ArenaCoin = value; break;
+            case EMoney.eExpeditionCoin: ExpeditionCoin = value; break;
+            case EMoney.eGuildCoin: GuildCoin = value; break;
+            case EMoney.eAramCoin: AramCoin = value; break;
+            case EMoney.eBlackCoin: BlackCoin = value; break;
+            case EMoney.eGachaCoin: GachaCoin = value; break;
+            case EMoney.eDust: Dust = value; break;
+            case EMoney.eMelting: MeltingMoney = value; break;
+        }
+    }
+
+    /// <summary>
+    /// Adds add gems and takes sub, then refreshes the UI.
+    /// </summary>
+    public void ChangeGem(uint add, uint sub)
+    {
+        Gem = Gem + add - sub;
+        if (fnUpdateUI != null)
+        {
+            fnUpdateUI();
+        }
+    }
+    #endregion
+
+    #region Stamina and timers
+    private static int _SecondsTo(DateTime time)
+    {
+        return Math.Max(0, (int)(time - DateTime.UtcNow).TotalSeconds);
+    }
+
+    /// <summary>
+    /// Sets the stamina and the seconds until its next point.
+    /// </summary>
+    public void SetStamina(uint stamina, int timer)
+    {
+        Stamina = stamina;
+        m_StaminaTime = DateTime.UtcNow.AddSeconds(timer);
+        if (fnUpdateUI != null)
+        {
+            fnUpdateUI();
+        }
+    }
+
+    public int StaminaCountDown()
+    {
+        return _SecondsTo(m_StaminaTime);
+    }
+
+    /// <summary>
+    /// Seconds until the stamina is full.
+    /// </summary>
+    public int AllStaminaCountDown()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Seconds until each of the day's free stamina gifts.
+    /// </summary>
+    public List<int> AllFreeStaminaCountDown()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsFreeStamina()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Whether the player has cost stamina; when not and showDialog is set, offers to buy some.
+    /// </summary>
+    public bool CheckStamina(int cost, bool showDialog)
+    {
+        if (Stamina >= cost)
+        {
+            return true;
+        }
+        if (showDialog)
+        {
+            Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIBuyStaminaDialog");
+        }
+        return false;
+    }
+
+    public void SetBossStamina(uint stamina, int timer)
+    {
+        noUpdateBossStamina = stamina;
+        m_BossStaminaTime = DateTime.UtcNow.AddSeconds(timer);
+        if (fnUpdateBossUI != null)
+        {
+            fnUpdateBossUI();
+        }
+    }
+
+    public int BossStaminaCountDown()
+    {
+        return _SecondsTo(m_BossStaminaTime);
+    }
+
+    public int AllBossStaminaCountDown()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Whether add more boss stamina stays within the maximum.
+    /// </summary>
+    public bool CheckBossStamina(int add, bool showMessage)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void SetBlackshipCountDown(int seconds)
+    {
+        m_BlackshipTime = DateTime.UtcNow.AddSeconds(seconds);
+    }
+
+    public int BlackshipCountDown()
+    {
+        return _SecondsTo(m_BlackshipTime);
+    }
+
+    public void SetNormalGachaCountDown(int seconds)
+    {
+        m_NormalGachaTime = DateTime.UtcNow.AddSeconds(seconds);
+    }
+
+    public int NormalGachaCountDown()
+    {
+        return _SecondsTo(m_NormalGachaTime);
+    }
+
+    public void SetGemGachaCountDown(int seconds)
+    {
+        m_GemGachaTime = DateTime.UtcNow.AddSeconds(seconds);
+    }
+
+    public int GemGachaCountDown()
+    {
+        return _SecondsTo(m_GemGachaTime);
+    }
+    #endregion
+
+    #region Items
+    public List<Item> GetItemLists()
+    {
+        return new List<Item>(m_ItemList.Values);
+    }
+
+    public Item GetItemByID(string id)
+    {
+        Item item;
+        m_ItemList.TryGetValue(id, out item);
+        return item;
+    }
+
+    public Item GetItemByID(int id)
+    {
+        return GetItemByID(id.ToString());
+    }
+
+    /// <summary>
+    /// The amount held of the item, or of the money when the ID is a money's.
+    /// </summary>
+    public int GetItemAmountByID(string id)
+    {
+        Item item = GetItemByID(id);
+        if (item != null)
+        {
+            return item.Amount;
+        }
+        int tableID;
+        if (int.TryParse(id, out tableID))
+        {
+            EMoney money = TabletoMoneyType(tableID);
+            if (money != EMoney.eCount)
+            {
+                return (int)GetMoney(money);
+            }
+        }
+        return 0;
+    }
+
+    public int GetItemAmountByID(int id)
+    {
+        return GetItemAmountByID(id.ToString());
+    }
+
+    /// <summary>
+    /// The amount held of every item of the table row, whatever its rank.
+    /// </summary>
+    public int GetItemAmountByTableID(int tableID)
+    {
+        int amount = 0;
+        foreach (Item item in m_ItemList.Values)
+        {
+            if (item.tableID == tableID)
+            {
+                amount += item.Amount;
+            }
+        }
+        return amount;
+    }
+
+    public int GetSoulItemAmount(int heroID)
+    {
+        return GetItemAmountByID(new HeroData(heroID).m_iSoulItemID);
+    }
+
+    /// <summary>
+    /// Sets the amount held of the item (or money); 0 removes the item.
+    /// </summary>
+    public void SetItem(string id, int amount)
+    {
+        int tableID;
+        if (int.TryParse(id, out tableID) && TabletoMoneyType(tableID) != EMoney.eCount)
+        {
+            SetMoney(TabletoMoneyType(tableID), (uint)Math.Max(0, amount));
+            return;
+        }
+        if (amount <= 0)
+        {
+            m_ItemList.Remove(id);
+            return;
+        }
+        Item item = GetItemByID(id);
+        if (item == null)
+        {
+            item = new Item(id, amount);
+            m_ItemList.Add(id, item);
+        }
+        item.Amount = amount;
+    }
+
+    /// <summary>
+    /// Adds amount of the item (or money); updateHint refreshes the item hints.
+    /// </summary>
+    public void AddItem(string id, int amount, bool updateHint = false)
+    {
+        SetItem(id, GetItemAmountByID(id) + amount);
+        if (updateHint)
+        {
+            Singleton<CUIManager>.Instance.UpdateHint(UpdateHintType.eItem);
+        }
+    }
+
+    public void AddItem(int id, int amount, bool updateHint = false)
+    {
+        AddItem(id.ToString(), amount, updateHint);
+    }
+
+    /// <summary>
+    /// Takes amount of the item (or money), never below 0; updateHint refreshes the item hints.
+    /// </summary>
+    public void DeleteItem(string id, int amount, bool updateHint = false)
+    {
+        SetItem(id, Math.Max(0, GetItemAmountByID(id) - amount));
+        if (updateHint)
+        {
+            Singleton<CUIManager>.Instance.UpdateHint(UpdateHintType.eItem);
+        }
+    }
+
+    public void DeleteItem(int id, int amount, bool updateHint = false)
+    {
+        DeleteItem(id.ToString(), amount, updateHint);
+    }
+
+    /// <summary>
+    /// Whether every listed item is held in its amount.
+    /// </summary>
+    public bool checkItemList(List<Item> items)
+    {
+        foreach (Item item in items)
+        {
+            if (GetItemAmountByID(item.ID) < item.Amount)
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// The number of new equipment items in the bag.
+    /// </summary>
+    public int GetEquipItemBagNow()
+    {
+        int count = 0;
+        foreach (Item item in m_ItemList.Values)
+        {
+            if (item.Type == ItemType.NewEquip)
+            {
+                count += item.Amount;
+            }
+        }
+        return count;
+    }
+
+    public int GetEquipItemBagMax()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsNewEquipItemBagNotFull()
+    {
+        return GetEquipItemBagNow() < GetEquipItemBagMax();
+    }
+
+    /// <summary>
+    /// Puts a reward item into the player's hands and reports how it was turned (money, hero,
+    /// hero chips, stamina).
+    /// </summary>
+    public void ParseItem(Item item, ref int value, ref bool flag1, ref bool flag2, ref bool flag3, ref bool flag4)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsItemCombine(string id, int amount = 1, bool forHero = false)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref long cost)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref int cost,
+        ref Dictionary<string, int> planned)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Asks the server to combine the item, then calls onFinished with whether it was combined.
+    /// </summary>
+    public void CombineItem(string id, Action<bool> onFinished = null)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void CombineItemDict(Dictionary<string, int> items, Action<bool> onFinished)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Uses the exp items (item ID to amount) on the hero.
+    /// </summary>
+    public void UseEXPItemDictbyHero(string heroItemID, Dictionary<int, int> items)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool isItemBatterThenHave(Item item)
+    {
+        return ListItemBatterThenHave(item).Count > 0;
+    }
+
+    /// <summary>
+    /// The heroes for whom the item is better than what they wear.
+    /// </summary>
+    public List<Hero> ListItemBatterThenHave(Item item)
+    {
+        throw new System.NotImplementedException();
+    }
+    #endregion
+
+    #region Heroes and teams
+    public Hero GetHeroByID(int heroID)
+    {
+        return Heros.GetHero(heroID);
+    }
+
+    /// <summary>
+    /// The number of heroes in the team group.
+    /// </summary>
+    public int GetTeamCount(int groupID)
+    {
+        HeroGroup group;
+        if (!HeroTeam.m_GroupList.TryGetValue(groupID, out group))
+        {
+            return 0;
+        }
+        int count = 0;
+        foreach (GroupInfo info in group.m_Group.Values)
+        {
+            if (info.m_iID != 0)
+            {
+                ++count;
+            }
+        }
+        return count;
+    }
+
+    /// <summary>
+    /// The index-th hero of the team group, or null.
+    /// </summary>
+    public Hero GetTeamMember(int groupID, int index)
+    {
+        HeroGroup group;
+        if (!HeroTeam.m_GroupList.TryGetValue(groupID, out group))
+        {
+            return null;
+        }
+        int n = 0;
+        for (int slot = 0; slot < HeroGroup.GROUP_SIZE; ++slot)
+        {
+            GroupInfo info;
+            if (group.m_Group.TryGetValue(slot, out info) && info.m_iID != 0)
+            {
+                if (n == index)
+                {
+                    return GetHeroByID(info.m_iID);
+                }
+                ++n;
+            }
+        }
+        return null;
+    }
+
+    public bool HasHeroWing(int heroID)
+    {
+        Hero hero = GetHeroByID(heroID);
+        return hero != null && hero.m_iWing.Count > 0;
+    }
+
+    public bool IsHeroSkinOpen(Hero hero)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsHeroWingOpen(Hero hero)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsAnyHeroSkinOpen()
+    {
+        foreach (Hero hero in Heros.GetHeroLists())
+        {
+            if (IsHeroSkinOpen(hero))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    public UIEquipment.EType GetHeroEquipmentType(Hero hero, int index, bool demo)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// The held items that fit the hero's part.
+    /// </summary>
+    public List<Item> GetPartEquipList(int heroID, int part)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Asks the server to put the item on the hero's equipment slot, then calls onFinished.
+    /// </summary>
+    public void EquipItem(int heroID, int index, Action<bool> onFinished)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Asks the server to put the item on the hero's part, then calls onFinished.
+    /// </summary>
+    public void HeroEquipPart(int heroID, int part, string itemID, Action onFinished)
+    {
+        throw new System.NotImplementedException();
+    }
+    #endregion
+
+    #region Hints
+    public bool IsHeroHint(int heroID = 0)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsHeroSkinHint(int heroID)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsHeroEquipRecommandHint(int heroID, int part)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsEnchanceHint(int heroID)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsEnchanceHint(Hero hero, int index)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsChessBoardHint()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsRelicHint()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsGuildGift()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsGuildInstance()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Whether a quest of the reset type is finished and not yet closed; checkVersion skips
+    /// quests of versions not enabled.
+    /// </summary>
+    private bool _IsQuestHint(int resetType, bool checkVersion)
+    {
+        foreach (Quest quest in questrecord.GetQuestLists())
+        {
+            if (quest.m_QuestData.m_iResetType != resetType || quest.IsQuestClose())
+            {
+                continue;
+            }
+            if (checkVersion && !CommonData.Instance.IsVersionEnable(quest.m_QuestData.m_sVersion))
+            {
+                continue;
+            }
+            if (quest.IsQuestFinish())
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    public bool IsNormalQuestHint(bool checkVersion)
+    {
+        return _IsQuestHint((int)eDailyResetType.None, checkVersion);
+    }
+
+    public bool IsDailyQuestHint(bool checkVersion)
+    {
+        return _IsQuestHint((int)eDailyResetType.Daily, checkVersion);
+    }
+
+    public bool IsQuestHint()
+    {
+        return IsNormalQuestHint(true) || IsDailyQuestHint(true);
+    }
+    #endregion
+
+    #region Quests
+    public void QuestAddRecord(int type, int param, int value)
+    {
+        questrecord.AddRecord(type, param, value);
+    }
+
+    public void QuestRefresh()
+    {
+        questrecord.Refresh();
+    }
+    #endregion
+
+    #region Stages
+    /// <summary>
+    /// The record of the level, or null when it was never cleared.
+    /// </summary>
+    public Dictionary<string, int> GetStageRecord(int levelID)
+    {
+        Dictionary<string, int> record;
+        m_StageRecord.TryGetValue(levelID, out record);
+        return record;
+    }
+
+    public int GetStageRecordData(int levelID, string key)
+    {
+        Dictionary<string, int> record = GetStageRecord(levelID);
+        int value;
+        if (record != null && record.TryGetValue(key, out value))
+        {
+            return value;
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// Counts count more clears, in all and today.
+    /// </summary>
+    public void AddStageRecord(int levelID, int count)
+    {
+        Dictionary<string, int> record = GetStageRecord(levelID);
+        if (record == null)
+        {
+            record = new Dictionary<string, int>();
+            m_StageRecord.Add(levelID, record);
+        }
+        record["Clear"] = GetStageRecordData(levelID, "Clear") + count;
+        record["DailyClear"] = GetStageRecordData(levelID, "DailyClear") + count;
+    }
+
+    /// <summary>
+    /// Keeps the best rank of the level.
+    /// </summary>
+    public void UpdateRank(int levelID, int rank)
+    {
+        Dictionary<string, int> record = GetStageRecord(levelID);
+        if (record == null)
+        {
+            record = new Dictionary<string, int>();
+            m_StageRecord.Add(levelID, record);
+        }
+        record["Rank"] = Math.Max(GetStageRecordData(levelID, "Rank"), rank);
+    }
+
+    public void ResetDailyStageRecord(int levelID)
+    {
+        Dictionary<string, int> record = GetStageRecord(levelID);
+        if (record != null)
+        {
+            record["DailyClear"] = 0;
+        }
+    }
+
+    /// <summary>
+    /// The number of cleared levels of the battle type.
+    /// </summary>
+    public int GetStagePassCountByType(Game.BattleType battleType)
+    {
+        int count = 0;
+        foreach (KeyValuePair<int, Dictionary<string, int>> pair in m_StageRecord)
+        {
+            if (BattleInfo.getLevelBattleType(pair.Key) == battleType && GetStageRecordData(pair.Key, "Clear") > 0)
+            {
+                ++count;
+            }
+        }
+        return count;
+    }
+
+    public int GetStageClearCountByType(string stageType)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int GetStageRankCountByType(int battleType, string rank)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsLevelOpen(int levelID)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsStageStarRecord(int stageID, int index)
+    {
+        Dictionary<int, bool> record;
+        return stagestarrecord.TryGetValue(stageID, out record) && record.ContainsKey(index) && record[index];
+    }
+    #endregion
+
+    #region Shops, mail, rankings, posts
+    /// <summary>
+    /// Asks the server for the black market goods, then calls onLoaded.
+    /// </summary>
+    public void GetBlackShop(string connectText, Action onLoaded)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Asks the server for the mail box, then calls onLoaded.
+    /// </summary>
+    public void LoadMailBox(Action onLoaded)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Unread mails first, then the newest first.
+    /// </summary>
+    public List<Mail> sortMail(List<Mail> mails)
+    {
+        List<Mail> list = new List<Mail>(mails);
+        list.Sort((x, y) =>
+        {
+            if (x.isRead != y.isRead)
+            {
+                return x.isRead ? 1 : -1;
+            }
+            return y.SendTime.CompareTo(x.SendTime);
+        });
+        return list;
+    }
+
+    /// <summary>
+    /// Asks the server for the ranking of the kind, unless isCareCache and it is cached, then
+    /// calls onLoaded.
+    /// </summary>
+    public void GetRanking(int type, bool isCareCache = false, bool showBlockScreen = false, Action onLoaded = null)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void GetRanking(Ranking.Type type, bool isCareCache, bool showBlockScreen, Action onLoaded)
+    {
+        GetRanking((int)type, isCareCache, showBlockScreen, onLoaded);
+    }
+
+    /// <summary>
+    /// The number of active game posts.
+    /// </summary>
+    public int GamePostCount()
+    {
+        int count = 0;
+        foreach (GamePost post in gamePostList)
+        {
+            if (post.IsActive())
+            {
+                ++count;
+            }
+        }
+        return count;
+    }
+    #endregion
+}
