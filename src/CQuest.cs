@@ -46,6 +46,15 @@ public class QuestData
     public int m_iGuideValue;
     public string m_sVersion = string.Empty;
 
+    /// <summary>
+    /// Quest record types of the relic events, as QuestType numbers them.
+    /// </summary>
+    public static class CEvent
+    {
+        public const int Relics_levelup = (int)QuestType.relicLevel;
+        public const int Relics_starup = (int)QuestType.relicStar;
+    }
+
     public class Condition
     {
         public int m_iType;//条件类型

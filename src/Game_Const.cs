@@ -250,6 +250,7 @@ public enum ItemAttribute
     /// Max is 28, one past the last attribute.
     /// </summary>
     Max,
+    MAX = Max,
 }
 
 /// <summary>

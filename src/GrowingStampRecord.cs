@@ -18,6 +18,7 @@ public class GrowingStampRecord
         IntBuild,
         VitBuild,
         count,
+        WildBuild = StrBuild,
     }
 
     private Dictionary<int, GrowingStamp> _record = new Dictionary<int, GrowingStamp>();

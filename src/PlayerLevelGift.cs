@@ -4,7 +4,7 @@ using MiniJSON;
 using WebService;
 using System.Text;
 using Game;
-using AppStore;
+using static AppStore;
 using UnityEngine;
 /// <summary>
 /// These are limited-time level gifts keyed by quest ID. Most methods read and write

@@ -16,6 +16,7 @@ public class StaticActivityQuest
 		OnlineTime,	//線上時長
 		Level,		//等級
 		FreeStamina,		//免儲值免費玩家不分等級
+		STATIC = None,
 	}
 
 	public enum StaticActivitySubType
