@@ -295,7 +295,7 @@ public class GuildManager
         }
     }
 
-    public void CheckTalkHint(Action onLoaded)
+    public void CheckTalkHint(Action onLoaded = null)
     {
         Singleton<MainPlayer>.Instance.TalkInformation.CheckTalkHint(null);
     }

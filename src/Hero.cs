@@ -185,9 +185,9 @@ public class Hero : IComparable<Hero>
         get { return m_iNowskin != 0 ? m_iNowskin : m_iHeroID; }
     }
 
-    public string Title
+    public string Title()
     {
-        get { return m_Title; }
+        return Localization.Get(m_Title);
     }
 
     public int Star

@@ -543,19 +543,12 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Whether the player has cost stamina; when not and showDialog is set, offers to buy some.
+    /// Whether add more stamina stays within the stamina limit; when not and showMessage is set,
+    /// says so.
     /// </summary>
-    public bool CheckStamina(int cost, bool showDialog)
+    public bool CheckStamina(int add, bool showMessage = false)
     {
-        if (Stamina >= cost)
-        {
-            return true;
-        }
-        if (showDialog)
-        {
-            Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIBuyStaminaDialog");
-        }
-        return false;
+        throw new System.NotImplementedException();
     }
 
     public void SetBossStamina(uint stamina, int timer)
@@ -665,12 +658,12 @@ public class MainPlayer : Singleton<MainPlayer>
     /// <summary>
     /// The amount held of every item of the table row, whatever its rank.
     /// </summary>
-    public int GetItemAmountByTableID(int tableID)
+    public int GetItemAmountByTableID(Item target)
     {
         int amount = 0;
         foreach (Item item in m_ItemList.Values)
         {
-            if (item.tableID == tableID)
+            if (item.tableID == target.tableID)
             {
                 amount += item.Amount;
             }
@@ -811,12 +804,17 @@ public class MainPlayer : Singleton<MainPlayer>
     /// <summary>
     /// Asks the server to combine the item, then calls onFinished with whether it was combined.
     /// </summary>
-    public void CombineItem(string id, Action<bool> onFinished = null)
+    public void CombineItem(string id, Action<bool> onFinished = null, bool showConnect = true)
     {
         throw new System.NotImplementedException();
     }
 
-    public void CombineItemDict(Dictionary<string, int> items, Action<bool> onFinished)
+    public void CombineItem(int id)
+    {
+        CombineItem(id.ToString());
+    }
+
+    public void CombineItemDict(Dictionary<string, int> items, Action<bool> onFinished, bool showConnect = true)
     {
         throw new System.NotImplementedException();
     }
@@ -938,17 +936,19 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Asks the server to put the item on the hero's equipment slot, then calls onFinished.
+    /// Asks the server to put the item on the hero's equipment slot, then calls onFinished, or
+    /// onTimeOut when the server does not answer.
     /// </summary>
-    public void EquipItem(int heroID, int index, Action<bool> onFinished)
+    public void EquipItem(int heroID, int index, Action<bool> onFinished, Action onTimeOut)
     {
         throw new System.NotImplementedException();
     }
 
     /// <summary>
-    /// Asks the server to put the item on the hero's part, then calls onFinished.
+    /// Asks the server to put the item on the hero's part, then calls onFinished; oldPower and
+    /// oldStar are the hero's before the change, for the power change shown.
     /// </summary>
-    public void HeroEquipPart(int heroID, int part, string itemID, Action onFinished)
+    public void HeroEquipPart(int heroID, int part, string itemID, Action onFinished, int oldPower, int oldStar)
     {
         throw new System.NotImplementedException();
     }
@@ -1188,14 +1188,15 @@ public class MainPlayer : Singleton<MainPlayer>
     /// Asks the server for the ranking of the kind, unless isCareCache and it is cached, then
     /// calls onLoaded.
     /// </summary>
-    public void GetRanking(int type, bool isCareCache = false, bool showBlockScreen = false, Action onLoaded = null)
+    public void GetRanking(int type, bool isCareCache = false, bool showBlockScreen = false, Action onLoaded = null,
+        string connectText = "")
     {
         throw new System.NotImplementedException();
     }
 
-    public void GetRanking(Ranking.Type type, bool isCareCache, bool showBlockScreen, Action onLoaded)
+    public void GetRanking(Ranking.Type type, bool isCareCache, bool showBlockScreen, Action onLoaded, string connectText = "")
     {
-        GetRanking((int)type, isCareCache, showBlockScreen, onLoaded);
+        GetRanking((int)type, isCareCache, showBlockScreen, onLoaded, connectText);
     }
 
     /// <summary>

@@ -51,7 +51,7 @@ public class MineManager
         return true;
     }
 
-    public void RefreshMineWorld(Action onLoaded)
+    public void RefreshMineWorld(Action onLoaded, bool showConnect)
     {
         throw new System.NotImplementedException();
     }
@@ -66,7 +66,7 @@ public class MineManager
         throw new System.NotImplementedException();
     }
 
-    public void GetMineLog(Action onLoaded)
+    public void GetMineLog(Action onLoaded, bool showConnect)
     {
         throw new System.NotImplementedException();
     }

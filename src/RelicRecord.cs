@@ -675,7 +675,7 @@ public class RelicRecord
  /// rate is doubled when the hero's main attribute matches the relic's. Break and resonance bonuses
  /// are added unscaled, and checkRune set to false leaves rune slots out.
  /// </summary>
- public void getRelicAttr(ref Dictionary<ItemAttribute, int> attr, Relic relic, HeroData.EMainAttr MainAttr, bool checkRune = true)
+ public void getRelicAttr(ref Dictionary<ItemAttribute, int> attr, Relic relic, HeroData.EMainAttr MainAttr = HeroData.EMainAttr.None, bool checkRune = true)
  {
   int rid = getRelicTableID(relic.itemID);
   if (rid == 0)
@@ -700,7 +700,7 @@ public class RelicRecord
    updateAllRuneAttr(ref attr, relic, rate);
  }
 
- public void updateAllRuneAttr(ref Dictionary<ItemAttribute, int> attr, Relic relic, float rate)
+ public void updateAllRuneAttr(ref Dictionary<ItemAttribute, int> attr, Relic relic, float rate = 1f)
  {
   for (int i = 0, cnt = relic.Slot.Count; i < cnt; ++i)
   {

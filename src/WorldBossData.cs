@@ -18,6 +18,7 @@ public class WorldBossData
         Generate,
 
         None,
+        BossStage = Live,
     }
 
     public int StageID;
