@@ -235,14 +235,25 @@ public class Hero : IComparable<Hero>
         get { throw new System.NotImplementedException(); }
     }
 
+    /// <summary>
+    /// Soul items to go from this star to the next: the StarUpCost setting's entry for the star,
+    /// 0 past the list's end.
+    /// </summary>
     public int StarUpCost
     {
-        get { throw new System.NotImplementedException(); }
+        get
+        {
+            List<int> costs = CommonData.Instance.HeroStarUpCost;
+            return m_iStar < costs.Count ? costs[m_iStar] : 0;
+        }
     }
 
+    /// <summary>
+    /// Soul items to summon the hero at its table start star.
+    /// </summary>
     public int CreateSoulItemValue
     {
-        get { throw new System.NotImplementedException(); }
+        get { return GetUsedSoulItem(m_HeroData.m_iStartStar); }
     }
 
     public Color Color
@@ -322,12 +333,25 @@ public class Hero : IComparable<Hero>
 
     public int GetSummonCost()
     {
-        throw new System.NotImplementedException();
+        return CreateSoulItemValue;
     }
 
+    /// <summary>
+    /// Soul items spent to reach the star: the StarUpCost setting's entries below it summed, as
+    /// UIHeroView counts a summon. A star past the list's end gives 0.
+    /// </summary>
     public int GetUsedSoulItem(int star)
     {
-        throw new System.NotImplementedException();
+        List<int> costs = CommonData.Instance.HeroStarUpCost;
+        int count = 0;
+        if (star < costs.Count)
+        {
+            for (int i = 0; i < star; ++i)
+            {
+                count += costs[i];
+            }
+        }
+        return count;
     }
 
     public int GetLevelTeamAddPower(int teamLevel)

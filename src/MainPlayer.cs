@@ -41,6 +41,7 @@ public class MainPlayer : Singleton<MainPlayer>
     public int IsNewGuide;
     public int FirstLogin;
     public int ReNameCount;
+    private bool m_bGM;
     public bool DailyGiftError;
     public bool _newLobbyTempControl;
     public Action fnUpdateUI;
@@ -180,7 +181,7 @@ public class MainPlayer : Singleton<MainPlayer>
     /// <summary>
     /// Reads the game server's login reply. Keys absent from the reply leave their value as it
     /// is. Read: "AccountID", "Name", "Icon", "Level", "EXP", "VIP", "ChargeMoney", "NewGuide",
-    /// "FirstLogin", "ReNameCount", the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
+    /// "FirstLogin", "ReNameCount", "GM" (1 for a game master account), the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
     /// "GuildCoin", "AramCoin", "BlackCoin", "GachaCoin", "Dust", "MeltingMoney", "Stamina" with
     /// "Staminatimer", "SkillPoint" with "SkillPointTimer", "PVPCount", "PVPHighestRank",
     /// "ExpeditionRecord", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
@@ -199,6 +200,10 @@ public class MainPlayer : Singleton<MainPlayer>
         _Read(data, "NewGuide", ref IsNewGuide);
         _Read(data, "FirstLogin", ref FirstLogin);
         _Read(data, "ReNameCount", ref ReNameCount);
+        if (data.ContainsKey("GM"))
+        {
+            m_bGM = Convert.ToInt32(data["GM"]) == 1;
+        }
         _Read(data, "Coin", ref Coin);
         _Read(data, "Gem", ref Gem);
         _Read(data, "ArenaCoin", ref ArenaCoin);
@@ -376,7 +381,7 @@ public class MainPlayer : Singleton<MainPlayer>
 
     public bool IsGM()
     {
-        throw new System.NotImplementedException();
+        return m_bGM;
     }
 
     public int NowGuildID()
