@@ -84,6 +84,11 @@ public enum ItemType
 	Rune,
 	TreasureBox,
 	Fetter,
+	Unknown = None,
+	Currency = None,
+	MONEY = None,
+	UsingItem = Consumables,
+	ITEM_WINGOFLIFE = Wing,
 }
 
 public enum ChessType
@@ -245,6 +250,7 @@ public enum ItemAttribute
     /// Max is 28, one past the last attribute.
     /// </summary>
     Max,
+    MAX = Max,
 }
 
 /// <summary>
@@ -373,6 +379,11 @@ public enum EPushNotification
 	/// eNum is 15, the number of notification kinds above it.
 	/// </summary>
 	eNum,
+	eGuildInviteExpired = eGuild,
+	eRankCantUpStar = eAramRankHero,
+	eGuildCantUpStar = eAramGuildHero,
+	eCantUpStar = eExpeditionHero,
+	eMaxNotify = eNum,
 }
 
 public enum EAreaPath
