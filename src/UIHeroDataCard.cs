@@ -26,7 +26,7 @@ public class UIHeroDataCard : MonoBehaviour
 	public bool m_bSkinHint = true;
 	private bool m_noteampower;
 	
-	public void Init(int depth, Action onCardClick, Action onEquipClick, bool m_bDemo = false, bool noteampower = false)
+	public void Init(int depth, Action onCardClick = null, Action onEquipClick = null, bool m_bDemo = false, bool noteampower = false)
 	{
 		HeroCardPanel.depth = depth;
 		HeroFullCardButton.onClick.Add (new EventDelegate (() => 

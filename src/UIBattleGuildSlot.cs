@@ -1,0 +1,49 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// One guild dungeon of the guild instance list: its open state, start time, points and entry
+/// limit. Buying the dungeon hands the server's new instance list to updateInstanceList through
+/// updatelist.
+/// </summary>
+public class UIBattleGuildSlot : MonoBehaviour
+{
+    public UIPanel panel2;
+    public UIPanel panel3;
+
+    public int LevelID = 0;
+
+    /// <summary>
+    /// Instance list of the last buy answer, read by updateInstanceList.
+    /// </summary>
+    public List<object> updatelist = new List<object>();
+
+    public System.Action updateInstanceList;
+
+    private int m_iState = 0;
+    private DateTime m_StartTime;
+    private int m_iPoint = 0;
+    private int m_iLimit = 0;
+    private List<object> m_listImfor = new List<object>();
+
+    public void SettingUI(int state, DateTime startTime, int point, int levelID, int limit)
+    {
+        m_iState = state;
+        m_StartTime = startTime;
+        m_iPoint = point;
+        LevelID = levelID;
+        m_iLimit = limit;
+        checkhint();
+    }
+
+    public void GetImfor(List<object> imfor)
+    {
+        m_listImfor = imfor;
+    }
+
+    public void checkhint()
+    {
+        throw new System.NotImplementedException();
+    }
+}
