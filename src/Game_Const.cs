@@ -133,6 +133,7 @@ public enum EButton
     /// Count is 13 and includes None.
     /// </summary>
     Count,
+    Max = Count,
 }
 
 public enum EQuality

@@ -18,7 +18,13 @@ public class HUDHPBarSprite : MonoBehaviour
 		Blue,
 		Red,
 
-		Count
+		Count,
+
+		// Names other callers use for the same three sprites.
+		IFF_Ally = Blue,
+		IFF_Enemy = Red,
+		BLACK = Green,
+		RED = Red,
 	}
 	[System.Serializable]
 	public struct ScaleSpriteCtrl
@@ -378,6 +384,7 @@ public class HUDHPBarSprite : MonoBehaviour
 		NORMAL = 0,
 		TOWER,
 		DOBJECT,
+		POWERRISE,
 		COUNT
 	}
 

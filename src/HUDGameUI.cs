@@ -1,0 +1,540 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// The battle HUD: a page manager over the base page (bars, damage, radars), the control page
+/// (joystick, buttons, team portraits, level info), the front, black and loading pages. Most
+/// calls hand on to those pages; the team portraits are picked by team type.
+/// </summary>
+public class HUDGameUI : UIPageManager
+{
+    /// <summary>
+    /// A 2D position no screen reaches, used for things that are out of view.
+    /// </summary>
+    public static readonly Vector3 OutScreenPos = new Vector3(-10000f, -10000f, 0f);
+
+    /// <summary>
+    /// Smallest and largest scale of an HP bar.
+    /// </summary>
+    public static readonly Vector2 OriginScale = Vector2.one;
+    public static readonly Vector2 BigScale = new Vector2(1.5f, 1.5f);
+
+    public HUDBasePage m_base;
+    public HUDControllPage m_ctrl;
+    public HUDFrontPage m_front;
+    public HUDBlackPage m_black;
+    public HUDLoadingPage m_loading;
+    public HUDGamepadButton m_GamePad;
+
+    public ButtonManager buttonManager = null;
+    public EasyJoystickAdapter Joystick;
+    public DeadMessageCountdown DeadMessageCountdown;
+    public HUDQuickResume HUDQuickResume;
+    public HUDSelectBtn HUDSelectBtn;
+    public HUDQTEEvent QTEEvent = null;
+    public HUDMovieScreen pMovieScreen;
+    public HUDGuildCopies pHUDGuildCopies;
+    public UIAVG pUILive2D;
+    public GameObject HUD_ResistBreak;
+    public GameObject pVictory;
+    public GameObject pLose;
+    public GameObject pFinish;
+
+    /// <summary>
+    /// Called when the HUD timer is switched on, so a networked game can start its clock.
+    /// </summary>
+    public Action OnToggleHUDTimer = null;
+
+    public bool CanCountWorld2ScreenLocal = true;
+    public bool EnableCharacterMove = true;
+    public bool IsBeforeShowAnimationPlayed = false;
+    public bool canCountDownVoice = true;
+    public bool NeedQTEEvent = false;
+
+    /// <summary>
+    /// HP bars to create ahead of the fight.
+    /// </summary>
+    public int CurrentHUDNeed = 0;
+
+    public bool IsFading { get; private set; }
+
+    public bool IsFadingBlackPage
+    {
+        get { return m_black != null && m_black.IsFading; }
+    }
+
+    public bool UILive2DCreated
+    {
+        get { return pUILive2D != null; }
+    }
+
+    #region static
+    public static void PushUI(UIPage page)
+    {
+        Scene3D.Scene3DInstance.GameUI.PushPage(page);
+    }
+
+    public static void BindHUD(IController owner, ref HUDPoolObject hudObject, HUDHPBarSprite.BarColor color)
+    {
+        throw new NotImplementedException();
+    }
+
+    public static void BindHUD(GameObject owner, ref HUDPoolObject hudObject, HUDHPBarSprite.BarColor color)
+    {
+        throw new NotImplementedException();
+    }
+
+    public static void BindHUDName(IController owner, ref HUDPoolObject hudObject, HUDScreen hudScreen, string name)
+    {
+        throw new NotImplementedException();
+    }
+    #endregion
+
+    #region setup
+    public void SetupScreen()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SetControll(EasyJoystick joystick)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SetFront()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SetBlack()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SetupFightingState()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void InitButtonManager(TELRIRELMainController mainCtrl)
+    {
+        buttonManager = new ButtonManager(mainCtrl);
+    }
+
+    public void InitPlayerState(List<IController> team, Func<int, bool> changePC)
+    {
+        m_ctrl.HUD_PlayerStats.Init(team, changePC);
+    }
+
+    public void InitQTEEvent()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void PrecreateHUDBars()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ActiveHUDControlls()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void Add_ARAMInfo(string prefabPath)
+    {
+        m_ctrl.HUD_LevelInfo.PushARAMTempPrefabs(prefabPath);
+    }
+
+    public void SetBarFillAmount(int amount)
+    {
+        m_loading.SetBarFillAmount(amount);
+    }
+    #endregion
+
+    #region pages
+    public void PushBlackPage()
+    {
+        PushPage(m_black);
+    }
+
+    public void PopBlackPage()
+    {
+        PopPage();
+    }
+
+    public void FadeIn(Action onFinished = null)
+    {
+        m_black.FadeIn(onFinished);
+    }
+
+    public void FadeOut(Action onFinished = null)
+    {
+        m_black.FadeOut(onFinished);
+    }
+
+    /// <summary>
+    /// Fades the whole HUD back in over the given seconds.
+    /// </summary>
+    public void FadeHUD(float duration)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ShowFightStart()
+    {
+        m_base.ShowFightStart();
+    }
+
+    public void PopBeforeShow()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ShowRedScreen(bool yes)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void TurnOnDeadDialog()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void NeverCanToggle()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ToggleHUD(bool show, bool canMove = true, bool immediately = true)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ToggleHUDByIndex(int index, bool show, bool canMove, bool immediately = true)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ToggleHUDTimer(bool yes, int countDown, float delayCountDown, Action onTimesUp, HUDLevelInfo.ETimeType eTimeType)
+    {
+        m_ctrl.HUD_LevelInfo.ToggleHUDTimer(yes, countDown, delayCountDown, onTimesUp, eTimeType);
+        if (yes && OnToggleHUDTimer != null)
+        {
+            OnToggleHUDTimer();
+        }
+    }
+
+    public void IsChangeRoom(bool changing)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void IsUseCutsceneObject(bool use)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ToggleKeyDialog(bool show)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ResetGamePadIcon()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SetBossUI(bool show, string bossName)
+    {
+        throw new NotImplementedException();
+    }
+
+    public GameObject CreateSignpost()
+    {
+        throw new NotImplementedException();
+    }
+
+    public GameObject CreateBtnArrow()
+    {
+        throw new NotImplementedException();
+    }
+    #endregion
+
+    #region screen
+    /// <summary>
+    /// A world position in the HUD's local 2D units, measured from the screen centre.
+    /// </summary>
+    public Vector3 CountWorld2ScreenLocal(Vector3 worldPos)
+    {
+        Vector3 screen = Scene3D.Scene3DInstance.Camera3D.WorldToScreenPoint(worldPos);
+        if (screen.z < 0f)
+        {
+            return OutScreenPos;
+        }
+        float scale = UIAutoResize.UIScale;
+        return new Vector3((screen.x - Screen.width * 0.5f) * scale, (screen.y - Screen.height * 0.5f) * scale, 0f);
+    }
+
+    /// <summary>
+    /// Whether a box of the given size around a local 2D position is fully on screen.
+    /// </summary>
+    public bool InScreen(Vector3 localPos, int width, int height)
+    {
+        Vector2 center = UIAutoResize.ScreenCenter;
+        return Mathf.Abs(localPos.x) + width * 0.5f <= center.x && Mathf.Abs(localPos.y) + height * 0.5f <= center.y;
+    }
+
+    /// <summary>
+    /// Whether a local 2D position lies within the screen grown by half its size on each side.
+    /// </summary>
+    public bool InLargeScreen(Vector3 localPos)
+    {
+        Vector2 center = UIAutoResize.ScreenCenter;
+        return Mathf.Abs(localPos.x) <= center.x * 2f && Mathf.Abs(localPos.y) <= center.y * 2f;
+    }
+
+    public Color GetLabelTopColor(int index)
+    {
+        return m_base.HUD_Treasure.Top[index];
+    }
+
+    public Color GetLabelBottomColor(int index)
+    {
+        return m_base.HUD_Treasure.Bottom[index];
+    }
+    #endregion
+
+    #region bars and popups
+    public void AddDamageBar(bool resist, int damage, Transform target, bool isPlayer, EDamageType damageType, bool critical, bool isMainPC)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void AddHealBar(int value, Transform target, HUDDamage.Type type)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void AddScore(int score, Transform target)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void AddQTE(HUDQTE.QTE_Type type, float fp1, float fp2, int ip2, float fp3, float fp4, float fp5, float fp6, float fp7)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void InitScore(int score)
+    {
+        m_ctrl.HUD_LevelInfo.InitScore(score);
+    }
+
+    public void SetScore(int score)
+    {
+        m_ctrl.HUD_LevelInfo.SetScore(score);
+    }
+
+    public void ShowPickGold(TreasureObject treasure)
+    {
+        m_ctrl.HUD_Rewards.ShowPickSFX(treasure, CountWorld2ScreenLocal);
+    }
+
+    public void ShowGainInfo(GainInfo.EGainInfoType type, int quality)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ShowTreasureInfo(TreasureObject treasure, string dropName, string name)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void HideTreasureInfo(TreasureObject treasure)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void WorldBossAddIcon(CharController owner, string iconName)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void WorldBossCloseIcon(CharController owner, string iconName)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void UpdateDeadMessage(float countTime)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ARAM_ShowDeadMessage(float reviveTime)
+    {
+        throw new NotImplementedException();
+    }
+    #endregion
+
+    #region team portraits
+    HUDCharacterState _Stats(PCController.TeamType teamType)
+    {
+        return teamType == PCController.TeamType.Enemy ? m_ctrl.HUD_EnemyPlayerStats : m_ctrl.HUD_PlayerStats;
+    }
+
+    public bool CanChangePC(int index)
+    {
+        return m_ctrl.HUD_PlayerStats.CanChangePC(index);
+    }
+
+    public void ChangePC(int index)
+    {
+        m_ctrl.HUD_PlayerStats.ChangePC(index);
+    }
+
+    public void ChangePCAtInit(int index1, int index2)
+    {
+        m_ctrl.HUD_PlayerStats.ChangePCAtInit(index1, index2);
+    }
+
+    public void SetDead(int index, bool dead, PCController.TeamType teamType)
+    {
+        _Stats(teamType).SetDead(index, dead);
+    }
+
+    public void EnterDisplay(int index, bool value, PCController.TeamType teamType)
+    {
+        _Stats(teamType).EnterDisplay(index, value);
+    }
+
+    public void ResetDeadTime(int index, PCController.TeamType teamType)
+    {
+        _Stats(teamType).ResetDeadTime(index);
+    }
+
+    public void SetHPBar(int index, int amount, int maxAmount, PCController.TeamType teamType)
+    {
+        HUDCharacterState stats = _Stats(teamType);
+        stats.SetHPBar(index, maxAmount > 0 ? (float)amount / maxAmount : 0f);
+        stats.SetHPBarLabel(index, amount, maxAmount);
+    }
+
+    public void SetMPBar(int index, int amount, int maxAmount, PCController.TeamType teamType)
+    {
+        HUDCharacterState stats = _Stats(teamType);
+        stats.SetMPBar(index, maxAmount > 0 ? (float)amount / maxAmount : 0f);
+        stats.SetMPBarLabel(index, amount, maxAmount);
+    }
+
+    public void SetUCBar(int index, int amount, int maxAmount, PCController.TeamType teamType)
+    {
+        HUDCharacterState stats = _Stats(teamType);
+        stats.SetUCBar(index, maxAmount > 0 ? (float)amount / maxAmount : 0f);
+        stats.SetUCBarLabel(index, amount, maxAmount);
+    }
+
+    public void ToggleFullEffect(int index, bool yes)
+    {
+        m_ctrl.HUD_PlayerStats.ToggleFullEffect(index, yes);
+    }
+
+    public void TogglePlusEffect(int index, bool yes, bool friend)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SetMercenaryOut(int index, bool stillCanReset)
+    {
+        m_ctrl.HUD_PlayerStats.MercenaryOut(index, stillCanReset);
+    }
+
+    public void SetPlayerIcon(int index, Texture texture)
+    {
+        m_ctrl.HUD_PlayerStats.character[index].SetTexture(texture, -1, -1);
+    }
+
+    public void SetFriendIcon(int index, Texture texture)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SetEnemyIcon(int index, Texture texture)
+    {
+        m_ctrl.HUD_EnemyPlayerStats.character[index].SetTexture(texture, -1, -1);
+    }
+    #endregion
+
+    #region ARAM
+    public void ARAM_SetBar(float displayRate)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetBar(displayRate);
+    }
+
+    public void ARAM_ShowBlueFullSFX()
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_ShowBlueFullSFX();
+    }
+
+    public void ARAM_ShowRedFullSFX()
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_ShowRedFullSFX();
+    }
+
+    public void ARAM_BlueScoreAddSFXActive(bool value)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_BlueScoreAddSFXActive(value);
+    }
+
+    public void ARAM_RedScoreAddSFXActive(bool value)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_RedScoreAddSFXActive(value);
+    }
+
+    public void ARAM_SetScoreLeft(int score)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetScoreLeft(score);
+    }
+
+    public void ARAM_SetScoreRight(int score)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetScoreRight(score);
+    }
+
+    public void ARAM_SetKillInfo(PCController murderer, string murdererName, CampType murdererCamp, PCController injured, string injuredName)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetKillInfo(murderer.CharAttr.HeadTexture, murdererName, murdererCamp, injured.CharAttr.HeadTexture, injuredName);
+    }
+
+    public void ARAM_SetKillInfo(PCController player, HUDARAMInfo.ARAMInfos infos)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetKillInfo(infos, player.CharAttr.HeadTexture);
+    }
+
+    public void ARAM_SetDoubleKillInfo(PCController player)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetDoubleKillInfo(player.CharAttr.HeadTexture);
+    }
+
+    public void ARAM_SetTripleKillInfo(PCController player)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetTripleKillInfo(player.CharAttr.HeadTexture);
+    }
+
+    public void ARAM_SetDestroyTowerInfo(PCController player, string playerName, CampType playerCamp)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetDestroyTowerInfo(player.CharAttr.HeadTexture, playerName, playerCamp);
+    }
+
+    public void ARAM_SetAllOurPlayerDeaded(CampType playerCamp)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetAllOurPlayerDeaded(playerCamp);
+    }
+
+    public void ARAM_ShowRuneFullInfo(CampType camp)
+    {
+        m_ctrl.HUD_LevelInfo.ARAM_SetRuneFullInfo(camp);
+    }
+    #endregion
+}
