@@ -1,0 +1,6 @@
+/// <summary>
+/// Board of the score numbers, from its own pool.
+/// </summary>
+public class ScoreBoard : Board
+{
+}
