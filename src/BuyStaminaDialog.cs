@@ -150,7 +150,7 @@ public class BuyStaminaDialog : CUIWindow
 			if(count >= totalcount)//用完次数了
 				alertmessage = "UI1001";
 			if((long)cost > Singleton<MainPlayer>.Instance.Gem){
-				Singleton<CUIManager>.Instance.ShowNoGemDialog(null);
+				Singleton<CUIManager>.Instance.ShowNoGemDialog((System.Action)null);
 				return;
 			}
 			if(alertmessage != string.Empty){

@@ -12,6 +12,7 @@ public class CUIHint : MonoBehaviour
 
     private bool m_bActive = false;
     private bool m_bHide = false;
+    private bool m_bGuideHide = false;
     private List<UpdateHintType> m_listRegister = new List<UpdateHintType>();
 
     public void Register(UpdateHintType type)
@@ -37,15 +38,26 @@ public class CUIHint : MonoBehaviour
         _Apply();
     }
 
-    public void SetHide(bool hide)
+    /// <summary>
+    /// Hides the badge; byGuide marks a hide of the new-player guide, which is kept apart from the
+    /// manager's, so each lifts only its own.
+    /// </summary>
+    public void SetHide(bool hide, bool byGuide = false)
     {
-        m_bHide = hide;
+        if (byGuide)
+        {
+            m_bGuideHide = hide;
+        }
+        else
+        {
+            m_bHide = hide;
+        }
         _Apply();
     }
 
     void _Apply()
     {
-        gameObject.SetActiveSafe(m_bActive && !m_bHide);
+        gameObject.SetActiveSafe(m_bActive && !m_bHide && !m_bGuideHide);
     }
 
     void OnDestroy()

@@ -2887,7 +2887,7 @@ public class CUIManager : Singleton<CUIManager>
     /// go is assigned inside the PauseAction callback. The caller gets the window only if that
     /// callback has run by the time this returns; otherwise null.
     /// </summary>
-    public GameObject ShowMessage(string OK, string Title, string Text, EventDelegate fn)
+    public GameObject ShowMessage(string OK, string Title, string Text, EventDelegate fn = null)
     {
         GameObject go = null;
         Singleton<MovieManager>.Instance.PauseAction(() =>
@@ -2928,7 +2928,7 @@ public class CUIManager : Singleton<CUIManager>
         return go;
     }
 
-    public GameObject ShowDialog(string OK, string Cancel, string Title, string Text, EventDelegate fnOK, EventDelegate fnCancel, GameObject parent = null)
+    public GameObject ShowDialog(string OK, string Cancel, string Title, string Text, EventDelegate fnOK, EventDelegate fnCancel = null, GameObject parent = null)
     {
         GameObject go = null;
         Singleton<MovieManager>.Instance.PauseAction(() =>
@@ -2967,7 +2967,7 @@ public class CUIManager : Singleton<CUIManager>
         return go;
     }
 
-    public GameObject ShowNoCoinDialog(CUIWindow ui)
+    public GameObject ShowNoCoinDialog(CUIWindow ui = null)
     {
         // Money type 0 maps to CurrencyType.None, which shows the gold-hand purchase dialog.
         return ShowNoMoneyDialog(() =>
@@ -3259,7 +3259,7 @@ public class CUIManager : Singleton<CUIManager>
         }
     }
 
-    public GameObject ShowRewardDialog(string OK, string Title, List<Item> ItemList, bool toData, System.Action fn)
+    public GameObject ShowRewardDialog(string OK, string Title, List<Item> ItemList, bool toData = true, System.Action fn = null)
     {
         List<Item> skinItemList = new List<Item>();
         // Rewards are sorted by item type, then by rank within a type, both ascending.

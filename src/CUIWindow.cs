@@ -40,7 +40,7 @@ public abstract class CUIWindow : MonoBehaviour
     /// stops in Hide or on close.
     /// </summary>
     private float m_fVolume = 1.0f;
-    [Range(0f, 1f)]
+    [UnityEngine.Range(0f, 1f)]
     public float BGMVolume = 1.0f;
 
     public bool StopParentBackgroundSound = false;
@@ -547,7 +547,7 @@ public abstract class CUIWindow : MonoBehaviour
     /// tween's end. With TweenAnimation off, everything runs at once, with voice and onOpen before
     /// the sound.
     /// </summary>
-    public void TweenOpen(Action onTweenEnd)
+    public void TweenOpen(Action onTweenEnd = null)
     {
         if (TweenAnimation)
         {

@@ -1,4 +1,4 @@
-using Scene3D;
+using static Scene3D;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

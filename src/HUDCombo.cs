@@ -1,4 +1,3 @@
-using Scene3D;
 using System.Collections;
 using System.Collections.Generic;
 using MExtensions;

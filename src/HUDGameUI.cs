@@ -212,7 +212,7 @@ public class HUDGameUI : UIPageManager
         throw new NotImplementedException();
     }
 
-    public void ToggleHUDByIndex(int index, bool show, bool canMove, bool immediately = true)
+    public void ToggleHUDByIndex(int index, bool show = true, bool canMove = true, bool immediately = true)
     {
         throw new NotImplementedException();
     }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using WEngine;
 using MExtensions;
 
 public class HUDPadRapidFire:HUDButton

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WEngine;
 
 /// <summary>
 /// 玩家移動過程中的得獎系統

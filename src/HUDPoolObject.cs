@@ -1,5 +1,4 @@
 using UnityEngine;
-using WEngine;
 
 public class HUDPoolObject:PoolUnit
 {

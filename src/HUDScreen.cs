@@ -11,6 +11,11 @@ public class HUDScreen : MonoBehaviour
     public GameObject _PrefHPBarTexture;
     public GameObject _PrefBossHPBarTexture;
 
+    /// <summary>
+    /// Panel the bars and radars draw on.
+    /// </summary>
+    public UIPanel panel;
+
     public void RegisterHPBar(Influence influence, HUDHPBar hpBar, string name, bool hasName, bool setScreen)
     {
         throw new System.NotImplementedException();

@@ -326,7 +326,7 @@ public class LobbyPlayerInfoSetting : CUIWindow
                 }
                 else
                 {
-                    Singleton<CUIManager>.Instance.ShowNoGemDialog(null);
+                    Singleton<CUIManager>.Instance.ShowNoGemDialog((System.Action)null);
                 }  
     
             }), null, null);

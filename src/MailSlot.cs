@@ -127,7 +127,7 @@ public class MailSlot : MonoBehaviour {
     void openmail()
     {
 		GameObject go = Singleton<CUIManager>.Instance.ShowWindow(
-			"UILocal/Prefabs/Mail/UIMail", CUIWindow.ShowWindowParam.eHideBackWindow); 
+			"UILocal/Prefabs/Mail/UIMail", ShowWindowParam.eHideBackWindow); 
 		if(go != null){
 			UIMail uimail = go.GetComponent<UIMail>();
 			uimail.Init(Singleton<MainPlayer>.Instance.MailList[mailIndex]);

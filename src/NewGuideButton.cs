@@ -41,7 +41,7 @@ public class NewGuideButton : MonoBehaviour
         }
     }
 
-    public static NewGuideButton AddNewGuideButton(GameObject go, string type, string param, string va, UIPanel panel, bool addEvent = true)
+    public static NewGuideButton AddNewGuideButton(GameObject go, string type, string param, string va, UIPanel panel = null, bool addEvent = true)
     {
         NewGuideButton btn = go.GetComponent<NewGuideButton>();
         if (btn == null)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalroZo;
 using System.Collections.Generic;
 using System;
 using System.Collections;

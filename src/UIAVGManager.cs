@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
-using GalroZo;
 using System.Runtime.CompilerServices;
-using GalroZo.Net;
 
 /// <summary>
 /// Owns the single dialogue overlay, created lazily under the UI root.

@@ -43,7 +43,7 @@ public class UIAram_loading : MonoBehaviour {
     /// The callback is kept for onLoadProgress. Begin also calls onFinish itself after the
     /// animation plus a 1.5 s wait.
     /// </summary>
-    public void play(PlayType type, System.Action onFinish) {
+    public void play(PlayType type, System.Action onFinish = null) {
         callback = onFinish;
         switch (type) {
             case PlayType.Begin:

@@ -85,7 +85,7 @@ public class UIBuyBossStaminaDialog:CUIWindow
             // Gems are checked locally before any request is sent.
             if (cost > Singleton<MainPlayer>.Instance.Gem)
             {
-                Singleton<CUIManager>.Instance.ShowNoGemDialog(null);
+                Singleton<CUIManager>.Instance.ShowNoGemDialog((System.Action)null);
                 return;
             }
 

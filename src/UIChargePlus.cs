@@ -1,8 +1,6 @@
 using UnityEngine;
-using UnityStandardAssets.ImageEffects;
 using System;
 using System.Collections.Generic;
-using ProtoTable;
 
 public class UIChargePlus : CUIWindow
 {

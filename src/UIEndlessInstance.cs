@@ -2,11 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using fastJSON;
 using MiniJSON;
 using System.Linq;
-using UI.Mail;
-using ccU3DEngine;
 using Game;
 
 public class UIEndlessInstance : CUIWindow {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using U3D_Render.Common;
 
 public class UIFetterView : CUIWindow
 {

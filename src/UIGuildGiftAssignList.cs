@@ -1,7 +1,6 @@
 using EventDelegate = global::EventDelegate;
 using MiniJSON = global::MiniJSON;
 using UIGrid = global::UIGrid;
-using UIWrapContent = global::UIWrapContent;
 using UIPanel = global::UIPanel;
 using UIScrollBar = global::UIScrollBar;
 using global::System.Collections;

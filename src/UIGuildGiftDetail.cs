@@ -1,6 +1,5 @@
 using MiniJSON = global::MiniJSON;
 using UIGrid = global::UIGrid;
-using UIWrapContent = global::UIWrapContent;
 using UIPanel = global::UIPanel;
 using UIScrollBar = global::UIScrollBar;
 using global::System.Collections;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using NGUI.Meshing;
-using Snapshot;
 
 public class UIGuildGiftRequest : CUIWindow
 {

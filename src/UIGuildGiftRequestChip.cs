@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NGUI.Meshing;
 using System;
 
 /// <summary>

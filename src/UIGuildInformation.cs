@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MiniJSON;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public class UIGuildInformation : MonoBehaviour 
 {	//項目的點擊事件

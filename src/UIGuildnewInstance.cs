@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using MiniJSON;
-using ZenveZa;
 using GLib;
 
 /// <summary>

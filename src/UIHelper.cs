@@ -1,10 +1,6 @@
 using UnityEngine;
 using System;
-using ZenveZa;
 using GLib;
-using DataTable;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Popup pointing a defeated player to ways of growing stronger.

@@ -35,7 +35,7 @@ public class UIHeroRankUp : CUIWindow
     /// old is the hero before ranking up and h is the hero after. Every stat is shown as an old and
     /// new pair.
     /// </summary>
-    public void Init(Hero old, Hero h, Action onFinished)
+    public void Init(Hero old, Hero h, Action onFinished = null)
     {
         string icon = CommonData.Instance.mHeroTable.GetValue<string>(old.SkinID, "HeroDataCardIconName");
         // The icon name comes from the skin's table row. If there is no texture under

@@ -1,11 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Requests;
 using WebService;
-using NetProtocol;
 using MiniJSON;
-using Utility;
 
 /// <summary>
 /// One wing slot on the hero skin screen. The numeric state picks which overlays show and what the

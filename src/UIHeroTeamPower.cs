@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Utility;
 
 public class UIHeroTeamPower : MonoBehaviour
 {

@@ -32,7 +32,7 @@ public class UILoading : MonoBehaviour
     /// <summary>
     /// Plays one door clip and calls onFinish when it ends. onFinish may be null.
     /// </summary>
-    public void play(PlayType type, Action onFinish, bool newguide = false)
+    public void play(PlayType type, Action onFinish = null, bool newguide = false)
     {
         switch (type)
         {

@@ -14,7 +14,7 @@ public class UINumberAnimation : MonoBehaviour {
     /// A duration of zero or less shows the end value at once and fires onFinish immediately.
     /// Update then does nothing for that play.
     /// </summary>
-    public void Play(int start, int end, float dur, Action onFinish) {
+    public void Play(int start, int end, float dur, Action onFinish = null) {
         m_StartNumber   = start;
         m_EndNumber     = end;
         m_Duration      = dur;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Algorithms;
-using U3D_Render.Common;
 using MiniJSON;
 public class UIRelic : CUIWindow
 {
@@ -898,4 +897,35 @@ public class UIRelic : CUIWindow
 			item.Init(itemList);
 		}
 	}
+
+    private List<Collider> m_LockedColliders = new List<Collider>();
+
+    /// <summary>
+    /// Blocks taps on the window while an upgrade plays: every enabled collider under it is
+    /// switched off until UnLockAll.
+    /// </summary>
+    public void LockAll()
+    {
+        Collider[] colliders = GetComponentsInChildren<Collider>();
+        for (int i = 0; i < colliders.Length; i++)
+        {
+            if (colliders[i].enabled)
+            {
+                colliders[i].enabled = false;
+                m_LockedColliders.Add(colliders[i]);
+            }
+        }
+    }
+
+    public void UnLockAll()
+    {
+        for (int i = 0; i < m_LockedColliders.Count; i++)
+        {
+            if (m_LockedColliders[i] != null)
+            {
+                m_LockedColliders[i].enabled = true;
+            }
+        }
+        m_LockedColliders.Clear();
+    }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using JALVEDOR.Data;
 
 /// <summary>
 /// Relic slot showing an item icon and a frame sprite chosen by rank.

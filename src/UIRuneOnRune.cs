@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using module;
 using MiniJSON;
 using Object = UnityEngine.Object;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using module;
 
 using Object = UnityEngine.Object;
 

@@ -1,5 +1,3 @@
-using Newbie;
-using Scripts.GameMode;
 using UnityEngine;
 using WebService;
 using System.Linq;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameEvent;
 using System;
 
 public class UIShopLowPower : CUIWindow {

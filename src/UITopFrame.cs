@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI;
 
 public class UITopFrame : MonoBehaviour {
     private float startTime = 0;

@@ -758,7 +758,7 @@ public class UITraceBack : CUIWindow
 		// local one.
 		if (Singleton<MainPlayer>.Instance.Gem < iValue)
 		{
-			Singleton<CUIManager>.Instance.ShowNoGemDialog(null);
+			Singleton<CUIManager>.Instance.ShowNoGemDialog((System.Action)null);
 			return;
 		}
 
