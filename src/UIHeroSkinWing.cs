@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using WebService;
 using MiniJSON;
-using Utility;
 
 /// <summary>
 /// One wing slot on the hero skin screen. The numeric state picks which overlays show and what the
