@@ -635,6 +635,11 @@ public abstract class Scene3D : MonoBehaviour
         return eBattleType == isThisType || eBattleType == orThisType || eBattleType == orThatType || eBattleType == orThatType2 || eBattleType == orThatType3 || eBattleType == orThatType4 || eBattleType == orThatType5 || eBattleType == orThatType6;
     }
 
+    public bool GameMode(params Game.BattleType[] types)
+    {
+        return Array.IndexOf(types, eBattleType) >= 0;
+    }
+
 	public static void GoToLobbyScene(float time = 0, bool useTimeOut = false, bool timeOut = false)
 	{
 		// Needs a current Scene3D instance, because the coroutine runs on it.

@@ -154,7 +154,7 @@ public partial class TELRIRELMainController : Scene3D
 	{
 		Bounds b = new Bounds(ch.Position, Vector3.one * radius);
 		List<Grid> includeGrids = new List<Grid>();
-		Game.Scene3D.Scene3DInstance.GridSystem.GetCircleIncludeGridsInCurrentZone(b, includeGrids, null);
+		Scene3D.Scene3DInstance.GridSystem.GetCircleIncludeGridsInCurrentZone(b, includeGrids, null);
 		if (includeGrids.Count == 0)
 		{
 			ChangePCRandomPosition(ch, ++radius);
@@ -217,7 +217,7 @@ public partial class TELRIRELMainController : Scene3D
 			return false;
 		}
 		// PVP3 is checked before the general PVP list so its own CanChangePC gate applies.
-		if (Game.Scene3D.Scene3DInstance.GameMode(BattleType.PVP3))
+		if (Scene3D.Scene3DInstance.GameMode(BattleType.PVP3))
 		{
 			if (((FightingBehavior.Manager.Instance as PVP3).CanChangePC(index)))
 			{
@@ -225,11 +225,11 @@ public partial class TELRIRELMainController : Scene3D
 			}
 			return false;
 		}
-		if (Game.Scene3D.Scene3DInstance.GameMode(BattleType.PVP, BattleType.PVP2, BattleType.PVP4))
+		if (Scene3D.Scene3DInstance.GameMode(BattleType.PVP, BattleType.PVP2, BattleType.PVP4))
 		{
 			return ChangePVPFocus(index);
 		}
-		if (Game.Scene3D.Scene3DInstance.GameMode(BattleType.WorldBoss))
+		if (Scene3D.Scene3DInstance.GameMode(BattleType.WorldBoss))
 		{
 			// World boss reports success whatever ChangePVPFocus returns.
 			ChangePVPFocus(index);

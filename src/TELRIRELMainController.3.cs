@@ -577,7 +577,7 @@ public partial class TELRIRELMainController : Scene3D
             pc.SetAIEnable(true);
         }
         // The camera returns to the main PC only while the fight is still undecided.
-        if (FightingBehavior.Manager.Instance != null && FightingBehavior.Manager.Instance.eResult == FightResult.NONE) {
+        if (FightingBehavior.Manager.Instance != null && FightingBehavior.Manager.Instance.eResult == FightingBehavior.Manager.EResult.None) {
             Scene3D.Scene3DInstance.MainCameraCtrl.ChangeTarget(Scene3D.Scene3DInstance.MainPCCtrl.UnityTransform, SmoothFollow.CameraState.NormalTargeting);
         }
     }

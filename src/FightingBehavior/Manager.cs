@@ -318,7 +318,9 @@ namespace FightingBehavior
             /// <summary>
             /// 贏
             /// </summary>
-            Win
+            Win,
+
+            Undefine = None
         }
 
 

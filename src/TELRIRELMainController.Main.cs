@@ -1,0 +1,836 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using FightingBehavior;
+
+/// <summary>
+/// Main part of the fighting scene controller: the instance, its fields and states, Scene3D's
+/// abstract members, and the helpers the other parts call.
+/// </summary>
+public partial class TELRIRELMainController : Scene3D
+{
+    #region Types
+    public enum GameState
+    {
+        ENTERROOM,
+        FIGHTING,
+        LEAVEROOM,
+        PreparePVP2
+    }
+
+    public enum CameraMode
+    {
+        Idle,
+        normal,
+        boss,
+        boss2,
+        WorldBoss
+    }
+
+    /// <summary>
+    /// Each source keeps its own vote; the main PC's auto AI runs while any source asks for it.
+    /// </summary>
+    public enum EAutoAIEnable
+    {
+        AutoBtn,
+        Tutorial,
+        Cutscene,
+        Max
+    }
+
+    public enum EleaderArrowEenableType
+    {
+        Ult,
+        Max
+    }
+
+    public enum ParticleLevel
+    {
+        OFF
+    }
+
+    /// <summary>
+    /// Hero IDs chosen in the editor; the value is cast to the hero ID.
+    /// </summary>
+    public enum HeroNumber
+    {
+    }
+    #endregion
+
+    #region Instance
+    public static TELRIRELMainController Instance { get; private set; }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        Instance = this;
+        SaveController = gameObject.GetComponent<PlayerPrefController>();
+        OnChangeRoom += DestroyObjectsOfRoom;
+    }
+
+    protected override void OnDestroy()
+    {
+        OnChangeRoom -= DestroyObjectsOfRoom;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
+        base.OnDestroy();
+    }
+    #endregion
+
+    #region Scene3D
+    [SerializeField]
+    Camera camera2D;
+    GameObject JoystickPrefabs;
+    [SerializeField]
+    EasyJoystick easyJoystick;
+    [HideInInspector]
+    public EasyJoystickAdapter joystickAdapter;
+
+    public override Camera Camera3D { get { return CameraMain; } }
+    public override Camera Camera2D { get { return camera2D != null ? camera2D : UICamera.currentCamera; } }
+    protected override GameObject _joystickPrefab { get { return JoystickPrefabs; } set { JoystickPrefabs = value; } }
+    protected override EasyJoystick _easyJoystick { get { return easyJoystick; } }
+    public override EasyJoystickAdapter JoystickAdapter { get { return joystickAdapter; } set { joystickAdapter = value; } }
+
+    public override PCController MainPCCtrl { get { return MainPC; } }
+    public override IController MainPC_ICtrl { get { return MainPC; } }
+
+    Material mDeadMaterial;
+    public override Material DeadMaterial
+    {
+        get
+        {
+            if (mDeadMaterial == null)
+                mDeadMaterial = loader.GetAsset("Material/dissolver") as Material;
+            return mDeadMaterial;
+        }
+    }
+
+    Material mEliteMaterial;
+    public override Material EliteMaterial
+    {
+        get
+        {
+            if (mEliteMaterial == null)
+                mEliteMaterial = loader.GetAsset("Material/Elite") as Material;
+            return mEliteMaterial;
+        }
+    }
+
+    public override bool Networking { get { return NetworkServerMain.Instance != null; } }
+
+    Game.BattleType _eBattleType = Game.BattleType.Normal;
+    public override Game.BattleType eBattleType
+    {
+        get
+        {
+            // As in the networked scene: a non-Normal type in BattleInfo wins over the level's own.
+            if (LevelID <= 0)
+                return Game.BattleType.Normal;
+            if (Singleton<BattleInfo>.Instance.BattleType != Game.BattleType.Normal)
+                return Singleton<BattleInfo>.Instance.BattleType;
+            if (_eBattleType == Game.BattleType.Normal)
+                _eBattleType = BattleInfo.getLevelBattleType(LevelID);
+            return _eBattleType;
+        }
+    }
+
+    public UltraCombo UltraComboData { get; private set; }
+    public override UltraCombo GetUltraComboData() { return UltraComboData; }
+
+    public override bool IsMainPC(GameObject go)
+    {
+        if (MainPC == null || go == null)
+            return false;
+        return MainPC.gameObject.GetInstanceID() == go.GetInstanceID();
+    }
+
+    /// <summary>
+    /// Builds the player team from BattleInfo's heroes. Slot 0 becomes the main PC.
+    /// </summary>
+    protected override GameObject CreateMainPC()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public override void OnPCDead(PCController pc, PCController who)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public override void CheckPCAllDead(PCController pc)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public override void OnPCDeadEnd(PCController pc)
+    {
+        if (manager != null)
+        {
+            manager.OnPCDeadEnd(pc);
+        }
+    }
+    #endregion
+
+    #region State
+    public GameState State { get; private set; }
+
+    public void ChangeState(GameState state)
+    {
+        State = state;
+    }
+
+    public TELRIRELFightingState FightState
+    {
+        get
+        {
+            if (_FightState == null)
+            {
+                _FightState = GetComponent<TELRIRELFightingState>();
+            }
+            return _FightState;
+        }
+    }
+    TELRIRELFightingState _FightState;
+
+    public TELRIRELTutorialState TutorialState;
+    public bool IsTutorial { get { return TutorialState != null; } }
+
+    public void TriggerTutorials(FTutorialTable.ETiming eTiming, long? timingArg, Action callback)
+    {
+        if (IsTutorial)
+        {
+            TutorialState.TriggerTutorials(eTiming, timingArg, callback);
+        }
+        else if (callback != null)
+        {
+            callback();
+        }
+    }
+
+    public FightingBehavior.ARAM ARAMInstance;
+    public PlayerPrefController SaveController;
+    public bool CanSave = true;
+    public bool RankEqualZero;
+    [HideInInspector]
+    public bool invincible;
+    public bool tutorialPopFadeOut;
+    public bool IsChangingFriendAI;
+    public string LightMapScene;
+    public int IntoGoblinID;
+    [SerializeField]
+    int intoGoblinAI;
+    public static float intoGoblinRetreatTime;
+
+    public int LevelID { get { return Singleton<BattleInfo>.Instance.levelID; } }
+    public bool IsUsingServer { get { return Singleton<BattleInfo>.Instance.Server; } }
+    public bool IsPVPmode { get { return GameMode(Game.BattleType.PVP, Game.BattleType.PVP2, Game.BattleType.PVP3, Game.BattleType.PVP4); } }
+    public bool IsARAMmode { get { return GameMode(Game.BattleType.ARAM, Game.BattleType.ARAMStory); } }
+    public bool IsARAMStorymode { get { return GameMode(Game.BattleType.ARAMStory); } }
+    public bool IsOpeningDragon { get { return GameMode(Game.BattleType.Opening); } }
+
+    public bool IsFinalRoom
+    {
+        get { return Dungeon != null && Dungeon.CurrentRoom != null && Dungeon.CurrentRoom.RoomID == Dungeon.EndRoomID; }
+    }
+
+    public event Action OnChangeRoom;
+
+    public void OnToLobbyScene()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void StopSomeGameLogic()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    IEnumerator FightingRestart(float delay)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void PlayStartFight()
+    {
+        throw new System.NotImplementedException();
+    }
+    #endregion
+
+    #region Rounds
+    public int Round;
+
+    public int StartRound()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void NextRound()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsFinalRound()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool IsRoundEnd()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int edEnemyLimit;
+    public int edMaxEnemyLimit;
+    public EliteSkillManager[] eliteSkillManagers = new EliteSkillManager[] { new EliteSkillManager(), new EliteSkillManager() };
+    readonly List<NPCController> PreCreateMonsterList = new List<NPCController>();
+
+    void _PreCreateOneEnemy(int monsterID)
+    {
+        throw new System.NotImplementedException();
+    }
+    #endregion
+
+    #region Characters
+    public PCController MainPC;
+    public PCController Friend;
+    public ChestController SelectedChest;
+    public FormationType[] pFormationType = new FormationType[3];
+    public FormationType[] eFormationType = new FormationType[3];
+
+    /// <summary>
+    /// The living boss (m_Boss 3) among the monsters, or null.
+    /// </summary>
+    public CharController Boss
+    {
+        get
+        {
+            List<IController> monsters = iCtrlManager.Monster;
+            for (int i = 0; i < monsters.Count; ++i)
+            {
+                if (!monsters[i].IsDead && monsters[i].CharAttr.Boss == 3)
+                    return monsters[i] as CharController;
+            }
+            return null;
+        }
+    }
+
+    public List<CharController> Monsters
+    {
+        get
+        {
+            List<CharController> monsters = new List<CharController>();
+            List<IController> list = iCtrlManager.Monster;
+            for (int i = 0; i < list.Count; ++i)
+            {
+                CharController ctrl = list[i] as CharController;
+                if (ctrl != null)
+                    monsters.Add(ctrl);
+            }
+            return monsters;
+        }
+    }
+
+    public List<CharController> MonstersStillAlive
+    {
+        get
+        {
+            List<CharController> monsters = Monsters;
+            monsters.RemoveAll(m => m.IsDead);
+            return monsters;
+        }
+    }
+
+    public int CurrentMonsterCount()
+    {
+        return MonstersStillAlive.Count;
+    }
+
+    static bool AllDead(List<IController> list)
+    {
+        for (int i = 0; i < list.Count; ++i)
+        {
+            if (list[i] != null && !list[i].IsDead)
+                return false;
+        }
+        return true;
+    }
+
+    public bool IsAllMonstersDead { get { return AllDead(iCtrlManager.Monster); } }
+    public bool IsAllMinionsDead { get { return AllDead(iCtrlManager.MonsterMinion); } }
+    public bool IsAllPlayersDead { get { return AllDead(iCtrlManager.PlayerTeam); } }
+    public bool IsAllEnemyPlayersDead { get { return AllDead(iCtrlManager.EnemyTeam); } }
+
+    public int dodgeChance;
+    public bool VIPautoSkill;
+    public bool VIPautoPickItem;
+    public bool VIPAutoOpenChest;
+    public bool AutoPickMoney;
+    public float VIPspeed = 1f;
+    public float VIPspeedReal = 1f;
+
+    bool[] autoAIEnable = new bool[(int)EAutoAIEnable.Max];
+
+    public void SetAutoAIEnable(EAutoAIEnable eAutoAIEnable, bool value)
+    {
+        autoAIEnable[(int)eAutoAIEnable] = value;
+        RefreshAutoAIEnable();
+    }
+
+    /// <summary>
+    /// The main PC's AI runs while any source asks for it.
+    /// </summary>
+    void RefreshAutoAIEnable()
+    {
+        if (MainPC == null)
+            return;
+        bool enable = false;
+        for (int i = 0; i < autoAIEnable.Length; ++i)
+        {
+            enable |= autoAIEnable[i];
+        }
+        MainPC.SetAIEnable(enable);
+    }
+
+    public void StartAllAI()
+    {
+        SetTeamAIEnable(iCtrlManager.PCTeam, true);
+        SetTeamAIEnable(iCtrlManager.FriendTeam, true);
+        SetTeamAIEnable(iCtrlManager.EnemyTeam, true);
+    }
+
+    public void StartAllAINoMainPC()
+    {
+        StartAllAI();
+        RefreshAutoAIEnable();
+    }
+
+    static void SetTeamAIEnable(List<IController> team, bool value)
+    {
+        for (int i = team.Count - 1; i >= 0; --i)
+        {
+            team[i].SetAIEnable(value);
+        }
+    }
+
+    public void ResumeMainPC()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void InitHUDCharacterState()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void DestroyHUDCharacters()
+    {
+        GameUI.m_ctrl.HUD_PlayerStats.DestroyHUDCharacters();
+        GameUI.m_ctrl.HUD_EnemyPlayerStats.DestroyHUDCharacters();
+    }
+
+    void CreateNetworkingOpponentTeam()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    void EXCreateEnemyPlayers()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void CreatePVP2Char(int count)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void PVP2CharIn()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void PVPEnd()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void PVPPlayerTeamEnterGame()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void PVPEnemyEnterGame()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static void CreateTeamMemberData(List<Hero> team, bool isEnemy)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static void SetARAMName(PCController pc)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static bool ARAM_FirstKill = true;
+
+    /// <summary>
+    /// The first kill of an ARAM fight is announced once.
+    /// </summary>
+    public static void SetFirstKill()
+    {
+        ARAM_FirstKill = false;
+    }
+
+    public static void RefrashCharacterList(List<IController> characters)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public IController SelectNearestTarget(IController self, Vector3 position, bool includeDead, List<IController> targets, float radius = 999f, bool checkVisible = true, bool checkZone = true, bool checkObstacle = false, bool checkPath = false)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public IController SelectNearestEnemyCampTarget(IController self, bool includeDObject = false, float radius = 999f)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public IController SelectNearestDObject(IController self, bool includeDead, float radius)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int SelectRangeDiffCampTargetCount(IController self, float range, bool includeTower = true, bool includeDObject = false)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int SelectRangeTargetCount(Vector3 point, CampType camp, bool includeDead, List<IController> targets, float sqrMagnitude, bool checkVisible, bool checkZone)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public IController GetNearest(IController self, List<IController> targets)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public IController GetNearestSee(IController self, List<IController> targets)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool CheckInOtherRoomByHeight(Vector3 target, Vector3 self)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool CanDoPathfind
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    public void InterActCutsceneObject(IController ctrl)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void InterActCutsceneObjectByMainPC()
+    {
+        InterActCutsceneObject(MainPC);
+    }
+
+    public AudioObject PlayObjectSound(IController owner, GameObject go, string soundName, string path, string category, float delay, bool loop)
+    {
+        AudioObject audio = Singleton<GameSoundManager>.Instance.PlaySound(soundName, path, category, delay, loop, 5, 1f);
+        if (audio != null && go != null)
+        {
+            audio.transform.parent = go.transform;
+            audio.transform.localPosition = Vector3.zero;
+        }
+        return audio;
+    }
+
+    public LoLSound lolSound;
+    public string ReconnectingStr;
+    public float C_ARAMLongAttackMaxRange;
+    public bool ClickToStartFighting;
+    public bool Use_D_Pad;
+    public bool ForceAnimation { get { return IsTutorial && TutorialState.ForceAnimation; } }
+    public bool IsMotionLog;
+    public bool IsAutoAILog;
+    public bool Flag_DieRagdoll = true;
+    public bool Flag_DoHitEffect = true;
+    public bool ToggleShowMonsterShadow;
+    public bool ShortUlt;
+    #endregion
+
+    #region Loading bar
+    const int LoadingSteps = 14;
+    int m_iLoadingStep;
+
+    void SetBarFillAmount()
+    {
+        ++m_iLoadingStep;
+        GameUI.SetBarFillAmount(Mathf.Min(100, m_iLoadingStep * 100 / LoadingSteps));
+    }
+    #endregion
+
+    #region Collectors
+    GameObject Collecter(ref GameObject holder, string name)
+    {
+        if (holder == null)
+        {
+            holder = new GameObject(name);
+        }
+        return holder;
+    }
+
+    GameObject _NPCCollecter, _DObjectCollecter, _PoolCollecter, _SFXCollecter, _TreasureManagerCollecter, _TreasurePool;
+    public GameObject NPCCollecter { get { return Collecter(ref _NPCCollecter, "NPCCollecter"); } }
+    public GameObject DObjectCollecter { get { return Collecter(ref _DObjectCollecter, "DObjectCollecter"); } }
+    public GameObject PoolCollecter { get { return Collecter(ref _PoolCollecter, "PoolCollecter"); } }
+    public GameObject SFXCollecter { get { return Collecter(ref _SFXCollecter, "SFXCollecter"); } }
+    public GameObject TreasureManagerCollecter { get { return Collecter(ref _TreasureManagerCollecter, "TreasureManagerCollecter"); } }
+    public GameObject TreasurePool { get { return Collecter(ref _TreasurePool, "TreasurePool"); } }
+
+    readonly List<GameObject> destroyOnChangeRoom = new List<GameObject>();
+
+    public void DestroyWhenChangeRoomFor(GameObject go)
+    {
+        destroyOnChangeRoom.Add(go);
+    }
+
+    void DestroyObjectsOfRoom()
+    {
+        for (int i = destroyOnChangeRoom.Count - 1; i >= 0; --i)
+        {
+            if (destroyOnChangeRoom[i] != null)
+                Destroy(destroyOnChangeRoom[i]);
+        }
+        destroyOnChangeRoom.Clear();
+    }
+
+    public static void ToggleParticleEffect(ParticleSystem[] particles)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static void ToggleParticleEffect(GameObject go, ParticleLevel level = ParticleLevel.OFF, float delay = 0f)
+    {
+        throw new System.NotImplementedException();
+    }
+    #endregion
+
+    #region Room objects
+    public DropManager DropDataManager;
+    public List<DungeonRoomObjectData> ChestData = new List<DungeonRoomObjectData>();
+    public List<List<DungeonRoomObjectData>> DObjectData = new List<List<DungeonRoomObjectData>>();
+    public List<DungeonRoomObjectData> TreasureObjectData = new List<DungeonRoomObjectData>();
+    public List<DungeonRoomObjectData> TrapData = new List<DungeonRoomObjectData>();
+
+    bool InThisRoom(DungeonRoomObjectData data)
+    {
+        return data.belongToRoomID == Dungeon.CurrentRoom.RoomID;
+    }
+
+    List<DungeonRoomObjectData> Filter(List<DungeonRoomObjectData> list, bool inThisRoom)
+    {
+        return list.FindAll(d => InThisRoom(d) == inThisRoom);
+    }
+
+    List<List<DungeonRoomObjectData>> Filter(List<List<DungeonRoomObjectData>> groups, bool inThisRoom)
+    {
+        List<List<DungeonRoomObjectData>> result = new List<List<DungeonRoomObjectData>>();
+        for (int i = 0; i < groups.Count; ++i)
+        {
+            List<DungeonRoomObjectData> group = Filter(groups[i], inThisRoom);
+            if (group.Count > 0)
+                result.Add(group);
+        }
+        return result;
+    }
+
+    public List<DungeonRoomObjectData> GetChestDataInThisRoom() { return Filter(ChestData, true); }
+    public List<DungeonRoomObjectData> GetChestDataNotInThisRoom() { return Filter(ChestData, false); }
+    public List<List<DungeonRoomObjectData>> GetDObjectInThisRoom() { return Filter(DObjectData, true); }
+    public List<List<DungeonRoomObjectData>> GetDObjectNotInThisRoom() { return Filter(DObjectData, false); }
+    public List<DungeonRoomObjectData> GetTreasureObjectInThisRoom() { return Filter(TreasureObjectData, true); }
+    public List<DungeonRoomObjectData> GetTreasureObjectNotInThisRoom() { return Filter(TreasureObjectData, false); }
+    public int GetTreasureObjectCountInThisRoom { get { return GetTreasureObjectInThisRoom().Count; } }
+    public int ThisRoomChestCount { get { return iCtrlManager.Chest.Count; } }
+
+    public void RemoveTreasureObject(DungeonRoomObjectData data)
+    {
+        TreasureObjectData.Remove(data);
+    }
+
+    public void PickOneTreasure(TreasureObject treasure, PCController pc)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void ToggleOffAllChestRadar()
+    {
+        throw new System.NotImplementedException();
+    }
+    #endregion
+
+    #region Camera
+    public Camera CameraMain { get { return Camera.main; } }
+    public CameraMode CurrentCameraMode;
+    public bool resetCameraSpecialCase;
+    public Rect Boundary;
+    public float m_fOriginCameraDistance;
+    public float m_fOriginCameraHeight;
+    public float m_fOriginCameraRotationSpeed;
+    public float m_fOriginCameraFieldOfView;
+    public Vector3 m_fOriginCameraEular;
+    public float m_fOriginCameraFarClipPlane;
+    public float m_fOriginCameraDistance_boss;
+    public float m_fOriginCameraHeight_boss;
+    public float m_fOriginCameraRotationSpeed_boss;
+    public float CameraDistance_boss2;
+    public float CameraHeight_boss2;
+    public float CameraRotationSpeed_boss2;
+    public float CameraFarClipPlane_boss2;
+    float fAngle;
+    float fAngle2;
+    float fTimePlayed;
+    bool bRuningRotat;
+    int mainCameraCullingMask = -1;
+    int uiCameraCullingMask = -1;
+
+    public void SetMainCameraCullingMask(int mask)
+    {
+        if (mainCameraCullingMask == -1)
+            mainCameraCullingMask = CameraMain.cullingMask;
+        CameraMain.cullingMask = mask;
+    }
+
+    public void UndoMainCameraCullingMask()
+    {
+        if (mainCameraCullingMask != -1)
+        {
+            CameraMain.cullingMask = mainCameraCullingMask;
+            mainCameraCullingMask = -1;
+        }
+    }
+
+    public void SetUICameraCullingMask(int mask)
+    {
+        if (uiCameraCullingMask == -1)
+            uiCameraCullingMask = Camera2D.cullingMask;
+        Camera2D.cullingMask = mask;
+    }
+
+    public void UndoUICameraCullingMask()
+    {
+        if (uiCameraCullingMask != -1)
+        {
+            Camera2D.cullingMask = uiCameraCullingMask;
+            uiCameraCullingMask = -1;
+        }
+    }
+    #endregion
+
+    #region Arrows
+    public LeaderArrow leaderArrow;
+    Vector3 _nextExitPos;
+    bool[] enableLeaderArrow = new bool[] { true };
+    readonly List<LeaderArrow> PCArrows = new List<LeaderArrow>();
+
+    public void DisableAllPCArrow()
+    {
+        foreach (var Arrow in PCArrows)
+        {
+            if (Arrow != null && Arrow.gameObject != null)
+            {
+                Destroy(Arrow.gameObject);
+            }
+        }
+    }
+
+    public void ClearArrowsList()
+    {
+        DisableAllPCArrow();
+        PCArrows.Clear();
+    }
+
+    void ReplacePCArrow(Transform pc, string assetPath)
+    {
+        for (int i = 0; i < PCArrows.Count; i++)
+        {
+            if (PCArrows[i] == null || PCArrows[i].PC != pc)
+                continue;
+            string name = PCArrows[i].name;
+            Destroy(PCArrows[i].gameObject);
+            var ArrowObj = Instantiate(loader.GetAsset(assetPath)) as GameObject;
+            var Arrow = ArrowObj.GetComponent<LeaderArrow>();
+            Arrow.name = name;
+            Arrow.PC = pc;
+            PCArrows[i] = Arrow;
+            PCArrows[i].transform.parent = pc;
+        }
+    }
+
+    public void OpenPCSkillArrow(Transform pc)
+    {
+        ReplacePCArrow(pc, "SFX/IP_P01_yellow");
+    }
+
+    public void ClosePCSkillArrow(Transform pc)
+    {
+        ReplacePCArrow(pc, "SFX/IP_P01_green");
+    }
+    #endregion
+
+    #region Resist break, low HP, exchange
+    bool _isResistBreakActioning;
+    bool _StopResistBreak;
+    bool canShowResistBreak;
+    IController _ResistIC;
+    GameSFX _ResistSFX;
+    public float comboShowingTime;
+    bool lowHPAction;
+    bool lowHPSoundCD;
+    float lowHPSoundCDTimer;
+    bool _canChangePC = true;
+    float _Force = -1f;
+    ResumeManager _ResumeManager;
+    DungeonRoomExit fromExit;
+    GameObject fromDoor;
+    Grid fromDoorGrid;
+    readonly List<List<PCController>> exchangeMap = new List<List<PCController>>();
+
+    public BossViewHandler BossViewHandler = new BossViewHandler();
+    public BossHPHandler BossHPHandler = new BossHPHandler();
+    #endregion
+
+    #region Spawn positions
+    public static Vector3[] aramPCPos;
+    public static Vector3[] aramEnemyPos;
+    public static Vector3[] aramArmyPos;
+    public static Vector3[] minePCPos;
+    public static Vector3[] mineEnemyPos;
+    static int RunePlayerPosIndex;
+    static int RuneEnemyPosIndex;
+    public Vector3[] pvpPCPos;
+    public Vector3[] pvpEnemyPos;
+    public Vector3[] pvp3PCPos;
+    public Vector3[] pvp3EnemyPos;
+    public Vector3[] pvp4PCPos;
+    public Vector3[] pvp4EnemyPos;
+    public Vector3 pvpPCOtherPos;
+    public Vector3 pvpEnemyOtherPos;
+    public Vector3[] worldBossPos;
+    public static readonly Vector3 OutPosition = new Vector3(-9999f, -9999f, -9999f);
+    #endregion
+}
