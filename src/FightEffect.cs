@@ -979,7 +979,7 @@ public class FightEffect
             }
             else if (SkillType == 500)
             {
-                power = Owner.CharAttr.m_eNormalAttackType == ActionVagary.EIconicType.Physical ? Owner.CharAttr.AD : Owner.CharAttr.AP;
+                power = Owner.CharAttr.m_eNormalAttackType == HeroData.ENormalAttackType.Normal ? Owner.CharAttr.AD : Owner.CharAttr.AP;
             }
             return power;
         }

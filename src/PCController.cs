@@ -1068,7 +1068,7 @@ public class PCController : CharController
             case UltraComboChargingType.NormalAttack:
                 // Damage is measured against AD for physical attackers and AP otherwise, then
                 // scaled by NA_Charging.
-                num = ((float)Amount / (float)(CharAttr.m_eNormalAttackType == global::NormalAttackType.PHSIC_DAMAGE ? CharAttr.AD : CharAttr.AP) * UltraComboData.NA_Charging);
+                num = ((float)Amount / (float)(CharAttr.m_eNormalAttackType == HeroData.ENormalAttackType.Normal ? CharAttr.AD : CharAttr.AP) * UltraComboData.NA_Charging);
                 break;
             case UltraComboChargingType.MissionCompleted:
                 // Rate limited: at most one mission charge per ChargingUCMissionCompletedCD

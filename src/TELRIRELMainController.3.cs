@@ -321,7 +321,7 @@ public partial class TELRIRELMainController : Scene3D
         if (npc == null) {
             return null;
         }
-        switch (enemy.m_SceneObjType) {
+        switch ((SceneObjType)enemy.m_SceneObjType) {
             case SceneObjType.Monster:
                 if (npc.Camp == CampType.PcCamp) {
                     npc.eICtrlType = EICtrlType.PCMonster;

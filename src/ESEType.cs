@@ -1,0 +1,5 @@
+public enum ESEType
+{
+    Once,
+    Loop
+}

@@ -1,0 +1,8 @@
+namespace Game
+{
+    public enum ControllerTag
+    {
+        PcController,
+        EnemyController
+    }
+}

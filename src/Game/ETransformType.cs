@@ -1,0 +1,9 @@
+namespace Game
+{
+    public enum ETransformType
+    {
+        None,
+        Parent,
+        AttachTransform
+    }
+}

@@ -1,0 +1,4 @@
+public enum GridBlockType
+{
+    BlockNone
+}

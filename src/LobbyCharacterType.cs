@@ -1,0 +1,21 @@
+public enum LobbyCharacterType
+{
+    MainPlayer,
+    OtherPlayer,
+    Battle,
+    Cave,
+    Expedition,
+    Guild,
+    InfiniteDungeon,
+    Jungle,
+    Leaderboard,
+    PVP,
+    Pyramid,
+    ARAM,
+    SkyLand,
+    Summon,
+    TradingPort,
+    BlackMarket,
+    BlackSmith,
+    COUNT
+}

@@ -1,0 +1,6 @@
+public enum SceneObjType
+{
+    Monster,
+    SceneObj,
+    VFX
+}

@@ -1,0 +1,5 @@
+public enum ShapeTypes
+{
+    Circle,
+    Box
+}

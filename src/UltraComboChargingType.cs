@@ -1,0 +1,9 @@
+public enum UltraComboChargingType
+{
+    NormalAttack,
+    DoHit,
+    MPCost,
+    HealBall,
+    MissionCompleted,
+    ClearRoomChargingMP
+}

@@ -1,0 +1,5 @@
+public enum eEliteSkillOrder
+{
+    First,
+    Second
+}

@@ -1,0 +1,8 @@
+public enum eRoundDescription
+{
+    MissionTile,
+    teamTitle,
+    fightTitle,
+    endTitle,
+    completeTitle
+}

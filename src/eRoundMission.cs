@@ -1,0 +1,6 @@
+public enum eRoundMission
+{
+    Type,
+    Param,
+    Param2
+}
