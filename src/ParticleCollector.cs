@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Keeps a UI particle effect drawn with the sprite it belongs to.
+/// </summary>
+public class ParticleCollector : MonoBehaviour
+{
+    public void SetParticleSprite(UISprite sprite)
+    {
+        throw new System.NotImplementedException();
+    }
+}
