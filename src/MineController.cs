@@ -270,7 +270,7 @@ public class MineController:IController
 	
 	
 	
-	public void Init(CharCreateData data, int conversionRate)
+	public void Init(CharMaker.CharCreateData data, int conversionRate)
 	{
 		// Shape stays null until Init runs, and the path and shape members read it without a
 		// check.

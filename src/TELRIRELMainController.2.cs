@@ -1,5 +1,4 @@
 using UnityEngine;
-using FightingBehavior.Tutorials;
 using Game;
 using System.Collections;
 using FightingBehavior;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Utility;
 using UnityEngine;
 
 /// <summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
 using FightingBehavior;
-using Manager;
-using Manager.GuildAdventure;
 
 namespace FightingBehavior
 {

@@ -1,0 +1,119 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// The footprint of an object on the room grid (a circle or a box): the cells and grid vertices
+/// it covers, and the tests between footprints.
+/// </summary>
+public class CollisionShape : MonoBehaviour
+{
+    public ShapeTypes shapeType;
+    public GameObjectType gameObjectType;
+    public Transform Owner;
+    public IController m_Ctrl;
+    public Collider m_collider;
+    public float Radius;
+    public Bounds AABB;
+    public Rectangle Rectangle;
+    public List<Grid> GridsInShape = new List<Grid>();
+    public List<Grid> GridsOutShape = new List<Grid>();
+    public List<GridVertex> VerticesInShape = new List<GridVertex>();
+    public List<GridVertex> touchedGridVertices = new List<GridVertex>();
+
+    public int GridsInShapeCount { get { return GridsInShape.Count; } }
+    public int VerticesInShapeCount { get { return VerticesInShape.Count; } }
+    public int TouchedGridVerticesCount { get { return touchedGridVertices.Count; } }
+
+    /// <summary>
+    /// Whether shapes of this type block movement. Doors count only when asked for.
+    /// </summary>
+    public static bool HaveCollision(GameObjectType type, bool includeDoor = true)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void Init(IController ctrl, ShapeTypes type, GameObjectType objectType)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void Init(BoxCollider collider, GameObjectType objectType)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void Init(Transform owner, float radius, GameObjectType objectType)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void SetController(IController ctrl)
+    {
+        m_Ctrl = ctrl;
+    }
+
+    public void InitGrids(GridSystem gridSystem)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void CreateRectangle(Vector3 position, float width, float height, float angle)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void UpdateShape(Vector3 position)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void UpdateShape(Vector3 position, float width, float height, float angle)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void UpdateShapeToRect(Vector3 position, float width, float height, float angle)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool intersection(CollisionShape other)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool intersection(Vector3 from, Vector3 to, ref Vector3 hitPos)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Vector3 FindNormalToCurrentZone()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void NormalCheck()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void SetGridEdgeBlock()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void ResetCalcEdgeBlock()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Dictionary<string, object> ToData()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void SyncData(Dictionary<string, object> data)
+    {
+        throw new System.NotImplementedException();
+    }
+}

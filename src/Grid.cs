@@ -1,0 +1,159 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// One cell of a room's grid: its bounds, height, zone, the shapes and treasures standing on it,
+/// its four neighbours, and the A* bookkeeping of the path finder.
+/// </summary>
+public class Grid
+{
+    public enum BlockedType
+    {
+        NoBlocked,
+        Blocked
+    }
+
+    public enum EdgeBlock
+    {
+        EdgeNull,
+        EdgeBlocked
+    }
+
+    public int Index;
+    public Bounds Bound;
+    public float GridHeight;
+    public bool CanCaculateHeight;
+    public int zone;
+    public int zoneBaseOnDoor;
+    public bool IsCurrentZone;
+    public EdgeBlock anyEdgeBlocked = EdgeBlock.EdgeNull;
+
+    /// <summary>
+    /// Top, bottom, left and right neighbours and their indices (-1 for none).
+    /// </summary>
+    public Grid[] Neighbours;
+    public int[] NeighboursIndex;
+
+    public List<CollisionShape> m_Shapes = new List<CollisionShape>();
+    public List<TreasureObject> m_TreasureObjects = new List<TreasureObject>();
+    public List<Grid> m_areaGrids;
+    public bool hasAreaSearch;
+    public bool m_check;
+    public bool m_check2;
+
+    public Grid m_pParent;
+    public float gValue;
+    public float hValue;
+    public Pathfind.State state;
+
+    GridDataCollector m_DataCollector;
+
+    public Grid(int index, Vector3 center, Vector3 size, GridDataCollector gridDataCollector)
+    {
+        m_DataCollector = gridDataCollector;
+        InitBase(index, center, size);
+    }
+
+    public void InitBase(int index, Vector3 center, Vector3 size)
+    {
+        Index = index;
+        Bound = new Bounds(center, size);
+        m_Shapes.Clear();
+        m_TreasureObjects.Clear();
+    }
+
+    /// <summary>
+    /// Takes the height of the highest hit as the cell's height. Without a hit the height can't be
+    /// worked out.
+    /// </summary>
+    public void InitHeight(RaycastHit[] hits)
+    {
+        CanCaculateHeight = hits != null && hits.Length > 0;
+        if (!CanCaculateHeight)
+            return;
+        float height = hits[0].point.y;
+        for (int i = 1; i < hits.Length; ++i)
+        {
+            if (hits[i].point.y > height)
+                height = hits[i].point.y;
+        }
+        GridHeight = height;
+        Vector3 center = Bound.center;
+        center.y = height;
+        Bound.center = center;
+    }
+
+    public bool AllEdgeClear
+    {
+        get { return anyEdgeBlocked == EdgeBlock.EdgeNull; }
+    }
+
+    /// <summary>
+    /// A cell no shape stands on.
+    /// </summary>
+    public bool IsEmpty
+    {
+        get { return m_Shapes.Count == 0; }
+    }
+
+    public bool ContainsAnyDobject
+    {
+        get
+        {
+            for (int i = 0; i < m_Shapes.Count; ++i)
+            {
+                if (m_Shapes[i].m_Ctrl is DObjectController)
+                    return true;
+            }
+            return false;
+        }
+    }
+
+    public Vector3 PathFindPos
+    {
+        get { return Bound.center; }
+    }
+
+    public void UpdateContains(CollisionShape shape)
+    {
+        if (!m_Shapes.Contains(shape))
+        {
+            m_Shapes.Add(shape);
+        }
+    }
+
+    public void RemoveFromContains(CollisionShape shape)
+    {
+        m_Shapes.Remove(shape);
+    }
+
+    public void ClearContains()
+    {
+        m_Shapes.Clear();
+    }
+
+    public bool CanPass(Grid to)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool HaveObstacle(Rectangle rect, bool exculdingDObject, int haveObstacleID)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Vector3 FindPathFindPos(Vector3 from)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void RecalcEdgeBlock()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static BlockedType GetBlockType(CollisionShape shape, bool haveCollision, BlockedType current)
+    {
+        throw new System.NotImplementedException();
+    }
+}

@@ -1,0 +1,197 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Moves a character over the room grid: direction inputs (joystick, AI, scripted), collisions
+/// with other shapes, height following and hit recoil.
+/// </summary>
+public class MovableCharacter
+{
+    public enum EMoveType
+    {
+        Normal,
+        Block
+    }
+
+    /// <summary>
+    /// A collision met while moving: the push-back normal and the shape it comes from.
+    /// </summary>
+    public class CollisionNormal
+    {
+        public Vector3 normal;
+        public CollisionShape shape;
+        public Vector3 center;
+
+        public CollisionNormal(Vector3 normal, CollisionShape shape, Vector3 center)
+        {
+            this.normal = normal;
+            this.shape = shape;
+            this.center = center;
+        }
+
+        public GameObjectType objectType
+        {
+            get { return shape.gameObjectType; }
+        }
+    }
+
+    public IController owner;
+    public GridSystem gridSystem;
+    public AnimationHandlerBase charAnimation;
+    public Grid currGrid;
+    public EMoveType eMoveType;
+    public Vector3 JoystickDirectionVector;
+    public Vector3 AI_DirectionVector;
+    public Vector3 APControlDirectionVector;
+    public List<CollisionNormal> blockNormal = new List<CollisionNormal>();
+
+    public MovableCharacter(GridSystem gridSystem, IController owner, AnimationHandlerBase charAnimation)
+    {
+        Init(gridSystem, owner, charAnimation);
+    }
+
+    public void Init(GridSystem gridSystem, IController owner, AnimationHandlerBase charAnimation)
+    {
+        this.gridSystem = gridSystem;
+        this.owner = owner;
+        this.charAnimation = charAnimation;
+    }
+
+    public Grid grid
+    {
+        get { return currGrid; }
+        set { currGrid = value; }
+    }
+
+    public bool GridSystemIsEmpty
+    {
+        get { return gridSystem == null; }
+    }
+
+    public bool IsNull
+    {
+        get { return owner == null; }
+    }
+
+    public Vector3 GetCurrPos
+    {
+        get { return owner.Position; }
+    }
+
+    /// <summary>
+    /// The joystick wins over the scripted control, which wins over the AI.
+    /// </summary>
+    public Vector3 DirectionVector
+    {
+        get
+        {
+            if (JoystickDirectionVector != Vector3.zero)
+                return JoystickDirectionVector;
+            if (APControlDirectionVector != Vector3.zero)
+                return APControlDirectionVector;
+            return AI_DirectionVector;
+        }
+    }
+
+    public void ResetDirectionVector()
+    {
+        JoystickDirectionVector = Vector3.zero;
+        AI_DirectionVector = Vector3.zero;
+        APControlDirectionVector = Vector3.zero;
+    }
+
+    public void AddGridSystem(GridSystem gridSystem)
+    {
+        this.gridSystem = gridSystem;
+    }
+
+    public ControlableCharacter AddController(Camera camera3D, EasyJoystickAdapter joystick)
+    {
+        return new ControlableCharacter(owner, camera3D, joystick);
+    }
+
+    public void AddShakeGameObject(ShakeGameObject shakeObject)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void clone(MovableCharacter other)
+    {
+        currGrid = other.currGrid;
+        eMoveType = other.eMoveType;
+        JoystickDirectionVector = other.JoystickDirectionVector;
+        AI_DirectionVector = other.AI_DirectionVector;
+        APControlDirectionVector = other.APControlDirectionVector;
+    }
+
+    public Vector3 ComputeHeight(Vector3 position)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Vector3 HeightCheck(ref float height)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void UpdateHeight()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void UpdateGrid(Grid startGrid)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void SetPosition(Vector3 position)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void Move(Vector3 position, Vector3 upVec)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void UpdateMove(bool isMainPC, float timeFlowSpeed)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void DoStopMove()
+    {
+        ResetDirectionVector();
+    }
+
+    public void GotHit(InterActiveInfo info)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void UpdateHit(float deltaTime, float timeFlowSpeed)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Adds the normal, or replaces the one already held for the same owner.
+    /// </summary>
+    public static void UpdateContainsOrAddNew(List<CollisionNormal> normals, Transform owner, CollisionNormal normal)
+    {
+        for (int i = 0; i < normals.Count; ++i)
+        {
+            if (normals[i].shape != null && normals[i].shape.Owner == owner)
+            {
+                normals[i] = normal;
+                return;
+            }
+        }
+        normals.Add(normal);
+    }
+
+    public static void AddCircleTypeBlockNormal(List<CollisionNormal> normals, CollisionNormal normal)
+    {
+        normals.Add(normal);
+    }
+}
