@@ -1,0 +1,96 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Builds the characters and objects of a scene: heroes, monsters, lobby and remote characters,
+/// wings, treasures and exits.
+/// </summary>
+public static class CharMaker
+{
+    /// <summary>
+    /// What a controller is built from: a hero, or an enemy entry, with its skill IDs.
+    /// </summary>
+    public class CharCreateData
+    {
+        public Hero Hero;
+        public Game.EnemyInfo EnemyInfo;
+        public int[] skillIDs;
+    }
+
+    public delegate NetworkRemoteCharacter PlayerCreated(IController iCtrl, string modelName, int poseID, int boss, int wingID, int active, EICtrlType eICtrlType, CampType camp);
+
+    /// <summary>
+    /// Raised for each player character built, so networked scenes can mirror it.
+    /// </summary>
+    public static event PlayerCreated onPlayerCreated;
+
+    /// <summary>
+    /// Monster IDs of minions the next room must pre-create; cleared once used.
+    /// </summary>
+    public static List<int> minionIDs;
+
+    /// <summary>
+    /// Where pooled objects wait out of sight.
+    /// </summary>
+    public static Vector3 vObjPopPositon = TELRIRELMainController.OutPosition;
+
+    public static bool CreateHero(int heroID, out Hero hero, bool isEnemy)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static GameObject CreateCharacter(Hero hero, EICtrlType eICtrlType, CampType camp, bool sync = true)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static GameObject CreateLobbyCharacter(Hero hero, EICtrlType eICtrlType, LobbyCharacterType type)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static GameObject CreateRemoteCharacter(string modelName, int wingID, ResourcesLoader loader = null)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static GameObject CreateRemotePlayerCharacter(string modelName, int poseID, int boss, ResourcesLoader loader)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static GameObject CreateWingFor(GameObject character, int wingID)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static GameObject CreateExChangeCtrl(int heroID, int level, CharController owner)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static NPCController PreCreateMonster(Game.MonsterInfo monsterInfo)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static NPCController CreateMonster(Game.EnemyInfo enemy, bool mainTarget, float attrRate)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static void SyncDObject(DObjectController dobject, float attrRate, int monsterID, int levelID, string dobjectType)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static TreasureManager InitTreasure(GameObject holder)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static void InitExit(DungeonRoomExit exit)
+    {
+        throw new System.NotImplementedException();
+    }
+}
