@@ -263,7 +263,7 @@ public class CustomBscPoseController : MonoBehaviour
 
         for (int i = fSkill.m_FEffects.Count - 1; i >= 0; --i)
         {
-            if (fSkill.m_FEffects[i].SkillType == FightSkill.ESkillType.Summon)
+            if ((FightSkill.ESkillType)fSkill.m_FEffects[i].SkillType == FightSkill.ESkillType.Summon)
                 return true;
         }
         return false;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Game;
-using SmoothFollow;
+using static SmoothFollow;
 using FightingBehavior;
 
 /// <summary>
