@@ -1140,7 +1140,7 @@ public abstract class CharController : IController
         // In the dungeon's NONE state, all movement input is dropped each frame.
         if (Scene3D.Scene3DInstance.Dungeon != null)
         {
-            if (Scene3D.Scene3DInstance.Dungeon.State == Dungeon.States.NONE)
+            if (Scene3D.Scene3DInstance.Dungeon.State == Dungeon.RoomState.NONE)
                 ResetDirectionVector();
         }
         //受力動作

@@ -46,3 +46,96 @@ public struct DungeonTrapDataKey
     public static readonly string BoxColliderCenter = "BoxColliderCenter";
     public static readonly string BoxColliderSize = "BoxColliderSize";
 }
+
+/// <summary>
+/// The dungeon of the current scene: its rooms, the room the party is in, the rounds of enemies
+/// each room holds, and the moves between rooms.
+/// </summary>
+public class Dungeon : MonoBehaviour
+{
+    public enum RoomState
+    {
+        NONE,
+        Waiting,
+        ChangingRoom
+    }
+
+    public enum BGM
+    {
+        Win
+    }
+
+    public string DungeonID;
+    public string EndRoomID;
+    public string EndExitID;
+    public DungeonRoom CurrentRoom;
+    public RoomState State;
+    public CutsceneObject.EType eCutsceneType;
+    public bool intoGoblinChance;
+    public bool IntoGoblineAlreadyShows;
+    public System.Collections.Generic.List<Game.RoundInfo> roundInfos = new System.Collections.Generic.List<Game.RoundInfo>();
+    public System.Collections.Generic.Dictionary<string, RoomCache> RoomsCaches = new System.Collections.Generic.Dictionary<string, RoomCache>();
+
+    /// <summary>
+    /// Builds the dungeon from its saved layout.
+    /// </summary>
+    public void Init(System.Collections.Generic.Dictionary<string, object> dungeonData, bool fightingScene)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void InitDropData()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public System.Collections.IEnumerator FirstGoToRoom(string roomID, string exitID)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public System.Collections.IEnumerator GoToDungeonRoom(string roomID, string exitID, System.Action onArrived, DungeonRoom.SceneDefaultType initType, SmoothFollow cameraCtrl, HideWallEffect hideWallEffect, GameObject mainPC, System.Action fillBarAmount)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void GoToRoom(string roomID, string exitID, System.Action onArrived)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void PlayBGM(BGM bgm)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Index in roundInfos of the room's first round.
+    /// </summary>
+    public int GetRountStartIndex(string roomID)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int GetRoundsCount(string roomID)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Index in roundInfos of the round with this ID, or -1.
+    /// </summary>
+    public int GetRoundIndex(int roundID)
+    {
+        return roundInfos.FindIndex(r => r.m_ID == roundID);
+    }
+
+    /// <summary>
+    /// The round with this ID, or null.
+    /// </summary>
+    public Game.RoundInfo GetRoundInfo(int roundID)
+    {
+        int index = GetRoundIndex(roundID);
+        return index < 0 ? null : roundInfos[index];
+    }
+}

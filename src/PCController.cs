@@ -389,7 +389,7 @@ public class PCController : CharController
             return false;
 
         // Loading Screen 過場時不能控制角色
-        if (Scene3D.Scene3DInstance.Dungeon.State == Dungeon.DungeonState.Waiting)
+        if (Scene3D.Scene3DInstance.Dungeon.State == Dungeon.RoomState.Waiting)
         {
             return false;
         }

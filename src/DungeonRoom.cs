@@ -1,0 +1,98 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// A room of a dungeon: its grid, exits, towers, folders of objects, treasure managers and the
+/// state of its enemy waves.
+/// </summary>
+public class DungeonRoom : MonoBehaviour
+{
+    public enum SceneDefaultType
+    {
+        Lobby,
+        ARAM
+    }
+
+    public string RoomID;
+    public GridSystem GridSystem;
+    public DungeonRoomExit[] Exits = new DungeonRoomExit[0];
+    public List<TrapController> PlayerTowers = new List<TrapController>();
+    public List<TrapController> EnemyTowers = new List<TrapController>();
+    public GameObject DobjectFolders;
+    public GameObject chestFolders;
+    public ChestController chestInCtrl;
+    public bool hasChestIn;
+    public ThunderController thunderCtrl;
+    public float DungeonAngle;
+    public bool doorOpenEnd;
+    public BetterList<TreasureManager> treasureManagers = new BetterList<TreasureManager>();
+
+    public bool IsWaveDone { get; private set; }
+
+    public void SetWaveDone()
+    {
+        IsWaveDone = true;
+    }
+
+    public void CloseDoor()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void ForceHideWall(Vector3 center)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void ResetShader(HideWallEffect hideWallEffect)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void RegisterTreasureManagers(TreasureManager manager)
+    {
+        if (!treasureManagers.Contains(manager))
+        {
+            treasureManagers.Add(manager);
+        }
+    }
+
+    public void UnRegisterTreasureManagers(TreasureManager manager)
+    {
+        treasureManagers.Remove(manager);
+    }
+
+    readonly List<TreasureManager> treasureManagerPool = new List<TreasureManager>();
+
+    public void AddTreasureManagerToPool(TreasureManager manager)
+    {
+        if (!treasureManagerPool.Contains(manager))
+        {
+            treasureManagerPool.Add(manager);
+        }
+    }
+
+    /// <summary>
+    /// A pooled treasure manager of this room, or null when none is free.
+    /// </summary>
+    public TreasureManager GetTreasureManager()
+    {
+        if (treasureManagerPool.Count == 0)
+        {
+            return null;
+        }
+        TreasureManager manager = treasureManagerPool[treasureManagerPool.Count - 1];
+        treasureManagerPool.RemoveAt(treasureManagerPool.Count - 1);
+        return manager;
+    }
+
+    public void PickTreasures()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public void SaveTreasures(bool saveAll)
+    {
+        throw new System.NotImplementedException();
+    }
+}

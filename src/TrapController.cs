@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// A trap or tower in a room: attacks what enters its trigger box, and in ARAM stands as a
+/// building that can be attacked.
+/// </summary>
+public class TrapController : DObjectController
+{
+    public enum EAttackMode
+    {
+    }
+
+    public int canBeAttackIndex;
+    public bool networking;
+    public Bounds triggerBox;
+    public IController Target;
+
+    /// <summary>
+    /// The trap's trigger: the first BoxCollider marked as trigger under go, or null.
+    /// </summary>
+    public static BoxCollider GetTriggerBox(GameObject go)
+    {
+        BoxCollider[] boxes = go.GetComponentsInChildren<BoxCollider>(true);
+        for (int i = 0; i < boxes.Length; ++i)
+        {
+            if (boxes[i].isTrigger)
+                return boxes[i];
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Makes the remote character the networked copy of this building.
+    /// </summary>
+    public static void SetBuilding(CharAnimation charAnimation, NetworkRemoteCharacter remote)
+    {
+        throw new System.NotImplementedException();
+    }
+}
