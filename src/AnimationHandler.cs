@@ -393,6 +393,14 @@ public class AnimationHandler : AnimationHandlerBase
     Vector3 lastTCAlocalEulerAngles;
     #endregion
 
+    /// <summary>
+    /// While a pose locks movement, moves the character by the art-move the animation plays.
+    /// </summary>
+    protected virtual void ProcessArtMove()
+    {
+        throw new System.NotImplementedException();
+    }
+
     private void _SetArtMove()
     {
         if (TCA != null)

@@ -10,6 +10,20 @@ public class ArtTestController : CharController
     /// <summary>
     /// The base _Init must run first, and the joystick is looked up only once here.
     /// </summary>
+    public override int GetAttackLoop
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
+    /// <summary>
+    /// The art test scene keeps no ARAM score.
+    /// </summary>
+    public override bool TryGetScore(FightingBehavior.ARAM aram, IController acter, out int score)
+    {
+        score = 0;
+        return false;
+    }
+
     public override void _Init()
     {
         //基类方法必须调用

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// One cell of a room's grid: its bounds, height, zone, the shapes and treasures standing on it,
 /// its four neighbours, and the A* bookkeeping of the path finder.
 /// </summary>
-public class Grid
+public class Grid : System.IComparable
 {
     public enum BlockedType
     {
@@ -150,6 +150,15 @@ public class Grid
     public void RecalcEdgeBlock()
     {
         throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Orders cells for the path finder by their estimated path cost, g plus h.
+    /// </summary>
+    public int CompareTo(object obj)
+    {
+        Grid other = (Grid)obj;
+        return (gValue + hValue).CompareTo(other.gValue + other.hValue);
     }
 
     public static BlockedType GetBlockType(CollisionShape shape, bool haveCollision, BlockedType current)

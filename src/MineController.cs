@@ -1,5 +1,5 @@
 using UnityEngine;
-using CharMaker;
+using static CharMaker;
 using System.Collections.Generic;
 
 public class MineController:IController
@@ -270,7 +270,7 @@ public class MineController:IController
 	
 	
 	
-	public void Init(CharMaker.CharCreateData data, int conversionRate)
+	public void Init(CharCreateData data, int conversionRate)
 	{
 		// Shape stays null until Init runs, and the path and shape members read it without a
 		// check.
