@@ -21,11 +21,6 @@ namespace UnityEngine
 
         public WrapMode wrapMode { get; set; } = WrapMode.Default;
 
-        public AnimationEvent[] events
-        {
-            get { return m_events.ToArray(); }
-        }
-
         public void AddEvent(AnimationEvent evt)
         {
             m_events.Add(evt);

@@ -20,10 +20,5 @@ namespace UnityEngine
         {
             get { return 0f; }
         }
-
-        public float normalizedTime
-        {
-            get { return 0f; }
-        }
     }
 }

@@ -12,13 +12,6 @@ namespace UnityEngine
             set { m_enabled = value; }
         }
 
-        public bool isTrigger { get; set; }
-
-        public Rigidbody attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody>(); }
-        }
-
         // World-space axis-aligned box around the shape.
         public Bounds bounds
         {

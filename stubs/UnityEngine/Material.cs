@@ -71,12 +71,6 @@ namespace UnityEngine
             m_vectors[propertyName] = vector;
         }
 
-        public Vector4 GetVector(string propertyName)
-        {
-            Vector4 v;
-            return m_vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero;
-        }
-
         public void SetTexture(string propertyName, Texture texture)
         {
             m_textures[propertyName] = texture;

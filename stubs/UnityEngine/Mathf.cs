@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public static readonly float Epsilon = float.Epsilon;
@@ -25,26 +24,6 @@ namespace UnityEngine
         public static float Tan(float f)
         {
             return (float)Math.Tan(f);
-        }
-
-        public static float Asin(float f)
-        {
-            return (float)Math.Asin(f);
-        }
-
-        public static float Acos(float f)
-        {
-            return (float)Math.Acos(f);
-        }
-
-        public static float Atan(float f)
-        {
-            return (float)Math.Atan(f);
-        }
-
-        public static float Atan2(float y, float x)
-        {
-            return (float)Math.Atan2(y, x);
         }
 
         public static float Sqrt(float f)
@@ -67,43 +46,9 @@ namespace UnityEngine
             return a < b ? a : b;
         }
 
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0f;
-            }
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] < m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
-        }
-
         public static int Min(int a, int b)
         {
             return a < b ? a : b;
-        }
-
-        public static int Min(params int[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0;
-            }
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] < m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
         }
 
         public static float Max(float a, float b)
@@ -111,43 +56,9 @@ namespace UnityEngine
             return a > b ? a : b;
         }
 
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0f;
-            }
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] > m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
-        }
-
         public static int Max(int a, int b)
         {
             return a > b ? a : b;
-        }
-
-        public static int Max(params int[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0;
-            }
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] > m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
         }
 
         public static float Pow(float f, float p)
@@ -158,21 +69,6 @@ namespace UnityEngine
         public static float Exp(float power)
         {
             return (float)Math.Exp(power);
-        }
-
-        public static float Log(float f)
-        {
-            return (float)Math.Log(f);
-        }
-
-        public static float Log10(float f)
-        {
-            return (float)Math.Log10(f);
-        }
-
-        public static float Ceil(float f)
-        {
-            return (float)Math.Ceiling(f);
         }
 
         public static float Floor(float f)
@@ -235,11 +131,6 @@ namespace UnityEngine
             return a + (b - a) * Clamp01(t);
         }
 
-        public static float LerpAngle(float a, float b, float t)
-        {
-            return a + DeltaAngle(a, b) * Clamp01(t);
-        }
-
         public static float InverseLerp(float a, float b, float value)
         {
             return a != b ? Clamp01((value - a) / (b - a)) : 0f;
@@ -254,11 +145,6 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            return MoveTowards(current, current + DeltaAngle(current, target), maxDelta);
-        }
-
         public static float Repeat(float t, float length)
         {
             return Clamp(t - Floor(t / length) * length, 0f, length);
@@ -268,63 +154,6 @@ namespace UnityEngine
         {
             t = Repeat(t, length * 2f);
             return length - Abs(t - length);
-        }
-
-        // Shortest difference between two angles in degrees, in [-180, 180].
-        public static float DeltaAngle(float current, float target)
-        {
-            float delta = Repeat(target - current, 360f);
-            return delta > 180f ? delta - 360f : delta;
-        }
-
-        public static bool Approximately(float a, float b)
-        {
-            return Abs(b - a) < Max(1e-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        }
-
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
-
-        // Critically damped spring towards target, as Unity's SmoothDamp.
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float originalTarget = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (originalTarget - current > 0f == output > originalTarget)
-            {
-                output = originalTarget;
-                currentVelocity = (output - originalTarget) / deltaTime;
-            }
-            return output;
-        }
-
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-        }
-
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-        }
-
-        public static bool IsPowerOfTwo(int value)
-        {
-            return value > 0 && (value & (value - 1)) == 0;
         }
 
         public static int NextPowerOfTwo(int value)

@@ -46,11 +46,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isPaused
-        {
-            get { return m_told && m_playing && m_paused; }
-        }
-
         public void Play()
         {
             Play(true);

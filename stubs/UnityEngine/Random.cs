@@ -5,12 +5,7 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random s_random = new System.Random();
-
-        public static int seed
-        {
-            set { s_random = new System.Random(value); }
-        }
+        private static readonly System.Random s_random = new System.Random();
 
         // A float in [0, 1], both ends included.
         public static float value
@@ -55,20 +50,6 @@ namespace UnityEngine
                 }
                 while (p.sqrMagnitude < 1e-6f);
                 return p.normalized;
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                Vector2 p;
-                do
-                {
-                    p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                }
-                while (p.sqrMagnitude > 1f);
-                return p;
             }
         }
 

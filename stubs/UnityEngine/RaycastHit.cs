@@ -5,26 +5,12 @@ namespace UnityEngine
     public struct RaycastHit
     {
         private Vector3 m_Point;
-        private Vector3 m_Normal;
-        private float m_Distance;
         private Collider m_Collider;
 
         public Vector3 point
         {
             get { return m_Point; }
             set { m_Point = value; }
-        }
-
-        public Vector3 normal
-        {
-            get { return m_Normal; }
-            set { m_Normal = value; }
-        }
-
-        public float distance
-        {
-            get { return m_Distance; }
-            set { m_Distance = value; }
         }
 
         public Collider collider
@@ -35,11 +21,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return m_Collider != null ? m_Collider.transform : null; }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
         }
     }
 }

@@ -64,11 +64,6 @@ namespace UnityEngine
             colors.CopyTo(m_pixels, 0);
         }
 
-        public Color[] GetPixels()
-        {
-            return (Color[])m_pixels.Clone();
-        }
-
         // Sends the pixels to the graphics card in Unity; there is none here and the pixels are already kept.
         public void Apply()
         {

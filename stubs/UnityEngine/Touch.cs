@@ -4,8 +4,6 @@ namespace UnityEngine
 {
     public struct Touch
     {
-        public int fingerId { get; set; }
-
         public Vector2 position { get; set; }
 
         public Vector2 deltaPosition { get; set; }
