@@ -139,9 +139,13 @@ public class Main : Singleton<Main>
         return BuildPlatform.ToString();
     }
 
+    /// <summary>
+    /// The device's unique id (SystemInfo.deviceUniqueIdentifier, which the engine stand-in lacks
+    /// yet).
+    /// </summary>
     public string GetMachineID()
     {
-        return SystemInfo.deviceUniqueIdentifier;
+        throw new NotImplementedException();
     }
 
     /// <summary>
