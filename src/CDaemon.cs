@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Behaviour that stays across scene loads and runs calls later: after one frame, at the end of
-/// the frame, or after a delay. onGUIOnce runs once, at the next OnGUI. Every daemon sits on the
-/// one game object "#Daemon", which the browser's messages are sent to.
+/// the frame, or after a delay. Every daemon sits on the one game object "#Daemon", which the
+/// browser's messages are sent to.
 /// </summary>
 public class CDaemon : MonoBehaviour
 {
@@ -13,8 +13,23 @@ public class CDaemon : MonoBehaviour
 
     private static GameObject s_DaemonObject;
     private static CDaemon s_Runner;
+    private static Action s_OnGUIOnce;
 
-    public Action onGUIOnce;
+    /// <summary>
+    /// Runs once, at the next OnGUI of the daemon object.
+    /// </summary>
+    public static Action onGUIOnce
+    {
+        get { return s_OnGUIOnce; }
+        set
+        {
+            s_OnGUIOnce = value;
+            if (value != null && s_Runner == null)
+            {
+                s_Runner = DaemonObject.AddComponent<CDaemon>();
+            }
+        }
+    }
 
     protected static GameObject DaemonObject
     {
@@ -74,12 +89,13 @@ public class CDaemon : MonoBehaviour
         fn();
     }
 
-    protected virtual void OnGUI()
+    private void OnGUI()
     {
-        if (onGUIOnce != null)
+        // Daemons of other types have this OnGUI too, or one of their own; only the runner fires.
+        if (this == s_Runner && s_OnGUIOnce != null)
         {
-            Action fn = onGUIOnce;
-            onGUIOnce = null;
+            Action fn = s_OnGUIOnce;
+            s_OnGUIOnce = null;
             fn();
         }
     }
