@@ -223,6 +223,13 @@ public class CommonData
     public List<Store> StoreList = new List<Store>();
     // Version Control
     private Dictionary<int, bool> m_VersionDict = new Dictionary<int, bool>();
+    // Formation PVP gifts: their type and level are the keys of formationgiftdata, both from 1.
+    public enum GIFTTYPE { COPPER = 1, SILVER, GOLD, DIAMOND }
+    public enum GIFTLEVEL { NORMAL = 1, GOOD, GREAT, EPIC, PERFECT }
+    public enum GIFTSTATUS { CLOSE, OPENING }
+    public enum GIFTBUTTON { NONE, OPEN, OPEN12DIAMOND, OPEN24DIAMOND }
+    // Formation team slots
+    public enum FTTYPE { BLANK, NORMAL, FIGHTING, OTHER }
     /// <summary>
     /// Bsc解析記錄
     /// </summary>
@@ -3494,7 +3501,7 @@ public class CommonData
         return 0;
     }
 
-    public Game.MonsterInfo GetMonsterInfo(int monsterID, int skillGroupID)
+    public Game.MonsterInfo GetMonsterInfo(int monsterID, int skillGroupID = 0)
     {
         return new Game.MonsterInfo(
                 monsterID,
