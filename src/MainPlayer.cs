@@ -807,19 +807,15 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Asks the server to combine the item, then calls onFinished with whether it was combined.
+    /// Asks the server to combine the item, then calls onFinished with whether it was combined,
+    /// or onTimeOut when the server does not answer.
     /// </summary>
-    public void CombineItem(string id, Action<bool> onFinished = null, bool showConnect = true)
+    public void CombineItem(int id, Action<bool> onFinished = null, Action onTimeOut = null, bool showConnect = true)
     {
         throw new System.NotImplementedException();
     }
 
-    public void CombineItem(int id)
-    {
-        CombineItem(id.ToString());
-    }
-
-    public void CombineItemDict(Dictionary<string, int> items, Action<bool> onFinished, bool showConnect = true)
+    public void CombineItemDict(Dictionary<string, int> items, Action<bool> onFinished, Action onTimeOut = null, bool showConnect = true)
     {
         throw new System.NotImplementedException();
     }
