@@ -142,7 +142,10 @@ public class MainPlayer : Singleton<MainPlayer>
     /// Level ID to its record: "Clear", "DailyClear" and "Rank".
     /// </summary>
     private Dictionary<int, Dictionary<string, int>> m_StageRecord = new Dictionary<int, Dictionary<string, int>>();
-    public Dictionary<Game.BattleType, List<int>> stageindex = new Dictionary<Game.BattleType, List<int>>();
+    /// <summary>
+    /// The cleared level IDs of each battle type; every type has a list, empty before its first clear.
+    /// </summary>
+    public Dictionary<Game.BattleType, List<int>> stageindex = _NewStageIndex();
     public Dictionary<int, Dictionary<int, bool>> stagestarrecord = new Dictionary<int, Dictionary<int, bool>>();
     #endregion
 
@@ -275,6 +278,7 @@ public class MainPlayer : Singleton<MainPlayer>
         if (stages != null)
         {
             m_StageRecord.Clear();
+            stageindex = _NewStageIndex();
             foreach (KeyValuePair<string, object> pair in stages)
             {
                 Dictionary<string, int> record = new Dictionary<string, int>();
@@ -282,7 +286,9 @@ public class MainPlayer : Singleton<MainPlayer>
                 {
                     record[value.Key] = Convert.ToInt32(value.Value);
                 }
-                m_StageRecord[Convert.ToInt32(pair.Key)] = record;
+                int levelID = Convert.ToInt32(pair.Key);
+                m_StageRecord[levelID] = record;
+                _AddStageIndex(levelID);
             }
         }
     }
@@ -1064,6 +1070,25 @@ public class MainPlayer : Singleton<MainPlayer>
         return record;
     }
 
+    private static Dictionary<Game.BattleType, List<int>> _NewStageIndex()
+    {
+        Dictionary<Game.BattleType, List<int>> index = new Dictionary<Game.BattleType, List<int>>();
+        foreach (Game.BattleType type in Enum.GetValues(typeof(Game.BattleType)))
+        {
+            index[type] = new List<int>();
+        }
+        return index;
+    }
+
+    private void _AddStageIndex(int levelID)
+    {
+        List<int> levels = stageindex[BattleInfo.getLevelBattleType(levelID)];
+        if (!levels.Contains(levelID))
+        {
+            levels.Add(levelID);
+        }
+    }
+
     public int GetStageRecordData(int levelID, string key)
     {
         Dictionary<string, int> record = GetStageRecord(levelID);
@@ -1088,6 +1113,7 @@ public class MainPlayer : Singleton<MainPlayer>
         }
         record["Clear"] = GetStageRecordData(levelID, "Clear") + count;
         record["DailyClear"] = GetStageRecordData(levelID, "DailyClear") + count;
+        _AddStageIndex(levelID);
     }
 
     /// <summary>
@@ -1129,19 +1155,53 @@ public class MainPlayer : Singleton<MainPlayer>
         return count;
     }
 
-    public int GetStageClearCountByType(string stageType)
+    /// <summary>
+    /// The clears summed over the levels of the battle number (the level group's Type, as
+    /// BattleInfo.getLevelBattleNumber gives it), written in decimal.
+    /// </summary>
+    public int GetStageClearCountByType(string battleNumber)
     {
-        throw new System.NotImplementedException();
+        int count = 0;
+        foreach (int levelID in m_StageRecord.Keys)
+        {
+            if (BattleInfo.getLevelBattleNumber(levelID).ToString() == battleNumber)
+            {
+                count += GetStageRecordData(levelID, "Clear");
+            }
+        }
+        return count;
     }
 
-    public int GetStageRankCountByType(int battleType, string rank)
+    /// <summary>
+    /// The number of levels of the battle type and battle number cleared with full rank (3 stars).
+    /// </summary>
+    public int GetStageRankCountByType(int battleType, string battleNumber)
     {
-        throw new System.NotImplementedException();
+        int count = 0;
+        foreach (int levelID in m_StageRecord.Keys)
+        {
+            if ((int)BattleInfo.getLevelBattleType(levelID) == battleType
+                && BattleInfo.getLevelBattleNumber(levelID).ToString() == battleNumber
+                && GetStageRecordData(levelID, "Rank") >= 3)
+            {
+                ++count;
+            }
+        }
+        return count;
     }
 
+    /// <summary>
+    /// A level is open once cleared, or when the level its OpenLevelSet names is cleared, or
+    /// when it names none.
+    /// </summary>
     public bool IsLevelOpen(int levelID)
     {
-        throw new System.NotImplementedException();
+        if (GetStageRecord(levelID) != null)
+        {
+            return true;
+        }
+        int openLevel = CommonData.Instance.mLevelTable.GetValue<int>(levelID, "OpenLevelSet", 0);
+        return openLevel == 0 || GetStageRecord(openLevel) != null;
     }
 
     public bool IsStageStarRecord(int stageID, int index)
