@@ -86,11 +86,17 @@ public class Hero : IComparable<Hero>
             m_listEquipment.Add(new Equipment());
         }
         _InitTables();
+        for (int i = 0; i < m_HeroParts.m_dictParts.Count; ++i)
+        {
+            m_listParts.Add(new Part());
+        }
     }
 
     /// <summary>
     /// Reads a hero map of a server reply: "id", "rk", "level", "star", and when present "exp",
-    /// "nowskin", "nowwing", "skill" (list of levels), "skin" and "wing" (lists of IDs).
+    /// "nowskin", "nowwing", "skill" (list of levels), "skin" and "wing" (lists of IDs), "equip"
+    /// (per equipment slot {"equip", "level", "exp"}) and "parts" (per part slot {"id", "level",
+    /// "exp"}).
     /// </summary>
     public Hero(Dictionary<string, object> dict)
         : this(Convert.ToInt32(dict["id"]), _GetInt(dict, "rk", 1), _GetInt(dict, "level", 1), _GetInt(dict, "star", 0))
@@ -108,6 +114,22 @@ public class Hero : IComparable<Hero>
         }
         _ReadIntList(dict, "skin", m_iSkinState);
         _ReadIntList(dict, "wing", m_iWing);
+        List<object> equips = dict.ContainsKey("equip") ? dict["equip"] as List<object> : null;
+        for (int i = 0; equips != null && i < equips.Count && i < m_listEquipment.Count; ++i)
+        {
+            Dictionary<string, object> e = equips[i] as Dictionary<string, object>;
+            m_listEquipment[i].m_bEquip = _GetInt(e, "equip", 0) != 0;
+            m_listEquipment[i].m_iLevel = _GetInt(e, "level", 0);
+            m_listEquipment[i].m_iExp = _GetInt(e, "exp", 0);
+        }
+        List<object> parts = dict.ContainsKey("parts") ? dict["parts"] as List<object> : null;
+        for (int i = 0; parts != null && i < parts.Count && i < m_listParts.Count; ++i)
+        {
+            Dictionary<string, object> p = parts[i] as Dictionary<string, object>;
+            m_listParts[i].ID = p.ContainsKey("id") ? Convert.ToString(p["id"]) : string.Empty;
+            m_listParts[i].m_iLevel = _GetInt(p, "level", 0);
+            m_listParts[i].m_iExp = _GetInt(p, "exp", 0);
+        }
     }
 
     public Hero(Hero other)
@@ -403,6 +425,14 @@ public class Hero : IComparable<Hero>
         data.Add("skill", new List<object>(Array.ConvertAll(m_iSkillLevel, x => (object)x)));
         data.Add("skin", m_iSkinState.ConvertAll(x => (object)x));
         data.Add("wing", m_iWing.ConvertAll(x => (object)x));
+        data.Add("equip", m_listEquipment.ConvertAll(e => (object)new Dictionary<string, object>
+        {
+            { "equip", e.m_bEquip ? 1 : 0 }, { "level", e.m_iLevel }, { "exp", e.m_iExp }
+        }));
+        data.Add("parts", m_listParts.ConvertAll(p => (object)new Dictionary<string, object>
+        {
+            { "id", p.ID }, { "level", p.m_iLevel }, { "exp", p.m_iExp }
+        }));
         return data;
     }
 

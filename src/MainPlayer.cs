@@ -935,11 +935,21 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// The held items that fit the hero's part.
+    /// The held new equipment items whose equip type fits the hero's part (HeroParts).
     /// </summary>
     public List<Item> GetPartEquipList(int heroID, int part)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID) ?? new Hero(heroID);
+        List<int> equipTypes = hero.m_HeroParts.m_dictParts[part];
+        List<Item> list = new List<Item>();
+        foreach (Item item in m_ItemList.Values)
+        {
+            if (item.Type == ItemType.NewEquip && item.Amount > 0 && equipTypes.Contains(item.iNewEquipType))
+            {
+                list.Add(item);
+            }
+        }
+        return list;
     }
 
     /// <summary>
