@@ -47,11 +47,15 @@ public class MinePerson
     }
 
     /// <summary>
-    /// Seconds a dig lasts for the team power.
+    /// Seconds a dig lasts for the team power: MineMaxTime less MineReduceRate per power point,
+    /// the cut capped by MineMaxReduce (as UIRunesWorldWarReward counts a world mine).
     /// </summary>
     public int MineTime(int teamPower)
     {
-        throw new System.NotImplementedException();
+        int totalTime = int.Parse(CommonData.Instance.GetSetting("MineMaxTime"));
+        float rate = float.Parse(CommonData.Instance.GetSetting("MineReduceRate"));
+        int maxReduce = int.Parse(CommonData.Instance.GetSetting("MineMaxReduce"));
+        return totalTime - Math.Min((int)(rate * teamPower), maxReduce);
     }
 
     /// <summary>
