@@ -6,5 +6,5 @@ public class FormationPVPHero
     public int MainHeroID;
     public int SupHeroID1;
     public int SupHeroID2;
-    public int TeamType;
+    public FormationType TeamType;
 }

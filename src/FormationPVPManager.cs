@@ -39,7 +39,7 @@ public class FormationPVPManager
     public int GetHeroInforListType(int index)
     {
         FormationPVPHero hero = GetHeroGroup(index);
-        return hero != null ? hero.TeamType : 0;
+        return hero != null ? (int)hero.TeamType : 0;
     }
 
     /// <summary>

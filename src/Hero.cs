@@ -207,9 +207,13 @@ public class Hero : IComparable<Hero>
         get { return m_iNowskin != 0 ? m_iNowskin : m_iHeroID; }
     }
 
-    public string Title()
+    /// <summary>
+    /// The hero's title (when it has one) and name, in the hero's colour when withColor is set.
+    /// </summary>
+    public string Title(bool withColor = true)
     {
-        return Localization.Get(m_Title);
+        string title = string.IsNullOrEmpty(m_Title) ? Name : Localization.Get(m_Title) + Name;
+        return withColor ? ColorString + title + "[-]" : title;
     }
 
     public int Star

@@ -41,7 +41,7 @@ public class LevelGift
     public bool isUnLimit = false;
     private LevelGift() { }
 
-    public LevelGift(int id, int value)
+    public LevelGift(int id, int value = 0)
     {
         ID = id;
         Value = value;

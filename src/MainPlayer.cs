@@ -1111,9 +1111,10 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Counts count more clears, in all and today.
+    /// Counts count more clears, in all and today; isRaids tells they come from raiding a level
+    /// cleared before, which counts the same.
     /// </summary>
-    public void AddStageRecord(int levelID, int count)
+    public void AddStageRecord(int levelID, int count, bool isRaids = false)
     {
         Dictionary<string, int> record = GetStageRecord(levelID);
         if (record == null)
