@@ -999,7 +999,7 @@ public class MainPlayer : Singleton<MainPlayer>
 
     public bool IsChessBoardHint()
     {
-        throw new System.NotImplementedException();
+        return ChessBoardList.GetChessBoardHint();
     }
 
     public bool IsRelicHint()
@@ -1012,9 +1012,19 @@ public class MainPlayer : Singleton<MainPlayer>
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// Whether a guild instance level open now has its hint (GuildManager.CheckHint).
+    /// </summary>
     public bool IsGuildInstance()
     {
-        throw new System.NotImplementedException();
+        foreach (string levelID in GuildInformation.GuildInstanceschedule.Keys)
+        {
+            if (GuildInformation.CheckHint(Convert.ToInt32(levelID)))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     /// <summary>
