@@ -7,10 +7,4 @@ public class GuildMercenary
     public string m_Name = string.Empty;
     public int m_Level;
     public Hero m_Hero;
-
-    public GuildMercenary(int accountID, Hero hero)
-    {
-        m_iAccountID = accountID;
-        m_Hero = hero;
-    }
 }
