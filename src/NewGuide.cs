@@ -81,7 +81,7 @@ public class NewGuide : Singleton<NewGuide>
 		return false;
 	}
 	
-	public List<string> GetTypeTargetValue(string type, string param)
+	public List<string> GetTypeTargetValue(string type, string param = "")
 	{
 		List<string> list = new List<string>();
 		if (m_CurStep != null)

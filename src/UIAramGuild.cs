@@ -156,7 +156,7 @@ public class UIAramGuild : CUIWindow
 			else
 			{
 				// Once the cheer time has passed, the cheer block is hidden and stays hidden.
-				_cheer_Time_UI.gameObject.SetActiveSafe(isActived: false);
+				_cheer_Time_UI.gameObject.SetActiveSafe(false);
 			}
 		}
 		if (!startwait)
@@ -177,7 +177,7 @@ public class UIAramGuild : CUIWindow
 		if (timeSpan4.TotalSeconds >= (double)(waittime / 2) && !canEnter)
 		{
 			canEnter = true;
-			_CanCel_Fight_Btn.gameObject.SetActiveSafe(isActived: false);
+			_CanCel_Fight_Btn.gameObject.SetActiveSafe(false);
 			cannotcancel = true;
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary["hero1"] = _choice1.getHero();
@@ -213,8 +213,8 @@ public class UIAramGuild : CUIWindow
 					startwait = false;
 					searchstate = false;
 					BottonControl(state: true);
-					_search_Text.SetActiveSafe(isActived: false);
-					_enemy_UI.SetActiveSafe(isActived: true);
+					_search_Text.SetActiveSafe(false);
+					_enemy_UI.SetActiveSafe(true);
 					Dictionary<string, object> map = result.jsonValue.GetMap();
 					// A missing key throws KeyNotFoundException. Convert.ToInt32 accepts the long
 					// or double values that MiniJSON produces.
@@ -248,16 +248,16 @@ public class UIAramGuild : CUIWindow
 					Singleton<BattleInfo>.Instance.SetPvPOtherAttr(map["OthreAttr"] as Dictionary<string, object>);
 					// The hero is passed by ref and may be replaced, so it is only added to the
 					// team after this call.
-					Singleton<BattleInfo>.Instance.SetEnemyHeroOtherParameter(ref hero, isMirror: false);
-					Singleton<BattleInfo>.Instance.SetEnemyHeroOtherParameter(ref hero2, isMirror: false);
+					Singleton<BattleInfo>.Instance.SetEnemyHeroOtherParameter(ref hero);
+					Singleton<BattleInfo>.Instance.SetEnemyHeroOtherParameter(ref hero2);
 					// The team is cleared again just before adding, so it ends up holding exactly
 					// these two heroes.
 					Singleton<BattleInfo>.Instance.PVPOpponentTeam.Clear();
 					Singleton<BattleInfo>.Instance.PVPOpponentTeam.Add(hero);
 					Singleton<BattleInfo>.Instance.PVPOpponentTeam.Add(hero2);
 					_open_Door.enabled = true;
-					_enemy_Name.gameObject.SetActiveSafe(isActived: true);
-					_enemy_Wait_Time.gameObject.SetActiveSafe(isActived: false);
+					_enemy_Name.gameObject.SetActiveSafe(true);
+					_enemy_Wait_Time.gameObject.SetActiveSafe(false);
 					Singleton<BattleInfo>.Instance._enemyIcon = text3;
 					Singleton<BattleInfo>.Instance._enemyName = text2;
 					Singleton<BattleInfo>.Instance._guildIcon = text5;
@@ -423,7 +423,7 @@ public class UIAramGuild : CUIWindow
 		cheerTime = DateTime.UtcNow.AddSeconds(ct);
 		if (r != 0)
 		{
-			_my_Rank.gameObject.SetActiveSafe(isActived: false);
+			_my_Rank.gameObject.SetActiveSafe(false);
 			_chainlabel.SetText(Convert.ToString(r));
 			// Ranks of six digits or more are scaled to 0.85 to fit.
 			if (r > 99999)
@@ -433,7 +433,7 @@ public class UIAramGuild : CUIWindow
 		}
 		else
 		{
-			_my_Rank.gameObject.SetActiveSafe(isActived: true);
+			_my_Rank.gameObject.SetActiveSafe(true);
 			_chainlabel.SetText(string.Empty);
 			_my_Rank.text = Localization.Get("UI20255");
 		}
@@ -441,7 +441,7 @@ public class UIAramGuild : CUIWindow
 		setRanking();
 		if (ct > 0)
 		{
-			_cheer_Time_UI.gameObject.SetActiveSafe(isActived: true);
+			_cheer_Time_UI.gameObject.SetActiveSafe(true);
 		}
 		if (t > 0)
 		{
@@ -454,7 +454,7 @@ public class UIAramGuild : CUIWindow
 		}
 		_log_Btn.onClick.Add(new EventDelegate(delegate
 		{
-			GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIPVPLog", isKeep: true, isClose: false, isChangeUI: false);
+			GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIPVPLog", true, false, false, false);
 			if (gameObject != null)
 			{
 				UIPVPLog componment = gameObject.GetComponent<UIPVPLog>();
@@ -463,7 +463,7 @@ public class UIAramGuild : CUIWindow
 		}));
 		_reward_Btn.onClick.Add(new EventDelegate(delegate
 		{
-			GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIAramReward", isKeep: true, isClose: false, isChangeUI: false);
+			GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIAramReward", true, false, false, false);
 			if (gameObject != null)
 			{
 				UIAramReward componment = gameObject.GetComponent<UIAramReward>();
@@ -472,7 +472,7 @@ public class UIAramGuild : CUIWindow
 		}));
 		_rule_Btn.onClick.Add(new EventDelegate(delegate
 		{
-			GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIAramRule", isKeep: true, isClose: true, isChangeUI: false);
+			GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIAramRule", true, true, false, false);
 			if (gameObject != null)
 			{
 				UIAramRule componment = gameObject.GetComponent<UIAramRule>();
@@ -483,11 +483,11 @@ public class UIAramGuild : CUIWindow
 
 	public override void Initialize()
 	{
-		_enemy_UI.SetActiveSafe(isActived: false);
-		_onSearchUI.SetActiveSafe(isActived: false);
+		_enemy_UI.SetActiveSafe(false);
+		_onSearchUI.SetActiveSafe(false);
 		_open_Door.enabled = false;
-		_enemy_Wait_Time.gameObject.SetActiveSafe(isActived: false);
-		_enemy_Name.gameObject.SetActiveSafe(isActived: false);
+		_enemy_Wait_Time.gameObject.SetActiveSafe(false);
+		_enemy_Name.gameObject.SetActiveSafe(false);
 		// The search overlay draws above the hero panels, which in turn draw above the window
 		// itself.
 		_search_Panel.depth = Depth + 2;
@@ -500,14 +500,14 @@ public class UIAramGuild : CUIWindow
 			{
 				Singleton<GameSoundManager>.Instance.PlaySoundUI("UI_AramRank_Search", 0f, true);
 				Singleton<GameSoundManager>.Instance.PlaySoundUI("UI_AramRank_Open", 0f, false);
-				_search_Text.SetActiveSafe(isActived: true);
-				_onSearchUI.SetActiveSafe(isActived: true);
+				_search_Text.SetActiveSafe(true);
+				_onSearchUI.SetActiveSafe(true);
 				waittime = SearchWaitTime();
 				startwaittime = DateTime.Now;
 				startwait = true;
 				searchstate = true;
 				Singleton<CUIManager>.Instance.HideTopZshift();
-				_enemy_Wait_Time.gameObject.SetActiveSafe(isActived: true);
+				_enemy_Wait_Time.gameObject.SetActiveSafe(true);
 			}
 			else
 			{
@@ -517,7 +517,7 @@ public class UIAramGuild : CUIWindow
 		_CanCel_Fight_Btn.onClick.Add(new EventDelegate(delegate
 		{
 			Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
-			_onSearchUI.SetActiveSafe(isActived: false);
+			_onSearchUI.SetActiveSafe(false);
 			Singleton<CUIManager>.Instance.ShowTopZshift();
 			cannotcancel = false;
 			startwait = false;
@@ -525,7 +525,7 @@ public class UIAramGuild : CUIWindow
 		}));
 		_store_Btn.onClick.Add(new EventDelegate(delegate
 		{
-			GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShop", isKeep: true, isClose: true, isChangeUI: false);
+			GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShop", true, true, false, false);
 			if (gameObject != null)
 			{
 				UIShop componment = gameObject.GetComponent<UIShop>();
@@ -534,9 +534,9 @@ public class UIAramGuild : CUIWindow
 		}));
 		_rank_Btn.onClick.Add(new EventDelegate(delegate
 		{
-			Singleton<MainPlayer>.Instance.GetRanking(1, isGuild: true, isKeep: true, delegate
+			Singleton<MainPlayer>.Instance.GetRanking(1, true, true, delegate
 			{
-				GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Ranking/UIRanking", isKeep: true, isClose: true, isChangeUI: false);
+				GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Ranking/UIRanking", true, true, false, false);
 			}, string.Empty);
 		}));
 		_choice1.Init(RefreshChoice1, UseTeamIndex.GuildARAM);
@@ -579,13 +579,13 @@ public class UIAramGuild : CUIWindow
 			_rank_Point1.text = Convert.ToString(Convert.ToString(dictionary["Score"]));
 			_player_Icon1.mainTexture = Resources.Load(resoursepath + Convert.ToString(Convert.ToString(dictionary["Icon"]))) as Texture;
 			_guild_Icon1.spriteName = Convert.ToString(dictionary["Frame"]);
-			_get_Ranking1.SetActiveSafe(isActived: true);
-			_no_Ranking1.SetActiveSafe(isActived: false);
+			_get_Ranking1.SetActiveSafe(true);
+			_no_Ranking1.SetActiveSafe(false);
 		}
 		else
 		{
-			_get_Ranking1.SetActiveSafe(isActived: false);
-			_no_Ranking1.SetActiveSafe(isActived: true);
+			_get_Ranking1.SetActiveSafe(false);
+			_no_Ranking1.SetActiveSafe(true);
 		}
 		if (Singleton<MainPlayer>.Instance.aramManger.aramGuildRanking[1] != null)
 		{
@@ -594,13 +594,13 @@ public class UIAramGuild : CUIWindow
 			_rank_Point2.text = Convert.ToString(Convert.ToString(dictionary2["Score"]));
 			_player_Icon2.mainTexture = Resources.Load(resoursepath + Convert.ToString(Convert.ToString(dictionary2["Icon"]))) as Texture;
 			_guild_Icon2.spriteName = Convert.ToString(dictionary2["Frame"]);
-			_get_Ranking2.SetActiveSafe(isActived: true);
-			_no_Ranking2.SetActiveSafe(isActived: false);
+			_get_Ranking2.SetActiveSafe(true);
+			_no_Ranking2.SetActiveSafe(false);
 		}
 		else
 		{
-			_get_Ranking2.SetActiveSafe(isActived: false);
-			_no_Ranking2.SetActiveSafe(isActived: true);
+			_get_Ranking2.SetActiveSafe(false);
+			_no_Ranking2.SetActiveSafe(true);
 		}
 		if (Singleton<MainPlayer>.Instance.aramManger.aramGuildRanking[2] != null)
 		{
@@ -609,13 +609,13 @@ public class UIAramGuild : CUIWindow
 			_rank_Point3.text = Convert.ToString(Convert.ToString(dictionary3["Score"]));
 			_player_Icon3.mainTexture = Resources.Load(resoursepath + Convert.ToString(Convert.ToString(dictionary3["Icon"]))) as Texture;
 			_guild_Icon3.spriteName = Convert.ToString(dictionary3["Frame"]);
-			_get_Ranking3.SetActiveSafe(isActived: true);
-			_no_Ranking3.SetActiveSafe(isActived: false);
+			_get_Ranking3.SetActiveSafe(true);
+			_no_Ranking3.SetActiveSafe(false);
 		}
 		else
 		{
-			_get_Ranking3.SetActiveSafe(isActived: false);
-			_no_Ranking3.SetActiveSafe(isActived: true);
+			_get_Ranking3.SetActiveSafe(false);
+			_no_Ranking3.SetActiveSafe(true);
 		}
 	}
 

@@ -87,7 +87,7 @@ public class UIMail : CUIWindow
                 {
                     Item item = new Item(itemDict["AttachmentID"], int.Parse(itemDict["Amount"]));
 
-                    if (item.Type == eItemType.Currency)
+                    if (item.Type == ItemType.Currency)
                     {
                         currencylist.Add(item);
                     }

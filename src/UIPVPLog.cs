@@ -65,7 +65,7 @@ public class UIPVPLog : CUIWindow
                 object obj = this.datalist[Mathf.Abs(index)];
                 Dictionary<string, object> dictionary = obj as Dictionary<string, object>;
                 DateTime result = new DateTime();
-                GLib.GUtTime.CTimeToLocalTime(Convert.ToInt64(dictionary["time"]), out result);
+                GLib.GUtTime.CTimeToLocalTime(Convert.ToInt64(dictionary["time"]), ref result);
                 TimeSpan timeSpan = DateTime.UtcNow - result;
                 string text = string.Empty;
                 // Only the largest whole unit is shown, e.g. 1 day 5 hours shows as 1 day.
