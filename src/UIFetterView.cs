@@ -145,7 +145,7 @@ public class UIFetterView : CUIWindow
             Hero hero = Singleton<MainPlayer>.Instance.GetHeroByID(heroId);
             if (hero != null)
             {
-                if (m_ShowType != HeroType.eAll && hero.m_HeroData.m_eMainAttr != (int)m_ShowType)
+                if (m_ShowType != HeroType.eAll && (int)hero.m_HeroData.m_eMainAttr != (int)m_ShowType)
                 {
                     continue;
                 }
