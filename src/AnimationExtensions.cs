@@ -60,4 +60,25 @@ public static class AnimationExtensions
             onFinished();
         }
     }
+
+    /// <summary>
+    /// Plays the clip, calls onDelay after delay seconds and onFinished when the clip has stopped.
+    /// </summary>
+    public static IEnumerator PlayAndDelayCall(this Animation animation, string clipName, float delay, Action onDelay, Action onFinished)
+    {
+        animation.Play(clipName);
+        yield return new WaitForSeconds(delay);
+        if (onDelay != null)
+        {
+            onDelay();
+        }
+        while (animation.IsPlaying(clipName))
+        {
+            yield return null;
+        }
+        if (onFinished != null)
+        {
+            onFinished();
+        }
+    }
 }

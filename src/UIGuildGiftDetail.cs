@@ -1,4 +1,3 @@
-using MiniJSON = global::MiniJSON;
 using global::System.Collections;
 using global::System.Collections.Generic;
 using global::System;
