@@ -159,7 +159,7 @@ public class UIHeroSkinWing : MonoBehaviour
 
 				// Power is refreshed before the quest records because they read temp.Power.
 				temp.RefreshPower();
-				Singleton<MainPlayer>.Instance.QuestAddRecord((int)eQuestRecordType.QUEST_HERO_POWER, (int)temp.m_iHeroID, (int)temp.Power);
+				Singleton<MainPlayer>.Instance.QuestAddRecord((int)QuestType.LevelUp, (int)temp.m_iHeroID, (int)temp.Power);
 				Singleton<MainPlayer>.Instance.questrecord.CheckHeroPower((int)temp.Power);
 
 				Singleton<MainPlayer>.Instance.ChangeGem(0, System.Convert.ToUInt32(_cost));
@@ -182,7 +182,7 @@ public class UIHeroSkinWing : MonoBehaviour
 				}
 
 				temp.RefreshPower();
-				Singleton<MainPlayer>.Instance.QuestAddRecord((int)eQuestRecordType.QUEST_HERO_POWER, (int)temp.m_iHeroID, (int)temp.Power);
+				Singleton<MainPlayer>.Instance.QuestAddRecord((int)QuestType.LevelUp, (int)temp.m_iHeroID, (int)temp.Power);
 				Singleton<MainPlayer>.Instance.questrecord.CheckHeroPower((int)temp.Power);
 
 				_callback();
