@@ -29,6 +29,10 @@ public class UILobby : MonoBehaviour
 
     public UILabel Gem;
 
+    public UIButton BackButton;
+    public UIPanel BackButtonPanel;
+    public UIPanel MenuPanel;
+
     public UIPanel LobbyHUDNamePanel;
     public GameObject LobbyHUDNamePrefab;
 
@@ -58,9 +62,45 @@ public class UILobby : MonoBehaviour
         lobbyMain = main;
     }
 
+    /// <summary>
+    /// Hands CUIManager the lobby's back button and menu, which each window shows or hides as it
+    /// opens and closes: shown ones are raised over the window, hidden ones lowered under it. The
+    /// back button goes back one window and is hidden again when the last window has closed.
+    /// </summary>
     public void Initialize()
     {
-        throw new System.NotImplementedException();
+        CUIManager uiMgr = Singleton<CUIManager>.Instance;
+
+        uiMgr.m_fnShowBackButton = (show, depth) =>
+        {
+            if (this != null)
+            {
+                BackButtonPanel.gameObject.SetActiveSafe(show);
+                CUIManager.SetPanelDepth(BackButtonPanel, show, depth);
+            }
+        };
+
+        uiMgr.m_fnShowMenu = (show, depth) =>
+        {
+            if (this != null)
+            {
+                CUIManager.SetPanelDepth(MenuPanel, show, depth);
+            }
+        };
+
+        uiMgr.m_fnLastWindow = () =>
+        {
+            if (this != null)
+            {
+                BackButtonPanel.gameObject.SetActiveSafe(false);
+            }
+        };
+
+        BackButton.onClick.Add(new EventDelegate(() =>
+        {
+            Singleton<CUIManager>.Instance.UndoLastWindow();
+        }));
+        BackButtonPanel.gameObject.SetActiveSafe(false);
     }
 
     public void SettingUI()
