@@ -20,19 +20,30 @@ public class UIHeroIcon : MonoBehaviour
 
     public UIButton m_Button;
     public CUIHint m_Hint;
+    public UITexture m_Icon;
     public UILabel m_LV;
     public UISprite m_LVB;
     public UISprite m_Star;
+    public GameObject m_Select;
+    public GameObject m_Mercenary;
     public UILabel m_SelectText;
 
     public void Init(Hero hero, System.Action onClick = null, Type type = Type.eNormal)
     {
-        throw new System.NotImplementedException();
+        ChangeHero(hero);
+        _SetClick(onClick);
+        SetType(type);
     }
 
+    /// <summary>
+    /// A hero given by its numbers; a skin of 0 shows the hero's own portrait, and a level or star
+    /// of 0 is not shown.
+    /// </summary>
     public void Init(int heroID, int rank, int level, int star, int skin, System.Action onClick, Type type)
     {
-        throw new System.NotImplementedException();
+        _Show(heroID, skin != 0 ? skin : heroID, level, star);
+        _SetClick(onClick);
+        SetType(type);
     }
 
     /// <summary>
@@ -40,12 +51,47 @@ public class UIHeroIcon : MonoBehaviour
     /// </summary>
     public void ChangeHero(Hero hero)
     {
-        throw new System.NotImplementedException();
+        _Show(hero.m_iHeroID, hero.SkinID, hero.m_iLevel, hero.m_iStar);
     }
 
+    /// <summary>
+    /// eHide hides the icon, eGray greys it, eSelect marks it chosen and eBlock shows it without
+    /// taking taps.
+    /// </summary>
     public void SetType(Type type)
     {
-        throw new System.NotImplementedException();
+        m_Type = type;
+        gameObject.SetActiveSafe(type != Type.eHide);
+        m_Icon.color = type == Type.eGray ? Color.gray : Color.white;
+        if (m_Select != null)
+        {
+            m_Select.SetActiveSafe(type == Type.eSelect);
+        }
+        m_Button.isEnabled = type != Type.eBlock;
+    }
+
+    void _Show(int heroID, int skinID, int level, int star)
+    {
+        m_iHeroID = heroID;
+        string iconName = CommonData.Instance.mHeroTable.GetValue<string>(skinID, "HeroDataCardIconName");
+        m_Icon.mainTexture = Resources.Load("Texture/Icon/" + iconName, typeof(Texture)) as Texture;
+        m_LV.gameObject.SetActiveSafe(level > 0);
+        m_LVB.gameObject.SetActiveSafe(level > 0);
+        m_LV.text = level.ToString();
+        m_Star.gameObject.SetActiveSafe(star > 0);
+        if (star > 0)
+        {
+            m_Star.spriteName = Hero.GetHeroStarSpriteName(star);
+        }
+    }
+
+    void _SetClick(System.Action onClick)
+    {
+        ClearEvent();
+        if (onClick != null)
+        {
+            m_Button.onClick.Add(new EventDelegate(() => onClick()));
+        }
     }
 
     public void ClearEvent()
@@ -63,7 +109,7 @@ public class UIHeroIcon : MonoBehaviour
     /// </summary>
     public void SetMercenary(bool mercenary)
     {
-        throw new System.NotImplementedException();
+        m_Mercenary.SetActiveSafe(mercenary);
     }
 
     public void PlayLevelUp(bool play)
