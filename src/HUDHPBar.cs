@@ -318,7 +318,7 @@ public class HUDHPBar : MonoBehaviour
 
 
 	// 控制血条的显示与隐藏, changeEnable是否永久性改变
-	public void ShowBar(bool b, bool changeEnable)
+	public void ShowBar(bool b, bool changeEnable = false)
 	{
 		if (changeEnable)
 		{ _bEnable = b; }
