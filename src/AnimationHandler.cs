@@ -30,7 +30,9 @@ public class AnimationHandler : AnimationHandlerBase
         MOVE2 = 36,
         EXCHANGE_IN = 37,
         EXCHANGE_OUT = 38,
-        COUNT = 39
+        COUNT = 39,
+        NORMAL_ATK_1 = ATTACK_01,
+        SKILL1 = SKILL_01
     }
 
     /// <summary>

@@ -1497,7 +1497,7 @@ public class BattleInfo : Singleton<BattleInfo>
     /// <summary>
     /// BeforeAction runs before the load is requested and AfterAction right after it.
     /// </summary>
-    public void ToLobbyScene(System.Action BeforeAction, System.Action AfterAction)
+    public void ToLobbyScene(System.Action BeforeAction, System.Action AfterAction = null)
     {
         if (BeforeAction != null)
             BeforeAction();
@@ -1517,7 +1517,7 @@ public class BattleInfo : Singleton<BattleInfo>
             AfterAction();
     }
 
-    public void WorldBossToLobbyScene(System.Action BeforeAction, System.Action AfterAction)
+    public void WorldBossToLobbyScene(System.Action BeforeAction, System.Action AfterAction = null)
     {
         if (BeforeAction != null)
             BeforeAction();

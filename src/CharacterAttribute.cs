@@ -19,7 +19,7 @@ public class CharacterAttribute : MonoBehaviour
     public int Boss;
     public int ViewMode;
     public int RimColor;
-    public string HeadTexture;
+    public Texture HeadTexture;
     public string HurtSFX;
 
     public int HP;
@@ -35,6 +35,8 @@ public class CharacterAttribute : MonoBehaviour
     public float ResistRecoverTime;
     public bool CanResist;
 
+    public float AR;
+    public float MR;
     public int AD;
     public int AP;
     public int HP_RECOVERY;

@@ -18,7 +18,7 @@ public class ChestController : DObjectController
         throw new System.NotImplementedException();
     }
 
-    public void UnselectChest()
+    public void UnselectChest(bool hideDialog)
     {
         throw new System.NotImplementedException();
     }

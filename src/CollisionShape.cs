@@ -17,7 +17,7 @@ public class CollisionShape : MonoBehaviour
     public Rectangle Rectangle;
     public List<Grid> GridsInShape = new List<Grid>();
     public List<Grid> GridsOutShape = new List<Grid>();
-    public List<GridVertex> VerticesInShape = new List<GridVertex>();
+    public List<Vector3> VerticesInShape = new List<Vector3>();
     public List<GridVertex> touchedGridVertices = new List<GridVertex>();
 
     public int GridsInShapeCount { get { return GridsInShape.Count; } }

@@ -129,20 +129,19 @@ public class DropManager
     /// <summary>
     /// The heal ball type of the item, or -1 when it is no heal ball.
     /// </summary>
-    public int GetHealBallTypeByItemID(int itemID)
+    public int GetHealBallTypeByItemID(string itemID)
     {
         throw new System.NotImplementedException();
     }
 
-    public bool HealBallsContains(int itemID)
+    public bool HealBallsContains(string itemID)
     {
         return GetHealBallTypeByItemID(itemID) >= 0;
     }
 
-    public bool HealBallsContains(string itemID)
+    public bool HealBallsContains(int itemID)
     {
-        int id;
-        return int.TryParse(itemID, out id) && HealBallsContains(id);
+        return HealBallsContains(itemID.ToString());
     }
 
     public void AddItemToCurrentCollection(string itemID, int gold)

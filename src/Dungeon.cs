@@ -73,6 +73,12 @@ public class Dungeon : MonoBehaviour
     public CutsceneObject.EType eCutsceneType;
     public bool intoGoblinChance;
     public bool IntoGoblineAlreadyShows;
+    public bool intoGoblinNow;
+
+    /// <summary>
+    /// The exit of the current room that leads on.
+    /// </summary>
+    public DungeonRoomExit NextExit;
     public System.Collections.Generic.List<Game.RoundInfo> roundInfos = new System.Collections.Generic.List<Game.RoundInfo>();
     public System.Collections.Generic.Dictionary<string, RoomCache> RoomsCaches = new System.Collections.Generic.Dictionary<string, RoomCache>();
 

@@ -7,5 +7,5 @@ using System.Collections.Generic;
 public class DungeonBuffItemCreater : MonoBehaviour
 {
     public List<int> buffItemIDs = new List<int>();
-    public float waitingTime;
+    public int waitingTime;
 }

@@ -59,7 +59,13 @@ public class DungeonRoom : MonoBehaviour
 
     public void UnRegisterTreasureManagers(TreasureManager manager)
     {
-        treasureManagers.Remove(manager);
+        for (int i = treasureManagers.size - 1; i >= 0; --i)
+        {
+            if (treasureManagers[i] == manager)
+            {
+                treasureManagers.RemoveAt(i);
+            }
+        }
     }
 
     readonly List<TreasureManager> treasureManagerPool = new List<TreasureManager>();

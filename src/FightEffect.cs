@@ -205,7 +205,7 @@ public class FightEffect
         PreCreateICtrl();
     }
 
-    public FightEffect(ref EffectTable pEffect, CharController pOwner)
+    public FightEffect(ref EffectTable pEffect, CharController pOwner = null)
     {
         Effect = pEffect;
         Owner = pOwner;

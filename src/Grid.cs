@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// One cell of a room's grid: its bounds, height, zone, the shapes and treasures standing on it,
 /// its four neighbours, and the A* bookkeeping of the path finder.
 /// </summary>
-public class Grid : System.IComparable
+public class Grid : Rectangle, System.IComparable
 {
     public enum BlockedType
     {
@@ -49,6 +49,7 @@ public class Grid : System.IComparable
     GridDataCollector m_DataCollector;
 
     public Grid(int index, Vector3 center, Vector3 size, GridDataCollector gridDataCollector)
+        : base(new Bounds(center, size))
     {
         m_DataCollector = gridDataCollector;
         InitBase(index, center, size);
@@ -58,6 +59,7 @@ public class Grid : System.IComparable
     {
         Index = index;
         Bound = new Bounds(center, size);
+        UpdateValue(Bound);
         m_Shapes.Clear();
         m_TreasureObjects.Clear();
     }

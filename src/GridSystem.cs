@@ -2226,7 +2226,7 @@ public class GridSystem : MonoBehaviour
 
     #region Get Nearest Grid
 
-    public Grid _GetClosestGridInZone(Vector3 point, int zone, Vector3? center, float minDist)
+    public Grid _GetClosestGridInZone(Vector3 point, int zone, Vector3? center = null, float minDist = -1f)
     {
         // Returns the nearest cell of the zone to center, measured on the xz plane. center
         // defaults to point, and point is otherwise unused. minDist -1 turns off the lower bound,

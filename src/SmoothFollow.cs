@@ -82,9 +82,17 @@ public class SmoothFollow : MonoBehaviour
         throw new System.NotImplementedException();
     }
 
-    public void FocusOn(Transform focus, Action onArrive, Action onStay, Action onEnd)
+    /// <summary>
+    /// Flies to focus, calls onArrive there, onStay while it holds, and onEnd on the way back.
+    /// </summary>
+    public void FocusOn(Transform focus, Action onArrive, Action onStay, Action onEnd, bool backToTarget = true, bool keepState = false, Action onStart = null)
     {
         throw new System.NotImplementedException();
+    }
+
+    public void FocusOn(Transform focus, Action onArrive, Action onStay, Action onEnd, bool backToTarget, Action onStart)
+    {
+        FocusOn(focus, onArrive, onStay, onEnd, backToTarget, false, onStart);
     }
 
     public void DoShake(int count, float strength, float duration, float enemyScale, float otherScale, float interval)

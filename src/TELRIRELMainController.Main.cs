@@ -811,7 +811,7 @@ public partial class TELRIRELMainController : Scene3D
     readonly List<List<PCController>> exchangeMap = new List<List<PCController>>();
 
     public BossViewHandler BossViewHandler = new BossViewHandler();
-    public BossHPHandler BossHPHandler = new BossHPHandler();
+    public BossHPHandler BossHPHandler = new BossHPHandler(null);
     #endregion
 
     #region Spawn positions

@@ -436,7 +436,7 @@ public class TELRIRELTutorialState : MonoBehaviour
         TutorialsDoneCallback[(int)eTiming]();
     }
 
-    public bool Contains(FTutorialTable.ETiming eTiming, long? timingArg)
+    public bool Contains(FTutorialTable.ETiming eTiming, long? timingArg = null)
     {
         for (int i = 0; i < sources.Count; i++)
         {
