@@ -84,6 +84,11 @@ public enum ItemType
 	Rune,
 	TreasureBox,
 	Fetter,
+	Unknown = None,
+	Currency = None,
+	MONEY = None,
+	UsingItem = Consumables,
+	ITEM_WINGOFLIFE = Wing,
 }
 
 public enum ChessType
@@ -133,6 +138,7 @@ public enum EButton
     /// Count is 13 and includes None.
     /// </summary>
     Count,
+    Max = Count,
 }
 
 public enum EQuality
@@ -245,6 +251,7 @@ public enum ItemAttribute
     /// Max is 28, one past the last attribute.
     /// </summary>
     Max,
+    MAX = Max,
 }
 
 /// <summary>
@@ -373,6 +380,11 @@ public enum EPushNotification
 	/// eNum is 15, the number of notification kinds above it.
 	/// </summary>
 	eNum,
+	eGuildInviteExpired = eGuild,
+	eRankCantUpStar = eAramRankHero,
+	eGuildCantUpStar = eAramGuildHero,
+	eCantUpStar = eExpeditionHero,
+	eMaxNotify = eNum,
 }
 
 public enum EAreaPath

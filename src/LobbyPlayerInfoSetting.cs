@@ -324,7 +324,7 @@ public class LobbyPlayerInfoSetting : CUIWindow
                 }
                 else
                 {
-                    Singleton<CUIManager>.Instance.ShowNoGemDialog(null);
+                    Singleton<CUIManager>.Instance.ShowNoGemDialog((System.Action)null);
                 }  
     
             }), null, null);
