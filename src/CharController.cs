@@ -739,18 +739,18 @@ public abstract class CharController : IController
 
     public virtual void GetRef()
     {
-        CharAnimation.m_BscCallBacks[(int)BscLabel.BscLabelType.AttackPoint] = Influence._OnEventAttackPoint;
-        CharAnimation.m_BscCallBacks[(int)BscLabel.BscLabelType.SkillEffect] = Influence._OnEventSkillEffect;
-        CharAnimation.m_BscCallBacks[(int)BscLabel.BscLabelType.NextMotion] = _OnEventNextMotion;
-        CharAnimation.m_BscCallBacks[(int)BscLabel.BscLabelType.FlyItem] = _OnEventFlyItem;
-        CharAnimation.m_BscCallBacks[(int)BscLabel.BscLabelType.CameraShake] = _OnEventCameraShake;
-        CharAnimation.m_BscCallBacks[(int)BscLabel.BscLabelType.CameraShake2] = _OnEventCameraShake2;
-        CharAnimation.m_BscCallBacks[(int)BscLabel.BscLabelType.PreAttackPoint] = _OnPreEventAttackPoint;
+        CharAnimation.m_BscCallBacks[(int)CharAnimation.CharCallBack.OnEventAttackPoint] = Influence._OnEventAttackPoint;
+        CharAnimation.m_BscCallBacks[(int)CharAnimation.CharCallBack.OnEventSkillEffect] = Influence._OnEventSkillEffect;
+        CharAnimation.m_BscCallBacks[(int)CharAnimation.CharCallBack.OnEventNextMotion] = _OnEventNextMotion;
+        CharAnimation.m_BscCallBacks[(int)CharAnimation.CharCallBack.OnEventFlyItem] = _OnEventFlyItem;
+        CharAnimation.m_BscCallBacks[(int)CharAnimation.CharCallBack.OnEventCameraShake] = _OnEventCameraShake;
+        CharAnimation.m_BscCallBacks[(int)CharAnimation.CharCallBack.OnEventCameraShake2] = _OnEventCameraShake2;
+        CharAnimation.m_BscCallBacks[(int)CharAnimation.CharCallBack.OnPreEventAttackPoint] = _OnPreEventAttackPoint;
         CharAnimation.OnMotionEnd = _OnMotionEnd;
         ChCollider = collider;
         APControlCollider = CharAnimation.APControl.collider;
         shape = gameObject.GetComponent<CollisionShape>();
-        renderable.FindRenderers(gameObject, false, enableColor: (eICtrlType == EICtrlType.CanBeAttackTrap || eICtrlType == EICtrlType.Monster));
+        renderable.FindRenderers(gameObject, false, true);
         area = GetComponent<FlyItemArea>();
     }
 

@@ -92,7 +92,10 @@ public class CollisionShape : MonoBehaviour
         throw new System.NotImplementedException();
     }
 
-    public void NormalCheck()
+    /// <summary>
+    /// The collision normal corrected for this shape (pushing out of the current zone only).
+    /// </summary>
+    public Vector3 NormalCheck(Vector3 normal)
     {
         throw new System.NotImplementedException();
     }

@@ -24,7 +24,9 @@ public class DPad
         /// <summary>
         /// Count is the number of real button types; Add ignores it.
         /// </summary>
-        Count
+        Count,
+        ATTACK = Attack,
+        NONE = Count
     }
 
     /// <summary>

@@ -9,6 +9,8 @@ public enum GameObjectType
 	ClosedDoor = 1,
 	Character = 2,
 	DObject = 3,
+	Trap = 4,
+	Invalid = -1,
 
     DObjectNoCollision = 10,
     OpenedDoor = 11,

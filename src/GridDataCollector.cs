@@ -4,15 +4,20 @@ using System.Collections.Generic;
 /// <summary>
 /// Keeps a room's grid, vertices and edges between visits, so the grid is built once per room.
 /// </summary>
-public class GridDataCollector
+public class GridDataCollector : MonoBehaviour
 {
     public bool DataSaved;
+    public List<GridVertex> vertices = new List<GridVertex>();
     public List<GridEdge> edges = new List<GridEdge>();
-    public bool gridNonSerialized;
+
+    /// <summary>
+    /// The cells as they were saved, one per cell of the grid.
+    /// </summary>
+    public Grid[] gridNonSerialized;
 
     public void Add(GridVertex vertex)
     {
-        throw new System.NotImplementedException();
+        vertices.Add(vertex);
     }
 
     public void Add(GridEdge edge)
@@ -20,17 +25,24 @@ public class GridDataCollector
         edges.Add(edge);
     }
 
+    public void saveGridData(Grid[] grids)
+    {
+        gridNonSerialized = grids;
+        DataSaved = true;
+    }
+
+    /// <summary>
+    /// Puts the saved vertices and edges back on the grid system's cells.
+    /// </summary>
     public void GetDatas(GridSystem gridSystem)
     {
         throw new System.NotImplementedException();
     }
 
-    public void saveGridData(GridSystem gridSystem)
-    {
-        throw new System.NotImplementedException();
-    }
-
-    public void RestoreDataToGrid(GridSystem gridSystem)
+    /// <summary>
+    /// Copies the saved state of cell id onto grid.
+    /// </summary>
+    public void RestoreDataToGrid(int id, Grid grid)
     {
         throw new System.NotImplementedException();
     }

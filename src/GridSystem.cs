@@ -1006,7 +1006,7 @@ public class GridSystem : MonoBehaviour
 				// Test circle to circle or circle to rect( of shape)
 				if (shapeList[j].shapeType == ShapeTypes.Box)
 				{
-					if (Rectangle.CircleToRectangle(center, radius, shapeList[j].Rectangle, out normal))
+					if (Rectangle.CircleToRectangle(center, radius, shapeList[j].Rectangle, ref normal))
 					{
 						
 						return true;
@@ -1068,7 +1068,7 @@ public class GridSystem : MonoBehaviour
                 // Test circle to circle or circle to rect( of shape)
                 if (shapeList[j].shapeType == ShapeTypes.Box)
                 {
-                    if (Rectangle.CircleToRectangle(center, radius, shapeList[j].Rectangle, out collisionNormal))
+                    if (Rectangle.CircleToRectangle(center, radius, shapeList[j].Rectangle, ref collisionNormal))
                     {
                         bCollision |= CollisionShape.HaveCollision(shapeList[j].gameObjectType);
                         collisionNormal = shapeList[j].NormalCheck(collisionNormal);
@@ -1125,7 +1125,7 @@ public class GridSystem : MonoBehaviour
 
                 if (shapeList[j].shapeType == ShapeTypes.Box)
                 {
-                    if (Rectangle.RectangleToRectangle(_rect, shapeList[j].Rectangle, out intersectNormal_L))
+                    if (Rectangle.RectangleToRectangle(_rect, shapeList[j].Rectangle, ref intersectNormal_L))
                     {
                         bCollision |= CollisionShape.HaveCollision(shapeList[j].gameObjectType);
                         intersectNormal_L = shapeList[j].NormalCheck(intersectNormal_L);
@@ -2294,7 +2294,7 @@ public class GridSystem : MonoBehaviour
         return returnGrid;
     }
 
-    public Grid GetClosestGridInZone(Vector3 point, int zone, Vector3? center, float minDist)
+    public Grid GetClosestGridInZone(Vector3 point, int zone, Vector3? center = null, float minDist = -1f)
     {
         // With no lower bound, the cell under the point wins when it belongs to the zone. The full
         // scan runs only otherwise.

@@ -109,7 +109,10 @@ public class Influence : MonoBehaviour
         throw new System.NotImplementedException();
     }
 
-    public void DoActiveSpecialBuff(DoBuffTime time, Game.BuffFlag flag)
+    /// <summary>
+    /// Fires the special buffs of this kind due at this moment; true when one took effect.
+    /// </summary>
+    public bool DoActiveSpecialBuff(DoBuffTime time, Game.BuffFlag flag)
     {
         throw new System.NotImplementedException();
     }

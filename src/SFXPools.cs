@@ -129,7 +129,7 @@ public class SFXPools : MonoBehaviour{
 	private List<GameSFX> tSortSFX = new List<GameSFX>();
 
 	// 創建新的特效物件
-	public GameSFX GetPoolSFX(string fileName, bool bAmountControll, string path){
+	public GameSFX GetPoolSFX(string fileName, bool bAmountControll, string path = "SFX/BSC/"){
 		GameSFX psfx = null;
 		List<GameSFX> pGameSFXs = null;
 		if (m_SFXPool.TryGetValue(fileName, out pGameSFXs)){

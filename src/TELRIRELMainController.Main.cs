@@ -618,7 +618,7 @@ public partial class TELRIRELMainController : Scene3D
         destroyOnChangeRoom.Clear();
     }
 
-    public static void ToggleParticleEffect(ParticleSystem[] particles)
+    public static void ToggleParticleEffect(IList<ParticleSystem> particles)
     {
         throw new System.NotImplementedException();
     }

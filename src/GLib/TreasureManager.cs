@@ -267,7 +267,7 @@ public class TreasureManager : MonoBehaviour {
                 continue;
             }
 
-            if (treasureObjects[i].state == TreasureObject.State.boom)
+            if (treasureObjects[i].state == TreasureObject.TreasureState.Droping)
             {
                 continue;
             }
