@@ -11,9 +11,7 @@ public class TrapController : DObjectController
     }
 
     public int canBeAttackIndex;
-    public bool networking;
     public Bounds triggerBox;
-    public IController Target;
 
     /// <summary>
     /// The trap's trigger: the first BoxCollider marked as trigger under go, or null.
