@@ -14,6 +14,8 @@ namespace UnityEngine
 
         public bool alt { get; set; }
 
+        public Vector2 mousePosition { get; set; }
+
         // Marks the event used: later controls see it as Used.
         public void Use()
         {

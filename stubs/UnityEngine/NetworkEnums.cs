@@ -1,5 +1,5 @@
 // Stand-in for the legacy networking enums of UnityEngine: RPCMode, NetworkConnectionError, NetworkPeerType,
-// NetworkStateSynchronization, MasterServerEvent.
+// NetworkStateSynchronization, MasterServerEvent, NetworkDisconnection.
 
 namespace UnityEngine
 {
@@ -41,5 +41,9 @@ namespace UnityEngine
         RegistrationFailedNoServer = 2,
         RegistrationSucceeded = 3,
         HostListReceived = 4
+    }
+
+    public enum NetworkDisconnection
+    {
     }
 }
