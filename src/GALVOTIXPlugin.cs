@@ -357,8 +357,8 @@ public class GALVOTIXPlugin : MonoBehaviour
 	/// Argument order follows each native signature. Here value comes after label; in
 	/// sendGATimeEvent it comes before.
 	/// </summary>
-	public void sendGATrackEvent(string category, string action, string label, long value, 
-									bool nonInteraction, bool openNewSession, long sessionTimeout, string trackingCode)
+	public void sendGATrackEvent(string category, string action, string label = null, long value = 0, 
+									bool nonInteraction = false, bool openNewSession = false, long sessionTimeout = 0, string trackingCode = null)
 	{
 		Log ("GALVOTIXPlugin: sendGATrackEvent: "+ category);
 		if(!_CheckPlugin()) {
