@@ -216,7 +216,7 @@ public class NetworkRemoteCharacter : MonoBehaviour {
             renderable = new Renderable();
             // Main Player 會在local 另外建出 model
             renderable.FindRenderers(gameObject, false, true, false);
-            renderable.SetLiftTimeMaterials(_excepts: null);
+            renderable.SetLiftTimeMaterials(wingRenderable: null);
             if (hitFlash == null)
             {
                 hitFlash = gameObject.AddComponent<HitFlash>();
