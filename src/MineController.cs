@@ -1,5 +1,5 @@
 using UnityEngine;
-using CharMaker;
+using static CharMaker;
 using System.Collections.Generic;
 
 public class MineController:IController

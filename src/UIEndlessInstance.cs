@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using MiniJSON;
 using System.Linq;
-using UI.Mail;
 using Game;
 
 public class UIEndlessInstance : CUIWindow {
