@@ -84,7 +84,11 @@ public class EasyJoystickAdapter : MonoBehaviour
         if (touch.magnitude <= JoystickControl.deadZone)
             m_vMove = Vector2.zero;
         else
-            m_vMove = Vector2.ClampMagnitude(touch / JoystickControl.ZoneRadius, 1f);
+        {
+            m_vMove = touch / JoystickControl.ZoneRadius;
+            if (m_vMove.magnitude > 1f)
+                m_vMove = m_vMove.normalized;
+        }
 
         JoystickSprite.transform.localPosition = JoystickSpriteBG.transform.localPosition
             + new Vector3(m_vMove.x, m_vMove.y, 0f) * JoystickControl.ZoneRadius;

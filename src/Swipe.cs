@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Follows one finger, or the left mouse button, and tells eventHandler every frame of a gesture:
+/// Follows the first finger on the screen and tells eventHandler every frame of a gesture:
 /// where it started, where it is, its state, the direction it last moved in and, on release,
 /// whether it was a swipe. Positions are in GUI coordinates (origin top left, y down) and angles
 /// in degrees, so 90 points down the screen and -90 up.
@@ -44,20 +44,14 @@ public class Swipe : CDaemon<Swipe>
 
     void Update()
     {
-        bool pressed;
-        Vector2 screenPosition;
+        bool pressed = false;
+        Vector2 position = Vector2.zero;
         if (Input.touchCount > 0)
         {
             Touch touch = Input.touches[0];
             pressed = touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled;
-            screenPosition = touch.position;
+            position = new Vector2(touch.position.x, Screen.height - touch.position.y);
         }
-        else
-        {
-            pressed = Input.GetMouseButton(0);
-            screenPosition = Input.mousePosition;
-        }
-        Vector2 position = new Vector2(screenPosition.x, Screen.height - screenPosition.y);
 
         swiped = false;
         if (pressed)
@@ -73,7 +67,7 @@ public class Swipe : CDaemon<Swipe>
                 Vector2 delta = position - currentPosition;
                 if (delta.sqrMagnitude > 0)
                 {
-                    angle = Mathf.Atan2(delta.y, delta.x) * Mathf.Rad2Deg;
+                    angle = (float)Math.Atan2(delta.y, delta.x) * Mathf.Rad2Deg;
                     state = states.touch_moved;
                 }
                 else
@@ -87,7 +81,7 @@ public class Swipe : CDaemon<Swipe>
         {
             state = states.touch_ended;
             Vector2 move = currentPosition - startPosition;
-            swipeAngle = Mathf.Atan2(move.y, move.x) * Mathf.Rad2Deg;
+            swipeAngle = (float)Math.Atan2(move.y, move.x) * Mathf.Rad2Deg;
             swiped = move.magnitude >= minSwipeDistance && Time.realtimeSinceStartup - startTime <= maxSwipeTime;
         }
         else
