@@ -30,7 +30,7 @@ public static class CommandLine
     public static Func<string[], bool> commandHandler;
 
     /// <summary>
-    /// Gets the expression and the value line of each "call -w" instead of the log.
+    /// Gets the expression and the value line of each "call -w" that succeeds, instead of the log.
     /// </summary>
     public static Action<string, string> watchHandler;
 
@@ -89,11 +89,12 @@ public static class CommandLine
         if (command.Length == 0)
             return false;
 
-        bool watch = command.Length > 1 && command[0] == "call" && command[1] == "-w";
+        string keyword = command[0].ToLower();
+        bool watch = command.Length > 1 && keyword == "call" && command[1] == "-w";
         if (!watch)
             WriteLine("> " + commandLine);
 
-        switch (command[0].ToLower())
+        switch (keyword)
         {
             case "call":
                 return Call(command.Skip(watch ? 2 : 1).ToArray(), watch);
@@ -151,9 +152,9 @@ public static class CommandLine
             succeeded = false;
         }
 
-        if (watch)
+        if (watch && succeeded)
         {
-            if (succeeded && watchHandler != null)
+            if (watchHandler != null)
                 watchHandler(expression, output);
         }
         else
