@@ -238,12 +238,12 @@ public class HUDGameUI : UIPageManager
 
     public void ToggleKeyDialog(bool show)
     {
-        throw new NotImplementedException();
+        m_GamePad.ToggleKeyDialogButton(show);
     }
 
     public void ResetGamePadIcon()
     {
-        throw new NotImplementedException();
+        m_GamePad.ResetGamePadIcon();
     }
 
     public void SetBossUI(bool show, string bossName)
@@ -309,22 +309,22 @@ public class HUDGameUI : UIPageManager
     #region bars and popups
     public void AddDamageBar(bool resist, int damage, Transform target, bool isPlayer, EDamageType damageType, bool critical, bool isMainPC)
     {
-        throw new NotImplementedException();
+        m_base.HUD_Damage.AddDamageBar(resist, damage, target, isPlayer, damageType, critical, isMainPC);
     }
 
     public void AddHealBar(int value, Transform target, HUDDamage.Type type)
     {
-        throw new NotImplementedException();
+        m_base.HUD_Damage.AddHealBar(value, target, type);
     }
 
     public void AddScore(int score, Transform target)
     {
-        throw new NotImplementedException();
+        m_base.HUD_Damage.AddScore(score, target);
     }
 
-    public void AddQTE(HUDQTE.QTE_Type type, float fp1, float fp2, int ip2, float fp3, float fp4, float fp5, float fp6, float fp7)
+    public void AddQTE(HUDQTE.QTE_Type type, float posX, float posY, int neededToSucc, float delay, float duration, float dirX, float dirY, float timeScale)
     {
-        throw new NotImplementedException();
+        QTEEvent.AddQTE(type, posX, posY, neededToSucc, delay, duration, dirX, dirY, timeScale);
     }
 
     public void InitScore(int score)
@@ -354,7 +354,7 @@ public class HUDGameUI : UIPageManager
 
     public void HideTreasureInfo(TreasureObject treasure)
     {
-        throw new NotImplementedException();
+        m_base.HUD_Treasure.RemoveTreasureInfo(treasure);
     }
 
     public void WorldBossAddIcon(CharController owner, string iconName)
