@@ -185,7 +185,7 @@ public class UIFetterRankUp : CUIWindow
 			for(int i = 0 ; i < il.Count;i++)
 			{
 				bool itemCount = true;
-				if(il[i].Type == Item.ItemType.ITEM_MONEY)
+				if(il[i].Type == ItemType.MONEY)
 				{
 					// For money items the balance is compared as a signed long against the
 					// required Amount.
@@ -238,7 +238,7 @@ public class UIFetterRankUp : CUIWindow
 				if( i<il.Count )
 				{
 					bool itemCount = true;
-					if(il[i].Type == Item.ItemType.ITEM_MONEY)
+					if(il[i].Type == ItemType.MONEY)
 					{
 						if((long)(ulong)Singleton<MainPlayer>.Instance.GetMoney(MainPlayer.TabletoMoneyType(il[i].tableID)) < il[i].Amount)
 						{

@@ -364,7 +364,7 @@ public class UILevelInfo : CUIWindow
             if (!dic.ContainsKey(Itemid))
             {
                 Item item = new Item(Itemid, 1);
-                if (item.Type != Game.ItemType.Unknown)
+                if (item.Type != ItemType.Unknown)
                 {
                     // At most five distinct items are previewed, and items of unknown type are
                     // skipped. Later entries for an item already listed still raise its quality.
@@ -400,7 +400,7 @@ public class UILevelInfo : CUIWindow
             ItemSlot itemSlot = NGUITools.AddChild(Itemslot, Res2 as GameObject).GetComponent<ItemSlot>();
             itemSlot.transform.localPosition = Vector3.zero;
             itemSlot.SetItem(item, true, ItemSlotType.None,false);
-            if (item.Type == Game.ItemType.Unknown)
+            if (item.Type == ItemType.Unknown)
             {
                 itemSlot.Itemgrade.gameObject.SetActiveSafe(false);
             }

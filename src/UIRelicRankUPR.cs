@@ -174,7 +174,7 @@ public class UIRelicRankUPR : MonoBehaviour
         {
             for (int i = 0; i < itemlist.Count; i++)
             {
-                if (itemlist[i].Type == Item.EType.Currency)
+                if (itemlist[i].Type == ItemType.Currency)
                 {
                     // upCost is reset for each currency entry, so only the last currency entry in
                     // the list stays shown.
@@ -220,7 +220,7 @@ public class UIRelicRankUPR : MonoBehaviour
             {
                 if (i < itemlist.Count)
                 {
-                    if (itemlist[i].Type == Item.EType.Currency)
+                    if (itemlist[i].Type == ItemType.Currency)
                     {
                         upCost.text = string.Empty;
                         if (MainPlayer.Instance.GetMoney(MainPlayer.TabletoMoneyType(itemlist[i].tableID)) < itemlist[i].Amount)

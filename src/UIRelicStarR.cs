@@ -316,7 +316,7 @@ public class UIRelicStarR : MonoBehaviour
         {
             for (int i = 0; i < itemlist.Count; i++)
             {
-                if (itemlist[i].Type == Item.EType.Currency)
+                if (itemlist[i].Type == ItemType.Currency)
                 {
                     BreakCost.text = string.Empty;
                     if (MainPlayer.Instance.GetMoney(MainPlayer.TabletoMoneyType(itemlist[i].tableID)) < itemlist[i].Amount)
@@ -359,7 +359,7 @@ public class UIRelicStarR : MonoBehaviour
             {
                 if (i < itemlist.Count)
                 {
-                    if (itemlist[i].Type == Item.EType.Currency)
+                    if (itemlist[i].Type == ItemType.Currency)
                     {
                         BreakCost.text = string.Empty;
                         if (MainPlayer.Instance.GetMoney(MainPlayer.TabletoMoneyType(itemlist[i].tableID)) < itemlist[i].Amount)
