@@ -26,6 +26,11 @@ namespace UnityEngine
             return (float)Math.Tan(f);
         }
 
+        public static float Atan2(float y, float x)
+        {
+            return (float)Math.Atan2(y, x);
+        }
+
         public static float Sqrt(float f)
         {
             return (float)Math.Sqrt(f);
