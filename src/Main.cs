@@ -319,7 +319,11 @@ public class Main : Singleton<Main>
         throw new NotImplementedException();
     }
 
-    public void PlayMovieWithSubtitle(string fileName, Action onFinished)
+    /// <summary>
+    /// Plays a story movie with its subtitles over every camera (depth); onFailed runs when it
+    /// cannot play.
+    /// </summary>
+    public void PlayMovieWithSubtitle(string fileName, Action onFinished, Action onFailed, float depth, bool bLoop, float fStartTime, float fVolume, string subtitleName)
     {
         throw new NotImplementedException();
     }
