@@ -282,14 +282,26 @@ public class Hero : IComparable<Hero>
         get { return GetUsedSoulItem(m_HeroData.m_iStartStar); }
     }
 
+    /// <summary>
+    /// The colour of the hero's rank, as ColorString gives it.
+    /// </summary>
     public Color Color
     {
-        get { throw new System.NotImplementedException(); }
+        get
+        {
+            string hex = ColorString.Substring(1, 6);
+            return new Color(Convert.ToInt32(hex.Substring(0, 2), 16) / 255f,
+                Convert.ToInt32(hex.Substring(2, 2), 16) / 255f,
+                Convert.ToInt32(hex.Substring(4, 2), 16) / 255f);
+        }
     }
 
+    /// <summary>
+    /// The colour tag of the hero's rank (CommonData.GetHeroRankColorString), e.g. "[00BBFF]".
+    /// </summary>
     public string ColorString
     {
-        get { throw new System.NotImplementedException(); }
+        get { return CommonData.Instance.GetColorString(CommonData.Instance.GetHeroRankColorString(m_iRank)); }
     }
 
     public string ColorName
@@ -322,9 +334,20 @@ public class Hero : IComparable<Hero>
         }
     }
 
+    /// <summary>
+    /// The highest rank with a row in the HeroEquipment table for the hero, 0 when it has none.
+    /// </summary>
     public int MaxRank()
     {
-        throw new System.NotImplementedException();
+        int max = 0;
+        if (CommonData.Instance.mHeroEquipmentTable.HasKey(m_iHeroID))
+        {
+            foreach (int rank in CommonData.Instance.mHeroEquipmentTable.GetID2List(m_iHeroID))
+            {
+                max = Math.Max(max, rank);
+            }
+        }
+        return max;
     }
 
     public int MaxSkillLevel(int slot = 0)
@@ -445,9 +468,18 @@ public class Hero : IComparable<Hero>
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The rank's title, text "UI40" + the two-digit rank (as UIHeroRankItem shows it), in the
+    /// rank's colour when withColor is set.
+    /// </summary>
     public static string GetHeroRankText(int rank, bool withColor = false)
     {
-        throw new System.NotImplementedException();
+        string text = Localization.Get("UI40" + rank.ToString("00"));
+        if (withColor)
+        {
+            text = CommonData.Instance.GetColorString(CommonData.Instance.GetHeroRankColorString(rank)) + text + "[-]";
+        }
+        return text;
     }
 
     public static string GetHeroStarSpriteName(int star)
