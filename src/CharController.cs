@@ -1592,14 +1592,14 @@ public abstract class CharController : IController
             SetHP(0);
             if (HUDObject != null && HUDObject.HUDHPBarPosControl != null && HUDObject.HUDHPBarPosControl.isBoss == false)
             {
-                HUDObject.HUDHPBarPosControl.ShowBar(false, isCollier: true);
+                HUDObject.HUDHPBarPosControl.ShowBar(false, true);
             }
         }
         else
         {
             if (info.m_bShowDamageBoard && HUDObject != null && HUDObject.HUDHPBarPosControl != null && HUDObject.HUDHPBarPosControl.isShowBar == false)
             {
-                HUDObject.HUDHPBarPosControl.ShowBar(true);
+                HUDObject.HUDHPBarPosControl.ShowBar(true, false);
             }
         }
 		return true;
