@@ -29,7 +29,10 @@ public class CollisionShape : MonoBehaviour
     /// </summary>
     public static bool HaveCollision(GameObjectType type, bool includeDoor = true)
     {
-        throw new System.NotImplementedException();
+        // Colliding kinds are numbered 0 to 9, the kinds that let things through from 10 on.
+        if (type < GameObjectType.SceneObjects || (int)type >= (int)GameObjectType.DObjectNoCollision)
+            return false;
+        return includeDoor || type != GameObjectType.ClosedDoor;
     }
 
     public void Init(IController ctrl, ShapeTypes type, GameObjectType objectType)

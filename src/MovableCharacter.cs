@@ -124,9 +124,17 @@ public class MovableCharacter
         APControlDirectionVector = other.APControlDirectionVector;
     }
 
+    /// <summary>
+    /// The position lifted onto the height of the cell under it, when that height is known.
+    /// </summary>
     public Vector3 ComputeHeight(Vector3 position)
     {
-        throw new System.NotImplementedException();
+        Grid cell = gridSystem != null ? gridSystem.GetGrid(position) : null;
+        if (cell != null && cell.CanCaculateHeight)
+        {
+            position.y = cell.GridHeight;
+        }
+        return position;
     }
 
     public Vector3 HeightCheck(ref float height)
@@ -139,14 +147,26 @@ public class MovableCharacter
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// Takes the cell under the owner as its cell; off the grid, the start cell is taken.
+    /// </summary>
     public void UpdateGrid(Grid startGrid)
     {
-        throw new System.NotImplementedException();
+        Grid cell = gridSystem != null ? gridSystem.GetGrid(owner.Position) : null;
+        currGrid = cell != null ? cell : startGrid;
     }
 
     public void SetPosition(Vector3 position)
     {
-        throw new System.NotImplementedException();
+        owner.UnityTransform.position = position;
+        if (gridSystem != null)
+        {
+            Grid cell = gridSystem.GetGrid(position);
+            if (cell != null)
+            {
+                currGrid = cell;
+            }
+        }
     }
 
     public void Move(Vector3 position, Vector3 upVec)
