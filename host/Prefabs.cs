@@ -1,0 +1,100 @@
+// The prefabs: Unity loads them from the project's assets, which are not here. Each is a blank GameObject
+// built when the code first loads its path, carrying the component the loading code asks for.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class Prefabs
+{
+    // Any class of the game names its assembly.
+    private static readonly Assembly s_game = typeof(AreaInfo).Assembly;
+
+    // Window prefabs by the path their GetPath() gives.
+    private static readonly Dictionary<string, Type> s_windows = new Dictionary<string, Type>();
+
+    // Prefabs not named after the component that the loading code asks of them.
+    private static readonly Dictionary<string, Type> s_components = new Dictionary<string, Type>
+    {
+        { "Font/NormalFont", typeof(UIFont) },
+        { "UILocal/Prefabs/fight_start_en", typeof(Animation) },
+    };
+
+    // Registers every concrete subclass of windowBase in the game under the path getPath gives for it.
+    public static void AddWindows(Type windowBase, Func<Type, string> getPath)
+    {
+        foreach (Type type in s_game.GetTypes())
+        {
+            if (windowBase.IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+            {
+                s_windows[getPath(type)] = type;
+            }
+        }
+    }
+
+    // Engine.PrefabResolver: a window's prefab, or a blank GameObject carrying the component the path names
+    // (its last part, as "UILocal/Prefabs/ItemSlot" carries ItemSlot) or the table above gives. Tables and
+    // dungeon data are text files under src/Resources, never prefabs.
+    public static UnityEngine.Object Resolve(string path)
+    {
+        if (path.StartsWith("Table/") || path.StartsWith("ScenePageData/"))
+        {
+            return null;
+        }
+        string name = path.Substring(path.LastIndexOf('/') + 1);
+        Type component;
+        if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
+        {
+            component = s_game.GetType(name);
+            if (component != null && (!typeof(Component).IsAssignableFrom(component) || component.IsAbstract))
+            {
+                component = null;
+            }
+        }
+        return Build(null, name, component);
+    }
+
+    // A GameObject carrying the component, whose inspector-set fields of a GameObject or Component type
+    // hold blank child objects of that type, named after the field.
+    public static GameObject Build(GameObject parent, string name, Type component)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.parent = parent.transform;
+        }
+        if (component == null)
+        {
+            return go;
+        }
+        Component c = go.AddComponent(component);
+        for (Type t = component; t != null && t.Assembly == s_game; t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (IsInspectorSet(f) && f.GetValue(c) == null)
+                {
+                    if (f.FieldType == typeof(GameObject))
+                    {
+                        f.SetValue(c, Build(go, f.Name, null));
+                    }
+                    else if (f.FieldType == typeof(Transform))
+                    {
+                        f.SetValue(c, Build(go, f.Name, null).transform);
+                    }
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+                    {
+                        f.SetValue(c, Build(go, f.Name, null).AddComponent(f.FieldType));
+                    }
+                }
+            }
+        }
+        return go;
+    }
+
+    private static bool IsInspectorSet(FieldInfo f)
+    {
+        return !f.IsInitOnly && !f.IsDefined(typeof(HideInInspector), false) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+    }
+}

@@ -1,0 +1,38 @@
+// The scenes that the code loads by name. Unity builds them from scene files, which are not here; each is
+// built from what the code looks up in it: the UI root and its camera, the main camera, and the scene's
+// main object.
+using UnityEngine;
+
+public static class Scenes
+{
+    public static void Register()
+    {
+        // TODO(issue 3): each scene's main object, once its class is in the build:
+        // LoginScene: LoginPanel under the UI camera; LobbyScene3D: LobbyMain tagged main_control;
+        // FightingScene: TELRIRELMainController, TELRIRELFightingState and TELRIRELTutorialState tagged main_control;
+        // BattleReward: BattleRewardPanel under the UI camera; NetworkingScene: NetworkClientMain tagged main_control.
+        Engine.RegisterScene("LoginScene", () => BuildCameras());
+        Engine.RegisterScene("LobbyScene3D", () => BuildCameras());
+        Engine.RegisterScene("FightingScene", () => BuildCameras());
+        Engine.RegisterScene("BattleReward", () => BuildCameras());
+        Engine.RegisterScene("NetworkingScene", () => BuildCameras());
+    }
+
+    // The UI root (tagged NGUIRoot) with its camera (tagged CUICamera), and the main camera (tagged
+    // MainCamera). Returns the UI camera, under which the scene's UI goes.
+    private static GameObject BuildCameras()
+    {
+        GameObject root = new GameObject("UI Root");
+        root.tag = "NGUIRoot";
+        root.AddComponent<UIRoot>();
+        GameObject ui = new GameObject("Camera");
+        ui.tag = "CUICamera";
+        ui.transform.parent = root.transform;
+        ui.AddComponent<Camera>().orthographic = true;
+        ui.AddComponent<UICamera>();
+        GameObject main = new GameObject("Main Camera");
+        main.tag = "MainCamera";
+        main.AddComponent<Camera>();
+        return ui;
+    }
+}

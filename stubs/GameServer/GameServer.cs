@@ -1,0 +1,77 @@
+// Stand-in for the game server and its portal: an HTTP server on 127.0.0.1 that serves files and knows no game rules.
+// A GET of /area/NAME answers with the file area/NAME (the area, time-zone and language lists);
+// a POST of /PATH answers with the file replies/PATH.json (the portal under /portal/, the game server under /game/).
+// A path with no file gets 404.
+using System;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+
+public sealed class GameServer : IDisposable
+{
+    private readonly HttpListener m_listener = new HttpListener();
+    private readonly string m_folder;
+
+    // prefix: the address listened on, such as http://127.0.0.1:44000/; folder: the one holding area/ and replies/.
+    public GameServer(string prefix, string folder)
+    {
+        m_folder = folder;
+        m_listener.Prefixes.Add(prefix);
+    }
+
+    public void Start()
+    {
+        m_listener.Start();
+        Task.Run(Serve);
+    }
+
+    public void Dispose()
+    {
+        m_listener.Close();
+    }
+
+    private async Task Serve()
+    {
+        while (m_listener.IsListening)
+        {
+            HttpListenerContext context;
+            try
+            {
+                context = await m_listener.GetContextAsync();
+            }
+            catch (Exception) when (!m_listener.IsListening)
+            {
+                return;
+            }
+            try
+            {
+                Answer(context);
+            }
+            catch (HttpListenerException e)
+            {
+                Console.Error.WriteLine("GameServer: " + e.Message);
+            }
+        }
+    }
+
+    private void Answer(HttpListenerContext context)
+    {
+        string path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
+        string file = context.Request.HttpMethod == "POST" ? Path.Combine(m_folder, "replies", path + ".json")
+            : path.StartsWith("area/") ? Path.Combine(m_folder, path) : null;
+        HttpListenerResponse response = context.Response;
+        if (file != null && File.Exists(file))
+        {
+            byte[] body = File.ReadAllBytes(file);
+            response.ContentType = file.EndsWith(".json") ? "application/json" : "text/plain";
+            response.ContentLength64 = body.Length;
+            response.OutputStream.Write(body, 0, body.Length);
+        }
+        else
+        {
+            Console.Error.WriteLine("GameServer: no file for " + context.Request.HttpMethod + " /" + path);
+            response.StatusCode = 404;
+        }
+        response.Close();
+    }
+}
