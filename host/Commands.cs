@@ -33,7 +33,7 @@ public class Commands
         m_out = output;
     }
 
-    // Runs frames until Application.Quit, taking the input's commands in order between frames; the end of
+    // Runs frames until Application.Quit, taking the input's commands in order after each frame; the end of
     // the input quits once the commands before it are done.
     public void Run(TextReader input)
     {
@@ -55,15 +55,15 @@ public class Commands
         string command;
         while (!Engine.QuitRequested)
         {
-            while (m_waitFrames == 0 && !Engine.QuitRequested && m_lines.TryTake(out command))
-            {
-                Execute(command);
-            }
             Engine.Tick(frameTime);
             m_settings.ApplyNetworkAddresses();
             if (m_waitFrames > 0)
             {
                 m_waitFrames--;
+            }
+            while (m_waitFrames == 0 && !Engine.QuitRequested && m_lines.TryTake(out command))
+            {
+                Execute(command);
             }
             frame++;
             int wait = (int)(frame * frameTime * 1000 - clock.ElapsedMilliseconds);
@@ -90,8 +90,9 @@ public class Commands
         {
             m_out.Write(Screen());
         }
-        else if (verb == "frames" && words.Length == 2 && int.TryParse(words[1], out m_waitFrames))
+        else if (verb == "frames" && words.Length == 2 && int.TryParse(words[1], out int frames))
         {
+            m_waitFrames = frames;
         }
         else if (verb == "load" && words.Length == 2)
         {
