@@ -18,6 +18,8 @@ public static class Prefabs
     {
         { "Font/NormalFont", typeof(UIFont) },
         { "UILocal/Prefabs/fight_start_en", typeof(Animation) },
+        { "UILocal/Prefabs/HUD_Bottom", typeof(HUDMissionInfo) },
+        { "UILocal/Prefabs/FinalDialog", typeof(HUDRecheckQuitGame) },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it.
@@ -54,21 +56,28 @@ public static class Prefabs
         return Build(null, name, component);
     }
 
-    // A GameObject carrying the component, whose inspector-set fields of a GameObject or Component type
+    // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type
     // hold blank child objects of that type, named after the field.
-    public static GameObject Build(GameObject parent, string name, Type component)
+    public static GameObject Build(GameObject parent, string name, params Type[] components)
     {
         GameObject go = new GameObject(name);
         if (parent != null)
         {
             go.transform.parent = parent.transform;
         }
-        if (component == null)
+        foreach (Type component in components)
         {
-            return go;
+            if (component != null)
+            {
+                Fill(go, go.AddComponent(component));
+            }
         }
-        Component c = go.AddComponent(component);
-        for (Type t = component; t != null && t.Assembly == s_game; t = t.BaseType)
+        return go;
+    }
+
+    private static void Fill(GameObject go, Component c)
+    {
+        for (Type t = c.GetType(); t != null && t.Assembly == s_game; t = t.BaseType)
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
@@ -76,20 +85,19 @@ public static class Prefabs
                 {
                     if (f.FieldType == typeof(GameObject))
                     {
-                        f.SetValue(c, Build(go, f.Name, null));
+                        f.SetValue(c, Build(go, f.Name));
                     }
                     else if (f.FieldType == typeof(Transform))
                     {
-                        f.SetValue(c, Build(go, f.Name, null).transform);
+                        f.SetValue(c, Build(go, f.Name).transform);
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
-                        f.SetValue(c, Build(go, f.Name, null).AddComponent(f.FieldType));
+                        f.SetValue(c, Build(go, f.Name).AddComponent(f.FieldType));
                     }
                 }
             }
         }
-        return go;
     }
 
     private static bool IsInspectorSet(FieldInfo f)
