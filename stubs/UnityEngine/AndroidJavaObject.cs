@@ -13,7 +13,7 @@ namespace UnityEngine
 
         internal static Exception NoDevice(string className)
         {
-            return new PlatformNotSupportedException("No Android device: cannot reach Java class " + className + ".");
+            return new UnityException("No Android device: cannot reach Java class " + className + ".");
         }
 
         public void Call(string methodName, params object[] args)
