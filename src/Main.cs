@@ -286,14 +286,20 @@ public class Main : Singleton<Main>
         }));
     }
 
+    /// <summary>
+    /// Goes back to the login scene.
+    /// </summary>
     public void Logout()
     {
-        throw new NotImplementedException();
+        Singleton<BattleInfo>.Instance.ToLoginScene(null, null);
     }
 
+    /// <summary>
+    /// Starts the tutorial battle that BattleInfo has been entered for.
+    /// </summary>
     public void ToTutorial()
     {
-        throw new NotImplementedException();
+        Singleton<BattleInfo>.Instance.ToFightingScene(true);
     }
 
     public void FBLoginForGameLogin(Action<bool> onResult)
