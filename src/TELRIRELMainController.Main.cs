@@ -517,14 +517,41 @@ public partial class TELRIRELMainController : Scene3D
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The target nearest to self on the ground plane, or null for an empty list.
+    /// </summary>
     public IController GetNearest(IController self, List<IController> targets)
     {
-        throw new System.NotImplementedException();
+        return _GetNearest(self, targets, false);
     }
 
+    /// <summary>
+    /// As GetNearest, but only among targets with no obstacle between them and self.
+    /// </summary>
     public IController GetNearestSee(IController self, List<IController> targets)
     {
-        throw new System.NotImplementedException();
+        return _GetNearest(self, targets, true);
+    }
+
+    IController _GetNearest(IController self, List<IController> targets, bool mustSee)
+    {
+        IController nearest = null;
+        float nearestSqr = float.MaxValue;
+        for (int i = 0; i < targets.Count; ++i)
+        {
+            IController target = targets[i];
+            if (target == null || target == self)
+                continue;
+            if (mustSee && GridSystem.HaveObstacle(self.Position, target.Position))
+                continue;
+            float sqr = MathFormula.SqrMagnitude2D(self.Position, target.Position);
+            if (sqr < nearestSqr)
+            {
+                nearestSqr = sqr;
+                nearest = target;
+            }
+        }
+        return nearest;
     }
 
     public bool CheckInOtherRoomByHeight(Vector3 target, Vector3 self)
