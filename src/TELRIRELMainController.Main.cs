@@ -156,14 +156,25 @@ public partial class TELRIRELMainController : Scene3D
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// A hero has died; the killer is counted by the fighting behaviour's OnICtrlDead, so here
+    /// only the end of the team is checked.
+    /// </summary>
     public override void OnPCDead(PCController pc, PCController who)
     {
-        throw new System.NotImplementedException();
+        CheckPCAllDead(pc);
     }
 
+    /// <summary>
+    /// When the last hero of the player's team has died, the fighting behaviour decides the
+    /// outcome.
+    /// </summary>
     public override void CheckPCAllDead(PCController pc)
     {
-        throw new System.NotImplementedException();
+        if (manager != null && IsAllPlayersDead)
+        {
+            manager.OnPCAllDead(pc);
+        }
     }
 
     public override void OnPCDeadEnd(PCController pc)
