@@ -92,13 +92,25 @@ public class DungeonRoom : MonoBehaviour
         return manager;
     }
 
+    /// <summary>
+    /// The main PC picks up what every treasure manager of the room has dropped.
+    /// </summary>
     public void PickTreasures()
     {
-        throw new System.NotImplementedException();
+        for (int i = treasureManagers.size - 1; i >= 0; --i)
+        {
+            treasureManagers[i].PickAllTreasure();
+        }
     }
 
-    public void SaveTreasures(bool saveAll)
+    /// <summary>
+    /// Every treasure manager of the room saves the drops it still holds.
+    /// </summary>
+    public void SaveTreasures(bool treasureFly)
     {
-        throw new System.NotImplementedException();
+        for (int i = treasureManagers.size - 1; i >= 0; --i)
+        {
+            treasureManagers[i].SaveAllTreasure(treasureFly);
+        }
     }
 }

@@ -61,7 +61,10 @@ public class Influence : MonoBehaviour
     /// </summary>
     public FightSkill GetFightSkill(AnimationHandler.AnimationID animationID)
     {
-        throw new System.NotImplementedException();
+        int index = animationID - AnimationHandler.AnimationID.SKILL_01;
+        if (index < 0 || index >= m_Skills.Length)
+            return null;
+        return m_Skills[index];
     }
 
     public void InitSkill(CharMaker.CharCreateData data)
