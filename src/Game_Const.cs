@@ -86,6 +86,7 @@ public enum ItemType
 	Rune,
 	TreasureBox,
 	Fetter,
+	BP,
 	Unknown = None,
 	Currency = None,
 	MONEY = None,

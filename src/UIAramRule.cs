@@ -127,7 +127,7 @@ public class UIAramRule : CUIWindow {
         for (int i = 0; i < itemList.Count; i++)
         {
             Item ElementInfo = itemList[i];
-            if (ElementInfo.Type != Item.ItemType.BP)
+            if (ElementInfo.Type != ItemType.BP)
             {
                 var temp = NGUITools.AddChild(botgrid1.gameObject, _reward_Prefab);
                 temp.SetActiveSafe(true);
@@ -172,7 +172,7 @@ public class UIAramRule : CUIWindow {
         for (int i = 0; i < itemList.Count; i++)
         {
             Item ElementInfo = itemList[i];
-            if (ElementInfo.Type != Item.ItemType.BP)
+            if (ElementInfo.Type != ItemType.BP)
             {
                 var temp = NGUITools.AddChild(topgrid1.gameObject, _reward_Prefab);
                 temp.SetActiveSafe(true);
