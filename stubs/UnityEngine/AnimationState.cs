@@ -1,7 +1,10 @@
 // Stand-in for UnityEngine.AnimationState: one clip's playing state in an Animation.
+using System;
 
 namespace UnityEngine
 {
+    // Serializable so that a cloned Animation gets states of its own.
+    [Serializable]
     public class AnimationState
     {
         private readonly Animation m_animation;

@@ -6,6 +6,8 @@ namespace UnityEngine
     {
         private static int s_nextID;
 
+        // Not copied by Instantiate: each view has its own id.
+        [System.NonSerialized]
         private readonly NetworkViewID m_viewID = new NetworkViewID(++s_nextID);
 
         public Component observed { get; set; }
