@@ -286,14 +286,20 @@ public class Main : Singleton<Main>
         }));
     }
 
+    /// <summary>
+    /// Goes back to the login scene.
+    /// </summary>
     public void Logout()
     {
-        throw new NotImplementedException();
+        Singleton<BattleInfo>.Instance.ToLoginScene(null, null);
     }
 
+    /// <summary>
+    /// Starts the tutorial battle that BattleInfo has been entered for.
+    /// </summary>
     public void ToTutorial()
     {
-        throw new NotImplementedException();
+        Singleton<BattleInfo>.Instance.ToFightingScene(true);
     }
 
     public void FBLoginForGameLogin(Action<bool> onResult)
@@ -319,7 +325,11 @@ public class Main : Singleton<Main>
         throw new NotImplementedException();
     }
 
-    public void PlayMovieWithSubtitle(string fileName, Action onFinished)
+    /// <summary>
+    /// Plays a story movie with its subtitles over every camera (depth); onFailed runs when it
+    /// cannot play.
+    /// </summary>
+    public void PlayMovieWithSubtitle(string fileName, Action onFinished, Action onFailed, float depth, bool bLoop, float fStartTime, float fVolume, string subtitleName)
     {
         throw new NotImplementedException();
     }
