@@ -63,7 +63,12 @@ public class AnimationHandler : AnimationHandlerBase
         BSCRemainOnSamePose,
         Buff,
         FlyItem,
-        Other
+        Other,
+        // Names the lobby characters use for the same six buckets.
+        Normal = BSCDestroyOnChangePose,
+        Effect = BSCRemainOnChangePose,
+        Pose = BSCRemainOnSamePose,
+        Shadow = Other
     }
 
     /// <summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class ParticleCollector : MonoBehaviour
 {
-    public void SetParticleSprite(UISprite sprite)
+    public void SetParticleSprite(UISprite sprite, int depthOffset = 0)
     {
         throw new System.NotImplementedException();
     }
