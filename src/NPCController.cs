@@ -401,7 +401,7 @@ public class NPCController : CharController
         StartCoroutine(AddDamageBoard(info));
         if (!string.IsNullOrEmpty(info.m_sHitSound))
         {
-            TELRIRELMainController.Instance.PlayObjectSound(info.m_Activer, gameObject, info.m_sHitSound, GameSoundManager.SEFolderPath, GameSoundManager.DefaultCategories[(int)GameSoundManager.DefaultCategoryIndex.SKILL], 0f, false);
+            TELRIRELMainController.Instance.PlayObjectSound(info.m_Activer, gameObject, info.m_sHitSound, GameSoundManager.SEFolderPath, GameSoundManager.DefaultCategories[3], 0f, false);
         }
         if (info.m_iCutin == 1)
         {
