@@ -406,9 +406,9 @@ public class CombineMesh : MonoBehaviour
                 boneWeights.Add(bw);
             }
             bonesCount += smr.bones.Length;
-            foreach (Transform t in smr.bones)
+            foreach (Transform bone in smr.bones)
             {
-                transforms.Add(t);
+                transforms.Add(bone);
             }
 
             if (smr.material.mainTexture != null)
