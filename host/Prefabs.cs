@@ -22,14 +22,19 @@ public static class Prefabs
         { "UILocal/Prefabs/FinalDialog", typeof(HUDRecheckQuitGame) },
     };
 
-    // Registers every concrete subclass of windowBase in the game under the path getPath gives for it.
+    // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
+    // several give one path, the one named like the path's last part has it, else the first.
     public static void AddWindows(Type windowBase, Func<Type, string> getPath)
     {
         foreach (Type type in s_game.GetTypes())
         {
             if (windowBase.IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
             {
-                s_windows[getPath(type)] = type;
+                string path = getPath(type);
+                if (!s_windows.ContainsKey(path) || path.EndsWith("/" + type.Name))
+                {
+                    s_windows[path] = type;
+                }
             }
         }
     }
