@@ -12,8 +12,6 @@ namespace UnityEngine
             set { m_enabled = value; }
         }
 
-        public bool isTrigger { get; set; }
-
         // World-space axis-aligned box around the shape.
         public Bounds bounds
         {
