@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Animation (legacy): keeps its clips and their states; Play and CrossFade mark a
-// state playing and Stop ends it. Nothing is animated: time moves only when set, and no event fires.
+// state playing and Stop ends it. Nothing is animated and no clip event fires; a state's time runs with the
+// game clock, so a clip that plays once ends after its length.
 using System.Collections;
 using System.Collections.Generic;
 

@@ -9,6 +9,11 @@ namespace UnityEngine
     {
         private readonly Animation m_animation;
         private WrapMode m_wrapMode;
+        private bool m_enabled;
+        private float m_speed = 1f;
+        private float m_time;
+        // Game time when m_time was last taken.
+        private float m_playStart;
 
         internal AnimationState(Animation animation, AnimationClip clip, string name)
         {
@@ -22,13 +27,53 @@ namespace UnityEngine
 
         public string name { get; set; }
 
-        public bool enabled { get; set; }
+        // Playing; a state that plays once stops by itself when its time has passed its length.
+        public bool enabled
+        {
+            get
+            {
+                Settle();
+                return m_enabled;
+            }
+            set
+            {
+                if (value == m_enabled)
+                {
+                    return;
+                }
+                m_time = Elapsed;
+                m_playStart = Time.time;
+                m_enabled = value;
+            }
+        }
 
         public float weight { get; set; }
 
-        public float speed { get; set; } = 1f;
+        public float speed
+        {
+            get { return m_speed; }
+            set
+            {
+                m_time = Elapsed;
+                m_playStart = Time.time;
+                m_speed = value;
+            }
+        }
 
-        public float time { get; set; }
+        // Seconds into the clip; it runs on with the game clock (times speed) while the state plays.
+        public float time
+        {
+            get
+            {
+                Settle();
+                return Elapsed;
+            }
+            set
+            {
+                m_time = value;
+                m_playStart = Time.time;
+            }
+        }
 
         public int layer { get; set; }
 
@@ -58,12 +103,32 @@ namespace UnityEngine
             return (object)state != null;
         }
 
+        private float Elapsed
+        {
+            get { return m_enabled ? m_time + Math.Max(0f, Time.time - m_playStart) * m_speed : m_time; }
+        }
+
+        // Nothing is animated, but the clock runs: a Once (or Default) state stops when it reaches its end,
+        // as Unity stops it; ClampForever holds, Loop and PingPong go on.
+        private void Settle()
+        {
+            if (!m_enabled)
+            {
+                return;
+            }
+            WrapMode mode = wrapMode;
+            if ((mode == WrapMode.Once || mode == WrapMode.Default) && (m_speed >= 0f ? Elapsed >= length : Elapsed <= 0f))
+            {
+                Stop();
+            }
+        }
+
         // Stopping rewinds, as in Unity.
         internal void Stop()
         {
-            enabled = false;
+            m_enabled = false;
             weight = 0f;
-            time = 0f;
+            m_time = 0f;
         }
     }
 }
