@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Animation (legacy): keeps its clips and their states; Play and CrossFade mark a
-// state playing and Stop ends it. Nothing is animated and no clip event fires; a state's time runs with the
-// game clock, so a clip that plays once ends after its length.
+// state playing and Stop ends it. Nothing is animated (no object moves), but a state's time runs with the
+// game clock: a clip that plays once ends after its length, and clip events call their script methods.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -151,6 +151,53 @@ namespace UnityEngine
                 copy.weight = 1f;
             }
             return copy;
+        }
+
+        // Called by the frame loop after Update: calls the script methods named by the clip events that the
+        // playing states have passed, with the parameter each method takes (the event itself, or its float,
+        // int or string), as Unity does.
+        internal void FireEvents()
+        {
+            List<AnimationEvent> passed = new List<AnimationEvent>();
+            foreach (AnimationState state in m_states.ToArray())
+            {
+                state.CollectEvents(passed);
+            }
+            foreach (AnimationEvent evt in passed)
+            {
+                bool received = false;
+                foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
+                {
+                    received |= CallEvent(script, evt);
+                }
+                if (!received)
+                {
+                    Debug.LogError("AnimationEvent '" + evt.functionName + "' on animation '" + name + "' has no receiver! Are you missing a component?");
+                }
+            }
+        }
+
+        private static bool CallEvent(MonoBehaviour script, AnimationEvent evt)
+        {
+            System.Type type = script.GetType();
+            object[] values = { evt, evt.floatParameter, evt.intParameter, evt.stringParameter };
+            System.Reflection.MethodInfo noArgs = null;
+            foreach (object value in values)
+            {
+                System.Reflection.MethodInfo method = Messages.FindForValue(type, evt.functionName, value);
+                if (method != null && method.GetParameters().Length == 1)
+                {
+                    Messages.Invoke(script, method, value);
+                    return true;
+                }
+                noArgs = noArgs ?? method;
+            }
+            if (noArgs != null)
+            {
+                Messages.Invoke(script, noArgs, null);
+                return true;
+            }
+            return false;
         }
 
         public void Stop()

@@ -21,6 +21,11 @@ namespace UnityEngine
 
         public WrapMode wrapMode { get; set; } = WrapMode.Default;
 
+        internal AnimationEvent[] Events
+        {
+            get { return m_events.ToArray(); }
+        }
+
         public void AddEvent(AnimationEvent evt)
         {
             m_events.Add(evt);

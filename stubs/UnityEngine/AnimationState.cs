@@ -14,6 +14,10 @@ namespace UnityEngine
         private float m_time;
         // Game time when m_time was last taken.
         private float m_playStart;
+        // Time up to which the clip's events have fired.
+        private float m_sampled = -1f;
+        // Ended by itself with events up to its end not fired yet.
+        private bool m_endPending;
 
         internal AnimationState(Animation animation, AnimationClip clip, string name)
         {
@@ -44,6 +48,7 @@ namespace UnityEngine
                 m_time = Elapsed;
                 m_playStart = Time.time;
                 m_enabled = value;
+                m_sampled = m_time - 1e-6f;
             }
         }
 
@@ -72,6 +77,7 @@ namespace UnityEngine
             {
                 m_time = value;
                 m_playStart = Time.time;
+                m_sampled = value - 1e-6f;
             }
         }
 
@@ -108,8 +114,8 @@ namespace UnityEngine
             get { return m_enabled ? m_time + Math.Max(0f, Time.time - m_playStart) * m_speed : m_time; }
         }
 
-        // Nothing is animated, but the clock runs: a Once (or Default) state stops when it reaches its end,
-        // as Unity stops it; ClampForever holds, Loop and PingPong go on.
+        // The clock runs: a Once (or Default) state stops when it reaches its end, as Unity stops it;
+        // ClampForever holds, Loop and PingPong go on.
         private void Settle()
         {
             if (!m_enabled)
@@ -119,7 +125,49 @@ namespace UnityEngine
             WrapMode mode = wrapMode;
             if ((mode == WrapMode.Once || mode == WrapMode.Default) && (m_speed >= 0f ? Elapsed >= length : Elapsed <= 0f))
             {
+                float sampled = m_sampled;
                 Stop();
+                m_sampled = sampled;
+                m_endPending = true;
+            }
+        }
+
+        // Adds the clip's events passed since the last call (a looping state passes them every cycle), before
+        // a state that plays once is stopped at its end.
+        internal void CollectEvents(System.Collections.Generic.List<AnimationEvent> into)
+        {
+            if (clip == null || !(m_enabled || m_endPending))
+            {
+                return;
+            }
+            float now = m_enabled ? Elapsed : length;
+            m_endPending = false;
+            float len = length;
+            WrapMode mode = wrapMode;
+            bool cycles = m_enabled && (mode == WrapMode.Loop || mode == WrapMode.PingPong) && len > 0f;
+            if (!cycles)
+            {
+                now = Math.Min(now, len);
+            }
+            float from = m_sampled;
+            m_sampled = now;
+            if (now <= from)
+            {
+                return;
+            }
+            AnimationEvent[] events = clip.Events;
+            int first = cycles ? (int)Math.Floor(Math.Max(from, 0f) / len) : 0;
+            int last = cycles ? Math.Min((int)Math.Floor(now / len), first + 100) : 0;
+            for (int cycle = first; cycle <= last; cycle++)
+            {
+                foreach (AnimationEvent evt in events)
+                {
+                    float at = cycle * len + evt.time;
+                    if (at > from && at <= now)
+                    {
+                        into.Add(evt);
+                    }
+                }
             }
         }
 
@@ -129,6 +177,7 @@ namespace UnityEngine
             m_enabled = false;
             weight = 0f;
             m_time = 0f;
+            m_endPending = false;
         }
     }
 }

@@ -65,6 +65,14 @@ namespace UnityEngine
                     Messages.Call(mb, "Update");
                 }
             }
+            foreach (Behaviour b in s_behaviours.ToArray())
+            {
+                Animation animation = b as Animation;
+                if (animation != null && animation.isActiveAndEnabled)
+                {
+                    animation.FireEvents();
+                }
+            }
             StepCoroutines(false);
             RunInvokes();
             CallStarts();
