@@ -9,6 +9,15 @@ namespace UnityEngine
     {
         private readonly Animation m_animation;
         private WrapMode m_wrapMode;
+        private bool m_enabled;
+        private float m_speed = 1f;
+        private float m_time;
+        // Game time when m_time was last taken.
+        private float m_playStart;
+        // Time up to which the clip's events have fired.
+        private float m_sampled = -1f;
+        // Ended by itself with events up to its end not fired yet.
+        private bool m_endPending;
 
         internal AnimationState(Animation animation, AnimationClip clip, string name)
         {
@@ -22,13 +31,55 @@ namespace UnityEngine
 
         public string name { get; set; }
 
-        public bool enabled { get; set; }
+        // Playing; a state that plays once stops by itself when its time has passed its length.
+        public bool enabled
+        {
+            get
+            {
+                Settle();
+                return m_enabled;
+            }
+            set
+            {
+                if (value == m_enabled)
+                {
+                    return;
+                }
+                m_time = Elapsed;
+                m_playStart = Time.time;
+                m_enabled = value;
+                m_sampled = m_time - 1e-6f;
+            }
+        }
 
         public float weight { get; set; }
 
-        public float speed { get; set; } = 1f;
+        public float speed
+        {
+            get { return m_speed; }
+            set
+            {
+                m_time = Elapsed;
+                m_playStart = Time.time;
+                m_speed = value;
+            }
+        }
 
-        public float time { get; set; }
+        // Seconds into the clip; it runs on with the game clock (times speed) while the state plays.
+        public float time
+        {
+            get
+            {
+                Settle();
+                return Elapsed;
+            }
+            set
+            {
+                m_time = value;
+                m_playStart = Time.time;
+                m_sampled = value - 1e-6f;
+            }
+        }
 
         public int layer { get; set; }
 
@@ -58,12 +109,75 @@ namespace UnityEngine
             return (object)state != null;
         }
 
+        private float Elapsed
+        {
+            get { return m_enabled ? m_time + Math.Max(0f, Time.time - m_playStart) * m_speed : m_time; }
+        }
+
+        // The clock runs: a Once (or Default) state stops when it reaches its end, as Unity stops it;
+        // ClampForever holds, Loop and PingPong go on.
+        private void Settle()
+        {
+            if (!m_enabled)
+            {
+                return;
+            }
+            WrapMode mode = wrapMode;
+            if ((mode == WrapMode.Once || mode == WrapMode.Default) && (m_speed >= 0f ? Elapsed >= length : Elapsed <= 0f))
+            {
+                float sampled = m_sampled;
+                Stop();
+                m_sampled = sampled;
+                m_endPending = true;
+            }
+        }
+
+        // Adds the clip's events passed since the last call (a looping state passes them every cycle), before
+        // a state that plays once is stopped at its end.
+        internal void CollectEvents(System.Collections.Generic.List<AnimationEvent> into)
+        {
+            if (clip == null || !(m_enabled || m_endPending))
+            {
+                return;
+            }
+            float now = m_enabled ? Elapsed : length;
+            m_endPending = false;
+            float len = length;
+            WrapMode mode = wrapMode;
+            bool cycles = m_enabled && (mode == WrapMode.Loop || mode == WrapMode.PingPong) && len > 0f;
+            if (!cycles)
+            {
+                now = Math.Min(now, len);
+            }
+            float from = m_sampled;
+            m_sampled = now;
+            if (now <= from)
+            {
+                return;
+            }
+            AnimationEvent[] events = clip.Events;
+            int first = cycles ? (int)Math.Floor(Math.Max(from, 0f) / len) : 0;
+            int last = cycles ? Math.Min((int)Math.Floor(now / len), first + 100) : 0;
+            for (int cycle = first; cycle <= last; cycle++)
+            {
+                foreach (AnimationEvent evt in events)
+                {
+                    float at = cycle * len + evt.time;
+                    if (at > from && at <= now)
+                    {
+                        into.Add(evt);
+                    }
+                }
+            }
+        }
+
         // Stopping rewinds, as in Unity.
         internal void Stop()
         {
-            enabled = false;
+            m_enabled = false;
             weight = 0f;
-            time = 0f;
+            m_time = 0f;
+            m_endPending = false;
         }
     }
 }
