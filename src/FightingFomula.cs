@@ -52,7 +52,7 @@ public static class FightingFomula
     /// </summary>
     public static float GetAngle(Vector3 direction)
     {
-        return (float)(System.Math.Atan2(direction.x, direction.z) * 180.0 / System.Math.PI);
+        return Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg;
     }
 
     public static List<IController> CollectTargetByCircle(Vector3 position, Vector3 face, Vector3 extend, float angle, bool showRange, bool includeDead, List<IController>[] groups)

@@ -14,11 +14,17 @@ public class TrapController : DObjectController
     public Bounds triggerBox;
 
     /// <summary>
-    /// The trap's trigger box: the BoxCollider on its object, or null.
+    /// The trap's trigger: the first BoxCollider marked as trigger under go, or null.
     /// </summary>
     public static BoxCollider GetTriggerBox(GameObject go)
     {
-        return go.GetComponent<BoxCollider>();
+        BoxCollider[] boxes = go.GetComponentsInChildren<BoxCollider>(true);
+        for (int i = 0; i < boxes.Length; ++i)
+        {
+            if (boxes[i].isTrigger)
+                return boxes[i];
+        }
+        return null;
     }
 
     /// <summary>
