@@ -12,6 +12,8 @@ namespace UnityEngine
             set { m_enabled = value; }
         }
 
+        public bool isTrigger;
+
         // World-space axis-aligned box around the shape.
         public Bounds bounds
         {
