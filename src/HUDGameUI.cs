@@ -347,7 +347,7 @@ public class HUDGameUI : UIPageManager
         throw new NotImplementedException();
     }
 
-    public void ShowTreasureInfo(TreasureObject treasure, string dropName, string name)
+    public void ShowTreasureInfo(TreasureObject treasure, Transform dropName, string name)
     {
         throw new NotImplementedException();
     }
