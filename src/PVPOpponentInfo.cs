@@ -21,6 +21,7 @@ public class PVPOpponentInfo : CUIWindow
 
     public override void Initialize()
     {
+        throw new System.NotImplementedException();
     }
 
     public override string GetPath()
