@@ -57,11 +57,6 @@ public class JSONObject
         get { return type == Type.STRING; }
     }
 
-    public bool IsNumber
-    {
-        get { return type == Type.NUMBER; }
-    }
-
     public static implicit operator bool(JSONObject o)
     {
         return o != null;

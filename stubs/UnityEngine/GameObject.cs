@@ -384,66 +384,6 @@ namespace UnityEngine
             }
         }
 
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            if (!BroadcastDeliver(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        private bool BroadcastDeliver(string methodName, object parameter)
-        {
-            if (!activeInHierarchy)
-            {
-                return false;
-            }
-            bool received = Deliver(methodName, parameter);
-            foreach (Transform child in m_transform.Children())
-            {
-                received |= child.gameObject.BroadcastDeliver(methodName, parameter);
-            }
-            return received;
-        }
-
-        public void SendMessageUpwards(string methodName)
-        {
-            SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessageUpwards(string methodName, object value)
-        {
-            SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            for (Transform t = m_transform; t != null; t = t.parent)
-            {
-                received |= t.gameObject.Deliver(methodName, value);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-            }
-        }
-
         // Calls the named method on every script (enabled or not) of this active object; true if one had it.
         internal bool Deliver(string methodName, object value)
         {
@@ -508,11 +448,6 @@ namespace UnityEngine
         {
             GameObject[] found = FindGameObjectsWithTag(tag);
             return found.Length > 0 ? found[0] : null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

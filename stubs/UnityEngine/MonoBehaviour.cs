@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         internal bool m_started;
 
-        public bool useGUILayout { get; set; } = true;
-
         internal override void Lifecycle(string message)
         {
             Messages.Call(this, message);

@@ -22,11 +22,5 @@ namespace UnityEngine
         {
             get { return 96f; }
         }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            s_width = width;
-            s_height = height;
-        }
     }
 }
