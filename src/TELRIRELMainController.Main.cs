@@ -139,7 +139,10 @@ public partial class TELRIRELMainController : Scene3D
     }
 
     public UltraCombo UltraComboData { get; private set; }
-    public override UltraCombo GetUltraComboData() { return UltraComboData; }
+    public override UltraCombo GetUltraComboData()
+    {
+        return UltraComboData;
+    }
 
     public override bool IsMainPC(GameObject go)
     {
@@ -696,12 +699,36 @@ public partial class TELRIRELMainController : Scene3D
         return result;
     }
 
-    public List<DungeonRoomObjectData> GetChestDataInThisRoom() { return Filter(ChestData, true); }
-    public List<DungeonRoomObjectData> GetChestDataNotInThisRoom() { return Filter(ChestData, false); }
-    public List<List<DungeonRoomObjectData>> GetDObjectInThisRoom() { return Filter(DObjectData, true); }
-    public List<List<DungeonRoomObjectData>> GetDObjectNotInThisRoom() { return Filter(DObjectData, false); }
-    public List<DungeonRoomObjectData> GetTreasureObjectInThisRoom() { return Filter(TreasureObjectData, true); }
-    public List<DungeonRoomObjectData> GetTreasureObjectNotInThisRoom() { return Filter(TreasureObjectData, false); }
+    public List<DungeonRoomObjectData> GetChestDataInThisRoom()
+    {
+        return Filter(ChestData, true);
+    }
+
+    public List<DungeonRoomObjectData> GetChestDataNotInThisRoom()
+    {
+        return Filter(ChestData, false);
+    }
+
+    public List<List<DungeonRoomObjectData>> GetDObjectInThisRoom()
+    {
+        return Filter(DObjectData, true);
+    }
+
+    public List<List<DungeonRoomObjectData>> GetDObjectNotInThisRoom()
+    {
+        return Filter(DObjectData, false);
+    }
+
+    public List<DungeonRoomObjectData> GetTreasureObjectInThisRoom()
+    {
+        return Filter(TreasureObjectData, true);
+    }
+
+    public List<DungeonRoomObjectData> GetTreasureObjectNotInThisRoom()
+    {
+        return Filter(TreasureObjectData, false);
+    }
+
     public int GetTreasureObjectCountInThisRoom { get { return GetTreasureObjectInThisRoom().Count; } }
     public int ThisRoomChestCount { get { return iCtrlManager.Chest.Count; } }
 
