@@ -218,7 +218,7 @@ public class Hero : IComparable<Hero>
 
     public int Star
     {
-        get { throw new System.NotImplementedException(); }
+        get { return m_iStar; }
     }
 
     public int Power
