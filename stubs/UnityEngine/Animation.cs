@@ -120,11 +120,6 @@ namespace UnityEngine
             Play(animation, PlayMode.StopSameLayer);
         }
 
-        public void CrossFade(string animation, float fadeLength)
-        {
-            Play(animation, PlayMode.StopSameLayer);
-        }
-
         // With nothing animated the fade takes no time: the state plays and the others stop at once.
         public void CrossFade(string animation, float fadeLength, PlayMode mode)
         {

@@ -50,11 +50,6 @@ namespace UnityEngine
             Engine.QueueLoad(name, false);
         }
 
-        public static void LoadLevel(int index)
-        {
-            Engine.QueueLoad(Engine.SceneName(index), false);
-        }
-
         public static void LoadLevelAdditive(string name)
         {
             Engine.QueueLoad(name, true);

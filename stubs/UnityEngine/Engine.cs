@@ -333,11 +333,6 @@ namespace UnityEngine
             return s_scenes.FindIndex(s => s.Key == name);
         }
 
-        internal static string SceneName(int index)
-        {
-            return index >= 0 && index < s_scenes.Count ? s_scenes[index].Key : null;
-        }
-
         // The level is loaded at the start of the next frame, as Unity loads it after the current one.
         internal static AsyncOperation QueueLoad(string name, bool additive)
         {

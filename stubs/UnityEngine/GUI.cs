@@ -63,11 +63,6 @@ namespace UnityEngine
             return clientRect;
         }
 
-        public static Rect ModalWindow(int id, Rect clientRect, GUI.WindowFunction func, string text, GUIStyle style)
-        {
-            return clientRect;
-        }
-
         public static void DragWindow()
         {
         }

@@ -27,10 +27,5 @@ namespace UnityEngine
         {
             get { return GetComponent<Renderer>(); }
         }
-
-        public Rigidbody rigidbody
-        {
-            get { return GetComponent<Rigidbody>(); }
-        }
     }
 }

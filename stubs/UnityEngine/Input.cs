@@ -29,12 +29,6 @@ namespace UnityEngine
             get { return new Touch[0]; }
         }
 
-        // No mouse: the pointer rests at the screen's corner.
-        public static Vector3 mousePosition
-        {
-            get { return Vector3.zero; }
-        }
-
         public static bool GetKey(KeyCode key)
         {
             return false;

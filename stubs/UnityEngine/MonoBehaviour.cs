@@ -34,11 +34,6 @@ namespace UnityEngine
             Engine.StopCoroutines(this, null);
         }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         // ---- coroutines ----
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -125,11 +120,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.IsInvoking(this, null);
         }
 
         public bool IsInvoking(string methodName)

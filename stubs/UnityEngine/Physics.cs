@@ -12,12 +12,6 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            hitInfo = new RaycastHit();
-            return false;
-        }
-
         public static RaycastHit[] RaycastAll(Ray ray)
         {
             return new RaycastHit[0];

@@ -182,17 +182,6 @@ namespace UnityEngine
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         }
 
-        // Angle in degrees between two rotations.
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Dot(a, b);
-            if (dot > 0.999999f || dot < -0.999999f)
-            {
-                return 0f;
-            }
-            return (float)(Math.Acos(Math.Min(Math.Abs(dot), 1f)) * 2.0 * 180.0 / Math.PI);
-        }
-
         public static Quaternion Inverse(Quaternion rotation)
         {
             float n = Dot(rotation, rotation);

@@ -39,16 +39,6 @@ namespace UnityEngine
             return new RenderTexture(width, height, depthBuffer, format);
         }
 
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-        {
-            return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
-        }
-
-        public static RenderTexture GetTemporary(int width, int height)
-        {
-            return GetTemporary(width, height, 0, RenderTextureFormat.Default);
-        }
-
         public static void ReleaseTemporary(RenderTexture temp)
         {
             if (temp != null && !s_pool.Contains(temp))

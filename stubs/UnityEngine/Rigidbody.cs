@@ -51,11 +51,6 @@ namespace UnityEngine
             }
         }
 
-        public void AddForce(Vector3 force)
-        {
-            AddForce(force, ForceMode.Force);
-        }
-
         // The spin the off-centre point would give is not kept: no body turns here.
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
         {

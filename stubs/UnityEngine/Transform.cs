@@ -29,11 +29,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
-        }
-
         // Re-parents; worldPositionStays keeps the world pose, as Unity does.
         public void SetParent(Transform parent, bool worldPositionStays)
         {
@@ -256,7 +251,7 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 point)
         {
-            Vector3 local = m_localPosition + m_localRotation * Scale(m_localScale, point);
+            Vector3 local = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, point);
             return m_parent == null ? local : m_parent.TransformPoint(local);
         }
 
@@ -283,11 +278,6 @@ namespace UnityEngine
         }
 
         // ---- movement ----
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
 
         public void LookAt(Vector3 worldPosition)
         {
@@ -330,11 +320,6 @@ namespace UnityEngine
         private static float Div(float a, float b)
         {
             return b == 0f ? 0f : a / b;
-        }
-
-        private static Vector3 Scale(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         }
     }
 }

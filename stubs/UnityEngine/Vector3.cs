@@ -229,10 +229,5 @@ namespace UnityEngine
         {
             return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z);
         }
-
-        public string ToString(string format)
-        {
-            return string.Format("({0}, {1}, {2})", x.ToString(format), y.ToString(format), z.ToString(format));
-        }
     }
 }
