@@ -14,11 +14,6 @@ namespace UnityEngine
             m_current = new AnimatorStateInfo(stateNameHash);
         }
 
-        public void Play(string stateName)
-        {
-            Play(stateName.GetHashCode());
-        }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             return m_current;

@@ -5,11 +5,8 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
 
-        public float progress { get; private set; }
-
         internal void Finish()
         {
-            progress = 1f;
             isDone = true;
         }
     }

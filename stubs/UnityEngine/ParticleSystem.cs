@@ -75,11 +75,6 @@ namespace UnityEngine
             }
         }
 
-        // Removes the particles alive now; there are none to remove here, and the play state stays.
-        public void Clear()
-        {
-        }
-
         public void Clear(bool withChildren)
         {
         }
