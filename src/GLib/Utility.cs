@@ -128,6 +128,8 @@ namespace GLib
                         pass = true;
                 }
 
+                if (ch != sWord || pass)
+                    sNow += ch;
                 if (ch == sWord)
                 {
                     if (pass)

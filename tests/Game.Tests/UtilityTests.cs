@@ -18,4 +18,12 @@ public class UtilityTests
         Assert.Equal("d", Utility.StringReadUntil("abc;d", 4, ';', ref end));
         Assert.Equal(5, end);
     }
+
+    [Fact]
+    public void StringReadUntilEx_reads_to_the_separator_outside_brackets_and_quotes()
+    {
+        int end = 0;
+        Assert.Equal("say {it's} \"'\" now", Utility.StringReadUntilEx("'say {it's} \"'\" now' x", 1, '\'', ref end));
+        Assert.Equal(19, end);
+    }
 }
