@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class TableTests
+{
+    // As LoginPanel reads the area files: whatever stands before the "Table" marker is cut off.
+    private static string FromMarker(string text)
+    {
+        int tableStart = text.IndexOf("Table");
+        return tableStart != -1 ? text.Substring(tableStart) : text;
+    }
+
+    [Fact]
+    public void A_small_table_reads_its_rows_by_key_with_quoted_cells_and_the_first_of_a_repeated_key()
+    {
+        GUtTableKey1<int> table = new GUtTableKey1<int>("Table/Test");
+        table.ParseText("Table,Name,Message,Rate\r\n1,\"Iron, Sword\",\"\",1.5\r\n\r\n2,Shield,Hi,2\r\n1,Other,x,9\r\n");
+
+        Assert.Equal(new List<int> { 1, 2 }, table.GetIDList());
+        Assert.Equal("Iron, Sword", table.GetValue<string>(1, "Name"));
+        Assert.Equal("none", table.GetValue(1, "Message", "none"));
+        Assert.Equal(1.5f, table.GetValue<float>(1, "Rate"));
+        Assert.Equal("Hi", table.GetValue<string>(2, "Message"));
+        Assert.Equal(7, table.GetValue(3, "Rate", 7));
+        Assert.Equal(0, table.GetValue<int>(2, "Missing"));
+    }
+
+    [Fact]
+    public void The_area_list_keeps_every_row_of_a_key_in_order_after_the_text_before_the_marker()
+    {
+        GUtTableKey1List<string> table = new GUtTableKey1List<string>(string.Empty);
+        table.ParseText(FromMarker("\uFEFFTable,Server,Name,url\n1.0.0,s1,First,http://a/\ndefault,local,Local,http://b/\n1.0.0,s2,Second,http://c/\n"));
+
+        Assert.True(table.HasKey("1.0.0"));
+        Assert.Equal(2, table.GetIDCount("1.0.0"));
+        Assert.Equal("s2", table.GetValue<string>("1.0.0", 1, "Server"));
+        Assert.Equal("http://b/", table.GetValue<string>("default", 0, "url"));
+        Assert.Equal(0, table.GetIDCount("2.0.0"));
+    }
+
+    [Fact]
+    public void The_time_setting_table_is_keyed_by_locale_and_time_zone()
+    {
+        GUtTableKey2<string, int> table = new GUtTableKey2<string, int>(string.Empty);
+        table.ParseText(FromMarker("\uFEFFTable,TimeZone,Area\ndefault,0,local\ndefault,8,asia\nzh-tw,8,tw\n"));
+
+        Assert.True(table.HasKey("zh-tw", 8));
+        Assert.False(table.HasKey("zh-tw", 0));
+        Assert.Equal("tw", table.GetValue<string>("zh-tw", 8, "Area"));
+        Assert.Equal("asia", table.GetValue<string>("default", 8, "Area"));
+        Assert.Equal(new List<int> { 0, 8 }, table.GetID2List("default"));
+    }
+
+    [Fact]
+    public void The_language_setting_picks_english_off_device_and_the_texts_follow_the_language()
+    {
+        Engine.Reset();
+        LocalizationEx.SetResourceTable("Table/Localization/LocalString",
+            "Table,zh-TW,en-US\nLS12,\u9023\u7dda\u5931\u6557,\"Connection failed\"\n");
+        GUtTableKey2<string, string> languages = new GUtTableKey2<string, string>(string.Empty);
+        languages.ParseText("Table,Locale,Language\nen,\"\",en-US\nzh,tw,zh-TW\n");
+
+        Singleton<Main>.Instance.AutoSwitchLanguageFrom(languages);
+        Assert.Equal("en-US", Localization.language);
+        Assert.Equal("Connection failed", Localization.Get("LS12"));
+
+        Singleton<Main>.Instance.SwitchLanguage("fr-FR");
+        Assert.Equal("\u9023\u7dda\u5931\u6557", Localization.Get("LS12"));
+        Engine.Reset();
+    }
+}
