@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +12,30 @@ public class TableTests
     {
         int tableStart = text.IndexOf("Table");
         return tableStart != -1 ? text.Substring(tableStart) : text;
+    }
+
+    [Fact]
+    public void The_local_tables_load_from_the_resources_and_answer_settings_and_the_language_mapping()
+    {
+        Engine.Reset();
+        string folder = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(folder, "src", "Resources")))
+        {
+            folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
+        }
+        Engine.ResourcesFolder = Path.Combine(folder, "src", "Resources");
+        bool finished = false;
+        CommonData.Instance.OnLoadTableFinish = () => finished = true;
+
+        CommonData.Instance.LoadLocalTables();
+
+        Assert.True(finished);
+        Assert.True(CommonData.Instance.LocalTableLoaded);
+        Assert.Equal("60", CommonData.Instance.GetSetting("MaxLevel"));
+        Assert.Equal(string.Empty, CommonData.Instance.GetSetting("NoSuchSetting"));
+        Assert.Equal("en-US", CommonData.Instance.GetLanguageMapping("xx", "yy"));
+        CommonData.Instance.OnLoadTableFinish = null;
+        Engine.Reset();
     }
 
     [Fact]
