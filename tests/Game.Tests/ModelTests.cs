@@ -66,4 +66,15 @@ public class ModelTests
         Assert.Equal(new DateTime(2027, 1, 15, 8, 0, 0, DateTimeKind.Utc), local.ToUniversalTime());
         Assert.Equal(1800000000, GUtTime.DataTimeToUnixTime(local));
     }
+
+    [Fact]
+    public void Circles_touch_on_the_ground_plane_and_push_apart_from_the_second_to_the_first()
+    {
+        Vector3 normal;
+        Assert.True(FightingFomula.CircleToCircle(new Vector3(3f, 5f, 4f), 2f, Vector3.zero, 3f, out normal));
+        Assert.Equal(0.6f, normal.x, 4);
+        Assert.Equal(0f, normal.y, 4);
+        Assert.Equal(0.8f, normal.z, 4);
+        Assert.False(FightingFomula.CircleToCircle(new Vector3(3f, 0f, 4f), 1.9f, Vector3.zero, 3f));
+    }
 }
