@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         internal bool m_started;
 
-        public bool useGUILayout { get; set; } = true;
-
         internal override void Lifecycle(string message)
         {
             Messages.Call(this, message);
@@ -34,11 +32,6 @@ namespace UnityEngine
         internal override void StoppedByDeactivation()
         {
             Engine.StopCoroutines(this, null);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
 
         // ---- coroutines ----
@@ -127,11 +120,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.IsInvoking(this, null);
         }
 
         public bool IsInvoking(string methodName)
