@@ -50,7 +50,9 @@ public class GALVOTIXPlugin : MonoBehaviour
 	
 	void Awake()
 	{
-		if(m_Plugin == null) {
+		// The native object exists only on an Android device; elsewhere m_Plugin stays null and
+		// the _Check* methods skip each call.
+		if(m_Plugin == null && Application.platform == RuntimePlatform.Android) {
 			m_Plugin = new AndroidJavaObject("com.qualeza.sdk.unity_plugin_lite.ISGameLite");
 		}
 		// Passes the GameObject's name to the native side so that messages can be addressed to

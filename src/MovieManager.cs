@@ -29,7 +29,19 @@ public class MovieManager : Singleton<MovieManager>
     /// <param name="depth">The depth it is drawn at; -1 draws it behind everything.</param>
     public void PlayMovie(string fileName, Action onFinished, Action onSkip, string subtitle, float depth, bool loop)
     {
-        throw new NotImplementedException();
+        m_sMovie = fileName;
+        MovieUIPanel.depth = (int)depth;
+        MovieUIPanel.gameObject.SetActive(true);
+        m_bPlaying = true;
+        // No video is decoded here, so a movie that does not loop has no frame to show and ends at once.
+        if (!loop)
+        {
+            Close();
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        }
     }
 
     /// <summary>

@@ -451,7 +451,11 @@ public class Option : Singleton<Option>
         bool opengles3 = true;
         int processCount = 4;
         memory = SystemInfo.systemMemorySize;
-        opengles3 = AndroidCommonMethod.IsSupportOpenGLES3();
+        // Only an Android device is asked; elsewhere GLES3 is taken as present.
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            opengles3 = AndroidCommonMethod.IsSupportOpenGLES3();
+        }
         processCount = SystemInfo.processorCount;
         Model model = Model.Undefined;
         if (memory > 1024 && opengles3)

@@ -42,12 +42,15 @@ public class ServerInterface
 
 	public static string GetLocale()
 	{
-		// There is no platform check, so this works only on Android. The locale comes back
-		// lowercased.
+		// The locale comes back lowercased; it is empty off Android.
 		Debug.Log("Getlocale");
-		AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-		string locale = jo.Call<string>("GetLocale").ToLower();
+		string locale = string.Empty;
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+			locale = jo.Call<string>("GetLocale").ToLower();
+		}
 		Debug.Log("locale:" + locale);
 		return locale;
 	}
