@@ -24,8 +24,8 @@ public class HostSettings
     // Points the addresses at this machine: the area and portal URLs before the login scene starts.
     public void ApplyAddresses()
     {
-        // TODO(issue 3): WebService.CWebService.m_sAreaURL = AreaURL; WebService.CWebService.m_sPortalURL = PortalURL;
-        // (CWebService is not in the build yet.)
+        WebService.CWebService.m_sAreaURL = AreaURL;
+        WebService.CWebService.m_sPortalURL = PortalURL;
         ApplyNetworkAddresses();
     }
 

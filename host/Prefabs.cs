@@ -20,6 +20,13 @@ public static class Prefabs
         { "UILocal/Prefabs/fight_start_en", typeof(Animation) },
         { "UILocal/Prefabs/HUD_Bottom", typeof(HUDMissionInfo) },
         { "UILocal/Prefabs/FinalDialog", typeof(HUDRecheckQuitGame) },
+        { "UILocal/Prefabs/UILoading", typeof(UILoadingBox) },
+    };
+
+    // Children that the loading code finds by name (transform.Find), with the component it asks of them.
+    private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
+    {
+        { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -58,7 +65,16 @@ public static class Prefabs
                 component = null;
             }
         }
-        return Build(null, name, component);
+        GameObject go = Build(null, name, component);
+        (string, Type)[] children;
+        if (s_children.TryGetValue(path, out children))
+        {
+            foreach ((string child, Type type) in children)
+            {
+                Build(go, child, type);
+            }
+        }
+        return go;
     }
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type

@@ -28,8 +28,8 @@ public static class Program
         Engine.ResourcesFolder = Path.Combine(root, "src", "Resources");
         Engine.PlayerPrefsFile = Path.Combine(root, settings.PlayerPrefsFile);
         Engine.PrefabResolver = Prefabs.Resolve;
-        // TODO(issue 3): Prefabs.AddWindows(typeof(CUIWindow), t => ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t)).GetPath()),
-        // once CUIWindow is in the build.
+        Prefabs.AddWindows(typeof(CUIWindow), t => ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t)).GetPath());
+        Commands.WindowType = typeof(CUIWindow);
         Scenes.Register();
         settings.ApplyAddresses();
     }

@@ -11,8 +11,12 @@ public static class Scenes
         // LoginScene: LoginPanel under the UI camera; LobbyScene3D: LobbyMain tagged main_control;
         // FightingScene: TELRIRELMainController, TELRIRELFightingState and TELRIRELTutorialState tagged main_control;
         // BattleReward: BattleRewardPanel under the UI camera; NetworkingScene: NetworkClientMain tagged main_control.
-        Engine.RegisterScene("LoginScene", () => BuildCameras());
-        Engine.RegisterScene("LobbyScene3D", () => BuildCameras());
+        Engine.RegisterScene("LoginScene", () => { Prefabs.Build(BuildCameras(), "LoginPanel", typeof(LoginPanel)); });
+        Engine.RegisterScene("LobbyScene3D", () =>
+        {
+            BuildCameras();
+            Prefabs.Build(null, "LobbyMain", typeof(LobbyMain)).tag = "main_control";
+        });
         Engine.RegisterScene("FightingScene", () => BuildCameras());
         Engine.RegisterScene("BattleReward", () => BuildCameras());
         Engine.RegisterScene("NetworkingScene", () => BuildCameras());
