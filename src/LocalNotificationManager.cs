@@ -65,7 +65,7 @@ public class LocalNotificationManager
 	
 	private static ILocalPushNotification m_Implement;
 
-	private static List<int> s_AllNotificationIDs = null;
+	private static List<int> s_AllNotificationIDs = new List<int>(0);
 	
 	static ILocalPushNotification Implement {
 		get {
@@ -140,7 +140,7 @@ public class LocalNotificationManager
 	//取消全部推播
 	public static void CancelAllNotifications() {
 		// Cancels only the ids given to Initialize; the implementation's CancelAllNotification is
-		// not used. Throws if Initialize was never called, since the list is still null.
+		// not used. Before Initialize there is none to cancel.
 		for(int index = 0; index < s_AllNotificationIDs.Count; index++) {
 			Implement.CancelNotification(s_AllNotificationIDs[index]);
 		}

@@ -140,12 +140,11 @@ public class Main : Singleton<Main>
     }
 
     /// <summary>
-    /// The device's unique id (SystemInfo.deviceUniqueIdentifier, which the engine stand-in lacks
-    /// yet).
+    /// The device's unique id.
     /// </summary>
     public string GetMachineID()
     {
-        throw new NotImplementedException();
+        return SystemInfo.deviceUniqueIdentifier;
     }
 
     /// <summary>
@@ -254,24 +253,121 @@ public class Main : Singleton<Main>
         fn();
     }
 
+    /// <summary>
+    /// Asks the chosen area's portal for its state: the server list ("ServerList", "default_server")
+    /// when bServerList, and whether the area is under maintenance ("Maintain", with
+    /// "MaintainContent", "MaintainTime", "MaintainURL" and "UpdateURL"). When bMaintain and the
+    /// area is under maintenance, its message is shown instead of going on; else onFinished gets
+    /// the reply.
+    /// </summary>
     public void RequestPortal(bool bServerList, bool bMaintain, bool bShowConnect, Action<CJsonValue> onFinished, string connectText)
     {
-        throw new NotImplementedException();
+        Dictionary<string, string> post = new Dictionary<string, string>
+        {
+            { "serverlist", bServerList ? "1" : "0" },
+            { "platform", Platform() },
+            { "version", ServerInterface.Version() },
+            { "language", Localization.language },
+        };
+        CUIWebService.RequestWithConnectUI("serverlist", MiniJSON.Json.Serialize(post), bShowConnect, connectText, true, (result) =>
+        {
+            AreaInfo area = SelectAreaInfo;
+            CJsonValue json = result.jsonValue;
+            area.m_bMaintain = json.Get<bool>("Maintain", false);
+            area.m_bMaintainContent = json.Get<string>("MaintainContent", string.Empty);
+            area.m_bMaintainTime = json.Get<string>("MaintainTime", string.Empty);
+            area.m_bMaintainURL = json.Get<string>("MaintainURL", string.Empty);
+            area.m_UpdataURL = json.Get<string>("UpdateURL", string.Empty);
+            if (bMaintain && area.m_bMaintain)
+            {
+                Singleton<CUIManager>.Instance.ShowMessage(string.Empty, area.m_bMaintainTime, area.m_bMaintainContent, null);
+                return;
+            }
+            if (onFinished != null)
+            {
+                onFinished(json);
+            }
+        }, null, WebService.CWebService.Option.Portal);
     }
 
+    /// <summary>
+    /// Logs in to the portal as loginKind (a LoginKind) with the name and password, and the extra
+    /// fields. A guest with no name logs in by this device's id. The reply says whether the
+    /// account is bound ("HasAccountBind", "AllAccountBind"); a new account comes back as
+    /// "newaccount" and "newpass". A refusal's error code goes to onError.
+    /// </summary>
     public void LoginToPortal(int loginKind, string username, string password, Dictionary<string, string> extra, Action<WebService.CWebServiceResult> onSuccess, Action<int> onError)
     {
-        throw new NotImplementedException();
+        if (loginKind == (int)LoginKind.Guest && string.IsNullOrEmpty(username))
+        {
+            username = GetMachineID();
+        }
+        Dictionary<string, string> post = new Dictionary<string, string>
+        {
+            { "type", loginKind.ToString() },
+            { "username", username },
+            { "password", password },
+        };
+        if (extra != null)
+        {
+            foreach (KeyValuePair<string, string> pair in extra)
+            {
+                post[pair.Key] = pair.Value;
+            }
+        }
+        CUIWebService.RequestWithConnectUI("login", MiniJSON.Json.Serialize(post), true, Localization.Get("LS2003"), true, (result) =>
+        {
+            HasAccountBind = result.jsonValue.Get<bool>("HasAccountBind", false);
+            AllAccountBind = result.jsonValue.Get<bool>("AllAccountBind", false);
+            if (onSuccess != null)
+            {
+                onSuccess(result);
+            }
+        }, onError, WebService.CWebService.Option.Portal);
     }
 
+    /// <summary>
+    /// Asks the portal into the game server serverID; onSuccess gets the login code ("code") that
+    /// the game server's login takes.
+    /// </summary>
     public void SelectServer(string serverID, Action<string> onSuccess, Action<int> onError)
     {
-        throw new NotImplementedException();
+        Dictionary<string, string> post = new Dictionary<string, string>
+        {
+            { "server_id", serverID },
+        };
+        CUIWebService.RequestWithConnectUI("selectserver", MiniJSON.Json.Serialize(post), true, true, (result) =>
+        {
+            GameServerID = serverID;
+            if (onSuccess != null)
+            {
+                onSuccess(result.jsonValue.Get<string>("code", string.Empty));
+            }
+        }, onError, WebService.CWebService.Option.Portal);
     }
 
+    /// <summary>
+    /// Logs in to the chosen game server with the portal's login code; MainPlayer reads the
+    /// player's data from the reply, then onFinished runs.
+    /// </summary>
     public void LoginToGameServer(Action onFinished)
     {
-        throw new NotImplementedException();
+        Dictionary<string, string> post = new Dictionary<string, string>
+        {
+            { "code", LoginCode },
+            { "server_id", GameServerID },
+        };
+        CUIWebService.RequestWithConnectUI("login/login", MiniJSON.Json.Serialize(post), true, true, (result) =>
+        {
+            Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        }, (errorID) =>
+        {
+            DisplayLoginFail(errorID);
+        });
     }
 
     /// <summary>

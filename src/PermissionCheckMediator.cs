@@ -26,7 +26,7 @@ public class PermissionCheckMediator : CDaemon<PermissionCheckMediator>
     #region Interface
     /// <summary>
     /// Must run before any other call here, because CallPermission, CheckPermission and checkapk
-    /// use m_Plugin without a null check. The callbacks are wired after the plugin block, so they
+    /// use m_Plugin, which only an Android device has. The callbacks are wired after the plugin block, so they
     /// are set even if plugin creation throws.
     /// </summary>
     public void Initialize()
@@ -34,7 +34,7 @@ public class PermissionCheckMediator : CDaemon<PermissionCheckMediator>
         string targetPlugin = "com.QualeZa.ExtendUtils.PermissionCheck";
         string sUnityCallBackObjectName = gameObject.name;
 
-        if (m_Plugin == null)
+        if (m_Plugin == null && Application.platform == RuntimePlatform.Android)
         {
             try
             {
@@ -124,6 +124,12 @@ public class PermissionCheckMediator : CDaemon<PermissionCheckMediator>
     }
     public void CheckPermission(string permission)
     {
+        // Only Android asks for permissions at run time; elsewhere each is held.
+        if (Application.platform != RuntimePlatform.Android)
+        {
+            _Checkcallback(true);
+            return;
+        }
         m_Plugin.Call("OnCheck", permission);
     }
 
@@ -238,6 +244,12 @@ public class PermissionCheckMediator : CDaemon<PermissionCheckMediator>
     {
         Log("check apk => " + packagename);
         _checkapkcallback = _callback;
+        // Android apps are installed only on an Android device.
+        if (Application.platform != RuntimePlatform.Android)
+        {
+            returnCode("99|false");
+            return;
+        }
         m_Plugin.Call("OnCheckapk", packagename);
     }
     #endregion
