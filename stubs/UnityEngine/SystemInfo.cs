@@ -11,6 +11,16 @@ namespace UnityEngine
             get { return RuntimeInformation.OSArchitecture + " " + RuntimeInformation.OSDescription; }
         }
 
+        // This machine's own lasting id: a hash of its name and the user's, the same on each run.
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                byte[] hash = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                return Convert.ToHexString(hash).ToLowerInvariant();
+            }
+        }
+
         public static string deviceName
         {
             get { return Environment.MachineName; }
