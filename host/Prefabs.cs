@@ -27,6 +27,7 @@ public static class Prefabs
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
