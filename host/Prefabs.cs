@@ -21,6 +21,7 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_Bottom", typeof(HUDMissionInfo) },
         { "UILocal/Prefabs/FinalDialog", typeof(HUDRecheckQuitGame) },
         { "UILocal/Prefabs/UILoading", typeof(UILoadingBox) },
+        { "Table/BscJsonContainer", typeof(TextAssetCollector) },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
@@ -49,10 +50,11 @@ public static class Prefabs
 
     // Engine.PrefabResolver: a window's prefab, or a blank GameObject carrying the component the path names
     // (its last part, as "UILocal/Prefabs/ItemSlot" carries ItemSlot) or the table above gives. Tables and
-    // dungeon data are text files under src/Resources, never prefabs.
+    // dungeon data are text files under src/Resources, never prefabs (but for the table's container of
+    // BSC texts, whose list is blank here).
     public static UnityEngine.Object Resolve(string path)
     {
-        if (path.StartsWith("Table/") || path.StartsWith("ScenePageData/"))
+        if ((path.StartsWith("Table/") || path.StartsWith("ScenePageData/")) && !s_components.ContainsKey(path))
         {
             return null;
         }
