@@ -20,6 +20,15 @@ public static class Prefabs
         { "UILocal/Prefabs/fight_start_en", typeof(Animation) },
         { "UILocal/Prefabs/HUD_Bottom", typeof(HUDMissionInfo) },
         { "UILocal/Prefabs/FinalDialog", typeof(HUDRecheckQuitGame) },
+        { "UILocal/Prefabs/UILoading", typeof(UILoadingBox) },
+        { "Table/BscJsonContainer", typeof(TextAssetCollector) },
+    };
+
+    // Children that the loading code finds by name (transform.Find), with the component it asks of them.
+    private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
+    {
+        { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -41,10 +50,11 @@ public static class Prefabs
 
     // Engine.PrefabResolver: a window's prefab, or a blank GameObject carrying the component the path names
     // (its last part, as "UILocal/Prefabs/ItemSlot" carries ItemSlot) or the table above gives. Tables and
-    // dungeon data are text files under src/Resources, never prefabs.
+    // dungeon data are text files under src/Resources, never prefabs (but for the table's container of
+    // BSC texts, whose list is blank here).
     public static UnityEngine.Object Resolve(string path)
     {
-        if (path.StartsWith("Table/") || path.StartsWith("ScenePageData/"))
+        if ((path.StartsWith("Table/") || path.StartsWith("ScenePageData/")) && !s_components.ContainsKey(path))
         {
             return null;
         }
@@ -58,7 +68,16 @@ public static class Prefabs
                 component = null;
             }
         }
-        return Build(null, name, component);
+        GameObject go = Build(null, name, component);
+        (string, Type)[] children;
+        if (s_children.TryGetValue(path, out children))
+        {
+            foreach ((string child, Type type) in children)
+            {
+                Build(go, child, type);
+            }
+        }
+        return go;
     }
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type
