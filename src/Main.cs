@@ -227,11 +227,13 @@ public class Main : Singleton<Main>
     }
 
     /// <summary>
-    /// Builds the game's data from the parsed tables.
+    /// Marks the game's data as built from the tables: each table reads its rows as its text is set,
+    /// and CommonData.MakeAssociation has built the lookups across them; the windows waiting on
+    /// IsTableDataParsed go on.
     /// </summary>
     public void ParseTableDatas()
     {
-        throw new NotImplementedException();
+        m_bTableDataParsed = true;
     }
 
     /// <summary>
