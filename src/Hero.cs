@@ -350,9 +350,18 @@ public class Hero : IComparable<Hero>
         return max;
     }
 
+    /// <summary>
+    /// The level a skill can reach at the hero's rank: the MaxHeroSkillLevel setting's entry for
+    /// the rank, its last entry past the list's end. Every slot shares the rank's cap.
+    /// </summary>
     public int MaxSkillLevel(int slot = 0)
     {
-        throw new System.NotImplementedException();
+        List<int> levels = CommonData.Instance.HeroSkillLevel;
+        if (levels.Count == 0)
+        {
+            return 0;
+        }
+        return levels[Math.Min(Math.Max(m_iRank - 1, 0), levels.Count - 1)];
     }
 
     /// <summary>

@@ -972,9 +972,31 @@ public class MainPlayer : Singleton<MainPlayer>
     #endregion
 
     #region Hints
+    /// <summary>
+    /// Whether the hero (any owned hero for 0) has a skill below its cap while skill points are
+    /// left to raise it; UIHero's hint is refreshed as the skill points change.
+    /// </summary>
     public bool IsHeroHint(int heroID = 0)
     {
-        throw new System.NotImplementedException();
+        if (SkillPoint <= 0)
+        {
+            return false;
+        }
+        foreach (Hero hero in Heros.GetActiveHeroLists())
+        {
+            if (heroID != 0 && hero.m_iHeroID != heroID)
+            {
+                continue;
+            }
+            for (int slot = 0; slot < hero.m_iSkillLevel.Length; ++slot)
+            {
+                if (hero.m_iSkillLevel[slot] < hero.MaxSkillLevel(slot))
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
     }
 
     public bool IsHeroSkinHint(int heroID)
