@@ -15,7 +15,10 @@ public static class Scenes
         Engine.RegisterScene("LobbyScene3D", () =>
         {
             BuildCameras();
-            Prefabs.Build(null, "LobbyMain", typeof(LobbyMain)).tag = "main_control";
+            GameObject lobby = Prefabs.Build(null, "LobbyMain", typeof(LobbyMain));
+            lobby.tag = "main_control";
+            // The loading page's hint label, which LobbyMain finds by name.
+            Prefabs.Build(lobby.GetComponent<LobbyMain>().LobbyUILoadingObject, "Tip", typeof(UILabel));
         });
         Engine.RegisterScene("FightingScene", () => BuildCameras());
         Engine.RegisterScene("BattleReward", () => BuildCameras());
