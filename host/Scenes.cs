@@ -19,6 +19,9 @@ public static class Scenes
             lobby.tag = "main_control";
             // The loading page's hint label, which LobbyMain finds by name.
             Prefabs.Build(lobby.GetComponent<LobbyMain>().LobbyUILoadingObject, "Tip", typeof(UILabel));
+            // The joystick prefab carries its adapter, which Scene3D.CreateJoystick asks of it.
+            typeof(LobbyMain).GetField("JoystickPrefabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(lobby.GetComponent<LobbyMain>(), Prefabs.Build(lobby, "JoystickPrefab", typeof(EasyJoystickAdapter)));
         });
         Engine.RegisterScene("FightingScene", () => BuildCameras());
         Engine.RegisterScene("BattleReward", () => BuildCameras());
