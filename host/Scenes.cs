@@ -19,6 +19,13 @@ public static class Scenes
             lobby.tag = "main_control";
             // The loading page's hint label, which LobbyMain finds by name.
             Prefabs.Build(lobby.GetComponent<LobbyMain>().LobbyUILoadingObject, "Tip", typeof(UILabel));
+            // The lobby's 2D layer with its own inspector-set fields.
+            LobbyMain main = lobby.GetComponent<LobbyMain>();
+            UnityEngine.Object.DestroyImmediate(main.UIlobby.gameObject);
+            main.UIlobby = Prefabs.Build(lobby, "UIlobby", typeof(UILobby)).GetComponent<UILobby>();
+            // Its lobbyMain is bound at run time (InitLobbyMain), not a second LobbyMain.
+            UnityEngine.Object.DestroyImmediate(main.UIlobby.lobbyMain.gameObject);
+            main.UIlobby.lobbyMain = null;
             // The joystick prefab carries its adapter, which Scene3D.CreateJoystick asks of it.
             typeof(LobbyMain).GetField("JoystickPrefabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(lobby.GetComponent<LobbyMain>(), Prefabs.Build(lobby, "JoystickPrefab", typeof(EasyJoystickAdapter)));

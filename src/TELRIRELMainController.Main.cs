@@ -498,9 +498,18 @@ public partial class TELRIRELMainController : Scene3D
         ARAM_FirstKill = false;
     }
 
+    /// <summary>
+    /// Gives each character the shaders of the options now set.
+    /// </summary>
     public static void RefrashCharacterList(List<IController> characters)
     {
-        throw new System.NotImplementedException();
+        foreach (IController character in characters)
+        {
+            if (character != null)
+            {
+                character.ChangeShaderForOption();
+            }
+        }
     }
 
     public IController SelectNearestTarget(IController self, Vector3 position, bool includeDead, List<IController> targets, float radius = 999f, bool checkVisible = true, bool checkZone = true, bool checkObstacle = false, bool checkPath = false)

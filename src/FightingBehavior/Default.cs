@@ -84,7 +84,11 @@ namespace FightingBehavior
                 GetDrops = Methods.Empty;
             }
             ShowUI = _ShowUI;
-            StartTimer = mainCtrl.FightState.StartTimer;
+            // The lobby has no fight state; it keeps the base's empty timer.
+            if (mainCtrl != null)
+            {
+                StartTimer = mainCtrl.FightState.StartTimer;
+            }
             OnFinalShowHandle = Win;
         }
     }
