@@ -26,6 +26,8 @@ public static class Scenes
             // Its lobbyMain is bound at run time (InitLobbyMain), not a second LobbyMain.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.lobbyMain.gameObject);
             main.UIlobby.lobbyMain = null;
+            // The 3D camera follows the main character (Scene3D.MainCameraCtrl, set in the scene).
+            main.MainCameraCtrl = main.Camera3D.gameObject.AddComponent<SmoothFollow>();
             // The joystick prefab carries its adapter, which Scene3D.CreateJoystick asks of it.
             typeof(LobbyMain).GetField("JoystickPrefabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(lobby.GetComponent<LobbyMain>(), Prefabs.Build(lobby, "JoystickPrefab", typeof(EasyJoystickAdapter)));

@@ -197,8 +197,8 @@ namespace FightingBehavior
         /// </summary>
         protected virtual void Init()
         {
-            // A missing or zero LimitTime means the level has no timer.
-            timeLimit = CommonData.Instance.mLevelTable.GetValue<int>(mainCtrl.LevelID, "LimitTime", 0);
+            // A missing or zero LimitTime means the level has no timer; the lobby has no level.
+            timeLimit = mainCtrl != null ? CommonData.Instance.mLevelTable.GetValue<int>(mainCtrl.LevelID, "LimitTime", 0) : 0;
             // haveTiming is decided from the level table before the stored override, so the
             // override changes the length but never turns the timer on or off.
             haveTiming = timeLimit > 0;
