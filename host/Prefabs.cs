@@ -22,6 +22,16 @@ public static class Prefabs
         { "UILocal/Prefabs/FinalDialog", typeof(HUDRecheckQuitGame) },
         { "UILocal/Prefabs/UILoading", typeof(UILoadingBox) },
         { "Table/BscJsonContainer", typeof(TextAssetCollector) },
+        { "UILocal/Common/HeroIcon", typeof(UIHeroIcon) },
+        { "UILocal/Prefabs/HUD_EasyJoystick", typeof(EasyJoystickAdapter) },
+        { "UILocal/Prefabs/HUD_GamePadButton", typeof(HUDGamepadButton) },
+        { "UILocal/Prefabs/HUD_PlayerStats", typeof(HUDCharacterState) },
+        { "UILocal/Prefabs/HUD_EnemyPlayerStats", typeof(HUDCharacterState) },
+        { "UILocal/Prefabs/HUD_LevelInfo", typeof(HUDLevelInfo) },
+        { "UILocal/Prefabs/HUD_Rewards", typeof(HUDPlayerRewards) },
+        { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
+        { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
+        { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.

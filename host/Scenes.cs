@@ -7,10 +7,6 @@ public static class Scenes
 {
     public static void Register()
     {
-        // TODO(issue 3): each scene's main object, once its class is in the build:
-        // LoginScene: LoginPanel under the UI camera; LobbyScene3D: LobbyMain tagged main_control;
-        // FightingScene: TELRIRELMainController, TELRIRELFightingState and TELRIRELTutorialState tagged main_control;
-        // BattleReward: BattleRewardPanel under the UI camera; NetworkingScene: NetworkClientMain tagged main_control.
         Engine.RegisterScene("LoginScene", () => { Prefabs.Build(BuildCameras(), "LoginPanel", typeof(LoginPanel)); });
         Engine.RegisterScene("LobbyScene3D", () =>
         {
@@ -20,9 +16,17 @@ public static class Scenes
             // The loading page's hint label, which LobbyMain finds by name.
             Prefabs.Build(lobby.GetComponent<LobbyMain>().LobbyUILoadingObject, "Tip", typeof(UILabel));
         });
-        Engine.RegisterScene("FightingScene", () => BuildCameras());
-        Engine.RegisterScene("BattleReward", () => BuildCameras());
-        Engine.RegisterScene("NetworkingScene", () => BuildCameras());
+        Engine.RegisterScene("FightingScene", () =>
+        {
+            BuildCameras();
+            Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(TELRIRELTutorialState)).tag = "main_control";
+        });
+        Engine.RegisterScene("BattleReward", () => { Prefabs.Build(BuildCameras(), "BattleRewardPanel", typeof(BattleRewardPanel)); });
+        Engine.RegisterScene("NetworkingScene", () =>
+        {
+            BuildCameras();
+            Prefabs.Build(null, "NetworkClientMain", typeof(NetworkClientMain)).tag = "main_control";
+        });
     }
 
     // The UI root (tagged NGUIRoot) with its camera (tagged CUICamera), and the main camera (tagged
