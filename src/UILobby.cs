@@ -29,6 +29,11 @@ public class UILobby : MonoBehaviour
 
     public UILabel Gem;
 
+    /// <summary>
+    /// The arrow pointing the player to the next mission.
+    /// </summary>
+    public GameObject MissionArrow;
+
     public UIButton BackButton;
     public UIPanel BackButtonPanel;
     public UIPanel MenuPanel;
@@ -103,9 +108,23 @@ public class UILobby : MonoBehaviour
         BackButtonPanel.gameObject.SetActiveSafe(false);
     }
 
+    /// <summary>
+    /// Once the lobby has loaded: the gem counter shows the player's gems and follows each change
+    /// (MainPlayer.fnUpdateUI), and the mission arrow follows the missions.
+    /// </summary>
     public void SettingUI()
     {
-        throw new System.NotImplementedException();
+        Singleton<MainPlayer>.Instance.fnUpdateUI = RefreshMoney;
+        RefreshMoney();
+        MissionDirect();
+    }
+
+    private void RefreshMoney()
+    {
+        if (this != null)
+        {
+            Gem.text = Singleton<MainPlayer>.Instance.Gem.ToString();
+        }
     }
 
     public void LockJoyStick()
@@ -141,12 +160,15 @@ public class UILobby : MonoBehaviour
     /// </summary>
     public void MissionDirect(bool show)
     {
-        throw new System.NotImplementedException();
+        MissionArrow.SetActiveSafe(show);
     }
 
+    /// <summary>
+    /// The arrow shows while a finished mission waits to be closed.
+    /// </summary>
     public void MissionDirect()
     {
-        throw new System.NotImplementedException();
+        MissionDirect(Singleton<MainPlayer>.Instance.IsQuestHint());
     }
 
     public void RefreshLobbyButton()
