@@ -82,12 +82,49 @@ public class Dungeon : MonoBehaviour
     public System.Collections.Generic.List<Game.RoundInfo> roundInfos = new System.Collections.Generic.List<Game.RoundInfo>();
     public System.Collections.Generic.Dictionary<string, RoomCache> RoomsCaches = new System.Collections.Generic.Dictionary<string, RoomCache>();
 
+    private System.Collections.Generic.Dictionary<string, DungeonRoom> m_Rooms = new System.Collections.Generic.Dictionary<string, DungeonRoom>();
+
     /// <summary>
-    /// Builds the dungeon from its saved layout.
+    /// Builds the dungeon from its saved layout: its ID, end room and exit, and each room of
+    /// "Rooms" placed at its "Pos", facing its "Forward", sized by its "Scale", with its grid.
+    /// The rooms wait hidden until the party goes into one.
     /// </summary>
     public void Init(System.Collections.Generic.Dictionary<string, object> dungeonData, bool fightingScene)
     {
-        throw new System.NotImplementedException();
+        DungeonID = System.Convert.ToString(dungeonData[DungeonDataKey.DungeonID]);
+        name = "Dungeon " + DungeonID;
+        EndRoomID = dungeonData.ContainsKey(DungeonDataKey.EndRoom) ? System.Convert.ToString(dungeonData[DungeonDataKey.EndRoom]) : string.Empty;
+        EndExitID = dungeonData.ContainsKey(DungeonDataKey.EndExitID) ? System.Convert.ToString(dungeonData[DungeonDataKey.EndExitID]) : string.Empty;
+        State = RoomState.NONE;
+
+        System.Collections.Generic.Dictionary<string, object> rooms = dungeonData[DungeonDataKey.Rooms] as System.Collections.Generic.Dictionary<string, object>;
+        foreach (System.Collections.Generic.KeyValuePair<string, object> pair in rooms)
+        {
+            System.Collections.Generic.Dictionary<string, object> roomData = pair.Value as System.Collections.Generic.Dictionary<string, object>;
+            GameObject go = new GameObject(pair.Key);
+            go.transform.parent = transform;
+            go.transform.position = _ReadVector(roomData, DungeonDataKey.Pos, Vector3.zero);
+            Vector3 forward = _ReadVector(roomData, DungeonDataKey.Forward, Vector3.forward);
+            go.transform.forward = forward;
+            go.transform.localScale = _ReadVector(roomData, DungeonDataKey.Scale, Vector3.one);
+
+            DungeonRoom room = go.AddComponent<DungeonRoom>();
+            room.RoomID = pair.Key;
+            room.DungeonAngle = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
+            room.GridSystem = go.AddComponent<GridSystem>();
+            go.SetActive(false);
+            m_Rooms[pair.Key] = room;
+        }
+    }
+
+    private static Vector3 _ReadVector(System.Collections.Generic.Dictionary<string, object> data, string key, Vector3 df)
+    {
+        System.Collections.Generic.Dictionary<string, object> v = data.ContainsKey(key) ? data[key] as System.Collections.Generic.Dictionary<string, object> : null;
+        if (v == null)
+        {
+            return df;
+        }
+        return new Vector3(System.Convert.ToSingle(v["x"]), System.Convert.ToSingle(v["y"]), System.Convert.ToSingle(v["z"]));
     }
 
     public void InitDropData()
@@ -100,9 +137,44 @@ public class Dungeon : MonoBehaviour
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// Goes into the room: the room left is hidden, the new one shown, the main PC stands at the
+    /// exit it came in by (when the room has it) and the camera follows the main PC; then onArrived.
+    /// </summary>
     public System.Collections.IEnumerator GoToDungeonRoom(string roomID, string exitID, System.Action onArrived, DungeonRoom.SceneDefaultType initType, SmoothFollow cameraCtrl, HideWallEffect hideWallEffect, GameObject mainPC, System.Action fillBarAmount)
     {
-        throw new System.NotImplementedException();
+        State = RoomState.ChangingRoom;
+        if (CurrentRoom != null)
+        {
+            CurrentRoom.gameObject.SetActive(false);
+        }
+        CurrentRoom = m_Rooms[roomID];
+        CurrentRoom.gameObject.SetActive(true);
+        if (fillBarAmount != null)
+        {
+            fillBarAmount();
+        }
+        yield return null;
+
+        if (mainPC != null)
+        {
+            foreach (DungeonRoomExit exit in CurrentRoom.Exits)
+            {
+                if (exit != null && exit.name == exitID)
+                {
+                    mainPC.transform.position = exit.transform.position;
+                }
+            }
+            if (cameraCtrl != null)
+            {
+                cameraCtrl.ChangeTarget(mainPC.transform, SmoothFollow.CameraState.NormalTargeting);
+            }
+        }
+        State = RoomState.Waiting;
+        if (onArrived != null)
+        {
+            onArrived();
+        }
     }
 
     public void GoToRoom(string roomID, string exitID, System.Action onArrived)
