@@ -7,10 +7,6 @@ public static class Scenes
 {
     public static void Register()
     {
-        // TODO(issue 3): each scene's main object, once its class is in the build:
-        // LoginScene: LoginPanel under the UI camera; LobbyScene3D: LobbyMain tagged main_control;
-        // FightingScene: TELRIRELMainController, TELRIRELFightingState and TELRIRELTutorialState tagged main_control;
-        // BattleReward: BattleRewardPanel under the UI camera; NetworkingScene: NetworkClientMain tagged main_control.
         Engine.RegisterScene("LoginScene", () => { Prefabs.Build(BuildCameras(), "LoginPanel", typeof(LoginPanel)); });
         Engine.RegisterScene("LobbyScene3D", () =>
         {
@@ -26,13 +22,23 @@ public static class Scenes
             // Its lobbyMain is bound at run time (InitLobbyMain), not a second LobbyMain.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.lobbyMain.gameObject);
             main.UIlobby.lobbyMain = null;
+            // The 3D camera follows the main character (Scene3D.MainCameraCtrl, set in the scene).
+            main.MainCameraCtrl = main.Camera3D.gameObject.AddComponent<SmoothFollow>();
             // The joystick prefab carries its adapter, which Scene3D.CreateJoystick asks of it.
             typeof(LobbyMain).GetField("JoystickPrefabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(lobby.GetComponent<LobbyMain>(), Prefabs.Build(lobby, "JoystickPrefab", typeof(EasyJoystickAdapter)));
         });
-        Engine.RegisterScene("FightingScene", () => BuildCameras());
-        Engine.RegisterScene("BattleReward", () => BuildCameras());
-        Engine.RegisterScene("NetworkingScene", () => BuildCameras());
+        Engine.RegisterScene("FightingScene", () =>
+        {
+            BuildCameras();
+            Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(TELRIRELTutorialState)).tag = "main_control";
+        });
+        Engine.RegisterScene("BattleReward", () => { Prefabs.Build(BuildCameras(), "BattleRewardPanel", typeof(BattleRewardPanel)); });
+        Engine.RegisterScene("NetworkingScene", () =>
+        {
+            BuildCameras();
+            Prefabs.Build(null, "NetworkClientMain", typeof(NetworkClientMain)).tag = "main_control";
+        });
     }
 
     // The UI root (tagged NGUIRoot) with its camera (tagged CUICamera), and the main camera (tagged
