@@ -44,9 +44,23 @@ public static class CharMaker
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// A lobby figure of the hero: a root carrying LobbyCharacter, with the hero's model
+    /// (Model/&lt;model name&gt;) in its pose under it.
+    /// </summary>
     public static GameObject CreateLobbyCharacter(Hero hero, EICtrlType eICtrlType, LobbyCharacterType type)
     {
-        throw new System.NotImplementedException();
+        string modelName = hero.m_HeroData.m_sModelName;
+        GameObject go = new GameObject(modelName);
+        LobbyCharacter character = go.AddComponent<LobbyCharacter>();
+        character.eICtrlType = eICtrlType;
+        character.lobbyType = type;
+        character.modelName = modelName;
+        character.Initialize(null);
+        GameObject model = Object.Instantiate(Resources.Load("Model/" + modelName)) as GameObject;
+        model.name = modelName;
+        character.Initialize3DModel(model, hero.m_HeroData.m_iPoseID);
+        return go;
     }
 
     public static GameObject CreateRemoteCharacter(string modelName, int wingID, ResourcesLoader loader = null)
