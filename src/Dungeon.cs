@@ -112,9 +112,23 @@ public class Dungeon : MonoBehaviour
             room.RoomID = pair.Key;
             room.DungeonAngle = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
             room.GridSystem = go.AddComponent<GridSystem>();
+            // The grid's edges, which the room's art places: the blank room is its Scale wide and deep.
+            Vector3 half = go.transform.localScale * 0.5f;
+            room.GridSystem.Left = _AddMarker(go, "Left", new Vector3(-half.x, 0f, 0f));
+            room.GridSystem.Right = _AddMarker(go, "Right", new Vector3(half.x, 0f, 0f));
+            room.GridSystem.Botton = _AddMarker(go, "Botton", new Vector3(0f, 0f, -half.z));
+            room.GridSystem.Top = _AddMarker(go, "Top", new Vector3(0f, 0f, half.z));
             go.SetActive(false);
             m_Rooms[pair.Key] = room;
         }
+    }
+
+    private static GameObject _AddMarker(GameObject room, string markerName, Vector3 localPosition)
+    {
+        GameObject marker = new GameObject(markerName);
+        marker.transform.parent = room.transform;
+        marker.transform.localPosition = localPosition;
+        return marker;
     }
 
     private static Vector3 _ReadVector(System.Collections.Generic.Dictionary<string, object> data, string key, Vector3 df)
@@ -150,6 +164,12 @@ public class Dungeon : MonoBehaviour
         }
         CurrentRoom = m_Rooms[roomID];
         CurrentRoom.gameObject.SetActive(true);
+        // The room's grid is built on the first entry; then the scene's characters walk on it.
+        if (!CurrentRoom.GridSystem.Initialized)
+        {
+            CurrentRoom.GridSystem.Init();
+        }
+        Scene3D.Scene3DInstance.SetGridSystem();
         if (fillBarAmount != null)
         {
             fillBarAmount();

@@ -34,9 +34,15 @@ public class DungeonRoom : MonoBehaviour
         IsWaveDone = true;
     }
 
+    /// <summary>
+    /// Every exit of the room closes its door.
+    /// </summary>
     public void CloseDoor()
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < Exits.Length; i++)
+        {
+            Exits[i].CloseDoor();
+        }
     }
 
     public void ForceHideWall(Vector3 center)
@@ -44,9 +50,25 @@ public class DungeonRoom : MonoBehaviour
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// After the quality option changes: the room's materials take the shader of the current
+    /// quality, all but the walls on the hide-wall effect's layers, whose shader the effect keeps.
+    /// </summary>
     public void ResetShader(HideWallEffect hideWallEffect)
     {
-        throw new System.NotImplementedException();
+        Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+        for (int i = 0; i < renderers.Length; i++)
+        {
+            if (hideWallEffect != null && ((1 << renderers[i].gameObject.layer) & hideWallEffect.layerMask) != 0)
+            {
+                continue;
+            }
+            Material[] materials = renderers[i].sharedMaterials;
+            for (int j = 0; j < materials.Length; j++)
+            {
+                Renderable.ChangeShaderTo(ShaderSettings.GetCurrentQualityShader(materials[j].shader), materials[j]);
+            }
+        }
     }
 
     public void RegisterTreasureManagers(TreasureManager manager)
