@@ -35,19 +35,45 @@ public class CollisionShape : MonoBehaviour
         return includeDoor || type != GameObjectType.ClosedDoor;
     }
 
+    /// <summary>
+    /// The controller's footprint: a circle of its collider radius, or a box of its collider.
+    /// </summary>
     public void Init(IController ctrl, ShapeTypes type, GameObjectType objectType)
     {
-        throw new System.NotImplementedException();
+        m_Ctrl = ctrl;
+        if (type == ShapeTypes.Box)
+        {
+            Init(ctrl.GetComponent<BoxCollider>(), objectType);
+        }
+        else
+        {
+            Init(ctrl.UnityTransform, ctrl.ColliderRadius, objectType);
+        }
     }
 
+    /// <summary>
+    /// A box footprint: the collider's bounds, lying on the floor.
+    /// </summary>
     public void Init(BoxCollider collider, GameObjectType objectType)
     {
-        throw new System.NotImplementedException();
+        shapeType = ShapeTypes.Box;
+        gameObjectType = objectType;
+        m_collider = collider;
+        Owner = collider.transform;
+        AABB = collider.bounds;
+        Radius = Mathf.Max(AABB.extents.x, AABB.extents.z);
     }
 
+    /// <summary>
+    /// A circle footprint of the radius around the owner.
+    /// </summary>
     public void Init(Transform owner, float radius, GameObjectType objectType)
     {
-        throw new System.NotImplementedException();
+        shapeType = ShapeTypes.Circle;
+        gameObjectType = objectType;
+        Owner = owner;
+        Radius = radius;
+        AABB = new Bounds(owner.position, new Vector3(radius * 2f, 0f, radius * 2f));
     }
 
     public void SetController(IController ctrl)

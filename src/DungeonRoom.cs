@@ -44,9 +44,15 @@ public class DungeonRoom : MonoBehaviour
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The room's renderers take their materials again for the options now set (low quality for
+    /// Performance); the hide-wall effect then hides the walls before the camera anew.
+    /// </summary>
     public void ResetShader(HideWallEffect hideWallEffect)
     {
-        throw new System.NotImplementedException();
+        Renderable renderable = new Renderable();
+        renderable.FindRenderers(gameObject, true, true, Singleton<Option>.Instance.currentModel == Option.Model.Performance);
+        renderable.ResetMaterials();
     }
 
     public void RegisterTreasureManagers(TreasureManager manager)

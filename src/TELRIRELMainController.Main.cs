@@ -668,14 +668,27 @@ public partial class TELRIRELMainController : Scene3D
         destroyOnChangeRoom.Clear();
     }
 
+    /// <summary>
+    /// The particles emit unless the options ask for speed over looks (Performance).
+    /// </summary>
     public static void ToggleParticleEffect(IList<ParticleSystem> particles)
     {
-        throw new System.NotImplementedException();
+        bool emit = Singleton<Option>.Instance.currentModel != Option.Model.Performance;
+        for (int i = 0; i < particles.Count; i++)
+        {
+            if (particles[i] != null)
+            {
+                particles[i].enableEmission = emit;
+            }
+        }
     }
 
+    /// <summary>
+    /// The particles under go, as the options ask.
+    /// </summary>
     public static void ToggleParticleEffect(GameObject go, ParticleLevel level = ParticleLevel.OFF, float delay = 0f)
     {
-        throw new System.NotImplementedException();
+        ToggleParticleEffect(go.GetComponentsInChildren<ParticleSystem>(true));
     }
     #endregion
 
