@@ -51,24 +51,14 @@ public class DungeonRoom : MonoBehaviour
     }
 
     /// <summary>
-    /// After the quality option changes: the room's materials take the shader of the current
-    /// quality, all but the walls on the hide-wall effect's layers, whose shader the effect keeps.
+    /// The room's renderers take their materials again for the options now set (low quality for
+    /// Performance); the hide-wall effect then hides the walls before the camera anew.
     /// </summary>
     public void ResetShader(HideWallEffect hideWallEffect)
     {
-        Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
-        for (int i = 0; i < renderers.Length; i++)
-        {
-            if (hideWallEffect != null && ((1 << renderers[i].gameObject.layer) & hideWallEffect.layerMask) != 0)
-            {
-                continue;
-            }
-            Material[] materials = renderers[i].sharedMaterials;
-            for (int j = 0; j < materials.Length; j++)
-            {
-                Renderable.ChangeShaderTo(ShaderSettings.GetCurrentQualityShader(materials[j].shader), materials[j]);
-            }
-        }
+        Renderable renderable = new Renderable();
+        renderable.FindRenderers(gameObject, true, true, Singleton<Option>.Instance.currentModel == Option.Model.Performance);
+        renderable.ResetMaterials();
     }
 
     public void RegisterTreasureManagers(TreasureManager manager)
