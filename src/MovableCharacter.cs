@@ -137,14 +137,26 @@ public class MovableCharacter
         return position;
     }
 
+    /// <summary>
+    /// The ground's up vector under the owner, and its height there: the grid's, blended between
+    /// the cells that ask for it; off the grid the owner's own height.
+    /// </summary>
     public Vector3 HeightCheck(ref float height)
     {
-        throw new System.NotImplementedException();
+        Vector3 position = owner.Position;
+        height = gridSystem != null ? gridSystem.CaculateHeight(position) : position.y;
+        return Vector3.up;
     }
 
+    /// <summary>
+    /// The owner stands on the ground under it.
+    /// </summary>
     public void UpdateHeight()
     {
-        throw new System.NotImplementedException();
+        float height = 0f;
+        Vector3 upVec = HeightCheck(ref height);
+        upVec.y = height;
+        Move(owner.Position, upVec);
     }
 
     /// <summary>
@@ -169,14 +181,36 @@ public class MovableCharacter
         }
     }
 
+    /// <summary>
+    /// Puts the owner at the position, at the height that upVec.y carries (see HeightCheck).
+    /// </summary>
     public void Move(Vector3 position, Vector3 upVec)
     {
-        throw new System.NotImplementedException();
+        position.y = upVec.y;
+        SetPosition(position);
     }
 
+    /// <summary>
+    /// Takes this frame's step (DirectionVector holds the distance of one frame) at the time's
+    /// flow speed. A step off the grid or onto an obstacle is not taken, and the move is Block.
+    /// </summary>
     public void UpdateMove(bool isMainPC, float timeFlowSpeed)
     {
-        throw new System.NotImplementedException();
+        Vector3 step = DirectionVector * timeFlowSpeed;
+        if (step == Vector3.zero)
+        {
+            eMoveType = EMoveType.Normal;
+            return;
+        }
+        Vector3 next = owner.Position + new Vector3(step.x, 0f, step.z);
+        if (gridSystem != null && gridSystem.IsObstacle(next))
+        {
+            eMoveType = EMoveType.Block;
+            return;
+        }
+        eMoveType = EMoveType.Normal;
+        next.y = gridSystem != null ? gridSystem.CaculateHeight(next) : next.y;
+        SetPosition(next);
     }
 
     public void DoStopMove()
