@@ -91,9 +91,12 @@ public class CollisionShape : MonoBehaviour
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The footprint moves with its owner to the position.
+    /// </summary>
     public void UpdateShape(Vector3 position)
     {
-        throw new System.NotImplementedException();
+        AABB.center = position;
     }
 
     public void UpdateShape(Vector3 position, float width, float height, float angle)

@@ -169,6 +169,19 @@ public class Dungeon : MonoBehaviour
         {
             CurrentRoom.GridSystem.Init();
         }
+        // The lobby's service characters stand in the scene (LobbyMain's MotionCharacterCollecter)
+        // and join the lobby as its town is entered, before the characters are put on the grid.
+        if (initType == DungeonRoom.SceneDefaultType.Lobby && LobbyMain.Instance != null && LobbyMain.Instance.MotionCharacterCollecter != null)
+        {
+            LobbyCharacter[] npcs = LobbyMain.Instance.MotionCharacterCollecter.GetComponentsInChildren<LobbyCharacter>(true);
+            for (int i = 0; i < npcs.Length; i++)
+            {
+                if (!LobbyMain.Instance.MotionCharacters.Contains(npcs[i]))
+                {
+                    npcs[i].Initialize(null);
+                }
+            }
+        }
         Scene3D.Scene3DInstance.SetGridSystem();
         if (fillBarAmount != null)
         {
