@@ -22,6 +22,20 @@ public static class Scenes
             // Its lobbyMain is bound at run time (InitLobbyMain), not a second LobbyMain.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.lobbyMain.gameObject);
             main.UIlobby.lobbyMain = null;
+            // The town's service characters, one of each lobby type, stand in a ring under MotionCharacterCollecter.
+            for (LobbyCharacterType type = LobbyCharacterType.Battle; type < LobbyCharacterType.COUNT; type++)
+            {
+                GameObject npcObject = new GameObject(type.ToString());
+                npcObject.transform.parent = main.MotionCharacterCollecter.transform;
+                LobbyCharacter npc = npcObject.AddComponent<LobbyCharacter>();
+                npc.lobbyType = type;
+                npc.DoNotMove = true;
+                float angle = (int)type * Mathf.PI * 2f / (int)LobbyCharacterType.COUNT;
+                npc.transform.position = new Vector3(Mathf.Sin(angle) * 15f, 0f, Mathf.Cos(angle) * 15f);
+            }
+            // The name label prefab carries LobbyHUDName with its labels.
+            UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
+            main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));
             // The 3D camera follows the main character (Scene3D.MainCameraCtrl, set in the scene).
             main.MainCameraCtrl = main.Camera3D.gameObject.AddComponent<SmoothFollow>();
             // The joystick prefab carries its adapter, which Scene3D.CreateJoystick asks of it.
