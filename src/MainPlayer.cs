@@ -537,7 +537,15 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public int AllStaminaCountDown()
     {
-        throw new System.NotImplementedException();
+        // The point in progress comes at its timer, then one each StaminaRecoveryTime seconds up
+        // to the level's MaxStamina, as the skill points fill by SkillPointRecoveryTime.
+        int max = CommonData.Instance.mUserLevelTable.GetValue<int>(Level, "MaxStamina");
+        if (Stamina >= max)
+        {
+            return 0;
+        }
+        int time = int.Parse(CommonData.Instance.GetSetting("StaminaRecoveryTime"));
+        return (max - (int)Stamina - 1) * time + StaminaCountDown();
     }
 
     /// <summary>
@@ -545,7 +553,18 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public List<int> AllFreeStaminaCountDown()
     {
-        throw new System.NotImplementedException();
+        // Each gift row opens at its StartHour of the server's day; those still ahead count.
+        List<int> list = new List<int>();
+        DateTime now = Singleton<Main>.Instance.ServerTime;
+        foreach (int id in CommonData.Instance.mFreeStaminaTable.GetIDList())
+        {
+            DateTime start = now.Date.AddHours(CommonData.Instance.mFreeStaminaTable.GetValue<int>(id, "StartHour"));
+            if (start > now)
+            {
+                list.Add((int)(start - now).TotalSeconds);
+            }
+        }
+        return list;
     }
 
     public bool IsFreeStamina()
