@@ -400,14 +400,18 @@ public class Main : Singleton<Main>
         Singleton<BattleInfo>.Instance.ToFightingScene(true);
     }
 
+    /// <summary>
+    /// onResult is told whether the Facebook SDK has a signed-in user with a token for the
+    /// portal login (PortalLoginByFacebook).
+    /// </summary>
     public void FBLoginForGameLogin(Action<bool> onResult)
     {
-        throw new NotImplementedException();
+        onResult(!string.IsNullOrEmpty(FB.UserId) && !string.IsNullOrEmpty(FB.AccessToken));
     }
 
     public void FBLoginForShare(Action<bool> onResult)
     {
-        throw new NotImplementedException();
+        FBLoginForGameLogin(onResult);
     }
 
     public void ShareFBPhoto(byte[] textureFile, Action<bool> onResult = null)
