@@ -34,9 +34,15 @@ public class DungeonRoom : MonoBehaviour
         IsWaveDone = true;
     }
 
+    /// <summary>
+    /// Every exit of the room closes its door.
+    /// </summary>
     public void CloseDoor()
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < Exits.Length; i++)
+        {
+            Exits[i].CloseDoor();
+        }
     }
 
     public void ForceHideWall(Vector3 center)
