@@ -1,10 +1,10 @@
 /// <summary>
 /// How a player signs in to the portal; saved as an int under "ID_Select_LoginType", where an
-/// account login is 1.
+/// account login is 1 and nothing saved reads as -1 (Undefined).
 /// </summary>
 public enum LoginKind
 {
-    Undefined = 0,
+    Undefined = -1,
     Account = 1,
     Guest,
     Facebook,
