@@ -1599,7 +1599,7 @@ public abstract class CharController : IController
         {
             if (info.m_bShowDamageBoard && HUDObject != null && HUDObject.HUDHPBarPosControl != null && HUDObject.HUDHPBarPosControl.isShowBar == false)
             {
-                HUDObject.HUDHPBarPosControl.ShowBar(true, false);
+                HUDObject.HUDHPBarPosControl.ShowBar(true);
             }
         }
 		return true;

@@ -476,19 +476,19 @@ public class HUDGamepadButton : MonoBehaviour {
         float timer = Time.realtimeSinceStartup;
         m_padInitializing = true;
 
-        Debug.Log("Please Press Any Key For: " + DPad.PadButtonType.Attack.ToString());
-        while ((int)DPad.PadButtonType.Attack + index != (int)DPad.PadButtonType.Count)
+        Debug.Log("Please Press Any Key For: " + DPad.PadButtonType.ATTACK.ToString());
+        while ((int)DPad.PadButtonType.ATTACK + index != (int)DPad.PadButtonType.NONE)
         {
             if (InputCheck((DPad.PadButtonType)(index)) ||
                 timer + 5f < Time.realtimeSinceStartup)
             {
                 index++;
-                if (index == (int)DPad.PadButtonType.Count)
+                if (index == (int)DPad.PadButtonType.NONE)
                 {
                     break;
                 }
                 timer = Time.realtimeSinceStartup;
-                Debug.Log("Please Press Any Key For: " + ((DPad.PadButtonType)(DPad.PadButtonType.Attack + index)).ToString());
+                Debug.Log("Please Press Any Key For: " + ((DPad.PadButtonType)(DPad.PadButtonType.ATTACK + index)).ToString());
                 // A short pause between prompts before listening for the next type.
                 yield return new WaitForSeconds(0.2f);
             }

@@ -155,7 +155,12 @@ public class HUDLevelInfo : MonoBehaviour
         this.eTimeType = eTimeType;
         // ARAM, ARAMStory and Mine use the second clock object and a tight "mm:ss" format. Other
         // modes use "mm : ss".
-        if (Scene3D.Scene3DInstance.GameMode(Game.BattleType.ARAM, Game.BattleType.ARAMStory, Game.BattleType.Mine))
+        if (Scene3D.Scene3DInstance.GameMode(new Game.BattleType[]
+        {
+            Game.BattleType.ARAM,
+            Game.BattleType.ARAMStory,
+            Game.BattleType.Mine
+        }))
         {
             if (this.m_Time2.activeSelf != yes)
             {
@@ -174,7 +179,12 @@ public class HUDLevelInfo : MonoBehaviour
             }
             this._Seconds = countDown;
             this.labTimeValue.color = Color.white;
-            if (Scene3D.Scene3DInstance.GameMode(Game.BattleType.ARAM, Game.BattleType.ARAMStory, Game.BattleType.Mine))
+            if (Scene3D.Scene3DInstance.GameMode(new Game.BattleType[]
+            {
+                Game.BattleType.ARAM,
+                Game.BattleType.ARAMStory,
+                Game.BattleType.Mine
+            }))
             {
                 // 125 seconds shows as "02:05". Past 99 minutes the minutes field widens.
                 this.labTimeValue.text = string.Format("{0,2:d2}:{1,2:d2}", countDown / 60, countDown % 60);
@@ -275,7 +285,12 @@ public class HUDLevelInfo : MonoBehaviour
                         this._Seconds = Mathf.Clamp(this._Seconds + num, 0, 2147483647);
                         break;
                 }
-                this.RefreshTime(Scene3D.Scene3DInstance.GameMode(Game.BattleType.ARAM, Game.BattleType.ARAMStory, Game.BattleType.Mine) ? ":" : " : ");
+                this.RefreshTime(Scene3D.Scene3DInstance.GameMode(new Game.BattleType[]
+                {
+                    Game.BattleType.ARAM,
+                    Game.BattleType.ARAMStory,
+                    Game.BattleType.Mine
+                }) ? ":" : " : ");
                 if (this.eTimeType == ETimeType.Countdown)
                 {
                     if (this._Seconds <= 10 && this.labTimeValue.color != Color.red)

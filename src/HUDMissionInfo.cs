@@ -15,7 +15,7 @@ public class HUDMissionInfo : MonoBehaviour
     /// <summary>
     /// Shows text for duration seconds after delay.
     /// </summary>
-    public void ShowMission(string text, float duration, float delay, bool sound, bool stay, bool timed)
+    public void ShowMission(string text, float duration, float delay, bool sound, bool stay = false, bool timed = false)
     {
         throw new System.NotImplementedException();
     }

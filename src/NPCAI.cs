@@ -1120,7 +1120,7 @@ public class NPCAI : iAI
             }
             if (pMissionInfo != null)
             {
-                pMissionInfo.ShowMission(sMsg, 2.5f, 0, false, false, false);
+                pMissionInfo.ShowMission(sMsg, 2.5f, 0, false);
             }
         }
     }

@@ -156,7 +156,7 @@ public class UIAramGuild : CUIWindow
 			else
 			{
 				// Once the cheer time has passed, the cheer block is hidden and stays hidden.
-				_cheer_Time_UI.gameObject.SetActiveSafe(false);
+				_cheer_Time_UI.gameObject.SetActiveSafe(isActived: false);
 			}
 		}
 		if (!startwait)
@@ -177,7 +177,7 @@ public class UIAramGuild : CUIWindow
 		if (timeSpan4.TotalSeconds >= (double)(waittime / 2) && !canEnter)
 		{
 			canEnter = true;
-			_CanCel_Fight_Btn.gameObject.SetActiveSafe(false);
+			_CanCel_Fight_Btn.gameObject.SetActiveSafe(isActived: false);
 			cannotcancel = true;
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary["hero1"] = _choice1.getHero();
@@ -213,8 +213,8 @@ public class UIAramGuild : CUIWindow
 					startwait = false;
 					searchstate = false;
 					BottonControl(state: true);
-					_search_Text.SetActiveSafe(false);
-					_enemy_UI.SetActiveSafe(true);
+					_search_Text.SetActiveSafe(isActived: false);
+					_enemy_UI.SetActiveSafe(isActived: true);
 					Dictionary<string, object> map = result.jsonValue.GetMap();
 					// A missing key throws KeyNotFoundException. Convert.ToInt32 accepts the long
 					// or double values that MiniJSON produces.
@@ -256,8 +256,8 @@ public class UIAramGuild : CUIWindow
 					Singleton<BattleInfo>.Instance.PVPOpponentTeam.Add(hero);
 					Singleton<BattleInfo>.Instance.PVPOpponentTeam.Add(hero2);
 					_open_Door.enabled = true;
-					_enemy_Name.gameObject.SetActiveSafe(true);
-					_enemy_Wait_Time.gameObject.SetActiveSafe(false);
+					_enemy_Name.gameObject.SetActiveSafe(isActived: true);
+					_enemy_Wait_Time.gameObject.SetActiveSafe(isActived: false);
 					Singleton<BattleInfo>.Instance._enemyIcon = text3;
 					Singleton<BattleInfo>.Instance._enemyName = text2;
 					Singleton<BattleInfo>.Instance._guildIcon = text5;
@@ -423,7 +423,7 @@ public class UIAramGuild : CUIWindow
 		cheerTime = DateTime.UtcNow.AddSeconds(ct);
 		if (r != 0)
 		{
-			_my_Rank.gameObject.SetActiveSafe(false);
+			_my_Rank.gameObject.SetActiveSafe(isActived: false);
 			_chainlabel.SetText(Convert.ToString(r));
 			// Ranks of six digits or more are scaled to 0.85 to fit.
 			if (r > 99999)
@@ -433,7 +433,7 @@ public class UIAramGuild : CUIWindow
 		}
 		else
 		{
-			_my_Rank.gameObject.SetActiveSafe(true);
+			_my_Rank.gameObject.SetActiveSafe(isActived: true);
 			_chainlabel.SetText(string.Empty);
 			_my_Rank.text = Localization.Get("UI20255");
 		}
@@ -441,7 +441,7 @@ public class UIAramGuild : CUIWindow
 		setRanking();
 		if (ct > 0)
 		{
-			_cheer_Time_UI.gameObject.SetActiveSafe(true);
+			_cheer_Time_UI.gameObject.SetActiveSafe(isActived: true);
 		}
 		if (t > 0)
 		{
@@ -483,11 +483,11 @@ public class UIAramGuild : CUIWindow
 
 	public override void Initialize()
 	{
-		_enemy_UI.SetActiveSafe(false);
-		_onSearchUI.SetActiveSafe(false);
+		_enemy_UI.SetActiveSafe(isActived: false);
+		_onSearchUI.SetActiveSafe(isActived: false);
 		_open_Door.enabled = false;
-		_enemy_Wait_Time.gameObject.SetActiveSafe(false);
-		_enemy_Name.gameObject.SetActiveSafe(false);
+		_enemy_Wait_Time.gameObject.SetActiveSafe(isActived: false);
+		_enemy_Name.gameObject.SetActiveSafe(isActived: false);
 		// The search overlay draws above the hero panels, which in turn draw above the window
 		// itself.
 		_search_Panel.depth = Depth + 2;
@@ -500,14 +500,14 @@ public class UIAramGuild : CUIWindow
 			{
 				Singleton<GameSoundManager>.Instance.PlaySoundUI("UI_AramRank_Search", 0f, true);
 				Singleton<GameSoundManager>.Instance.PlaySoundUI("UI_AramRank_Open", 0f, false);
-				_search_Text.SetActiveSafe(true);
-				_onSearchUI.SetActiveSafe(true);
+				_search_Text.SetActiveSafe(isActived: true);
+				_onSearchUI.SetActiveSafe(isActived: true);
 				waittime = SearchWaitTime();
 				startwaittime = DateTime.Now;
 				startwait = true;
 				searchstate = true;
 				Singleton<CUIManager>.Instance.HideTopZshift();
-				_enemy_Wait_Time.gameObject.SetActiveSafe(true);
+				_enemy_Wait_Time.gameObject.SetActiveSafe(isActived: true);
 			}
 			else
 			{
@@ -517,7 +517,7 @@ public class UIAramGuild : CUIWindow
 		_CanCel_Fight_Btn.onClick.Add(new EventDelegate(delegate
 		{
 			Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
-			_onSearchUI.SetActiveSafe(false);
+			_onSearchUI.SetActiveSafe(isActived: false);
 			Singleton<CUIManager>.Instance.ShowTopZshift();
 			cannotcancel = false;
 			startwait = false;
@@ -579,13 +579,13 @@ public class UIAramGuild : CUIWindow
 			_rank_Point1.text = Convert.ToString(Convert.ToString(dictionary["Score"]));
 			_player_Icon1.mainTexture = Resources.Load(resoursepath + Convert.ToString(Convert.ToString(dictionary["Icon"]))) as Texture;
 			_guild_Icon1.spriteName = Convert.ToString(dictionary["Frame"]);
-			_get_Ranking1.SetActiveSafe(true);
-			_no_Ranking1.SetActiveSafe(false);
+			_get_Ranking1.SetActiveSafe(isActived: true);
+			_no_Ranking1.SetActiveSafe(isActived: false);
 		}
 		else
 		{
-			_get_Ranking1.SetActiveSafe(false);
-			_no_Ranking1.SetActiveSafe(true);
+			_get_Ranking1.SetActiveSafe(isActived: false);
+			_no_Ranking1.SetActiveSafe(isActived: true);
 		}
 		if (Singleton<MainPlayer>.Instance.aramManger.aramGuildRanking[1] != null)
 		{
@@ -594,13 +594,13 @@ public class UIAramGuild : CUIWindow
 			_rank_Point2.text = Convert.ToString(Convert.ToString(dictionary2["Score"]));
 			_player_Icon2.mainTexture = Resources.Load(resoursepath + Convert.ToString(Convert.ToString(dictionary2["Icon"]))) as Texture;
 			_guild_Icon2.spriteName = Convert.ToString(dictionary2["Frame"]);
-			_get_Ranking2.SetActiveSafe(true);
-			_no_Ranking2.SetActiveSafe(false);
+			_get_Ranking2.SetActiveSafe(isActived: true);
+			_no_Ranking2.SetActiveSafe(isActived: false);
 		}
 		else
 		{
-			_get_Ranking2.SetActiveSafe(false);
-			_no_Ranking2.SetActiveSafe(true);
+			_get_Ranking2.SetActiveSafe(isActived: false);
+			_no_Ranking2.SetActiveSafe(isActived: true);
 		}
 		if (Singleton<MainPlayer>.Instance.aramManger.aramGuildRanking[2] != null)
 		{
@@ -609,13 +609,13 @@ public class UIAramGuild : CUIWindow
 			_rank_Point3.text = Convert.ToString(Convert.ToString(dictionary3["Score"]));
 			_player_Icon3.mainTexture = Resources.Load(resoursepath + Convert.ToString(Convert.ToString(dictionary3["Icon"]))) as Texture;
 			_guild_Icon3.spriteName = Convert.ToString(dictionary3["Frame"]);
-			_get_Ranking3.SetActiveSafe(true);
-			_no_Ranking3.SetActiveSafe(false);
+			_get_Ranking3.SetActiveSafe(isActived: true);
+			_no_Ranking3.SetActiveSafe(isActived: false);
 		}
 		else
 		{
-			_get_Ranking3.SetActiveSafe(false);
-			_no_Ranking3.SetActiveSafe(true);
+			_get_Ranking3.SetActiveSafe(isActived: false);
+			_no_Ranking3.SetActiveSafe(isActived: true);
 		}
 	}
 
