@@ -168,7 +168,7 @@ public class UIGuildnewInstance : CUIWindow
 			}
 			else
 			{
-				data.SettingUI(state, GUtTime.TimeStampToLocalTime(Convert.ToInt64(tempdict["StartTime"])), Convert.ToInt32(tempdict["InstancePoint"]), Convert.ToInt32(tempdict["InstanceID"]), Convert.ToInt32(tempdict["Limit"]));
+				data.SettingUI(state, Convert.ToInt64(tempdict["StartTime"]).TimeStampToLocalTime(), Convert.ToInt32(tempdict["InstancePoint"]), Convert.ToInt32(tempdict["InstanceID"]), Convert.ToInt32(tempdict["Limit"]));
 			}
 
 
@@ -212,7 +212,7 @@ public class UIGuildnewInstance : CUIWindow
 						}
 						else
 						{
-							res.SettingUI(state, GUtTime.TimeStampToLocalTime(Convert.ToInt64(tempres["StartTime"])), Convert.ToInt32(tempres["InstancePoint"]), Convert.ToInt32(tempres["InstanceID"]), Convert.ToInt32(tempdict["Limit"]));
+							res.SettingUI(state, Convert.ToInt64(tempres["StartTime"]).TimeStampToLocalTime(), Convert.ToInt32(tempres["InstancePoint"]), Convert.ToInt32(tempres["InstanceID"]), Convert.ToInt32(tempdict["Limit"]));
 						}
 
 					}

@@ -68,7 +68,7 @@ public class UITopFrame : MonoBehaviour {
 		// The window is created on the first press and reused on later presses.
 		if (StaminaInfoWindow == null)
 		{
-			StaminaInfoWindow = NGUITools.AddChild(GameObject.FindGameObjectWithTag("CUICamera"), Resources.Load("UILocal/Prefabs/NewStaminaInfo") as GameObject).GetComponent<CUIWindow>();
+			StaminaInfoWindow = (GameObject.FindGameObjectWithTag("CUICamera").AddChild(Resources.Load("UILocal/Prefabs/NewStaminaInfo") as GameObject)).GetComponent<CUIWindow>();
 		}
 		
 		if (StaminaInfoWindow != null)

@@ -25,7 +25,7 @@ namespace GLib
             return s_Epoch.AddSeconds(time).ToLocalTime();
         }
 
-        public static DateTime TimeStampToLocalTime(long time)
+        public static DateTime TimeStampToLocalTime(this long time)
         {
             return UnixTimeToDateTime(time);
         }

@@ -12,7 +12,7 @@ public static class NGUITools
     }
 
     // A clone of the prefab as a child at the parent's origin, on the parent's layer.
-    public static GameObject AddChild(GameObject parent, GameObject prefab)
+    public static GameObject AddChild(this GameObject parent, GameObject prefab)
     {
         if (prefab == null)
         {
