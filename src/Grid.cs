@@ -134,19 +134,40 @@ public class Grid : Rectangle, System.IComparable
         m_Shapes.Clear();
     }
 
+    /// <summary>
+    /// A step into a neighbour is allowed when no shape stands on it, as GridSystem.IsObstacle
+    /// counts cells.
+    /// </summary>
     public bool CanPass(Grid to)
     {
-        throw new System.NotImplementedException();
+        return to != null && to.IsEmpty;
     }
 
+    /// <summary>
+    /// Whether the strip rect crosses this cell while a colliding shape stands on it. With
+    /// exculdingDObject, destructible objects don't count.
+    /// </summary>
     public bool HaveObstacle(Rectangle rect, bool exculdingDObject, int haveObstacleID)
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < m_Shapes.Count; ++i)
+        {
+            CollisionShape shape = m_Shapes[i];
+            if (!CollisionShape.HaveCollision(shape.gameObjectType))
+                continue;
+            if (exculdingDObject && shape.m_Ctrl is DObjectController)
+                continue;
+            return Rectangle.RectangleToRectangle(rect, this);
+        }
+        return false;
     }
 
+    /// <summary>
+    /// The point of this cell a path coming from from goes through. The cell keeps no list of its
+    /// edges, so that is its own path point.
+    /// </summary>
     public Vector3 FindPathFindPos(Vector3 from)
     {
-        throw new System.NotImplementedException();
+        return PathFindPos;
     }
 
     public void RecalcEdgeBlock()
