@@ -19,7 +19,6 @@ public class Commands
         "quit                quit";
 
     // Components marking an object as a window on the screen print; null until it is set.
-    // TODO(issue 3): Commands.WindowType = typeof(CUIWindow), once CUIWindow is in the build.
     public static Type WindowType;
 
     private readonly HostSettings m_settings;

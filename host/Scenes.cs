@@ -33,6 +33,17 @@ public static class Scenes
                 float angle = (int)type * Mathf.PI * 2f / (int)LobbyCharacterType.COUNT;
                 npc.transform.position = new Vector3(Mathf.Sin(angle) * 15f, 0f, Mathf.Cos(angle) * 15f);
             }
+            // The menu: under MenuPanel one button per window type, named as the type, whose onClick opens it
+            // (the inspector's wiring of the lobby prefab).
+            foreach (UIWindowType type in System.Enum.GetValues(typeof(UIWindowType)))
+            {
+                if (type != UIWindowType.None)
+                {
+                    UIWindowType opens = type;
+                    Prefabs.Build(main.UIlobby.MenuPanel.gameObject, type.ToString(), typeof(UIButton)).GetComponent<UIButton>().onClick
+                        .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
+                }
+            }
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));

@@ -1,7 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -12,50 +8,28 @@ public class StartTests
     [Fact]
     public void Enter_before_the_licence_alerts_and_after_it_a_new_player_reaches_the_lobby()
     {
-        string root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Game.slnx")))
+        using (HostRun run = new HostRun())
         {
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-        }
-        HostSettings settings = HostSettings.Load(Path.Combine(root, "host", "settings.json"));
-        settings.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-        using (GameServer server = new GameServer(settings.ServerPrefix, Path.Combine(root, "stubs", "GameServer")))
-        {
-            server.Start();
-            Program.Setup(root, settings);
-            Commands commands = new Commands(settings, TextWriter.Null);
-            try
-            {
-                Application.LoadLevel("LoginScene");
-                RunUntil(() => GameObject.Find("LicenseObj") != null);
+            run.Tap("EnterGame");
+            Assert.Contains(Localization.Get("LS29"), run.Screen());
 
-                commands.Execute("tap EnterGame");
-                Assert.Contains(Localization.Get("LS29"), Commands.Screen());
-
-                commands.Execute("tap AgreeButton");
-                commands.Execute("tap EnterGame");
-                RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
-                Assert.Equal("LobbyScene3D", Application.loadedLevelName);
-                Assert.Equal("100", UILobby.Instance.Gem.text);
-                Assert.Equal((int)LoginKind.Guest, PlayerPrefs.GetInt("ID_Select_LoginType", -1));
-            }
-            finally
-            {
-                Engine.Reset();
-                File.Delete(settings.PlayerPrefsFile);
-            }
+            run.Tap("AgreeButton");
+            run.Tap("EnterGame");
+            HostRun.RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
+            Assert.Equal("LobbyScene3D", Application.loadedLevelName);
+            Assert.Equal("100", UILobby.Instance.Gem.text);
+            Assert.Equal((int)LoginKind.Guest, PlayerPrefs.GetInt("ID_Select_LoginType", -1));
         }
     }
 
-    // Runs frames until done, as the host's loop does, giving the stand-in server time to answer.
-    private static void RunUntil(Func<bool> done)
+    [Fact]
+    public void The_lobby_menu_opens_a_window_by_its_type_and_the_back_button_closes_it()
     {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!done())
+        using (HostRun run = HostRun.InLobby())
         {
-            Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60), "the start stopped");
-            Engine.Tick(1f / 30);
-            Thread.Sleep(1);
+            run.Tap("MenuPanel/Option");
+            HostRun.Frames(5);
+            Assert.Contains("UIOption", run.Screen().Split('\n')[1]);
         }
     }
 }

@@ -1,0 +1,86 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The program as the host wires it, against the game-server stand-in: settings, prefabs, scenes and the
+// typed commands, with a PlayerPrefs file of its own. Tests that use it belong to the "Engine" collection.
+public sealed class HostRun : IDisposable
+{
+    public readonly HostSettings Settings;
+    public readonly Commands Commands;
+    private readonly GameServer m_server;
+
+    public HostRun()
+    {
+        string root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "Game.slnx")))
+        {
+            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+        }
+        Settings = HostSettings.Load(Path.Combine(root, "host", "settings.json"));
+        Settings.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+        m_server = new GameServer(Settings.ServerPrefix, Path.Combine(root, "stubs", "GameServer"));
+        m_server.Start();
+        Program.Setup(root, Settings);
+        Commands = new Commands(Settings, TextWriter.Null);
+        Application.LoadLevel("LoginScene");
+        RunUntil(() => GameObject.Find("LicenseObj") != null);
+    }
+
+    // A started run that has agreed to the licence and logged in to the lobby as the stand-in's player.
+    public static HostRun InLobby()
+    {
+        HostRun run = new HostRun();
+        run.Tap("AgreeButton");
+        run.Tap("EnterGame");
+        RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
+        return run;
+    }
+
+    public void Tap(string nameOrPath)
+    {
+        Commands.Execute("tap " + nameOrPath);
+    }
+
+    public void Type(string nameOrPath, string text)
+    {
+        Commands.Execute("type " + nameOrPath + " " + text);
+    }
+
+    public string Screen()
+    {
+        return Commands.Screen();
+    }
+
+    // Runs n frames, giving the stand-in server time to answer.
+    public static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+        {
+            Engine.Tick(1f / 30);
+            Thread.Sleep(1);
+        }
+    }
+
+    // Runs frames until done, as the host's loop does, giving the stand-in server time to answer.
+    public static void RunUntil(Func<bool> done)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60), "the run stopped");
+            Engine.Tick(1f / 30);
+            Thread.Sleep(1);
+        }
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        m_server.Dispose();
+        File.Delete(Settings.PlayerPrefsFile);
+    }
+}
