@@ -34,6 +34,13 @@ public static class Prefabs
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
     };
 
+    // Prefabs carrying more than one component the code asks of them.
+    private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
+    {
+        { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
+        { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
+    };
+
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
@@ -78,7 +85,8 @@ public static class Prefabs
                 component = null;
             }
         }
-        GameObject go = Build(null, name, component);
+        Type[] more;
+        GameObject go = s_more.TryGetValue(path, out more) ? Build(null, name, more) : Build(null, name, component);
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {

@@ -56,7 +56,20 @@ public static class Scenes
         Engine.RegisterScene("FightingScene", () =>
         {
             BuildCameras();
-            Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(TELRIRELTutorialState)).tag = "main_control";
+            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(PlayerPrefController), typeof(TELRIRELMainController), typeof(TELRIRELFightingState));
+            main.tag = "main_control";
+            // The camera follows the main PC (Scene3D.MainCameraCtrl, set in the scene).
+            TELRIRELMainController ctrl = main.GetComponent<TELRIRELMainController>();
+            UnityEngine.Object.DestroyImmediate(ctrl.MainCameraCtrl.gameObject);
+            ctrl.MainCameraCtrl = ctrl.CameraMain.gameObject.AddComponent<SmoothFollow>();
+            // The characters, the chest and the tutorial are made at run time, not set in the scene.
+            UnityEngine.Object.DestroyImmediate(ctrl.MainPC.gameObject);
+            UnityEngine.Object.DestroyImmediate(ctrl.Friend.gameObject);
+            UnityEngine.Object.DestroyImmediate(ctrl.SelectedChest.gameObject);
+            UnityEngine.Object.DestroyImmediate(ctrl.TutorialState.gameObject);
+            ctrl.MainPC = ctrl.Friend = null;
+            ctrl.SelectedChest = null;
+            ctrl.TutorialState = null;
         });
         Engine.RegisterScene("BattleReward", () => { Prefabs.Build(BuildCameras(), "BattleRewardPanel", typeof(BattleRewardPanel)); });
         Engine.RegisterScene("NetworkingScene", () =>

@@ -94,27 +94,36 @@ public class HUDGameUI : UIPageManager
     #region setup
     public void SetupScreen()
     {
-        throw new NotImplementedException();
+        Initialize(null, GetComponent<UIPanel>());
+        PushPage(m_base);
     }
 
     public void SetControll(EasyJoystick joystick)
     {
-        throw new NotImplementedException();
+        PushPage(m_ctrl);
+        m_GamePad = m_ctrl.HUD_GamePadButton;
+        Joystick = m_ctrl.HUD_Joystick.GetComponent<EasyJoystickAdapter>();
+        Joystick.JoystickControl = joystick;
+        m_ctrl.joystickAdapter = Joystick;
+        m_ctrl.SetupJoystick(Joystick);
     }
 
     public void SetFront()
     {
-        throw new NotImplementedException();
+        PushPage(m_front);
+        m_front.PushUILoading(m_loading);
     }
 
     public void SetBlack()
     {
-        throw new NotImplementedException();
+        PushPage(m_black);
     }
 
     public void SetupFightingState()
     {
-        throw new NotImplementedException();
+        m_ctrl.HUD_Bottom.gameObject.SetActive(false);
+        m_ctrl.HUD_LevelInfo.gameObject.SetActive(false);
+        m_ctrl.HUD_EnemyPlayerStats.gameObject.SetActive(false);
     }
 
     public void InitButtonManager(TELRIRELMainController mainCtrl)
@@ -139,7 +148,10 @@ public class HUDGameUI : UIPageManager
 
     public void ActiveHUDControlls()
     {
-        throw new NotImplementedException();
+        m_ctrl.contents.SetActive(true);
+        m_ctrl.HUD_PlayerStats.gameObject.SetActive(true);
+        m_ctrl.HUD_LevelOption.gameObject.SetActive(true);
+        m_GamePad.gameObject.SetActive(true);
     }
 
     public void Add_ARAMInfo(string prefabPath)
@@ -179,7 +191,11 @@ public class HUDGameUI : UIPageManager
     /// </summary>
     public void FadeHUD(float duration)
     {
-        throw new NotImplementedException();
+        TweenAlpha tween = m_ctrl.contents.AddComponent<TweenAlpha>();
+        tween.duration = duration;
+        tween.from = 0f;
+        tween.to = 1f;
+        tween.PlayForward();
     }
 
     public void ShowFightStart()
@@ -189,7 +205,10 @@ public class HUDGameUI : UIPageManager
 
     public void PopBeforeShow()
     {
-        throw new NotImplementedException();
+        if (m_base.BeforeShow != null)
+        {
+            m_base.BeforeShow.SetActive(false);
+        }
     }
 
     public void ShowRedScreen(bool yes)
@@ -209,12 +228,18 @@ public class HUDGameUI : UIPageManager
 
     public void ToggleHUD(bool show, bool canMove = true, bool immediately = true)
     {
-        throw new NotImplementedException();
+        m_ctrl.contents.SetActive(show);
+        EnableCharacterMove = canMove;
     }
 
     public void ToggleHUDByIndex(int index, bool show = true, bool canMove = true, bool immediately = true)
     {
-        throw new NotImplementedException();
+        Transform contents = m_ctrl.contents.transform;
+        if (index < contents.childCount)
+        {
+            contents.GetChild(index).gameObject.SetActive(show);
+        }
+        EnableCharacterMove = canMove;
     }
 
     public void ToggleHUDTimer(bool yes, int countDown, float delayCountDown, Action onTimesUp, HUDLevelInfo.ETimeType eTimeType)
@@ -228,7 +253,7 @@ public class HUDGameUI : UIPageManager
 
     public void IsChangeRoom(bool changing)
     {
-        throw new NotImplementedException();
+        m_base.contents.SetActive(!changing);
     }
 
     public void IsUseCutsceneObject(bool use)
@@ -253,7 +278,7 @@ public class HUDGameUI : UIPageManager
 
     public GameObject CreateSignpost()
     {
-        throw new NotImplementedException();
+        return NGUITools.AddChild(m_base.contents, Resources.Load("UILocal/Prefabs/HUD_Signpost") as GameObject);
     }
 
     public GameObject CreateBtnArrow()

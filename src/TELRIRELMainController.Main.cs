@@ -80,6 +80,98 @@ public partial class TELRIRELMainController : Scene3D
     }
     #endregion
 
+    #region Start
+    Dictionary<string, object> DungeonData;
+
+    void Start()
+    {
+        WaitForMainInitialized(Initialize);
+    }
+
+    /// <summary>
+    /// The stage's dungeon layout (ScenePageData/DungeonData/&lt;dungeonID&gt; of the entered
+    /// instance), then the scene is built.
+    /// </summary>
+    void Initialize()
+    {
+        if (!SaveController.Loaded)
+        {
+            AssetModelObj.GetAsset("ScenePageData/DungeonData/" + Singleton<BattleInfo>.Instance.dungeonID, OnDungeonDataLoaded);
+        }
+        StartCoroutine(_InitializeScene());
+    }
+
+    void OnDungeonDataLoaded(UnityEngine.Object asset)
+    {
+        TextAsset text = (TextAsset)asset;
+        if (text != null)
+        {
+            DungeonData = MiniJSON.Json.Deserialize(text.text) as Dictionary<string, object>;
+            Resources.UnloadAsset(text);
+        }
+        else
+        {
+            Debug.LogWarning("TELRIRELMainController : Failed to load dungeon data " + Singleton<BattleInfo>.Instance.dungeonID);
+        }
+    }
+
+    /// <summary>
+    /// The HUD, the dungeon, the team and the first room, step by step over frames; then the
+    /// loading page closes and the fight starts.
+    /// </summary>
+    IEnumerator _InitializeScene()
+    {
+        InitHUD();
+        iCtrlManager = new ICtrlManager(this);
+        DropDataManager = new DropManager();
+        DropDataManager.isUsingServer = IsUsingServer;
+        _Init();
+        SetDodgeChance();
+        if (Dungeon == null)
+        {
+            CreateDungeon(DungeonData);
+        }
+        SetBarFillAmount();
+        yield return null;
+
+        yield return StartCoroutine(_InitDungeon());
+        yield return StartCoroutine(_InitDungeon2());
+        yield return StartCoroutine(_InitDungeon3());
+
+        OnInitCompleted(OnInitComplete);
+    }
+
+    void InitHUD()
+    {
+        CreateJoystick();
+        GameObject go = Instantiate(loader.GetAsset("UILocal/Prefabs/HUD_BasePagePanel")) as GameObject;
+        go.transform.parent = Camera2D.transform;
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localScale = Vector3.one;
+        GameUI = go.GetComponent<HUDGameUI>();
+        GameUI.SetupScreen();
+        GameUI.SetControll(easyJoystick);
+        joystickAdapter = GameUI.Joystick;
+        GameUI.SetFront();
+        GameUI.SetBlack();
+        GameUI.SetupFightingState();
+        GameUI.gameObject.AddComponent<HUDPoolObjectPool>();
+        GameUI.m_ctrl.HUD_LevelOption.Initialize(this);
+        FightState.SetupUI(GameUI.m_ctrl.HUD_Bottom, GameUI.m_ctrl.HUD_LevelInfo);
+    }
+
+    void OnInitComplete()
+    {
+        isLoadingCompleted = true;
+        GameUI.m_loading.OnClick = PlayStartFight;
+        GameUI.m_loading.OnInitComplete();
+        if (manager != null)
+        {
+            manager.ShowUI();
+        }
+    }
+    #endregion
+
     #region Scene3D
     [SerializeField]
     Camera camera2D;
