@@ -38,8 +38,43 @@ public static class Prefabs
     private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
     {
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
+        { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
     };
+
+    // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
+    // dialogs and overlays that wait hidden until the code shows them.
+    private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
+    {
+        { "UILocal/Prefabs/HUD_LevelOption", go =>
+            {
+                HUDLevelOption option = go.GetComponent<HUDLevelOption>();
+                option.AutoBtn.gameObject.AddComponent<UIButton>();
+                option.PauseBtn.gameObject.AddComponent<UIButton>();
+                Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+            }
+        },
+        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/HUD_BasePagePanel", go =>
+            {
+                HUDGameUI ui = go.GetComponent<HUDGameUI>();
+                Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
+                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish);
+            }
+        },
+    };
+
+    private static void Hide(params UnityEngine.Object[] objects)
+    {
+        foreach (UnityEngine.Object o in objects)
+        {
+            GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+            if (go != null)
+            {
+                go.SetActive(false);
+            }
+        }
+    }
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
@@ -87,6 +122,11 @@ public static class Prefabs
         }
         Type[] more;
         GameObject go = s_more.TryGetValue(path, out more) ? Build(null, name, more) : Build(null, name, component);
+        Action<GameObject> setup;
+        if (s_setup.TryGetValue(path, out setup))
+        {
+            setup(go);
+        }
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {

@@ -56,17 +56,18 @@ public static class Scenes
         Engine.RegisterScene("FightingScene", () =>
         {
             BuildCameras();
-            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(PlayerPrefController), typeof(TELRIRELMainController), typeof(TELRIRELFightingState));
+            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState));
             main.tag = "main_control";
             // The camera follows the main PC (Scene3D.MainCameraCtrl, set in the scene).
             TELRIRELMainController ctrl = main.GetComponent<TELRIRELMainController>();
-            UnityEngine.Object.DestroyImmediate(ctrl.MainCameraCtrl.gameObject);
+            Unset(ctrl.MainCameraCtrl);
             ctrl.MainCameraCtrl = ctrl.CameraMain.gameObject.AddComponent<SmoothFollow>();
             // The characters, the chest and the tutorial are made at run time, not set in the scene.
-            UnityEngine.Object.DestroyImmediate(ctrl.MainPC.gameObject);
-            UnityEngine.Object.DestroyImmediate(ctrl.Friend.gameObject);
-            UnityEngine.Object.DestroyImmediate(ctrl.SelectedChest.gameObject);
-            UnityEngine.Object.DestroyImmediate(ctrl.TutorialState.gameObject);
+            Unset(ctrl.MainPC);
+            Unset(ctrl.Friend);
+            Unset(ctrl.SelectedChest);
+            Unset(ctrl.TutorialState);
+            Unset(ctrl.SaveController);
             ctrl.MainPC = ctrl.Friend = null;
             ctrl.SelectedChest = null;
             ctrl.TutorialState = null;
@@ -77,6 +78,15 @@ public static class Scenes
             BuildCameras();
             Prefabs.Build(null, "NetworkClientMain", typeof(NetworkClientMain)).tag = "main_control";
         });
+    }
+
+    // Removes a blank object that the prefab builder gave a field the scene leaves unset.
+    private static void Unset(Component component)
+    {
+        if (component != null)
+        {
+            UnityEngine.Object.DestroyImmediate(component.gameObject);
+        }
     }
 
     // The UI root (tagged NGUIRoot) with its camera (tagged CUICamera), and the main camera (tagged

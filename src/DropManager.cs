@@ -38,7 +38,77 @@ public class DropManager
         }
     }
 
+    /// <summary>
+    /// The item ID a drop of gold carries.
+    /// </summary>
+    public const string GoldID = "100";
+
     public bool isUsingServer;
+    public List<DropItem> stageDrop = new List<DropItem>();
+    public List<DropItem> levelDrop = new List<DropItem>();
+    public List<DropItem> objectDrop = new List<DropItem>();
+    public List<DropItem> eliteDrop = new List<DropItem>();
+    public List<DropItem> bossDrop = new List<DropItem>();
+    public List<DropItem> specChestDrop = new List<DropItem>();
+    public List<List<DropItem>> chestDrop = new List<List<DropItem>>();
+    public List<List<DropItem>> eachChestDrop = new List<List<DropItem>>();
+    public List<DropItem>[] eliteTempDrop = new List<DropItem>[0];
+    public List<List<DropItem>> guildDrop = new List<List<DropItem>>();
+    public List<List<DropItem>> intoGoblinDrop = new List<List<DropItem>>();
+
+    /// <summary>
+    /// What the main PC has picked up: each item's count by its ID, and the gold under GoldID.
+    /// </summary>
+    public Dictionary<string, int> collectedItems = new Dictionary<string, int>();
+
+    /// <summary>
+    /// The drops each monster of the current room gives, in the order they die.
+    /// </summary>
+    readonly Queue<List<KeyValuePair<string, int>>> m_MonsterDrops = new Queue<List<KeyValuePair<string, int>>>();
+
+    /// <summary>
+    /// The instance's drops as the server gave them on entry: "levelDrop" and "stageDrop" lists of
+    /// {itemid, count} and the level's "money". Money and items are shared out over the rooms, the
+    /// remainder to the last.
+    /// </summary>
+    public void Init(Dictionary<string, object> dropInfo, int roomCount)
+    {
+        _ReadList(dropInfo, "stageDrop", stageDrop);
+        _ReadList(dropInfo, "levelDrop", levelDrop);
+        moneyCount = dropInfo.ContainsKey("money") ? System.Convert.ToInt32(dropInfo["money"]) : 0;
+        itemCount = stageDrop.Count + levelDrop.Count;
+        roomCount = Mathf.Max(1, roomCount);
+        itemLeft = new int[roomCount];
+        moneyLeft = new int[roomCount];
+        for (int i = 0; i < roomCount; i++)
+        {
+            itemLeft[i] = itemCount / roomCount + (i == roomCount - 1 ? itemCount % roomCount : 0);
+            moneyLeft[i] = moneyCount / roomCount + (i == roomCount - 1 ? moneyCount % roomCount : 0);
+        }
+        CurrRoomTotalVesselCount = new int[0];
+    }
+
+    static void _ReadList(Dictionary<string, object> dropInfo, string key, List<DropItem> list)
+    {
+        list.Clear();
+        List<object> items = dropInfo.ContainsKey(key) ? dropInfo[key] as List<object> : null;
+        if (items == null)
+            return;
+        for (int i = 0; i < items.Count; i++)
+        {
+            list.Add(new DropItem(items[i] as Dictionary<string, object>));
+        }
+    }
+
+    static string _ItemID(DropItem item)
+    {
+        return System.Convert.ToString(item.data["itemid"]);
+    }
+
+    static int _Count(DropItem item)
+    {
+        return item.data.ContainsKey("count") ? System.Convert.ToInt32(item.data["count"]) : 1;
+    }
     public bool specChestIn;
     public int moneyCount;
     public int itemCount;
@@ -48,82 +118,175 @@ public class DropManager
 
     public static bool ContainsVesselName(string dobjectType)
     {
-        throw new System.NotImplementedException();
+        return false;
     }
 
     public static void GetVesselNames(string dobjectType, List<int> vesselIndexs)
     {
-        throw new System.NotImplementedException();
+        vesselIndexs.Clear();
     }
 
     public void AddDropByType(DropType type, Dictionary<string, object> itemData, int index = 0)
     {
-        throw new System.NotImplementedException();
+        DropItem item = new DropItem(itemData);
+        switch (type)
+        {
+            case DropType.stageDrop: stageDrop.Add(item); break;
+            case DropType.levelDrop: levelDrop.Add(item); break;
+            case DropType.objectDrop: objectDrop.Add(item); break;
+            case DropType.ChestDrop: chestDrop[index].Add(item); break;
+            case DropType.eliteDrop: eliteDrop.Add(item); break;
+            case DropType.bossDrop: bossDrop.Add(item); break;
+            case DropType.intoGoblinDrop: intoGoblinDrop[index].Add(item); break;
+            case DropType.specChestDrop: specChestDrop.Add(item); break;
+            case DropType.guildDrop: guildDrop[index].Add(item); break;
+        }
     }
 
     public void AddEachChestDrop(Dictionary<string, object> itemData, int index)
     {
-        throw new System.NotImplementedException();
+        eachChestDrop[index].Add(new DropItem(itemData));
     }
 
     public void SetEliteTempDropLength(int count)
     {
-        throw new System.NotImplementedException();
+        eliteTempDrop = new List<DropItem>[count];
+        for (int i = 0; i < count; i++)
+        {
+            eliteTempDrop[i] = new List<DropItem>();
+        }
     }
 
     public void AddEliteTempDrop(Dictionary<string, object> itemData, int index)
     {
-        throw new System.NotImplementedException();
+        eliteTempDrop[index].Add(new DropItem(itemData));
     }
 
     public void AddEmptyChestDrop()
     {
-        throw new System.NotImplementedException();
+        chestDrop.Add(new List<DropItem>());
     }
 
     public void AddEmptyEachChestDrop()
     {
-        throw new System.NotImplementedException();
+        eachChestDrop.Add(new List<DropItem>());
     }
 
     public void AddEmptyGuildDrop()
     {
-        throw new System.NotImplementedException();
+        guildDrop.Add(new List<DropItem>());
     }
 
     public void AddEmptyIntoGoblinDrop()
     {
-        throw new System.NotImplementedException();
+        intoGoblinDrop.Add(new List<DropItem>());
     }
 
     public void InitMonsterTreasuresForEachRoom(Dungeon dungeon, string roomID, bool hasEliteEnemy, bool hasBoss, bool intoGoblin)
     {
-        throw new System.NotImplementedException();
+        // The room's share of gold and items goes to its monsters: the gold evenly, the items one
+        // each to the first monsters, the remainder of the gold to the last.
+        m_MonsterDrops.Clear();
+        int roomIndex = Mathf.Clamp(new List<string>(_RoomIDs(dungeon)).IndexOf(roomID), 0, itemLeft.Length - 1);
+        int monsters = 0;
+        int start = dungeon.GetRountStartIndex(roomID);
+        for (int i = start, end = start + dungeon.GetRoundsCount(roomID); i >= 0 && i < end; i++)
+        {
+            foreach (Game.EnemyInfo enemy in dungeon.roundInfos[i].enemyInfos)
+            {
+                monsters += enemy.m_Num;
+            }
+        }
+        if (monsters == 0)
+            return;
+        List<DropItem> items = new List<DropItem>(stageDrop);
+        items.AddRange(levelDrop);
+        int itemStart = itemCount - _ItemsLeftFrom(roomIndex);
+        int money = moneyLeft[roomIndex];
+        for (int m = 0; m < monsters; m++)
+        {
+            List<KeyValuePair<string, int>> drop = new List<KeyValuePair<string, int>>();
+            int gold = money / monsters + (m == monsters - 1 ? money % monsters : 0);
+            if (gold > 0)
+            {
+                drop.Add(new KeyValuePair<string, int>(GoldID, gold));
+            }
+            if (m < itemLeft[roomIndex] && itemStart + m < items.Count)
+            {
+                DropItem item = items[itemStart + m];
+                drop.Add(new KeyValuePair<string, int>(_ItemID(item), _Count(item)));
+            }
+            m_MonsterDrops.Enqueue(drop);
+        }
+        itemLeft[roomIndex] = 0;
+        moneyLeft[roomIndex] = 0;
+    }
+
+    static IEnumerable<string> _RoomIDs(Dungeon dungeon)
+    {
+        foreach (DungeonRoom room in dungeon.GetComponentsInChildren<DungeonRoom>(true))
+        {
+            yield return room.RoomID;
+        }
+    }
+
+    /// <summary>
+    /// The items still to drop in this room and the rooms after it.
+    /// </summary>
+    int _ItemsLeftFrom(int roomIndex)
+    {
+        int left = 0;
+        for (int i = roomIndex; i < itemLeft.Length; i++)
+        {
+            left += itemLeft[i];
+        }
+        return left;
     }
 
     public void GetDropsInfoByObject(DObjectController dobject, bool hasVessel, ref List<KeyValuePair<string, int>> dropInfos)
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < objectDrop.Count; i++)
+        {
+            dropInfos.Add(new KeyValuePair<string, int>(_ItemID(objectDrop[i]), _Count(objectDrop[i])));
+        }
+        objectDrop.Clear();
     }
 
     public void GetDropsInfoByObject(NPCController monster, ref List<KeyValuePair<string, int>> dropInfos)
     {
-        throw new System.NotImplementedException();
+        FightingBehavior.Manager.Instance.GetDrops(ref dropInfos, monster);
     }
 
     public void GetDropsInfoForIntoGoblin(NPCController goblin, int type, ref List<KeyValuePair<string, int>> dropInfos)
     {
-        throw new System.NotImplementedException();
+        if (type < intoGoblinDrop.Count)
+        {
+            foreach (DropItem item in intoGoblinDrop[type])
+            {
+                dropInfos.Add(new KeyValuePair<string, int>(_ItemID(item), _Count(item)));
+            }
+            intoGoblinDrop[type].Clear();
+        }
     }
 
     public void GetItemsFromMonster(ref List<KeyValuePair<string, int>> output, NPCController monster)
     {
-        throw new System.NotImplementedException();
+        if (m_MonsterDrops.Count > 0)
+        {
+            output.AddRange(m_MonsterDrops.Dequeue());
+        }
     }
 
     public void GetItemFromGuildDrop(ref List<KeyValuePair<string, int>> output, int roundIndex)
     {
-        throw new System.NotImplementedException();
+        if (roundIndex < guildDrop.Count)
+        {
+            foreach (DropItem item in guildDrop[roundIndex])
+            {
+                output.Add(new KeyValuePair<string, int>(_ItemID(item), _Count(item)));
+            }
+            guildDrop[roundIndex].Clear();
+        }
     }
 
     /// <summary>
@@ -131,7 +294,11 @@ public class DropManager
     /// </summary>
     public int GetHealBallTypeByItemID(string itemID)
     {
-        throw new System.NotImplementedException();
+        // The heal balls are the BuffItem table's rows; the type is the row's place in it.
+        int id;
+        if (!int.TryParse(itemID, out id) || !CommonData.Instance.mBuffItemTable.HasKey(id))
+            return -1;
+        return new List<int>(CommonData.Instance.mBuffItemTable.GetIDList()).IndexOf(id);
     }
 
     public bool HealBallsContains(string itemID)
@@ -146,26 +313,48 @@ public class DropManager
 
     public void AddItemToCurrentCollection(string itemID, int gold)
     {
-        throw new System.NotImplementedException();
+        bool isGold = itemID == GoldID || itemID == "500";
+        int count;
+        collectedItems.TryGetValue(isGold ? GoldID : itemID, out count);
+        collectedItems[isGold ? GoldID : itemID] = count + (isGold ? gold : 1);
     }
 
     public void SaveDropData(PlayerPrefController saver)
     {
-        throw new System.NotImplementedException();
+        saver.SetDropData(itemLeft, moneyLeft, stageDrop, levelDrop, objectDrop, chestDrop, eachChestDrop, eliteDrop, bossDrop, intoGoblinDrop, specChestDrop, eliteTempDrop, guildDrop);
     }
 
     public void SaveDropCollection(PlayerPrefController saver)
     {
-        throw new System.NotImplementedException();
+        saver.SetCurrentCollection(collectedItems);
     }
 
     public void LoadCollectionData(PlayerPrefController saver)
     {
-        throw new System.NotImplementedException();
+        collectedItems.Clear();
+        saver.LoadCurrentCollection(ref collectedItems);
     }
 
     public void SaveFinishedData()
     {
-        throw new System.NotImplementedException();
+        // The stage's result as BattleInfo.ClearInfo reports it to the server: the level, its stars
+        // (one for the clear, one for no hero down, one for the time left) and what was picked up.
+        TELRIRELMainController main = TELRIRELMainController.Instance;
+        int rank = 1;
+        if (!main.iCtrlManager.PlayerTeam.Exists(pc => pc.IsDead))
+            rank++;
+        if (main.GameUI.m_ctrl.HUD_LevelInfo.GetCurrentTime() > 0)
+            rank++;
+        Dictionary<string, object> finishedData = new Dictionary<string, object>();
+        finishedData.Add("levelID", Singleton<BattleInfo>.Instance.levelID);
+        finishedData.Add("getRank", rank);
+        Dictionary<string, object> items = new Dictionary<string, object>();
+        foreach (KeyValuePair<string, int> item in collectedItems)
+        {
+            items.Add(item.Key, item.Value);
+        }
+        finishedData.Add("collection", items);
+        FightingBehavior.Manager.Instance.OnSaveFinishedData(finishedData);
+        Singleton<BattleInfo>.Instance.ClearInfo = finishedData;
     }
 }

@@ -68,6 +68,8 @@ public class Dungeon : MonoBehaviour
     public string DungeonID;
     public string EndRoomID;
     public string EndExitID;
+    public string StartRoomID;
+    public string StartExitID;
     public DungeonRoom CurrentRoom;
     public RoomState State;
     public CutsceneObject.EType eCutsceneType;
@@ -81,6 +83,11 @@ public class Dungeon : MonoBehaviour
     public DungeonRoomExit NextExit;
     public System.Collections.Generic.List<Game.RoundInfo> roundInfos = new System.Collections.Generic.List<Game.RoundInfo>();
     public System.Collections.Generic.Dictionary<string, RoomCache> RoomsCaches = new System.Collections.Generic.Dictionary<string, RoomCache>();
+
+    /// <summary>
+    /// The room of each round in roundInfos, by index.
+    /// </summary>
+    private System.Collections.Generic.List<string> roundRoomIDs = new System.Collections.Generic.List<string>();
 
     private System.Collections.Generic.Dictionary<string, DungeonRoom> m_Rooms = new System.Collections.Generic.Dictionary<string, DungeonRoom>();
 
@@ -96,6 +103,27 @@ public class Dungeon : MonoBehaviour
         EndRoomID = dungeonData.ContainsKey(DungeonDataKey.EndRoom) ? System.Convert.ToString(dungeonData[DungeonDataKey.EndRoom]) : string.Empty;
         EndExitID = dungeonData.ContainsKey(DungeonDataKey.EndExitID) ? System.Convert.ToString(dungeonData[DungeonDataKey.EndExitID]) : string.Empty;
         State = RoomState.NONE;
+
+        StartRoomID = dungeonData.ContainsKey(DungeonDataKey.StartRoom) ? System.Convert.ToString(dungeonData[DungeonDataKey.StartRoom]) : string.Empty;
+        StartExitID = dungeonData.ContainsKey(DungeonDataKey.StartExitID) ? System.Convert.ToString(dungeonData[DungeonDataKey.StartExitID]) : string.Empty;
+
+        // "Rounds" names, in order, the room each round of the level is fought in: round n of the
+        // level (Round table row RoundInfo.MakeID(level, n)) belongs to the n-th entry.
+        roundRoomIDs.Clear();
+        roundInfos.Clear();
+        System.Collections.Generic.List<object> rounds = dungeonData.ContainsKey(DungeonDataKey.Rounds) ? dungeonData[DungeonDataKey.Rounds] as System.Collections.Generic.List<object> : null;
+        if (rounds != null && fightingScene)
+        {
+            System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<RoundRandomData>> randomGroups = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<RoundRandomData>>();
+            int levelID = Singleton<BattleInfo>.Instance.levelID;
+            for (int i = 0; i < rounds.Count; i++)
+            {
+                Game.RoundInfo round = new Game.RoundInfo(Game.RoundInfo.MakeID(levelID, i + 1));
+                round.Init(randomGroups);
+                roundInfos.Add(round);
+                roundRoomIDs.Add(System.Convert.ToString(rounds[i]));
+            }
+        }
 
         System.Collections.Generic.Dictionary<string, object> rooms = dungeonData[DungeonDataKey.Rooms] as System.Collections.Generic.Dictionary<string, object>;
         foreach (System.Collections.Generic.KeyValuePair<string, object> pair in rooms)
@@ -143,12 +171,22 @@ public class Dungeon : MonoBehaviour
 
     public void InitDropData()
     {
-        throw new System.NotImplementedException();
+        DropManager drops = TELRIRELMainController.Instance.DropDataManager;
+        drops.Init(Singleton<BattleInfo>.Instance.DropInfo, m_Rooms.Count);
     }
 
     public System.Collections.IEnumerator FirstGoToRoom(string roomID, string exitID)
     {
-        throw new System.NotImplementedException();
+        // A resumed battle names its room; a new one starts in the layout's start room.
+        if (string.IsNullOrEmpty(roomID) || !m_Rooms.ContainsKey(roomID))
+        {
+            roomID = StartRoomID;
+            exitID = StartExitID;
+        }
+        TELRIRELMainController main = TELRIRELMainController.Instance;
+        yield return main.StartCoroutine(GoToDungeonRoom(roomID, exitID, null, DungeonRoom.SceneDefaultType.ARAM, main.MainCameraCtrl, main.hideWallEffect, main.MainPC.gameObject, null));
+        main.entryExitID = exitID;
+        main.PreCreateEnemy(roomID);
     }
 
     /// <summary>
@@ -212,12 +250,25 @@ public class Dungeon : MonoBehaviour
 
     public void GoToRoom(string roomID, string exitID, System.Action onArrived)
     {
-        throw new System.NotImplementedException();
+        TELRIRELMainController main = TELRIRELMainController.Instance;
+        if (CurrentRoom != null)
+        {
+            RoomsCaches[CurrentRoom.RoomID] = new RoomCache(CurrentRoom.IsWaveDone);
+        }
+        main.StartCoroutine(GoToDungeonRoom(roomID, exitID, () =>
+        {
+            main.entryExitID = exitID;
+            main.PreCreateEnemy(roomID);
+            if (onArrived != null)
+            {
+                onArrived();
+            }
+        }, DungeonRoom.SceneDefaultType.ARAM, main.MainCameraCtrl, main.hideWallEffect, main.MainPC.gameObject, null));
     }
 
     public void PlayBGM(BGM bgm)
     {
-        throw new System.NotImplementedException();
+        Singleton<GameSoundManager>.Instance.PlayMusicBGM("bgm_" + bgm.ToString().ToLower(), true, AudioItem.LoopMode.DoNotLoop, 0f);
     }
 
     /// <summary>
@@ -225,12 +276,12 @@ public class Dungeon : MonoBehaviour
     /// </summary>
     public int GetRountStartIndex(string roomID)
     {
-        throw new System.NotImplementedException();
+        return roundRoomIDs.IndexOf(roomID);
     }
 
     public int GetRoundsCount(string roomID)
     {
-        throw new System.NotImplementedException();
+        return roundRoomIDs.FindAll(id => id == roomID).Count;
     }
 
     /// <summary>

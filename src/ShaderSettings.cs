@@ -5,28 +5,45 @@ using UnityEngine;
 /// </summary>
 public static class ShaderSettings
 {
+    /// <summary>
+    /// The name suffix of a shader's low quality variant.
+    /// </summary>
+    const string LowQualitySuffix = "_Low";
+
     public static Shader ghostShader
     {
-        get { throw new System.NotImplementedException(); }
+        get { return Shader.Find("Custom/Ghost"); }
     }
 
     public static Shader dyeWithShadow
     {
-        get { throw new System.NotImplementedException(); }
+        get { return Shader.Find("Custom/DyeWithShadow"); }
     }
 
+    /// <summary>
+    /// Whether the material's shader scrolls its UVs with alpha blending (an effect's material).
+    /// </summary>
     public static bool ContainsUVChangingAlphaBlended(Material material)
     {
-        throw new System.NotImplementedException();
+        return material != null && material.shader != null && material.shader.name.Contains("UVChanging") && material.shader.name.Contains("AlphaBlended");
     }
 
+    /// <summary>
+    /// The shader for the options now set: the low quality variant in Performance, else the full one.
+    /// </summary>
     public static Shader GetCurrentQualityShader(Shader shader)
     {
-        throw new System.NotImplementedException();
+        if (Singleton<Option>.Instance.currentModel == Option.Model.Performance)
+            return GetLowQualityShader(shader);
+        if (shader != null && shader.name.EndsWith(LowQualitySuffix))
+            return Shader.Find(shader.name.Substring(0, shader.name.Length - LowQualitySuffix.Length));
+        return shader;
     }
 
     public static Shader GetLowQualityShader(Shader shader)
     {
-        throw new System.NotImplementedException();
+        if (shader == null || shader.name.EndsWith(LowQualitySuffix))
+            return shader;
+        return Shader.Find(shader.name + LowQualitySuffix);
     }
 }

@@ -65,7 +65,9 @@ public partial class TELRIRELMainController : Scene3D
     {
         base.Awake();
         Instance = this;
-        SaveController = gameObject.GetComponent<PlayerPrefController>();
+        // The battle's save lives on BattleInfo, across the scenes.
+        SaveController = Singleton<BattleInfo>.Instance.SaveController;
+        SaveController.InitializeFightingController(this);
         OnChangeRoom += DestroyObjectsOfRoom;
     }
 

@@ -14,12 +14,18 @@ public class BattleTests
         {
             BattleInfo battle = Singleton<BattleInfo>.Instance;
             battle.teamGroupID = 1;
-            battle.EnterInstance(100101, () => battle.ToFightingScene(true));
-            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            battle.EnterInstance(100101, () => battle.ToFightingScene(true), false);
+            Until(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
             TELRIRELMainController main = TELRIRELMainController.Instance;
             Assert.NotNull(main.MainPC);
             HostRun.Frames(100);
             System.Console.WriteLine(run.Screen());
         }
+    }
+
+    static void Until(System.Func<bool> done)
+    {
+        for (int i = 0; i < 600 && !done(); i++) { HostRun.Frames(1); }
+        Assert.True(done());
     }
 }
