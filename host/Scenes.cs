@@ -60,6 +60,10 @@ public static class Scenes
             main.tag = "main_control";
             // The camera follows the main PC (Scene3D.MainCameraCtrl, set in the scene).
             TELRIRELMainController ctrl = main.GetComponent<TELRIRELMainController>();
+            // The HUD's camera is the UI camera.
+            System.Reflection.FieldInfo camera2D = typeof(TELRIRELMainController).GetField("camera2D", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Unset((Camera)camera2D.GetValue(ctrl));
+            camera2D.SetValue(ctrl, GameObject.FindGameObjectWithTag("CUICamera").GetComponent<Camera>());
             Unset(ctrl.MainCameraCtrl);
             ctrl.MainCameraCtrl = ctrl.CameraMain.gameObject.AddComponent<SmoothFollow>();
             // The characters, the chest and the tutorial are made at run time, not set in the scene.

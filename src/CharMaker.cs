@@ -39,9 +39,31 @@ public static class CharMaker
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// A fighting hero: the hero's model (Model/&lt;model name&gt;) carrying a PCController of the
+    /// given type and camp, initialised from the hero with its four skills.
+    /// </summary>
     public static GameObject CreateCharacter(Hero hero, EICtrlType eICtrlType, CampType camp, bool sync = true)
     {
-        throw new System.NotImplementedException();
+        string modelName = hero.m_HeroData.m_sModelName;
+        GameObject go = Object.Instantiate(Resources.Load("Model/" + modelName)) as GameObject;
+        go.name = modelName;
+        PCController pc = go.GetComponent<PCController>();
+        if (pc == null)
+        {
+            pc = go.AddComponent<PCController>();
+        }
+        pc.eICtrlType = eICtrlType;
+        pc.Camp = camp;
+        CharCreateData data = new CharCreateData();
+        data.Hero = hero;
+        data.skillIDs = hero.m_HeroData.m_iSkillID;
+        pc.Init(data);
+        if (sync && onPlayerCreated != null)
+        {
+            onPlayerCreated(pc, modelName, hero.m_HeroData.m_iPoseID, 0, 0, 1, eICtrlType, camp);
+        }
+        return go;
     }
 
     /// <summary>

@@ -250,7 +250,30 @@ public partial class TELRIRELMainController : Scene3D
     /// </summary>
     protected override GameObject CreateMainPC()
     {
-        throw new System.NotImplementedException();
+        BattleInfo battle = Singleton<BattleInfo>.Instance;
+        MainPlayer player = Singleton<MainPlayer>.Instance;
+        battle.team.Clear();
+        for (int i = 0, imax = player.GetTeamCount(battle.teamGroupID); i < imax; ++i)
+        {
+            Hero member = player.GetTeamMember(battle.teamGroupID, i);
+            if (member == null)
+                continue;
+            Hero hero = new Hero(member);
+            GameObject go = CharMaker.CreateCharacter(hero, EICtrlType.Player, CampType.PcCamp);
+            PCController pc = go.GetComponent<PCController>();
+            pc.TeamIndex = iCtrlManager.PlayerTeam.Count;
+            iCtrlManager.AddController(pc);
+            battle.team.Add(hero);
+            if (MainPC == null)
+            {
+                MainPC = pc;
+            }
+            else
+            {
+                pc.gameObject.SetActive(false);
+            }
+        }
+        return MainPC != null ? MainPC.gameObject : null;
     }
 
     /// <summary>
