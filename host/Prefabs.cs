@@ -54,6 +54,17 @@ public static class Prefabs
                 Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
             }
         },
+        { "UILocal/Prefabs/HUD_PlayerStats", go =>
+            {
+                // The portraits of the main PC and the members are HUDCharacter buttons.
+                foreach (string field in new[] { "prefabs_mainPlayer", "prefabs_member" })
+                {
+                    GameObject portrait = (GameObject)typeof(HUDCharacterState).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(go.GetComponent<HUDCharacterState>());
+                    portrait.AddComponent<UIButton>();
+                    Fill(portrait, portrait.AddComponent<HUDCharacter>());
+                }
+            }
+        },
         { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
         { "UILocal/Prefabs/HUD_BasePagePanel", go =>
             {
@@ -63,6 +74,22 @@ public static class Prefabs
             }
         },
     };
+
+    // A character model: its animation, its body's collider, and the bones that the fight code finds
+    // by name (Reference/APControl carries the hit collider; T_GP and T_CA hold what it carries,
+    // TopPos is over its head).
+    private static void BuildModel(GameObject model)
+    {
+        model.AddComponent<Animation>();
+        model.AddComponent<CharacterController>();
+        GameObject reference = Build(model, "Reference");
+        Build(reference, "APControl", typeof(CapsuleCollider));
+        Build(reference, "T_GP");
+        Build(reference, "T_CA");
+        Build(reference, "Hips");
+        Build(reference, "Spine");
+        Build(model, "TopPos").transform.localPosition = new Vector3(0f, 2f, 0f);
+    }
 
     private static void Hide(params UnityEngine.Object[] objects)
     {
@@ -122,6 +149,10 @@ public static class Prefabs
         }
         Type[] more;
         GameObject go = s_more.TryGetValue(path, out more) ? Build(null, name, more) : Build(null, name, component);
+        if (path.StartsWith("Model/"))
+        {
+            BuildModel(go);
+        }
         Action<GameObject> setup;
         if (s_setup.TryGetValue(path, out setup))
         {

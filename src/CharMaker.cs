@@ -40,6 +40,17 @@ public static class CharMaker
     }
 
     /// <summary>
+    /// What every fighting character carries beside its controller: its numbers, its skills and
+    /// buffs, and its motions.
+    /// </summary>
+    static void AddFightComponents(GameObject go)
+    {
+        go.AddComponent<CharacterAttribute>();
+        go.AddComponent<Influence>();
+        go.AddComponent<CharAnimation>();
+    }
+
+    /// <summary>
     /// A fighting hero: the hero's model (Model/&lt;model name&gt;) carrying a PCController of the
     /// given type and camp, initialised from the hero with its four skills.
     /// </summary>
@@ -48,11 +59,8 @@ public static class CharMaker
         string modelName = hero.m_HeroData.m_sModelName;
         GameObject go = Object.Instantiate(Resources.Load("Model/" + modelName)) as GameObject;
         go.name = modelName;
-        PCController pc = go.GetComponent<PCController>();
-        if (pc == null)
-        {
-            pc = go.AddComponent<PCController>();
-        }
+        AddFightComponents(go);
+        PCController pc = go.AddComponent<PCController>();
         pc.eICtrlType = eICtrlType;
         pc.Camp = camp;
         CharCreateData data = new CharCreateData();

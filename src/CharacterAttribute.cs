@@ -54,7 +54,100 @@ public class CharacterAttribute : MonoBehaviour
     /// </summary>
     public void Init(CharMaker.CharCreateData data, IController owner)
     {
-        throw new System.NotImplementedException();
+        m_oriIntAttr = new Game.CharIntAttr();
+        m_bonusIntAttr = new Game.CharIntAttr();
+        m_bonusFloatAttr = new Game.CharFloatAttr();
+        System.Collections.Generic.Dictionary<ItemAttribute, int> attr;
+        if (data.Hero != null)
+        {
+            Hero hero = data.Hero;
+            HeroAttribute row = new HeroAttribute(hero.m_iHeroID, hero.m_iRank);
+            HeroID = hero.m_iHeroID;
+            MonsterID = 0;
+            Star = hero.m_iStar;
+            Boss = 0;
+            m_eNormalAttackType = hero.m_HeroData.m_eNormalAttackType;
+            BodySize = hero.m_HeroData.m_fBodySize;
+            hitSlowSpeed = hero.m_HeroData.m_iHitSlowSpeed;
+            hitSlowSpeedDuration = hero.m_HeroData.m_iHitSlowSpeedDuration;
+            HeadTexture = Resources.Load("Texture/Icon/" + hero.m_HeroData.m_iIconName) as Texture;
+            attr = Hero.GetFixedAttrForPower(hero.m_HeroData.m_eMainAttr, hero.GetAttrbuteDict(true));
+            AtkRange = row.m_fAttackRange;
+            MoveSpeed = row.m_MoveSpeed;
+            MaxResist = 0;
+        }
+        else
+        {
+            // A monster's main attributes grow with its level from its race's base.
+            Game.EnemyInfo enemy = data.EnemyInfo;
+            Game.MonsterInfo info = enemy.m_MonsterInfo;
+            HeroID = 0;
+            MonsterID = enemy.m_MonsterID;
+            Boss = enemy.m_Boss;
+            Score = enemy.m_Score;
+            ViewMode = enemy.m_ViewMode;
+            RimColor = enemy.m_RimColor;
+            BodySize = 1f;
+            int grow = Mathf.Max(0, info.m_Level - 1);
+            attr = new System.Collections.Generic.Dictionary<ItemAttribute, int>();
+            attr[ItemAttribute.Str] = info.m_Str + (int)(info.m_StrUp * grow);
+            attr[ItemAttribute.Dex] = info.m_Agi + (int)(info.m_AgiUp * grow);
+            attr[ItemAttribute.Int] = info.m_Int + (int)(info.m_IntUp * grow);
+            attr[ItemAttribute.Vit] = info.m_Vit + (int)(info.m_VitUp * grow);
+            attr = Hero.GetFixedAttrForPower(info.m_eMainAttr, attr);
+            AtkRange = info.m_AtkRange;
+            MoveSpeed = info.m_MoveSpeed;
+            MaxResist = info.m_MaxResist;
+        }
+
+        MaxHP = _Get(attr, ItemAttribute.HP);
+        MaxMP = _Get(attr, ItemAttribute.MP);
+        AD = _Get(attr, ItemAttribute.AD);
+        AP = _Get(attr, ItemAttribute.AP);
+        AR = _Get(attr, ItemAttribute.AR);
+        MR = _Get(attr, ItemAttribute.MR);
+        HP_RECOVERY = _Get(attr, ItemAttribute.HP_Restore);
+        MP_RECOVERY = _Get(attr, ItemAttribute.MP_Restore);
+        // Attack speed is kept in hundredths of the normal speed.
+        AttackSpeed = Mathf.Max(1, _Get(attr, ItemAttribute.AS)) * 0.01f;
+        MaxUC = 100;
+
+        Game.CharIntAttr ori = m_oriIntAttr;
+        ori.SetValue(Game.CharIntAttr.AttrType.MaxHP, MaxHP);
+        ori.SetValue(Game.CharIntAttr.AttrType.MaxMP, MaxMP);
+        ori.SetValue(Game.CharIntAttr.AttrType.MaxUC, MaxUC);
+        ori.SetValue(Game.CharIntAttr.AttrType.STR, _Get(attr, ItemAttribute.Str));
+        ori.SetValue(Game.CharIntAttr.AttrType.AGI, _Get(attr, ItemAttribute.Dex));
+        ori.SetValue(Game.CharIntAttr.AttrType.INT, _Get(attr, ItemAttribute.Int));
+        ori.SetValue(Game.CharIntAttr.AttrType.VIT, _Get(attr, ItemAttribute.Vit));
+        ori.SetValue(Game.CharIntAttr.AttrType.HP_RECOVER, HP_RECOVERY);
+        ori.SetValue(Game.CharIntAttr.AttrType.MP_RECOVER, MP_RECOVERY);
+        ori.SetValue(Game.CharIntAttr.AttrType.ARP, _Get(attr, ItemAttribute.AD_Penetrate));
+        ori.SetValue(Game.CharIntAttr.AttrType.MRP, _Get(attr, ItemAttribute.AP_Penetrate));
+        ori.SetValue(Game.CharIntAttr.AttrType.CRI, _Get(attr, ItemAttribute.Crit));
+        ori.SetValue(Game.CharIntAttr.AttrType.CR, _Get(attr, ItemAttribute.CR));
+        ori.SetValue(Game.CharIntAttr.AttrType.CRIADDamage, _Get(attr, ItemAttribute.AD_Crit_Damage));
+        ori.SetValue(Game.CharIntAttr.AttrType.CRIAPDamage, _Get(attr, ItemAttribute.AP_Crit_Damage));
+        ori.SetValue(Game.CharIntAttr.AttrType.AD, AD);
+        ori.SetValue(Game.CharIntAttr.AttrType.ADLifeSteal, _Get(attr, ItemAttribute.AD_Life_Steal));
+        ori.SetValue(Game.CharIntAttr.AttrType.AP, AP);
+        ori.SetValue(Game.CharIntAttr.AttrType.APLifeSteal, _Get(attr, ItemAttribute.AP_Life_Steal));
+        ori.SetValue(Game.CharIntAttr.AttrType.HPRecoverPerKill, _Get(attr, ItemAttribute.R_HP_Per_Kill));
+        ori.SetValue(Game.CharIntAttr.AttrType.MPRecoverPerKill, _Get(attr, ItemAttribute.R_MP_Per_Kill));
+        ori.SetValue(Game.CharIntAttr.AttrType.MaxResist, MaxResist);
+
+        HP = MaxHP;
+        MP = MaxMP;
+        UC = 0;
+        Resist = MaxResist;
+        CanResist = MaxResist > 0;
+    }
+
+    static int _Get(System.Collections.Generic.Dictionary<ItemAttribute, int> attr, ItemAttribute type)
+    {
+        int value;
+        attr.TryGetValue(type, out value);
+        return value;
     }
 
     /// <summary>

@@ -83,12 +83,25 @@ public class CollisionShape : MonoBehaviour
 
     public void InitGrids(GridSystem gridSystem)
     {
-        throw new System.NotImplementedException();
+        // The cells the footprint now covers hold it; those it left let it go.
+        GridsOutShape.Clear();
+        GridsOutShape.AddRange(GridsInShape);
+        GridsInShape.Clear();
+        gridSystem.GetGrids(this, GridsInShape);
+        for (int i = 0; i < GridsOutShape.Count; i++)
+        {
+            if (!GridsInShape.Contains(GridsOutShape[i]))
+                GridsOutShape[i].RemoveFromContains(this);
+        }
+        for (int i = 0; i < GridsInShape.Count; i++)
+        {
+            GridsInShape[i].UpdateContains(this);
+        }
     }
 
     public void CreateRectangle(Vector3 position, float width, float height, float angle)
     {
-        throw new System.NotImplementedException();
+        Rectangle = new Rectangle(position, width, height, angle);
     }
 
     /// <summary>
@@ -101,27 +114,62 @@ public class CollisionShape : MonoBehaviour
 
     public void UpdateShape(Vector3 position, float width, float height, float angle)
     {
-        throw new System.NotImplementedException();
+        if (Rectangle == null)
+            CreateRectangle(position, width, height, angle);
+        else
+            Rectangle.UpdateValue(position, width, height, angle);
+        AABB = new Bounds(position, new Vector3(Mathf.Max(width, Radius * 2f), 0f, Mathf.Max(height, Radius * 2f)));
     }
 
     public void UpdateShapeToRect(Vector3 position, float width, float height, float angle)
     {
-        throw new System.NotImplementedException();
+        UpdateShape(position, width, height, angle);
     }
 
     public bool intersection(CollisionShape other)
     {
-        throw new System.NotImplementedException();
+        Vector3 normal = Vector3.zero;
+        if (shapeType == ShapeTypes.Box && other.shapeType == ShapeTypes.Box)
+            return Rectangle.RectangleToRectangle(Rectangle, other.Rectangle);
+        if (shapeType == ShapeTypes.Box)
+            return Rectangle.RectangleToCircle(Rectangle, other.Owner.position, other.Radius, ref normal);
+        if (other.shapeType == ShapeTypes.Box)
+            return Rectangle.CircleToRectangle(Owner.position, Radius, other.Rectangle, ref normal);
+        return MathFormula.SqrMagnitude2D(Owner.position, other.Owner.position) < (Radius + other.Radius) * (Radius + other.Radius);
     }
 
     public bool intersection(Vector3 from, Vector3 to, ref Vector3 hitPos)
     {
-        throw new System.NotImplementedException();
+        if (shapeType == ShapeTypes.Box)
+            return Rectangle.EdgeIntersectionCheck(from, to, Rectangle, ref hitPos);
+        // The point of the segment nearest the circle's centre.
+        Vector3 center = Owner.position;
+        Vector3 segment = new Vector3(to.x - from.x, 0f, to.z - from.z);
+        float t = segment.sqrMagnitude > 0f ? Mathf.Clamp01(Vector3.Dot(new Vector3(center.x - from.x, 0f, center.z - from.z), segment) / segment.sqrMagnitude) : 0f;
+        Vector3 nearest = from + (to - from) * t;
+        if (MathFormula.SqrMagnitude2D(nearest, center) > Radius * Radius)
+            return false;
+        hitPos = nearest;
+        return true;
     }
 
     public Vector3 FindNormalToCurrentZone()
     {
-        throw new System.NotImplementedException();
+        // From the footprint's centre toward the cells round it that lie in the current zone.
+        Vector3 center = shapeType == ShapeTypes.Box && Rectangle != null ? Rectangle.Position : Owner.position;
+        Vector3 normal = Vector3.zero;
+        for (int i = 0; i < GridsInShape.Count; i++)
+        {
+            Grid[] neighbours = GridsInShape[i].Neighbours;
+            for (int j = 0; neighbours != null && j < neighbours.Length; j++)
+            {
+                if (neighbours[j] != null && neighbours[j].IsCurrentZone && !GridsInShape.Contains(neighbours[j]))
+                {
+                    normal += new Vector3(neighbours[j].Bound.center.x - center.x, 0f, neighbours[j].Bound.center.z - center.z);
+                }
+            }
+        }
+        return normal.normalized;
     }
 
     /// <summary>
@@ -129,7 +177,8 @@ public class CollisionShape : MonoBehaviour
     /// </summary>
     public Vector3 NormalCheck(Vector3 normal)
     {
-        throw new System.NotImplementedException();
+        Vector3 toZone = FindNormalToCurrentZone();
+        return Vector3.Dot(normal, toZone) < 0f ? -normal : normal;
     }
 
     public void SetGridEdgeBlock()
@@ -144,11 +193,23 @@ public class CollisionShape : MonoBehaviour
 
     public Dictionary<string, object> ToData()
     {
-        throw new System.NotImplementedException();
+        Dictionary<string, object> data = new Dictionary<string, object>();
+        data.Add("type", (int)shapeType);
+        data.Add("radius", Radius.ToString());
+        if (Rectangle != null)
+            data.Add("rect", Rectangle.ToData());
+        return data;
     }
 
     public void SyncData(Dictionary<string, object> data)
     {
-        throw new System.NotImplementedException();
+        shapeType = (ShapeTypes)System.Convert.ToInt32(data["type"]);
+        Radius = float.Parse(data["radius"].ToString());
+        if (data.ContainsKey("rect"))
+        {
+            if (Rectangle == null)
+                Rectangle = new Rectangle(Vector3.zero, 0f, 0f, 0f);
+            Rectangle.SyncData(data["rect"] as Dictionary<string, object>);
+        }
     }
 }

@@ -28,6 +28,26 @@ public class HUDCharacter : HUDButton
     private bool m_bDead = false;
     private bool m_bCD = false;
 
+    /// <summary>
+    /// Seconds a portrait waits after a change before it can be changed to again.
+    /// </summary>
+    public float ChangeCDTime = 3f;
+
+    /// <summary>
+    /// When the dead timer and the change cooldown end (0 when none runs), what runs at the
+    /// cooldown's end, the cooldown's fill, the entrance display, the UC flames and effects.
+    /// </summary>
+    private float m_fDeadEnd;
+    private float m_fCDEnd;
+    private System.Action m_OnCDEnd;
+    public UISprite cdMask;
+    public GameObject enterDisplay;
+    public GameObject[] ucFlames = new GameObject[0];
+    public GameObject ucFullEffect;
+    public GameObject ucPlusEffect;
+    public UITexture[] worldBossIcons = new UITexture[0];
+    public UILabel[] worldBossIconLabels = new UILabel[0];
+
     public int HPAmount { get; private set; }
     public int MPAmount { get; private set; }
     public int UCAmount { get; private set; }
@@ -138,17 +158,25 @@ public class HUDCharacter : HUDButton
 
     public void SetDead(bool dead)
     {
-        throw new System.NotImplementedException();
+        m_bDead = dead;
+        if (dead)
+            ChangeButtonColor_Gray();
+        else
+        {
+            ResetDeadTime();
+            if (!m_bCD)
+                ChangeButtonColor_White();
+        }
     }
 
     public void StartDeadTimer(float duration)
     {
-        throw new System.NotImplementedException();
+        m_fDeadEnd = Time.time + duration;
     }
 
     public void ResetDeadTime()
     {
-        throw new System.NotImplementedException();
+        m_fDeadEnd = 0f;
     }
 
     /// <summary>
@@ -156,46 +184,95 @@ public class HUDCharacter : HUDButton
     /// </summary>
     public void StartCDTimer(System.Action onEnd)
     {
-        throw new System.NotImplementedException();
+        m_bCD = true;
+        m_OnCDEnd = onEnd;
+        m_fCDEnd = Time.time + ChangeCDTime;
+        ChangeButtonColor_Gray();
     }
 
     public void ResetCD()
     {
-        throw new System.NotImplementedException();
+        // A portrait that has just been changed away from waits its cooldown.
+        StartCDTimer(null);
     }
 
     public void EnterDisplay(bool value)
     {
-        throw new System.NotImplementedException();
+        if (enterDisplay != null)
+            enterDisplay.SetActive(value);
     }
 
     public void InstantiateEnterDisplay(Object prefab)
     {
-        throw new System.NotImplementedException();
+        if (enterDisplay != null)
+            Destroy(enterDisplay);
+        enterDisplay = NGUITools.AddChild(gameObject, prefab as GameObject);
+        enterDisplay.SetActive(false);
     }
 
     public void RefreshLabelRotation()
     {
-        throw new System.NotImplementedException();
+        // The labels stay upright whatever the portrait's rotation.
+        foreach (UILabel label in new[] { hpLabel, mpLabel, ucLabel, aiLabel })
+        {
+            if (label != null)
+                label.transform.rotation = Quaternion.identity;
+        }
     }
 
     public void CheckIconState()
     {
-        throw new System.NotImplementedException();
+        // A world boss buff icon shows while its count is above zero, with its texture and count.
+        for (int i = 0; i < worldBossIcons.Length && i < worldBossIconCount.Length; i++)
+        {
+            worldBossIcons[i].gameObject.SetActive(worldBossIconCount[i] > 0);
+            worldBossIcons[i].mainTexture = worldBossIconTexture[i];
+            if (i < worldBossIconLabels.Length)
+                worldBossIconLabels[i].text = worldBossIconCount[i] > 1 ? worldBossIconCount[i].ToString() : string.Empty;
+        }
     }
 
     public void ToggleAllUCFlame(bool yes)
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < ucFlames.Length; i++)
+        {
+            if (ucFlames[i] != null)
+                ucFlames[i].SetActive(yes);
+        }
     }
 
     public void ToggleUCFullEffect(bool yes)
     {
-        throw new System.NotImplementedException();
+        if (ucFullEffect != null)
+            ucFullEffect.SetActive(yes);
     }
 
     public void ToggleUCPlusEffect(bool yes)
     {
-        throw new System.NotImplementedException();
+        if (ucPlusEffect != null)
+            ucPlusEffect.SetActive(yes);
+    }
+
+    void Update()
+    {
+        if (m_fDeadEnd > 0f && Time.time >= m_fDeadEnd)
+        {
+            m_fDeadEnd = 0f;
+        }
+        if (m_bCD)
+        {
+            if (cdMask != null)
+                cdMask.fillAmount = Mathf.Clamp01((m_fCDEnd - Time.time) / ChangeCDTime);
+            if (Time.time >= m_fCDEnd)
+            {
+                m_bCD = false;
+                if (!m_bDead)
+                    ChangeButtonColor_White();
+                System.Action onEnd = m_OnCDEnd;
+                m_OnCDEnd = null;
+                if (onEnd != null)
+                    onEnd();
+            }
+        }
     }
 }

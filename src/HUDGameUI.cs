@@ -467,7 +467,8 @@ public class HUDGameUI : UIPageManager
 
     public void TogglePlusEffect(int index, bool yes, bool friend)
     {
-        throw new NotImplementedException();
+        // The mercenaries' portraits follow the players' on the same stack (HUDCharacterState.FriendInit).
+        m_ctrl.HUD_PlayerStats.TogglePlusEffect(friend ? Scene3D.Scene3DInstance.iCtrlManager.PlayerTeam.Count + index : index, yes);
     }
 
     public void SetMercenaryOut(int index, bool stillCanReset)

@@ -35,6 +35,13 @@ public class Influence : MonoBehaviour
     public FightSkill[] m_Skills = new FightSkill[4];
     public List<Game.DeBuff> m_DeBuffs = new List<Game.DeBuff>();
 
+    /// <summary>
+    /// The other buffs on the character, and the passive effects of its skills that wait for
+    /// their moment.
+    /// </summary>
+    public List<Game.Buff> m_Buffs = new List<Game.Buff>();
+    public List<FightEffect> m_PassiveEffects = new List<FightEffect>();
+
     CharController m_CharController;
 
     public CharController CharController
@@ -69,12 +76,44 @@ public class Influence : MonoBehaviour
 
     public void InitSkill(CharMaker.CharCreateData data)
     {
-        throw new System.NotImplementedException();
+        // A hero's skills are at the hero's skill levels; a monster's at level 1.
+        m_Skills = new FightSkill[4];
+        m_PassiveEffects.Clear();
+        if (data.skillIDs == null)
+            return;
+        for (int i = 0; i < data.skillIDs.Length && i < m_Skills.Length; ++i)
+        {
+            if (data.skillIDs[i] <= 0 || !CommonData.Instance.mSkillTable.HasKey(data.skillIDs[i]))
+                continue;
+            int level = data.Hero != null ? Mathf.Max(1, data.Hero.m_iSkillLevel[i]) : 1;
+            m_Skills[i] = new FightSkill(CommonData.Instance.GetSkill(data.skillIDs[i]), CharController, level, i);
+        }
     }
 
     public void Reset()
     {
-        throw new System.NotImplementedException();
+        for (int i = m_DeBuffs.Count - 1; i >= 0; --i)
+        {
+            m_DeBuffs[i].UnDo();
+        }
+        m_DeBuffs.Clear();
+        for (int i = m_Buffs.Count - 1; i >= 0; --i)
+        {
+            m_Buffs[i].UnDo();
+        }
+        m_Buffs.Clear();
+        for (int i = 0; i < m_Skills.Length; ++i)
+        {
+            if (m_Skills[i] == null)
+                continue;
+            for (int j = 0; j < m_Skills[i].m_FEffects.Count; ++j)
+            {
+                m_Skills[i].m_FEffects[j].Reset();
+            }
+        }
+        IsGutsActived = false;
+        IsRevivalActived = false;
+        IsChangeAtkActived = false;
     }
 
     public IController Revive()
@@ -84,7 +123,27 @@ public class Influence : MonoBehaviour
 
     public void UpdateInfluences()
     {
-        throw new System.NotImplementedException();
+        // Each buff runs its time; those that have run out are undone and dropped.
+        for (int i = m_DeBuffs.Count - 1; i >= 0; --i)
+        {
+            m_DeBuffs[i].Update();
+            if (m_DeBuffs[i].IsExpired)
+            {
+                Game.DeBuff expired = m_DeBuffs[i];
+                m_DeBuffs.RemoveAt(i);
+                expired.UnDo();
+            }
+        }
+        for (int i = m_Buffs.Count - 1; i >= 0; --i)
+        {
+            m_Buffs[i].Update();
+            if (m_Buffs[i].IsExpired)
+            {
+                Game.Buff expired = m_Buffs[i];
+                m_Buffs.RemoveAt(i);
+                expired.UnDo();
+            }
+        }
     }
 
     public void AddBuff(CharController from, FightEffect effect)
@@ -104,7 +163,7 @@ public class Influence : MonoBehaviour
 
     public bool CheckBuff(int effectID)
     {
-        throw new System.NotImplementedException();
+        return m_DeBuffs.Exists(b => b.EffectID == effectID) || m_Buffs.Exists(b => b.EffectID == effectID);
     }
 
     public bool CheckConditionExistDead()
@@ -127,12 +186,23 @@ public class Influence : MonoBehaviour
 
     public bool GetDebuffLimit(Game.DeBuff.ELimitType type)
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < m_DeBuffs.Count; ++i)
+        {
+            if (m_DeBuffs[i].GetLimit(type))
+                return true;
+        }
+        return false;
     }
 
     public float GetDebuffSpeed(Game.DeBuff.ESpeedType type)
     {
-        throw new System.NotImplementedException();
+        // The slowest debuff sets the pace.
+        float speed = 1f;
+        for (int i = 0; i < m_DeBuffs.Count; ++i)
+        {
+            speed = Mathf.Min(speed, m_DeBuffs[i].GetSpeed(type));
+        }
+        return speed;
     }
 
     public static IController GetNearestTarget(TELRIRELMainController main, int type, IController iCtrl)
@@ -157,7 +227,15 @@ public class Influence : MonoBehaviour
 
     public void Record(RecordType type, int value)
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < m_Skills.Length; ++i)
+        {
+            if (m_Skills[i] == null)
+                continue;
+            for (int j = 0; j < m_Skills[i].m_FEffects.Count; ++j)
+            {
+                m_Skills[i].m_FEffects[j].Record(type, value);
+            }
+        }
     }
 
     public void TransferBuff2B(Influence b)
@@ -172,12 +250,14 @@ public class Influence : MonoBehaviour
 
     public void PlayLoopSEs()
     {
-        throw new System.NotImplementedException();
+        m_DeBuffs.ForEach(b => b.PlayLoopSEs());
+        m_Buffs.ForEach(b => b.PlayLoopSEs());
     }
 
     public void PauseLoopSEs()
     {
-        throw new System.NotImplementedException();
+        m_DeBuffs.ForEach(b => b.PauseLoopSEs());
+        m_Buffs.ForEach(b => b.PauseLoopSEs());
     }
 
     public void _OnEventAttackPoint(BscFrameData bscData)

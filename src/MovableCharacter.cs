@@ -45,6 +45,15 @@ public class MovableCharacter
     public Vector3 APControlDirectionVector;
     public List<CollisionNormal> blockNormal = new List<CollisionNormal>();
 
+    /// <summary>
+    /// The shake played on the owner while it is hit, and the knock-back still to travel: its
+    /// direction, distance left and speed.
+    /// </summary>
+    public ShakeGameObject shakeObject;
+    Vector3 hitDirection;
+    float hitDistanceLeft;
+    float hitSpeed;
+
     public MovableCharacter(GridSystem gridSystem, IController owner, AnimationHandlerBase charAnimation)
     {
         Init(gridSystem, owner, charAnimation);
@@ -112,7 +121,7 @@ public class MovableCharacter
 
     public void AddShakeGameObject(ShakeGameObject shakeObject)
     {
-        throw new System.NotImplementedException();
+        this.shakeObject = shakeObject;
     }
 
     public void clone(MovableCharacter other)
@@ -220,12 +229,33 @@ public class MovableCharacter
 
     public void GotHit(InterActiveInfo info)
     {
-        throw new System.NotImplementedException();
+        // A hit pushes the owner along the blow for the hit's distance at its knock-back speed.
+        Vector3 forward = info.m_vForward;
+        forward.y = 0f;
+        hitDirection = forward.normalized;
+        hitDistanceLeft = hitDirection == Vector3.zero ? 0f : info.m_fDistance;
+        hitSpeed = info.m_fHitbackSpeed;
+        if (shakeObject != null)
+        {
+            shakeObject.enabled = true;
+        }
     }
 
     public void UpdateHit(float deltaTime, float timeFlowSpeed)
     {
-        throw new System.NotImplementedException();
+        if (hitDistanceLeft <= 0f)
+            return;
+        float distance = Mathf.Min(hitDistanceLeft, hitSpeed * deltaTime * timeFlowSpeed);
+        hitDistanceLeft -= distance;
+        Vector3 next = owner.Position + hitDirection * distance;
+        // The push stops at an obstacle or the grid's edge.
+        if (gridSystem != null && (gridSystem.GetGrid(next) == null || gridSystem.IsObstacle(next)))
+        {
+            hitDistanceLeft = 0f;
+            return;
+        }
+        next.y = gridSystem != null ? gridSystem.CaculateHeight(next) : next.y;
+        SetPosition(next);
     }
 
     /// <summary>

@@ -552,9 +552,15 @@ public partial class TELRIRELMainController : Scene3D
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The team's portraits: tapping one changes the main PC to it (in PVP the camera's focus).
+    /// </summary>
     public void InitHUDCharacterState()
     {
-        throw new System.NotImplementedException();
+        if (IsPVPmode)
+            GameUI.InitPlayerState(iCtrlManager.PlayerTeam, ChangePVPFocus);
+        else
+            GameUI.InitPlayerState(iCtrlManager.PlayerTeam, ChangePC);
     }
 
     public void DestroyHUDCharacters()

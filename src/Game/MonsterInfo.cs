@@ -27,6 +27,12 @@ namespace Game
         public int m_Level;
 
         /// <summary>
+        /// Its reach and pace, from its race.
+        /// </summary>
+        public float m_AtkRange;
+        public float m_MoveSpeed;
+
+        /// <summary>
         /// The skills of its skill group, in the group's order.
         /// </summary>
         public int[] m_SkillIDs;
@@ -50,6 +56,9 @@ namespace Game
             m_AgiUp = raceTable.GetValue<float>(raceID, "AGIUp", 0f);
             m_IntUp = raceTable.GetValue<float>(raceID, "INTUp", 0f);
             m_VitUp = raceTable.GetValue<float>(raceID, "VITUp", 0f);
+
+            m_AtkRange = raceTable.GetValue<float>(raceID, "AtkRange", 1f);
+            m_MoveSpeed = raceTable.GetValue<float>(raceID, "MoveSpeed", 1f);
 
             m_Level = difficultyTable.GetValue<int>(difficulty, "Level", 1);
             m_MaxResist = difficultyTable.GetValue<int>(difficulty, "MaxResist", 0);
