@@ -56,7 +56,7 @@ public static class Scenes
         Engine.RegisterScene("FightingScene", () =>
         {
             BuildCameras();
-            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState));
+            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(NPCPool), typeof(TreasureObjectPool));
             main.tag = "main_control";
             // The camera follows the main PC (Scene3D.MainCameraCtrl, set in the scene).
             TELRIRELMainController ctrl = main.GetComponent<TELRIRELMainController>();
@@ -66,6 +66,8 @@ public static class Scenes
             camera2D.SetValue(ctrl, GameObject.FindGameObjectWithTag("CUICamera").GetComponent<Camera>());
             Unset(ctrl.MainCameraCtrl);
             ctrl.MainCameraCtrl = ctrl.CameraMain.gameObject.AddComponent<SmoothFollow>();
+            // The scene's most monsters on the field at once.
+            ctrl.edMaxEnemyLimit = 10;
             // The characters, the chest and the tutorial are made at run time, not set in the scene.
             Unset(ctrl.MainPC);
             Unset(ctrl.Friend);

@@ -115,12 +115,45 @@ public static class CharMaker
 
     public static NPCController PreCreateMonster(Game.MonsterInfo monsterInfo)
     {
-        throw new System.NotImplementedException();
+        // The pool's source of this model: built once, waiting out of sight.
+        GameObject go = Object.Instantiate(Resources.Load("Model/" + monsterInfo.m_ModelName)) as GameObject;
+        go.name = monsterInfo.m_ModelName;
+        AddFightComponents(go);
+        NPCController npc = go.AddComponent<NPCController>();
+        npc.modelName = monsterInfo.m_ModelName;
+        npc.AddComponents();
+        npc.GetRef();
+        npc._Init();
+        go.transform.position = vObjPopPositon;
+        return npc;
     }
 
     public static NPCController CreateMonster(Game.EnemyInfo enemy, bool mainTarget, float attrRate)
     {
-        throw new System.NotImplementedException();
+        NPCController npc = NewObjectPool<NPCController>.Instance.Get(enemy.m_MonsterInfo.m_ModelName);
+        if (npc == null)
+        {
+            return null;
+        }
+        npc.Camp = enemy.m_Camp == CampType.PcCamp ? CampType.PcCamp : CampType.EnemyCamp;
+        CharCreateData data = new CharCreateData();
+        data.EnemyInfo = enemy;
+        data.skillIDs = enemy.m_MonsterInfo.m_SkillIDs;
+        npc.ResetData(data);
+        // The level's force is a percent of the monster's numbers; 0 leaves them as they are.
+        if (attrRate > 0f)
+        {
+            CharacterAttribute attr = npc.CharAttr;
+            float rate = attrRate * 0.01f;
+            attr.MaxHP = Mathf.Max(1, (int)(attr.MaxHP * rate));
+            attr.HP = attr.MaxHP;
+            attr.AD = (int)(attr.AD * rate);
+            attr.AP = (int)(attr.AP * rate);
+            attr.m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.MaxHP, attr.MaxHP);
+            attr.m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.AD, attr.AD);
+            attr.m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.AP, attr.AP);
+        }
+        return npc;
     }
 
     public static void SyncDObject(DObjectController dobject, float attrRate, int monsterID, int levelID, string dobjectType)

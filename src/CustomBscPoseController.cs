@@ -16,6 +16,8 @@ public class CustomBscPoseController : MonoBehaviour
 
     int effectID;
     int ownerInstanceID;
+    public int EffectID { get { return effectID; } }
+    public int OwnerInstanceID { get { return ownerInstanceID; } }
     // 位置 / 向き是否使用攻撃者的 Transform (EffectType 10)
     bool isUseOwnerTrans;
 

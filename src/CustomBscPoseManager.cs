@@ -18,9 +18,16 @@ public class CustomBscPoseManager
         }
     }
 
+    /// <summary>
+    /// Every custom pose in the scene plays at the game's speed.
+    /// </summary>
     public void ChangeSpeed(float speed)
     {
-        throw new System.NotImplementedException();
+        foreach (CustomBscPoseController controller in UnityEngine.Object.FindObjectsOfType<CustomBscPoseController>())
+        {
+            if (controller.CustomBscPoseAnimation != null)
+                controller.CustomBscPoseAnimation.AnimationSpeed = speed;
+        }
     }
 
     /// <summary>
@@ -28,7 +35,11 @@ public class CustomBscPoseManager
     /// </summary>
     public void Close(int effectID, int ownerInstanceID)
     {
-        throw new System.NotImplementedException();
+        foreach (CustomBscPoseController controller in UnityEngine.Object.FindObjectsOfType<CustomBscPoseController>())
+        {
+            if (controller.EffectID == effectID && controller.OwnerInstanceID == ownerInstanceID)
+                UnityEngine.Object.Destroy(controller.gameObject);
+        }
     }
 
     /// <summary>
@@ -36,6 +47,11 @@ public class CustomBscPoseManager
     /// </summary>
     public void Close(CharController owner)
     {
-        throw new System.NotImplementedException();
+        int ownerInstanceID = owner.GetInstanceID();
+        foreach (CustomBscPoseController controller in UnityEngine.Object.FindObjectsOfType<CustomBscPoseController>())
+        {
+            if (controller.OwnerInstanceID == ownerInstanceID)
+                UnityEngine.Object.Destroy(controller.gameObject);
+        }
     }
 }

@@ -8,6 +8,8 @@ public static class LoadState
     /// </summary>
     public static void PrepareLoadedAssets()
     {
-        throw new System.NotImplementedException();
+        // What the loading left unused is freed before the scene starts.
+        UnityEngine.Resources.UnloadUnusedAssets();
+        System.GC.Collect();
     }
 }

@@ -162,6 +162,34 @@ public partial class TELRIRELMainController : Scene3D
         FightState.SetupUI(GameUI.m_ctrl.HUD_Bottom, GameUI.m_ctrl.HUD_LevelInfo);
     }
 
+    /// <summary>
+    /// Once a room's rounds are fought: after the final room's the won stage returns to the lobby
+    /// by way of its reward; in another room the main PC goes on through the exit it reaches.
+    /// </summary>
+    void Update()
+    {
+        if (!isLoadingCompleted || State != GameState.FIGHTING || !FightState.CanQuitGame())
+            return;
+        if (IsFinalRoom)
+        {
+            if (manager.eResult == FightingBehavior.Manager.EResult.Win)
+            {
+                ChangeState(GameState.LEAVEROOM);
+                Scene3D.GoToLobbyScene(2f);
+            }
+            return;
+        }
+        DungeonRoomExit[] exits = Dungeon.CurrentRoom.Exits;
+        for (int i = 0; i < exits.Length; ++i)
+        {
+            if (exits[i].hasTarget && exits[i].CheckExit(MainPC))
+            {
+                ChangeRoom(exits[i].TargetRoomID, exits[i].TargetExitID);
+                return;
+            }
+        }
+    }
+
     void OnInitComplete()
     {
         isLoadingCompleted = true;
@@ -372,22 +400,41 @@ public partial class TELRIRELMainController : Scene3D
 
     public void OnToLobbyScene()
     {
-        throw new System.NotImplementedException();
+        // The fight stops and its result (stars and what was picked up) becomes BattleInfo.ClearInfo.
+        StopSomeGameLogic();
+        DropDataManager.SaveFinishedData();
     }
 
     public void StopSomeGameLogic()
     {
-        throw new System.NotImplementedException();
+        StopAllAI();
+        invincible = true;
+        FightState.ReadyQuitFighting();
+        FightState.CancelInvoke();
     }
 
     IEnumerator FightingRestart(float delay)
     {
-        throw new System.NotImplementedException();
+        // The room's fight begins: its first round, the AI of all but the main PC (which follows
+        // the auto button), and the fight state's rounds.
+        yield return new WaitForSeconds(delay);
+        ChangeState(GameState.FIGHTING);
+        if (!Dungeon.CurrentRoom.IsWaveDone)
+        {
+            Round = StartRound();
+        }
+        StartAllAINoMainPC();
+        FightState.RestartRound();
     }
 
     public void PlayStartFight()
     {
-        throw new System.NotImplementedException();
+        GameUI.FadeOut();
+        GameUI.ToggleHUD(true, true, true);
+        GameUI.ShowFightStart();
+        PauseController.Instance.ResetGameSpeed();
+        MainCameraCtrl.ChangeTarget(MainPC.transform, SmoothFollow.CameraState.NormalTargeting);
+        StartCoroutine(FightingRestart(0f));
     }
     #endregion
 
@@ -396,22 +443,28 @@ public partial class TELRIRELMainController : Scene3D
 
     public int StartRound()
     {
-        throw new System.NotImplementedException();
+        int index = Dungeon.GetRountStartIndex(Dungeon.CurrentRoom.RoomID);
+        return index < 0 ? 0 : (int)Dungeon.roundInfos[index].m_ID;
     }
 
     public void NextRound()
     {
-        throw new System.NotImplementedException();
+        // A level's rounds are numbered one after another (RoundInfo.MakeID).
+        ++Round;
     }
 
     public bool IsFinalRound()
     {
-        throw new System.NotImplementedException();
+        // Past the level's last round.
+        return Dungeon.GetRoundIndex(Round) < 0;
     }
 
     public bool IsRoundEnd()
     {
-        throw new System.NotImplementedException();
+        // Past the current room's last round.
+        int start = Dungeon.GetRountStartIndex(Dungeon.CurrentRoom.RoomID);
+        int index = Dungeon.GetRoundIndex(Round);
+        return start < 0 || index < start || index >= start + Dungeon.GetRoundsCount(Dungeon.CurrentRoom.RoomID);
     }
 
     public int edEnemyLimit;
