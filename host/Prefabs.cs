@@ -32,6 +32,10 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/HUD/HUD_HPBar", typeof(HUDHPBarSprite) },
+        { "UILocal/HUD/HUD_BossHPBar", typeof(HUDBossHPBarSprite) },
+        { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
+        { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
     };
 
     // Prefabs carrying more than one component the code asks of them.

@@ -75,19 +75,41 @@ public class HUDGameUI : UIPageManager
         Scene3D.Scene3DInstance.GameUI.PushPage(page);
     }
 
+    /// <summary>
+    /// The owner's HP bar and radar in the colour given: made on the owner the first time, set up
+    /// again for the owner on a reused one.
+    /// </summary>
     public static void BindHUD(IController owner, ref HUDPoolObject hudObject, HUDHPBarSprite.BarColor color)
     {
-        throw new NotImplementedException();
+        BindHUD(owner.gameObject, ref hudObject, color);
+        hudObject.HUDHPBarPosControl.Init(owner);
+        hudObject.HUDHPBarPosControl.UpdateValue(owner.CharAttr.HP, owner.CharAttr.MaxHP);
     }
 
     public static void BindHUD(GameObject owner, ref HUDPoolObject hudObject, HUDHPBarSprite.BarColor color)
     {
-        throw new NotImplementedException();
+        HUDScreen hudScreen = Scene3D.Scene3DInstance.GameUI.m_base.HUD_Screen;
+        if (hudObject == null)
+        {
+            hudObject = owner.GetComponent<HUDPoolObject>();
+            if (hudObject == null)
+            {
+                hudObject = owner.AddComponent<HUDPoolObject>();
+                hudObject.Initialize(owner, hudScreen);
+            }
+        }
+        hudObject.Register(hudScreen);
+        hudObject.HUDHPBarPosControl.SetBarColor(color);
     }
 
+    /// <summary>
+    /// Only the owner's name over it, without a bar.
+    /// </summary>
     public static void BindHUDName(IController owner, ref HUDPoolObject hudObject, HUDScreen hudScreen, string name)
     {
-        throw new NotImplementedException();
+        BindHUD(owner.gameObject, ref hudObject, HUDHPBarSprite.BarColor.Blue);
+        hudObject.AddSubName(name, hudScreen);
+        hudObject.HUDHPBarPosControl.SetNameOnly();
     }
     #endregion
 

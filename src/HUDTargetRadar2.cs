@@ -7,6 +7,11 @@ using UnityEngine;
 public class HUDTargetRadar2 : MonoBehaviour
 {
     private HUDScreen m_HUDScreen = null;
+
+    /// <summary>
+    /// The arrow HUDScreen made for it.
+    /// </summary>
+    public GameObject radarSprite;
     private bool m_bTurnOn = false;
 
     public bool isTurnOn
@@ -33,6 +38,7 @@ public class HUDTargetRadar2 : MonoBehaviour
     /// </summary>
     public void Disable()
     {
-        throw new System.NotImplementedException();
+        if (radarSprite != null)
+            radarSprite.SetActive(false);
     }
 }

@@ -693,27 +693,67 @@ public partial class TELRIRELMainController : Scene3D
 
     public IController SelectNearestTarget(IController self, Vector3 position, bool includeDead, List<IController> targets, float radius = 999f, bool checkVisible = true, bool checkZone = true, bool checkObstacle = false, bool checkPath = false)
     {
-        throw new System.NotImplementedException();
+        // The nearest of the targets within the radius of the position, leaving out the dead (unless
+        // asked), the hidden, those in another zone or room, and those behind an obstacle.
+        IController nearest = null;
+        float nearestSqr = radius * radius;
+        for (int i = 0; i < targets.Count; ++i)
+        {
+            IController target = targets[i];
+            if (!_CanSelect(self, target, includeDead, checkVisible, checkZone))
+                continue;
+            float sqr = MathFormula.SqrMagnitude2D(position, target.Position);
+            if (sqr > nearestSqr)
+                continue;
+            if ((checkObstacle || checkPath) && GridSystem != null && GridSystem.HaveObstacle(position, target.Position))
+                continue;
+            nearestSqr = sqr;
+            nearest = target;
+        }
+        return nearest;
     }
 
     public IController SelectNearestEnemyCampTarget(IController self, bool includeDObject = false, float radius = 999f)
     {
-        throw new System.NotImplementedException();
+        IController target = SelectNearestTarget(self, self.Position, false, iCtrlManager.GetGroupByCamp(self.Camp, false), radius);
+        if (target == null && includeDObject)
+            target = SelectNearestDObject(self, false, radius);
+        return target;
     }
 
     public IController SelectNearestDObject(IController self, bool includeDead, float radius)
     {
-        throw new System.NotImplementedException();
+        return SelectNearestTarget(self, self.Position, includeDead, iCtrlManager.DObjects, radius);
     }
 
     public int SelectRangeDiffCampTargetCount(IController self, float range, bool includeTower = true, bool includeDObject = false)
     {
-        throw new System.NotImplementedException();
+        List<IController> targets = new List<IController>(iCtrlManager.GetGroupByCamp(self.Camp, false));
+        if (includeDObject)
+            targets.AddRange(iCtrlManager.DObjects);
+        int count = 0;
+        for (int i = 0; i < targets.Count; ++i)
+        {
+            if (!includeTower && targets[i] is TrapController)
+                continue;
+            if (_CanSelect(self, targets[i], false, true, true) && MathFormula.SqrMagnitude2D(self.Position, targets[i].Position) <= range * range)
+                ++count;
+        }
+        return count;
     }
 
     public int SelectRangeTargetCount(Vector3 point, CampType camp, bool includeDead, List<IController> targets, float sqrMagnitude, bool checkVisible, bool checkZone)
     {
-        throw new System.NotImplementedException();
+        int count = 0;
+        for (int i = 0; i < targets.Count; ++i)
+        {
+            IController target = targets[i];
+            if (target == null || target.Camp == camp || !_CanSelect(null, target, includeDead, checkVisible, checkZone))
+                continue;
+            if (MathFormula.SqrMagnitude2D(point, target.Position) <= sqrMagnitude)
+                ++count;
+        }
+        return count;
     }
 
     /// <summary>
@@ -755,12 +795,39 @@ public partial class TELRIRELMainController : Scene3D
 
     public bool CheckInOtherRoomByHeight(Vector3 target, Vector3 self)
     {
-        throw new System.NotImplementedException();
+        // Floors more than a storey apart are other rooms.
+        return Mathf.Abs(target.y - self.y) > OtherRoomHeight;
     }
 
+    /// <summary>
+    /// Paths are searched on the current room's grid once it is built.
+    /// </summary>
     public bool CanDoPathfind
     {
-        get { throw new System.NotImplementedException(); }
+        get { return GridSystem != null && GridSystem.Initialized && Dungeon.State == Dungeon.RoomState.Waiting; }
+    }
+
+    /// <summary>
+    /// The height between two floors that makes them other rooms.
+    /// </summary>
+    const float OtherRoomHeight = 3f;
+
+    /// <summary>
+    /// Whether the target may be chosen: present, not self, alive unless the dead are asked for,
+    /// seen, and in the same zone and room.
+    /// </summary>
+    bool _CanSelect(IController self, IController target, bool includeDead, bool checkVisible, bool checkZone)
+    {
+        if (target == null || target == self || !target.gameObject.activeInHierarchy)
+            return false;
+        if (!includeDead && target.IsDead)
+            return false;
+        CharController charTarget = target as CharController;
+        if (checkVisible && charTarget != null && !charTarget.Visible)
+            return false;
+        if (checkZone && self != null && CheckInOtherRoomByHeight(target.Position, self.Position))
+            return false;
+        return true;
     }
 
     public void InterActCutsceneObject(IController ctrl)
