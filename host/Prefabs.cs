@@ -69,6 +69,17 @@ public static class Prefabs
                 }
             }
         },
+        { "Table/BscJsonContainer", go =>
+            {
+                // The container lists the BSC texts of the poses, Table/Bsc/*.
+                List<TextAsset> texts = new List<TextAsset>();
+                foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(Engine.ResourcesFolder, "Table", "Bsc")))
+                {
+                    texts.Add(Resources.Load("Table/Bsc/" + System.IO.Path.GetFileNameWithoutExtension(file)) as TextAsset);
+                }
+                go.GetComponent<TextAssetCollector>().textCollects = texts.ToArray();
+            }
+        },
         { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
         { "UILocal/Prefabs/HUD_BasePagePanel", go =>
             {
@@ -142,6 +153,14 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (path.StartsWith("Model/animation/"))
+        {
+            // A character's motion: a blank clip of one second.
+            AnimationClip clip = new AnimationClip();
+            clip.name = name;
+            clip.SetCurve(string.Empty, typeof(Transform), "blank", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+            return clip;
+        }
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {

@@ -405,7 +405,15 @@ public class AnimationHandler : AnimationHandlerBase
     /// </summary>
     protected virtual void ProcessArtMove()
     {
-        throw new System.NotImplementedException();
+        // The pose carries APControl away from the character; the character takes that step on
+        // the ground (the next move) and APControl comes back under it.
+        if (APControl == null)
+            return;
+        Vector3 move = APControl.position - transform.position;
+        move.y = 0f;
+        m_CharController.APControlDirectionVector = move;
+        m_CharController.APControlMoveDistance = move.magnitude;
+        APControl.localPosition = Vector3.zero;
     }
 
     private void _SetArtMove()

@@ -176,12 +176,28 @@ public class Influence : MonoBehaviour
     /// </summary>
     public bool DoActiveSpecialBuff(DoBuffTime time, Game.BuffFlag flag)
     {
-        throw new System.NotImplementedException();
+        // The special buffs of this kind on the character take effect now.
+        bool done = false;
+        for (int i = 0; i < m_Buffs.Count; ++i)
+        {
+            Game.SpecialBuff special = m_Buffs[i] as Game.SpecialBuff;
+            if (special != null && special.Flag == flag && !special.IsExpired)
+            {
+                special.Active(0);
+                done = true;
+            }
+        }
+        return done;
     }
 
     public void DoAllActiveSpecialBuff(DoBuffTime time)
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < m_Buffs.Count; ++i)
+        {
+            Game.SpecialBuff special = m_Buffs[i] as Game.SpecialBuff;
+            if (special != null && !special.IsExpired)
+                special.Active(0);
+        }
     }
 
     public bool GetDebuffLimit(Game.DeBuff.ELimitType type)
@@ -212,17 +228,29 @@ public class Influence : MonoBehaviour
 
     public bool ActiveGutsBuff()
     {
-        throw new System.NotImplementedException();
+        Game.Buff guts = m_Buffs.Find(b => b is Game.GutsBuff && !b.IsActived);
+        if (guts == null)
+            return false;
+        guts.Active(0);
+        IsGutsActived = true;
+        return true;
     }
 
     public bool ActiveRevivalBuff()
     {
-        throw new System.NotImplementedException();
+        Game.Buff revival = m_Buffs.Find(b => b is Game.RevivalBuff && !b.IsActived);
+        if (revival == null)
+            return false;
+        revival.Active(0);
+        IsRevivalActived = true;
+        return true;
     }
 
     public int ProcessShieldBuff(int damage)
     {
-        throw new System.NotImplementedException();
+        // No buff of this version's kinds (Game.BuffFlag, the Buff classes) is a shield, so the
+        // whole blow passes.
+        return damage;
     }
 
     public void Record(RecordType type, int value)
@@ -262,16 +290,61 @@ public class Influence : MonoBehaviour
 
     public void _OnEventAttackPoint(BscFrameData bscData)
     {
-        throw new System.NotImplementedException();
+        // The attack's box in front of the character hits every foe standing in it.
+        CharController self = CharController;
+        TELRIRELMainController main = TELRIRELMainController.Instance;
+        FightSkill skill = GetFightSkill(self.CharAnimation.PlayingAnimationID);
+        FightingFomula.HitShape shape = FightingFomula.CreateHitShape(self.Position, self.transform.forward, self.transform.right, self.CharAttr.BodySize, bscData, 1f, 1f);
+        List<IController> foes = new List<IController>(main.iCtrlManager.GetGroupByCamp(self.Camp, false));
+        foes.AddRange(main.iCtrlManager.DObjects);
+        int hits = 0;
+        for (int i = 0; i < foes.Count; ++i)
+        {
+            IController target = foes[i];
+            if (target == null || target.IsDead || target.Camp == self.Camp || !shape.Contains(target.Position))
+                continue;
+            __OnEventAttackPoint(bscData, skill, self.transform, target, self.CharAttr);
+            ++hits;
+        }
+        if (hits > 0)
+            Record(skill == null ? RecordType.NormalHit : RecordType.SkillHit, hits);
     }
 
     public void _OnEventSkillEffect(BscFrameData bscData)
     {
-        throw new System.NotImplementedException();
+        // The skill playing now takes its effects on the character itself (its buffs).
+        FightSkill skill = GetFightSkill(CharController.CharAnimation.PlayingAnimationID);
+        if (skill == null)
+            return;
+        for (int i = 0; i < skill.m_FEffects.Count; ++i)
+        {
+            PassiveAddBuff(skill.m_FEffects[i]);
+        }
     }
 
     public void __OnEventAttackPoint(BscFrameData bscData, FightSkill skill, Transform trans, IController target, CharacterAttribute attacker)
     {
-        throw new System.NotImplementedException();
+        // The hit's damage (IP1 percent of the attack, raised by the skill's power percent) pushes
+        // the target back along the blow (FP3).
+        bool magic = attacker.m_eNormalAttackType != HeroData.ENormalAttackType.Normal;
+        int percent = bscData.IP1 > 0 ? bscData.IP1 : 100;
+        if (skill != null && skill.Power > 0)
+            percent = percent * skill.Power / 100;
+        bool critical = FightingFomula.IsCritical(attacker, target.CharAttr, Random.Range(0, 100));
+        InterActiveInfo info = InterActiveInfo.Default;
+        info.m_Type = InterActType.HIT;
+        info.m_Activer = CharController;
+        info.m_AnimationID = AnimationHandler.AnimationID.HIT_BACK;
+        info.m_iDamage = TELRIRELMainController.Instance.invincible && target.Camp != CampType.PcCamp ? 0 : FightingFomula.Damage(attacker, target.CharAttr, percent, magic, critical);
+        info.m_vForward = trans.forward;
+        info.m_fDistance = bscData.FP3;
+        info.m_eDamageType = magic ? EDamageType.Magic : EDamageType.Normal;
+        info.m_bCritical = critical;
+        info.m_bShowDamageBoard = true;
+        bool killed = !target.IsDead && target.CharAttr.HP <= info.m_iDamage;
+        target.InterAct(info);
+        Record(skill == null ? RecordType.NormalDamage : RecordType.SkillDamage, info.m_iDamage);
+        if (killed)
+            Record(skill == null ? RecordType.NormalKill : RecordType.SkillKill, 1);
     }
 }
