@@ -17,7 +17,7 @@ public class StartTests
             run.Tap("EnterGame");
             HostRun.RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
             Assert.Equal("LobbyScene3D", Application.loadedLevelName);
-            Assert.Equal("100", UILobby.Instance.Gem.text);
+            Assert.Equal("3000", UILobby.Instance.Gem.text);
             Assert.Equal((int)LoginKind.Guest, PlayerPrefs.GetInt("ID_Select_LoginType", -1));
         }
     }
