@@ -8,11 +8,12 @@ public class ArtTestController : CharController
     //移动速度（不多处使用）
     float _fMoveSpeed;
     /// <summary>
-    /// The base _Init must run first, and the joystick is looked up only once here.
+    /// The art test character makes no attacks (DoAttack does nothing), so its attack combo
+    /// never leaves the first blow.
     /// </summary>
     public override int GetAttackLoop
     {
-        get { throw new System.NotImplementedException(); }
+        get { return 0; }
     }
 
     /// <summary>
@@ -24,6 +25,9 @@ public class ArtTestController : CharController
         return false;
     }
 
+    /// <summary>
+    /// The base _Init must run first, and the joystick is looked up only once here.
+    /// </summary>
     public override void _Init()
     {
         //基类方法必须调用

@@ -414,17 +414,28 @@ public class Main : Singleton<Main>
         FBLoginForGameLogin(onResult);
     }
 
+    /// <summary>
+    /// Posts the picture to the signed-in user's photos; onResult is told whether it was posted.
+    /// </summary>
     public void ShareFBPhoto(byte[] textureFile, Action<bool> onResult = null)
     {
-        throw new NotImplementedException();
+        WWWForm form = new WWWForm();
+        form.AddBinaryData("image", textureFile);
+        FB.API("me/photos", Facebook.HttpMethod.POST, result =>
+        {
+            if (onResult != null)
+            {
+                onResult(string.IsNullOrEmpty(result.Error));
+            }
+        }, form);
     }
 
     /// <summary>
-    /// The text id of the share button.
+    /// The text id of the share button: share once signed in to Facebook, else sign in first.
     /// </summary>
     public string GetShareButtonID()
     {
-        throw new NotImplementedException();
+        return FacebookManager.IsLoggedIn ? "FBShare" : "FBShareLogin";
     }
 
     /// <summary>

@@ -24,6 +24,7 @@ public class NetworkServerMain : MonoBehaviour, NetworkMain
 
     Dictionary<string, List<Hero>> m_Teams = new Dictionary<string, List<Hero>>();
     Dictionary<string, List<GameObject>> m_TeamMembers = new Dictionary<string, List<GameObject>>();
+    HashSet<string> m_DungeonCreated = new HashSet<string>();
 
     public bool WaitServerPlayBeforeFighting { get; set; }
 
@@ -96,19 +97,36 @@ public class NetworkServerMain : MonoBehaviour, NetworkMain
     }
 
     #region NetworkMain
+    /// <summary>
+    /// The host chose the level: each client is told to load it.
+    /// </summary>
     public void StartLoadGame(int levelID, string dungeonID, string roomID, string exitID)
     {
-        throw new System.NotImplementedException();
+        m_DungeonCreated.Clear();
+        netCtrl.SendStartLoadGameData(levelID, dungeonID, roomID, exitID);
     }
 
+    /// <summary>
+    /// A client has built its dungeon; once every connected client has, and each team stands in
+    /// the scene, the fight starts.
+    /// </summary>
     public void OnOtherDungeonCreated(NetworkMessageInfo info)
     {
-        throw new System.NotImplementedException();
+        m_DungeonCreated.Add(info.sender.ipAddress);
+        if (m_DungeonCreated.Count >= Network.connections.Length && AllOtherMemberCreated())
+        {
+            StartFighting();
+        }
     }
 
+    /// <summary>
+    /// Starts the fight on every client and releases their cameras.
+    /// </summary>
     public void StartFighting()
     {
-        throw new System.NotImplementedException();
+        netCtrl.SendStartFighting();
+        netCtrl.SendReleaseCamera();
+        WaitServerPlayBeforeFighting = true;
     }
 
     /// <summary>

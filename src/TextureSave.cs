@@ -1,3 +1,6 @@
+using System.IO;
+using UnityEngine;
+
 /// <summary>
 /// Pictures kept as PNG files in the application's persistent data folder.
 /// </summary>
@@ -6,18 +9,25 @@ public static class TextureSave
     /// <summary>
     /// The saved picture, or null when the file is missing or unreadable.
     /// </summary>
-    public static UnityEngine.Texture LoadTextureFromFile(string fileName)
+    public static Texture LoadTextureFromFile(string fileName)
     {
-        throw new System.NotImplementedException();
+        string path = Path.Combine(Application.persistentDataPath, fileName);
+        if (!File.Exists(path))
+        {
+            return null;
+        }
+        Texture2D texture = new Texture2D(2, 2);
+        return texture.LoadImage(File.ReadAllBytes(path)) ? texture : null;
     }
 
-    public static void SaveTextureToFile(UnityEngine.Texture2D texture, string fileName)
+    public static void SaveTextureToFile(Texture2D texture, string fileName)
     {
-        throw new System.NotImplementedException();
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.WriteAllBytes(Path.Combine(Application.persistentDataPath, fileName), texture.EncodeToPNG());
     }
 
     public static void RemoveClinetFile(string fileName)
     {
-        throw new System.NotImplementedException();
+        File.Delete(Path.Combine(Application.persistentDataPath, fileName));
     }
 }

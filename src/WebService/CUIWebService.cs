@@ -161,7 +161,18 @@ public static class CUIWebService
     /// </summary>
     public static void RequestTexture(string url, bool showConnect, Action<Texture> onTexture, Action<string> onError = null)
     {
-        throw new NotImplementedException();
+        _Get(url, showConnect, null, http =>
+        {
+            Texture2D texture = new Texture2D(2, 2);
+            if (texture.LoadImage(http.ResponseBytes))
+            {
+                onTexture(texture);
+            }
+            else if (onError != null)
+            {
+                onError("Not a picture: " + url);
+            }
+        }, onError);
     }
 
     private static void _Get(string url, bool showConnect, string connectText, Action<Web.BaseHttp> onLoaded, Action<string> onError)

@@ -33,6 +33,12 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
+        // The player's own data folder (Engine.PersistentDataPath).
+        public static string persistentDataPath
+        {
+            get { return Engine.PersistentDataPath; }
+        }
+
         // The game server is reached over the machine's own network.
         public static NetworkReachability internetReachability
         {

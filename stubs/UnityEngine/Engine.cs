@@ -25,6 +25,9 @@ namespace UnityEngine
         // File that PlayerPrefs reads and writes.
         public static string PlayerPrefsFile = "PlayerPrefs.txt";
 
+        // Application.persistentDataPath: a folder of the machine's temporary files unless the host sets one.
+        public static string PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "PersistentData");
+
         // Set by Application.Quit: the host ends its frame loop.
         public static bool QuitRequested;
 

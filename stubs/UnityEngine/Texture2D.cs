@@ -1,5 +1,8 @@
-// Stand-in for UnityEngine.Texture2D: an image whose pixels are kept in memory; Apply uploads nothing.
+// Stand-in for UnityEngine.Texture2D: an image whose pixels are kept in memory; Apply uploads nothing. PNG files
+// are read and written by the BigGustave package; the screen, with no renderer behind it, reads as blank.
 using System.Collections.Generic;
+using System.IO;
+using BigGustave;
 
 namespace UnityEngine
 {
@@ -62,6 +65,63 @@ namespace UnityEngine
                 throw new System.ArgumentException("Array size must be at least width*height");
             }
             colors.CopyTo(m_pixels, 0);
+        }
+
+        // Replaces the image with the PNG file's; false, the image left as it was, when the bytes are no PNG.
+        public bool LoadImage(byte[] data)
+        {
+            Png png;
+            try
+            {
+                png = Png.Open(new MemoryStream(data));
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
+            Resize(png.Width, png.Height);
+            for (int y = 0; y < m_height; y++)
+            {
+                for (int x = 0; x < m_width; x++)
+                {
+                    Pixel p = png.GetPixel(x, m_height - 1 - y);
+                    m_pixels[y * m_width + x] = new Color(p.R / 255f, p.G / 255f, p.B / 255f, p.A / 255f);
+                }
+            }
+            return true;
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            PngBuilder builder = PngBuilder.Create(m_width, m_height, true);
+            for (int y = 0; y < m_height; y++)
+            {
+                for (int x = 0; x < m_width; x++)
+                {
+                    Color c = m_pixels[y * m_width + x];
+                    builder.SetPixel(new Pixel(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a), false), x, m_height - 1 - y);
+                }
+            }
+            MemoryStream file = new MemoryStream();
+            builder.Save(file);
+            return file.ToArray();
+        }
+
+        private static byte ToByte(float v)
+        {
+            return (byte)Mathf.Clamp(Mathf.RoundToInt(v * 255f), 0, 255);
+        }
+
+        // Reads the screen's pixels in the rectangle to (x, y); nothing is drawn here, so they read as blank.
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            for (int y = 0; y < (int)source.height; y++)
+            {
+                for (int x = 0; x < (int)source.width; x++)
+                {
+                    SetPixel(destX + x, destY + y, new Color(0f, 0f, 0f, 0f));
+                }
+            }
         }
 
         // Sends the pixels to the graphics card in Unity; there is none here and the pixels are already kept.
