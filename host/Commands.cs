@@ -12,7 +12,7 @@ public class Commands
 {
     public const string Help =
         "tap NAME|PATH       tap an object (its UIButton onClick, or its OnClick)\n" +
-        "type NAME|PATH TEXT type text into an input field\n" +
+        "type NAME|PATH TEXT type text into an input field (a value 0..1 into a slider)\n" +
         "screen              print the open windows and the active objects with their labels' texts\n" +
         "frames N            run N frames before the next command\n" +
         "load SCENE          load a scene\n" +
@@ -110,6 +110,11 @@ public class Commands
                 go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
                 go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
                 go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            }
+            else if (go.GetComponent<UISlider>() != null && float.TryParse(words[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value))
+            {
+                // As a drag of the slider's thumb to the value (0 to 1).
+                go.GetComponent<UISlider>().value = value;
             }
             else if (go.GetComponent<UIInput>() == null)
             {

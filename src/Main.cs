@@ -131,7 +131,17 @@ public class Main : Singleton<Main>
     private void Awake()
     {
         DontDestroyOnLoad(gameObject);
+        // The sound's categories, at Option's volumes and following them.
+        Singleton<GameSoundManager>.Instance.Init();
         m_bInitialized = true;
+    }
+
+    /// <summary>
+    /// Keeps the options, the auto-battle ones too, for the next start.
+    /// </summary>
+    private void OnApplicationQuit()
+    {
+        Singleton<Option>.Instance.SaveSettings();
     }
 
     public string Platform()
@@ -168,7 +178,9 @@ public class Main : Singleton<Main>
     /// </summary>
     public int ServerUTCHour()
     {
-        throw new NotImplementedException();
+        // The server's clock reaches here through its replies' Date header and is kept in the
+        // device's zone (CWebService.serverTime), so its offset is that zone's at the server's time.
+        return (int)Math.Round(TimeZoneInfo.Local.GetUtcOffset(ServerTime).TotalHours);
     }
 
     /// <summary>
@@ -192,12 +204,62 @@ public class Main : Singleton<Main>
     /// </summary>
     public void GetFreeStamina(ref int ID, ref int NextID)
     {
-        throw new NotImplementedException();
+        // A row is open from its StartHour to its EndHour of the server's day and is taken once
+        // (MainPlayer.FreeStaminaRecord); the next is the first row to start later that day, else
+        // the day's first row, which opens tomorrow.
+        ID = 0;
+        NextID = 0;
+        GUtTableKey1<int> table = CommonData.Instance.mFreeStaminaTable;
+        int hour = ServerTime.Hour;
+        int nextStart = int.MaxValue;
+        int firstStart = int.MaxValue;
+        int firstID = 0;
+        foreach (int id in table.GetIDList())
+        {
+            int start = table.GetValue<int>(id, "StartHour");
+            int end = table.GetValue<int>(id, "EndHour");
+            if (start <= hour && hour < end)
+            {
+                if (!Singleton<MainPlayer>.Instance.FreeStaminaRecord.Contains(id))
+                {
+                    ID = id;
+                }
+            }
+            else if (start > hour && start < nextStart)
+            {
+                nextStart = start;
+                NextID = id;
+            }
+            if (start < firstStart)
+            {
+                firstStart = start;
+                firstID = id;
+            }
+        }
+        if (NextID == 0)
+        {
+            NextID = firstID;
+        }
     }
 
+    /// <summary>
+    /// The ids of the heroes the game offers: the HeroData rows that are their own main hero, shown
+    /// in the hero window (InHeroUI 1) and in a version that is on.
+    /// </summary>
     public List<int> GetActiveHeroList()
     {
-        throw new NotImplementedException();
+        List<int> list = new List<int>();
+        GUtTableKey1<int> table = CommonData.Instance.mHeroTable;
+        foreach (int id in table.GetIDList())
+        {
+            if (table.GetValue<int>(id, "HeroDataMainID", 0) == id && table.GetValue<int>(id, "InHeroUI", 0) == 1
+                && CommonData.Instance.IsVersionEnable(table.GetValue<int>(id, "Version", 0)))
+            {
+                list.Add(id);
+            }
+        }
+        list.Sort();
+        return list;
     }
 
     /// <summary>
@@ -362,6 +424,8 @@ public class Main : Singleton<Main>
         CUIWebService.RequestWithConnectUI("login/login", MiniJSON.Json.Serialize(post), true, true, (result) =>
         {
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
+            // The player is known: read back the player's own options (the auto-battle ones).
+            Singleton<Option>.Instance.LoadAccountSetting();
             if (onFinished != null)
             {
                 onFinished();
@@ -433,6 +497,13 @@ public class Main : Singleton<Main>
     /// </summary>
     public void PlayMovieWithSubtitle(string fileName, Action onFinished, Action onFailed, float depth, bool bLoop, float fStartTime, float fVolume, string subtitleName)
     {
-        throw new NotImplementedException();
+        // The subtitles are the Subtitle table's rows for subtitleName, one text a line; a skip
+        // of the movie counts as its failing to play.
+        List<string> lines = new List<string>();
+        foreach (Dictionary<string, string> row in CommonData.Instance.GetVideoSubtitle(subtitleName))
+        {
+            lines.Add(Localization.Get(row["ContentID"]));
+        }
+        Singleton<MovieManager>.Instance.PlayMovie(fileName, onFinished, onFailed, string.Join("\n", lines.ToArray()), depth, bLoop);
     }
 }

@@ -374,7 +374,11 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void SaveIcon()
     {
-        throw new System.NotImplementedException();
+        Dictionary<string, string> param = new Dictionary<string, string>
+        {
+            { "icon", IconHero },
+        };
+        CUIWebService.RequestWithConnectUI("player/saveicon", MiniJSON.Json.Serialize(param), true, true);
     }
 
     /// <summary>
@@ -382,7 +386,25 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void Rename(string name, Action onFinished)
     {
-        throw new System.NotImplementedException();
+        // The first rename is free, each later one costs ReNameCost gems (LobbyPlayerInfoSetting
+        // says so before asking).
+        Dictionary<string, string> param = new Dictionary<string, string>
+        {
+            { "name", name },
+        };
+        CUIWebService.RequestWithConnectUI("player/rename", MiniJSON.Json.Serialize(param), true, true, (result) =>
+        {
+            Username = name;
+            if (ReNameCount > 0)
+            {
+                ChangeGem(0, uint.Parse(CommonData.Instance.GetSetting("ReNameCost")));
+            }
+            ++ReNameCount;
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        });
     }
 
     public bool IsGM()
@@ -567,9 +589,15 @@ public class MainPlayer : Singleton<MainPlayer>
         return list;
     }
 
+    /// <summary>
+    /// Whether a free stamina gift is open now and not yet taken.
+    /// </summary>
     public bool IsFreeStamina()
     {
-        throw new System.NotImplementedException();
+        int id = 0;
+        int nextID = 0;
+        Singleton<Main>.Instance.GetFreeStamina(ref id, ref nextID);
+        return id != 0;
     }
 
     /// <summary>
@@ -578,7 +606,19 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public bool CheckStamina(int add, bool showMessage = false)
     {
-        throw new System.NotImplementedException();
+        // The level's MaxStamina (user table) only stops the recovery; bought, used and given
+        // stamina go over it up to the MaxStamina setting, as the boss stamina goes up to
+        // MaxWorldBossStamina. The alert is the one the stamina purchase shows (UI1010).
+        int max = int.Parse(CommonData.Instance.GetSetting("MaxStamina"));
+        if (Stamina + add <= max)
+        {
+            return true;
+        }
+        if (showMessage)
+        {
+            Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI1010"));
+        }
+        return false;
     }
 
     public void SetBossStamina(uint stamina, int timer)
