@@ -39,6 +39,15 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
+        { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/SelectIcon", new[] { ("scrollviewpanel", typeof(UIScrollView)), ("WrapContent/Row0", typeof(IconGridCtrl)),
+            ("WrapContent/Row0/Icon1", typeof(HeadIcon)), ("WrapContent/Row0/Icon2", typeof(HeadIcon)), ("WrapContent/Row0/Icon3", typeof(HeadIcon)), ("WrapContent/Row0/Icon4", typeof(HeadIcon)) } },
+    };
+
+    // Inspector-set arrays of objects that hold elements, by "Class.field": how many (others are empty).
+    private static readonly Dictionary<string, int> s_arrayLengths = new Dictionary<string, int>
+    {
+        { "BuyStaminaDialog.StaminaItems", 1 },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -84,7 +93,18 @@ public static class Prefabs
         {
             foreach ((string child, Type type) in children)
             {
-                Build(go, child, type);
+                // A child of a child is named by its path; a child that is there gets the component (added if
+                // missing) with its own inspector-set fields.
+                Transform there = go.transform.Find(child);
+                int slash = child.LastIndexOf('/');
+                if (there != null)
+                {
+                    Fill(there.gameObject, there.GetComponent(type) ?? there.gameObject.AddComponent(type));
+                }
+                else
+                {
+                    Build(slash < 0 ? go : go.transform.Find(child.Substring(0, slash)).gameObject, child.Substring(slash + 1), type);
+                }
             }
         }
         return go;
@@ -128,6 +148,18 @@ public static class Prefabs
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
                         f.SetValue(c, Build(go, f.Name).AddComponent(f.FieldType));
+                    }
+                    else if (f.FieldType.IsArray && typeof(Component).IsAssignableFrom(f.FieldType.GetElementType()) && !f.FieldType.GetElementType().IsAbstract)
+                    {
+                        // An array of blank children named after the field and their index.
+                        int length;
+                        s_arrayLengths.TryGetValue(t.Name + "." + f.Name, out length);
+                        Array array = Array.CreateInstance(f.FieldType.GetElementType(), length);
+                        for (int i = 0; i < length; i++)
+                        {
+                            array.SetValue(Build(go, f.Name + i, f.FieldType.GetElementType()).GetComponent(f.FieldType.GetElementType()), i);
+                        }
+                        f.SetValue(c, array);
                     }
                 }
             }

@@ -10,7 +10,9 @@ public static class Scenes
         Engine.RegisterScene("LoginScene", () => { Prefabs.Build(BuildCameras(), "LoginPanel", typeof(LoginPanel)); });
         Engine.RegisterScene("LobbyScene3D", () =>
         {
-            BuildCameras();
+            GameObject uiCamera = BuildCameras();
+            // The top frame (gold, gems, stamina) over the windows that show it.
+            Prefabs.Build(uiCamera, "UITopFrame", typeof(UITopFrame));
             GameObject lobby = Prefabs.Build(null, "LobbyMain", typeof(LobbyMain));
             lobby.tag = "main_control";
             // The loading page's hint label, which LobbyMain finds by name.
@@ -44,6 +46,13 @@ public static class Scenes
                         .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
                 }
             }
+            // Windows that no code of src opens, with a button named as the class on the menu; the player
+            // card's opener hands it the lobby's refresh for when it closes.
+            Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "LobbyPlayerInfoSetting", typeof(UIButton)).GetComponent<UIButton>().onClick
+                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PlayerInfoSetting")
+                    .GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = main.UIlobby.SettingUI));
+            Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "UIFreeStamina", typeof(UIButton)).GetComponent<UIButton>().onClick
+                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIFreeStamina")));
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));
