@@ -39,6 +39,25 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
+        { "UILocal/Prefabs/UIHeroView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Classification0", typeof(UIButton)),
+            ("m_Classification1", typeof(UIButton)), ("m_Classification2", typeof(UIButton)), ("m_Classification3", typeof(UIButton)),
+            ("m_Classification4", typeof(UIButton)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Card", typeof(UIHeroCard)),
+            ("m_Wrap/Cell0/Card", typeof(UIPanel)), ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Card", typeof(UIHeroCard)),
+            ("m_Wrap/Cell1/Card", typeof(UIPanel)), ("m_Wrap/Cell2", typeof(UIButton)), ("m_Wrap/Cell2/Card", typeof(UIHeroCard)),
+            ("m_Wrap/Cell2/Card", typeof(UIPanel)) } },
+    };
+
+    // Inspector-set arrays ("Class.field") with the number of elements the prefab holds.
+    private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
+    {
+        { "UIHeroView.m_Classification", 5 },
+    };
+
+    // Panels of a window whose own inspector-set fields are filled as the window's are.
+    private static readonly HashSet<Type> s_panels = new HashSet<Type>
+    {
+        typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
+        typeof(UIHeroDataFetter),
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -84,7 +103,19 @@ public static class Prefabs
         {
             foreach ((string child, Type type) in children)
             {
-                Build(go, child, type);
+                // A child path ("m_Wrap/Cell0") goes under the object its first parts name; a child
+                // that is there already takes the component.
+                int slash = child.LastIndexOf('/');
+                Transform parent = slash < 0 ? go.transform : go.transform.Find(child.Substring(0, slash));
+                Transform there = go.transform.Find(child);
+                if (there != null)
+                {
+                    Fill(there.gameObject, there.gameObject.AddComponent(type));
+                }
+                else
+                {
+                    Build(parent.gameObject, child.Substring(slash + 1), type);
+                }
             }
         }
         return go;
@@ -127,11 +158,48 @@ public static class Prefabs
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
-                        f.SetValue(c, Build(go, f.Name).AddComponent(f.FieldType));
+                        // A panel of the table below is filled in turn; its field pointing back at an
+                        // object above it stays empty.
+                        if (s_panels.Contains(c.GetType()) && IsAbove(go, f.FieldType))
+                        {
+                            continue;
+                        }
+                        GameObject child = Build(go, f.Name);
+                        Component part = child.AddComponent(f.FieldType);
+                        f.SetValue(c, part);
+                        if (s_panels.Contains(f.FieldType))
+                        {
+                            Fill(child, part);
+                        }
+                    }
+                    else if (f.FieldType.IsArray && s_arrays.TryGetValue(t.Name + "." + f.Name, out int count))
+                    {
+                        // An inspector-set array: as many blank children as the table gives, named after
+                        // the field and their index.
+                        Type element = f.FieldType.GetElementType();
+                        Array array = Array.CreateInstance(element, count);
+                        for (int i = 0; i < count; i++)
+                        {
+                            GameObject child = Build(go, f.Name + i, element == typeof(GameObject) ? null : element);
+                            array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
+                        }
+                        f.SetValue(c, array);
                     }
                 }
             }
         }
+    }
+
+    private static bool IsAbove(GameObject go, Type type)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            if (t.GetComponent(type) != null)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     private static bool IsInspectorSet(FieldInfo f)

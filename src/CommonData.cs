@@ -3555,7 +3555,7 @@ public class CommonData
 
         return tmpDict;
     }
-    float GetPowerByKey(string key, Dictionary<ItemAttribute, int> dict, ItemAttribute mainattr)
+    public float GetPowerByKey(string key, Dictionary<ItemAttribute, int> dict, ItemAttribute mainattr)
     {
         // Sums power over the listed attributes only. Any other key in the dict adds nothing.
         float tmpValue = 0;

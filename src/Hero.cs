@@ -56,6 +56,7 @@ public class Hero : IComparable<Hero>
     public List<int> m_iWing = new List<int>();
     public string m_Title = string.Empty;
     public int m_OtherAddPower;
+    private int m_iPower;
 
     public HeroData m_HeroData;
     public HeroEquipment m_HeroEquipment;
@@ -221,44 +222,69 @@ public class Hero : IComparable<Hero>
         get { return m_iStar; }
     }
 
+    /// <summary>
+    /// The hero's own power (RefreshPower), without what team level, chess board, relics and
+    /// fetters add (m_OtherAddPower).
+    /// </summary>
     public int Power
     {
-        get { throw new System.NotImplementedException(); }
+        get
+        {
+            RefreshPower();
+            return m_iPower;
+        }
     }
 
     public int HP
     {
-        get { throw new System.NotImplementedException(); }
+        get { return (int)GetOneTypeHeroAttrbute(ItemAttribute.HP, false); }
     }
 
     public int MP
     {
-        get { throw new System.NotImplementedException(); }
+        get { return (int)GetOneTypeHeroAttrbute(ItemAttribute.MP, false); }
     }
 
+    /// <summary>
+    /// The rank's HeroAttribute STR, plus the star's growth for each level past the first.
+    /// </summary>
     public int OriSTR
     {
-        get { throw new System.NotImplementedException(); }
+        get { return _OriAttr(_BaseAttribute().m_iStr, m_HeroStarGrow.m_fStrUp); }
     }
 
     public int OriAGI
     {
-        get { throw new System.NotImplementedException(); }
+        get { return _OriAttr(_BaseAttribute().m_iAgi, m_HeroStarGrow.m_fAgiUp); }
     }
 
     public int OriINT
     {
-        get { throw new System.NotImplementedException(); }
+        get { return _OriAttr(_BaseAttribute().m_iInt, m_HeroStarGrow.m_fIntUp); }
     }
 
     public int OriVIT
     {
-        get { throw new System.NotImplementedException(); }
+        get { return _OriAttr(_BaseAttribute().m_iVit, m_HeroStarGrow.m_fVitUp); }
     }
 
+    /// <summary>
+    /// Exp to fill the hero's level: the HeroExp table's row of the level, column "HeroExp" + the
+    /// hero's exp type.
+    /// </summary>
     public int MaxExp
     {
-        get { throw new System.NotImplementedException(); }
+        get { return CommonData.Instance.mHeroExpTable.GetValue<int>(m_iLevel, "HeroExp" + m_HeroData.m_iExpType, 0); }
+    }
+
+    private HeroAttribute _BaseAttribute()
+    {
+        return new HeroAttribute(m_iHeroID, m_iRank);
+    }
+
+    private int _OriAttr(int baseValue, float grow)
+    {
+        return baseValue + (int)(grow * (m_iLevel - 1));
     }
 
     /// <summary>
@@ -309,14 +335,42 @@ public class Hero : IComparable<Hero>
         get { return ColorString + Name + "[-]"; }
     }
 
+    /// <summary>
+    /// Sprite of the main attribute's icon, e.g. "MainAttr_Str".
+    /// </summary>
     public string MainAttrIconName
     {
-        get { throw new System.NotImplementedException(); }
+        get { return "MainAttr_" + m_HeroData.m_eMainAttr; }
     }
 
+    /// <summary>
+    /// The name (with the title when withTitle is set) in the rank's colour, followed by "+N" for
+    /// the rank's step inside its colour (rank 3 is green +1, rank 6 blue +2), and the rank's text
+    /// when withRank is set.
+    /// </summary>
     public string ColorNamePlus(bool withRank = false, bool withTitle = false)
     {
-        throw new System.NotImplementedException();
+        int plus = m_iRank - s_RankColorStart[Math.Min(StarRankOfRank(m_iRank), s_RankColorStart.Length - 1)];
+        string text = ColorString + (withTitle ? Title(false) : Name) + (plus > 0 ? "+" + plus : string.Empty) + "[-]";
+        if (withRank)
+        {
+            text += " " + GetHeroRankText(m_iRank, true);
+        }
+        return text;
+    }
+
+    // The first rank of each colour of CommonData.GetHeroRankColorString: white, green, blue,
+    // purple, gold.
+    private static readonly int[] s_RankColorStart = { 1, 2, 4, 7, 12 };
+
+    private static int StarRankOfRank(int rank)
+    {
+        int colour = 0;
+        while (colour + 1 < s_RankColorStart.Length && rank >= s_RankColorStart[colour + 1])
+        {
+            ++colour;
+        }
+        return colour;
     }
 
     public ItemAttribute MainItemAttr()
@@ -370,7 +424,22 @@ public class Hero : IComparable<Hero>
     /// </summary>
     public bool AddExp(int exp, int maxLevel)
     {
-        throw new System.NotImplementedException();
+        if (m_iLevel >= maxLevel)
+        {
+            return false;
+        }
+        m_iEXP += exp;
+        while (m_iLevel < maxLevel && MaxExp > 0 && m_iEXP >= MaxExp)
+        {
+            m_iEXP -= MaxExp;
+            ++m_iLevel;
+        }
+        if (m_iLevel >= maxLevel)
+        {
+            // What is left over at the cap is lost.
+            m_iEXP = 0;
+        }
+        return true;
     }
 
     public void StarUp(int star)
@@ -412,40 +481,160 @@ public class Hero : IComparable<Hero>
         return count;
     }
 
+    /// <summary>
+    /// Power that the team level's attributes give this hero.
+    /// </summary>
     public int GetLevelTeamAddPower(int teamLevel)
     {
-        throw new System.NotImplementedException();
+        return (int)GetPowerByDict(GetFixedAttrForPower(m_HeroData.m_eMainAttr, GetTeamPowerAttr(teamLevel)), MainItemAttr());
     }
 
+    /// <summary>
+    /// The raw attributes: the rank's HeroAttribute with the Ori four, what the worn equipment (at
+    /// its enchance level) and parts add, and m_HeroOtherAddAttribute when withOtherAdd is set.
+    /// </summary>
+    public Dictionary<ItemAttribute, int> GetAttrbuteDict(bool withOtherAdd)
+    {
+        HeroAttribute a = _BaseAttribute();
+        Dictionary<ItemAttribute, int> dict = new Dictionary<ItemAttribute, int>
+        {
+            { ItemAttribute.Str, OriSTR }, { ItemAttribute.Dex, OriAGI }, { ItemAttribute.Int, OriINT }, { ItemAttribute.Vit, OriVIT },
+            { ItemAttribute.AD, a.m_iAD }, { ItemAttribute.AD_Penetrate, a.m_iADBreak }, { ItemAttribute.AD_Crit_Damage, a.m_iADCriticalDamage },
+            { ItemAttribute.AD_Life_Steal, a.m_iADLifeSteal }, { ItemAttribute.AP, a.m_iAP }, { ItemAttribute.AP_Penetrate, a.m_iAPBreak },
+            { ItemAttribute.AP_Crit_Damage, a.m_iAPCriticalDamage }, { ItemAttribute.AP_Life_Steal, a.m_iAPLifeSteal },
+            { ItemAttribute.Crit, a.m_iCritical }, { ItemAttribute.CR, a.m_iCR }, { ItemAttribute.AS, a.m_iAttackSpeed },
+            { ItemAttribute.AR, a.m_iADDef }, { ItemAttribute.MR, a.m_iAPDef }, { ItemAttribute.RR, a.m_iToughness },
+            { ItemAttribute.HP, a.m_iHP }, { ItemAttribute.MP, a.m_iMP }, { ItemAttribute.HP_Restore, a.m_iHPRecovery },
+            { ItemAttribute.MP_Restore, a.m_iMPRecovery }, { ItemAttribute.CD_Reduce, a.m_iCDReduce },
+            { ItemAttribute.R_HP_Per_Kill, a.m_iHPKillRecovery }, { ItemAttribute.R_MP_Per_Kill, a.m_iMPKillRecovery },
+            { ItemAttribute.Buff_Heal, a.m_iHealUp }, { ItemAttribute.Cost_Reduce, a.m_iCostDown },
+        };
+        for (int i = 0; i < m_listEquipment.Count; ++i)
+        {
+            if (m_listEquipment[i].m_bEquip && m_HeroEquipment.m_iItemID[i] != 0)
+            {
+                _AddAttr(dict, new Item(m_HeroEquipment.m_iItemID[i].ToString(), 1).GetAttr(m_listEquipment[i].m_iLevel, true));
+            }
+        }
+        for (int i = 0; i < m_listParts.Count; ++i)
+        {
+            if (m_listParts[i].IsEquiped())
+            {
+                _AddAttr(dict, m_listParts[i].GetItem().GetAttr(m_listParts[i].m_iLevel, true));
+            }
+        }
+        if (withOtherAdd)
+        {
+            _AddAttr(dict, m_HeroOtherAddAttribute);
+        }
+        return dict;
+    }
+
+    private static void _AddAttr(Dictionary<ItemAttribute, int> dict, Dictionary<ItemAttribute, int> add)
+    {
+        foreach (KeyValuePair<ItemAttribute, int> pair in add)
+        {
+            int value;
+            dict.TryGetValue(pair.Key, out value);
+            dict[pair.Key] = value + pair.Value;
+        }
+    }
+
+    /// <summary>
+    /// One attribute as the hero has it: the raw attributes (GetAttrbuteDict) with what STR, AGI,
+    /// INT and VIT add to the derived ones (CalculateAttr).
+    /// </summary>
     public float GetOneTypeHeroAttrbute(ItemAttribute type, bool withOtherAdd = true)
     {
-        throw new System.NotImplementedException();
+        int value;
+        GetFixedAttrForPower(m_HeroData.m_eMainAttr, GetAttrbuteDict(withOtherAdd)).TryGetValue(type, out value);
+        return value;
     }
 
+    /// <summary>
+    /// The player's own bonuses: team level, chess board, relics and fetters of MainPlayer.
+    /// </summary>
     public void GetOtherAddAttrbute(bool formation)
     {
-        throw new System.NotImplementedException();
+        MainPlayer player = Singleton<MainPlayer>.Instance;
+        m_HeroOtherAddAttribute.Clear();
+        Dictionary<ItemAttribute, int> dict = GetTeamPowerAttr(player.teamPowerLevel);
+        player.ChessBoardList.getChessBoardAttr(player.ChessBoardList.ChessBoardData, ref dict);
+        player.relicRecord.getAllAttr(ref dict, m_HeroData.m_eMainAttr);
+        player.fetterManager.getFetterAttribute(this, m_iHeroID, ref dict);
+        _SetOtherAdd(dict, formation);
     }
 
+    /// <summary>
+    /// An opponent's bonuses as a reply gives them: team level, the chess board's attributes by
+    /// name, relics and fetters.
+    /// </summary>
     public void GetOtherAddAttrbute(int teamLevel, Dictionary<string, object> chessRecord, Dictionary<int, Relic> relicMap,
         Dictionary<int, List<Fetter>> fetterRecord, bool formation)
     {
-        throw new System.NotImplementedException();
+        m_HeroOtherAddAttribute.Clear();
+        Dictionary<ItemAttribute, int> dict = GetTeamPowerAttr(teamLevel);
+        if (chessRecord != null)
+        {
+            foreach (KeyValuePair<string, object> pair in chessRecord)
+            {
+                _AddAttr(dict, new Dictionary<ItemAttribute, int> { { CommonData.Instance.GetAttrType(pair.Key), Convert.ToInt32(pair.Value) } });
+            }
+        }
+        Singleton<MainPlayer>.Instance.relicRecord.getAllAttr(ref dict, m_HeroData.m_eMainAttr, relicMap);
+        Singleton<MainPlayer>.Instance.fetterManager.getFetterAttribute(this, m_iHeroID, fetterRecord, ref dict);
+        _SetOtherAdd(dict, formation);
     }
 
+    // The formation's bonus (FormationPVPInfor.adddict) joins when formation is set.
+    private void _SetOtherAdd(Dictionary<ItemAttribute, int> dict, bool formation)
+    {
+        dict.Remove(ItemAttribute.None);
+        if (formation)
+        {
+            _AddAttr(dict, Singleton<MainPlayer>.Instance.FormationPVPInfor.adddict);
+        }
+        _AddAttr(m_HeroOtherAddAttribute, dict);
+    }
+
+    /// <summary>
+    /// Power of the player's own bonuses (team level, chess board, relics, fetters), kept in
+    /// m_OtherAddPower.
+    /// </summary>
     public int GetOtherAddPower()
     {
-        throw new System.NotImplementedException();
+        MainPlayer player = Singleton<MainPlayer>.Instance;
+        m_OtherAddPower = GetLevelTeamAddPower(player.teamPowerLevel)
+            + player.ChessBoardList.getChessBoardPower(true, MainItemAttr(), m_HeroData.m_eMainAttr)
+            + player.relicRecord.getAllPower(m_HeroData.m_eMainAttr)
+            + player.fetterManager.getFetterPower(m_iHeroID);
+        return m_OtherAddPower;
     }
 
+    /// <summary>
+    /// An opponent's bonus power: its team level, chess board power and relics.
+    /// </summary>
     public int GetOtherAddPower(int teamLevel, int chessPower, Dictionary<int, Relic> relicMap)
     {
-        throw new System.NotImplementedException();
+        m_OtherAddPower = GetLevelTeamAddPower(teamLevel) + chessPower
+            + Singleton<MainPlayer>.Instance.relicRecord.getAllPower(relicMap, m_HeroData.m_eMainAttr);
+        return m_OtherAddPower;
     }
 
+    /// <summary>
+    /// Recomputes Power from the hero's numbers: the power of its attributes (GetPowerByDict over
+    /// GetFixedAttrForPower) and its skill levels, AddHeroSkillPower for each PerHeroSkillPower levels.
+    /// </summary>
     public void RefreshPower()
     {
-        throw new System.NotImplementedException();
+        int skillLevels = 0;
+        foreach (int level in m_iSkillLevel)
+        {
+            skillLevels += level;
+        }
+        int per = Math.Max(CommonData.Instance.PerHeroSkillPower, 1);
+        m_iPower = (int)GetPowerByDict(GetFixedAttrForPower(m_HeroData.m_eMainAttr, GetAttrbuteDict(false)), MainItemAttr())
+            + skillLevels * CommonData.Instance.AddHeroSkillPower / per;
     }
 
     public Dictionary<string, object> ToData()
@@ -472,9 +661,13 @@ public class Hero : IComparable<Hero>
         return data;
     }
 
+    /// <summary>
+    /// The colour step of a star (CommonData.GetHeroStarColorString): 1 star 0 (white), 2 green,
+    /// 3 blue, 4 purple, 5 and up 4 (gold); 0 or less gives 0.
+    /// </summary>
     public static int StarRank(int star)
     {
-        throw new System.NotImplementedException();
+        return Math.Min(Math.Max(star - 1, 0), 4);
     }
 
     /// <summary>
@@ -491,38 +684,90 @@ public class Hero : IComparable<Hero>
         return text;
     }
 
+    /// <summary>
+    /// The stars' sprite, one a star count ("HeroStar_3").
+    /// </summary>
     public static string GetHeroStarSpriteName(int star)
     {
-        throw new System.NotImplementedException();
+        return "HeroStar_" + star;
     }
 
+    /// <summary>
+    /// The card frame of the star's colour (StarRank), e.g. "HeroFrame_blue".
+    /// </summary>
     public static string GetHeroStarTextureName(int star)
     {
-        throw new System.NotImplementedException();
+        return "HeroFrame_" + CommonData.Instance.GetHeroStarColorString(star);
     }
 
     public static string GetHeroStarBackgroundName(int star)
     {
-        throw new System.NotImplementedException();
+        return "HeroBottom_" + CommonData.Instance.GetHeroStarColorString(star);
     }
 
     public static string GetHeroStarTopRightName(int star)
     {
-        throw new System.NotImplementedException();
+        return "HeroCorner_" + CommonData.Instance.GetHeroStarColorString(star);
     }
 
+    /// <summary>
+    /// What the team level gives every hero: the TeamPowerAttr row of the level, columns STR, DEX,
+    /// INT and VIT; none below level 1.
+    /// </summary>
     public static Dictionary<ItemAttribute, int> GetTeamPowerAttr(int teamLevel)
     {
-        throw new System.NotImplementedException();
+        Dictionary<ItemAttribute, int> dict = new Dictionary<ItemAttribute, int>();
+        foreach (string label in new[] { "STR", "DEX", "INT", "VIT" })
+        {
+            int value = CommonData.Instance.mTeamPowerAttr.GetValue<int>(teamLevel, label, 0);
+            if (value != 0)
+            {
+                dict.Add(CommonData.Instance.GetAttrType(label), value);
+            }
+        }
+        return dict;
     }
 
+    /// <summary>
+    /// The attributes as they count for power: a copy of attr whose AD, AP, HP, AR, MR, CR,
+    /// penetrations and Crit take what STR, AGI, INT and VIT add to them (CalculateAttr), as
+    /// CommonData.GetChangePower turns them, each present even when attr lacks it.
+    /// </summary>
     public static Dictionary<ItemAttribute, int> GetFixedAttrForPower(HeroData.EMainAttr mainAttr, Dictionary<ItemAttribute, int> attr)
     {
-        throw new System.NotImplementedException();
+        Dictionary<ItemAttribute, int> dict = new Dictionary<ItemAttribute, int>(attr);
+        foreach (ItemAttribute key in new[] { ItemAttribute.Str, ItemAttribute.Dex, ItemAttribute.Int, ItemAttribute.Vit, ItemAttribute.AD,
+            ItemAttribute.AP, ItemAttribute.HP, ItemAttribute.AR, ItemAttribute.MR, ItemAttribute.CR, ItemAttribute.AD_Penetrate,
+            ItemAttribute.AP_Penetrate, ItemAttribute.Crit })
+        {
+            if (!dict.ContainsKey(key))
+            {
+                dict.Add(key, 0);
+            }
+        }
+        int str = dict[ItemAttribute.Str];
+        int agi = dict[ItemAttribute.Dex];
+        int inte = dict[ItemAttribute.Int];
+        int vit = dict[ItemAttribute.Vit];
+        dict[ItemAttribute.AD] = CalculateAttr.CalculateAD(dict[ItemAttribute.AD], mainAttr, str, inte, agi, vit);
+        dict[ItemAttribute.AP] = CalculateAttr.CalculateAP(dict[ItemAttribute.AP], mainAttr, str, inte, agi, vit);
+        dict[ItemAttribute.HP] = CalculateAttr.CalculateHP(dict[ItemAttribute.HP], mainAttr, str, vit, agi, inte);
+        dict[ItemAttribute.AR] = (int)CalculateAttr.CalculateAR(dict[ItemAttribute.AR], str, vit, agi);
+        dict[ItemAttribute.MR] = (int)CalculateAttr.CalculateMR(dict[ItemAttribute.MR], inte, str, agi);
+        dict[ItemAttribute.CR] = CalculateAttr.CalculateCR(dict[ItemAttribute.CR], inte, agi, vit);
+        dict[ItemAttribute.AD_Penetrate] = CalculateAttr.CalculateARP(dict[ItemAttribute.AD_Penetrate], agi, str, vit);
+        dict[ItemAttribute.AP_Penetrate] = CalculateAttr.CalculateMRP(dict[ItemAttribute.AP_Penetrate], agi, inte, vit);
+        dict[ItemAttribute.Crit] = CalculateAttr.CalculateCRI(dict[ItemAttribute.Crit], agi);
+        return dict;
     }
 
+    /// <summary>
+    /// Power of the attributes: the ATK, DEF and HEAL rows of the HeroPower table, each truncated
+    /// before they are summed.
+    /// </summary>
     public static float GetPowerByDict(Dictionary<ItemAttribute, int> attr, ItemAttribute mainType)
     {
-        throw new System.NotImplementedException();
+        return (int)CommonData.Instance.GetPowerByKey("ATK", attr, mainType) + (int)CommonData.Instance.GetPowerByKey("DEF", attr, mainType)
+            + (int)CommonData.Instance.GetPowerByKey("HEAL", attr, mainType);
     }
 }

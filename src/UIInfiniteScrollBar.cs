@@ -11,9 +11,13 @@ public class UIInfiniteScrollBar : MonoBehaviour
 
     public float fMoreItemBuffer = 0f;
 
+    /// <summary>
+    /// Shows the bar only when the list holds more than one screen, at its start.
+    /// </summary>
     public void Reposition()
     {
-        throw new System.NotImplementedException();
+        m_ScrollBar.gameObject.SetActiveSafe(fMoreItemBuffer > 0f);
+        m_ScrollBar.value = 0f;
     }
 
     public void Reset()
