@@ -45,19 +45,23 @@ public static class Prefabs
             ("m_Wrap/Cell0/Card", typeof(UIPanel)), ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Card", typeof(UIHeroCard)),
             ("m_Wrap/Cell1/Card", typeof(UIPanel)), ("m_Wrap/Cell2", typeof(UIButton)), ("m_Wrap/Cell2/Card", typeof(UIHeroCard)),
             ("m_Wrap/Cell2/Card", typeof(UIPanel)) } },
+        { "UILocal/Prefabs/BackPack/UIBlock_Level", new[] { ("Stage/LevelBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
+            ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
     };
 
     // Inspector-set arrays ("Class.field") with the number of elements the prefab holds.
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "UIHeroView.m_Classification", 5 },
+        { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel),
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where

@@ -926,14 +926,35 @@ public class MainPlayer : Singleton<MainPlayer>
         return hero != null && hero.m_iWing.Count > 0;
     }
 
+    /// <summary>
+    /// Whether the hero has skins: other rows of the hero table whose HeroDataMainID is the hero,
+    /// of an enabled version.
+    /// </summary>
     public bool IsHeroSkinOpen(Hero hero)
     {
-        throw new System.NotImplementedException();
+        return GetHeroSkinList(hero.m_iHeroID).Count > 0;
     }
 
+    public List<int> GetHeroSkinList(int heroID)
+    {
+        List<int> skins = new List<int>();
+        foreach (int id in CommonData.Instance.mHeroTable.GetIDList())
+        {
+            if (id != heroID && CommonData.Instance.mHeroTable.GetValue<int>(id, "HeroDataMainID", 0) == heroID
+                && CommonData.Instance.IsVersionEnable(CommonData.Instance.mHeroTable.GetValue<int>(id, "Version", 0)))
+            {
+                skins.Add(id);
+            }
+        }
+        return skins;
+    }
+
+    /// <summary>
+    /// Whether the hero can wear wings: the HeroSkinWing table lists wings (WingID) for it.
+    /// </summary>
     public bool IsHeroWingOpen(Hero hero)
     {
-        throw new System.NotImplementedException();
+        return CommonData.Instance.mHeroSkinWing.HasKey(hero.m_iHeroID);
     }
 
     public bool IsAnyHeroSkinOpen()
@@ -1018,9 +1039,26 @@ public class MainPlayer : Singleton<MainPlayer>
         return false;
     }
 
+    /// <summary>
+    /// Whether the owned hero has a skin not bought yet whose VIP level the player has and whose
+    /// gems (SkinCost) he holds.
+    /// </summary>
     public bool IsHeroSkinHint(int heroID)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        if (hero == null)
+        {
+            return false;
+        }
+        foreach (int skin in GetHeroSkinList(heroID))
+        {
+            if (!hero.m_iSkinState.Contains(skin) && VIP >= CommonData.Instance.mHeroTable.GetValue<int>(skin, "VipSkinLimit", 0)
+                && Gem >= CommonData.Instance.mHeroTable.GetValue<int>(skin, "SkinCost", 0))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public bool IsHeroEquipRecommandHint(int heroID, int part)
