@@ -42,12 +42,30 @@ public static class Prefabs
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/SelectIcon", new[] { ("scrollviewpanel", typeof(UIScrollView)), ("WrapContent/Row0", typeof(IconGridCtrl)),
             ("WrapContent/Row0/Icon1", typeof(HeadIcon)), ("WrapContent/Row0/Icon2", typeof(HeadIcon)), ("WrapContent/Row0/Icon3", typeof(HeadIcon)), ("WrapContent/Row0/Icon4", typeof(HeadIcon)) } },
+        { "UILocal/Prefabs/UIHeroView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Classification0", typeof(UIButton)),
+            ("m_Classification1", typeof(UIButton)), ("m_Classification2", typeof(UIButton)), ("m_Classification3", typeof(UIButton)),
+            ("m_Classification4", typeof(UIButton)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Card", typeof(UIHeroCard)),
+            ("m_Wrap/Cell0/Card", typeof(UIPanel)), ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Card", typeof(UIHeroCard)),
+            ("m_Wrap/Cell1/Card", typeof(UIPanel)), ("m_Wrap/Cell2", typeof(UIButton)), ("m_Wrap/Cell2/Card", typeof(UIHeroCard)),
+            ("m_Wrap/Cell2/Card", typeof(UIPanel)) } },
+        { "UILocal/Prefabs/BackPack/UIBlock_Level", new[] { ("Stage/LevelBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
+            ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
     };
 
-    // Inspector-set arrays of objects that hold elements, by "Class.field": how many (others are empty).
-    private static readonly Dictionary<string, int> s_arrayLengths = new Dictionary<string, int>
+    // Inspector-set arrays ("Class.field") with the number of elements the prefab holds (others are empty).
+    private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
+        { "UIHeroView.m_Classification", 5 },
+        { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
+    };
+
+    // Panels of a window whose own inspector-set fields are filled as the window's are.
+    private static readonly HashSet<Type> s_panels = new HashSet<Type>
+    {
+        typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel),
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -147,23 +165,50 @@ public static class Prefabs
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
-                        f.SetValue(c, Build(go, f.Name).AddComponent(f.FieldType));
-                    }
-                    else if (f.FieldType.IsArray && typeof(Component).IsAssignableFrom(f.FieldType.GetElementType()) && !f.FieldType.GetElementType().IsAbstract)
-                    {
-                        // An array of blank children named after the field and their index.
-                        int length;
-                        s_arrayLengths.TryGetValue(t.Name + "." + f.Name, out length);
-                        Array array = Array.CreateInstance(f.FieldType.GetElementType(), length);
-                        for (int i = 0; i < length; i++)
+                        // A panel of the table below is filled in turn; its field pointing back at an
+                        // object above it stays empty.
+                        if (s_panels.Contains(c.GetType()) && IsAbove(go, f.FieldType))
                         {
-                            array.SetValue(Build(go, f.Name + i, f.FieldType.GetElementType()).GetComponent(f.FieldType.GetElementType()), i);
+                            continue;
+                        }
+                        GameObject child = Build(go, f.Name);
+                        Component part = child.AddComponent(f.FieldType);
+                        f.SetValue(c, part);
+                        if (s_panels.Contains(f.FieldType))
+                        {
+                            Fill(child, part);
+                        }
+                    }
+                    else if (f.FieldType.IsArray && (f.FieldType.GetElementType() == typeof(GameObject)
+                        || (typeof(Component).IsAssignableFrom(f.FieldType.GetElementType()) && !f.FieldType.GetElementType().IsAbstract)))
+                    {
+                        // An inspector-set array: as many blank children as the table gives (else none), named
+                        // after the field and their index.
+                        Type element = f.FieldType.GetElementType();
+                        s_arrays.TryGetValue(t.Name + "." + f.Name, out int count);
+                        Array array = Array.CreateInstance(element, count);
+                        for (int i = 0; i < count; i++)
+                        {
+                            GameObject child = Build(go, f.Name + i, element == typeof(GameObject) ? null : element);
+                            array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
                         }
                         f.SetValue(c, array);
                     }
                 }
             }
         }
+    }
+
+    private static bool IsAbove(GameObject go, Type type)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            if (t.GetComponent(type) != null)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     private static bool IsInspectorSet(FieldInfo f)
