@@ -41,6 +41,21 @@ public static class Prefabs
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
     };
 
+    // Prefabs whose root carries a second component that the loading code asks of it.
+    private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
+    {
+        { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
+    };
+
+    // Inspector-set lists of components that the code indexes up to a fixed count, by class and field.
+    private static readonly Dictionary<string, int> s_lists = new Dictionary<string, int>
+    {
+        { "UIShopOnBuyItem.ItemAttr", 12 },
+    };
+
+    // Components of prefabs that other prefabs nest: a field holding one is filled as that prefab is.
+    private static readonly HashSet<Type> s_nested = new HashSet<Type> { typeof(ItemSlot) };
+
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
     // several give one path, the one named like the path's last part has it, else the first.
     public static void AddWindows(Type windowBase, Func<Type, string> getPath)
@@ -78,7 +93,9 @@ public static class Prefabs
                 component = null;
             }
         }
-        GameObject go = Build(null, name, component);
+        Type second;
+        s_second.TryGetValue(path, out second);
+        GameObject go = Build(null, name, component, second);
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {
@@ -125,9 +142,19 @@ public static class Prefabs
                     {
                         f.SetValue(c, Build(go, f.Name).transform);
                     }
+                    else if (s_lists.TryGetValue(t.Name + "." + f.Name, out int count))
+                    {
+                        System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        for (int i = 0; i < count; i++)
+                        {
+                            list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
+                        }
+                        f.SetValue(c, list);
+                    }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
-                        f.SetValue(c, Build(go, f.Name).AddComponent(f.FieldType));
+                        f.SetValue(c, s_nested.Contains(f.FieldType) ? Build(go, f.Name, f.FieldType).GetComponent(f.FieldType)
+                            : Build(go, f.Name).AddComponent(f.FieldType));
                     }
                 }
             }

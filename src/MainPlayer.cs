@@ -1279,7 +1279,28 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void GetBlackShop(string connectText, Action onLoaded)
     {
-        throw new System.NotImplementedException();
+        // The same action as the paid refresh (UIShopLowPower.RefreshShop), without doupdate: the
+        // reply holds each shop's goods as a JSON text under "shop" + its number.
+        Dictionary<string, string> fields = new Dictionary<string, string>
+        {
+            { "shop_id", "0" },
+            { "doupdate", "0" },
+        };
+        CUIWebService.RequestWithConnectUI("blackshop/RefreshBlackShop", MiniJSON.Json.Serialize(fields), true, connectText, true, result =>
+        {
+            if (result.IsTimeout || result.IsError)
+            {
+                return;
+            }
+            foreach (KeyValuePair<string, object> shop in result.jsonValue.GetMap())
+            {
+                Shopcontent[int.Parse(shop.Key.Replace("shop", string.Empty))] = shop.Value.ToString();
+            }
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        });
     }
 
     /// <summary>
