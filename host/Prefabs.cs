@@ -53,11 +53,12 @@ public static class Prefabs
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
     };
 
-    // Inspector-set arrays ("Class.field") with the number of elements the prefab holds (others are empty).
+    // Inspector-set arrays and lists ("Class.field") with the number of elements the prefab holds (others are empty).
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
         { "UIHeroView.m_Classification", 5 },
+        { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
     };
 
@@ -65,7 +66,13 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot),
+    };
+
+    // Prefabs whose root carries a second component that the loading code asks of it.
+    private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
+    {
+        { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -105,7 +112,9 @@ public static class Prefabs
                 component = null;
             }
         }
-        GameObject go = Build(null, name, component);
+        Type second;
+        s_second.TryGetValue(path, out second);
+        GameObject go = Build(null, name, component, second);
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {
@@ -162,6 +171,16 @@ public static class Prefabs
                     else if (f.FieldType == typeof(Transform))
                     {
                         f.SetValue(c, Build(go, f.Name).transform);
+                    }
+                    else if (f.FieldType.IsGenericType && s_arrays.TryGetValue(t.Name + "." + f.Name, out int listCount))
+                    {
+                        // An inspector-set list of components, as many as the table gives.
+                        System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        for (int i = 0; i < listCount; i++)
+                        {
+                            list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
+                        }
+                        f.SetValue(c, list);
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
