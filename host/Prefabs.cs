@@ -41,6 +41,24 @@ public static class Prefabs
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
     };
 
+    // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
+    private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
+    {
+        { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Use"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
+    };
+
+    // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
+    // the field holding that input, or null where the code reads the label alone.
+    private static readonly Dictionary<(Type, string), string> s_inputLabels = new Dictionary<(Type, string), string>
+    {
+        { (typeof(UIGuildFree), "_create_Input"), "_create_Input_Value" },
+        { (typeof(UIGuildFree), "_search_Input"), null },
+    };
+
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
     // several give one path, the one named like the path's last part has it, else the first.
     public static void AddWindows(Type windowBase, Func<Type, string> getPath)
@@ -69,6 +87,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (path.StartsWith("Texture/"))
+        {
+            // Missing art: a blank texture named as its file, or none where the path names no file.
+            return name == string.Empty ? null : new Texture2D(1, 1) { name = name };
+        }
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {
@@ -115,9 +138,14 @@ public static class Prefabs
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (IsInspectorSet(f) && f.GetValue(c) == null)
+                Type component;
+                if (IsInspectorSet(f) && f.GetValue(c) == null && !s_inputLabels.ContainsValue(f.Name))
                 {
-                    if (f.FieldType == typeof(GameObject))
+                    if (f.FieldType == typeof(GameObject) && s_fieldComponents.TryGetValue((t, f.Name), out component))
+                    {
+                        f.SetValue(c, Build(go, f.Name, component));
+                    }
+                    else if (f.FieldType == typeof(GameObject))
                     {
                         f.SetValue(c, Build(go, f.Name));
                     }
@@ -125,9 +153,27 @@ public static class Prefabs
                     {
                         f.SetValue(c, Build(go, f.Name).transform);
                     }
+                    else if (f.FieldType == typeof(UIButton))
+                    {
+                        // An NGUI button is a sprite with a collider.
+                        f.SetValue(c, Build(go, f.Name, typeof(UISprite), typeof(BoxCollider)).AddComponent(f.FieldType));
+                    }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
                         f.SetValue(c, Build(go, f.Name).AddComponent(f.FieldType));
+                    }
+                }
+            }
+            foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
+            {
+                if (input.Key.Item1 == t)
+                {
+                    UILabel label = (UILabel)t.GetField(input.Key.Item2).GetValue(c);
+                    UIInput field = label.gameObject.AddComponent<UIInput>();
+                    field.label = label;
+                    if (input.Value != null)
+                    {
+                        t.GetField(input.Value).SetValue(c, field);
                     }
                 }
             }

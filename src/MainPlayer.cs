@@ -1048,9 +1048,13 @@ public class MainPlayer : Singleton<MainPlayer>
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// Whether the guild's leader has today's gifts still to assign (guildgiftassgin is set once
+    /// they are).
+    /// </summary>
     public bool IsGuildGift()
     {
-        throw new System.NotImplementedException();
+        return GuildInformation.GuildInfor.guildid != 0 && GuildInformation.FindState() == 0 && guildgiftassgin == 0;
     }
 
     /// <summary>

@@ -69,6 +69,39 @@ public class MercenaryManager
     /// </summary>
     public void LoadMercenary(string connectText, Action onLoaded = null)
     {
-        throw new System.NotImplementedException();
+        // The reply: State, then the player's mercenaries by slot (Slot, HeroID, Money,
+        // DispatchTime in Unix seconds, HeroData) and the guild's (AccountID, HeroData); HeroData
+        // is a hero's JSON text, as guild/addmercenary gives it.
+        CUIWebService.RequestWithConnectUI("guild/loadmercenary", "{}", true, connectText, true, (WebService.CWebServiceResult result) =>
+        {
+            Dictionary<string, object> map = result.jsonValue.GetMap();
+            ClearMercenary();
+            if (Convert.ToString(map["State"]) == "OK")
+            {
+                foreach (Dictionary<string, object> mine in map["Mercenary"] as List<object>)
+                {
+                    Hero hero = new Hero(MiniJSON.Json.Deserialize(Convert.ToString(mine["HeroData"])) as Dictionary<string, object>);
+                    int slot = Convert.ToInt32(mine["Slot"]);
+                    MercenaryList[slot] = new Mercenary(Convert.ToInt32(mine["HeroID"]), Convert.ToInt32(mine["Money"]), slot, GLib.GUtTime.UnixTimeToDateTime(Convert.ToInt64(mine["DispatchTime"])).ToUniversalTime(), hero);
+                    AddMyGuildMercenary(hero.m_iHeroID);
+                }
+                GuildManager guild = Singleton<MainPlayer>.Instance.GuildInformation;
+                foreach (Dictionary<string, object> other in map["GuildMercenary"] as List<object>)
+                {
+                    GuildMercenary mercenary = new GuildMercenary();
+                    mercenary.m_iAccountID = Convert.ToInt32(other["AccountID"]);
+                    mercenary.m_Hero = new Hero(MiniJSON.Json.Deserialize(Convert.ToString(other["HeroData"])) as Dictionary<string, object>);
+                    // Names and levels come from the guild's members once they are loaded.
+                    mercenary.m_Name = guild.FindMemberName(mercenary.m_iAccountID);
+                    mercenary.m_Level = guild.FindMemberLevel(mercenary.m_iAccountID);
+                    GuildMercenaryList.Add(mercenary);
+                }
+                hasDownload = true;
+            }
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        });
     }
 }

@@ -15,14 +15,26 @@ public class TalkManager
     public bool WorldTalkHint;
     public bool GuildTalkHint;
 
+    /// <summary>
+    /// The guild lines are read now: their read time is kept (IDReadTalkTime, in Unix seconds).
+    /// </summary>
     public void SetGuildRecord()
     {
         isNowGuildTalk = true;
+        GuildTalkHint = false;
+        PlayerPrefs.SetString("IDReadTalkTime" + Singleton<Main>.Instance.PlayerUniqueLabel, Convert.ToString(GLib.GUtTime.DataTimeToUnixTime(DateTime.Now)));
+        PlayerPrefs.Save();
     }
 
+    /// <summary>
+    /// The world lines are read now: their read time is kept (IDReadTalkTime2, in Unix seconds).
+    /// </summary>
     public void SetWorldRecord()
     {
         isNowGuildTalk = false;
+        WorldTalkHint = false;
+        PlayerPrefs.SetString("IDReadTalkTime2" + Singleton<Main>.Instance.PlayerUniqueLabel, Convert.ToString(GLib.GUtTime.DataTimeToUnixTime(DateTime.Now)));
+        PlayerPrefs.Save();
     }
 
     /// <summary>
@@ -38,7 +50,34 @@ public class TalkManager
     /// </summary>
     public void GetTalk(GameObject talkBtn, bool isLobbyOpen, bool isGuildTalk)
     {
-        throw new System.NotImplementedException();
+        // The reply: list[0] holds State, list[1] the lines; the guild's adds list[2], its fields.
+        CUIWebService.RequestWithConnectUI(isGuildTalk ? "guild/getguildtalk" : "player/gettalk", "{}", true, true, (WebService.CWebServiceResult result) =>
+        {
+            List<object> list = result.jsonValue.GetList();
+            string state = Convert.ToString((list[0] as Dictionary<string, object>)["State"]);
+            if (state == "Not Join")
+            {
+                Singleton<MainPlayer>.Instance.GuildInformation.NotInGuild();
+                return;
+            }
+            if (state != "OK")
+            {
+                return;
+            }
+            // TalkData looks up the members' states only while the guild lines are current.
+            isNowGuildTalk = isGuildTalk;
+            List<TalkData> talks = isGuildTalk ? GuildTalkList : TalkList;
+            talks.Clear();
+            foreach (object line in list[1] as List<object>)
+            {
+                talks.Add(new TalkData(line as Dictionary<string, object>, TalkType.Talk));
+            }
+            if (isGuildTalk)
+            {
+                Singleton<MainPlayer>.Instance.GuildInformation.ChangeInfo(list[2] as Dictionary<string, object>);
+            }
+            TooFastClickTop(talkBtn, isLobbyOpen, isGuildTalk);
+        });
     }
 
     /// <summary>
@@ -46,7 +85,28 @@ public class TalkManager
     /// </summary>
     public void TooFastClickTop(GameObject talkBtn, bool isLobbyOpen, bool isGuildTalk)
     {
-        throw new System.NotImplementedException();
+        TempTalkList = new List<TalkData>(isGuildTalk ? GuildTalkList : TalkList);
+        SortTalk(TempTalkList);
+        if (isGuildTalk)
+        {
+            SetGuildRecord();
+        }
+        else
+        {
+            SetWorldRecord();
+        }
+        if (isLobbyOpen)
+        {
+            Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Guild/UITalk");
+        }
+        else
+        {
+            UIGuildTalk ui = UnityEngine.Object.FindObjectOfType<UIGuildTalk>();
+            if (ui != null)
+            {
+                ui.Create_TalkList();
+            }
+        }
     }
 
     /// <summary>
@@ -54,6 +114,39 @@ public class TalkManager
     /// </summary>
     public void CheckTalkHint(Action onLoaded)
     {
-        throw new System.NotImplementedException();
+        if (Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.guildid == 0)
+        {
+            GuildTalkHint = false;
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+            return;
+        }
+        CUIWebService.RequestWithConnectUI("guild/getguildtalk", "{}", false, false, (WebService.CWebServiceResult result) =>
+        {
+            List<object> list = result.jsonValue.GetList();
+            if (Convert.ToString((list[0] as Dictionary<string, object>)["State"]) == "OK")
+            {
+                // A line of another member sent after the guild lines were last read.
+                string read = PlayerPrefs.GetString("IDReadTalkTime" + Singleton<Main>.Instance.PlayerUniqueLabel);
+                DateTime readTime = GLib.GUtTime.UnixTimeToDateTime(read == string.Empty ? 0 : Convert.ToInt64(read)).Add(Singleton<Main>.Instance.ServerNowDiff());
+                GuildTalkHint = false;
+                foreach (object line in list[1] as List<object>)
+                {
+                    TalkData talk = new TalkData(line as Dictionary<string, object>, TalkType.Talk);
+                    if (talk.AccountID != Singleton<MainPlayer>.Instance.AccountID && talk.TalkTime > readTime)
+                    {
+                        GuildTalkHint = true;
+                    }
+                }
+                Singleton<CUIManager>.Instance.UpdateHintUI(HintType.eGuildTalk);
+                Singleton<CUIManager>.Instance.UpdateHintUI(HintType.eTalk);
+            }
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        });
     }
 }

@@ -11,6 +11,7 @@ public class UIBattleGuildSlot : MonoBehaviour
 {
     public UIPanel panel2;
     public UIPanel panel3;
+    public GameObject _hint;
 
     public int LevelID = 0;
 
@@ -42,8 +43,12 @@ public class UIBattleGuildSlot : MonoBehaviour
         m_listImfor = imfor;
     }
 
+    /// <summary>
+    /// The red dot: the dungeon is open in the guild's schedule and drops an item better than the
+    /// player's (GuildManager.CheckHint).
+    /// </summary>
     public void checkhint()
     {
-        throw new System.NotImplementedException();
+        _hint.SetActiveSafe(Singleton<MainPlayer>.Instance.GuildInformation.CheckHint(LevelID));
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for NGUI's UIScrollView: moves a clipped panel's content; drags come as Press/Drag calls from UIDragScrollView.
 using UnityEngine;
 
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
     public enum Movement

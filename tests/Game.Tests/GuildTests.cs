@@ -1,0 +1,71 @@
+using UnityEngine;
+using Xunit;
+
+// The guild's jobs from the lobby against the stand-in's guild replies (stubs/GameServer/replies/game/guild).
+[Collection("Engine")]
+public class GuildTests
+{
+    // The lobby's Guild entry for a player in no guild: the guild list (guild/getguildlist).
+    private static void OpenGuildList(HostRun run)
+    {
+        run.Tap("MenuPanel/Guild");
+        HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildFree>() != null);
+    }
+
+    // Creates the stand-in's guild and waits for its home (UIGuild).
+    private static void CreateGuild(HostRun run)
+    {
+        OpenGuildList(run);
+        run.Tap("_create_Btn");
+        run.Type("_create_Input", "Knights");
+        run.Tap("_create_CreateGuild_Btn");
+        run.Tap("OKBtn");
+        HostRun.RunUntil(() => Object.FindObjectOfType<UIGuild>() != null);
+    }
+
+    [Fact]
+    public void Creating_a_guild_needs_a_name_and_the_gems_then_opens_its_home()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            OpenGuildList(run);
+            Assert.Contains("_guild_Name \"Wolves\"", run.Screen());
+            run.Tap("_create_Btn");
+            run.Tap("_create_CreateGuild_Btn");
+            run.Tap("OKBtn");
+            Assert.Contains("Label \"UI20648\"", run.Screen());
+
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            Singleton<MainPlayer>.Instance.Gem = 499;
+            run.Type("_create_Input", "Knights");
+            run.Tap("_create_CreateGuild_Btn");
+            run.Tap("OKBtn");
+            Assert.Contains("Text \"UI3002\"", run.Screen());
+            run.Tap("CancelBtn");
+
+            Singleton<MainPlayer>.Instance.Gem = gem;
+            run.Tap("_create_CreateGuild_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuild>() != null);
+            Assert.Contains("_guild_Name \"Knights\"", run.Screen());
+            Assert.Equal(gem - 500, Singleton<MainPlayer>.Instance.Gem);
+            Assert.Equal(1001, Singleton<MainPlayer>.Instance.NowGuildID());
+        }
+    }
+
+    [Fact]
+    public void A_guild_found_by_its_number_is_joined()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            OpenGuildList(run);
+            run.Tap("_search_Btn");
+            run.Type("_search_Input", "1004");
+            run.Tap("_search_Search_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("_search_Result"));
+            run.Tap("_search_Result/_join_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuild>() != null);
+            Assert.Equal(2, Singleton<MainPlayer>.Instance.GuildInformation.GuildMemberList.Count);
+        }
+    }
+}
