@@ -51,6 +51,16 @@ public static class Prefabs
         { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
     };
 
+    // Components of prefabs that other prefabs nest: a field holding one is filled as that prefab is.
+    private static readonly HashSet<Type> s_nested = new HashSet<Type> { typeof(HeadIcon) };
+
+    // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
+    // in, the cells' component and their number.
+    private static readonly Dictionary<(Type, string), (string, Type, int)> s_cells = new Dictionary<(Type, string), (string, Type, int)>
+    {
+        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3) },
+    };
+
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
     // the field holding that input, or null where the code reads the label alone.
     private static readonly Dictionary<(Type, string), string> s_inputLabels = new Dictionary<(Type, string), string>
@@ -141,7 +151,19 @@ public static class Prefabs
                 Type component;
                 if (IsInspectorSet(f) && f.GetValue(c) == null && !s_inputLabels.ContainsValue(f.Name))
                 {
-                    if (f.FieldType == typeof(GameObject) && s_fieldComponents.TryGetValue((t, f.Name), out component))
+                    (string, Type, int) cells;
+                    if (s_cells.TryGetValue((t, f.Name), out cells))
+                    {
+                        UIScrollView view = (UIScrollView)t.GetField(cells.Item1).GetValue(c);
+                        view.movement = UIScrollView.Movement.Vertical;
+                        GameObject grid = Build(view.gameObject, f.Name);
+                        for (int i = 0; i < cells.Item3; i++)
+                        {
+                            Build(grid, i.ToString(), cells.Item2);
+                        }
+                        f.SetValue(c, grid.AddComponent(f.FieldType));
+                    }
+                    else if (f.FieldType == typeof(GameObject) && s_fieldComponents.TryGetValue((t, f.Name), out component))
                     {
                         f.SetValue(c, Build(go, f.Name, component));
                     }
@@ -160,7 +182,8 @@ public static class Prefabs
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
-                        f.SetValue(c, Build(go, f.Name).AddComponent(f.FieldType));
+                        f.SetValue(c, s_nested.Contains(f.FieldType) ? Build(go, f.Name, f.FieldType).GetComponent(f.FieldType)
+                            : Build(go, f.Name).AddComponent(f.FieldType));
                     }
                 }
             }

@@ -68,4 +68,31 @@ public class GuildTests
             Assert.Equal(2, Singleton<MainPlayer>.Instance.GuildInformation.GuildMemberList.Count);
         }
     }
+
+    [Fact]
+    public void At_home_respect_is_gained_once_and_paid_to_a_member_within_the_vip_count()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Assert.Contains("Name \"member2\"", run.Screen());
+            uint coin = player.Coin;
+            run.Tap("_getgod_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("_respect_Gain_Gain \"150\""));
+            run.Tap("_respect_Gain_Btn");
+            HostRun.RunUntil(() => player.Coin == coin + 150);
+            run.Tap("_respect_Gain_Btn");
+            Assert.Contains("Label \"UI20724\"", run.Screen());
+
+            run.Tap("1/_god_Btn");
+            run.Tap("_respect_Free_Btn");
+            HostRun.RunUntil(() => player.Respect == 1);
+            Assert.Equal(78u, player.Stamina);
+
+            player.Respect = player.GetVIPService<int>("WorkShipCount");
+            run.Tap("1/_god_Btn");
+            Assert.DoesNotContain("_respect_Use", run.Screen());
+        }
+    }
 }
