@@ -44,6 +44,8 @@ public static class Scenes
                         .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
                 }
             }
+            // The back button sits on its panel, which shows while a window is open.
+            main.UIlobby.BackButton.transform.parent = main.UIlobby.BackButtonPanel.transform;
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));

@@ -10,7 +10,21 @@ public static class AICommon
     /// </summary>
     public static void Seek(BetterList<Vector3> route, iAI ai, GridSystem gridSystem)
     {
-        throw new System.NotImplementedException();
+        // The direction vector holds one frame's step (MovableCharacter.UpdateMove takes it as is).
+        float step = ai.MoveSpeed * Time.deltaTime;
+        while (route.size > 0)
+        {
+            Vector3 toward = route[0] - ai.Owner.Position;
+            toward.y = 0f;
+            if (toward.magnitude > step)
+            {
+                ai.SetAIDirectionVec(toward.normalized * step);
+                ai.Focus(toward);
+                return;
+            }
+            route.RemoveAt(0);
+        }
+        ai.SetAIDirectionVec(Vector3.zero);
     }
 
     public static void Seek(BetterList<Vector3> route, IController ctrl, GridSystem gridSystem)

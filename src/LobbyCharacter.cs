@@ -474,6 +474,43 @@ public class LobbyCharacter : IController
                 return VersionControl.None;
         }
     }
+
+    /// <summary>
+    /// The window a service character opens. Jungle, SkyLand and Pyramid name no window and open
+    /// none.
+    /// </summary>
+    public static UIWindowType ToWindowType(LobbyCharacterType type)
+    {
+        switch (type)
+        {
+            case LobbyCharacterType.Battle:
+                return UIWindowType.Battle;
+            case LobbyCharacterType.Cave:
+                return UIWindowType.Cave;
+            case LobbyCharacterType.Expedition:
+                return UIWindowType.Expedition;
+            case LobbyCharacterType.Guild:
+                return UIWindowType.Guild;
+            case LobbyCharacterType.InfiniteDungeon:
+                return UIWindowType.Endless;
+            case LobbyCharacterType.Leaderboard:
+                return UIWindowType.Ranking;
+            case LobbyCharacterType.PVP:
+                return UIWindowType.PVP;
+            case LobbyCharacterType.ARAM:
+                return UIWindowType.AramChoice;
+            case LobbyCharacterType.Summon:
+                return UIWindowType.Gacha;
+            case LobbyCharacterType.TradingPort:
+                return UIWindowType.Shop_Normal;
+            case LobbyCharacterType.BlackMarket:
+                return UIWindowType.Shop_Black;
+            case LobbyCharacterType.BlackSmith:
+                return UIWindowType.Enchance;
+            default:
+                return UIWindowType.None;
+        }
+    }
     #endregion
 
     #region public data
@@ -830,6 +867,20 @@ public class LobbyCharacter : IController
     #endregion
     #region AI and SetTarget
     public LobbyCharacterAI AI { get; protected set; }
+
+    /// <summary>
+    /// A tap on a service character: the main character walks to it over the town's grid and, on
+    /// arrival, opens its feature.
+    /// </summary>
+    void OnClick()
+    {
+        if (IsMainPC || !versonEnable || lobbyType <= LobbyCharacterType.OtherPlayer || lobbyType >= LobbyCharacterType.COUNT
+            || lobbyMain == null || lobbyMain.MainCharacter == null || lobbyMain.MainCharacter.AI == null)
+        {
+            return;
+        }
+        lobbyMain.MainCharacter.SetTarget(this, () => uiLobby.EnterNPC(this));
+    }
     #region Set AI Behaviour
     public void SetTarget(LobbyCharacter target, Action Callback)
     {

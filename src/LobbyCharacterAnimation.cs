@@ -397,7 +397,9 @@ public class LobbyCharacterAnimation : AnimationHandlerBase
 
             // Only the take now playing is updated here. Other takes receive the speed when _Play
             // starts them.
-            if (PlayingAnimationID > AnimationID.NONE && PlayingAnimationID < AnimationID.COUNT)
+            // An ID with no take (see _Play) has no state to update.
+            if (PlayingAnimationID > AnimationID.NONE && PlayingAnimationID < AnimationID.COUNT &&
+                m_Animation[m_TakeNames[(int)PlayingAnimationID]] != null)
             {
                 m_Animation[m_TakeNames[(int)PlayingAnimationID]].speed = m_fAnimationSpeed;
             }

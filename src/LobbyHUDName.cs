@@ -88,6 +88,14 @@ public class LobbyHUDName : MonoBehaviour
     /// </summary>
     public bool Intersect(Vector3 mousePos)
     {
-        throw new System.NotImplementedException();
+        if (m_Lobby == null || !m_bEnable || !gameObject.activeInHierarchy)
+        {
+            return false;
+        }
+        // The point in the 2D layer's local units, measured from the screen centre like the label.
+        float scale = UIAutoResize.UIScale;
+        Vector3 local = new Vector3((mousePos.x - Screen.width * 0.5f) * scale, (mousePos.y - Screen.height * 0.5f) * scale, 0f);
+        Vector3 offset = local - transform.localPosition;
+        return Mathf.Abs(offset.x) <= m_Name.width * 0.5f && Mathf.Abs(offset.y) <= m_Name.height * 0.5f;
     }
 }

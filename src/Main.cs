@@ -362,10 +362,8 @@ public class Main : Singleton<Main>
         CUIWebService.RequestWithConnectUI("login/login", MiniJSON.Json.Serialize(post), true, true, (result) =>
         {
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
-            if (onFinished != null)
-            {
-                onFinished();
-            }
+            // The features this server turns on (IsVersionEnable) are known before the lobby opens.
+            CommonData.Instance.GetVersionList(onFinished);
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);

@@ -38,6 +38,23 @@ public class UILobby : MonoBehaviour
     public UIPanel BackButtonPanel;
     public UIPanel MenuPanel;
 
+    /// <summary>
+    /// The enter control: shown while the main character stands by a service character, it opens
+    /// that character's feature.
+    /// </summary>
+    public UIButton EnterButton;
+
+    /// <summary>
+    /// The red dot on the activity button, shown until the player has opened the activities
+    /// (UIActivity clears the "UIActivityRedNotify" flag).
+    /// </summary>
+    public GameObject ActivityRedNotify;
+
+    /// <summary>
+    /// The trace-back event's button, shown while the event is open.
+    /// </summary>
+    public GameObject TraceBackButton;
+
     public UIPanel LobbyHUDNamePanel;
     public GameObject LobbyHUDNamePrefab;
 
@@ -65,6 +82,21 @@ public class UILobby : MonoBehaviour
     public void InitLobbyMain(LobbyMain main)
     {
         lobbyMain = main;
+        // The enter control follows the service character the main character stands by.
+        main.WhenGetNPC = () =>
+        {
+            if (this != null)
+            {
+                EnterButton.gameObject.SetActiveSafe(true);
+            }
+        };
+        main.WhenNPCisNull = () =>
+        {
+            if (this != null)
+            {
+                EnterButton.gameObject.SetActiveSafe(false);
+            }
+        };
     }
 
     /// <summary>
@@ -106,6 +138,28 @@ public class UILobby : MonoBehaviour
             Singleton<CUIManager>.Instance.UndoLastWindow();
         }));
         BackButtonPanel.gameObject.SetActiveSafe(false);
+
+        EnterButton.onClick.Add(new EventDelegate(() =>
+        {
+            if (lobbyMain != null && lobbyMain.currentSelectedNPC != null)
+            {
+                EnterNPC(lobbyMain.currentSelectedNPC);
+            }
+        }));
+        EnterButton.gameObject.SetActiveSafe(false);
+    }
+
+    /// <summary>
+    /// Opens the feature of a service character, through CUIManager and its locks. A type with no
+    /// window, or whose feature the server turned off, opens nothing.
+    /// </summary>
+    public void EnterNPC(LobbyCharacter npc)
+    {
+        UIWindowType type = LobbyCharacter.ToWindowType(npc.lobbyType);
+        if (type != UIWindowType.None && LobbyCharacter.VersionEnable(npc.lobbyType))
+        {
+            Singleton<CUIManager>.Instance.ShowWindowByType(type);
+        }
     }
 
     /// <summary>
@@ -117,6 +171,8 @@ public class UILobby : MonoBehaviour
         Singleton<MainPlayer>.Instance.fnUpdateUI = RefreshMoney;
         RefreshMoney();
         MissionDirect();
+        RefreshLobbyButton();
+        SetIActivityRedNotifyNotify();
     }
 
     private void RefreshMoney()
@@ -171,14 +227,21 @@ public class UILobby : MonoBehaviour
         MissionDirect(Singleton<MainPlayer>.Instance.IsQuestHint());
     }
 
+    /// <summary>
+    /// The event buttons follow the player's events: the trace-back button shows while the event
+    /// is open.
+    /// </summary>
     public void RefreshLobbyButton()
     {
-        throw new System.NotImplementedException();
+        TraceBackButton.SetActiveSafe(Singleton<MainPlayer>.Instance.traceBackOpen);
     }
 
+    /// <summary>
+    /// The activity red dot shows while the player's flag is pending (1, or never set).
+    /// </summary>
     public void SetIActivityRedNotifyNotify()
     {
-        throw new System.NotImplementedException();
+        ActivityRedNotify.SetActiveSafe(PlayerPrefs.GetInt("UIActivityRedNotify" + Singleton<Main>.Instance.PlayerUniqueLabel, 1) == 1);
     }
 
     /// <summary>
@@ -186,12 +249,34 @@ public class UILobby : MonoBehaviour
     /// </summary>
     public void PeopleDestory(int accountID)
     {
-        throw new System.NotImplementedException();
+        if (lobbyMain == null)
+        {
+            return;
+        }
+        for (int i = lobbyMain.RemoteCharacters.Count - 1; i >= 0; i--)
+        {
+            LobbyCharacter people = lobbyMain.RemoteCharacters[i] as LobbyCharacter;
+            if (people != null && people.accountID == accountID)
+            {
+                lobbyMain.RemoteCharacters.RemoveAt(i);
+                Destroy(people.gameObject);
+            }
+        }
     }
 
+    /// <summary>
+    /// The remote players are hidden, with their name labels.
+    /// </summary>
     public void PeopleHide()
     {
-        throw new System.NotImplementedException();
+        if (lobbyMain == null)
+        {
+            return;
+        }
+        for (int i = 0; i < lobbyMain.RemoteCharacters.Count; i++)
+        {
+            lobbyMain.RemoteCharacters[i].gameObject.SetActiveSafe(false);
+        }
     }
 
     public LobbyHUDName CreateHUDName()

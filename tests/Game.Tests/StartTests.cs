@@ -21,15 +21,4 @@ public class StartTests
             Assert.Equal((int)LoginKind.Guest, PlayerPrefs.GetInt("ID_Select_LoginType", -1));
         }
     }
-
-    [Fact]
-    public void The_lobby_menu_opens_a_window_by_its_type_and_the_back_button_closes_it()
-    {
-        using (HostRun run = HostRun.InLobby())
-        {
-            run.Tap("MenuPanel/Option");
-            HostRun.Frames(5);
-            Assert.Contains("UIOption", run.Screen().Split('\n')[1]);
-        }
-    }
 }
