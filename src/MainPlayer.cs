@@ -374,7 +374,11 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void SaveIcon()
     {
-        throw new System.NotImplementedException();
+        Dictionary<string, string> param = new Dictionary<string, string>
+        {
+            { "icon", IconHero },
+        };
+        CUIWebService.RequestWithConnectUI("player/saveicon", MiniJSON.Json.Serialize(param), true, true);
     }
 
     /// <summary>
@@ -382,7 +386,25 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void Rename(string name, Action onFinished)
     {
-        throw new System.NotImplementedException();
+        // The first rename is free, each later one costs ReNameCost gems (LobbyPlayerInfoSetting
+        // says so before asking).
+        Dictionary<string, string> param = new Dictionary<string, string>
+        {
+            { "name", name },
+        };
+        CUIWebService.RequestWithConnectUI("player/rename", MiniJSON.Json.Serialize(param), true, true, (result) =>
+        {
+            Username = name;
+            if (ReNameCount > 0)
+            {
+                ChangeGem(0, uint.Parse(CommonData.Instance.GetSetting("ReNameCost")));
+            }
+            ++ReNameCount;
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        });
     }
 
     public bool IsGM()
@@ -567,9 +589,15 @@ public class MainPlayer : Singleton<MainPlayer>
         return list;
     }
 
+    /// <summary>
+    /// Whether a free stamina gift is open now and not yet taken.
+    /// </summary>
     public bool IsFreeStamina()
     {
-        throw new System.NotImplementedException();
+        int id = 0;
+        int nextID = 0;
+        Singleton<Main>.Instance.GetFreeStamina(ref id, ref nextID);
+        return id != 0;
     }
 
     /// <summary>
@@ -578,7 +606,19 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public bool CheckStamina(int add, bool showMessage = false)
     {
-        throw new System.NotImplementedException();
+        // The level's MaxStamina (user table) only stops the recovery; bought, used and given
+        // stamina go over it up to the MaxStamina setting, as the boss stamina goes up to
+        // MaxWorldBossStamina. The alert is the one the stamina purchase shows (UI1010).
+        int max = int.Parse(CommonData.Instance.GetSetting("MaxStamina"));
+        if (Stamina + add <= max)
+        {
+            return true;
+        }
+        if (showMessage)
+        {
+            Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI1010"));
+        }
+        return false;
     }
 
     public void SetBossStamina(uint stamina, int timer)
@@ -926,14 +966,35 @@ public class MainPlayer : Singleton<MainPlayer>
         return hero != null && hero.m_iWing.Count > 0;
     }
 
+    /// <summary>
+    /// Whether the hero has skins: other rows of the hero table whose HeroDataMainID is the hero,
+    /// of an enabled version.
+    /// </summary>
     public bool IsHeroSkinOpen(Hero hero)
     {
-        throw new System.NotImplementedException();
+        return GetHeroSkinList(hero.m_iHeroID).Count > 0;
     }
 
+    public List<int> GetHeroSkinList(int heroID)
+    {
+        List<int> skins = new List<int>();
+        foreach (int id in CommonData.Instance.mHeroTable.GetIDList())
+        {
+            if (id != heroID && CommonData.Instance.mHeroTable.GetValue<int>(id, "HeroDataMainID", 0) == heroID
+                && CommonData.Instance.IsVersionEnable(CommonData.Instance.mHeroTable.GetValue<int>(id, "Version", 0)))
+            {
+                skins.Add(id);
+            }
+        }
+        return skins;
+    }
+
+    /// <summary>
+    /// Whether the hero can wear wings: the HeroSkinWing table lists wings (WingID) for it.
+    /// </summary>
     public bool IsHeroWingOpen(Hero hero)
     {
-        throw new System.NotImplementedException();
+        return CommonData.Instance.mHeroSkinWing.HasKey(hero.m_iHeroID);
     }
 
     public bool IsAnyHeroSkinOpen()
@@ -1018,9 +1079,26 @@ public class MainPlayer : Singleton<MainPlayer>
         return false;
     }
 
+    /// <summary>
+    /// Whether the owned hero has a skin not bought yet whose VIP level the player has and whose
+    /// gems (SkinCost) he holds.
+    /// </summary>
     public bool IsHeroSkinHint(int heroID)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        if (hero == null)
+        {
+            return false;
+        }
+        foreach (int skin in GetHeroSkinList(heroID))
+        {
+            if (!hero.m_iSkinState.Contains(skin) && VIP >= CommonData.Instance.mHeroTable.GetValue<int>(skin, "VipSkinLimit", 0)
+                && Gem >= CommonData.Instance.mHeroTable.GetValue<int>(skin, "SkinCost", 0))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public bool IsHeroEquipRecommandHint(int heroID, int part)
