@@ -39,9 +39,39 @@ public static class CharMaker
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// What every fighting character carries beside its controller: its numbers, its skills and
+    /// buffs, and its motions.
+    /// </summary>
+    static void AddFightComponents(GameObject go)
+    {
+        go.AddComponent<CharacterAttribute>();
+        go.AddComponent<Influence>();
+        go.AddComponent<CharAnimation>();
+    }
+
+    /// <summary>
+    /// A fighting hero: the hero's model (Model/&lt;model name&gt;) carrying a PCController of the
+    /// given type and camp, initialised from the hero with its four skills.
+    /// </summary>
     public static GameObject CreateCharacter(Hero hero, EICtrlType eICtrlType, CampType camp, bool sync = true)
     {
-        throw new System.NotImplementedException();
+        string modelName = hero.m_HeroData.m_sModelName;
+        GameObject go = Object.Instantiate(Resources.Load("Model/" + modelName)) as GameObject;
+        go.name = modelName;
+        AddFightComponents(go);
+        PCController pc = go.AddComponent<PCController>();
+        pc.eICtrlType = eICtrlType;
+        pc.Camp = camp;
+        CharCreateData data = new CharCreateData();
+        data.Hero = hero;
+        data.skillIDs = hero.m_HeroData.m_iSkillID;
+        pc.Init(data);
+        if (sync && onPlayerCreated != null)
+        {
+            onPlayerCreated(pc, modelName, hero.m_HeroData.m_iPoseID, 0, 0, 1, eICtrlType, camp);
+        }
+        return go;
     }
 
     /// <summary>
@@ -85,12 +115,45 @@ public static class CharMaker
 
     public static NPCController PreCreateMonster(Game.MonsterInfo monsterInfo)
     {
-        throw new System.NotImplementedException();
+        // The pool's source of this model: built once, waiting out of sight.
+        GameObject go = Object.Instantiate(Resources.Load("Model/" + monsterInfo.m_ModelName)) as GameObject;
+        go.name = monsterInfo.m_ModelName;
+        AddFightComponents(go);
+        NPCController npc = go.AddComponent<NPCController>();
+        npc.modelName = monsterInfo.m_ModelName;
+        npc.AddComponents();
+        npc.GetRef();
+        npc._Init();
+        go.transform.position = vObjPopPositon;
+        return npc;
     }
 
     public static NPCController CreateMonster(Game.EnemyInfo enemy, bool mainTarget, float attrRate)
     {
-        throw new System.NotImplementedException();
+        NPCController npc = NewObjectPool<NPCController>.Instance.Get(enemy.m_MonsterInfo.m_ModelName);
+        if (npc == null)
+        {
+            return null;
+        }
+        npc.Camp = enemy.m_Camp == CampType.PcCamp ? CampType.PcCamp : CampType.EnemyCamp;
+        CharCreateData data = new CharCreateData();
+        data.EnemyInfo = enemy;
+        data.skillIDs = enemy.m_MonsterInfo.m_SkillIDs;
+        npc.ResetData(data);
+        // The level's force is a percent of the monster's numbers; 0 leaves them as they are.
+        if (attrRate > 0f)
+        {
+            CharacterAttribute attr = npc.CharAttr;
+            float rate = attrRate * 0.01f;
+            attr.MaxHP = Mathf.Max(1, (int)(attr.MaxHP * rate));
+            attr.HP = attr.MaxHP;
+            attr.AD = (int)(attr.AD * rate);
+            attr.AP = (int)(attr.AP * rate);
+            attr.m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.MaxHP, attr.MaxHP);
+            attr.m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.AD, attr.AD);
+            attr.m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.AP, attr.AP);
+        }
+        return npc;
     }
 
     public static void SyncDObject(DObjectController dobject, float attrRate, int monsterID, int levelID, string dobjectType)
