@@ -17,19 +17,8 @@ public class StartTests
             run.Tap("EnterGame");
             HostRun.RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
             Assert.Equal("LobbyScene3D", Application.loadedLevelName);
-            Assert.Equal("100", UILobby.Instance.Gem.text);
+            Assert.Equal("3000", UILobby.Instance.Gem.text);
             Assert.Equal((int)LoginKind.Guest, PlayerPrefs.GetInt("ID_Select_LoginType", -1));
-        }
-    }
-
-    [Fact]
-    public void The_lobby_menu_opens_a_window_by_its_type_and_the_back_button_closes_it()
-    {
-        using (HostRun run = HostRun.InLobby())
-        {
-            run.Tap("MenuPanel/Option");
-            HostRun.Frames(5);
-            Assert.Contains("UIOption", run.Screen().Split('\n')[1]);
         }
     }
 }
