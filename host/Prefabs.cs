@@ -39,21 +39,46 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
-        { "UILocal/Prefabs/UIHeroView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Classification0", typeof(UIButton)),
-            ("m_Classification1", typeof(UIButton)), ("m_Classification2", typeof(UIButton)), ("m_Classification3", typeof(UIButton)),
-            ("m_Classification4", typeof(UIButton)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Card", typeof(UIHeroCard)),
-            ("m_Wrap/Cell0/Card", typeof(UIPanel)), ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Card", typeof(UIHeroCard)),
-            ("m_Wrap/Cell1/Card", typeof(UIPanel)), ("m_Wrap/Cell2", typeof(UIButton)), ("m_Wrap/Cell2/Card", typeof(UIHeroCard)),
-            ("m_Wrap/Cell2/Card", typeof(UIPanel)) } },
+        { "UILocal/Prefabs/UIHeroView", HeroViewChildren() },
         { "UILocal/Prefabs/BackPack/UIBlock_Level", new[] { ("Stage/LevelBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/UIHeroData", new[] { ("GemUI/LoadEquipments0/Equipment", typeof(UIEquipment)),
+            ("GemUI/LoadEquipments1/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments2/Equipment", typeof(UIEquipment)),
+            ("GemUI/LoadEquipments3/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments4/Equipment", typeof(UIEquipment)),
+            ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
     };
 
+    // The hero list's classification buttons and cells: each cell a button holding a hero card with its
+    // icon and six equipment slots (Icon, BK, Plus).
+    private static (string, Type)[] HeroViewChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("m_Scroll", typeof(UIPanel)) };
+        for (int i = 0; i < 5; i++)
+        {
+            children.Add(("m_Classification" + i, typeof(UIButton)));
+        }
+        for (int i = 0; i < 6; i++)
+        {
+            string card = "m_Wrap/Cell" + i + "/Card";
+            children.AddRange(new[] { ("m_Wrap/Cell" + i, typeof(UIButton)), (card, typeof(UIHeroCard)), (card, typeof(UIPanel)),
+                (card + "/m_uiLoadIcon/HeroIcon", typeof(UIHeroIcon)) });
+            for (int j = 0; j < 6; j++)
+            {
+                foreach (string part in new[] { "Icon", "BK", "Plus" })
+                {
+                    children.Add((card + "/m_Equipments" + j + "/" + part, typeof(UISprite)));
+                }
+            }
+        }
+        return children.ToArray();
+    }
+
     // Inspector-set arrays ("Class.field") with the number of elements the prefab holds.
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
-        { "UIHeroView.m_Classification", 5 },
+        { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
+        { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
     };
 
@@ -206,9 +231,12 @@ public static class Prefabs
         return false;
     }
 
+    // Fields hidden in the inspector whose value the prefab still holds.
+    private static readonly HashSet<string> s_hidden = new HashSet<string> { "UIHeroDataGem.RankUpButton" };
+
     private static bool IsInspectorSet(FieldInfo f)
     {
-        return !f.IsInitOnly && !f.IsDefined(typeof(HideInInspector), false) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+        return !f.IsInitOnly && (!f.IsDefined(typeof(HideInInspector), false) || s_hidden.Contains(f.DeclaringType.Name + "." + f.Name)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
     }
 }

@@ -67,6 +67,24 @@ public class HeroManager
     /// </summary>
     public void HeroRankUp(int heroID, int rank, Action onFinished)
     {
-        throw new System.NotImplementedException();
+        Dictionary<string, object> post = new Dictionary<string, object> { { "id", heroID }, { "rank", rank } };
+        CUIWebService.RequestWithConnectUI("hero/rankup", MiniJSON.Json.Serialize(post), false, true, result =>
+        {
+            // The worn equipment goes into the new rank; its slots start empty with the rank's items.
+            Hero hero = GetHero(heroID);
+            hero.m_iRank = rank;
+            hero.m_HeroEquipment = new HeroEquipment(heroID, rank);
+            foreach (Hero.Equipment equipment in hero.m_listEquipment)
+            {
+                equipment.m_bEquip = false;
+                equipment.m_iLevel = 0;
+                equipment.m_iExp = 0;
+            }
+            Singleton<CUIManager>.Instance.UpdateHint(UpdateHintType.eHeroAttr);
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        });
     }
 }

@@ -438,7 +438,15 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void TeamPowerLevelUp(int power, Action onFinished)
     {
-        throw new System.NotImplementedException();
+        Dictionary<string, object> post = new Dictionary<string, object> { { "power", power }, { "level", teamPowerLevel + 1 } };
+        CUIWebService.RequestWithConnectUI("player/teampowerlevelup", MiniJSON.Json.Serialize(post), true, true, result =>
+        {
+            ++teamPowerLevel;
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        });
     }
     #endregion
 
@@ -796,9 +804,14 @@ public class MainPlayer : Singleton<MainPlayer>
         return count;
     }
 
+    /// <summary>
+    /// The bag's room for new equipment: the EquipItemBagMax setting.
+    /// </summary>
     public int GetEquipItemBagMax()
     {
-        throw new System.NotImplementedException();
+        int max;
+        int.TryParse(CommonData.Instance.GetSetting("EquipItemBagMax"), out max);
+        return max;
     }
 
     public bool IsNewEquipItemBagNotFull()
@@ -815,34 +828,160 @@ public class MainPlayer : Singleton<MainPlayer>
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// Whether the held items (with combines of missing materials) and coins make amount of the
+    /// item; forHero asks it for a hero's equipment, whose coins are checked by the caller.
+    /// </summary>
     public bool IsItemCombine(string id, int amount = 1, bool forHero = false)
     {
-        throw new System.NotImplementedException();
-    }
-
-    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref long cost)
-    {
-        throw new System.NotImplementedException();
-    }
-
-    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref int cost,
-        ref Dictionary<string, int> planned)
-    {
-        throw new System.NotImplementedException();
+        Dictionary<string, int> needItems = new Dictionary<string, int>();
+        long cost = 0;
+        return IsItemCombineDictCost(id, amount, forHero, ref needItems, ref cost) && (forHero || Coin >= cost);
     }
 
     /// <summary>
-    /// Asks the server to combine the item, then calls onFinished with whether it was combined,
-    /// or onTimeOut when the server does not answer.
+    /// IsItemCombineDictCost over the items the player holds.
+    /// </summary>
+    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref long cost)
+    {
+        Dictionary<string, int> planned = new Dictionary<string, int>();
+        foreach (Item item in m_ItemList.Values)
+        {
+            planned[item.ID] = item.Amount;
+        }
+        int intCost = 0;
+        bool ok = IsItemCombineDictCost(id, amount, forHero, ref needItems, ref intCost, ref planned);
+        cost += intCost;
+        return ok;
+    }
+
+    /// <summary>
+    /// Whether amount of the item can be combined from the items of planned (ID to amount still
+    /// free, used up as materials are taken): each material (Item.CombineMaterial, its count a
+    /// combine) is taken from planned, what is missing combined in turn. needItems gets each item
+    /// to combine with its number, materials before what they make; cost the coins
+    /// (Price_Combine a combine). An item without materials can't be combined.
+    /// </summary>
+    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref int cost,
+        ref Dictionary<string, int> planned)
+    {
+        Item item = new Item(id, 1);
+        if (!item.IsNeedCombine())
+        {
+            return false;
+        }
+        foreach (KeyValuePair<int, int> material in item.CombineMaterial)
+        {
+            string materialID = material.Key.ToString();
+            int need = material.Value * amount;
+            int have;
+            planned.TryGetValue(materialID, out have);
+            int use = Math.Min(have, need);
+            planned[materialID] = have - use;
+            if (need > use && !IsItemCombineDictCost(materialID, need - use, forHero, ref needItems, ref cost, ref planned))
+            {
+                return false;
+            }
+        }
+        int combined;
+        needItems.TryGetValue(id, out combined);
+        needItems[id] = combined + amount;
+        cost += item.Price_Combine * amount;
+        return true;
+    }
+
+    /// <summary>
+    /// Asks the server to combine one of the item (player/combineitem), then takes its materials
+    /// and coins and adds it, and calls onFinished with whether it was combined, or onTimeOut when
+    /// the server does not answer. Without the materials nothing is sent and onFinished gets false.
     /// </summary>
     public void CombineItem(int id, Action<bool> onFinished = null, Action onTimeOut = null, bool showConnect = true)
     {
-        throw new System.NotImplementedException();
+        CombineItemDict(new Dictionary<string, int> { { id.ToString(), 1 } }, onFinished, onTimeOut, showConnect, "player/combineitem");
     }
 
+    /// <summary>
+    /// CombineItem of several items at once (item ID to the number of combines, materials first),
+    /// as player/combineitemdict.
+    /// </summary>
     public void CombineItemDict(Dictionary<string, int> items, Action<bool> onFinished, Action onTimeOut = null, bool showConnect = true)
     {
-        throw new System.NotImplementedException();
+        CombineItemDict(items, onFinished, onTimeOut, showConnect, "player/combineitemdict");
+    }
+
+    private void CombineItemDict(Dictionary<string, int> items, Action<bool> onFinished, Action onTimeOut, bool showConnect, string action)
+    {
+        Dictionary<string, int> planned = new Dictionary<string, int>();
+        foreach (Item item in m_ItemList.Values)
+        {
+            planned[item.ID] = item.Amount;
+        }
+        long cost = 0;
+        foreach (KeyValuePair<string, int> kv in items)
+        {
+            Item item = new Item(kv.Key, 1);
+            foreach (KeyValuePair<int, int> material in item.CombineMaterial)
+            {
+                int have;
+                planned.TryGetValue(material.Key.ToString(), out have);
+                planned[material.Key.ToString()] = have - material.Value * kv.Value;
+            }
+            int made;
+            planned.TryGetValue(kv.Key, out made);
+            planned[kv.Key] = made + kv.Value;
+            cost += (long)item.Price_Combine * kv.Value;
+        }
+        foreach (int left in planned.Values)
+        {
+            if (left < 0 || Coin < cost)
+            {
+                if (onFinished != null)
+                {
+                    onFinished(false);
+                }
+                return;
+            }
+        }
+        Dictionary<string, object> post = new Dictionary<string, object>();
+        foreach (KeyValuePair<string, int> kv in items)
+        {
+            post.Add(kv.Key, kv.Value);
+        }
+        if (items.Count == 1)
+        {
+            foreach (string key in items.Keys)
+            {
+                post["id"] = key;
+            }
+        }
+        Action<WebService.CWebServiceResult> onReply = result =>
+        {
+            foreach (KeyValuePair<string, int> kv in items)
+            {
+                foreach (KeyValuePair<int, int> material in new Item(kv.Key, 1).CombineMaterial)
+                {
+                    DeleteItem(material.Key, material.Value * kv.Value, true);
+                }
+                AddItem(kv.Key, kv.Value, true);
+            }
+            Coin -= (uint)cost;
+            if (fnUpdateUI != null)
+            {
+                fnUpdateUI();
+            }
+            if (onFinished != null)
+            {
+                onFinished(true);
+            }
+        };
+        if (onTimeOut != null)
+        {
+            CUIWebService.RequestWithConnectUI(action, MiniJSON.Json.Serialize(post), 0f, ReconnectType.None, onReply, null, onTimeOut);
+        }
+        else
+        {
+            CUIWebService.RequestWithConnectUI(action, MiniJSON.Json.Serialize(post), showConnect, true, onReply);
+        }
     }
 
     /// <summary>
@@ -850,7 +989,19 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void UseEXPItemDictbyHero(string heroItemID, Dictionary<int, int> items)
     {
-        throw new System.NotImplementedException();
+        if (items.Count == 0)
+        {
+            return;
+        }
+        // The items are already taken and the exp given, one at a time as the player fed them
+        // (UIItemOnExp); the server hears the tally of each hero.
+        Dictionary<string, object> heros = new Dictionary<string, object>();
+        foreach (KeyValuePair<int, int> kv in items)
+        {
+            heros.Add(kv.Key.ToString(), kv.Value);
+        }
+        Dictionary<string, object> post = new Dictionary<string, object> { { "id", heroItemID }, { "heros", heros } };
+        CUIWebService.RequestWithConnectUI("player/useitem", MiniJSON.Json.Serialize(post), false, true);
     }
 
     public bool isItemBatterThenHave(Item item)
@@ -863,7 +1014,27 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public List<Hero> ListItemBatterThenHave(Item item)
     {
-        throw new System.NotImplementedException();
+        List<Hero> list = new List<Hero>();
+        if (item.Type != ItemType.NewEquip)
+        {
+            return list;
+        }
+        foreach (Hero hero in Heros.GetActiveHeroLists())
+        {
+            foreach (KeyValuePair<int, List<int>> part in hero.m_HeroParts.m_dictParts)
+            {
+                if (part.Value.Contains(item.iNewEquipType))
+                {
+                    Item worn = hero.GetPart(part.Key);
+                    if (worn == null || item.GetPowerValue(hero.MainItemAttr()) > worn.GetPowerValue(hero.MainItemAttr()))
+                    {
+                        list.Add(hero);
+                        break;
+                    }
+                }
+            }
+        }
+        return list;
     }
     #endregion
 
@@ -969,9 +1140,32 @@ public class MainPlayer : Singleton<MainPlayer>
         return false;
     }
 
+    /// <summary>
+    /// The look of the hero's equipment slot: worn (eNormal), empty for a hero shown only
+    /// (demo), held in the bag (eHasItem, eLevelLimit below its use level), combinable (eCombine,
+    /// eCombineLevelLimit) or neither (eNoItem).
+    /// </summary>
     public UIEquipment.EType GetHeroEquipmentType(Hero hero, int index, bool demo)
     {
-        throw new System.NotImplementedException();
+        if (hero != null && hero.m_listEquipment[index].m_bEquip)
+        {
+            return UIEquipment.EType.eNormal;
+        }
+        if (demo || hero == null)
+        {
+            return UIEquipment.EType.eEmpty;
+        }
+        int itemID = hero.m_HeroEquipment.m_iItemID[index];
+        bool levelOK = hero.m_iLevel >= new Item(itemID, 1).UseLevel;
+        if (GetItemAmountByID(itemID) > 0)
+        {
+            return levelOK ? UIEquipment.EType.eHasItem : UIEquipment.EType.eLevelLimit;
+        }
+        if (IsItemCombine(itemID.ToString(), 1, true))
+        {
+            return levelOK ? UIEquipment.EType.eCombine : UIEquipment.EType.eCombineLevelLimit;
+        }
+        return UIEquipment.EType.eNoItem;
     }
 
     /// <summary>
@@ -998,7 +1192,20 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void EquipItem(int heroID, int index, Action<bool> onFinished, Action onTimeOut)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        int itemID = hero.m_HeroEquipment.m_iItemID[index];
+        if (hero.m_listEquipment[index].m_bEquip || GetItemAmountByID(itemID) <= 0 || hero.m_iLevel < new Item(itemID, 1).UseLevel)
+        {
+            onFinished(false);
+            return;
+        }
+        Dictionary<string, object> post = new Dictionary<string, object> { { "id", heroID }, { "index", index } };
+        CUIWebService.RequestWithConnectUI("hero/equipitem", MiniJSON.Json.Serialize(post), 0f, ReconnectType.None, result =>
+        {
+            DeleteItem(itemID, 1, true);
+            hero.m_listEquipment[index].m_bEquip = true;
+            onFinished(true);
+        }, null, onTimeOut);
     }
 
     /// <summary>
@@ -1007,7 +1214,25 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void HeroEquipPart(int heroID, int part, string itemID, Action onFinished, int oldPower, int oldStar)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        Dictionary<string, object> post = new Dictionary<string, object> { { "id", heroID }, { "part", part }, { "itemid", itemID } };
+        CUIWebService.RequestWithConnectUI("hero/equipitem", MiniJSON.Json.Serialize(post), true, true, result =>
+        {
+            Hero.Part slot = hero.m_listParts[part];
+            if (slot.IsEquiped())
+            {
+                AddItem(slot.ID, 1, true);
+            }
+            Item item = GetItemByID(itemID);
+            slot.ID = itemID;
+            slot.m_iLevel = item != null ? item.EnchanceLevel : 0;
+            DeleteItem(itemID, 1, true);
+            Singleton<CUIManager>.Instance.ShowHeroForce(oldPower, heroID);
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        });
     }
     #endregion
 
@@ -1061,19 +1286,67 @@ public class MainPlayer : Singleton<MainPlayer>
         return false;
     }
 
+    /// <summary>
+    /// Whether a held part item fitting the hero's part has more power than the one it wears.
+    /// </summary>
     public bool IsHeroEquipRecommandHint(int heroID, int part)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        if (hero == null)
+        {
+            return false;
+        }
+        Item worn = hero.GetPart(part);
+        int power = worn != null ? worn.GetPowerValue(hero.MainItemAttr()) : 0;
+        foreach (Item item in GetPartEquipList(heroID, part))
+        {
+            if (hero.m_iLevel >= item.UseLevel && item.GetPowerValue(hero.MainItemAttr()) > power)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
+    /// <summary>
+    /// Whether any worn equipment of the hero can be enchanced.
+    /// </summary>
     public bool IsEnchanceHint(int heroID)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        if (hero == null)
+        {
+            return false;
+        }
+        for (int i = 0; i < hero.m_listEquipment.Count; ++i)
+        {
+            if (IsEnchanceHint(hero, i))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
+    /// <summary>
+    /// Whether the worn equipment of the slot is below the enchance table's top level while the
+    /// player holds an item that gives enchance exp (Item_EnchanceExp).
+    /// </summary>
     public bool IsEnchanceHint(Hero hero, int index)
     {
-        throw new System.NotImplementedException();
+        Hero.Equipment equipment = hero.m_listEquipment[index];
+        if (!equipment.m_bEquip || equipment.m_iLevel >= CommonData.Instance.mEnchance.Count())
+        {
+            return false;
+        }
+        foreach (Item item in m_ItemList.Values)
+        {
+            if (item.Amount > 0 && CommonData.Instance.mItemTable.GetValue<int>(item.tableID, "Item_EnchanceExp", 0) > 0)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public bool IsChessBoardHint()

@@ -14,11 +14,29 @@ public class HeroTests
         {
             run.Tap("MenuPanel/Hero");
             HostRun.Frames(10);
-            Assert.Contains("m_Soul \"10/10\"", run.Screen());
+            Assert.Contains("m_BarValue \"Summon\"", run.Screen());
             run.Tap("Cell0");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GetHeroByID(10501) != null);
             Assert.Equal(0, Singleton<MainPlayer>.Instance.GetSoulItemAmount(10501));
             Assert.Contains("UIGachaHero", run.Screen().Split('\n')[1]);
+        }
+    }
+
+    [Fact]
+    public void The_hero_detail_shows_the_card_gems_and_power_of_an_owned_hero()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            Hero knight = Singleton<MainPlayer>.Instance.GetHeroByID(10101);
+            string screen = run.Screen();
+            Assert.Contains("UIHeroData", screen.Split('\n')[1]);
+            Assert.Contains("TitleText \"[00FF00]Knight[-]\"", screen);
+            Assert.Contains("[FFFFFF]" + knight.Power + "[00FF00]+", screen);
+            Assert.Contains("StarUpLabel \"10/50\"", screen);
         }
     }
 
@@ -28,23 +46,24 @@ public class HeroTests
         using (HostRun run = HostRun.InLobby())
         {
             Hero hero = new Hero(10101, 1, 3, 1);
-            // HeroAttribute's 10 plus the star's growth for two levels, truncated.
-            Assert.Equal(13, hero.OriSTR);
-            Assert.Equal(12, hero.OriAGI);
-            // HP 500, main STR: 13 * 2 + 13 * 4 + VIT 12 * 8 + AGI 12 * 2.
-            Assert.Equal(698, hero.HP);
+            // HeroAttribute's 10.00 plus the star's growth (1.50, 1.20) for two levels.
+            Assert.Equal(1300, hero.OriSTR);
+            Assert.Equal(1240, hero.OriAGI);
+            // HP 500.00, main STR: STR 13 * 2 + STR 13 * 4 + VIT 12.60 * 8 + AGI 12.40 * 2.
+            Assert.Equal(70360, hero.HP);
             int power = hero.Power;
             float ad = hero.GetOneTypeHeroAttrbute(ItemAttribute.AD, false);
 
             hero.m_listEquipment[0].m_bEquip = true;
-            Assert.Equal(ad + 10, hero.GetOneTypeHeroAttrbute(ItemAttribute.AD, false));
+            // Its AD 10.00 counts one for one in the ATK power.
+            Assert.Equal(ad + 1000, hero.GetOneTypeHeroAttrbute(ItemAttribute.AD, false));
             Assert.Equal(power + 10, hero.Power);
             hero.m_iSkillLevel[0] += 2;
             Assert.Equal(power + 10 + 2 * CommonData.Instance.AddHeroSkillPower, hero.Power);
 
-            // The team level's five of each attribute count for power as a hero's own do.
+            // The team level's 5.00 of each attribute count for power as a hero's own do.
             Dictionary<ItemAttribute, int> team = Hero.GetTeamPowerAttr(1);
-            Assert.Equal(5, team[ItemAttribute.Vit]);
+            Assert.Equal(500, team[ItemAttribute.Vit]);
             Assert.Equal((int)Hero.GetPowerByDict(Hero.GetFixedAttrForPower(HeroData.EMainAttr.Str, team), ItemAttribute.Str),
                 hero.GetLevelTeamAddPower(1));
             Assert.True(hero.GetLevelTeamAddPower(1) > 0);
