@@ -41,10 +41,11 @@ public static class Prefabs
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIHeroView", HeroViewChildren() },
         { "UILocal/Prefabs/BackPack/UIBlock_Level", new[] { ("Stage/LevelBtn", typeof(BoxCollider)) } },
-        { "UILocal/Prefabs/UIHeroData", new[] { ("GemUI/LoadEquipments0/Equipment", typeof(UIEquipment)),
+        { "UILocal/Prefabs/UIHeroData", new[] { ("", typeof(Animation)), ("GemUI/LoadEquipments0/Equipment", typeof(UIEquipment)),
             ("GemUI/LoadEquipments1/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments2/Equipment", typeof(UIEquipment)),
             ("GemUI/LoadEquipments3/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments4/Equipment", typeof(UIEquipment)),
             ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
+        { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
     };
@@ -61,8 +62,7 @@ public static class Prefabs
         for (int i = 0; i < 6; i++)
         {
             string card = "m_Wrap/Cell" + i + "/Card";
-            children.AddRange(new[] { ("m_Wrap/Cell" + i, typeof(UIButton)), (card, typeof(UIHeroCard)), (card, typeof(UIPanel)),
-                (card + "/m_uiLoadIcon/HeroIcon", typeof(UIHeroIcon)) });
+            children.AddRange(new[] { ("m_Wrap/Cell" + i, typeof(UIButton)), (card, typeof(UIHeroCard)), (card, typeof(UIPanel)) });
             for (int j = 0; j < 6; j++)
             {
                 foreach (string part in new[] { "Icon", "BK", "Plus" })
@@ -74,12 +74,31 @@ public static class Prefabs
         return children.ToArray();
     }
 
+    // The equip window: its panels slide (TweenPosition), the item's slot, and the icons of the combine path
+    // and the material cell (Icon, Frame, IsChip, Amount) that it copies.
+    private static (string, Type)[] HeroEquipChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("MainPanel", typeof(TweenPosition)), ("SubPanel", typeof(TweenPosition)),
+("m_MainButton", typeof(UIButtonScale)), ("ItemMaterial", typeof(UIButton)),
+            ("ItemMaterial", typeof(UIButtonSoundPlayer)) };
+        foreach (string cell in new[] { "ItemMaterial", "SubItemIcons0", "SubItemIcons1", "SubItemIcons2", "SubItemIcons3" })
+        {
+            if (cell != "ItemMaterial")
+            {
+                children.Add((cell, typeof(UIButton)));
+            }
+            children.AddRange(new[] { (cell + "/Icon", typeof(UITexture)), (cell + "/Frame", typeof(UISprite)), (cell + "/IsChip", typeof(UISprite)),
+                (cell + "/Amount", typeof(UILabel)) });
+        }
+        return children.ToArray();
+    }
+
     // Inspector-set arrays ("Class.field") with the number of elements the prefab holds.
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
-        { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
+        { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
@@ -136,7 +155,7 @@ public static class Prefabs
                 // that is there already takes the component.
                 int slash = child.LastIndexOf('/');
                 Transform parent = slash < 0 ? go.transform : go.transform.Find(child.Substring(0, slash));
-                Transform there = go.transform.Find(child);
+                Transform there = child.Length == 0 ? go.transform : go.transform.Find(child);
                 if (there != null)
                 {
                     Fill(there.gameObject, there.gameObject.AddComponent(type));
@@ -147,8 +166,22 @@ public static class Prefabs
                 }
             }
         }
+        string[] clips;
+        if (s_clips.TryGetValue(path, out clips))
+        {
+            foreach (string clip in clips)
+            {
+                go.GetComponent<Animation>().AddClip(new AnimationClip(), clip);
+            }
+        }
         return go;
     }
+
+    // The clips a prefab's Animation plays by name (blank: they end at once).
+    private static readonly Dictionary<string, string[]> s_clips = new Dictionary<string, string[]>
+    {
+        { "UILocal/Prefabs/UIHeroData", new[] { "UI_hero_rankup" } },
+    };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type
     // hold blank child objects of that type, named after the field.
@@ -196,6 +229,11 @@ public static class Prefabs
                         GameObject child = Build(go, f.Name);
                         Component part = child.AddComponent(f.FieldType);
                         f.SetValue(c, part);
+                        string load;
+                        if (part is UILoadCommon && s_loads.TryGetValue(t.Name + "." + f.Name, out load))
+                        {
+                            ((UILoadCommon)part).m_sPath = load;
+                        }
                         if (s_panels.Contains(f.FieldType))
                         {
                             Fill(child, part);
@@ -230,6 +268,13 @@ public static class Prefabs
         }
         return false;
     }
+
+    // The shared prefab each UILoadCommon field ("Class.field") places under itself.
+    private static readonly Dictionary<string, string> s_loads = new Dictionary<string, string>
+    {
+        { "UIHero.m_uiLoadIcon", "UILocal/Common/HeroIcon" }, { "UIHeroEquip.m_ItemLoader", "UILocal/Prefabs/ItemSlot" },
+        { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
+    };
 
     // Fields hidden in the inspector whose value the prefab still holds.
     private static readonly HashSet<string> s_hidden = new HashSet<string> { "UIHeroDataGem.RankUpButton" };
