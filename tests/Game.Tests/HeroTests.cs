@@ -41,6 +41,73 @@ public class HeroTests
     }
 
     [Fact]
+    public void A_worn_slot_raises_power_and_quick_equip_then_rank_up_clears_the_slots_for_the_next_rank()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Hero knight = player.GetHeroByID(10101);
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            int power = knight.Power;
+            run.Tap("LoadEquipments0/Equipment/m_Button");
+            HostRun.Frames(5);
+            run.Tap("m_MainButton");
+            HostRun.RunUntil(() => knight.m_listEquipment[0].m_bEquip);
+            HostRun.Frames(10);
+            Assert.Equal(4, player.GetItemAmountByID(30001));
+            Assert.True(knight.Power > power);
+
+            run.Tap("RankUpButton");
+            HostRun.RunUntil(() => knight.m_listEquipment.TrueForAll(e => e.m_bEquip));
+            Assert.Equal(4, player.GetItemAmountByID(30006));
+            run.Tap("RankUpButton");
+            HostRun.RunUntil(() => knight.m_iRank == 3);
+            HostRun.Frames(5);
+            Assert.False(knight.m_listEquipment.Exists(e => e.m_bEquip));
+            Assert.Contains("UIHeroRankUp", run.Screen().Split('\n')[1]);
+        }
+    }
+
+    [Fact]
+    public void Combining_takes_each_material_times_the_count_combines_missing_materials_first_and_refuses_without_them()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            // 30001 is two 60001 and 100 coins a piece; 3 of them from 50 chips.
+            Dictionary<string, int> need = new Dictionary<string, int>();
+            long cost = 0;
+            Assert.True(player.IsItemCombineDictCost("30001", 3, false, ref need, ref cost));
+            Assert.Equal(3, need["30001"]);
+            Assert.Equal(300, cost);
+            // With only 5 chips free, two of three are combinable.
+            Dictionary<string, int> planned = new Dictionary<string, int> { { "60001", 5 } };
+            need.Clear();
+            int intCost = 0;
+            Assert.False(player.IsItemCombineDictCost("30001", 3, false, ref need, ref intCost, ref planned));
+            Assert.False(player.IsItemCombine("60001"));
+            Assert.False(player.IsItemCombine("30001", 26));
+
+            bool? combined = null;
+            player.CombineItem(30001, ok => combined = ok);
+            HostRun.RunUntil(() => combined != null);
+            Assert.True(combined);
+            Assert.Equal(6, player.GetItemAmountByID(30001));
+            Assert.Equal(48, player.GetItemAmountByID(60001));
+            Assert.Equal(500000u - 100, player.Coin);
+
+            player.DeleteItem(60001, 47);
+            combined = null;
+            player.CombineItem(30001, ok => combined = ok);
+            Assert.False(combined);
+            Assert.Equal(6, player.GetItemAmountByID(30001));
+        }
+    }
+
+    [Fact]
     public void Attributes_grow_with_level_and_equipment_and_power_sums_them_and_the_skills()
     {
         using (HostRun run = HostRun.InLobby())
