@@ -39,6 +39,9 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
+        { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/SelectIcon", new[] { ("scrollviewpanel", typeof(UIScrollView)), ("WrapContent/Row0", typeof(IconGridCtrl)),
+            ("WrapContent/Row0/Icon1", typeof(HeadIcon)), ("WrapContent/Row0/Icon2", typeof(HeadIcon)), ("WrapContent/Row0/Icon3", typeof(HeadIcon)), ("WrapContent/Row0/Icon4", typeof(HeadIcon)) } },
         { "UILocal/Prefabs/UIHeroView", HeroViewChildren() },
         { "UILocal/Prefabs/BackPack/UIBlock_Level", new[] { ("Stage/LevelBtn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/UIHeroData", new[] { ("", typeof(Animation)), ("GemUI/LoadEquipments0/Equipment", typeof(UIEquipment)),
@@ -93,9 +96,11 @@ public static class Prefabs
         return children.ToArray();
     }
 
-    // Inspector-set arrays ("Class.field") with the number of elements the prefab holds.
+    // Inspector-set arrays and lists ("Class.field") with the number of elements the prefab holds (others are empty).
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
+        { "BuyStaminaDialog.StaminaItems", 1 },
+        { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
@@ -105,7 +110,38 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon),
+    };
+
+    // Prefabs whose root carries a second component that the loading code asks of it.
+    private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
+    {
+        { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
+    };
+
+    // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
+    private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
+    {
+        { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Use"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
+    };
+
+    // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
+    // in, the cells' component and their number.
+    private static readonly Dictionary<(Type, string), (string, Type, int)> s_cells = new Dictionary<(Type, string), (string, Type, int)>
+    {
+        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3) },
+    };
+
+    // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
+    // the field holding that input, or null where the code reads the label alone.
+    private static readonly Dictionary<(Type, string), string> s_inputLabels = new Dictionary<(Type, string), string>
+    {
+        { (typeof(UIGuildFree), "_create_Input"), "_create_Input_Value" },
+        { (typeof(UIGuildFree), "_search_Input"), null },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -136,6 +172,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (path.StartsWith("Texture/"))
+        {
+            // Missing art: a blank texture named as its file, or none where the path names no file.
+            return name == string.Empty ? null : new Texture2D(1, 1) { name = name };
+        }
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {
@@ -145,24 +186,25 @@ public static class Prefabs
                 component = null;
             }
         }
-        GameObject go = Build(null, name, component);
+        Type second;
+        s_second.TryGetValue(path, out second);
+        GameObject go = Build(null, name, component, second);
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {
             foreach ((string child, Type type) in children)
             {
-                // A child path ("m_Wrap/Cell0") goes under the object its first parts name; a child
-                // that is there already takes the component.
-                int slash = child.LastIndexOf('/');
-                Transform parent = slash < 0 ? go.transform : go.transform.Find(child.Substring(0, slash));
+                // A child of a child is named by its path, the prefab itself by ""; a child that is there gets the
+                // component (added if missing) with its own inspector-set fields.
                 Transform there = child.Length == 0 ? go.transform : go.transform.Find(child);
+                int slash = child.LastIndexOf('/');
                 if (there != null)
                 {
-                    Fill(there.gameObject, there.gameObject.AddComponent(type));
+                    Fill(there.gameObject, there.GetComponent(type) ?? there.gameObject.AddComponent(type));
                 }
                 else
                 {
-                    Build(parent.gameObject, child.Substring(slash + 1), type);
+                    Build(slash < 0 ? go : go.transform.Find(child.Substring(0, slash)).gameObject, child.Substring(slash + 1), type);
                 }
             }
         }
@@ -208,15 +250,47 @@ public static class Prefabs
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (IsInspectorSet(f) && f.GetValue(c) == null)
+                Type component;
+                if (IsInspectorSet(f) && f.GetValue(c) == null && !s_inputLabels.ContainsValue(f.Name))
                 {
-                    if (f.FieldType == typeof(GameObject))
+                    (string, Type, int) cells;
+                    if (s_cells.TryGetValue((t, f.Name), out cells))
+                    {
+                        UIScrollView view = (UIScrollView)t.GetField(cells.Item1).GetValue(c);
+                        view.movement = UIScrollView.Movement.Vertical;
+                        GameObject grid = Build(view.gameObject, f.Name);
+                        for (int i = 0; i < cells.Item3; i++)
+                        {
+                            Build(grid, i.ToString(), cells.Item2);
+                        }
+                        f.SetValue(c, grid.AddComponent(f.FieldType));
+                    }
+                    else if (f.FieldType == typeof(GameObject) && s_fieldComponents.TryGetValue((t, f.Name), out component))
+                    {
+                        f.SetValue(c, Build(go, f.Name, component));
+                    }
+                    else if (f.FieldType == typeof(GameObject))
                     {
                         f.SetValue(c, Build(go, f.Name));
                     }
                     else if (f.FieldType == typeof(Transform))
                     {
                         f.SetValue(c, Build(go, f.Name).transform);
+                    }
+                    else if (f.FieldType.IsGenericType && s_arrays.TryGetValue(t.Name + "." + f.Name, out int listCount))
+                    {
+                        // An inspector-set list of components, as many as the table gives.
+                        System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        for (int i = 0; i < listCount; i++)
+                        {
+                            list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
+                        }
+                        f.SetValue(c, list);
+                    }
+                    else if (f.FieldType == typeof(UIButton))
+                    {
+                        // An NGUI button is a sprite with a collider.
+                        f.SetValue(c, Build(go, f.Name, typeof(UISprite), typeof(BoxCollider)).AddComponent(f.FieldType));
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
@@ -239,11 +313,13 @@ public static class Prefabs
                             Fill(child, part);
                         }
                     }
-                    else if (f.FieldType.IsArray && s_arrays.TryGetValue(t.Name + "." + f.Name, out int count))
+                    else if (f.FieldType.IsArray && (f.FieldType.GetElementType() == typeof(GameObject)
+                        || (typeof(Component).IsAssignableFrom(f.FieldType.GetElementType()) && !f.FieldType.GetElementType().IsAbstract)))
                     {
-                        // An inspector-set array: as many blank children as the table gives, named after
-                        // the field and their index.
+                        // An inspector-set array: as many blank children as the table gives (else none), named
+                        // after the field and their index.
                         Type element = f.FieldType.GetElementType();
+                        s_arrays.TryGetValue(t.Name + "." + f.Name, out int count);
                         Array array = Array.CreateInstance(element, count);
                         for (int i = 0; i < count; i++)
                         {
@@ -251,6 +327,19 @@ public static class Prefabs
                             array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
                         }
                         f.SetValue(c, array);
+                    }
+                }
+            }
+            foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
+            {
+                if (input.Key.Item1 == t)
+                {
+                    UILabel label = (UILabel)t.GetField(input.Key.Item2).GetValue(c);
+                    UIInput field = label.gameObject.AddComponent<UIInput>();
+                    field.label = label;
+                    if (input.Value != null)
+                    {
+                        t.GetField(input.Value).SetValue(c, field);
                     }
                 }
             }
