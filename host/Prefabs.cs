@@ -32,7 +32,81 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/HUD/HUD_HPBar", typeof(HUDHPBarSprite) },
+        { "UILocal/HUD/HUD_BossHPBar", typeof(HUDBossHPBarSprite) },
+        { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
+        { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
     };
+
+    // Prefabs carrying more than one component the code asks of them.
+    private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
+    {
+        { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
+        { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
+        { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
+        { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+    };
+
+    // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
+    // dialogs and overlays that wait hidden until the code shows them.
+    private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
+    {
+        { "UILocal/Prefabs/HUD_LevelOption", go =>
+            {
+                HUDLevelOption option = go.GetComponent<HUDLevelOption>();
+                option.AutoBtn.gameObject.AddComponent<UIButton>();
+                option.PauseBtn.gameObject.AddComponent<UIButton>();
+                Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+            }
+        },
+        { "UILocal/Prefabs/HUD_PlayerStats", go =>
+            {
+                // The portraits of the main PC and the members are HUDCharacter buttons.
+                foreach (string field in new[] { "prefabs_mainPlayer", "prefabs_member" })
+                {
+                    GameObject portrait = (GameObject)typeof(HUDCharacterState).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(go.GetComponent<HUDCharacterState>());
+                    portrait.AddComponent<UIButton>();
+                    Fill(portrait, portrait.AddComponent<HUDCharacter>());
+                }
+            }
+        },
+        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/HUD_BasePagePanel", go =>
+            {
+                HUDGameUI ui = go.GetComponent<HUDGameUI>();
+                Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
+                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish);
+            }
+        },
+    };
+
+    // A character model: its animation, its body's collider, and the bones that the fight code finds
+    // by name (Reference/APControl carries the hit collider; T_GP and T_CA hold what it carries,
+    // TopPos is over its head).
+    private static void BuildModel(GameObject model)
+    {
+        model.AddComponent<Animation>();
+        model.AddComponent<CharacterController>();
+        GameObject reference = Build(model, "Reference");
+        Build(reference, "APControl", typeof(CapsuleCollider));
+        Build(reference, "T_GP");
+        Build(reference, "T_CA");
+        Build(reference, "Hips");
+        Build(reference, "Spine");
+        Build(model, "TopPos").transform.localPosition = new Vector3(0f, 2f, 0f);
+    }
+
+    private static void Hide(params UnityEngine.Object[] objects)
+    {
+        foreach (UnityEngine.Object o in objects)
+        {
+            GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+            if (go != null)
+            {
+                go.SetActive(false);
+            }
+        }
+    }
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
@@ -113,12 +187,6 @@ public static class Prefabs
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon),
     };
 
-    // Prefabs whose root carries a second component that the loading code asks of it.
-    private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
-    {
-        { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
-    };
-
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
     {
@@ -186,9 +254,17 @@ public static class Prefabs
                 component = null;
             }
         }
-        Type second;
-        s_second.TryGetValue(path, out second);
-        GameObject go = Build(null, name, component, second);
+        Type[] more;
+        GameObject go = s_more.TryGetValue(path, out more) ? Build(null, name, more) : Build(null, name, component);
+        if (path.StartsWith("Model/"))
+        {
+            BuildModel(go);
+        }
+        Action<GameObject> setup;
+        if (s_setup.TryGetValue(path, out setup))
+        {
+            setup(go);
+        }
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {

@@ -75,46 +75,77 @@ public class HUDGameUI : UIPageManager
         Scene3D.Scene3DInstance.GameUI.PushPage(page);
     }
 
+    /// <summary>
+    /// The owner's HP bar and radar in the colour given: made on the owner the first time, set up
+    /// again for the owner on a reused one.
+    /// </summary>
     public static void BindHUD(IController owner, ref HUDPoolObject hudObject, HUDHPBarSprite.BarColor color)
     {
-        throw new NotImplementedException();
+        BindHUD(owner.gameObject, ref hudObject, color);
+        hudObject.HUDHPBarPosControl.Init(owner);
+        hudObject.HUDHPBarPosControl.UpdateValue(owner.CharAttr.HP, owner.CharAttr.MaxHP);
     }
 
     public static void BindHUD(GameObject owner, ref HUDPoolObject hudObject, HUDHPBarSprite.BarColor color)
     {
-        throw new NotImplementedException();
+        HUDScreen hudScreen = Scene3D.Scene3DInstance.GameUI.m_base.HUD_Screen;
+        if (hudObject == null)
+        {
+            hudObject = owner.GetComponent<HUDPoolObject>();
+            if (hudObject == null)
+            {
+                hudObject = owner.AddComponent<HUDPoolObject>();
+                hudObject.Initialize(owner, hudScreen);
+            }
+        }
+        hudObject.Register(hudScreen);
+        hudObject.HUDHPBarPosControl.SetBarColor(color);
     }
 
+    /// <summary>
+    /// Only the owner's name over it, without a bar.
+    /// </summary>
     public static void BindHUDName(IController owner, ref HUDPoolObject hudObject, HUDScreen hudScreen, string name)
     {
-        throw new NotImplementedException();
+        BindHUD(owner.gameObject, ref hudObject, HUDHPBarSprite.BarColor.Blue);
+        hudObject.AddSubName(name, hudScreen);
+        hudObject.HUDHPBarPosControl.SetNameOnly();
     }
     #endregion
 
     #region setup
     public void SetupScreen()
     {
-        throw new NotImplementedException();
+        Initialize(null, GetComponent<UIPanel>());
+        PushPage(m_base);
     }
 
     public void SetControll(EasyJoystick joystick)
     {
-        throw new NotImplementedException();
+        PushPage(m_ctrl);
+        m_GamePad = m_ctrl.HUD_GamePadButton;
+        Joystick = m_ctrl.HUD_Joystick.GetComponent<EasyJoystickAdapter>();
+        Joystick.JoystickControl = joystick;
+        m_ctrl.joystickAdapter = Joystick;
+        m_ctrl.SetupJoystick(Joystick);
     }
 
     public void SetFront()
     {
-        throw new NotImplementedException();
+        PushPage(m_front);
+        m_front.PushUILoading(m_loading);
     }
 
     public void SetBlack()
     {
-        throw new NotImplementedException();
+        PushPage(m_black);
     }
 
     public void SetupFightingState()
     {
-        throw new NotImplementedException();
+        m_ctrl.HUD_Bottom.gameObject.SetActive(false);
+        m_ctrl.HUD_LevelInfo.gameObject.SetActive(false);
+        m_ctrl.HUD_EnemyPlayerStats.gameObject.SetActive(false);
     }
 
     public void InitButtonManager(TELRIRELMainController mainCtrl)
@@ -139,7 +170,10 @@ public class HUDGameUI : UIPageManager
 
     public void ActiveHUDControlls()
     {
-        throw new NotImplementedException();
+        m_ctrl.contents.SetActive(true);
+        m_ctrl.HUD_PlayerStats.gameObject.SetActive(true);
+        m_ctrl.HUD_LevelOption.gameObject.SetActive(true);
+        m_GamePad.gameObject.SetActive(true);
     }
 
     public void Add_ARAMInfo(string prefabPath)
@@ -179,7 +213,11 @@ public class HUDGameUI : UIPageManager
     /// </summary>
     public void FadeHUD(float duration)
     {
-        throw new NotImplementedException();
+        TweenAlpha tween = m_ctrl.contents.AddComponent<TweenAlpha>();
+        tween.duration = duration;
+        tween.from = 0f;
+        tween.to = 1f;
+        tween.PlayForward();
     }
 
     public void ShowFightStart()
@@ -189,7 +227,10 @@ public class HUDGameUI : UIPageManager
 
     public void PopBeforeShow()
     {
-        throw new NotImplementedException();
+        if (m_base.BeforeShow != null)
+        {
+            m_base.BeforeShow.SetActive(false);
+        }
     }
 
     public void ShowRedScreen(bool yes)
@@ -209,12 +250,18 @@ public class HUDGameUI : UIPageManager
 
     public void ToggleHUD(bool show, bool canMove = true, bool immediately = true)
     {
-        throw new NotImplementedException();
+        m_ctrl.contents.SetActive(show);
+        EnableCharacterMove = canMove;
     }
 
     public void ToggleHUDByIndex(int index, bool show = true, bool canMove = true, bool immediately = true)
     {
-        throw new NotImplementedException();
+        Transform contents = m_ctrl.contents.transform;
+        if (index < contents.childCount)
+        {
+            contents.GetChild(index).gameObject.SetActive(show);
+        }
+        EnableCharacterMove = canMove;
     }
 
     public void ToggleHUDTimer(bool yes, int countDown, float delayCountDown, Action onTimesUp, HUDLevelInfo.ETimeType eTimeType)
@@ -228,7 +275,7 @@ public class HUDGameUI : UIPageManager
 
     public void IsChangeRoom(bool changing)
     {
-        throw new NotImplementedException();
+        m_base.contents.SetActive(!changing);
     }
 
     public void IsUseCutsceneObject(bool use)
@@ -253,7 +300,7 @@ public class HUDGameUI : UIPageManager
 
     public GameObject CreateSignpost()
     {
-        throw new NotImplementedException();
+        return NGUITools.AddChild(m_base.contents, Resources.Load("UILocal/Prefabs/HUD_Signpost") as GameObject);
     }
 
     public GameObject CreateBtnArrow()
@@ -442,7 +489,8 @@ public class HUDGameUI : UIPageManager
 
     public void TogglePlusEffect(int index, bool yes, bool friend)
     {
-        throw new NotImplementedException();
+        // The mercenaries' portraits follow the players' on the same stack (HUDCharacterState.FriendInit).
+        m_ctrl.HUD_PlayerStats.TogglePlusEffect(friend ? Scene3D.Scene3DInstance.iCtrlManager.PlayerTeam.Count + index : index, yes);
     }
 
     public void SetMercenaryOut(int index, bool stillCanReset)
