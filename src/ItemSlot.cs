@@ -20,6 +20,7 @@ public class ItemSlot : MonoBehaviour
     public string ItemID = string.Empty;
 
     private bool m_bShowTip = true;
+    private UIBattleTip m_Tip;
     private ItemSlotType m_eType = ItemSlotType.None;
 
     public void SetItem(Item item, bool showTip = true, ItemSlotType type = ItemSlotType.None, bool showAmount = true)
@@ -55,10 +56,38 @@ public class ItemSlot : MonoBehaviour
     }
 
     /// <summary>
+    /// NGUI's press message: with the tip on, pressing shows the item's tip (UIBattleTip) beside
+    /// the slot and letting go closes it.
+    /// </summary>
+    void OnPress(bool pressed)
+    {
+        if (!m_bShowTip || m_item == null)
+        {
+            return;
+        }
+        if (!pressed)
+        {
+            HideTip();
+            return;
+        }
+        GameObject obj = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Battle/UITip", false, false, false, false);
+        if (obj != null)
+        {
+            m_Tip = obj.GetComponent<UIBattleTip>();
+            BoxCollider box = collider as BoxCollider;
+            m_Tip.setTip(UIBattleTip.Icontype.Item, ItemID, transform, box != null ? box.size : Vector3.zero, string.Empty, string.Empty);
+        }
+    }
+
+    /// <summary>
     /// Closes the tip a tap on the slot opened.
     /// </summary>
     public void HideTip()
     {
-        throw new System.NotImplementedException();
+        if (m_Tip != null)
+        {
+            m_Tip.OnUndo();
+            m_Tip = null;
+        }
     }
 }

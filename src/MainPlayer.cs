@@ -863,9 +863,48 @@ public class MainPlayer : Singleton<MainPlayer>
     /// Puts a reward item into the player's hands and reports how it was turned (money, hero,
     /// hero chips, stamina).
     /// </summary>
+    /// <remarks>
+    /// A hero card (value its hero) makes the hero when he isn't owned (flag1), its other copies
+    /// turning into his chips (flag2); for an owned hero all copies turn into chips (flag4). A
+    /// stamina item (Consumables of sub type 2) is only flagged (flag3), its stamina the caller's.
+    /// Anything else is added as it is, value its table ID.
+    /// </remarks>
     public void ParseItem(Item item, ref int value, ref bool flag1, ref bool flag2, ref bool flag3, ref bool flag4)
     {
-        throw new System.NotImplementedException();
+        value = 0;
+        flag1 = flag2 = flag3 = flag4 = false;
+        if (item.Type == ItemType.HeroCard)
+        {
+            int heroID = 0, chipID = 0, chips = 0;
+            item.ToHeroID(ref heroID);
+            item.ToChip(ref chipID, ref chips);
+            value = heroID;
+            int toChips = item.Amount;
+            if (GetHeroByID(heroID) == null)
+            {
+                Heros.AddHero(new Hero(heroID));
+                flag1 = true;
+                flag2 = item.Amount > 1;
+                --toChips;
+            }
+            else
+            {
+                flag4 = true;
+            }
+            if (chipID != 0 && toChips > 0)
+            {
+                AddItem(chipID, chips * toChips, true);
+            }
+        }
+        else if (item.Type == ItemType.Consumables && CommonData.Instance.mItemTable.GetValue<int>(item.tableID, "Item_SubType", 0) == 2)
+        {
+            flag3 = true;
+        }
+        else
+        {
+            value = item.tableID;
+            AddItem(item.ID, item.Amount, true);
+        }
     }
 
     /// <summary>
@@ -1349,7 +1388,7 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Whether any worn equipment of the hero can be enchanced.
+    /// Whether any part the hero wears can be enchanced.
     /// </summary>
     public bool IsEnchanceHint(int heroID)
     {
@@ -1358,7 +1397,7 @@ public class MainPlayer : Singleton<MainPlayer>
         {
             return false;
         }
-        for (int i = 0; i < hero.m_listEquipment.Count; ++i)
+        for (int i = 0; i < hero.m_listParts.Count; ++i)
         {
             if (IsEnchanceHint(hero, i))
             {
@@ -1369,13 +1408,13 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Whether the worn equipment of the slot is below the enchance table's top level while the
-    /// player holds an item that gives enchance exp (Item_EnchanceExp).
+    /// Whether the part worn in the slot is below the enchance table's top level while the player
+    /// holds an item that gives enchance exp (Item_EnchanceExp).
     /// </summary>
     public bool IsEnchanceHint(Hero hero, int index)
     {
-        Hero.Equipment equipment = hero.m_listEquipment[index];
-        if (!equipment.m_bEquip || equipment.m_iLevel >= CommonData.Instance.mEnchance.Count())
+        Hero.Part part = hero.m_listParts[index];
+        if (!part.IsEquiped() || part.m_iLevel >= CommonData.Instance.mEnchance.Count())
         {
             return false;
         }

@@ -27,6 +27,7 @@ public class UIHeroIcon : MonoBehaviour
     public GameObject m_Select;
     public GameObject m_Mercenary;
     public UILabel m_SelectText;
+    public GameObject m_LevelUp;
 
     public void Init(Hero hero, System.Action onClick = null, Type type = Type.eNormal)
     {
@@ -112,8 +113,23 @@ public class UIHeroIcon : MonoBehaviour
         m_Mercenary.SetActiveSafe(mercenary);
     }
 
-    public void PlayLevelUp(bool play)
+    /// <summary>
+    /// Shows the level-up effect over the icon from its start; it stays when loop is set, else it
+    /// goes after a second.
+    /// </summary>
+    public void PlayLevelUp(bool loop)
     {
-        throw new System.NotImplementedException();
+        CancelInvoke("_HideLevelUp");
+        m_LevelUp.SetActiveSafe(false);
+        m_LevelUp.SetActiveSafe(true);
+        if (!loop)
+        {
+            Invoke("_HideLevelUp", 1f);
+        }
+    }
+
+    void _HideLevelUp()
+    {
+        m_LevelUp.SetActiveSafe(false);
     }
 }
