@@ -1,25 +1,137 @@
 using UnityEngine;
 using Xunit;
 
-// The lobby's own jobs as the host wires them: player card, options, top frame and stamina, posts,
-// tutorial, login side.
+// The lobby's own jobs as the host wires them (player card, options, top frame and stamina), and the
+// rules they rest on.
 [Collection("Engine")]
 public class LobbyJobsTests
 {
     [Fact]
-    public void The_player_card_refuses_a_banned_name_and_renames_through_the_server()
+    public void The_player_card_refuses_a_banned_name_renames_for_free_once_and_changes_the_icon()
     {
         using (HostRun run = HostRun.InLobby())
         {
             run.Tap("MenuPanel/LobbyPlayerInfoSetting");
             HostRun.Frames(5);
             run.Tap("ChangeNameBtn");
-            HostRun.Frames(5);
             run.Type("InputText", "bad,name");
             run.Tap("OKBtn");
-            string s = run.Screen();
-            System.IO.File.WriteAllText("/tmp/dbg/s.txt", s);
-            Assert.Contains(Localization.Get("UI30020"), s);
+            Assert.Contains(Localization.Get("UI30020"), run.Screen());
+
+            run.Type("InputText", "Hero2");
+            run.Tap("OKBtn");
+            Assert.Contains(Localization.Get("UI30016"), run.Screen());
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.Username == "Hero2");
+            Assert.Contains("PlayerName \"Hero2\"", run.Screen());
+            Assert.Equal(1, MainPlayer.Instance.ReNameCount);
+
+            run.Tap("ChangeIconBtn");
+            HostRun.Frames(5);
+            run.Tap("Row0/Icon2/button");
+            Assert.Equal("10201", MainPlayer.Instance.IconHero);
+        }
+    }
+
+    [Fact]
+    public void Options_follow_the_window_reach_the_sound_and_are_read_back_on_the_next_start()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Option");
+            HostRun.Frames(5);
+            Option.Model model = Option.Instance.currentModel;
+            run.Tap("ModelBtn");
+            run.Tap("StaminaFullBtn");
+            run.Type("BGMSlider", "0.2");
+            Assert.Equal(0.2f, AudioController.GetCategory("Music").Volume, 3);
+            Assert.Contains("StaminaFullLabel \"Off\"", run.Screen());
+
+            Object.DestroyImmediate(Option.Instance.gameObject);
+            Assert.NotEqual(model, Option.Instance.currentModel);
+            Assert.False(Option.Instance.notifyStaminaFull);
+            Assert.Equal(0.2f, Option.Instance.bgmVolume, 3);
+        }
+    }
+
+    [Fact]
+    public void Stamina_is_bought_at_the_price_of_the_day_s_count_and_too_few_gems_open_the_gem_dialog()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/BuyStamina");
+            HostRun.Frames(5);
+            Assert.Contains("for 50 gems", run.Screen());
+            run.Tap("UIBuyStaminaDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.Stamina == 140);
+            Assert.Equal(2950u, MainPlayer.Instance.Gem);
+            HostRun.Frames(40);
+            Assert.Contains("Stamina \"[5DFF00]140[-]/[FF8200]90[-]\"", run.Screen());
+            // The second purchase costs the second row; past the table the last row's price stays.
+            Assert.Contains("for 100 gems", run.Screen());
+            run.Tap("UIBuyStaminaDialog/CancelBtn");
+            HostRun.Frames(30);
+            MainPlayer.Instance.stamina_recovery_count = 7;
+            run.Tap("MenuPanel/BuyStamina");
+            HostRun.Frames(5);
+            Assert.Contains("for 200 gems", run.Screen());
+
+            MainPlayer.Instance.Gem = 10;
+            run.Tap("UIBuyStaminaDialog/OKBtn");
+            Assert.Contains(Localization.Get("UI3002"), run.Screen());
+        }
+    }
+
+    [Fact]
+    public void A_stamina_potion_a_free_meal_and_the_gold_hand_reach_the_player()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/BuyStamina");
+            HostRun.Frames(5);
+            run.Tap("StaminaItems0");
+            HostRun.RunUntil(() => MainPlayer.Instance.Stamina == 110);
+            Assert.Equal(9, MainPlayer.Instance.GetItemAmountByID(50001));
+            run.Tap("UIBuyStaminaDialog/CancelBtn");
+
+            MainPlayer.Instance.Stamina = 80;
+            run.Tap("MenuPanel/UIFreeStamina");
+            HostRun.Frames(5);
+            run.Tap("GetBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.Stamina == 110);
+            HostRun.Frames(5);
+            Assert.DoesNotContain("GetBtn", run.Screen());
+            run.Tap("UIFreeStamina/CloseBtn");
+
+            run.Tap("MenuPanel/GoldHand");
+            HostRun.RunUntil(() => run.Screen().Contains("TimesLabel \"0 / 5\""));
+            run.Tap("BuyBtn");
+            HostRun.RunUntil(() => run.Screen().Contains("WindowDialog"));
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.Coin == 501000);
+            Assert.Equal(2990u, MainPlayer.Instance.Gem);
+        }
+    }
+
+    [Fact]
+    public void The_stamina_limit_refuses_what_would_go_over_it_and_a_taken_meal_leaves_the_next()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer.Instance.Stamina = 990;
+            Assert.True(MainPlayer.Instance.CheckStamina(9));
+            Assert.False(MainPlayer.Instance.CheckStamina(10, true));
+            Assert.Contains(Localization.Get("UI1010"), run.Screen());
+
+            int id = 0, next = 0;
+            Main.Instance.GetFreeStamina(ref id, ref next);
+            Assert.NotEqual(0, id);
+            Assert.True(MainPlayer.Instance.IsFreeStamina());
+            MainPlayer.Instance.FreeStaminaRecord.Add(id);
+            Main.Instance.GetFreeStamina(ref id, ref next);
+            Assert.Equal(0, id);
+            Assert.NotEqual(0, next);
+            Assert.False(MainPlayer.Instance.IsFreeStamina());
         }
     }
 }
