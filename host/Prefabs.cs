@@ -32,6 +32,7 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
@@ -41,9 +42,37 @@ public static class Prefabs
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UISelectServer", new[] { ("ServerGrid/0", (Type)null), ("ServerGrid/0/Button", typeof(UIButton)),
+            ("ServerGrid/0/Button/Server", typeof(UILabel)), ("ServerGrid/0/Button/Status", typeof(UILabel)), ("ServerGrid/1", null),
+            ("ServerGrid/1/Button", typeof(UIButton)), ("ServerGrid/1/Button/Server", typeof(UILabel)), ("ServerGrid/1/Button/Status", typeof(UILabel)),
+            ("AreaGrid/0", typeof(UIButton)), ("AreaGrid/0/Server", typeof(UILabel)), ("AreaGrid/1", typeof(UIButton)), ("AreaGrid/1/Server", typeof(UILabel)) } },
         { "UILocal/Prefabs/SelectIcon", new[] { ("scrollviewpanel", typeof(UIScrollView)), ("WrapContent/Row0", typeof(IconGridCtrl)),
             ("WrapContent/Row0/Icon1", typeof(HeadIcon)), ("WrapContent/Row0/Icon2", typeof(HeadIcon)), ("WrapContent/Row0/Icon3", typeof(HeadIcon)), ("WrapContent/Row0/Icon4", typeof(HeadIcon)) } },
     };
+
+    // What the inspector wires in a prefab beyond its fields' objects.
+    private static readonly Dictionary<string, Action<GameObject>> s_wiring = new Dictionary<string, Action<GameObject>>
+    {
+        { "UILocal/Prefabs/LoginScreen", go =>
+            {
+                // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
+                Message(go, "ConfirmBtn", "OnConfirmed");
+                Message(go, "CancelBtn", "OnCanceled");
+                foreach (UIInput input in go.GetComponentsInChildren<UIInput>())
+                {
+                    input.label = Build(input.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
+                    input.label.trueTypeFont = new Font();
+                }
+            } },
+    };
+
+    // A child button that sends the message to the object on a click (NGUI's UIButtonMessage).
+    private static void Message(GameObject go, string button, string message)
+    {
+        UIButtonMessage sender = Build(go, button, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
+        sender.target = go;
+        sender.functionName = message;
+    }
 
     // Inspector-set arrays of objects that hold elements, by "Class.field": how many (others are empty).
     private static readonly Dictionary<string, int> s_arrayLengths = new Dictionary<string, int>
@@ -107,6 +136,11 @@ public static class Prefabs
                     Build(slash < 0 ? go : go.transform.Find(child.Substring(0, slash)).gameObject, child.Substring(slash + 1), type);
                 }
             }
+        }
+        Action<GameObject> wiring;
+        if (s_wiring.TryGetValue(path, out wiring))
+        {
+            wiring(go);
         }
         return go;
     }

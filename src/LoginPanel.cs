@@ -470,6 +470,20 @@ public class LoginPanel : MonoBehaviour {
         {
             DisplayServerList();
         }));
+        // The account login: EnterGame logs in with the account and password typed in LoginScreen.
+        ISGameLogin.onClick.Add(new EventDelegate(() =>
+        {
+            DisplayLoginUI((user, pw) =>
+            {
+                tempuser = user;
+                temppass = pw;
+                logintype = LoginKind.Account;
+                enterGameObj.SetActiveSafe(true);
+                SetupLanguageBtnState(true);
+                SetupQABtnState(true);
+                SetLicenseState(true);
+            });
+        }));
 
         btn_fastlogin.gameObject.SetActiveSafe(false);
         _PermissionCheck();
