@@ -64,7 +64,15 @@ public static class Prefabs
                     input.label.trueTypeFont = new Font();
                 }
             } },
+        { "UILocal/Prefabs/UILevelUp0714", TapToClose },
+        { "UILocal/Prefabs/UISystemOpen", TapToClose },
     };
+
+    // Windows that close on a tap anywhere on them.
+    private static void TapToClose(GameObject go)
+    {
+        go.AddComponent<UIButton>();
+    }
 
     // A child button that sends the message to the object on a click (NGUI's UIButtonMessage).
     private static void Message(GameObject go, string button, string message)

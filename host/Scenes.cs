@@ -51,8 +51,12 @@ public static class Scenes
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "LobbyPlayerInfoSetting", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PlayerInfoSetting")
                     .GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = main.UIlobby.SettingUI));
-            Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "UIFreeStamina", typeof(UIButton)).GetComponent<UIButton>().onClick
-                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIFreeStamina")));
+            foreach (System.Type window in new[] { typeof(UIFreeStamina), typeof(UIVIPPost), typeof(UIHelper) })
+            {
+                string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
+                Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
+                    .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
+            }
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));

@@ -2675,7 +2675,8 @@ public class CUIManager : Singleton<CUIManager>
         if (go != null)
         {
             UILevelUp ui = go.GetComponent<UILevelUp>();
-            ui.Init(oldLevel, newLevel, oldStamina, newStamina, onFinished);
+            // Once it is closed, the features the new level opens are shown one by one.
+            ui.Init(oldLevel, newLevel, oldStamina, newStamina, () => ShowLevelSystemOpen(oldLevel, newLevel, onFinished));
 			if(setLobbyLock != null)
 				setLobbyLock();
         }

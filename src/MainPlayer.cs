@@ -189,7 +189,8 @@ public class MainPlayer : Singleton<MainPlayer>
     /// "Staminatimer", "SkillPoint" with "SkillPointTimer", "PVPCount", "PVPHighestRank",
     /// "ExpeditionRecord", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
     /// (list of hero maps, see Hero), "Teams" (map of team group ID to a list of hero IDs by
-    /// slot) and "Stages" (map of level ID to {"Clear", "DailyClear", "Rank"}).
+    /// slot), "Stages" (map of level ID to {"Clear", "DailyClear", "Rank"}) and "GamePost" (list of
+    /// post maps, see GamePost, shown in their "Order").
     /// </summary>
     public void ParseLoginData(Dictionary<string, object> data)
     {
@@ -290,6 +291,17 @@ public class MainPlayer : Singleton<MainPlayer>
                 m_StageRecord[levelID] = record;
                 _AddStageIndex(levelID);
             }
+        }
+
+        List<object> posts = data.ContainsKey("GamePost") ? data["GamePost"] as List<object> : null;
+        if (posts != null)
+        {
+            gamePostList.Clear();
+            foreach (object o in posts)
+            {
+                gamePostList.Add(new GamePost(o as Dictionary<string, object>));
+            }
+            gamePostList.Sort((x, y) => x.Order.CompareTo(y.Order));
         }
     }
 

@@ -1,10 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Beginner gift window with its downloaded picture; count is the gifts already taken.
+/// Beginner gift window with its downloaded picture; count is the gifts already taken, of the
+/// newguidegift table's days.
 /// </summary>
 public class UINewGuideGift : CUIWindow
 {
+    public UIButton CloseBtn;
+    public UITexture Picture;
+    public UILabel Count;
+
     public override string GetPath()
     {
         return "UILocal/Prefabs/UINewGuideGift";
@@ -12,7 +17,10 @@ public class UINewGuideGift : CUIWindow
 
     public override void Initialize()
     {
-        throw new System.NotImplementedException();
+        CloseBtn.onClick.Add(new EventDelegate(() =>
+        {
+            OnUndo();
+        }));
     }
 
     public override bool OnUndo()
@@ -23,6 +31,7 @@ public class UINewGuideGift : CUIWindow
 
     public void SetingUI(int count, Texture pic)
     {
-        throw new System.NotImplementedException();
+        Picture.mainTexture = pic;
+        Count.text = count.ToString() + " / " + CommonData.Instance.mnewguidegiftTable.Count().ToString();
     }
 }
