@@ -95,6 +95,7 @@ public class LobbyJobsTests
             run.Tap("UIBuyStaminaDialog/CancelBtn");
 
             MainPlayer.Instance.Stamina = 80;
+            MainPlayer.Instance.FreeStaminaRecord.Clear();
             run.Tap("MenuPanel/UIFreeStamina");
             HostRun.Frames(5);
             run.Tap("GetBtn");
@@ -123,6 +124,7 @@ public class LobbyJobsTests
             Assert.False(MainPlayer.Instance.CheckStamina(10, true));
             Assert.Contains(Localization.Get("UI1010"), run.Screen());
 
+            MainPlayer.Instance.FreeStaminaRecord.Clear();
             int id = 0, next = 0;
             Main.Instance.GetFreeStamina(ref id, ref next);
             Assert.NotEqual(0, id);
