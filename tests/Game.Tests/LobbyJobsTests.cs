@@ -136,4 +136,33 @@ public class LobbyJobsTests
             Assert.False(MainPlayer.Instance.IsFreeStamina());
         }
     }
+
+    [Fact]
+    public void A_post_opens_the_window_it_names_and_a_level_up_shows_then_the_features_it_opens()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            HostRun.Frames(5);
+            run.Tap("PostBtn");
+            HostRun.Frames(5);
+            run.Tap("WebView_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("TimesLabel"));
+
+            CUIManager.Instance.ShowLevelUp(29, 30, 80, 140, null);
+            Assert.Contains("m_NewLevel \"30\"", run.Screen());
+            run.Tap("UILevelUp0714");
+            HostRun.Frames(30);
+            Assert.Contains("UISystemOpen", run.Screen().Split('\n')[1]);
+            for (int i = 0; i < 4; i++)
+            {
+                run.Tap("UISystemOpen");
+                HostRun.Frames(30);
+            }
+            Assert.DoesNotContain("UISystemOpen", run.Screen().Split('\n')[1]);
+
+            CUIManager.Instance.ShowForce(100, 150);
+            Assert.Contains("m_Change \"50\"", run.Screen());
+        }
+    }
 }
