@@ -41,6 +41,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
+        { "UILocal/Prefabs/UIAVG", new[] { ("_confirm_Btn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/UIVIPPost", new[] { ("content/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UISelectServer", new[] { ("ServerGrid/0", (Type)null), ("ServerGrid/0/Button", typeof(UIButton)),

@@ -42,8 +42,15 @@ public static class Scenes
                 if (type != UIWindowType.None)
                 {
                     UIWindowType opens = type;
-                    Prefabs.Build(main.UIlobby.MenuPanel.gameObject, type.ToString(), typeof(UIButton)).GetComponent<UIButton>().onClick
-                        .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
+                    GameObject button = Prefabs.Build(main.UIlobby.MenuPanel.gameObject, type.ToString(), typeof(UIButton));
+                    button.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
+                    if (type == UIWindowType.Hero)
+                    {
+                        // The tutorial's target in the lobby: its step (Lobby, "", Hero) points at the heroes button.
+                        NewGuideButton guide = button.AddComponent<NewGuideButton>();
+                        guide.m_sType = "Lobby";
+                        guide.m_sValue = type.ToString();
+                    }
                 }
             }
             // Windows that no code of src opens, with a button named as the class on the menu; the player

@@ -137,6 +137,18 @@ public class Main : Singleton<Main>
     }
 
     /// <summary>
+    /// Once the lobby has loaded, the tutorial goes on with the first type the player has still to do.
+    /// </summary>
+    private void OnLevelWasLoaded(int level)
+    {
+        GameObject main = GameObject.FindGameObjectWithTag("main_control");
+        if (Application.loadedLevelName == "LobbyScene3D" && main != null && main.GetComponent<LobbyMain>() != null)
+        {
+            main.GetComponent<LobbyMain>().InitializeEnd += () => Singleton<NewGuide>.Instance.CheckType();
+        }
+    }
+
+    /// <summary>
     /// Keeps the options, the auto-battle ones too, for the next start.
     /// </summary>
     private void OnApplicationQuit()
@@ -296,6 +308,8 @@ public class Main : Singleton<Main>
     public void ParseTableDatas()
     {
         m_bTableDataParsed = true;
+        // The tutorial's types are read from their table once.
+        Singleton<NewGuide>.Instance.Initialize();
     }
 
     /// <summary>
@@ -426,8 +440,13 @@ public class Main : Singleton<Main>
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
             // The player is known: read back the player's own options (the auto-battle ones).
             Singleton<Option>.Instance.LoadAccountSetting();
-            // The features this server turns on (IsVersionEnable) are known before the lobby opens.
-            CommonData.Instance.GetVersionList(onFinished);
+            // The features this server turns on (IsVersionEnable) are known before the lobby opens, and
+            // the tutorial types the player has finished, kept here and on the server.
+            CommonData.Instance.GetVersionList(() =>
+            {
+                Singleton<NewGuide>.Instance.LoadRecord();
+                Singleton<NewGuide>.Instance.LoadCheckPoint(onFinished);
+            });
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);

@@ -165,4 +165,30 @@ public class LobbyJobsTests
             Assert.Contains("m_Change \"50\"", run.Screen());
         }
     }
+
+    [Fact]
+    public void A_new_player_s_first_steps_run_from_the_lobby_story_then_the_heroes_button_then_the_gift()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // The stand-in's player has finished the tutorial (newguidecheckpoint); a new one has not.
+            typeof(NewGuide).GetField("FinishedList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(NewGuide.Instance, new System.Collections.Generic.List<int>());
+            NewGuide.Instance.CheckType();
+            Assert.Equal(1, NewGuide.Instance.GetCurTypeID());
+            HostRun.Frames(60);
+            Assert.Contains("_main_Text2 \"Welcome to the town.\"", run.Screen());
+            for (int i = 0; i < 4 && !NewGuide.Instance.IsCurTargetType("Lobby"); i++)
+            {
+                run.Tap("_confirm_Btn");
+                HostRun.Frames(60);
+            }
+            Assert.True(NewGuide.Instance.IsCurTargetType("Lobby"));
+            System.IO.File.WriteAllText("/tmp/dbg/t1.txt", run.Screen());
+            run.Tap("MenuPanel/Hero");
+            HostRun.RunUntil(() => MainPlayer.Instance.GuideGiftCount == 1);
+            Assert.Equal(0, NewGuide.Instance.GetCurTypeID());
+            Assert.True(NewGuide.Instance.IsInFinishList(1));
+        }
+    }
 }
