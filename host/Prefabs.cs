@@ -41,6 +41,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
+        { "UILocal/Prefabs/UILanguageSelector", new[] { ("languageBtnPrefab/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAVG", new[] { ("_confirm_Btn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/UIVIPPost", new[] { ("content/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
@@ -138,6 +139,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (path.StartsWith("Sound/"))
+        {
+            // A sound is a blank clip: the audio stand-in keeps what plays, nothing is heard.
+            return new AudioClip { name = name };
+        }
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {

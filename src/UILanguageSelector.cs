@@ -19,6 +19,7 @@ public class UILanguageSelector : CUIWindow
         {
             string chosen = language;
             UIButton button = NGUITools.AddChild<UIButton>(languageGrid.gameObject, languageBtnPrefab);
+            button.name = language;
             string content;
             string spriteName;
             CommonData.Instance.GetLanguageProfile(language, out content, out spriteName);

@@ -44,6 +44,7 @@ public class LobbyJobsTests
             run.Tap("ModelBtn");
             run.Tap("StaminaFullBtn");
             run.Type("BGMSlider", "0.2");
+            Assert.True(AudioController.IsPlaying("Sound/bgm/bgm_Lobby"));
             Assert.Equal(0.2f, AudioController.GetCategory("Music").Volume, 3);
             Assert.Contains("StaminaFullLabel \"Off\"", run.Screen());
 
@@ -189,6 +190,37 @@ public class LobbyJobsTests
             HostRun.RunUntil(() => MainPlayer.Instance.GuideGiftCount == 1);
             Assert.Equal(0, NewGuide.Instance.GetCurTypeID());
             Assert.True(NewGuide.Instance.IsInFinishList(1));
+        }
+    }
+
+    [Fact]
+    public void The_login_screen_switches_the_language_chooses_the_server_and_logs_in_with_a_typed_account()
+    {
+        using (HostRun run = new HostRun())
+        {
+            run.Tap("languageBtn");
+            run.Tap("languageGrid/zh-TW");
+            Assert.Equal("zh-TW", Localization.language);
+            Assert.Contains("logo_cht", run.Screen());
+            run.Tap("languageBtn");
+            run.Tap("languageGrid/en-US");
+
+            run.Tap("SelectButton");
+            Assert.Contains("RecentServerName \"Local - Local\"", run.Screen());
+            run.Tap("ServerGrid/0/Button");
+            Assert.Contains("ServerName \"Local\"", run.Screen());
+
+            run.Tap("AgreeButton");
+            run.Tap("ISGameLogin");
+            run.Type("inputUsername", "player1");
+            run.Type("inputPassword", "pass1");
+            run.Tap("ConfirmBtn");
+            run.Tap("EnterGame");
+            HostRun.RunUntil(() => run.Screen().Contains("Bind your account"));
+            run.Tap("WindowDialog2/OKBtn");
+            HostRun.RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
+            Assert.Equal((int)LoginKind.Account, PlayerPrefs.GetInt("ID_Select_LoginType"));
+            Assert.Equal("pass1", PlayerPrefs.GetString("ID_Select_Password"));
         }
     }
 }
