@@ -33,6 +33,7 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
         { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
+        { "UILocal/Prefabs/NewStaminaInfo", typeof(StaminaInfo) },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
@@ -109,6 +110,7 @@ public static class Prefabs
         // The level-up and unlock windows close on a tap anywhere on them.
         { "UILocal/Prefabs/UILevelUp0714", typeof(UIButton) },
         { "UILocal/Prefabs/UISystemOpen", typeof(UIButton) },
+        { "UILocal/Prefabs/NewStaminaInfo", typeof(UIPanel) },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where

@@ -70,6 +70,8 @@ public class LobbyJobsTests
             Assert.Contains("Stamina \"[5DFF00]140[-]/[FF8200]90[-]\"", run.Screen());
             // The second purchase costs the second row; past the table the last row's price stays.
             Assert.Contains("for 100 gems", run.Screen());
+            run.Tap("UITopFrame/ShowStaminaInfoBtn");
+            Assert.Contains("buyCount \"299 / 300\"", run.Screen());
             run.Tap("UIBuyStaminaDialog/CancelBtn");
             HostRun.Frames(30);
             MainPlayer.Instance.stamina_recovery_count = 7;
