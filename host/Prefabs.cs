@@ -100,7 +100,7 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon),
     };
 
     // Prefabs whose root carries a second component that the loading code asks of it.
@@ -111,6 +111,31 @@ public static class Prefabs
         { "UILocal/Prefabs/UILevelUp0714", typeof(UIButton) },
         { "UILocal/Prefabs/UISystemOpen", typeof(UIButton) },
         { "UILocal/Prefabs/NewStaminaInfo", typeof(UIPanel) },
+    };
+
+    // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
+    private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
+    {
+        { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Use"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
+    };
+
+    // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
+    // in, the cells' component and their number.
+    private static readonly Dictionary<(Type, string), (string, Type, int)> s_cells = new Dictionary<(Type, string), (string, Type, int)>
+    {
+        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3) },
+    };
+
+    // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
+    // the field holding that input, or null where the code reads the label alone.
+    private static readonly Dictionary<(Type, string), string> s_inputLabels = new Dictionary<(Type, string), string>
+    {
+        { (typeof(UIGuildFree), "_create_Input"), "_create_Input_Value" },
+        { (typeof(UIGuildFree), "_search_Input"), null },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -145,6 +170,11 @@ public static class Prefabs
         {
             // A sound is a blank clip: the audio stand-in keeps what plays, nothing is heard.
             return new AudioClip { name = name };
+        }
+        if (path.StartsWith("Texture/"))
+        {
+            // Missing art: a blank texture named as its file, or none where the path names no file.
+            return name == string.Empty ? null : new Texture2D(1, 1) { name = name };
         }
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
@@ -210,9 +240,26 @@ public static class Prefabs
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (IsInspectorSet(f) && f.GetValue(c) == null)
+                Type component;
+                if (IsInspectorSet(f) && f.GetValue(c) == null && !s_inputLabels.ContainsValue(f.Name))
                 {
-                    if (f.FieldType == typeof(GameObject))
+                    (string, Type, int) cells;
+                    if (s_cells.TryGetValue((t, f.Name), out cells))
+                    {
+                        UIScrollView view = (UIScrollView)t.GetField(cells.Item1).GetValue(c);
+                        view.movement = UIScrollView.Movement.Vertical;
+                        GameObject grid = Build(view.gameObject, f.Name);
+                        for (int i = 0; i < cells.Item3; i++)
+                        {
+                            Build(grid, i.ToString(), cells.Item2);
+                        }
+                        f.SetValue(c, grid.AddComponent(f.FieldType));
+                    }
+                    else if (f.FieldType == typeof(GameObject) && s_fieldComponents.TryGetValue((t, f.Name), out component))
+                    {
+                        f.SetValue(c, Build(go, f.Name, component));
+                    }
+                    else if (f.FieldType == typeof(GameObject))
                     {
                         f.SetValue(c, Build(go, f.Name));
                     }
@@ -229,6 +276,11 @@ public static class Prefabs
                             list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
                         }
                         f.SetValue(c, list);
+                    }
+                    else if (f.FieldType == typeof(UIButton))
+                    {
+                        // An NGUI button is a sprite with a collider.
+                        f.SetValue(c, Build(go, f.Name, typeof(UISprite), typeof(BoxCollider)).AddComponent(f.FieldType));
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
@@ -260,6 +312,19 @@ public static class Prefabs
                             array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
                         }
                         f.SetValue(c, array);
+                    }
+                }
+            }
+            foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
+            {
+                if (input.Key.Item1 == t)
+                {
+                    UILabel label = (UILabel)t.GetField(input.Key.Item2).GetValue(c);
+                    UIInput field = label.gameObject.AddComponent<UIInput>();
+                    field.label = label;
+                    if (input.Value != null)
+                    {
+                        t.GetField(input.Value).SetValue(c, field);
                     }
                 }
             }

@@ -194,6 +194,8 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void ParseLoginData(Dictionary<string, object> data)
     {
+        // A login starts with no guild known: the guild window asks the server (guild/getguildlist).
+        GuildInformation = new GuildManager();
         _Read(data, "AccountID", ref AccountID);
         _Read(data, "Name", ref Username);
         _Read(data, "Icon", ref IconHero);
@@ -1138,9 +1140,13 @@ public class MainPlayer : Singleton<MainPlayer>
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// Whether the guild's leader has today's gifts still to assign (guildgiftassgin is set once
+    /// they are).
+    /// </summary>
     public bool IsGuildGift()
     {
-        throw new System.NotImplementedException();
+        return GuildInformation.GuildInfor.guildid != 0 && GuildInformation.FindState() == 0 && guildgiftassgin == 0;
     }
 
     /// <summary>
