@@ -30,6 +30,12 @@ public class LobbyJobsTests
             HostRun.Frames(5);
             run.Tap("Row0/Icon2/button");
             Assert.Equal("10201", MainPlayer.Instance.IconHero);
+
+            // Binding the account needs a Google sign-in, which the stand-in never gives.
+            run.Tap("BindBtn");
+            run.Tap("GoogleBtn");
+            Assert.Contains(Localization.Get("LS138"), run.Screen());
+            Assert.DoesNotContain("BindBtn", run.Screen());
         }
     }
 
@@ -47,6 +53,13 @@ public class LobbyJobsTests
             Assert.True(AudioController.IsPlaying("Sound/bgm/bgm_Lobby"));
             Assert.Equal(0.2f, AudioController.GetCategory("Music").Volume, 3);
             Assert.Contains("StaminaFullLabel \"Off\"", run.Screen());
+
+            run.Tap("PromoCodeTab");
+            run.Tap("PromoCodeBtn");
+            Assert.Contains(Localization.Get("PromoCodeEmpty"), run.Screen());
+            run.Type("PromoCodeInput", "CODE1");
+            run.Tap("PromoCodeBtn");
+            HostRun.RunUntil(() => run.Screen().Contains(Localization.Get("PromoCodeOK")));
 
             Object.DestroyImmediate(Option.Instance.gameObject);
             Assert.NotEqual(model, Option.Instance.currentModel);
@@ -114,6 +127,11 @@ public class LobbyJobsTests
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => MainPlayer.Instance.Coin == 501000);
             Assert.Equal(2990u, MainPlayer.Instance.Gem);
+
+            // VIP 0 buys no gold: the VIP dialog says which level does.
+            MainPlayer.Instance.VIP = 0;
+            run.Tap("BuyBtn");
+            HostRun.RunUntil(() => run.Screen().Contains(Localization.Get("VIPCoinRecoveryTime1Hint")));
         }
     }
 
