@@ -2,6 +2,7 @@
 // built when the code first loads its path, carrying the component the loading code asks for.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -36,15 +37,20 @@ public static class Prefabs
         { "UILocal/HUD/HUD_BossHPBar", typeof(HUDBossHPBarSprite) },
         { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
         { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
+        { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
     };
 
-    // Prefabs carrying more than one component the code asks of them.
+    // Prefabs carrying more components than the one their path names, which the code asks of them.
     private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
     {
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
         { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+        // The level-up and unlock windows close on a tap anywhere on them.
+        { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
+        { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
+        { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -71,6 +77,17 @@ public static class Prefabs
             }
         },
         { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/LoginScreen", go =>
+            {
+                // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
+                Message(go, "ConfirmBtn", "OnConfirmed");
+                Message(go, "CancelBtn", "OnCanceled");
+                foreach (UIInput input in go.GetComponentsInChildren<UIInput>())
+                {
+                    input.label = Build(input.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
+                    input.label.trueTypeFont = new Font();
+                }
+            } },
         { "UILocal/Prefabs/HUD_BasePagePanel", go =>
             {
                 HUDGameUI ui = go.GetComponent<HUDGameUI>();
@@ -113,7 +130,15 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
+        { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
+        { "UILocal/Prefabs/UILanguageSelector", new[] { ("languageBtnPrefab/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UIAVG", new[] { ("_confirm_Btn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/UIVIPPost", new[] { ("content/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UISelectServer", new[] { ("ServerGrid/0", (Type)null), ("ServerGrid/0/Button", typeof(UIButton)),
+            ("ServerGrid/0/Button/Server", typeof(UILabel)), ("ServerGrid/0/Button/Status", typeof(UILabel)), ("ServerGrid/1", null),
+            ("ServerGrid/1/Button", typeof(UIButton)), ("ServerGrid/1/Button/Server", typeof(UILabel)), ("ServerGrid/1/Button/Status", typeof(UILabel)),
+            ("AreaGrid/0", typeof(UIButton)), ("AreaGrid/0/Server", typeof(UILabel)), ("AreaGrid/1", typeof(UIButton)), ("AreaGrid/1/Server", typeof(UILabel)) } },
         { "UILocal/Prefabs/SelectIcon", new[] { ("scrollviewpanel", typeof(UIScrollView)), ("WrapContent/Row0", typeof(IconGridCtrl)),
             ("WrapContent/Row0/Icon1", typeof(HeadIcon)), ("WrapContent/Row0/Icon2", typeof(HeadIcon)), ("WrapContent/Row0/Icon3", typeof(HeadIcon)), ("WrapContent/Row0/Icon4", typeof(HeadIcon)) } },
         { "UILocal/Prefabs/UIHeroView", HeroViewChildren() },
@@ -168,6 +193,14 @@ public static class Prefabs
                 (cell + "/Amount", typeof(UILabel)) });
         }
         return children.ToArray();
+    }
+
+    // A child button that sends the message to the object on a click (NGUI's UIButtonMessage).
+    private static void Message(GameObject go, string button, string message)
+    {
+        UIButtonMessage sender = Build(go, button, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
+        sender.target = go;
+        sender.functionName = message;
     }
 
     // Inspector-set arrays and lists ("Class.field") with the number of elements the prefab holds (others are empty).
@@ -240,6 +273,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (path.StartsWith("Sound/"))
+        {
+            // A sound is a blank clip: the audio stand-in keeps what plays, nothing is heard.
+            return new AudioClip { name = name };
+        }
         if (path.StartsWith("Texture/"))
         {
             // Missing art: a blank texture named as its file, or none where the path names no file.
@@ -255,7 +293,7 @@ public static class Prefabs
             }
         }
         Type[] more;
-        GameObject go = s_more.TryGetValue(path, out more) ? Build(null, name, more) : Build(null, name, component);
+        GameObject go = Build(null, name, s_more.TryGetValue(path, out more) ? more.Prepend(component).Distinct().ToArray() : new[] { component });
         if (path.StartsWith("Model/"))
         {
             BuildModel(go);
