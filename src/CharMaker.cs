@@ -140,11 +140,11 @@ public static class CharMaker
         data.EnemyInfo = enemy;
         data.skillIDs = enemy.m_MonsterInfo.m_SkillIDs;
         npc.ResetData(data);
-        // The level's force is a percent of the monster's numbers; 0 leaves them as they are.
+        // The level's force multiplies the monster's numbers; 0 leaves them as they are.
         if (attrRate > 0f)
         {
             CharacterAttribute attr = npc.CharAttr;
-            float rate = attrRate * 0.01f;
+            float rate = attrRate;
             attr.MaxHP = Mathf.Max(1, (int)(attr.MaxHP * rate));
             attr.HP = attr.MaxHP;
             attr.AD = (int)(attr.AD * rate);

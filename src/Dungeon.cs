@@ -185,6 +185,14 @@ public class Dungeon : MonoBehaviour
         }
         TELRIRELMainController main = TELRIRELMainController.Instance;
         yield return main.StartCoroutine(GoToDungeonRoom(roomID, exitID, null, DungeonRoom.SceneDefaultType.ARAM, main.MainCameraCtrl, main.hideWallEffect, main.MainPC.gameObject, null));
+        // The team starts where the entry exit stood, or else in the room's middle, on its grid.
+        main.PCStartPos = System.Array.Exists(CurrentRoom.Exits, exit => exit != null && exit.name == exitID) ? main.MainPC.Position : CurrentRoom.transform.position;
+        foreach (IController pc in main.iCtrlManager.PlayerTeam)
+        {
+            CharController character = pc as CharController;
+            character.SetPosition(main.PCStartPos);
+            character.UpdateGrid();
+        }
         main.entryExitID = exitID;
         main.PreCreateEnemy(roomID);
     }

@@ -112,6 +112,11 @@ namespace UnityEngine
         // Unsigned angle in degrees between two directions.
         public static float Angle(Vector3 from, Vector3 to)
         {
+            // As the engine: a zero vector makes no angle.
+            if (from.sqrMagnitude < 1e-15f || to.sqrMagnitude < 1e-15f)
+            {
+                return 0f;
+            }
             return (float)Math.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
         }
 
