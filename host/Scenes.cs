@@ -78,7 +78,7 @@ public static class Scenes
         Engine.RegisterScene("FightingScene", () =>
         {
             BuildCameras();
-            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(NPCPool), typeof(TreasureObjectPool));
+            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(NPCPool), typeof(TreasureObjectPool), typeof(NewObjectPool<DamageBoard>), typeof(NewObjectPool<ScoreBoard>));
             main.tag = "main_control";
             // The camera follows the main PC (Scene3D.MainCameraCtrl, set in the scene).
             TELRIRELMainController ctrl = main.GetComponent<TELRIRELMainController>();

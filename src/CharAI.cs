@@ -39,7 +39,8 @@ public class CharAI : iAI
     /// </summary>
     public bool IsLongAttacker
     {
-        get { throw new System.NotImplementedException(); }
+        // Its normal attack throws (its poses carry fly items).
+        get { return m_CharControl.CharAnimation.HasFlyItem; }
     }
 
     public virtual void Init()

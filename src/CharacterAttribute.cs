@@ -108,8 +108,10 @@ public class CharacterAttribute : MonoBehaviour
         MR = _Get(attr, ItemAttribute.MR);
         HP_RECOVERY = _Get(attr, ItemAttribute.HP_Restore);
         MP_RECOVERY = _Get(attr, ItemAttribute.MP_Restore);
-        // Attack speed is kept in hundredths of the normal speed.
-        AttackSpeed = Mathf.Max(1, _Get(attr, ItemAttribute.AS)) * 0.01f;
+        // Attack speed is kept in hundredths of the normal speed; a character with none attacks at
+        // the normal speed.
+        int attackSpeed = _Get(attr, ItemAttribute.AS);
+        AttackSpeed = (attackSpeed > 0 ? attackSpeed : 100) * 0.01f;
         MaxUC = 100;
 
         Game.CharIntAttr ori = m_oriIntAttr;

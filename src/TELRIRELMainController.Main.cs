@@ -433,7 +433,7 @@ public partial class TELRIRELMainController : Scene3D
         GameUI.ToggleHUD(true, true, true);
         GameUI.ShowFightStart();
         PauseController.Instance.ResetGameSpeed();
-        MainCameraCtrl.ChangeTarget(MainPC.transform, SmoothFollow.CameraState.NormalTargeting);
+        ResumeMainPC();
         StartCoroutine(FightingRestart(0f));
     }
     #endregion
@@ -600,9 +600,17 @@ public partial class TELRIRELMainController : Scene3D
         }
     }
 
+    /// <summary>
+    /// The main PC comes onto the field (the team waits hidden while the room is entered): shown,
+    /// on the grid, followed by the camera, its AI as the auto button has it.
+    /// </summary>
     public void ResumeMainPC()
     {
-        throw new System.NotImplementedException();
+        MainPC.gameObject.SetActive(true);
+        MainPC.SetVisible(true);
+        MainPC.UpdateGrid();
+        MainCameraCtrl.ChangeTarget(MainPC.transform, SmoothFollow.CameraState.NormalTargeting);
+        RefreshAutoAIEnable();
     }
 
     /// <summary>

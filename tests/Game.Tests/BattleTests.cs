@@ -8,7 +8,7 @@ using Xunit;
 public class BattleTests
 {
     [Fact]
-    public void Entering_a_normal_stage_loads_the_fighting_scene_with_its_dungeon_rounds_and_drops()
+    public void A_normal_stage_entered_from_the_lobby_starts_its_first_round_whose_monsters_fight_the_team()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -24,6 +24,11 @@ public class BattleTests
             Assert.Equal(0, main.Dungeon.GetRountStartIndex("1001011"));
             Assert.Equal(2, main.Dungeon.GetRoundsCount("1001011"));
             Assert.Equal(1010001, main.Dungeon.roundInfos[1].enemyInfos[0].m_MonsterID);
+            // The fight starts: the first round's three monsters come and hit the main PC.
+            HostRun.RunUntil(() => main.MonstersStillAlive.Count == 3);
+            int hp = main.MainPC.CharAttr.HP;
+            HostRun.RunUntil(() => main.MainPC.CharAttr.HP < hp);
+            Assert.Equal(10010101, main.Round);
             // The level's gold and item, from the enter reply, are the stage's drops.
             Assert.Equal(100, main.DropDataManager.moneyCount);
             Assert.Equal(1, main.DropDataManager.itemCount);
@@ -54,10 +59,68 @@ public class BattleTests
     }
 
     [Fact]
+    public void Damage_is_the_attacks_percent_lowered_by_the_defence_and_raised_by_a_critical_hit()
+    {
+        CharacterAttribute attacker = new GameObject("attacker").AddComponent<CharacterAttribute>();
+        CharacterAttribute target = new GameObject("target").AddComponent<CharacterAttribute>();
+        attacker.AD = 200;
+        attacker.AP = 100;
+        target.AR = 100;
+        target.MR = 0;
+        // 150% of 200 AD against 100 armour: 300 * 100 / 200.
+        Assert.Equal(150, FightingFomula.Damage(attacker, target, 150, false, false));
+        // Magic goes against magic resistance; a critical hit adds half.
+        Assert.Equal(150, FightingFomula.Damage(attacker, target, 100, true, true));
+        // Penetration takes off armour, and a hit never does less than 1.
+        attacker.m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.ARP, 100);
+        Assert.Equal(200, FightingFomula.Damage(attacker, target, 100, false, false));
+        Assert.Equal(1, FightingFomula.Damage(attacker, target, 0, false, false));
+        // The crit chance less the target's crit resistance, against the roll.
+        attacker.m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.CRI, 30);
+        target.m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.CR, 10);
+        Assert.True(FightingFomula.IsCritical(attacker, target, 19));
+        Assert.False(FightingFomula.IsCritical(attacker, target, 20));
+    }
+
+    [Fact]
+    public void A_hit_box_lies_in_front_of_the_attacker_as_its_frame_data_sizes_it()
+    {
+        BscFrameData hit = new BscFrameData { FP1 = 2f, FP2 = 4f };
+        FightingFomula.HitShape shape = FightingFomula.CreateHitShape(Vector3.zero, Vector3.forward, Vector3.right, 1f, hit, 1f, 1f);
+        Assert.True(shape.Contains(new Vector3(0.9f, 0f, 3.9f)));
+        Assert.False(shape.Contains(new Vector3(0f, 0f, -0.5f)));
+        Assert.False(shape.Contains(new Vector3(1.1f, 0f, 2f)));
+    }
+
+    [Fact]
     public void A_monster_id_finds_its_row_without_its_difficulty()
     {
         // Issue 1, difficulty 3, number 12.
         Assert.Equal(1000012, Game.MonsterInfo.GetNewMonsterTableKey(1030012));
         Assert.Equal(1010001, Singleton<BattleInfo>.Instance.CalcDifficulty(1000001, 1));
+    }
+
+    [Fact]
+    public void An_ai_behaviour_is_chosen_by_its_condition()
+    {
+        AIBehavior behavior = (AIBehavior)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(AIBehavior));
+        behavior.m_eCondition = AIBehavior.ECondition.HPUnder;
+        behavior.m_fConditionValue = 30f;
+        Assert.True(behavior.CheckCondition(30, 10f, false, 0f));
+        Assert.False(behavior.CheckCondition(31, 0f, true, 99f));
+        behavior.m_eCondition = AIBehavior.ECondition.InDistance;
+        behavior.m_fConditionValue = 2f;
+        Assert.False(behavior.CheckCondition(100, 2.5f, false, 0f));
+
+        // Checked every time: the damage taken reaching its share of max HP fires and starts again.
+        behavior.m_eCondition = AIBehavior.ECondition.DamageTaken;
+        behavior.m_fConditionValue = 10f;
+        int damage = 99;
+        float timer = 0f;
+        bool compared = false;
+        Assert.False(behavior.CheckEveryTimeCondition(ref damage, 1000, ref timer, ref compared));
+        damage = 100;
+        Assert.True(behavior.CheckEveryTimeCondition(ref damage, 1000, ref timer, ref compared));
+        Assert.Equal(0, damage);
     }
 }
