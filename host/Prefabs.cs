@@ -87,6 +87,8 @@ public static class Prefabs
                 go.GetComponent<TextAssetCollector>().textCollects = texts.ToArray();
             }
         },
+        { "UILocal/HUD/HUD_HPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
+        { "UILocal/HUD/HUD_BossHPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
         { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
         { "UILocal/Prefabs/LoginScreen", go =>
             {
@@ -122,6 +124,12 @@ public static class Prefabs
         Build(reference, "Hips");
         Build(reference, "Spine");
         Build(model, "TopPos").transform.localPosition = new Vector3(0f, 2f, 0f);
+    }
+
+    // An HP bar's row of buff icons.
+    private static void BuffIcons(HUDHPBarSprite bar)
+    {
+        bar.HUDBuff.buffs = new[] { Build(bar.HUDBuff.gameObject, "Buff", typeof(UISprite)).GetComponent<UISprite>() };
     }
 
     private static void Hide(params UnityEngine.Object[] objects)

@@ -161,9 +161,19 @@ public static class CharMaker
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The holder drops treasure: it carries a treasure manager, which waits until it is given its
+    /// drops (TreasureManager.Init) and is enabled.
+    /// </summary>
     public static TreasureManager InitTreasure(GameObject holder)
     {
-        throw new System.NotImplementedException();
+        TreasureManager manager = holder.GetComponent<TreasureManager>();
+        if (manager == null)
+        {
+            manager = holder.AddComponent<TreasureManager>();
+        }
+        manager.enabled = false;
+        return manager;
     }
 
     public static void InitExit(DungeonRoomExit exit)

@@ -108,10 +108,10 @@ public class CharacterAttribute : MonoBehaviour
         MR = _Get(attr, ItemAttribute.MR);
         HP_RECOVERY = _Get(attr, ItemAttribute.HP_Restore);
         MP_RECOVERY = _Get(attr, ItemAttribute.MP_Restore);
-        // Attack speed is kept in hundredths of the normal speed; a character with none attacks at
-        // the normal speed.
+        // Attack speed is kept in ten-thousandths of the normal speed (HeroAttrAS 10000 is the
+        // normal speed); a character with none attacks at the normal speed.
         int attackSpeed = _Get(attr, ItemAttribute.AS);
-        AttackSpeed = (attackSpeed > 0 ? attackSpeed : 100) * 0.01f;
+        AttackSpeed = (attackSpeed > 0 ? attackSpeed : 10000) * 0.0001f;
         MaxUC = 100;
 
         Game.CharIntAttr ori = m_oriIntAttr;
@@ -208,8 +208,14 @@ public class CharacterAttribute : MonoBehaviour
         get { return MaxMP > 0 ? MP * 100 / MaxMP : 0; }
     }
 
+    /// <summary>
+    /// The hurt effect (HurtSFX) plays on the character that was hit.
+    /// </summary>
     public void PlayHurtDisplay(IController owner)
     {
-        throw new System.NotImplementedException();
+        CharController character = owner as CharController;
+        if (string.IsNullOrEmpty(HurtSFX) || character == null)
+            return;
+        character.CharAnimation.CreateCharacterPoolSFX(HurtSFX, Game.ETransformType.None, AnimationHandler.ESFXType.Other);
     }
 }

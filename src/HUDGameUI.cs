@@ -91,12 +91,12 @@ public class HUDGameUI : UIPageManager
         HUDScreen hudScreen = Scene3D.Scene3DInstance.GameUI.m_base.HUD_Screen;
         if (hudObject == null)
         {
-            hudObject = owner.GetComponent<HUDPoolObject>();
-            if (hudObject == null)
-            {
-                hudObject = owner.AddComponent<HUDPoolObject>();
-                hudObject.Initialize(owner, hudScreen);
-            }
+            // Its own object on the HUD layer, which the pool takes back when the owner is done.
+            GameObject go = new GameObject(owner.name + "_HUD");
+            go.transform.parent = hudScreen.transform;
+            hudObject = go.AddComponent<HUDPoolObject>();
+            hudObject.sourceName = typeof(HUDPoolObject).Name;
+            hudObject.Initialize(go, hudScreen);
         }
         hudObject.Register(hudScreen);
         hudObject.HUDHPBarPosControl.SetBarColor(color);

@@ -3,6 +3,6 @@ using UnityEngine;
 /// <summary>
 /// Pool of the HUD bar and radar objects (HUDPoolObject) of a battle's characters.
 /// </summary>
-public class HUDPoolObjectPool : MonoBehaviour
+public class HUDPoolObjectPool : NewObjectPool<HUDPoolObject>
 {
 }

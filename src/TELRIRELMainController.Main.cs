@@ -838,9 +838,18 @@ public partial class TELRIRELMainController : Scene3D
         return true;
     }
 
+    readonly CutsceneObjectManager cutsceneObjectManager = new CutsceneObjectManager();
+
+    /// <summary>
+    /// The room's cutscene object of the kind the dungeon waits on (an elevator) takes the
+    /// character in.
+    /// </summary>
     public void InterActCutsceneObject(IController ctrl)
     {
-        throw new System.NotImplementedException();
+        if (Dungeon.eCutsceneType == CutsceneObject.EType.None)
+            return;
+        cutsceneObjectManager.Init(Dungeon.CurrentRoom.GetComponentsInChildren<CutsceneObject>());
+        cutsceneObjectManager.PlayIn(ctrl as CharController, Dungeon.eCutsceneType);
     }
 
     public void InterActCutsceneObjectByMainPC()

@@ -8,7 +8,7 @@ using Xunit;
 public class BattleTests
 {
     [Fact]
-    public void A_normal_stage_entered_from_the_lobby_starts_its_first_round_whose_monsters_fight_the_team()
+    public void A_normal_stage_entered_from_the_lobby_is_won_round_by_round_with_auto_battle()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -29,6 +29,12 @@ public class BattleTests
             int hp = main.MainPC.CharAttr.HP;
             HostRun.RunUntil(() => main.MainPC.CharAttr.HP < hp);
             Assert.Equal(10010101, main.Round);
+
+            // With the auto button the hero fights back: both rounds are won and the stage with them.
+            run.Tap("AutoBtn");
+            HostRun.RunUntil(() => main.manager.eResult == FightingBehavior.Manager.EResult.Win);
+            Assert.Equal(10010103, main.Round);
+            Assert.Equal(5, main.FightState.KillCount);
             // The level's gold and item, from the enter reply, are the stage's drops.
             Assert.Equal(100, main.DropDataManager.moneyCount);
             Assert.Equal(1, main.DropDataManager.itemCount);
