@@ -45,9 +45,32 @@ public class DungeonRoom : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// How near the line from the camera to the centre a wall hides.
+    /// </summary>
+    const float HideWallReach = 2f;
+
+    /// <summary>
+    /// The room's walls (its renderers on the HideWall layer) that stand between the main camera and
+    /// the centre are hidden, the others shown.
+    /// </summary>
     public void ForceHideWall(Vector3 center)
     {
-        throw new System.NotImplementedException();
+        Camera camera = Scene3D.Scene3DInstance.Camera3D;
+        if (camera == null)
+            return;
+        Vector3 from = camera.transform.position;
+        Vector3 line = center - from;
+        int wallLayer = LayerMask.NameToLayer("HideWall");
+        foreach (Renderer wall in GetComponentsInChildren<Renderer>(true))
+        {
+            if (wall.gameObject.layer != wallLayer)
+                continue;
+            Vector3 toWall = wall.transform.position - from;
+            float along = line.sqrMagnitude > 0f ? Vector3.Dot(toWall, line) / line.sqrMagnitude : 0f;
+            bool between = along > 0f && along < 1f && (toWall - line * along).magnitude < HideWallReach;
+            wall.enabled = !between;
+        }
     }
 
     /// <summary>

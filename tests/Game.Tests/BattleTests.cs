@@ -24,6 +24,9 @@ public class BattleTests
             Assert.Equal(0, main.Dungeon.GetRountStartIndex("1001011"));
             Assert.Equal(2, main.Dungeon.GetRoundsCount("1001011"));
             Assert.Equal(1010001, main.Dungeon.roundInfos[1].enemyInfos[0].m_MonsterID);
+            // The level's gold and item, from the enter reply, are the stage's drops.
+            Assert.Equal(100, main.DropDataManager.moneyCount);
+            Assert.Equal(1, main.DropDataManager.itemCount);
             // The fight starts: the first round's three monsters come and hit the main PC.
             HostRun.RunUntil(() => main.MonstersStillAlive.Count == 3);
             int hp = main.MainPC.CharAttr.HP;
@@ -35,9 +38,17 @@ public class BattleTests
             HostRun.RunUntil(() => main.manager.eResult == FightingBehavior.Manager.EResult.Win);
             Assert.Equal(10010103, main.Round);
             Assert.Equal(5, main.FightState.KillCount);
-            // The level's gold and item, from the enter reply, are the stage's drops.
-            Assert.Equal(100, main.DropDataManager.moneyCount);
-            Assert.Equal(1, main.DropDataManager.itemCount);
+
+            // The stage is cleared (fighting/clearinstance) and its reward shown, then the lobby again.
+            uint coin = Singleton<MainPlayer>.Instance.Coin;
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIBattleReward>() != null && Object.FindObjectOfType<UIBattleReward>().OKBtn.gameObject.activeSelf);
+            UIBattleReward reward = Object.FindObjectOfType<UIBattleReward>();
+            Assert.Equal("100", reward.GoldLabel.text);
+            Assert.Equal("30", reward.ExpLabel.text);
+            Assert.False(string.IsNullOrEmpty(reward.RankLabel.text));
+            Assert.Equal(coin + 100, Singleton<MainPlayer>.Instance.Coin);
+            run.Tap(reward.name + "/OKBtn");
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
         }
     }
 
