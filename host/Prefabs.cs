@@ -32,6 +32,7 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/SFX/sfx_diamondReward", typeof(UIPanel) },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
@@ -45,6 +46,7 @@ public static class Prefabs
     private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
     {
         { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
+        { "UILocal/SFX/sfx_diamondReward", typeof(Animation) },
     };
 
     // Inspector-set lists of components that the code indexes up to a fixed count, by class and field.

@@ -57,4 +57,27 @@ public class ShopTests
             Assert.Equal(-1, UIShop.NextRefreshTime(new List<int>(), DateTime.Now));
         }
     }
+
+    [Fact]
+    public void The_black_market_spins_a_free_prize_then_a_paid_one_for_the_next_cost()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            int potions = player.GetItemAmountByID("50001");
+            uint black = player.BlackCoin;
+            run.Tap("MenuPanel/Shop_Black");
+            HostRun.RunUntil(() => GameObject.Find("m_ItemBroad/UIShopLowPowerItem") != null);
+            run.Tap("m_btnStart");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(potions + 2, player.GetItemAmountByID("50001"));
+            Assert.Equal(black, player.BlackCoin);
+
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => !IsOpen(run, "ItemRewardDialog"));
+            run.Tap("m_btnStart");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(black - 20, player.BlackCoin);
+        }
+    }
 }
