@@ -69,6 +69,13 @@ public static class Prefabs
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot),
     };
 
+    // Windows that no code opens, each by a button named as its class on the prefab of the window it
+    // belongs with, opening it by its path.
+    private static readonly Dictionary<string, (string, string)[]> s_opens = new Dictionary<string, (string, string)[]>
+    {
+        { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
+    };
+
     // Prefabs whose root carries a second component that the loading code asks of it.
     private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
     {
@@ -141,6 +148,15 @@ public static class Prefabs
                 }
             }
         }
+        (string, string)[] opens;
+        if (s_opens.TryGetValue(path, out opens))
+        {
+            foreach ((string button, string window) in opens)
+            {
+                Build(go, button, typeof(UIButton)).GetComponent<UIButton>().onClick
+                    .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(window)));
+            }
+        }
         return go;
     }
 
@@ -179,10 +195,10 @@ public static class Prefabs
                     {
                         f.SetValue(c, Build(go, f.Name).transform);
                     }
-                    else if (s_lists.TryGetValue(t.Name + "." + f.Name, out int count))
+                    else if (s_lists.TryGetValue(t.Name + "." + f.Name, out int length))
                     {
                         System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
-                        for (int i = 0; i < count; i++)
+                        for (int i = 0; i < length; i++)
                         {
                             list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
                         }

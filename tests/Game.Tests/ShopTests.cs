@@ -80,4 +80,22 @@ public class ShopTests
             Assert.Equal(black - 20, player.BlackCoin);
         }
     }
+
+    [Fact]
+    public void The_on_sale_items_sell_all_for_their_price_in_coins()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint coin = player.Coin;
+            run.Tap("MenuPanel/Shop_Normal");
+            HostRun.RunUntil(() => GameObject.Find("UIShop/UIShopOnSell") != null);
+            run.Tap("UIShop/UIShopOnSell");
+            Assert.Contains("x [FCE630]150", run.Screen());
+            run.Tap("Btn_Sell");
+            HostRun.RunUntil(() => !IsOpen(run, "UIShopOnSell"));
+            Assert.Equal(coin + 150, player.Coin);
+            Assert.Equal(0, player.GetItemAmountByID("70001"));
+        }
+    }
 }
