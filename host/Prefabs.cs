@@ -66,7 +66,7 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(UIBlock_Store),
     };
 
     // Windows that no code opens, each by a button named as its class on the prefab of the window it

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Purchases through Taiwan Mobile's Android store plugin.
@@ -31,18 +32,39 @@ public class TWMStoreIAP : CDaemon<TWMStoreIAP>
         set { _CallBackSet.AndQueryCallback_Single = value; }
     }
 
+    /// <summary>
+    /// No TWM store plugin is reachable off an Android device; as GooglePlayIAB's and HamiMarket's
+    /// setup there, this only logs.
+    /// </summary>
     public void Initialize()
     {
-        throw new System.NotImplementedException();
+        Debug.Log("TWMStoreIAP Initialize: no TWM store on " + Application.platform);
     }
 
+    /// <summary>
+    /// With no store the purchase fails at once: nothing is paid.
+    /// </summary>
     public void PurchaseItem(string productID)
     {
-        throw new System.NotImplementedException();
+        if (OnAndPurchaseFail != null)
+        {
+            OnAndPurchaseFail(Platforms.TWM, "5000615");
+        }
     }
 
+    /// <summary>
+    /// As HamiMarket's query off a device: no prices, an empty answer after 2 seconds.
+    /// </summary>
     public void QueryProduct(List<string> productIDs)
     {
-        throw new System.NotImplementedException();
+        Invoke("FalseQuery", 2f);
+    }
+
+    void FalseQuery()
+    {
+        if (AndQueryCallback != null)
+        {
+            AndQueryCallback(Platforms.TWM, string.Empty);
+        }
     }
 }

@@ -43,7 +43,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void Each_shop_takes_its_own_currency_and_refreshes_at_its_marks_in_order()
+    public void Each_shop_takes_its_own_currency_refreshes_at_its_marks_in_order_and_VIP_levels_follow_the_charge()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -55,6 +55,11 @@ public class ShopTests
             Assert.Equal(21 * 60, UIShop.NextRefreshTime(marks, new DateTime(2026, 1, 1, 12, 0, 0)));
             Assert.Equal(9 * 60, UIShop.NextRefreshTime(marks, new DateTime(2026, 1, 1, 22, 0, 0)));
             Assert.Equal(-1, UIShop.NextRefreshTime(new List<int>(), DateTime.Now));
+
+            Assert.Equal(0, UIStore.VIPLevelByCharge(99));
+            Assert.Equal(1, UIStore.VIPLevelByCharge(100));
+            Assert.Equal(2, UIStore.VIPLevelByCharge(999));
+            Assert.Equal(3, UIStore.VIPLevelByCharge(5000));
         }
     }
 
@@ -96,6 +101,43 @@ public class ShopTests
             HostRun.RunUntil(() => !IsOpen(run, "UIShopOnSell"));
             Assert.Equal(coin + 150, player.Coin);
             Assert.Equal(0, player.GetItemAmountByID("70001"));
+        }
+    }
+
+    [Fact]
+    public void The_store_lists_the_gem_packs_and_a_purchase_answers_unpaid_granting_nothing()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/Store");
+            HostRun.Frames(5);
+            Assert.Contains("\"60 Gems\"", run.Screen());
+            run.Tap("StoreGridCtrl/button0");
+            HostRun.Frames(5);
+            Assert.Contains(Localization.Get("UI60010"), run.Screen());
+            Assert.Equal(gem, player.Gem);
+            Assert.Empty(player.Storecontent);
+
+            run.Tap("MenuPanel/VIPGift");
+            HostRun.Frames(5);
+            Assert.Contains("VIP " + (player.VIP + 1), run.Screen());
+        }
+    }
+
+    [Fact]
+    public void The_first_charge_offer_lists_the_first_purchase_bonuses_and_leads_to_the_store()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Singleton<MainPlayer>.Instance.ChargeMoney = 0;
+            run.Tap("MenuPanel/FirstCharge");
+            HostRun.Frames(5);
+            Assert.Contains("60 Gems First buy: +60 gems", run.Screen());
+            run.Tap("Btn_Charge");
+            HostRun.Frames(5);
+            Assert.True(IsOpen(run, "UIStore"));
         }
     }
 }
