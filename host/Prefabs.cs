@@ -54,11 +54,12 @@ public static class Prefabs
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
     };
 
-    // Inspector-set arrays ("Class.field") with the number of elements the prefab holds (others are empty).
+    // Inspector-set arrays and lists ("Class.field") with the number of elements the prefab holds (others are empty).
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
         { "UIHeroView.m_Classification", 5 },
+        { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
     };
 
@@ -81,12 +82,6 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
         { "UILocal/SFX/sfx_diamondReward", typeof(Animation) },
-    };
-
-    // Inspector-set lists of components that the code indexes up to a fixed count, by class and field.
-    private static readonly Dictionary<string, int> s_lists = new Dictionary<string, int>
-    {
-        { "UIShopOnBuyItem.ItemAttr", 12 },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -195,10 +190,11 @@ public static class Prefabs
                     {
                         f.SetValue(c, Build(go, f.Name).transform);
                     }
-                    else if (s_lists.TryGetValue(t.Name + "." + f.Name, out int length))
+                    else if (f.FieldType.IsGenericType && s_arrays.TryGetValue(t.Name + "." + f.Name, out int listCount))
                     {
+                        // An inspector-set list of components, as many as the table gives.
                         System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
-                        for (int i = 0; i < length; i++)
+                        for (int i = 0; i < listCount; i++)
                         {
                             list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
                         }

@@ -426,10 +426,8 @@ public class Main : Singleton<Main>
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
             // The player is known: read back the player's own options (the auto-battle ones).
             Singleton<Option>.Instance.LoadAccountSetting();
-            if (onFinished != null)
-            {
-                onFinished();
-            }
+            // The features this server turns on (IsVersionEnable) are known before the lobby opens.
+            CommonData.Instance.GetVersionList(onFinished);
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);
