@@ -58,6 +58,7 @@ public static class Prefabs
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
+        { "CUITabWindow.m_Buttons", 3 },
         { "UIHeroView.m_Classification", 5 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },

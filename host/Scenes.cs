@@ -53,6 +53,8 @@ public static class Scenes
                     .GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = main.UIlobby.SettingUI));
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "UIFreeStamina", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIFreeStamina")));
+            Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "UIIAP", typeof(UIButton)).GetComponent<UIButton>().onClick
+                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIIAP")));
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));

@@ -123,6 +123,12 @@ public class ShopTests
             run.Tap("MenuPanel/VIPGift");
             HostRun.Frames(5);
             Assert.Contains("VIP " + (player.VIP + 1), run.Screen());
+
+            // The IAP window's tabs: without gifts or a level gift only the store's shows.
+            run.Tap("MenuPanel/UIIAP");
+            HostRun.Frames(5);
+            Assert.Contains("UIIAP", run.Screen().Split('\n')[1]);
+            Assert.NotNull(GameObject.Find("UIIAP/UIStore/m_Grid/StoreGridCtrl"));
         }
     }
 
