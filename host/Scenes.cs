@@ -46,6 +46,8 @@ public static class Scenes
                         .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
                 }
             }
+            // The back button sits on its panel, which shows while a window is open.
+            main.UIlobby.BackButton.transform.parent = main.UIlobby.BackButtonPanel.transform;
             // Windows that no code of src opens, with a button named as the class on the menu; the player
             // card's opener hands it the lobby's refresh for when it closes.
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "LobbyPlayerInfoSetting", typeof(UIButton)).GetComponent<UIButton>().onClick

@@ -100,7 +100,7 @@ public class ShopTests
             run.Tap("Btn_Sell");
             HostRun.RunUntil(() => !IsOpen(run, "UIShopOnSell"));
             Assert.Equal(coin + 150, player.Coin);
-            Assert.Equal(0, player.GetItemAmountByID("70001"));
+            Assert.Equal(0, player.GetItemAmountByID("71001"));
         }
     }
 
