@@ -33,11 +33,22 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
         { "UILocal/SFX/sfx_diamondReward", typeof(UIPanel) },
+        { "UILocal/Prefabs/Gacha/summon_sliver", typeof(Animation) },
+        { "UILocal/Prefabs/Gacha/summon_gold", typeof(Animation) },
+        { "UILocal/Prefabs/Gacha/summon_Soul", typeof(Animation) },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
+        { "UILocal/Prefabs/Gacha/summon_gold", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
+        { "UILocal/Prefabs/Gacha/summon_Soul", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
+        { "UILocal/Prefabs/Gacha/UIGacha", new[] { ("_break_Black", typeof(UISprite)), ("card_White/ItemSlot", typeof(ItemSlot)),
+            ("card_Green/ItemSlot", typeof(ItemSlot)), ("card_Blue/ItemSlot", typeof(ItemSlot)), ("card_Purple/ItemSlot01", typeof(ItemSlot)),
+            ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
+            ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
+            ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
@@ -88,6 +99,8 @@ public static class Prefabs
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
     {
+        { (typeof(UIGacha), "card_Set"), typeof(UIGachaCardset) },
+        { (typeof(UIGacha), "vip_card_Set"), typeof(UIGachaCardset) },
         { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },

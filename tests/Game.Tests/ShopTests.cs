@@ -146,4 +146,29 @@ public class ShopTests
             Assert.True(IsOpen(run, "UIStore"));
         }
     }
+
+    [Fact]
+    public void A_gem_draw_shows_the_hero_the_reply_gives_and_a_draw_beyond_the_gems_is_refused()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Gacha");
+            HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
+            run.Tap("gem_CheckDown_Btn");
+            run.Tap("_newone_Btn");
+            HostRun.RunUntil(() => IsOpen(run, "UIGachaHero"));
+            // The reply's first card is hero 10201's card: its model stands in the hero window.
+            Assert.Contains("A10201", run.Screen());
+
+            player.Gem = 100;
+            run.Tap("_confirm_Btn");
+            HostRun.RunUntil(() => !IsOpen(run, "UIGachaHero"));
+            run.Tap("gem_CheckDown_Btn");
+            run.Tap("_newten_Btn");
+            HostRun.Frames(5);
+            Assert.True(IsOpen(run, "WindowDialog"));
+            Assert.Equal(100u, player.Gem);
+        }
+    }
 }
