@@ -171,4 +171,19 @@ public class ShopTests
             Assert.Equal(100u, player.Gem);
         }
     }
+
+    [Fact]
+    public void Free_gems_offer_a_video_that_the_ad_stand_in_never_shows_so_nothing_is_given()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("MenuPanel/FreeGem");
+            HostRun.RunUntil(() => IsOpen(run, "WindowDialog"));
+            Assert.Contains("Videos watched today: 0 / 5", run.Screen());
+            run.Tap("OKBtn");
+            HostRun.Frames(5);
+            Assert.Equal(gem, Singleton<MainPlayer>.Instance.Gem);
+        }
+    }
 }
