@@ -38,6 +38,10 @@ public static class Prefabs
         { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
         { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
         { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
+        { "UILocal/SFX/sfx_diamondReward", typeof(UIPanel) },
+        { "UILocal/Prefabs/Gacha/summon_sliver", typeof(Animation) },
+        { "UILocal/Prefabs/Gacha/summon_gold", typeof(Animation) },
+        { "UILocal/Prefabs/Gacha/summon_Soul", typeof(Animation) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -51,6 +55,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
+        { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -128,6 +133,14 @@ public static class Prefabs
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
+        { "UILocal/Prefabs/Gacha/summon_gold", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
+        { "UILocal/Prefabs/Gacha/summon_Soul", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
+        { "UILocal/Prefabs/Gacha/UIGacha", new[] { ("_break_Black", typeof(UISprite)), ("card_White/ItemSlot", typeof(ItemSlot)),
+            ("card_Green/ItemSlot", typeof(ItemSlot)), ("card_Blue/ItemSlot", typeof(ItemSlot)), ("card_Purple/ItemSlot01", typeof(ItemSlot)),
+            ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
+            ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
+            ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
@@ -207,6 +220,7 @@ public static class Prefabs
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
+        { "CUITabWindow.m_Buttons", 3 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
@@ -217,12 +231,21 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store),
+    };
+
+    // Windows that no code opens, each by a button named as its class on the prefab of the window it
+    // belongs with, opening it by its path.
+    private static readonly Dictionary<string, (string, string)[]> s_opens = new Dictionary<string, (string, string)[]>
+    {
+        { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
     };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
     {
+        { (typeof(UIGacha), "card_Set"), typeof(UIGachaCardset) },
+        { (typeof(UIGacha), "vip_card_Set"), typeof(UIGachaCardset) },
         { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
@@ -328,6 +351,15 @@ public static class Prefabs
             foreach (string clip in clips)
             {
                 go.GetComponent<Animation>().AddClip(new AnimationClip(), clip);
+            }
+        }
+        (string, string)[] opens;
+        if (s_opens.TryGetValue(path, out opens))
+        {
+            foreach ((string button, string window) in opens)
+            {
+                Build(go, button, typeof(UIButton)).GetComponent<UIButton>().onClick
+                    .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(window)));
             }
         }
         return go;

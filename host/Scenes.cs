@@ -60,7 +60,7 @@ public static class Scenes
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "LobbyPlayerInfoSetting", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PlayerInfoSetting")
                     .GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = main.UIlobby.SettingUI));
-            foreach (System.Type window in new[] { typeof(UIFreeStamina), typeof(UIVIPPost), typeof(UIHelper) })
+            foreach (System.Type window in new[] { typeof(UIFreeStamina), typeof(UIVIPPost), typeof(UIHelper), typeof(UIIAP) })
             {
                 string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
                 Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
