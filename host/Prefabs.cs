@@ -49,16 +49,24 @@ public static class Prefabs
         { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
         { (typeof(UIGuild), "_respect_Use"), typeof(UIPanel) },
         { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
+        { (typeof(UIGuildManager), "_manager_Manager_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildJoin), "_nopeople_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildIconList), "_buy_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildRankIcon), "_buy_UI"), typeof(UIPanel) },
     };
 
     // Components of prefabs that other prefabs nest: a field holding one is filled as that prefab is.
     private static readonly HashSet<Type> s_nested = new HashSet<Type> { typeof(HeadIcon) };
 
     // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
-    // in, the cells' component and their number.
-    private static readonly Dictionary<(Type, string), (string, Type, int)> s_cells = new Dictionary<(Type, string), (string, Type, int)>
+    // in, the cells' component, their number, and how many parts of a cell carry it (none: the cell does).
+    private static readonly Dictionary<(Type, string), (string, Type, int, int)> s_cells = new Dictionary<(Type, string), (string, Type, int, int)>
     {
-        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3) },
+        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3, 0) },
+        { (typeof(UIGuildManager), "_manager_grid"), ("_manager_scrollview", typeof(UIGuildMangerList), 3, 0) },
+        { (typeof(UIGuildJoin), "_grid"), ("_scrollView", typeof(UIGuildJoinMember), 3, 0) },
+        { (typeof(UIGuildIconList), "_grid"), ("_scrollview", typeof(UIGuildIcon), 2, 5) },
+        { (typeof(UIGuildRankIcon), "_wrapcontent"), ("_scrollview", typeof(UIGuildRankIconChip), 3, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -151,7 +159,7 @@ public static class Prefabs
                 Type component;
                 if (IsInspectorSet(f) && f.GetValue(c) == null && !s_inputLabels.ContainsValue(f.Name))
                 {
-                    (string, Type, int) cells;
+                    (string, Type, int, int) cells;
                     if (s_cells.TryGetValue((t, f.Name), out cells))
                     {
                         UIScrollView view = (UIScrollView)t.GetField(cells.Item1).GetValue(c);
@@ -159,7 +167,11 @@ public static class Prefabs
                         GameObject grid = Build(view.gameObject, f.Name);
                         for (int i = 0; i < cells.Item3; i++)
                         {
-                            Build(grid, i.ToString(), cells.Item2);
+                            GameObject cell = Build(grid, i.ToString(), cells.Item4 == 0 ? cells.Item2 : null);
+                            for (int j = 0; j < cells.Item4; j++)
+                            {
+                                Build(cell, j.ToString(), cells.Item2);
+                            }
                         }
                         f.SetValue(c, grid.AddComponent(f.FieldType));
                     }

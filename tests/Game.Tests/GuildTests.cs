@@ -95,4 +95,64 @@ public class GuildTests
             Assert.DoesNotContain("_respect_Use", run.Screen());
         }
     }
+
+    [Fact]
+    public void The_leader_changes_the_notice_promotes_kicks_accepts_and_buys_an_icon()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            GuildManager guild = Singleton<MainPlayer>.Instance.GuildInformation;
+            run.Tap("UIGuild/_manager_Btn");
+            run.Tap("_post_Btn");
+            run.Type("_post_Input_Main", "Hello");
+            run.Tap("_post_Change_Btn");
+            HostRun.RunUntil(() => guild.GuildInfor.post == "Hello");
+
+            run.Tap("UIGuildManager/_manager_Btn");
+            run.Tap("_manager_grid/1/_main_Btn");
+            run.Tap("_manager_Cadre_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => guild.FindmemberState(2) == 1);
+            HostRun.Frames(30);
+            run.Tap("_manager_grid/1/_main_Btn");
+            run.Tap("_manager_Kick_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => guild.GuildMemberList.Count == 1);
+
+            run.Tap("_join_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("_name \"newcomer3\""));
+            run.Tap("_grid/0/_sure_Btn");
+            HostRun.RunUntil(() => guild.GuildMemberList.Count == 2);
+            run.Tap("_join_Close_Btn");
+
+            run.Tap("_setting_Btn");
+            run.Tap("_icon_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildIconList>() != null);
+            run.Tap("_grid/1/0/_main_Btn");
+            run.Tap("_buy_Btn");
+            HostRun.RunUntil(() => guild.GuildInfor.stamina == 90);
+        }
+    }
+
+    [Fact]
+    public void An_officer_may_not_disband_nor_manage_the_leader()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            Singleton<MainPlayer>.Instance.GuildInformation.ChangePower(2, 1, 0);
+            Object.FindObjectOfType<UIGuild>().SetMemberList();
+            run.Tap("UIGuild/_manager_Btn");
+            run.Tap("UIGuildManager/_manager_Btn");
+            HostRun.Frames(2);
+            UIGuildManager manager = Object.FindObjectOfType<UIGuildManager>();
+            Assert.False(manager._danger_Btn.collider.enabled);
+            Assert.Contains("_name \"member2\"", run.Screen());
+            foreach (UIGuildMangerList row in manager.GetComponentsInChildren<UIGuildMangerList>())
+            {
+                Assert.False(row._main_Btn.isEnabled);
+            }
+        }
+    }
 }
