@@ -98,6 +98,8 @@ public static class Prefabs
         { (typeof(UIGuildJoin), "_grid"), ("_scrollView", typeof(UIGuildJoinMember), 3, 0) },
         { (typeof(UIGuildIconList), "_grid"), ("_scrollview", typeof(UIGuildIcon), 2, 5) },
         { (typeof(UIGuildRankIcon), "_wrapcontent"), ("_scrollview", typeof(UIGuildRankIconChip), 3, 0) },
+        { (typeof(UIGuildBattleMarket), "_beg_Grid"), ("_begView", typeof(UIGuildBeggingList), 3, 0) },
+        { (typeof(UIGuildBegging), "_wrapcontent"), ("_scorllview", typeof(UIGuildChipSlot), 2, 4) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -207,6 +209,11 @@ public static class Prefabs
                     if (s_cells.TryGetValue((t, f.Name), out cells))
                     {
                         UIScrollView view = (UIScrollView)t.GetField(cells.Item1).GetValue(c);
+                        if (view == null)
+                        {
+                            view = Build(go, cells.Item1).AddComponent<UIScrollView>();
+                            t.GetField(cells.Item1).SetValue(c, view);
+                        }
                         view.movement = UIScrollView.Movement.Vertical;
                         GameObject grid = Build(view.gameObject, f.Name);
                         for (int i = 0; i < cells.Item3; i++)
