@@ -32,6 +32,9 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/Prefabs/LobbyUILoading01", typeof(UIPanel) },
+        { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
+        { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
@@ -39,6 +42,20 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
+        { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)) } },
+        { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
+        { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
+        { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
+    };
+
+    // Components held in another's inspector field whose own inspector fields the prefab fills as well.
+    private static readonly HashSet<Type> s_nested = new HashSet<Type> { typeof(HeadIcon) };
+
+    // Inspector-set lists of components ("Class.field"), with the number of children the prefab holds for them.
+    private static readonly Dictionary<string, int> s_lists = new Dictionary<string, int>
+    {
+        { "UIPVP.OpponentList", 3 },
+        { "PVPOpponent.IconList", 3 },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -78,14 +95,26 @@ public static class Prefabs
                 component = null;
             }
         }
-        GameObject go = Build(null, name, component);
+        GameObject go = Build(null, name);
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {
             foreach ((string child, Type type) in children)
             {
-                Build(go, child, type);
+                // A path's parts are nested children, the last carrying the component.
+                GameObject parent = go;
+                string[] parts = child.Split('/');
+                for (int i = 0; i < parts.Length - 1; i++)
+                {
+                    Transform t = parent.transform.Find(parts[i]);
+                    parent = t != null ? t.gameObject : Build(parent, parts[i]);
+                }
+                Build(parent, parts[parts.Length - 1], type);
             }
+        }
+        if (component != null)
+        {
+            Fill(go, go.AddComponent(component));
         }
         return go;
     }
@@ -125,13 +154,41 @@ public static class Prefabs
                     {
                         f.SetValue(c, Build(go, f.Name).transform);
                     }
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && FindDeep(go.transform, f.Name) != null)
+                    {
+                        // A child built above under the field's name (s_children) is the one the field holds.
+                        GameObject child = FindDeep(go.transform, f.Name).gameObject;
+                        f.SetValue(c, child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType));
+                    }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
-                        f.SetValue(c, Build(go, f.Name).AddComponent(f.FieldType));
+                        // Some components' own inspector fields are filled too (s_nested).
+                        f.SetValue(c, s_nested.Contains(f.FieldType) ? Build(go, f.Name, f.FieldType).GetComponent(f.FieldType) : Build(go, f.Name).AddComponent(f.FieldType));
+                    }
+                }
+                int count;
+                if (IsInspectorSet(f) && s_lists.TryGetValue(t.Name + "." + f.Name, out count) && f.GetValue(c) is System.Collections.IList list && list.Count == 0)
+                {
+                    for (int i = 0; i < count; i++)
+                    {
+                        list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
                     }
                 }
             }
         }
+    }
+
+    private static Transform FindDeep(Transform t, string name)
+    {
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform found = t.GetChild(i).name == name ? t.GetChild(i) : FindDeep(t.GetChild(i), name);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
     }
 
     private static bool IsInspectorSet(FieldInfo f)

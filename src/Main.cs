@@ -362,10 +362,14 @@ public class Main : Singleton<Main>
         CUIWebService.RequestWithConnectUI("login/login", MiniJSON.Json.Serialize(post), true, true, (result) =>
         {
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
-            if (onFinished != null)
+            // The server's version flags gate the features (CommonData.IsVersionEnable) from here on.
+            CommonData.Instance.GetVersionList(() =>
             {
-                onFinished();
-            }
+                if (onFinished != null)
+                {
+                    onFinished();
+                }
+            });
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);

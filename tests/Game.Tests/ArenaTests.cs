@@ -1,0 +1,43 @@
+using UnityEngine;
+using Xunit;
+
+// Arena, formation PVP, rankings, ARAM, relics, runes, rune war and chess board, as the host wires them
+// from the lobby against the game-server stand-in, up to each battle's entry.
+[Collection("Engine")]
+public class ArenaTests
+{
+    [Fact]
+    public void The_arena_lists_the_opponents_and_a_challenge_enters_the_fighting_scene()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            Assert.Contains("Namelb \"Rook\"", run.Screen());
+            Assert.Equal("150", Object.FindObjectOfType<UIPVP>().Ranklb.text);
+
+            // The team window's confirmation enters the fight (UITeam.Init's onFinished).
+            run.Tap("OpponentList0/StartBtn");
+            Assert.Equal(7, Singleton<BattleInfo>.Instance.OpponentID);
+            Singleton<BattleInfo>.Instance.EnterPVP();
+            HostRun.RunUntil(() => Singleton<BattleInfo>.Instance.PVPOpponentTeam.Count > 0);
+            Assert.Equal(Game.BattleType.PVP, Singleton<BattleInfo>.Instance.BattleType);
+            Assert.Equal(10201, Singleton<BattleInfo>.Instance.PVPOpponentTeam[0].m_iHeroID);
+        }
+    }
+
+    [Fact]
+    public void A_challenge_with_no_count_left_offers_the_vip_count_instead()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Singleton<MainPlayer>.Instance.PVPCount = int.Parse(CommonData.Instance.GetSetting("PVPCount"));
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            run.Tap("OpponentList0/StartBtn");
+            HostRun.Frames(5);
+            Assert.Null(Object.FindObjectOfType<UITeam>());
+            Assert.Contains("WindowDialog", run.Screen());
+        }
+    }
+}
