@@ -42,6 +42,7 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
+        { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
         { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
@@ -49,13 +50,14 @@ public static class Prefabs
     };
 
     // Components held in another's inspector field whose own inspector fields the prefab fills as well.
-    private static readonly HashSet<Type> s_nested = new HashSet<Type> { typeof(HeadIcon) };
+    private static readonly HashSet<Type> s_nested = new HashSet<Type> { typeof(HeadIcon), typeof(UIInfiniteScrollBar) };
 
     // Inspector-set lists of components ("Class.field"), with the number of children the prefab holds for them.
     private static readonly Dictionary<string, int> s_lists = new Dictionary<string, int>
     {
         { "UIPVP.OpponentList", 3 },
         { "PVPOpponent.IconList", 3 },
+        { "PVPOpponentInfo.TeamIcons", 3 },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where

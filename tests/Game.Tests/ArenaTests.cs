@@ -27,6 +27,25 @@ public class ArenaTests
     }
 
     [Fact]
+    public void A_lost_fight_in_the_log_offers_revenge_and_its_card_the_revenge_fight()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            run.Tap("LogBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVPLog>() != null);
+            HostRun.Frames(2);
+            run.Tap("Slot0/revengeBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<PVPOpponentInfo>() != null);
+            PVPOpponentInfo info = Object.FindObjectOfType<PVPOpponentInfo>();
+            Assert.Equal("Rook", info.Namelb.text);
+            Assert.True(info.RevengeBtn.gameObject.activeSelf);
+            Assert.Equal(7, info.oppID);
+        }
+    }
+
+    [Fact]
     public void A_challenge_with_no_count_left_offers_the_vip_count_instead()
     {
         using (HostRun run = HostRun.InLobby())
