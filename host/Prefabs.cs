@@ -43,7 +43,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
-        { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)) } },
+        { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
