@@ -50,7 +50,7 @@ public static class Prefabs
     };
 
     // Components held in another's inspector field whose own inspector fields the prefab fills as well.
-    private static readonly HashSet<Type> s_nested = new HashSet<Type> { typeof(HeadIcon), typeof(UIInfiniteScrollBar) };
+    private static readonly HashSet<Type> s_nested = new HashSet<Type> { typeof(HeadIcon), typeof(UIInfiniteScrollBar), typeof(UIBlock_Ranking) };
 
     // Inspector-set lists of components ("Class.field"), with the number of children the prefab holds for them.
     private static readonly Dictionary<string, int> s_lists = new Dictionary<string, int>
@@ -58,6 +58,9 @@ public static class Prefabs
         { "UIPVP.OpponentList", 3 },
         { "PVPOpponent.IconList", 3 },
         { "PVPOpponentInfo.TeamIcons", 3 },
+        { "UIRanking.OutButton", 8 },
+        { "UIRanking.InButton", 10 },
+        { "UIRanking.Blocks", 4 },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where

@@ -1314,7 +1314,81 @@ public class MainPlayer : Singleton<MainPlayer>
     public void GetRanking(int type, bool isCareCache = false, bool showBlockScreen = false, Action onLoaded = null,
         string connectText = "")
     {
-        throw new System.NotImplementedException();
+        if (isCareCache && IsRankingCached(type))
+        {
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+            return;
+        }
+        Dictionary<string, object> post = new Dictionary<string, object> { { "type", type } };
+        CUIWebService.RequestWithConnectUI("rank/getranking", MiniJSON.Json.Serialize(post), showBlockScreen, connectText, true, result =>
+        {
+            if (result.jsonValue.Get<int>("errorcode") > 0)
+            {
+                Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, result.jsonValue.Get<string>("msg"));
+                return;
+            }
+            // The menu: kind k's row under k, its sub rows under k * 10 + j, each naming its list (Data).
+            Dictionary<string, object> map = result.jsonValue.GetMap();
+            foreach (KeyValuePair<string, object> row in map["content"] as Dictionary<string, object>)
+            {
+                Dictionary<string, string> content = new Dictionary<string, string>();
+                foreach (KeyValuePair<string, object> field in row.Value as Dictionary<string, object>)
+                {
+                    content[field.Key] = Convert.ToString(field.Value);
+                }
+                Rankcontent[int.Parse(row.Key)] = content;
+            }
+            // The lists by name, in rank order; the first row may be the player's own (self).
+            foreach (KeyValuePair<string, object> list in map["list"] as Dictionary<string, object>)
+            {
+                Dictionary<int, RankBlock> blocks = new Dictionary<int, RankBlock>();
+                foreach (object o in list.Value as List<object>)
+                {
+                    Dictionary<string, object> row = o as Dictionary<string, object>;
+                    RankBlock block = new RankBlock(Convert.ToInt32(row["rank"]), Convert.ToString(row["name"]), Convert.ToInt32(row["level"]),
+                        Convert.ToInt32(row["score"]), Convert.ToString(row["icon"]), row.ContainsKey("fake") && Convert.ToBoolean(row["fake"]),
+                        row.ContainsKey("self") && Convert.ToBoolean(row["self"]));
+                    block.GuildName = row.ContainsKey("guild") ? Convert.ToString(row["guild"]) : string.Empty;
+                    block.CompareValue = row.ContainsKey("compare") ? Convert.ToInt32(row["compare"]) : 0;
+                    if (row.ContainsKey("heros"))
+                    {
+                        foreach (object hero in row["heros"] as List<object>)
+                        {
+                            block.AddHero(new Hero(hero as Dictionary<string, object>));
+                        }
+                    }
+                    blocks.Add(blocks.Count, block);
+                }
+                RankList[list.Key] = blocks;
+            }
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        });
+    }
+
+    /// <summary>
+    /// Whether the kind's menu row and every list its sub rows name are cached.
+    /// </summary>
+    private bool IsRankingCached(int type)
+    {
+        if (!Rankcontent.ContainsKey(type))
+        {
+            return false;
+        }
+        for (int j = 0; j < 10; ++j)
+        {
+            Dictionary<string, string> sub;
+            if (Rankcontent.TryGetValue(type * 10 + j, out sub) && !RankList.ContainsKey(sub["Data"]))
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     public void GetRanking(Ranking.Type type, bool isCareCache, bool showBlockScreen, Action onLoaded, string connectText = "")
