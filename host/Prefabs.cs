@@ -42,6 +42,18 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
+        { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/SelectIcon", new[] { ("scrollviewpanel", typeof(UIScrollView)), ("WrapContent/Row0", typeof(IconGridCtrl)),
+            ("WrapContent/Row0/Icon1", typeof(HeadIcon)), ("WrapContent/Row0/Icon2", typeof(HeadIcon)), ("WrapContent/Row0/Icon3", typeof(HeadIcon)), ("WrapContent/Row0/Icon4", typeof(HeadIcon)) } },
+        { "UILocal/Prefabs/UIHeroView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Classification0", typeof(UIButton)),
+            ("m_Classification1", typeof(UIButton)), ("m_Classification2", typeof(UIButton)), ("m_Classification3", typeof(UIButton)),
+            ("m_Classification4", typeof(UIButton)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Card", typeof(UIHeroCard)),
+            ("m_Wrap/Cell0/Card", typeof(UIPanel)), ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Card", typeof(UIHeroCard)),
+            ("m_Wrap/Cell1/Card", typeof(UIPanel)), ("m_Wrap/Cell2", typeof(UIButton)), ("m_Wrap/Cell2/Card", typeof(UIHeroCard)),
+            ("m_Wrap/Cell2/Card", typeof(UIPanel)) } },
+        { "UILocal/Prefabs/BackPack/UIBlock_Level", new[] { ("Stage/LevelBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
+            ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
         { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
@@ -49,18 +61,21 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
     };
 
-    // Components held in another's inspector field whose own inspector fields the prefab fills as well.
-    private static readonly HashSet<Type> s_nested = new HashSet<Type> { typeof(HeadIcon), typeof(UIInfiniteScrollBar), typeof(UIBlock_Ranking) };
-
-    // Inspector-set lists of components ("Class.field"), with the number of children the prefab holds for them.
-    private static readonly Dictionary<string, int> s_lists = new Dictionary<string, int>
+    // Inspector-set arrays and lists ("Class.field") with the number of elements the prefab holds (others are empty).
+    private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
-        { "UIPVP.OpponentList", 3 },
-        { "PVPOpponent.IconList", 3 },
-        { "PVPOpponentInfo.TeamIcons", 3 },
-        { "UIRanking.OutButton", 8 },
-        { "UIRanking.InButton", 10 },
-        { "UIRanking.Blocks", 4 },
+        { "BuyStaminaDialog.StaminaItems", 1 },
+        { "UIHeroView.m_Classification", 5 },
+        { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
+        { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
+        { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
+    };
+
+    // Panels of a window whose own inspector-set fields are filled as the window's are.
+    private static readonly HashSet<Type> s_panels = new HashSet<Type>
+    {
+        typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(HeadIcon), typeof(UIBlock_Ranking),
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -106,17 +121,27 @@ public static class Prefabs
         {
             foreach ((string child, Type type) in children)
             {
-                // A path's parts are nested children, the last carrying the component.
-                GameObject parent = go;
-                string[] parts = child.Split('/');
-                for (int i = 0; i < parts.Length - 1; i++)
+                // A child of a child is named by its path; a child that is there gets the component (added if
+                // missing) with its own inspector-set fields.
+                Transform there = go.transform.Find(child);
+                int slash = child.LastIndexOf('/');
+                if (there != null)
                 {
-                    Transform t = parent.transform.Find(parts[i]);
-                    parent = t != null ? t.gameObject : Build(parent, parts[i]);
+                    Fill(there.gameObject, there.GetComponent(type) ?? there.gameObject.AddComponent(type));
                 }
-                Build(parent, parts[parts.Length - 1], type);
+                else
+                {
+                    // Parents missing on the path are built blank.
+                    GameObject parent = go;
+                    foreach (string part in (slash < 0 ? string.Empty : child.Substring(0, slash)).Split('/', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        parent = parent.transform.Find(part) != null ? parent.transform.Find(part).gameObject : Build(parent, part);
+                    }
+                    Build(parent, child.Substring(slash + 1), type);
+                }
             }
         }
+        // The prefab's own component comes after the children above, whose names its fields may take.
         if (component != null)
         {
             Fill(go, go.AddComponent(component));
@@ -159,24 +184,48 @@ public static class Prefabs
                     {
                         f.SetValue(c, Build(go, f.Name).transform);
                     }
-                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && FindDeep(go.transform, f.Name) != null)
-                    {
-                        // A child built above under the field's name (s_children) is the one the field holds.
-                        GameObject child = FindDeep(go.transform, f.Name).gameObject;
-                        f.SetValue(c, child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType));
-                    }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
-                        // Some components' own inspector fields are filled too (s_nested).
-                        f.SetValue(c, s_nested.Contains(f.FieldType) ? Build(go, f.Name, f.FieldType).GetComponent(f.FieldType) : Build(go, f.Name).AddComponent(f.FieldType));
+                        // A panel of the table below is filled in turn; its field pointing back at an
+                        // object above it stays empty.
+                        if (s_panels.Contains(c.GetType()) && IsAbove(go, f.FieldType))
+                        {
+                            continue;
+                        }
+                        // A child built under the field's name (s_children) is the one it holds.
+                        Transform named = FindDeep(go.transform, f.Name);
+                        GameObject child = named != null ? named.gameObject : Build(go, f.Name);
+                        Component part = child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType);
+                        f.SetValue(c, part);
+                        if (s_panels.Contains(f.FieldType))
+                        {
+                            Fill(child, part);
+                        }
+                    }
+                    else if (f.FieldType.IsArray && (f.FieldType.GetElementType() == typeof(GameObject)
+                        || (typeof(Component).IsAssignableFrom(f.FieldType.GetElementType()) && !f.FieldType.GetElementType().IsAbstract)))
+                    {
+                        // An inspector-set array: as many blank children as the table gives (else none), named
+                        // after the field and their index.
+                        Type element = f.FieldType.GetElementType();
+                        s_arrays.TryGetValue(t.Name + "." + f.Name, out int count);
+                        Array array = Array.CreateInstance(element, count);
+                        for (int i = 0; i < count; i++)
+                        {
+                            GameObject child = Build(go, f.Name + i, element == typeof(GameObject) ? null : element);
+                            array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
+                        }
+                        f.SetValue(c, array);
                     }
                 }
-                int count;
-                if (IsInspectorSet(f) && s_lists.TryGetValue(t.Name + "." + f.Name, out count) && f.GetValue(c) is System.Collections.IList list && list.Count == 0)
+                else if (IsInspectorSet(f) && f.GetValue(c) is System.Collections.IList list && list.Count == 0 && f.FieldType.IsGenericType
+                    && typeof(Component).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]) && s_arrays.TryGetValue(t.Name + "." + f.Name, out int count))
                 {
+                    // An inspector-set list, as an array above.
+                    Type element = f.FieldType.GetGenericArguments()[0];
                     for (int i = 0; i < count; i++)
                     {
-                        list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
+                        list.Add(Build(go, f.Name + i, element).GetComponent(element));
                     }
                 }
             }
@@ -194,6 +243,18 @@ public static class Prefabs
             }
         }
         return null;
+    }
+
+    private static bool IsAbove(GameObject go, Type type)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            if (t.GetComponent(type) != null)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     private static bool IsInspectorSet(FieldInfo f)
