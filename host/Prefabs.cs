@@ -66,6 +66,7 @@ public static class Prefabs
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
         { "UIHeroView.m_Classification", 5 },
+        { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
@@ -75,7 +76,13 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(HeadIcon), typeof(UIBlock_Ranking),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Ranking),
+    };
+
+    // Prefabs whose root carries a second component that the loading code asks of it.
+    private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
+    {
+        { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -115,6 +122,8 @@ public static class Prefabs
                 component = null;
             }
         }
+        Type second;
+        s_second.TryGetValue(path, out second);
         GameObject go = Build(null, name);
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
@@ -141,10 +150,13 @@ public static class Prefabs
                 }
             }
         }
-        // The prefab's own component comes after the children above, whose names its fields may take.
-        if (component != null)
+        // The prefab's own components come after the children above, whose names their fields may take.
+        foreach (Type c in new[] { component, second })
         {
-            Fill(go, go.AddComponent(component));
+            if (c != null)
+            {
+                Fill(go, go.AddComponent(c));
+            }
         }
         return go;
     }
@@ -183,6 +195,16 @@ public static class Prefabs
                     else if (f.FieldType == typeof(Transform))
                     {
                         f.SetValue(c, Build(go, f.Name).transform);
+                    }
+                    else if (f.FieldType.IsGenericType && s_arrays.TryGetValue(t.Name + "." + f.Name, out int listCount))
+                    {
+                        // An inspector-set list of components, as many as the table gives.
+                        System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        for (int i = 0; i < listCount; i++)
+                        {
+                            list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
+                        }
+                        f.SetValue(c, list);
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
