@@ -113,6 +113,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (name.Length == 0)
+        {
+            // A folder's path names no asset.
+            return null;
+        }
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {

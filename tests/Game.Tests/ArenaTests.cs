@@ -59,4 +59,22 @@ public class ArenaTests
             Assert.Contains("WindowDialog", run.Screen());
         }
     }
+
+    [Fact]
+    public void The_rankings_list_each_kind_of_the_menu_and_its_sub_lists()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Ranking");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRanking>() != null);
+            Assert.Contains("L_PlayerName \"Rook\"", run.Screen());
+            Assert.Equal("150", Object.FindObjectOfType<UIRanking>().selfblock.L_PlayerRank1.text);
+
+            run.Tap("OutButton1/Btn");
+            Assert.Contains("L_PlayerName \"Wren\"", run.Screen());
+            run.Tap("OutButton0/Btn");
+            run.Tap("InButton1/Btn");
+            Assert.Contains("L_PlayerName \"player1\"", run.Screen());
+        }
+    }
 }
