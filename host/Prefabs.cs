@@ -70,6 +70,7 @@ public static class Prefabs
         { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
+        { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.

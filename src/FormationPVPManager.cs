@@ -30,6 +30,14 @@ public class FormationPVPManager
         return hero;
     }
 
+    /// <summary>
+    /// Keeps the lineup of the slot, as the team editor saves it.
+    /// </summary>
+    public void SetHeroGroup(int index, FormationPVPHero hero)
+    {
+        m_HeroList[index] = hero;
+    }
+
     public int GetIndexMainHeroID(int index)
     {
         FormationPVPHero hero = GetHeroGroup(index);

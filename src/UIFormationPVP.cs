@@ -2,10 +2,20 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Formation PVP window, filled with the battle log of arena/initformationpvp.
+/// Formation PVP window, filled with the battle log of arena/initformationpvp: the score and group,
+/// the player's three lineups (each opening its team editor), the gift chests won and the log.
 /// </summary>
 public class UIFormationPVP : CUIWindow
 {
+    public UILabel Scorelb;
+    public UILabel Grouplb;
+    public List<UIFormationPVPHero> Teams = new List<UIFormationPVPHero>();
+    public List<FormationGiftSlot> Gifts = new List<FormationGiftSlot>();
+    public UIButton LogBtn;
+    public UIButton CloseBtn;
+
+    private List<object> m_Log = new List<object>();
+
     public override string GetPath()
     {
         return "UILocal/Prefabs/PVP/UIFormationPVP";
@@ -13,7 +23,9 @@ public class UIFormationPVP : CUIWindow
 
     public override void Initialize()
     {
-        throw new System.NotImplementedException();
+        LogBtn.onClick.Add(new EventDelegate(OnLogBtn));
+        CloseBtn.onClick.Add(new EventDelegate(OnClose));
+        Refresh();
     }
 
     public override bool OnUndo()
@@ -24,6 +36,35 @@ public class UIFormationPVP : CUIWindow
 
     public void SettingUI(List<object> log)
     {
-        throw new System.NotImplementedException();
+        m_Log = log != null ? log : new List<object>();
+    }
+
+    /// <summary>
+    /// Shows the score, the group, lineups 1-3 (refreshed again when one is edited) and the chests.
+    /// </summary>
+    private void Refresh()
+    {
+        FormationPVPManager info = Singleton<MainPlayer>.Instance.FormationPVPInfor;
+        Scorelb.text = info.Score.ToString();
+        Grouplb.text = info.Group.ToString();
+        for (int i = 0; i < Teams.Count; ++i)
+        {
+            Teams[i].Setting(i + 1, Depth, Refresh);
+        }
+        for (int i = 0; i < Gifts.Count; ++i)
+        {
+            Gifts[i].SettingUI(i);
+        }
+    }
+
+    private void OnLogBtn()
+    {
+        GameObject go = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIPVPLog", true, false, false, false);
+        if (go != null)
+        {
+            UIPVPLog log = go.GetComponent<UIPVPLog>();
+            log.IsPVP = false;
+            log.Init(m_Log, string.Empty);
+        }
     }
 }

@@ -77,4 +77,27 @@ public class ArenaTests
             Assert.Contains("L_PlayerName \"player1\"", run.Screen());
         }
     }
+
+    [Fact]
+    public void Formation_pvp_shows_the_lineups_and_the_team_editor_saves_one()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/FormationPVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIFormationPVP>() != null);
+            run.Tap("Teams0/_Choice_Btn");
+            Assert.NotNull(Object.FindObjectOfType<UIFormationTeam>());
+            run.Tap("HeroGrid/Hero_10101/m_Button");
+            run.Tap("HeroGrid/Hero_10201/m_Button");
+            run.Tap("TypeBtns1");
+            run.Tap("OKBtn");
+            HostRun.Frames(30);
+
+            FormationPVPHero lineup = Singleton<MainPlayer>.Instance.FormationPVPInfor.GetHeroGroup(1);
+            Assert.Equal(new[] { 10101, 10201, 0 }, new[] { lineup.MainHeroID, lineup.SupHeroID1, lineup.SupHeroID2 });
+            Assert.Equal(FormationType.ATK, lineup.TeamType);
+            Assert.Null(Object.FindObjectOfType<UIFormationTeam>());
+            Assert.Contains("Knight", Object.FindObjectOfType<UIFormationPVP>().Teams[0]._Main_Name.text);
+        }
+    }
 }
