@@ -77,7 +77,7 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Ranking),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
     };
 
     // Prefabs whose root carries a second component that the loading code asks of it.

@@ -9,6 +9,9 @@ public class UIAramChoiceHero : MonoBehaviour
 {
     public List<int> m_HeroList = new List<int>();
 
+    public UIHeroIcon m_Icon;
+    public GameObject m_ChoiceUI;
+
     /// <summary>
     /// True when the hero in this slot is a guild mercenary.
     /// </summary>
@@ -37,9 +40,22 @@ public class UIAramChoiceHero : MonoBehaviour
         return m_iHeroID != 0;
     }
 
+    /// <summary>
+    /// Puts the hero in the slot: one of the player's own, or else (a mercenary) shown by its ID.
+    /// </summary>
     public void SetHero(int heroID)
     {
-        throw new System.NotImplementedException();
+        m_iHeroID = heroID;
+        m_ChoiceUI.SetActiveSafe(false);
+        Hero hero = Singleton<MainPlayer>.Instance.GetHeroByID(heroID);
+        if (hero != null)
+        {
+            m_Icon.Init(hero, null, UIHeroIcon.Type.eNormal);
+        }
+        else
+        {
+            m_Icon.Init(heroID, 1, 0, 0, 0, null, UIHeroIcon.Type.eNormal);
+        }
     }
 
     /// <summary>
@@ -47,6 +63,9 @@ public class UIAramChoiceHero : MonoBehaviour
     /// </summary>
     public void SetChoiceUI()
     {
-        throw new System.NotImplementedException();
+        m_iHeroID = 0;
+        isMerceny = false;
+        m_Icon.SetType(UIHeroIcon.Type.eHide);
+        m_ChoiceUI.SetActiveSafe(true);
     }
 }

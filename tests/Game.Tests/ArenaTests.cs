@@ -100,4 +100,21 @@ public class ArenaTests
             Assert.Contains("Knight", Object.FindObjectOfType<UIFormationPVP>().Teams[0]._Main_Name.text);
         }
     }
+
+    [Fact]
+    public void The_aram_choice_shows_the_ranked_mode_and_its_fight_wants_a_hero()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/AramChoice");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
+            Assert.Equal("340", Object.FindObjectOfType<UIAramChoice>().Scorelb.text);
+
+            run.Tap("RankBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRank>() != null);
+            Assert.True(Singleton<MainPlayer>.Instance.aramManger.aramRankHeroDict.ContainsKey(10101));
+            run.Tap("_Enter_Fight_Btn");
+            Assert.Contains("UI20253", run.Screen());
+        }
+    }
 }
