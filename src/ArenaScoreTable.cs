@@ -24,8 +24,12 @@ public class ArenaScoreTable
         Score = table.GetValue<int>(levelID, index, "Score", 0);
     }
 
+    /// <summary>
+    /// Only a fighter of the two sides earns the score: one of the player's camp or of the enemy's,
+    /// not a neutral one (or none).
+    /// </summary>
     public bool CanGetSorce(IController acter)
     {
-        throw new System.NotImplementedException();
+        return acter != null && (acter.Camp == CampType.PcCamp || acter.Camp == CampType.EnemyCamp);
     }
 }

@@ -50,16 +50,41 @@ public class Board : PoolUnit
         transform.localPosition = Scene3D.Scene3DInstance.GameUI.CountWorld2ScreenLocal(owner.position);
     }
 
+    /// <summary>
+    /// Shows the board and plays its type's take (HUDDamage.animationName).
+    /// </summary>
     public void PlayAnimation()
     {
-        throw new System.NotImplementedException();
+        gameObject.SetActive(true);
+        Animation anim = GetComponent<Animation>();
+        if (anim != null)
+        {
+            anim.Play(HUDDamage.animationName[(int)m_eType]);
+        }
     }
 
     /// <summary>
-    /// Per-frame work of a shown board, run by HUDDamage.
+    /// Per-frame work of a shown board, run by HUDDamage: it keeps over a followed owner, and once
+    /// its take has ended (or its owner is gone) it goes back to its pool.
     /// </summary>
     public void mUpdate()
     {
-        throw new System.NotImplementedException();
+        if (m_bFollow && m_Owner != null)
+        {
+            transform.localPosition = Scene3D.Scene3DInstance.GameUI.CountWorld2ScreenLocal(m_Owner.position);
+        }
+        Animation anim = GetComponent<Animation>();
+        if ((anim != null && anim.isPlaying) && !(m_bFollow && m_Owner == null))
+        {
+            return;
+        }
+        if (this is ScoreBoard)
+        {
+            NewObjectPool<ScoreBoard>.Instance.Add2D((ScoreBoard)this);
+        }
+        else
+        {
+            NewObjectPool<DamageBoard>.Instance.Add2D((DamageBoard)this);
+        }
     }
 }
