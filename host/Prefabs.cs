@@ -54,6 +54,8 @@ public static class Prefabs
         { "UILocal/Prefabs/BackPack/UIBlock_Level", new[] { ("Stage/LevelBtn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
+        { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
+        { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
         { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
@@ -70,6 +72,7 @@ public static class Prefabs
         { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
+        { "UIChessBoard.objectlist", 2 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
     };
 
@@ -77,7 +80,7 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero), typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon),
     };
 
     // Prefabs whose root carries a second component that the loading code asks of it.
@@ -196,7 +199,9 @@ public static class Prefabs
                 {
                     if (f.FieldType == typeof(GameObject))
                     {
-                        f.SetValue(c, Build(go, f.Name));
+                        // A child built under the field's name (s_children) is the one it holds.
+                        Transform named = FindDeep(go.transform, f.Name);
+                        f.SetValue(c, named != null ? named.gameObject : Build(go, f.Name));
                     }
                     else if (f.FieldType == typeof(Transform))
                     {

@@ -5,8 +5,12 @@ using UnityEngine;
 /// </summary>
 public class ChessAttrObject : MonoBehaviour
 {
+    public UILabel m_Attr;
+    public UILabel m_Value;
+
     public void SettingUI(string attrText, float value)
     {
-        throw new System.NotImplementedException();
+        m_Attr.text = attrText;
+        m_Value.text = "+" + value;
     }
 }

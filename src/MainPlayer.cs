@@ -1121,9 +1121,20 @@ public class MainPlayer : Singleton<MainPlayer>
         return ChessBoardList.GetChessBoardHint();
     }
 
+    /// <summary>
+    /// Whether a relic can be levelled up now: below its top level, needing no break, and its
+    /// level's cost within the player's dust.
+    /// </summary>
     public bool IsRelicHint()
     {
-        throw new System.NotImplementedException();
+        foreach (Relic relic in relicRecord.record.Values)
+        {
+            if (relic.level < relic.getMaxLevel() && !relic.IsNeedLvBreak() && Dust >= relic.getLevelCost())
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public bool IsGuildGift()

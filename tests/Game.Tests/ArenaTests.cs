@@ -117,4 +117,28 @@ public class ArenaTests
             Assert.Contains("UI20253", run.Screen());
         }
     }
+
+    [Fact]
+    public void The_chess_board_opens_a_place_for_its_cost_and_sums_the_places_bonuses()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            uint coin = Singleton<MainPlayer>.Instance.Coin;
+            run.Tap("MenuPanel/Chessbaord");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIChessBoard>() != null);
+            Assert.Equal("UI262015+1", Object.FindObjectOfType<UIChessBoard>().objectlist[0]._name_Text.text);
+
+            run.Tap("objectlist1/_open_Btn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.ChessBoardList.ChessBoardData.ContainsKey(2));
+            Assert.Equal(coin - 2000, Singleton<MainPlayer>.Instance.Coin);
+            Assert.Equal("UI262017+1", Object.FindObjectOfType<UIChessBoard>().objectlist[1]._name_Text.text);
+
+            // The hero on the first place (HP) gives its share; the second place holds none (AD).
+            run.Tap("_total_Btn");
+            string screen = run.Screen();
+            Assert.Contains("m_Attr \"UI262017\"\n          m_Value \"+0\"", screen);
+            Assert.DoesNotContain("m_Attr \"UI262015\"\n          m_Value \"+0\"", screen);
+        }
+    }
 }
