@@ -42,6 +42,9 @@ public static class Prefabs
         { "UILocal/Prefabs/Gacha/summon_sliver", typeof(Animation) },
         { "UILocal/Prefabs/Gacha/summon_gold", typeof(Animation) },
         { "UILocal/Prefabs/Gacha/summon_Soul", typeof(Animation) },
+        { "UILocal/Prefabs/LobbyUILoading01", typeof(UIPanel) },
+        { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
+        { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -163,6 +166,13 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
+        { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
+        { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
+        { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
+        { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
+        { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
+        { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
@@ -225,13 +235,18 @@ public static class Prefabs
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
+        { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
+        { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
+        { "UIChessBoard.objectlist", 2 },
+        { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon),
     };
 
     // Windows that no code opens, each by a button named as its class on the prefab of the window it
@@ -306,6 +321,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (name.Length == 0)
+        {
+            // A folder's path names no asset.
+            return null;
+        }
         if (path.StartsWith("Sound/"))
         {
             // A sound is a blank clip: the audio stand-in keeps what plays, nothing is heard.
@@ -347,11 +367,33 @@ public static class Prefabs
                 int slash = child.LastIndexOf('/');
                 if (there != null)
                 {
-                    Fill(there.gameObject, there.GetComponent(type) ?? there.gameObject.AddComponent(type));
+                    if (type != null)
+                    {
+                        Fill(there.gameObject, there.GetComponent(type) ?? there.gameObject.AddComponent(type));
+                    }
                 }
                 else
                 {
-                    Build(slash < 0 ? go : go.transform.Find(child.Substring(0, slash)).gameObject, child.Substring(slash + 1), type);
+                    // Parents missing on the path are built blank.
+                    GameObject parent = go;
+                    foreach (string part in (slash < 0 ? string.Empty : child.Substring(0, slash)).Split('/', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        parent = parent.transform.Find(part) != null ? parent.transform.Find(part).gameObject : Build(parent, part);
+                    }
+                    // A field's object of that name is moved there, so that the field holds the child.
+                    Transform field = slash < 0 ? null : go.transform.Find(child.Substring(slash + 1));
+                    if (field == null)
+                    {
+                        Build(parent, child.Substring(slash + 1), type);
+                    }
+                    else
+                    {
+                        field.parent = parent.transform;
+                        if (type != null)
+                        {
+                            Fill(field.gameObject, field.GetComponent(type) ?? field.gameObject.AddComponent(type));
+                        }
+                    }
                 }
             }
         }
@@ -436,7 +478,9 @@ public static class Prefabs
                     }
                     else if (f.FieldType == typeof(GameObject))
                     {
-                        f.SetValue(c, Build(go, f.Name));
+                        // A child built under the field's name (s_children) is the one it holds.
+                        Transform named = FindDeep(go.transform, f.Name);
+                        f.SetValue(c, named != null ? named.gameObject : Build(go, f.Name));
                     }
                     else if (f.FieldType == typeof(Transform))
                     {
@@ -465,8 +509,10 @@ public static class Prefabs
                         {
                             continue;
                         }
-                        GameObject child = Build(go, f.Name);
-                        Component part = child.AddComponent(f.FieldType);
+                        // A child built under the field's name (s_children) is the one it holds.
+                        Transform named = FindDeep(go.transform, f.Name);
+                        GameObject child = named != null ? named.gameObject : Build(go, f.Name);
+                        Component part = child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType);
                         f.SetValue(c, part);
                         string load;
                         if (part is UILoadCommon && s_loads.TryGetValue(t.Name + "." + f.Name, out load))
@@ -494,6 +540,16 @@ public static class Prefabs
                         f.SetValue(c, array);
                     }
                 }
+                else if (IsInspectorSet(f) && f.GetValue(c) is System.Collections.IList list && list.Count == 0 && f.FieldType.IsGenericType
+                    && typeof(Component).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]) && s_arrays.TryGetValue(t.Name + "." + f.Name, out int count))
+                {
+                    // An inspector-set list, as an array above.
+                    Type element = f.FieldType.GetGenericArguments()[0];
+                    for (int i = 0; i < count; i++)
+                    {
+                        list.Add(Build(go, f.Name + i, element).GetComponent(element));
+                    }
+                }
             }
             foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
             {
@@ -509,6 +565,19 @@ public static class Prefabs
                 }
             }
         }
+    }
+
+    private static Transform FindDeep(Transform t, string name)
+    {
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform found = t.GetChild(i).name == name ? t.GetChild(i) : FindDeep(t.GetChild(i), name);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
     }
 
     private static bool IsAbove(GameObject go, Type type)
