@@ -32,6 +32,21 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
+    };
+
+    // Prefabs carrying more than one component the code asks of them.
+    private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
+    {
+        { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
+    };
+
+    // Prefabs whose children the inspector sets up further.
+    private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
+    {
+        { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
+        { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
@@ -72,13 +87,19 @@ public static class Prefabs
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {
-            component = s_game.GetType(name);
+            component = name.Length > 0 ? s_game.GetType(name) : null;
             if (component != null && (!typeof(Component).IsAssignableFrom(component) || component.IsAbstract))
             {
                 component = null;
             }
         }
-        GameObject go = Build(null, name, component);
+        Type[] more;
+        GameObject go = s_more.TryGetValue(path, out more) ? Build(null, name, more) : Build(null, name, component);
+        Action<GameObject> setup;
+        if (s_setup.TryGetValue(path, out setup))
+        {
+            setup(go);
+        }
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {
@@ -109,7 +130,7 @@ public static class Prefabs
         return go;
     }
 
-    private static void Fill(GameObject go, Component c)
+    public static void Fill(GameObject go, Component c)
     {
         for (Type t = c.GetType(); t != null && t.Assembly == s_game; t = t.BaseType)
         {

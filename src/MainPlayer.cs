@@ -796,9 +796,12 @@ public class MainPlayer : Singleton<MainPlayer>
         return count;
     }
 
+    /// <summary>
+    /// The equipment bag's room (the EquipItemBagMax setting).
+    /// </summary>
     public int GetEquipItemBagMax()
     {
-        throw new System.NotImplementedException();
+        return int.Parse(CommonData.Instance.GetSetting("EquipItemBagMax"));
     }
 
     public bool IsNewEquipItemBagNotFull()

@@ -1,0 +1,82 @@
+// The stage windows' prefab content that the code reads from arrays or from children of its fields'
+// objects: the stage map (UIBattleStageInfo: its level nodes, and the level node prefab with the
+// children UILevel.setUP finds) and the stage window's star chests (UIBattleStarReward).
+using UnityEngine;
+
+public static class StagePrefabs
+{
+    // A map of three levels joined by two lines, as the stage map prefabs are laid out.
+    public static void StageMap(GameObject go)
+    {
+        UIBattleStageInfo map = go.GetComponent<UIBattleStageInfo>();
+        Prefabs.Build(go, "stage");
+        // The newest open level is found at run time, not set in the prefab.
+        Object.DestroyImmediate(map.LastLevel.gameObject);
+        map.LastLevel = null;
+        GameObject levelObj = map.LevelObj;
+        Prefabs.Build(levelObj, "sfx_LoopPoints_Big");
+        Prefabs.Build(Prefabs.Build(levelObj, "Level"), "Label", typeof(UILabel));
+        GameObject star = Prefabs.Build(levelObj, "Star");
+        for (int i = 0; i < 3; i++)
+        {
+            Prefabs.Build(star, "Star" + i, typeof(UISprite));
+        }
+        map.LevelList = new UILevel[5];
+        for (int i = 0; i < map.LevelList.Length; i++)
+        {
+            bool line = i % 2 == 1;
+            GameObject node = new GameObject(line ? "Line_" + (i / 2 + 1) : "Level_" + (i / 2 + 1));
+            node.SetActive(false);
+            node.transform.parent = go.transform;
+            node.AddComponent(line ? typeof(UISprite) : typeof(UIButton));
+            node.AddComponent<BoxCollider>();
+            map.LevelList[i] = node.AddComponent<UILevel>();
+            map.LevelList[i].Type = line ? LevelType.Line : LevelType.Level;
+            node.SetActive(true);
+        }
+    }
+
+    // Three chests, each with its open and closed sprites and its star label.
+    public static void StarReward(GameObject go)
+    {
+        UIBattleStarReward reward = go.GetComponent<UIBattleSetting>().StarReward;
+        Prefabs.Fill(reward.gameObject, reward);
+        Prefabs.Fill(reward.RewardDialog.gameObject, reward.RewardDialog);
+        reward.RewardDialog.ItemIcons = new ItemSlot[0];
+        Chest(reward.MainBoxButton.gameObject);
+        reward.BoxButtons = new UIButton[3];
+        for (int i = 0; i < 3; i++)
+        {
+            reward.BoxButtons[i] = Prefabs.Build(reward.gameObject, "Box" + (i + 1), typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+            Chest(reward.BoxButtons[i].gameObject);
+        }
+    }
+
+    private static void Chest(GameObject button)
+    {
+        Prefabs.Build(button, "Open");
+        Prefabs.Build(button, "Sprite");
+        Prefabs.Build(button, "Label", typeof(UILabel));
+    }
+
+    // The level info window: the enemy icons' panel, three rank stars, and the rows that its code
+    // shows and hides through the parents of the sweep buttons, the tries and the sweep tickets.
+    public static void LevelInfo(GameObject go)
+    {
+        UILevelInfo info = go.GetComponent<UILevelInfo>();
+        info.Headslot.AddComponent<UIPanel>();
+        for (int i = 0; i < info.RankStar.Length; i++)
+        {
+            info.RankStar[i] = Prefabs.Build(info.starSlot.gameObject, "Star" + i, typeof(UISprite)).GetComponent<UISprite>();
+        }
+        GameObject raids = Prefabs.Build(go, "RaidsRow");
+        info.RaidsBtn.transform.parent = raids.transform;
+        info.Raids10Btn.transform.parent = raids.transform;
+        Prefabs.Build(info.RaidsBtn.gameObject, "Label", typeof(UILabel));
+        Prefabs.Build(info.Raids10Btn.gameObject, "Label", typeof(UILabel));
+        GameObject daily = Prefabs.Build(Prefabs.Build(go, "DailyRow"), "DailyTimesBg");
+        info.DailyTimes.transform.parent = daily.transform;
+        info.BuyTimesBtn.transform.parent = daily.transform.parent;
+        info.RaidsTicket.transform.parent = Prefabs.Build(go, "TicketRow").transform;
+    }
+}
