@@ -42,7 +42,12 @@ public static class StagePrefabs
         UIBattleStarReward reward = go.GetComponent<UIBattleSetting>().StarReward;
         Prefabs.Fill(reward.gameObject, reward);
         Prefabs.Fill(reward.RewardDialog.gameObject, reward.RewardDialog);
-        reward.RewardDialog.ItemIcons = new ItemSlot[0];
+        reward.RewardDialog.Button.gameObject.AddComponent<BoxCollider>();
+        reward.RewardDialog.ItemIcons = new ItemSlot[3];
+        for (int i = 0; i < 3; i++)
+        {
+            reward.RewardDialog.ItemIcons[i] = Prefabs.Build(reward.RewardDialog.ItemGrid.gameObject, "Item" + i, typeof(ItemSlot)).GetComponent<ItemSlot>();
+        }
         Chest(reward.MainBoxButton.gameObject);
         reward.BoxButtons = new UIButton[3];
         for (int i = 0; i < 3; i++)

@@ -851,11 +851,33 @@ public class MainPlayer : Singleton<MainPlayer>
 
     /// <summary>
     /// Puts a reward item into the player's hands and reports how it was turned (money, hero,
-    /// hero chips, stamina).
+    /// hero chips, stamina). A hero card gives value = its hero; a card of a hero not yet owned
+    /// brings the hero (flag1), and the cards left turn to the hero's chips (flag2). Other items
+    /// and money are added as they are.
     /// </summary>
     public void ParseItem(Item item, ref int value, ref bool flag1, ref bool flag2, ref bool flag3, ref bool flag4)
     {
-        throw new System.NotImplementedException();
+        if (item.Type != ItemType.HeroCard)
+        {
+            AddItem(item.ID, item.Amount);
+            return;
+        }
+        item.ToHeroID(ref value);
+        int cards = item.Amount;
+        if (GetHeroByID(value) == null)
+        {
+            Heros.AddHero(new Hero(value));
+            flag1 = true;
+            cards -= 1;
+        }
+        flag2 = true;
+        int chipID = 0;
+        int chips = 0;
+        item.ToChip(ref chipID, ref chips);
+        if (chipID != 0 && cards > 0)
+        {
+            AddItem(chipID, chips * cards);
+        }
     }
 
     public bool IsItemCombine(string id, int amount = 1, bool forHero = false)

@@ -1,0 +1,76 @@
+using UnityEngine;
+using Xunit;
+
+// Stages, team choice, mail, quests and activities from the lobby as the host wires them.
+[Collection("Engine")]
+public class StageTests
+{
+    private static string Label(string path)
+    {
+        return GameObject.Find(path).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void The_stage_map_shows_the_newest_stage_refuses_a_locked_level_and_opens_an_open_one()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(5);
+            Assert.Equal("Town Outskirts", Label("UIBattle/StageTitle"));
+            Assert.Equal("03/03", Label("StarReward/MainButtonLabel"));
+
+            // 1-3 opens after 1-2, which is not cleared: its node takes no tap.
+            run.Tap("Level_3");
+            HostRun.Frames(2);
+            Assert.Null(GameObject.Find("UILevelInfo"));
+
+            run.Tap("Level_2");
+            HostRun.Frames(2);
+            Assert.Equal("1-2 The Bridge", Label("UILevelInfo/LevelTitle"));
+            Assert.Contains("5/5", Label("DailyTimes"));
+        }
+    }
+
+    [Fact]
+    public void A_stage_star_chest_is_claimed_once_its_stars_are_reached()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(2);
+            run.Tap("StarReward/Box1");
+            run.Tap("RewardDialog/Button");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.True(Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 1));
+            Assert.Equal("Claimed", Label("RewardDialog/ButtonLabel"));
+            Assert.Equal(60, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+        }
+    }
+
+    [Fact]
+    public void The_team_choice_refuses_an_empty_team_and_a_team_enters_the_stage()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(2);
+            run.Tap("Level_2");
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            foreach (string hero in new[] { "Hero10101", "Hero10201", "Hero10301" })
+            {
+                run.Tap("TeamGrid/" + hero + "/m_Button");
+            }
+            run.Tap("FightButton");
+            Assert.Contains("Put a hero in the team first.", run.Screen());
+
+            run.Tap("HeroGrid/Hero10401/m_Button");
+            Assert.Equal(1, Singleton<MainPlayer>.Instance.GetTeamCount(1));
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+            Assert.Equal(100101, Singleton<BattleInfo>.Instance.levelID);
+            Assert.NotNull(GameObject.Find("UILoading"));
+        }
+    }
+}
