@@ -41,6 +41,8 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
         { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
         { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
+        { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
+        { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.

@@ -84,4 +84,26 @@ public static class StagePrefabs
         info.BuyTimesBtn.transform.parent = daily.transform.parent;
         info.RaidsTicket.transform.parent = Prefabs.Build(go, "TicketRow").transform;
     }
+
+    // The mail box: its vertical scroll view holding four reused mail cells.
+    public static void MailBox(GameObject go)
+    {
+        UIMailBox box = go.GetComponent<UIMailBox>();
+        box.scrollpanel.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        box.WrapContent.transform.parent = box.scrollpanel.transform;
+        for (int i = 0; i < 4; i++)
+        {
+            Prefabs.Build(box.WrapContent.gameObject, "Mail" + i, typeof(MailSlot), typeof(UIButton), typeof(BoxCollider));
+        }
+    }
+
+    // A mail: its scroll view, the grids of its money and items, and the OK button's label.
+    public static void Mail(GameObject go)
+    {
+        UIMail mail = go.GetComponent<UIMail>();
+        mail.scrollpanel.gameObject.AddComponent<UIScrollView>();
+        Prefabs.Build(mail.currencyWidget.gameObject, "Grid", typeof(UIGrid));
+        Prefabs.Build(mail.itemWidget.gameObject, "Grid", typeof(UIGrid)).GetComponent<UIGrid>().maxPerLine = 5;
+        Prefabs.Build(mail.OKBtn.gameObject, "Label", typeof(UILabel));
+    }
 }

@@ -1407,11 +1407,27 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Asks the server for the mail box, then calls onLoaded.
+    /// Asks the server for the mail box (mail/loadmail: "mailList", the mails as Mail reads them),
+    /// then calls onLoaded.
     /// </summary>
     public void LoadMailBox(Action onLoaded)
     {
-        throw new System.NotImplementedException();
+        CUIWebService.RequestWithConnectUI("mail/loadmail", "{}", true, true, (result) =>
+        {
+            MailList.Clear();
+            List<object> mails = result.jsonValue.Get<List<object>>("mailList", null);
+            if (mails != null)
+            {
+                foreach (object mail in mails)
+                {
+                    MailList.Add(new Mail(mail as Dictionary<string, object>));
+                }
+            }
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        });
     }
 
     /// <summary>

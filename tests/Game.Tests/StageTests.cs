@@ -73,4 +73,31 @@ public class StageTests
             Assert.NotNull(GameObject.Find("UILoading"));
         }
     }
+
+    [Fact]
+    public void The_mail_box_lists_the_mails_and_one_is_read_and_one_taken()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Assert.Equal(3, Singleton<MainPlayer>.Instance.MailList.Count);
+            run.Tap("MenuPanel/Mail");
+            HostRun.Frames(2);
+            Assert.Equal("[FFFAAA]A gift for you[-]", Label("Mail0/title"));
+
+            run.Tap("Mail1");
+            HostRun.RunUntil(() => GameObject.Find("UIMail") != null);
+            Assert.Equal("[333333]Welcome to the town.[-]", Label("UIMail/Text"));
+            Assert.True(Singleton<MainPlayer>.Instance.MailList.Exists(m => m.MailIndex == 2 && m.isRead));
+            run.Tap("UIMail/closebtn");
+            HostRun.RunUntil(() => GameObject.Find("UIMail") == null && GameObject.Find("Mail0") != null);
+
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("Mail0");
+            HostRun.RunUntil(() => GameObject.Find("UIMail") != null);
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
+            Assert.Equal(2, Singleton<MainPlayer>.Instance.MailList.Count);
+        }
+    }
 }
