@@ -43,11 +43,13 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
         { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
+        { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
     };
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
@@ -85,6 +87,7 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
         { "UILocal/Prefabs/Battle/UILoading", typeof(UIPanel) },
+        { "UILocal/Prefabs/UIQuestData", typeof(UISprite) },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where

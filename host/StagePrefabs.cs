@@ -106,4 +106,10 @@ public static class StagePrefabs
         Prefabs.Build(mail.itemWidget.gameObject, "Grid", typeof(UIGrid)).GetComponent<UIGrid>().maxPerLine = 5;
         Prefabs.Build(mail.OKBtn.gameObject, "Label", typeof(UILabel));
     }
+
+    // The quest list's scroll panel.
+    public static void Quest(GameObject go)
+    {
+        go.GetComponent<UIQuest>().m_Scroll.gameObject.AddComponent<UIPanel>();
+    }
 }

@@ -426,9 +426,10 @@ public class Main : Singleton<Main>
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
             // The player is known: read back the player's own options (the auto-battle ones).
             Singleton<Option>.Instance.LoadAccountSetting();
-            // The features this server turns on (IsVersionEnable) and the mail box are known before
-            // the lobby opens.
-            CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.LoadMailBox(onFinished));
+            // The features this server turns on (IsVersionEnable), the mail box and the quests are
+            // known before the lobby opens.
+            CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.LoadMailBox(() =>
+                Singleton<MainPlayer>.Instance.questrecord.LoadQuestList(onFinished)));
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);

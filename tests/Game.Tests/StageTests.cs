@@ -100,4 +100,29 @@ public class StageTests
             Assert.Equal(2, Singleton<MainPlayer>.Instance.MailList.Count);
         }
     }
+
+    [Fact]
+    public void A_finished_quest_is_taken_and_an_unfinished_one_leads_to_its_guide_instead()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Quest");
+            HostRun.Frames(2);
+            Assert.Equal("0/1", Label("UIQuestData/Progress"));
+            run.Tap("UIQuestData/Button");
+            HostRun.Frames(2);
+            Assert.Equal("1-2 The Bridge", Label("UILevelInfo/LevelTitle"));
+            Assert.False(Singleton<MainPlayer>.Instance.questrecord.IsQuestClear(2));
+        }
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Quest");
+            run.Tap("m_DailyButton");
+            HostRun.Frames(5);
+            Assert.Equal("Done", Label("UIQuestData/Progress"));
+            run.Tap("UIQuestData/Button");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.True(Singleton<MainPlayer>.Instance.questrecord.IsQuestClear(1));
+        }
+    }
 }
