@@ -32,10 +32,25 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/HUD/HUD_HPBar", typeof(HUDHPBarSprite) },
+        { "UILocal/HUD/HUD_BossHPBar", typeof(HUDBossHPBarSprite) },
+        { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
+        { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
         { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
     };
 
-    // Prefabs whose children the inspector sets up further.
+    // Prefabs carrying more than one component the code asks of them.
+    private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
+    {
+        { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
+        { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
+        { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
+        { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+        { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
+    };
+
+    // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
+    // dialogs and overlays that wait hidden until the code shows them.
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
@@ -44,7 +59,62 @@ public static class Prefabs
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
         { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
         { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
+        { "UILocal/Prefabs/HUD_LevelOption", go =>
+            {
+                HUDLevelOption option = go.GetComponent<HUDLevelOption>();
+                option.AutoBtn.gameObject.AddComponent<UIButton>();
+                option.PauseBtn.gameObject.AddComponent<UIButton>();
+                Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+            }
+        },
+        { "UILocal/Prefabs/HUD_PlayerStats", go =>
+            {
+                // The portraits of the main PC and the members are HUDCharacter buttons.
+                foreach (string field in new[] { "prefabs_mainPlayer", "prefabs_member" })
+                {
+                    GameObject portrait = (GameObject)typeof(HUDCharacterState).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(go.GetComponent<HUDCharacterState>());
+                    portrait.AddComponent<UIButton>();
+                    Fill(portrait, portrait.AddComponent<HUDCharacter>());
+                }
+            }
+        },
+        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/HUD_BasePagePanel", go =>
+            {
+                HUDGameUI ui = go.GetComponent<HUDGameUI>();
+                Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
+                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish);
+            }
+        },
     };
+
+    // A character model: its animation, its body's collider, and the bones that the fight code finds
+    // by name (Reference/APControl carries the hit collider; T_GP and T_CA hold what it carries,
+    // TopPos is over its head).
+    private static void BuildModel(GameObject model)
+    {
+        model.AddComponent<Animation>();
+        model.AddComponent<CharacterController>();
+        GameObject reference = Build(model, "Reference");
+        Build(reference, "APControl", typeof(CapsuleCollider));
+        Build(reference, "T_GP");
+        Build(reference, "T_CA");
+        Build(reference, "Hips");
+        Build(reference, "Spine");
+        Build(model, "TopPos").transform.localPosition = new Vector3(0f, 2f, 0f);
+    }
+
+    private static void Hide(params UnityEngine.Object[] objects)
+    {
+        foreach (UnityEngine.Object o in objects)
+        {
+            GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+            if (go != null)
+            {
+                go.SetActive(false);
+            }
+        }
+    }
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
@@ -79,15 +149,32 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon),
     };
 
-    // Prefabs whose root carries a second component that the loading code asks of it.
-    private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
+    // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
+    private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
     {
-        { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
-        { "UILocal/Prefabs/Battle/UILoading", typeof(UIPanel) },
-        { "UILocal/Prefabs/UIQuestData", typeof(UISprite) },
+        { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Use"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
+    };
+
+    // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
+    // in, the cells' component and their number.
+    private static readonly Dictionary<(Type, string), (string, Type, int)> s_cells = new Dictionary<(Type, string), (string, Type, int)>
+    {
+        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3) },
+    };
+
+    // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
+    // the field holding that input, or null where the code reads the label alone.
+    private static readonly Dictionary<(Type, string), string> s_inputLabels = new Dictionary<(Type, string), string>
+    {
+        { (typeof(UIGuildFree), "_create_Input"), "_create_Input_Value" },
+        { (typeof(UIGuildFree), "_search_Input"), null },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -118,6 +205,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (path.StartsWith("Texture/"))
+        {
+            // Missing art: a blank texture named as its file, or none where the path names no file.
+            return name == string.Empty ? null : new Texture2D(1, 1) { name = name };
+        }
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {
@@ -127,9 +219,12 @@ public static class Prefabs
                 component = null;
             }
         }
-        Type second;
-        s_second.TryGetValue(path, out second);
-        GameObject go = Build(null, name, component, second);
+        Type[] more;
+        GameObject go = s_more.TryGetValue(path, out more) ? Build(null, name, more) : Build(null, name, component);
+        if (path.StartsWith("Model/"))
+        {
+            BuildModel(go);
+        }
         Action<GameObject> setup;
         if (s_setup.TryGetValue(path, out setup))
         {
@@ -182,9 +277,26 @@ public static class Prefabs
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (IsInspectorSet(f) && f.GetValue(c) == null)
+                Type component;
+                if (IsInspectorSet(f) && f.GetValue(c) == null && !s_inputLabels.ContainsValue(f.Name))
                 {
-                    if (f.FieldType == typeof(GameObject))
+                    (string, Type, int) cells;
+                    if (s_cells.TryGetValue((t, f.Name), out cells))
+                    {
+                        UIScrollView view = (UIScrollView)t.GetField(cells.Item1).GetValue(c);
+                        view.movement = UIScrollView.Movement.Vertical;
+                        GameObject grid = Build(view.gameObject, f.Name);
+                        for (int i = 0; i < cells.Item3; i++)
+                        {
+                            Build(grid, i.ToString(), cells.Item2);
+                        }
+                        f.SetValue(c, grid.AddComponent(f.FieldType));
+                    }
+                    else if (f.FieldType == typeof(GameObject) && s_fieldComponents.TryGetValue((t, f.Name), out component))
+                    {
+                        f.SetValue(c, Build(go, f.Name, component));
+                    }
+                    else if (f.FieldType == typeof(GameObject))
                     {
                         f.SetValue(c, Build(go, f.Name));
                     }
@@ -201,6 +313,11 @@ public static class Prefabs
                             list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
                         }
                         f.SetValue(c, list);
+                    }
+                    else if (f.FieldType == typeof(UIButton))
+                    {
+                        // An NGUI button is a sprite with a collider.
+                        f.SetValue(c, Build(go, f.Name, typeof(UISprite), typeof(BoxCollider)).AddComponent(f.FieldType));
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
@@ -232,6 +349,19 @@ public static class Prefabs
                             array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
                         }
                         f.SetValue(c, array);
+                    }
+                }
+            }
+            foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
+            {
+                if (input.Key.Item1 == t)
+                {
+                    UILabel label = (UILabel)t.GetField(input.Key.Item2).GetValue(c);
+                    UIInput field = label.gameObject.AddComponent<UIInput>();
+                    field.label = label;
+                    if (input.Value != null)
+                    {
+                        t.GetField(input.Value).SetValue(c, field);
                     }
                 }
             }
