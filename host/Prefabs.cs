@@ -45,6 +45,7 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
+        { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -59,12 +60,19 @@ public static class Prefabs
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
+        { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
     // dialogs and overlays that wait hidden until the code shows them.
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
+        { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
+        { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
+        { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
+        { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
+        { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
             {
                 HUDLevelOption option = go.GetComponent<HUDLevelOption>();
@@ -144,6 +152,7 @@ public static class Prefabs
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
             ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
+        { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
@@ -339,7 +348,7 @@ public static class Prefabs
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {
-            component = s_game.GetType(name);
+            component = name.Length > 0 ? s_game.GetType(name) : null;
             if (component != null && (!typeof(Component).IsAssignableFrom(component) || component.IsAbstract))
             {
                 component = null;
@@ -442,7 +451,7 @@ public static class Prefabs
         return go;
     }
 
-    private static void Fill(GameObject go, Component c)
+    public static void Fill(GameObject go, Component c)
     {
         for (Type t = c.GetType(); t != null && t.Assembly == s_game; t = t.BaseType)
         {

@@ -440,15 +440,17 @@ public class Main : Singleton<Main>
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
             // The player is known: read back the player's own options (the auto-battle ones).
             Singleton<Option>.Instance.LoadAccountSetting();
-            // The features this server turns on (IsVersionEnable), the relics and the chess board are
-            // known before the lobby opens, and the tutorial types the player has finished, kept here and
-            // on the server.
+            // The features this server turns on (IsVersionEnable), the relics, the chess board, the mail box
+            // and the quests are known before the lobby opens, and the tutorial types the player has
+            // finished, kept here and on the server.
             CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.relicRecord.LoadRelic(() =>
                 Singleton<MainPlayer>.Instance.ChessBoardList.LoadChessBoard(() =>
+                Singleton<MainPlayer>.Instance.LoadMailBox(() =>
+                Singleton<MainPlayer>.Instance.questrecord.LoadQuestList(() =>
                 {
                     Singleton<NewGuide>.Instance.LoadRecord();
                     Singleton<NewGuide>.Instance.LoadCheckPoint(onFinished);
-                })));
+                })))));
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);

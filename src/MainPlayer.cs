@@ -875,7 +875,9 @@ public class MainPlayer : Singleton<MainPlayer>
 
     /// <summary>
     /// Puts a reward item into the player's hands and reports how it was turned (money, hero,
-    /// hero chips, stamina).
+    /// hero chips, stamina). A hero card gives value = its hero; a card of a hero not yet owned
+    /// brings the hero (flag1), and the cards left turn to the hero's chips (flag2). Other items
+    /// and money are added as they are.
     /// </summary>
     /// <remarks>
     /// A hero card (value its hero) makes the hero when he isn't owned (flag1), its other copies
@@ -1723,11 +1725,27 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Asks the server for the mail box, then calls onLoaded.
+    /// Asks the server for the mail box (mail/loadmail: "mailList", the mails as Mail reads them),
+    /// then calls onLoaded.
     /// </summary>
     public void LoadMailBox(Action onLoaded)
     {
-        throw new System.NotImplementedException();
+        CUIWebService.RequestWithConnectUI("mail/loadmail", "{}", true, true, (result) =>
+        {
+            MailList.Clear();
+            List<object> mails = result.jsonValue.Get<List<object>>("mailList", null);
+            if (mails != null)
+            {
+                foreach (object mail in mails)
+                {
+                    MailList.Add(new Mail(mail as Dictionary<string, object>));
+                }
+            }
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        });
     }
 
     /// <summary>
