@@ -33,8 +33,97 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
         { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
-        { "UILocal/Prefabs/NewStaminaInfo", typeof(StaminaInfo) },
+        { "UILocal/HUD/HUD_HPBar", typeof(HUDHPBarSprite) },
+        { "UILocal/HUD/HUD_BossHPBar", typeof(HUDBossHPBarSprite) },
+        { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
+        { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
     };
+
+    // Prefabs carrying more than one component the code asks of them.
+    private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
+    {
+        { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
+        { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
+        { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
+        { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+        // The level-up and unlock windows close on a tap anywhere on them; the stamina info has its own panel.
+        { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
+        { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
+        { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
+    };
+
+    // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
+    // dialogs and overlays that wait hidden until the code shows them.
+    private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
+    {
+        { "UILocal/Prefabs/HUD_LevelOption", go =>
+            {
+                HUDLevelOption option = go.GetComponent<HUDLevelOption>();
+                option.AutoBtn.gameObject.AddComponent<UIButton>();
+                option.PauseBtn.gameObject.AddComponent<UIButton>();
+                Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+            }
+        },
+        { "UILocal/Prefabs/HUD_PlayerStats", go =>
+            {
+                // The portraits of the main PC and the members are HUDCharacter buttons.
+                foreach (string field in new[] { "prefabs_mainPlayer", "prefabs_member" })
+                {
+                    GameObject portrait = (GameObject)typeof(HUDCharacterState).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(go.GetComponent<HUDCharacterState>());
+                    portrait.AddComponent<UIButton>();
+                    Fill(portrait, portrait.AddComponent<HUDCharacter>());
+                }
+            }
+        },
+        { "UILocal/Prefabs/LoginScreen", go =>
+            {
+                // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
+                Message(go, "ConfirmBtn", "OnConfirmed");
+                Message(go, "CancelBtn", "OnCanceled");
+                foreach (UIInput input in go.GetComponentsInChildren<UIInput>())
+                {
+                    input.label = Build(input.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
+                    input.label.trueTypeFont = new Font();
+                }
+            }
+        },
+        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/HUD_BasePagePanel", go =>
+            {
+                HUDGameUI ui = go.GetComponent<HUDGameUI>();
+                Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
+                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish);
+            }
+        },
+    };
+
+    // A character model: its animation, its body's collider, and the bones that the fight code finds
+    // by name (Reference/APControl carries the hit collider; T_GP and T_CA hold what it carries,
+    // TopPos is over its head).
+    private static void BuildModel(GameObject model)
+    {
+        model.AddComponent<Animation>();
+        model.AddComponent<CharacterController>();
+        GameObject reference = Build(model, "Reference");
+        Build(reference, "APControl", typeof(CapsuleCollider));
+        Build(reference, "T_GP");
+        Build(reference, "T_CA");
+        Build(reference, "Hips");
+        Build(reference, "Spine");
+        Build(model, "TopPos").transform.localPosition = new Vector3(0f, 2f, 0f);
+    }
+
+    private static void Hide(params UnityEngine.Object[] objects)
+    {
+        foreach (UnityEngine.Object o in objects)
+        {
+            GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+            if (go != null)
+            {
+                go.SetActive(false);
+            }
+        }
+    }
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
@@ -52,31 +141,15 @@ public static class Prefabs
             ("AreaGrid/0", typeof(UIButton)), ("AreaGrid/0/Server", typeof(UILabel)), ("AreaGrid/1", typeof(UIButton)), ("AreaGrid/1/Server", typeof(UILabel)) } },
         { "UILocal/Prefabs/SelectIcon", new[] { ("scrollviewpanel", typeof(UIScrollView)), ("WrapContent/Row0", typeof(IconGridCtrl)),
             ("WrapContent/Row0/Icon1", typeof(HeadIcon)), ("WrapContent/Row0/Icon2", typeof(HeadIcon)), ("WrapContent/Row0/Icon3", typeof(HeadIcon)), ("WrapContent/Row0/Icon4", typeof(HeadIcon)) } },
-        { "UILocal/Prefabs/UIHeroView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Classification0", typeof(UIButton)),
-            ("m_Classification1", typeof(UIButton)), ("m_Classification2", typeof(UIButton)), ("m_Classification3", typeof(UIButton)),
-            ("m_Classification4", typeof(UIButton)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Card", typeof(UIHeroCard)),
-            ("m_Wrap/Cell0/Card", typeof(UIPanel)), ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Card", typeof(UIHeroCard)),
-            ("m_Wrap/Cell1/Card", typeof(UIPanel)), ("m_Wrap/Cell2", typeof(UIButton)), ("m_Wrap/Cell2/Card", typeof(UIHeroCard)),
-            ("m_Wrap/Cell2/Card", typeof(UIPanel)) } },
+        { "UILocal/Prefabs/UIHeroView", HeroViewChildren() },
         { "UILocal/Prefabs/BackPack/UIBlock_Level", new[] { ("Stage/LevelBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/UIHeroData", new[] { ("", typeof(Animation)), ("GemUI/LoadEquipments0/Equipment", typeof(UIEquipment)),
+            ("GemUI/LoadEquipments1/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments2/Equipment", typeof(UIEquipment)),
+            ("GemUI/LoadEquipments3/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments4/Equipment", typeof(UIEquipment)),
+            ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
+        { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
-    };
-
-    // What the inspector wires in a prefab beyond its fields' objects.
-    private static readonly Dictionary<string, Action<GameObject>> s_wiring = new Dictionary<string, Action<GameObject>>
-    {
-        { "UILocal/Prefabs/LoginScreen", go =>
-            {
-                // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
-                Message(go, "ConfirmBtn", "OnConfirmed");
-                Message(go, "CancelBtn", "OnCanceled");
-                foreach (UIInput input in go.GetComponentsInChildren<UIInput>())
-                {
-                    input.label = Build(input.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
-                    input.label.trueTypeFont = new Font();
-                }
-            } },
     };
 
     // A child button that sends the message to the object on a click (NGUI's UIButtonMessage).
@@ -87,13 +160,57 @@ public static class Prefabs
         sender.functionName = message;
     }
 
+    // The hero list's classification buttons and cells: each cell a button holding a hero card with its
+    // icon and six equipment slots (Icon, BK, Plus).
+    private static (string, Type)[] HeroViewChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("m_Scroll", typeof(UIPanel)) };
+        for (int i = 0; i < 5; i++)
+        {
+            children.Add(("m_Classification" + i, typeof(UIButton)));
+        }
+        for (int i = 0; i < 6; i++)
+        {
+            string card = "m_Wrap/Cell" + i + "/Card";
+            children.AddRange(new[] { ("m_Wrap/Cell" + i, typeof(UIButton)), (card, typeof(UIHeroCard)), (card, typeof(UIPanel)) });
+            for (int j = 0; j < 6; j++)
+            {
+                foreach (string part in new[] { "Icon", "BK", "Plus" })
+                {
+                    children.Add((card + "/m_Equipments" + j + "/" + part, typeof(UISprite)));
+                }
+            }
+        }
+        return children.ToArray();
+    }
+
+    // The equip window: its panels slide (TweenPosition), the item's slot, and the icons of the combine path
+    // and the material cell (Icon, Frame, IsChip, Amount) that it copies.
+    private static (string, Type)[] HeroEquipChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("MainPanel", typeof(TweenPosition)), ("SubPanel", typeof(TweenPosition)),
+("m_MainButton", typeof(UIButtonScale)), ("ItemMaterial", typeof(UIButton)),
+            ("ItemMaterial", typeof(UIButtonSoundPlayer)) };
+        foreach (string cell in new[] { "ItemMaterial", "SubItemIcons0", "SubItemIcons1", "SubItemIcons2", "SubItemIcons3" })
+        {
+            if (cell != "ItemMaterial")
+            {
+                children.Add((cell, typeof(UIButton)));
+            }
+            children.AddRange(new[] { (cell + "/Icon", typeof(UITexture)), (cell + "/Frame", typeof(UISprite)), (cell + "/IsChip", typeof(UISprite)),
+                (cell + "/Amount", typeof(UILabel)) });
+        }
+        return children.ToArray();
+    }
+
     // Inspector-set arrays and lists ("Class.field") with the number of elements the prefab holds (others are empty).
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
-        { "UIHeroView.m_Classification", 5 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
-        { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
+        { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
+        { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
+        { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
@@ -101,16 +218,6 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon),
-    };
-
-    // Prefabs whose root carries a second component that the loading code asks of it.
-    private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
-    {
-        { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
-        // The level-up and unlock windows close on a tap anywhere on them.
-        { "UILocal/Prefabs/UILevelUp0714", typeof(UIButton) },
-        { "UILocal/Prefabs/UISystemOpen", typeof(UIButton) },
-        { "UILocal/Prefabs/NewStaminaInfo", typeof(UIPanel) },
     };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
@@ -185,17 +292,25 @@ public static class Prefabs
                 component = null;
             }
         }
-        Type second;
-        s_second.TryGetValue(path, out second);
-        GameObject go = Build(null, name, component, second);
+        Type[] more;
+        GameObject go = s_more.TryGetValue(path, out more) ? Build(null, name, more) : Build(null, name, component);
+        if (path.StartsWith("Model/"))
+        {
+            BuildModel(go);
+        }
+        Action<GameObject> setup;
+        if (s_setup.TryGetValue(path, out setup))
+        {
+            setup(go);
+        }
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {
             foreach ((string child, Type type) in children)
             {
-                // A child of a child is named by its path; a child that is there gets the component (added if
-                // missing) with its own inspector-set fields.
-                Transform there = go.transform.Find(child);
+                // A child of a child is named by its path, the prefab itself by ""; a child that is there gets the
+                // component (added if missing) with its own inspector-set fields.
+                Transform there = child.Length == 0 ? go.transform : go.transform.Find(child);
                 int slash = child.LastIndexOf('/');
                 if (there != null)
                 {
@@ -207,13 +322,22 @@ public static class Prefabs
                 }
             }
         }
-        Action<GameObject> wiring;
-        if (s_wiring.TryGetValue(path, out wiring))
+        string[] clips;
+        if (s_clips.TryGetValue(path, out clips))
         {
-            wiring(go);
+            foreach (string clip in clips)
+            {
+                go.GetComponent<Animation>().AddClip(new AnimationClip(), clip);
+            }
         }
         return go;
     }
+
+    // The clips a prefab's Animation plays by name (blank: they end at once).
+    private static readonly Dictionary<string, string[]> s_clips = new Dictionary<string, string[]>
+    {
+        { "UILocal/Prefabs/UIHeroData", new[] { "UI_hero_rankup" } },
+    };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type
     // hold blank child objects of that type, named after the field.
@@ -293,6 +417,11 @@ public static class Prefabs
                         GameObject child = Build(go, f.Name);
                         Component part = child.AddComponent(f.FieldType);
                         f.SetValue(c, part);
+                        string load;
+                        if (part is UILoadCommon && s_loads.TryGetValue(t.Name + "." + f.Name, out load))
+                        {
+                            ((UILoadCommon)part).m_sPath = load;
+                        }
                         if (s_panels.Contains(f.FieldType))
                         {
                             Fill(child, part);
@@ -343,9 +472,19 @@ public static class Prefabs
         return false;
     }
 
+    // The shared prefab each UILoadCommon field ("Class.field") places under itself.
+    private static readonly Dictionary<string, string> s_loads = new Dictionary<string, string>
+    {
+        { "UIHero.m_uiLoadIcon", "UILocal/Common/HeroIcon" }, { "UIHeroEquip.m_ItemLoader", "UILocal/Prefabs/ItemSlot" },
+        { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
+    };
+
+    // Fields hidden in the inspector whose value the prefab still holds.
+    private static readonly HashSet<string> s_hidden = new HashSet<string> { "UIHeroDataGem.RankUpButton" };
+
     private static bool IsInspectorSet(FieldInfo f)
     {
-        return !f.IsInitOnly && !f.IsDefined(typeof(HideInInspector), false) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+        return !f.IsInitOnly && (!f.IsDefined(typeof(HideInInspector), false) || s_hidden.Contains(f.DeclaringType.Name + "." + f.Name)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
     }
 }

@@ -78,7 +78,27 @@ public static class Scenes
         Engine.RegisterScene("FightingScene", () =>
         {
             BuildCameras();
-            Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(TELRIRELTutorialState)).tag = "main_control";
+            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(NPCPool), typeof(TreasureObjectPool));
+            main.tag = "main_control";
+            // The camera follows the main PC (Scene3D.MainCameraCtrl, set in the scene).
+            TELRIRELMainController ctrl = main.GetComponent<TELRIRELMainController>();
+            // The HUD's camera is the UI camera.
+            System.Reflection.FieldInfo camera2D = typeof(TELRIRELMainController).GetField("camera2D", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Unset((Camera)camera2D.GetValue(ctrl));
+            camera2D.SetValue(ctrl, GameObject.FindGameObjectWithTag("CUICamera").GetComponent<Camera>());
+            Unset(ctrl.MainCameraCtrl);
+            ctrl.MainCameraCtrl = ctrl.CameraMain.gameObject.AddComponent<SmoothFollow>();
+            // The scene's most monsters on the field at once.
+            ctrl.edMaxEnemyLimit = 10;
+            // The characters, the chest and the tutorial are made at run time, not set in the scene.
+            Unset(ctrl.MainPC);
+            Unset(ctrl.Friend);
+            Unset(ctrl.SelectedChest);
+            Unset(ctrl.TutorialState);
+            Unset(ctrl.SaveController);
+            ctrl.MainPC = ctrl.Friend = null;
+            ctrl.SelectedChest = null;
+            ctrl.TutorialState = null;
         });
         Engine.RegisterScene("BattleReward", () => { Prefabs.Build(BuildCameras(), "BattleRewardPanel", typeof(BattleRewardPanel)); });
         Engine.RegisterScene("NetworkingScene", () =>
@@ -86,6 +106,15 @@ public static class Scenes
             BuildCameras();
             Prefabs.Build(null, "NetworkClientMain", typeof(NetworkClientMain)).tag = "main_control";
         });
+    }
+
+    // Removes a blank object that the prefab builder gave a field the scene leaves unset.
+    private static void Unset(Component component)
+    {
+        if (component != null)
+        {
+            UnityEngine.Object.DestroyImmediate(component.gameObject);
+        }
     }
 
     // The UI root (tagged NGUIRoot) with its camera (tagged CUICamera), and the main camera (tagged
