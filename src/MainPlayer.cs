@@ -184,7 +184,8 @@ public class MainPlayer : Singleton<MainPlayer>
     /// <summary>
     /// Reads the game server's login reply. Keys absent from the reply leave their value as it
     /// is. Read: "AccountID", "Name", "Icon", "Level", "EXP", "VIP", "ChargeMoney", "NewGuide",
-    /// "FirstLogin", "ReNameCount", "GM" (1 for a game master account), the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
+    /// "FirstLogin", "ReNameCount", the beginner gift's pictures "NewGuidePic1" (today's) and "NewGuidePic2"
+    /// (the next one's), "GM" (1 for a game master account), the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
     /// "GuildCoin", "AramCoin", "BlackCoin", "GachaCoin", "Dust", "MeltingMoney", "Stamina" with
     /// "Staminatimer", "SkillPoint" with "SkillPointTimer", "PVPCount", "PVPHighestRank",
     /// "ExpeditionRecord", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
@@ -206,6 +207,8 @@ public class MainPlayer : Singleton<MainPlayer>
         _Read(data, "NewGuide", ref IsNewGuide);
         _Read(data, "FirstLogin", ref FirstLogin);
         _Read(data, "ReNameCount", ref ReNameCount);
+        _Read(data, "NewGuidePic1", ref newguidepic1);
+        _Read(data, "NewGuidePic2", ref newguidepic2);
         if (data.ContainsKey("GM"))
         {
             m_bGM = Convert.ToInt32(data["GM"]) == 1;

@@ -205,9 +205,8 @@ public class LobbyJobsTests
                 HostRun.Frames(60);
             }
             Assert.True(NewGuide.Instance.IsCurTargetType("Lobby"));
-            System.IO.File.WriteAllText("/tmp/dbg/t1.txt", run.Screen());
             run.Tap("MenuPanel/Hero");
-            HostRun.RunUntil(() => MainPlayer.Instance.GuideGiftCount == 1);
+            HostRun.RunUntil(() => MainPlayer.Instance.GuideGiftCount == 1 && run.Screen().Contains("UINewGuideGift"));
             Assert.Equal(0, NewGuide.Instance.GetCurTypeID());
             Assert.True(NewGuide.Instance.IsInFinishList(1));
         }
