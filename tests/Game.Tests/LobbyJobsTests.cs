@@ -40,6 +40,22 @@ public class LobbyJobsTests
     }
 
     [Fact]
+    public void The_player_card_leaves_the_guild_the_player_is_in()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer.Instance.GuildInformation.GuildInfor.guildid = 1001;
+            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            HostRun.Frames(5);
+            Assert.Contains("GuildBtnLabel \"UI30009\"", run.Screen());
+            run.Tap("LeaveGuideBtn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.NowGuildID() == 0);
+            Assert.Contains("GuildBtnLabel \"UI20615\"", run.Screen());
+        }
+    }
+
+    [Fact]
     public void Options_follow_the_window_reach_the_sound_and_are_read_back_on_the_next_start()
     {
         using (HostRun run = HostRun.InLobby())
