@@ -2,6 +2,7 @@
 // built when the code first loads its path, carrying the component the loading code asks for.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -32,24 +33,32 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
-        { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
         { "UILocal/HUD/HUD_HPBar", typeof(HUDHPBarSprite) },
         { "UILocal/HUD/HUD_BossHPBar", typeof(HUDBossHPBarSprite) },
         { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
         { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
+        { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
+        { "UILocal/SFX/sfx_diamondReward", typeof(UIPanel) },
+        { "UILocal/Prefabs/Gacha/summon_sliver", typeof(Animation) },
+        { "UILocal/Prefabs/Gacha/summon_gold", typeof(Animation) },
+        { "UILocal/Prefabs/Gacha/summon_Soul", typeof(Animation) },
+        { "UILocal/Prefabs/LobbyUILoading01", typeof(UIPanel) },
+        { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
+        { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
     };
 
-    // Prefabs carrying more than one component the code asks of them.
+    // Prefabs carrying more components than the one their path names, which the code asks of them.
     private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
     {
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
         { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
-        // The level-up and unlock windows close on a tap anywhere on them; the stamina info has its own panel.
+        // The level-up and unlock windows close on a tap anywhere on them.
         { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
+        { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -75,6 +84,7 @@ public static class Prefabs
                 }
             }
         },
+        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
         { "UILocal/Prefabs/LoginScreen", go =>
             {
                 // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
@@ -85,9 +95,7 @@ public static class Prefabs
                     input.label = Build(input.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
                     input.label.trueTypeFont = new Font();
                 }
-            }
-        },
-        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+            } },
         { "UILocal/Prefabs/HUD_BasePagePanel", go =>
             {
                 HUDGameUI ui = go.GetComponent<HUDGameUI>();
@@ -128,6 +136,14 @@ public static class Prefabs
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
+        { "UILocal/Prefabs/Gacha/summon_gold", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
+        { "UILocal/Prefabs/Gacha/summon_Soul", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
+        { "UILocal/Prefabs/Gacha/UIGacha", new[] { ("_break_Black", typeof(UISprite)), ("card_White/ItemSlot", typeof(ItemSlot)),
+            ("card_Green/ItemSlot", typeof(ItemSlot)), ("card_Blue/ItemSlot", typeof(ItemSlot)), ("card_Purple/ItemSlot01", typeof(ItemSlot)),
+            ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
+            ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
+            ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
@@ -150,15 +166,14 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
+        { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
+        { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
+        { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
+        { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
+        { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
+        { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
     };
-
-    // A child button that sends the message to the object on a click (NGUI's UIButtonMessage).
-    private static void Message(GameObject go, string button, string message)
-    {
-        UIButtonMessage sender = Build(go, button, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
-        sender.target = go;
-        sender.functionName = message;
-    }
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
     // icon and six equipment slots (Icon, BK, Plus).
@@ -203,38 +218,71 @@ public static class Prefabs
         return children.ToArray();
     }
 
+    // A child button that sends the message to the object on a click (NGUI's UIButtonMessage).
+    private static void Message(GameObject go, string button, string message)
+    {
+        UIButtonMessage sender = Build(go, button, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
+        sender.target = go;
+        sender.functionName = message;
+    }
+
     // Inspector-set arrays and lists ("Class.field") with the number of elements the prefab holds (others are empty).
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
+        { "CUITabWindow.m_Buttons", 3 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
+        { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
+        { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
+        { "UIChessBoard.objectlist", 2 },
+        { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon),
+    };
+
+    // Windows that no code opens, each by a button named as its class on the prefab of the window it
+    // belongs with, opening it by its path.
+    private static readonly Dictionary<string, (string, string)[]> s_opens = new Dictionary<string, (string, string)[]>
+    {
+        { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
     };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
     {
+        { (typeof(UIGacha), "card_Set"), typeof(UIGachaCardset) },
+        { (typeof(UIGacha), "vip_card_Set"), typeof(UIGachaCardset) },
         { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
         { (typeof(UIGuild), "_respect_Use"), typeof(UIPanel) },
         { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
+        { (typeof(UIGuildManager), "_manager_Manager_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildJoin), "_nopeople_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildIconList), "_buy_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildRankIcon), "_buy_UI"), typeof(UIPanel) },
     };
 
     // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
-    // in, the cells' component and their number.
-    private static readonly Dictionary<(Type, string), (string, Type, int)> s_cells = new Dictionary<(Type, string), (string, Type, int)>
+    // in, the cells' component, their number, and how many parts of a cell carry it (none: the cell does).
+    private static readonly Dictionary<(Type, string), (string, Type, int, int)> s_cells = new Dictionary<(Type, string), (string, Type, int, int)>
     {
-        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3) },
+        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3, 0) },
+        { (typeof(UIGuildManager), "_manager_grid"), ("_manager_scrollview", typeof(UIGuildMangerList), 3, 0) },
+        { (typeof(UIGuildJoin), "_grid"), ("_scrollView", typeof(UIGuildJoinMember), 3, 0) },
+        { (typeof(UIGuildIconList), "_grid"), ("_scrollview", typeof(UIGuildIcon), 2, 5) },
+        { (typeof(UIGuildRankIcon), "_wrapcontent"), ("_scrollview", typeof(UIGuildRankIconChip), 3, 0) },
+        { (typeof(UIGuildBattleMarket), "_beg_Grid"), ("_begView", typeof(UIGuildBeggingList), 3, 0) },
+        { (typeof(UIGuildBegging), "_wrapcontent"), ("_scorllview", typeof(UIGuildChipSlot), 2, 4) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -273,6 +321,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (name.Length == 0)
+        {
+            // A folder's path names no asset.
+            return null;
+        }
         if (path.StartsWith("Sound/"))
         {
             // A sound is a blank clip: the audio stand-in keeps what plays, nothing is heard.
@@ -293,7 +346,7 @@ public static class Prefabs
             }
         }
         Type[] more;
-        GameObject go = s_more.TryGetValue(path, out more) ? Build(null, name, more) : Build(null, name, component);
+        GameObject go = Build(null, name, s_more.TryGetValue(path, out more) ? more.Prepend(component).Distinct().ToArray() : new[] { component });
         if (path.StartsWith("Model/"))
         {
             BuildModel(go);
@@ -314,11 +367,33 @@ public static class Prefabs
                 int slash = child.LastIndexOf('/');
                 if (there != null)
                 {
-                    Fill(there.gameObject, there.GetComponent(type) ?? there.gameObject.AddComponent(type));
+                    if (type != null)
+                    {
+                        Fill(there.gameObject, there.GetComponent(type) ?? there.gameObject.AddComponent(type));
+                    }
                 }
                 else
                 {
-                    Build(slash < 0 ? go : go.transform.Find(child.Substring(0, slash)).gameObject, child.Substring(slash + 1), type);
+                    // Parents missing on the path are built blank.
+                    GameObject parent = go;
+                    foreach (string part in (slash < 0 ? string.Empty : child.Substring(0, slash)).Split('/', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        parent = parent.transform.Find(part) != null ? parent.transform.Find(part).gameObject : Build(parent, part);
+                    }
+                    // A field's object of that name is moved there, so that the field holds the child.
+                    Transform field = slash < 0 ? null : go.transform.Find(child.Substring(slash + 1));
+                    if (field == null)
+                    {
+                        Build(parent, child.Substring(slash + 1), type);
+                    }
+                    else
+                    {
+                        field.parent = parent.transform;
+                        if (type != null)
+                        {
+                            Fill(field.gameObject, field.GetComponent(type) ?? field.gameObject.AddComponent(type));
+                        }
+                    }
                 }
             }
         }
@@ -328,6 +403,15 @@ public static class Prefabs
             foreach (string clip in clips)
             {
                 go.GetComponent<Animation>().AddClip(new AnimationClip(), clip);
+            }
+        }
+        (string, string)[] opens;
+        if (s_opens.TryGetValue(path, out opens))
+        {
+            foreach ((string button, string window) in opens)
+            {
+                Build(go, button, typeof(UIButton)).GetComponent<UIButton>().onClick
+                    .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(window)));
             }
         }
         return go;
@@ -367,15 +451,24 @@ public static class Prefabs
                 Type component;
                 if (IsInspectorSet(f) && f.GetValue(c) == null && !s_inputLabels.ContainsValue(f.Name))
                 {
-                    (string, Type, int) cells;
+                    (string, Type, int, int) cells;
                     if (s_cells.TryGetValue((t, f.Name), out cells))
                     {
                         UIScrollView view = (UIScrollView)t.GetField(cells.Item1).GetValue(c);
+                        if (view == null)
+                        {
+                            view = Build(go, cells.Item1).AddComponent<UIScrollView>();
+                            t.GetField(cells.Item1).SetValue(c, view);
+                        }
                         view.movement = UIScrollView.Movement.Vertical;
                         GameObject grid = Build(view.gameObject, f.Name);
                         for (int i = 0; i < cells.Item3; i++)
                         {
-                            Build(grid, i.ToString(), cells.Item2);
+                            GameObject cell = Build(grid, i.ToString(), cells.Item4 == 0 ? cells.Item2 : null);
+                            for (int j = 0; j < cells.Item4; j++)
+                            {
+                                Build(cell, j.ToString(), cells.Item2);
+                            }
                         }
                         f.SetValue(c, grid.AddComponent(f.FieldType));
                     }
@@ -385,7 +478,9 @@ public static class Prefabs
                     }
                     else if (f.FieldType == typeof(GameObject))
                     {
-                        f.SetValue(c, Build(go, f.Name));
+                        // A child built under the field's name (s_children) is the one it holds.
+                        Transform named = FindDeep(go.transform, f.Name);
+                        f.SetValue(c, named != null ? named.gameObject : Build(go, f.Name));
                     }
                     else if (f.FieldType == typeof(Transform))
                     {
@@ -414,8 +509,10 @@ public static class Prefabs
                         {
                             continue;
                         }
-                        GameObject child = Build(go, f.Name);
-                        Component part = child.AddComponent(f.FieldType);
+                        // A child built under the field's name (s_children) is the one it holds.
+                        Transform named = FindDeep(go.transform, f.Name);
+                        GameObject child = named != null ? named.gameObject : Build(go, f.Name);
+                        Component part = child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType);
                         f.SetValue(c, part);
                         string load;
                         if (part is UILoadCommon && s_loads.TryGetValue(t.Name + "." + f.Name, out load))
@@ -443,6 +540,16 @@ public static class Prefabs
                         f.SetValue(c, array);
                     }
                 }
+                else if (IsInspectorSet(f) && f.GetValue(c) is System.Collections.IList list && list.Count == 0 && f.FieldType.IsGenericType
+                    && typeof(Component).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]) && s_arrays.TryGetValue(t.Name + "." + f.Name, out int count))
+                {
+                    // An inspector-set list, as an array above.
+                    Type element = f.FieldType.GetGenericArguments()[0];
+                    for (int i = 0; i < count; i++)
+                    {
+                        list.Add(Build(go, f.Name + i, element).GetComponent(element));
+                    }
+                }
             }
             foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
             {
@@ -458,6 +565,19 @@ public static class Prefabs
                 }
             }
         }
+    }
+
+    private static Transform FindDeep(Transform t, string name)
+    {
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform found = t.GetChild(i).name == name ? t.GetChild(i) : FindDeep(t.GetChild(i), name);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
     }
 
     private static bool IsAbove(GameObject go, Type type)

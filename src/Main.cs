@@ -440,13 +440,15 @@ public class Main : Singleton<Main>
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
             // The player is known: read back the player's own options (the auto-battle ones).
             Singleton<Option>.Instance.LoadAccountSetting();
-            // The features this server turns on (IsVersionEnable) are known before the lobby opens, and
-            // the tutorial types the player has finished, kept here and on the server.
-            CommonData.Instance.GetVersionList(() =>
-            {
-                Singleton<NewGuide>.Instance.LoadRecord();
-                Singleton<NewGuide>.Instance.LoadCheckPoint(onFinished);
-            });
+            // The features this server turns on (IsVersionEnable), the relics and the chess board are
+            // known before the lobby opens, and the tutorial types the player has finished, kept here and
+            // on the server.
+            CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.relicRecord.LoadRelic(() =>
+                Singleton<MainPlayer>.Instance.ChessBoardList.LoadChessBoard(() =>
+                {
+                    Singleton<NewGuide>.Instance.LoadRecord();
+                    Singleton<NewGuide>.Instance.LoadCheckPoint(onFinished);
+                })));
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);
