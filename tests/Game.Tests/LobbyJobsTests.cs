@@ -63,6 +63,8 @@ public class LobbyJobsTests
             run.Tap("MenuPanel/Option");
             HostRun.Frames(5);
             Option.Model model = Option.Instance.currentModel;
+            // A battle's auto speed, kept per player with the options.
+            Option.Instance.autoFightingSpeed = 2;
             run.Tap("ModelBtn");
             run.Tap("StaminaFullBtn");
             run.Type("BGMSlider", "0.2");
@@ -81,6 +83,8 @@ public class LobbyJobsTests
             Assert.NotEqual(model, Option.Instance.currentModel);
             Assert.False(Option.Instance.notifyStaminaFull);
             Assert.Equal(0.2f, Option.Instance.bgmVolume, 3);
+            Option.Instance.LoadAccountSetting();
+            Assert.Equal(2, Option.Instance.autoFightingSpeed);
         }
     }
 
