@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// The lobby's own jobs as the host wires them (player card, options, top frame and stamina), and the
-// rules they rest on.
+// The lobby's own jobs as the host wires them (player card, options and sound, top frame and stamina, posts
+// and popups, tutorial, login side), and the rules they rest on.
 [Collection("Engine")]
 public class LobbyJobsTests
 {
