@@ -92,6 +92,17 @@ public static class Prefabs
                 }
             }
         },
+        { "Table/BscJsonContainer", go =>
+            {
+                // The container lists the BSC texts of the poses, Table/Bsc/*.
+                List<TextAsset> texts = new List<TextAsset>();
+                foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(Engine.ResourcesFolder, "Table", "Bsc")))
+                {
+                    texts.Add(Resources.Load("Table/Bsc/" + System.IO.Path.GetFileNameWithoutExtension(file)) as TextAsset);
+                }
+                go.GetComponent<TextAssetCollector>().textCollects = texts.ToArray();
+            }
+        },
         { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
         { "UILocal/Prefabs/LoginScreen", go =>
             {
@@ -334,6 +345,14 @@ public static class Prefabs
         {
             // A folder's path names no asset.
             return null;
+        }
+        if (path.StartsWith("Model/animation/"))
+        {
+            // A character's motion: a blank clip of one second.
+            AnimationClip clip = new AnimationClip();
+            clip.name = name;
+            clip.SetCurve(string.Empty, typeof(Transform), "blank", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+            return clip;
         }
         if (path.StartsWith("Sound/"))
         {
