@@ -45,6 +45,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+        { "UILocal/Common/HeroIcon", new[] { typeof(UIHeroIcon), typeof(BoxCollider) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -176,6 +177,7 @@ public static class Prefabs
         { "BuyStaminaDialog.StaminaItems", 1 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
+        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
     };
@@ -184,8 +186,18 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(HeroExpGridCtrl),
+        typeof(UIBlock_HeroExp),
     };
+
+    // Inspector-set lists whose elements the prefab holds under another of its children (a wrap content's rows).
+    private static readonly Dictionary<string, string> s_listParents = new Dictionary<string, string>
+    {
+        { "UIItemOnExp.HeroExpGridCtrls", "WrapContent" },
+    };
+
+    // Inspector-set fields the prefab leaves empty (the code builds them when empty).
+    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon" };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
@@ -357,9 +369,11 @@ public static class Prefabs
                     {
                         // An inspector-set list of components, as many as the table gives.
                         System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        string under;
+                        GameObject parent = s_listParents.TryGetValue(t.Name + "." + f.Name, out under) ? go.transform.Find(under).gameObject : go;
                         for (int i = 0; i < listCount; i++)
                         {
-                            list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
+                            list.Add(Build(parent, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
                         }
                         f.SetValue(c, list);
                     }
@@ -446,7 +460,7 @@ public static class Prefabs
 
     private static bool IsInspectorSet(FieldInfo f)
     {
-        return !f.IsInitOnly && (!f.IsDefined(typeof(HideInInspector), false) || s_hidden.Contains(f.DeclaringType.Name + "." + f.Name)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+        return !f.IsInitOnly && !s_unset.Contains(f.DeclaringType.Name + "." + f.Name) && (!f.IsDefined(typeof(HideInInspector), false) || s_hidden.Contains(f.DeclaringType.Name + "." + f.Name)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
     }
 }
