@@ -46,6 +46,7 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
         { "UILocal/Common/HeroIcon", new[] { typeof(UIHeroIcon), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/UIHeroStarUp", new[] { typeof(UIHeroStarUp), typeof(UIButton) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and

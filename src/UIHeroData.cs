@@ -139,16 +139,15 @@ public class UIHeroData : CUIWindow
         CUIWebService.RequestWithConnectUI("hero/starup", MiniJSON.Json.Serialize(post), true, true, result =>
         {
             Connecting = false;
-            int oldPower = m_Hero.Power;
             Singleton<MainPlayer>.Instance.DeleteItem(m_Hero.m_HeroData.m_iSoulItemID, cost, true);
             m_Hero.StarUp(m_Hero.m_iStar + 1);
+            Refresh();
+            // The star-up window shows the numbers before and after, and the power change.
             GameObject go = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIHeroStarUp", ShowWindowParam.eMask);
             if (go != null)
             {
-                go.GetComponent<UIHeroStarUp>().Init(m_Hero, null);
+                go.GetComponent<UIHeroStarUp>().Init(m_Hero, Refresh);
             }
-            Singleton<CUIManager>.Instance.ShowHeroForce(oldPower, m_Hero.m_iHeroID);
-            Refresh();
         });
     }
 

@@ -72,6 +72,32 @@ public class HeroTests
     }
 
     [Fact]
+    public void A_star_costs_the_soul_items_of_the_star_and_too_few_are_refused()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Hero mage = player.GetHeroByID(10201);
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell2");
+            HostRun.Frames(5);
+            run.Tap("StarUpButton");
+            HostRun.RunUntil(() => mage.m_iStar == 2);
+            HostRun.Frames(5);
+            Assert.Equal(0, player.GetSoulItemAmount(10201));
+            Assert.Contains("UIHeroStarUp", run.Screen().Split('\n')[1]);
+
+            // The next star costs 50 of them.
+            run.Tap("UIHeroStarUp/CloseButton");
+            HostRun.Frames(5);
+            run.Tap("StarUpButton");
+            Assert.Equal(2, mage.m_iStar);
+            Assert.Contains("Label \"Notenoughsoulstones\"", run.Screen());
+        }
+    }
+
+    [Fact]
     public void Combining_takes_each_material_times_the_count_combines_missing_materials_first_and_refuses_without_them()
     {
         using (HostRun run = HostRun.InLobby())
@@ -104,6 +130,68 @@ public class HeroTests
             player.CombineItem(30001, ok => combined = ok);
             Assert.False(combined);
             Assert.Equal(6, player.GetItemAmountByID(30001));
+        }
+    }
+
+    [Fact]
+    public void Selling_from_the_backpack_pays_the_price_times_the_amount_chosen()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("Btn_Equip");
+            HostRun.Frames(5);
+            run.Tap("ItemSellButton");
+            HostRun.Frames(5);
+            // The first equipment shown is one of five; Add raises the amount to 2, Max to all five.
+            run.Tap("Btn_Add");
+            Assert.Contains("Label_Earn_Money \"20\"", run.Screen());
+            run.Tap("Btn_OK");
+            HostRun.RunUntil(() => player.Coin == 500000 + 20);
+            Assert.Equal(3, player.GetItemAmountByID(30006));
+        }
+    }
+
+    [Fact]
+    public void An_exp_item_fed_to_a_hero_in_the_backpack_raises_his_exp_and_is_spent()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Hero knight = player.GetHeroByID(10101);
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("Btn_Consum");
+            HostRun.Frames(5);
+            run.Tap("0/button1");
+            run.Tap("ItemDetailBtn");
+            HostRun.Frames(5);
+            Assert.Contains("HeroName \"Knight\"", run.Screen());
+            run.Tap("HeroExpGridCtrls0/button0");
+            HostRun.Frames(5);
+            Assert.Equal(60, knight.m_iEXP);
+            Assert.Equal(9, player.GetItemAmountByID(50101));
+            run.Tap("UIItemOnExp/Btn_Close");
+            HostRun.RunUntil(() => !run.Screen().Split('\n')[1].Contains("UIItemOnExp"));
+        }
+    }
+
+    [Fact]
+    public void The_team_power_level_rises_when_the_heroes_power_fills_its_exp()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            Assert.Equal(0, Singleton<MainPlayer>.Instance.teamPowerLevel);
+            run.Tap("m_LevelUpButton");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.teamPowerLevel == 1);
+            HostRun.Frames(5);
+            string screen = run.Screen();
+            Assert.Contains("UITeamPowerLevelUp", screen.Split('\n')[1]);
+            Assert.Contains("m_NewVit \"[ffff00]UI2004[00ff00]+500\"", screen);
         }
     }
 
