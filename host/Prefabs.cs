@@ -125,6 +125,7 @@ public static class Prefabs
             ("GemUI/LoadEquipments3/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments4/Equipment", typeof(UIEquipment)),
             ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
+        { "UILocal/Prefabs/UIEnchance", EnchanceChildren() },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
     };
@@ -172,13 +173,32 @@ public static class Prefabs
         return children.ToArray();
     }
 
+    // The enhance window: its talk bubble fades in, the hero grid's rows ("0", "-1", ...) hold two cells ("0", "1")
+    // each with a hero icon, and each equipment place an icon.
+    private static (string, Type)[] EnchanceChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("m_TalkSprite", typeof(TweenAlpha)), ("m_TalkContent", typeof(TweenAlpha)) };
+        for (int row = 0; row < 3; row++)
+        {
+            for (int cell = 0; cell < 2; cell++)
+            {
+                children.Add(("m_Wrap/" + (-row) + "/" + cell + "/HeroIcon", typeof(UIHeroIcon)));
+            }
+        }
+        for (int i = 0; i < 6; i++)
+        {
+            children.Add(("EquipmentParent" + i + "/Equipment", typeof(UIEquipment)));
+        }
+        return children.ToArray();
+    }
+
     // Inspector-set arrays and lists ("Class.field") with the number of elements the prefab holds (others are empty).
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
-        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
+        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
     };
@@ -188,7 +208,7 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(HeroExpGridCtrl),
-        typeof(UIBlock_HeroExp),
+        typeof(UIBlock_HeroExp), typeof(UIEquipment),
     };
 
     // Inspector-set lists whose elements the prefab holds under another of its children (a wrap content's rows).
@@ -293,7 +313,7 @@ public static class Prefabs
                 }
                 else
                 {
-                    Build(slash < 0 ? go : go.transform.Find(child.Substring(0, slash)).gameObject, child.Substring(slash + 1), type);
+                    Build(slash < 0 ? go : Path(go, child.Substring(0, slash)), child.Substring(slash + 1), type);
                 }
             }
         }
@@ -435,6 +455,17 @@ public static class Prefabs
                 }
             }
         }
+    }
+
+    // The object at the path under go, blank objects made for the parts not there.
+    private static GameObject Path(GameObject go, string path)
+    {
+        foreach (string part in path.Split('/'))
+        {
+            Transform next = go.transform.Find(part);
+            go = next != null ? next.gameObject : Build(go, part);
+        }
+        return go;
     }
 
     private static bool IsAbove(GameObject go, Type type)

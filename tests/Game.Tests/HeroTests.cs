@@ -98,6 +98,27 @@ public class HeroTests
     }
 
     [Fact]
+    public void A_worn_part_is_enchanced_with_the_materials_chosen_and_none_chosen_is_refused()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Hero knight = Singleton<MainPlayer>.Instance.GetHeroByID(10101);
+            run.Tap("MenuPanel/Enchance");
+            HostRun.Frames(10);
+            run.Tap("EquipmentParent0/Equipment/m_Button");
+            run.Tap("SelectMaterial");
+            HostRun.Frames(5);
+            run.Tap("EnchanceButton");
+            Assert.Contains("Label \"Choosethematerialsfirst\"", run.Screen());
+            run.Tap("Material0");
+            run.Tap("EnchanceButton");
+            HostRun.RunUntil(() => knight.m_listParts[0].m_iLevel == 1);
+            HostRun.Frames(5);
+            Assert.Contains("EquipmentPlus \"[FF00ED]+1", run.Screen());
+        }
+    }
+
+    [Fact]
     public void Combining_takes_each_material_times_the_count_combines_missing_materials_first_and_refuses_without_them()
     {
         using (HostRun run = HostRun.InLobby())
