@@ -42,8 +42,15 @@ public static class Scenes
                 if (type != UIWindowType.None)
                 {
                     UIWindowType opens = type;
-                    Prefabs.Build(main.UIlobby.MenuPanel.gameObject, type.ToString(), typeof(UIButton)).GetComponent<UIButton>().onClick
-                        .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
+                    GameObject button = Prefabs.Build(main.UIlobby.MenuPanel.gameObject, type.ToString(), typeof(UIButton));
+                    button.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
+                    if (type == UIWindowType.Hero)
+                    {
+                        // The tutorial's target in the lobby: its step (Lobby, "", Hero) points at the heroes button.
+                        NewGuideButton guide = button.AddComponent<NewGuideButton>();
+                        guide.m_sType = "Lobby";
+                        guide.m_sValue = type.ToString();
+                    }
                 }
             }
             // The back button sits on its panel, which shows while a window is open.
@@ -53,8 +60,12 @@ public static class Scenes
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "LobbyPlayerInfoSetting", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PlayerInfoSetting")
                     .GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = main.UIlobby.SettingUI));
-            Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "UIFreeStamina", typeof(UIButton)).GetComponent<UIButton>().onClick
-                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIFreeStamina")));
+            foreach (System.Type window in new[] { typeof(UIFreeStamina), typeof(UIVIPPost), typeof(UIHelper), typeof(UIIAP) })
+            {
+                string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
+                Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
+                    .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
+            }
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));
