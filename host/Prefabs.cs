@@ -55,6 +55,8 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+        { "UILocal/Common/HeroIcon", new[] { typeof(UIHeroIcon), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/UIHeroStarUp", new[] { typeof(UIHeroStarUp), typeof(UIButton) } },
         // The level-up and unlock windows close on a tap anywhere on them.
         { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
@@ -184,6 +186,7 @@ public static class Prefabs
             ("GemUI/LoadEquipments3/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments4/Equipment", typeof(UIEquipment)),
             ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
+        { "UILocal/Prefabs/UIEnchance", EnchanceChildren() },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
@@ -238,6 +241,25 @@ public static class Prefabs
         return children.ToArray();
     }
 
+    // The enhance window: its talk bubble fades in, the hero grid's rows ("0", "-1", ...) hold two cells ("0", "1")
+    // each with a hero icon, and each equipment place an icon.
+    private static (string, Type)[] EnchanceChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("m_TalkSprite", typeof(TweenAlpha)), ("m_TalkContent", typeof(TweenAlpha)) };
+        for (int row = 0; row < 3; row++)
+        {
+            for (int cell = 0; cell < 2; cell++)
+            {
+                children.Add(("m_Wrap/" + (-row) + "/" + cell + "/HeroIcon", typeof(UIHeroIcon)));
+            }
+        }
+        for (int i = 0; i < 6; i++)
+        {
+            children.Add(("EquipmentParent" + i + "/Equipment", typeof(UIEquipment)));
+        }
+        return children.ToArray();
+    }
+
     // A child button that sends the message to the object on a click (NGUI's UIButtonMessage).
     private static void Message(GameObject go, string button, string message)
     {
@@ -253,6 +275,7 @@ public static class Prefabs
         { "CUITabWindow.m_Buttons", 3 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
+        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
@@ -266,7 +289,7 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
-        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment),
     };
 
     // Windows that no code opens, each by a button named as its class on the prefab of the window it
@@ -275,6 +298,15 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
     };
+
+    // Inspector-set lists whose elements the prefab holds under another of its children (a wrap content's rows).
+    private static readonly Dictionary<string, string> s_listParents = new Dictionary<string, string>
+    {
+        { "UIItemOnExp.HeroExpGridCtrls", "WrapContent" },
+    };
+
+    // Inspector-set fields the prefab leaves empty (the code builds them when empty).
+    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon" };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
@@ -518,9 +550,11 @@ public static class Prefabs
                     {
                         // An inspector-set list of components, as many as the table gives.
                         System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        string under;
+                        GameObject parent = s_listParents.TryGetValue(t.Name + "." + f.Name, out under) ? go.transform.Find(under).gameObject : go;
                         for (int i = 0; i < listCount; i++)
                         {
-                            list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
+                            list.Add(Build(parent, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
                         }
                         f.SetValue(c, list);
                     }
@@ -632,7 +666,7 @@ public static class Prefabs
 
     private static bool IsInspectorSet(FieldInfo f)
     {
-        return !f.IsInitOnly && (!f.IsDefined(typeof(HideInInspector), false) || s_hidden.Contains(f.DeclaringType.Name + "." + f.Name)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+        return !f.IsInitOnly && !s_unset.Contains(f.DeclaringType.Name + "." + f.Name) && (!f.IsDefined(typeof(HideInInspector), false) || s_hidden.Contains(f.DeclaringType.Name + "." + f.Name)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
     }
 }
