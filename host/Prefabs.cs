@@ -89,6 +89,13 @@ public static class Prefabs
         { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
     };
 
+    // Objects of a prefab that stand in a group of their own (the code hides their parent), by prefab: the
+    // object and the group's name.
+    private static readonly Dictionary<string, (string, string)> s_groups = new Dictionary<string, (string, string)>
+    {
+        { "UILocal/Prefabs/UIGifts", ("point", "points") },
+    };
+
     // Prefabs whose root carries a second component that the loading code asks of it.
     private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
     {
@@ -151,6 +158,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (name.Length == 0)
+        {
+            // A folder's path names no asset.
+            return null;
+        }
         if (path.StartsWith("Texture/"))
         {
             // Missing art: a blank texture named as its file, or none where the path names no file.
@@ -186,6 +198,11 @@ public static class Prefabs
                     Build(slash < 0 ? go : go.transform.Find(child.Substring(0, slash)).gameObject, child.Substring(slash + 1), type);
                 }
             }
+        }
+        (string, string) group;
+        if (s_groups.TryGetValue(path, out group))
+        {
+            go.transform.Find(group.Item1).parent = Build(go, group.Item2).transform;
         }
         (string, string)[] opens;
         if (s_opens.TryGetValue(path, out opens))
@@ -327,9 +344,12 @@ public static class Prefabs
         return false;
     }
 
+    // Public fields hidden from the inspector that the prefab still holds (Unity serializes them), by class and field.
+    private static readonly HashSet<string> s_hiddenSet = new HashSet<string> { "UIGifts.lBtn", "UIGifts.rBtn" };
+
     private static bool IsInspectorSet(FieldInfo f)
     {
-        return !f.IsInitOnly && !f.IsDefined(typeof(HideInInspector), false) && !f.IsDefined(typeof(NonSerializedAttribute), false)
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+        return !f.IsInitOnly && (!f.IsDefined(typeof(HideInInspector), false) || s_hiddenSet.Contains(f.DeclaringType.Name + "." + f.Name))
+            && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
     }
 }

@@ -124,10 +124,12 @@ public class ShopTests
             HostRun.Frames(5);
             Assert.Contains("VIP " + (player.VIP + 1), run.Screen());
 
-            // The IAP window's tabs: without gifts or a level gift only the store's shows.
+            // The IAP window's tabs: it opens on the gift packs', its third button shows the store's.
             run.Tap("MenuPanel/UIIAP");
             HostRun.Frames(5);
-            Assert.Contains("UIIAP", run.Screen().Split('\n')[1]);
+            Assert.NotNull(GameObject.Find("UIIAP/UIGifts"));
+            run.Tap("UIIAP/m_Buttons2");
+            HostRun.Frames(5);
             Assert.NotNull(GameObject.Find("UIIAP/UIStore/m_Grid/StoreGridCtrl"));
         }
     }
@@ -184,6 +186,25 @@ public class ShopTests
             run.Tap("OKBtn");
             HostRun.Frames(5);
             Assert.Equal(gem, Singleton<MainPlayer>.Instance.Gem);
+        }
+    }
+
+    [Fact]
+    public void A_gift_pack_loaded_at_login_sells_for_its_gems_once()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            Assert.Equal(1, player.giftManager.GiftCount);
+            run.Tap("MenuPanel/Gift");
+            HostRun.Frames(5);
+            run.Tap("UIGifts/Btn");
+            Assert.Contains(Localization.Get("UI160007").Replace("%cost", "100"), run.Screen());
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(gem - 100, player.Gem);
+            Assert.Equal(0, player.giftManager.GiftList[0].FakeAmount);
         }
     }
 }
