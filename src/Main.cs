@@ -427,8 +427,10 @@ public class Main : Singleton<Main>
             // The player is known: read back the player's own options (the auto-battle ones).
             Singleton<Option>.Instance.LoadAccountSetting();
             // The features this server turns on (IsVersionEnable) are known before the lobby opens.
-            // Then the gift packs on sale (GiftsManager), which the gift window and the IAP tabs count.
-            CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.giftManager.LoadGift(onFinished));
+            // Then the gift packs on sale (GiftsManager) and the level gifts' progress (PlayerLevelGift),
+            // which the gift windows and the IAP tabs count.
+            CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.giftManager.LoadGift(
+                () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(onFinished)));
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);

@@ -207,4 +207,19 @@ public class ShopTests
             Assert.Equal(0, player.giftManager.GiftList[0].FakeAmount);
         }
     }
+
+    [Fact]
+    public void A_level_gift_reached_at_login_opens_the_limit_gifts_but_with_no_store_price_none_is_offered()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            LevelGift gift = Singleton<MainPlayer>.Instance.PlayerLevelGiftData.LevelGiftRecord[1];
+            Assert.True(gift.IsCanBuy);
+            run.Tap("MenuPanel/LevelGift");
+            HostRun.Frames(5);
+            Assert.True(IsOpen(run, "UILimitGift"));
+            Assert.Equal(0f, gift.Price_Real);
+            Assert.Null(AppStoreManager.Instance.GetProductByProductID(gift.GoogleID));
+        }
+    }
 }
