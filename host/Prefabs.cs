@@ -2,6 +2,7 @@
 // built when the code first loads its path, carrying the component the loading code asks for.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -32,15 +33,111 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/HUD/HUD_HPBar", typeof(HUDHPBarSprite) },
+        { "UILocal/HUD/HUD_BossHPBar", typeof(HUDBossHPBarSprite) },
+        { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
+        { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
+        { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
         { "UILocal/SFX/sfx_diamondReward", typeof(UIPanel) },
         { "UILocal/Prefabs/Gacha/summon_sliver", typeof(Animation) },
         { "UILocal/Prefabs/Gacha/summon_gold", typeof(Animation) },
         { "UILocal/Prefabs/Gacha/summon_Soul", typeof(Animation) },
+        { "UILocal/Prefabs/LobbyUILoading01", typeof(UIPanel) },
+        { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
+        { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
     };
+
+    // Prefabs carrying more components than the one their path names, which the code asks of them.
+    private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
+    {
+        { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
+        { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
+        { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
+        { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+        // The level-up and unlock windows close on a tap anywhere on them.
+        { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
+        { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
+        { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
+        { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
+    };
+
+    // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
+    // dialogs and overlays that wait hidden until the code shows them.
+    private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
+    {
+        { "UILocal/Prefabs/HUD_LevelOption", go =>
+            {
+                HUDLevelOption option = go.GetComponent<HUDLevelOption>();
+                option.AutoBtn.gameObject.AddComponent<UIButton>();
+                option.PauseBtn.gameObject.AddComponent<UIButton>();
+                Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+            }
+        },
+        { "UILocal/Prefabs/HUD_PlayerStats", go =>
+            {
+                // The portraits of the main PC and the members are HUDCharacter buttons.
+                foreach (string field in new[] { "prefabs_mainPlayer", "prefabs_member" })
+                {
+                    GameObject portrait = (GameObject)typeof(HUDCharacterState).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(go.GetComponent<HUDCharacterState>());
+                    portrait.AddComponent<UIButton>();
+                    Fill(portrait, portrait.AddComponent<HUDCharacter>());
+                }
+            }
+        },
+        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/LoginScreen", go =>
+            {
+                // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
+                Message(go, "ConfirmBtn", "OnConfirmed");
+                Message(go, "CancelBtn", "OnCanceled");
+                foreach (UIInput input in go.GetComponentsInChildren<UIInput>())
+                {
+                    input.label = Build(input.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
+                    input.label.trueTypeFont = new Font();
+                }
+            } },
+        { "UILocal/Prefabs/HUD_BasePagePanel", go =>
+            {
+                HUDGameUI ui = go.GetComponent<HUDGameUI>();
+                Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
+                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish);
+            }
+        },
+    };
+
+    // A character model: its animation, its body's collider, and the bones that the fight code finds
+    // by name (Reference/APControl carries the hit collider; T_GP and T_CA hold what it carries,
+    // TopPos is over its head).
+    private static void BuildModel(GameObject model)
+    {
+        model.AddComponent<Animation>();
+        model.AddComponent<CharacterController>();
+        GameObject reference = Build(model, "Reference");
+        Build(reference, "APControl", typeof(CapsuleCollider));
+        Build(reference, "T_GP");
+        Build(reference, "T_CA");
+        Build(reference, "Hips");
+        Build(reference, "Spine");
+        Build(model, "TopPos").transform.localPosition = new Vector3(0f, 2f, 0f);
+    }
+
+    private static void Hide(params UnityEngine.Object[] objects)
+    {
+        foreach (UnityEngine.Object o in objects)
+        {
+            GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+            if (go != null)
+            {
+                go.SetActive(false);
+            }
+        }
+    }
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        // UIGifts hides its page dots' parent.
+        { "UILocal/Prefabs/UIGifts", new[] { ("points/point", (Type)null) } },
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
         { "UILocal/Prefabs/Gacha/summon_gold", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
         { "UILocal/Prefabs/Gacha/summon_Soul", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
@@ -51,35 +148,107 @@ public static class Prefabs
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
+        { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
+        { "UILocal/Prefabs/UILanguageSelector", new[] { ("languageBtnPrefab/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UIAVG", new[] { ("_confirm_Btn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/UIVIPPost", new[] { ("content/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UISelectServer", new[] { ("ServerGrid/0", (Type)null), ("ServerGrid/0/Button", typeof(UIButton)),
+            ("ServerGrid/0/Button/Server", typeof(UILabel)), ("ServerGrid/0/Button/Status", typeof(UILabel)), ("ServerGrid/1", null),
+            ("ServerGrid/1/Button", typeof(UIButton)), ("ServerGrid/1/Button/Server", typeof(UILabel)), ("ServerGrid/1/Button/Status", typeof(UILabel)),
+            ("AreaGrid/0", typeof(UIButton)), ("AreaGrid/0/Server", typeof(UILabel)), ("AreaGrid/1", typeof(UIButton)), ("AreaGrid/1/Server", typeof(UILabel)) } },
         { "UILocal/Prefabs/SelectIcon", new[] { ("scrollviewpanel", typeof(UIScrollView)), ("WrapContent/Row0", typeof(IconGridCtrl)),
             ("WrapContent/Row0/Icon1", typeof(HeadIcon)), ("WrapContent/Row0/Icon2", typeof(HeadIcon)), ("WrapContent/Row0/Icon3", typeof(HeadIcon)), ("WrapContent/Row0/Icon4", typeof(HeadIcon)) } },
-        { "UILocal/Prefabs/UIHeroView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Classification0", typeof(UIButton)),
-            ("m_Classification1", typeof(UIButton)), ("m_Classification2", typeof(UIButton)), ("m_Classification3", typeof(UIButton)),
-            ("m_Classification4", typeof(UIButton)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Card", typeof(UIHeroCard)),
-            ("m_Wrap/Cell0/Card", typeof(UIPanel)), ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Card", typeof(UIHeroCard)),
-            ("m_Wrap/Cell1/Card", typeof(UIPanel)), ("m_Wrap/Cell2", typeof(UIButton)), ("m_Wrap/Cell2/Card", typeof(UIHeroCard)),
-            ("m_Wrap/Cell2/Card", typeof(UIPanel)) } },
+        { "UILocal/Prefabs/UIHeroView", HeroViewChildren() },
         { "UILocal/Prefabs/BackPack/UIBlock_Level", new[] { ("Stage/LevelBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/UIHeroData", new[] { ("", typeof(Animation)), ("GemUI/LoadEquipments0/Equipment", typeof(UIEquipment)),
+            ("GemUI/LoadEquipments1/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments2/Equipment", typeof(UIEquipment)),
+            ("GemUI/LoadEquipments3/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments4/Equipment", typeof(UIEquipment)),
+            ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
+        { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
+        { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
+        { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
+        { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
+        { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
+        { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
+        { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
     };
+
+    // The hero list's classification buttons and cells: each cell a button holding a hero card with its
+    // icon and six equipment slots (Icon, BK, Plus).
+    private static (string, Type)[] HeroViewChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("m_Scroll", typeof(UIPanel)) };
+        for (int i = 0; i < 5; i++)
+        {
+            children.Add(("m_Classification" + i, typeof(UIButton)));
+        }
+        for (int i = 0; i < 6; i++)
+        {
+            string card = "m_Wrap/Cell" + i + "/Card";
+            children.AddRange(new[] { ("m_Wrap/Cell" + i, typeof(UIButton)), (card, typeof(UIHeroCard)), (card, typeof(UIPanel)) });
+            for (int j = 0; j < 6; j++)
+            {
+                foreach (string part in new[] { "Icon", "BK", "Plus" })
+                {
+                    children.Add((card + "/m_Equipments" + j + "/" + part, typeof(UISprite)));
+                }
+            }
+        }
+        return children.ToArray();
+    }
+
+    // The equip window: its panels slide (TweenPosition), the item's slot, and the icons of the combine path
+    // and the material cell (Icon, Frame, IsChip, Amount) that it copies.
+    private static (string, Type)[] HeroEquipChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("MainPanel", typeof(TweenPosition)), ("SubPanel", typeof(TweenPosition)),
+("m_MainButton", typeof(UIButtonScale)), ("ItemMaterial", typeof(UIButton)),
+            ("ItemMaterial", typeof(UIButtonSoundPlayer)) };
+        foreach (string cell in new[] { "ItemMaterial", "SubItemIcons0", "SubItemIcons1", "SubItemIcons2", "SubItemIcons3" })
+        {
+            if (cell != "ItemMaterial")
+            {
+                children.Add((cell, typeof(UIButton)));
+            }
+            children.AddRange(new[] { (cell + "/Icon", typeof(UITexture)), (cell + "/Frame", typeof(UISprite)), (cell + "/IsChip", typeof(UISprite)),
+                (cell + "/Amount", typeof(UILabel)) });
+        }
+        return children.ToArray();
+    }
+
+    // A child button that sends the message to the object on a click (NGUI's UIButtonMessage).
+    private static void Message(GameObject go, string button, string message)
+    {
+        UIButtonMessage sender = Build(go, button, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
+        sender.target = go;
+        sender.functionName = message;
+    }
 
     // Inspector-set arrays and lists ("Class.field") with the number of elements the prefab holds (others are empty).
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
         { "CUITabWindow.m_Buttons", 3 },
-        { "UIHeroView.m_Classification", 5 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
-        { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
+        { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
+        { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
+        { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
+        { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
+        { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
+        { "UIChessBoard.objectlist", 2 },
+        { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon),
     };
 
     // Windows that no code opens, each by a button named as its class on the prefab of the window it
@@ -87,20 +256,6 @@ public static class Prefabs
     private static readonly Dictionary<string, (string, string)[]> s_opens = new Dictionary<string, (string, string)[]>
     {
         { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
-    };
-
-    // Objects of a prefab that stand in a group of their own (the code hides their parent), by prefab: the
-    // object and the group's name.
-    private static readonly Dictionary<string, (string, string)> s_groups = new Dictionary<string, (string, string)>
-    {
-        { "UILocal/Prefabs/UIGifts", ("point", "points") },
-    };
-
-    // Prefabs whose root carries a second component that the loading code asks of it.
-    private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
-    {
-        { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
-        { "UILocal/SFX/sfx_diamondReward", typeof(Animation) },
     };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
@@ -113,13 +268,23 @@ public static class Prefabs
         { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
         { (typeof(UIGuild), "_respect_Use"), typeof(UIPanel) },
         { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
+        { (typeof(UIGuildManager), "_manager_Manager_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildJoin), "_nopeople_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildIconList), "_buy_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildRankIcon), "_buy_UI"), typeof(UIPanel) },
     };
 
     // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
-    // in, the cells' component and their number.
-    private static readonly Dictionary<(Type, string), (string, Type, int)> s_cells = new Dictionary<(Type, string), (string, Type, int)>
+    // in, the cells' component, their number, and how many parts of a cell carry it (none: the cell does).
+    private static readonly Dictionary<(Type, string), (string, Type, int, int)> s_cells = new Dictionary<(Type, string), (string, Type, int, int)>
     {
-        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3) },
+        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3, 0) },
+        { (typeof(UIGuildManager), "_manager_grid"), ("_manager_scrollview", typeof(UIGuildMangerList), 3, 0) },
+        { (typeof(UIGuildJoin), "_grid"), ("_scrollView", typeof(UIGuildJoinMember), 3, 0) },
+        { (typeof(UIGuildIconList), "_grid"), ("_scrollview", typeof(UIGuildIcon), 2, 5) },
+        { (typeof(UIGuildRankIcon), "_wrapcontent"), ("_scrollview", typeof(UIGuildRankIconChip), 3, 0) },
+        { (typeof(UIGuildBattleMarket), "_beg_Grid"), ("_begView", typeof(UIGuildBeggingList), 3, 0) },
+        { (typeof(UIGuildBegging), "_wrapcontent"), ("_scorllview", typeof(UIGuildChipSlot), 2, 4) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -163,6 +328,11 @@ public static class Prefabs
             // A folder's path names no asset.
             return null;
         }
+        if (path.StartsWith("Sound/"))
+        {
+            // A sound is a blank clip: the audio stand-in keeps what plays, nothing is heard.
+            return new AudioClip { name = name };
+        }
         if (path.StartsWith("Texture/"))
         {
             // Missing art: a blank texture named as its file, or none where the path names no file.
@@ -177,32 +347,65 @@ public static class Prefabs
                 component = null;
             }
         }
-        Type second;
-        s_second.TryGetValue(path, out second);
-        GameObject go = Build(null, name, component, second);
+        Type[] more;
+        GameObject go = Build(null, name, s_more.TryGetValue(path, out more) ? more.Prepend(component).Distinct().ToArray() : new[] { component });
+        if (path.StartsWith("Model/"))
+        {
+            BuildModel(go);
+        }
+        Action<GameObject> setup;
+        if (s_setup.TryGetValue(path, out setup))
+        {
+            setup(go);
+        }
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
         {
             foreach ((string child, Type type) in children)
             {
-                // A child of a child is named by its path; a child that is there gets the component (added if
-                // missing) with its own inspector-set fields.
-                Transform there = go.transform.Find(child);
+                // A child of a child is named by its path, the prefab itself by ""; a child that is there gets the
+                // component (added if missing) with its own inspector-set fields.
+                Transform there = child.Length == 0 ? go.transform : go.transform.Find(child);
                 int slash = child.LastIndexOf('/');
                 if (there != null)
                 {
-                    Fill(there.gameObject, there.GetComponent(type) ?? there.gameObject.AddComponent(type));
+                    if (type != null)
+                    {
+                        Fill(there.gameObject, there.GetComponent(type) ?? there.gameObject.AddComponent(type));
+                    }
                 }
                 else
                 {
-                    Build(slash < 0 ? go : go.transform.Find(child.Substring(0, slash)).gameObject, child.Substring(slash + 1), type);
+                    // Parents missing on the path are built blank.
+                    GameObject parent = go;
+                    foreach (string part in (slash < 0 ? string.Empty : child.Substring(0, slash)).Split('/', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        parent = parent.transform.Find(part) != null ? parent.transform.Find(part).gameObject : Build(parent, part);
+                    }
+                    // A field's object of that name is moved there, so that the field holds the child.
+                    Transform field = slash < 0 ? null : go.transform.Find(child.Substring(slash + 1));
+                    if (field == null)
+                    {
+                        Build(parent, child.Substring(slash + 1), type);
+                    }
+                    else
+                    {
+                        field.parent = parent.transform;
+                        if (type != null)
+                        {
+                            Fill(field.gameObject, field.GetComponent(type) ?? field.gameObject.AddComponent(type));
+                        }
+                    }
                 }
             }
         }
-        (string, string) group;
-        if (s_groups.TryGetValue(path, out group))
+        string[] clips;
+        if (s_clips.TryGetValue(path, out clips))
         {
-            go.transform.Find(group.Item1).parent = Build(go, group.Item2).transform;
+            foreach (string clip in clips)
+            {
+                go.GetComponent<Animation>().AddClip(new AnimationClip(), clip);
+            }
         }
         (string, string)[] opens;
         if (s_opens.TryGetValue(path, out opens))
@@ -215,6 +418,12 @@ public static class Prefabs
         }
         return go;
     }
+
+    // The clips a prefab's Animation plays by name (blank: they end at once).
+    private static readonly Dictionary<string, string[]> s_clips = new Dictionary<string, string[]>
+    {
+        { "UILocal/Prefabs/UIHeroData", new[] { "UI_hero_rankup" } },
+    };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type
     // hold blank child objects of that type, named after the field.
@@ -244,15 +453,24 @@ public static class Prefabs
                 Type component;
                 if (IsInspectorSet(f) && f.GetValue(c) == null && !s_inputLabels.ContainsValue(f.Name))
                 {
-                    (string, Type, int) cells;
+                    (string, Type, int, int) cells;
                     if (s_cells.TryGetValue((t, f.Name), out cells))
                     {
                         UIScrollView view = (UIScrollView)t.GetField(cells.Item1).GetValue(c);
+                        if (view == null)
+                        {
+                            view = Build(go, cells.Item1).AddComponent<UIScrollView>();
+                            t.GetField(cells.Item1).SetValue(c, view);
+                        }
                         view.movement = UIScrollView.Movement.Vertical;
                         GameObject grid = Build(view.gameObject, f.Name);
                         for (int i = 0; i < cells.Item3; i++)
                         {
-                            Build(grid, i.ToString(), cells.Item2);
+                            GameObject cell = Build(grid, i.ToString(), cells.Item4 == 0 ? cells.Item2 : null);
+                            for (int j = 0; j < cells.Item4; j++)
+                            {
+                                Build(cell, j.ToString(), cells.Item2);
+                            }
                         }
                         f.SetValue(c, grid.AddComponent(f.FieldType));
                     }
@@ -262,7 +480,9 @@ public static class Prefabs
                     }
                     else if (f.FieldType == typeof(GameObject))
                     {
-                        f.SetValue(c, Build(go, f.Name));
+                        // A child built under the field's name (s_children) is the one it holds.
+                        Transform named = FindDeep(go.transform, f.Name);
+                        f.SetValue(c, named != null ? named.gameObject : Build(go, f.Name));
                     }
                     else if (f.FieldType == typeof(Transform))
                     {
@@ -291,9 +511,16 @@ public static class Prefabs
                         {
                             continue;
                         }
-                        GameObject child = Build(go, f.Name);
-                        Component part = child.AddComponent(f.FieldType);
+                        // A child built under the field's name (s_children) is the one it holds.
+                        Transform named = FindDeep(go.transform, f.Name);
+                        GameObject child = named != null ? named.gameObject : Build(go, f.Name);
+                        Component part = child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType);
                         f.SetValue(c, part);
+                        string load;
+                        if (part is UILoadCommon && s_loads.TryGetValue(t.Name + "." + f.Name, out load))
+                        {
+                            ((UILoadCommon)part).m_sPath = load;
+                        }
                         if (s_panels.Contains(f.FieldType))
                         {
                             Fill(child, part);
@@ -315,6 +542,16 @@ public static class Prefabs
                         f.SetValue(c, array);
                     }
                 }
+                else if (IsInspectorSet(f) && f.GetValue(c) is System.Collections.IList list && list.Count == 0 && f.FieldType.IsGenericType
+                    && typeof(Component).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]) && s_arrays.TryGetValue(t.Name + "." + f.Name, out int count))
+                {
+                    // An inspector-set list, as an array above.
+                    Type element = f.FieldType.GetGenericArguments()[0];
+                    for (int i = 0; i < count; i++)
+                    {
+                        list.Add(Build(go, f.Name + i, element).GetComponent(element));
+                    }
+                }
             }
             foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
             {
@@ -332,6 +569,19 @@ public static class Prefabs
         }
     }
 
+    private static Transform FindDeep(Transform t, string name)
+    {
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform found = t.GetChild(i).name == name ? t.GetChild(i) : FindDeep(t.GetChild(i), name);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
+    }
+
     private static bool IsAbove(GameObject go, Type type)
     {
         for (Transform t = go.transform; t != null; t = t.parent)
@@ -344,12 +594,19 @@ public static class Prefabs
         return false;
     }
 
-    // Public fields hidden from the inspector that the prefab still holds (Unity serializes them), by class and field.
-    private static readonly HashSet<string> s_hiddenSet = new HashSet<string> { "UIGifts.lBtn", "UIGifts.rBtn" };
+    // The shared prefab each UILoadCommon field ("Class.field") places under itself.
+    private static readonly Dictionary<string, string> s_loads = new Dictionary<string, string>
+    {
+        { "UIHero.m_uiLoadIcon", "UILocal/Common/HeroIcon" }, { "UIHeroEquip.m_ItemLoader", "UILocal/Prefabs/ItemSlot" },
+        { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
+    };
+
+    // Fields hidden in the inspector whose value the prefab still holds.
+    private static readonly HashSet<string> s_hidden = new HashSet<string> { "UIHeroDataGem.RankUpButton", "UIGifts.lBtn", "UIGifts.rBtn" };
 
     private static bool IsInspectorSet(FieldInfo f)
     {
-        return !f.IsInitOnly && (!f.IsDefined(typeof(HideInInspector), false) || s_hiddenSet.Contains(f.DeclaringType.Name + "." + f.Name))
-            && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+        return !f.IsInitOnly && (!f.IsDefined(typeof(HideInInspector), false) || s_hidden.Contains(f.DeclaringType.Name + "." + f.Name)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
     }
 }
