@@ -157,6 +157,8 @@ public static class Prefabs
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        // UIGifts hides its page dots' parent.
+        { "UILocal/Prefabs/UIGifts", new[] { ("points/point", (Type)null) } },
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
         { "UILocal/Prefabs/Gacha/summon_gold", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
         { "UILocal/Prefabs/Gacha/summon_Soul", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
@@ -662,7 +664,7 @@ public static class Prefabs
     };
 
     // Fields hidden in the inspector whose value the prefab still holds.
-    private static readonly HashSet<string> s_hidden = new HashSet<string> { "UIHeroDataGem.RankUpButton" };
+    private static readonly HashSet<string> s_hidden = new HashSet<string> { "UIHeroDataGem.RankUpButton", "UIGifts.lBtn", "UIGifts.rBtn" };
 
     private static bool IsInspectorSet(FieldInfo f)
     {
