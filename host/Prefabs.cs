@@ -167,6 +167,10 @@ public static class Prefabs
             ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIEnchance", EnchanceChildren() },
+        { "UILocal/Prefabs/UIMelting", new[] { ("", typeof(Animation)), ("m_IconParents0/ItemSlot", typeof(ItemSlot)), ("m_IconParents0/ItemSlot", typeof(UIButton)),
+            ("m_IconParents1/ItemSlot", typeof(ItemSlot)), ("m_IconParents1/ItemSlot", typeof(UIButton)), ("m_IconParents2/ItemSlot", typeof(ItemSlot)),
+            ("m_IconParents2/ItemSlot", typeof(UIButton)), ("m_IconParents3/ItemSlot", typeof(ItemSlot)), ("m_IconParents3/ItemSlot", typeof(UIButton)),
+            ("m_TargetParent/ItemSlot", typeof(ItemSlot)) } },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
@@ -255,7 +259,7 @@ public static class Prefabs
         { "CUITabWindow.m_Buttons", 3 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
-        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
+        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIMelting.m_IconParents", 4 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
@@ -277,6 +281,7 @@ public static class Prefabs
     private static readonly Dictionary<string, (string, string)[]> s_opens = new Dictionary<string, (string, string)[]>
     {
         { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
+        { "UILocal/Prefabs/BackPack/UIBackpack", new[] { ("UIMelting", "UILocal/Prefabs/UIMelting") } },
     };
 
     // Inspector-set lists whose elements the prefab holds under another of its children (a wrap content's rows).
@@ -453,6 +458,7 @@ public static class Prefabs
     private static readonly Dictionary<string, string[]> s_clips = new Dictionary<string, string[]>
     {
         { "UILocal/Prefabs/UIHeroData", new[] { "UI_hero_rankup" } },
+        { "UILocal/Prefabs/UIMelting", new[] { "UIMelting_motion" } },
     };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type

@@ -119,6 +119,24 @@ public class HeroTests
     }
 
     [Fact]
+    public void Melting_the_four_white_equipment_turns_them_into_melting_money()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("UIMelting");
+            HostRun.Frames(5);
+            Assert.Equal("04000200", ((UIMelting)Object.FindObjectOfType(typeof(UIMelting))).GetComponentInChildren<ItemSlot>().ItemID);
+            run.Tap("m_ConfirmButton");
+            HostRun.RunUntil(() => player.MeltingMoney == 1040);
+            Assert.Equal(0, player.GetItemAmountByID("04000200"));
+            Assert.Equal(0, player.GetItemAmountByID("04000500"));
+        }
+    }
+
+    [Fact]
     public void Combining_takes_each_material_times_the_count_combines_missing_materials_first_and_refuses_without_them()
     {
         using (HostRun run = HostRun.InLobby())
