@@ -184,7 +184,8 @@ public class MainPlayer : Singleton<MainPlayer>
     /// <summary>
     /// Reads the game server's login reply. Keys absent from the reply leave their value as it
     /// is. Read: "AccountID", "Name", "Icon", "Level", "EXP", "VIP", "ChargeMoney", "NewGuide",
-    /// "FirstLogin", "ReNameCount", "GM" (1 for a game master account), the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
+    /// "FirstLogin", "ReNameCount", the beginner gift's pictures "NewGuidePic1" (today's) and "NewGuidePic2"
+    /// (the next one's), "GM" (1 for a game master account), the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
     /// "GuildCoin", "AramCoin", "BlackCoin", "GachaCoin", "Dust", "MeltingMoney", "Stamina" with
     /// "Staminatimer", "SkillPoint" with "SkillPointTimer", "PVPCount", "PVPHighestRank",
     /// "ExpeditionRecord", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
@@ -206,6 +207,8 @@ public class MainPlayer : Singleton<MainPlayer>
         _Read(data, "NewGuide", ref IsNewGuide);
         _Read(data, "FirstLogin", ref FirstLogin);
         _Read(data, "ReNameCount", ref ReNameCount);
+        _Read(data, "NewGuidePic1", ref newguidepic1);
+        _Read(data, "NewGuidePic2", ref newguidepic2);
         if (data.ContainsKey("GM"))
         {
             m_bGM = Convert.ToInt32(data["GM"]) == 1;
@@ -875,7 +878,9 @@ public class MainPlayer : Singleton<MainPlayer>
 
     /// <summary>
     /// Puts a reward item into the player's hands and reports how it was turned (money, hero,
-    /// hero chips, stamina).
+    /// hero chips, stamina). A hero card gives value = its hero; a card of a hero not yet owned
+    /// brings the hero (flag1), and the cards left turn to the hero's chips (flag2). Other items
+    /// and money are added as they are.
     /// </summary>
     /// <remarks>
     /// A hero card (value its hero) makes the hero when he isn't owned (flag1), its other copies
@@ -1447,9 +1452,20 @@ public class MainPlayer : Singleton<MainPlayer>
         return ChessBoardList.GetChessBoardHint();
     }
 
+    /// <summary>
+    /// Whether a relic can be levelled up now: below its top level, needing no break, and its
+    /// level's cost within the player's dust.
+    /// </summary>
     public bool IsRelicHint()
     {
-        throw new System.NotImplementedException();
+        foreach (Relic relic in relicRecord.record.Values)
+        {
+            if (relic.level < relic.getMaxLevel() && !relic.IsNeedLvBreak() && Dust >= relic.getLevelCost())
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     /// <summary>
@@ -1712,11 +1728,27 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Asks the server for the mail box, then calls onLoaded.
+    /// Asks the server for the mail box (mail/loadmail: "mailList", the mails as Mail reads them),
+    /// then calls onLoaded.
     /// </summary>
     public void LoadMailBox(Action onLoaded)
     {
-        throw new System.NotImplementedException();
+        CUIWebService.RequestWithConnectUI("mail/loadmail", "{}", true, true, (result) =>
+        {
+            MailList.Clear();
+            List<object> mails = result.jsonValue.Get<List<object>>("mailList", null);
+            if (mails != null)
+            {
+                foreach (object mail in mails)
+                {
+                    MailList.Add(new Mail(mail as Dictionary<string, object>));
+                }
+            }
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        });
     }
 
     /// <summary>
@@ -1743,7 +1775,81 @@ public class MainPlayer : Singleton<MainPlayer>
     public void GetRanking(int type, bool isCareCache = false, bool showBlockScreen = false, Action onLoaded = null,
         string connectText = "")
     {
-        throw new System.NotImplementedException();
+        if (isCareCache && IsRankingCached(type))
+        {
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+            return;
+        }
+        Dictionary<string, object> post = new Dictionary<string, object> { { "type", type } };
+        CUIWebService.RequestWithConnectUI("rank/getranking", MiniJSON.Json.Serialize(post), showBlockScreen, connectText, true, result =>
+        {
+            if (result.jsonValue.Get<int>("errorcode") > 0)
+            {
+                Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, result.jsonValue.Get<string>("msg"));
+                return;
+            }
+            // The menu: kind k's row under k, its sub rows under k * 10 + j, each naming its list (Data).
+            Dictionary<string, object> map = result.jsonValue.GetMap();
+            foreach (KeyValuePair<string, object> row in map["content"] as Dictionary<string, object>)
+            {
+                Dictionary<string, string> content = new Dictionary<string, string>();
+                foreach (KeyValuePair<string, object> field in row.Value as Dictionary<string, object>)
+                {
+                    content[field.Key] = Convert.ToString(field.Value);
+                }
+                Rankcontent[int.Parse(row.Key)] = content;
+            }
+            // The lists by name, in rank order; the first row may be the player's own (self).
+            foreach (KeyValuePair<string, object> list in map["list"] as Dictionary<string, object>)
+            {
+                Dictionary<int, RankBlock> blocks = new Dictionary<int, RankBlock>();
+                foreach (object o in list.Value as List<object>)
+                {
+                    Dictionary<string, object> row = o as Dictionary<string, object>;
+                    RankBlock block = new RankBlock(Convert.ToInt32(row["rank"]), Convert.ToString(row["name"]), Convert.ToInt32(row["level"]),
+                        Convert.ToInt32(row["score"]), Convert.ToString(row["icon"]), row.ContainsKey("fake") && Convert.ToBoolean(row["fake"]),
+                        row.ContainsKey("self") && Convert.ToBoolean(row["self"]));
+                    block.GuildName = row.ContainsKey("guild") ? Convert.ToString(row["guild"]) : string.Empty;
+                    block.CompareValue = row.ContainsKey("compare") ? Convert.ToInt32(row["compare"]) : 0;
+                    if (row.ContainsKey("heros"))
+                    {
+                        foreach (object hero in row["heros"] as List<object>)
+                        {
+                            block.AddHero(new Hero(hero as Dictionary<string, object>));
+                        }
+                    }
+                    blocks.Add(blocks.Count, block);
+                }
+                RankList[list.Key] = blocks;
+            }
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        });
+    }
+
+    /// <summary>
+    /// Whether the kind's menu row and every list its sub rows name are cached.
+    /// </summary>
+    private bool IsRankingCached(int type)
+    {
+        if (!Rankcontent.ContainsKey(type))
+        {
+            return false;
+        }
+        for (int j = 0; j < 10; ++j)
+        {
+            Dictionary<string, string> sub;
+            if (Rankcontent.TryGetValue(type * 10 + j, out sub) && !RankList.ContainsKey(sub["Data"]))
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     public void GetRanking(Ranking.Type type, bool isCareCache, bool showBlockScreen, Action onLoaded, string connectText = "")
