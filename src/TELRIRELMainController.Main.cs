@@ -474,7 +474,19 @@ public partial class TELRIRELMainController : Scene3D
 
     void _PreCreateOneEnemy(int monsterID)
     {
-        throw new System.NotImplementedException();
+        // One more of this monster waits in the pool (a goblin or a minion the room may call).
+        Game.MonsterInfo info = CommonData.Instance.GetMonsterInfo(monsterID);
+        if (!NewObjectPool<NPCController>.Instance.IsContainsSource(info.m_ModelName))
+        {
+            NewObjectPool<NPCController>.Instance.AddSource(info.m_ModelName, CharMaker.PreCreateMonster(info));
+        }
+        NPCController clone = NewObjectPool<NPCController>.Instance.CloneSource(info.m_ModelName);
+        if (clone != null)
+        {
+            clone.GetRef();
+            clone._Init();
+            PreCreateMonsterList.Add(clone);
+        }
     }
     #endregion
 
@@ -1021,12 +1033,20 @@ public partial class TELRIRELMainController : Scene3D
 
     public void PickOneTreasure(TreasureObject treasure, PCController pc)
     {
-        throw new System.NotImplementedException();
+        // What is picked up joins the stage's collection (gold by its amount) and the treasure is done.
+        DropDataManager.AddItemToCurrentCollection(treasure.itemID, treasure.gold);
+        treasure.InterActEnd();
     }
 
     public void ToggleOffAllChestRadar()
     {
-        throw new System.NotImplementedException();
+        List<IController> chests = iCtrlManager.Chest;
+        for (int i = 0; i < chests.Count; ++i)
+        {
+            CharController chest = chests[i] as CharController;
+            if (chest != null && chest.HUDObject != null)
+                chest.ToggleRadar(false);
+        }
     }
     #endregion
 
