@@ -157,4 +157,27 @@ public class GuildTests
             }
         }
     }
+
+    [Fact]
+    public void A_shard_is_begged_for_the_servers_price_in_gems_and_the_market_lists_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("_battle_market_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBattleMarket>() != null);
+            Assert.Contains("_item_Text \"Archer Card\"", run.Screen());
+            run.Tap("UIGuildBattleMarket/_main_Btn");
+            HostRun.Frames(2);
+
+            uint gem = player.Gem;
+            run.Tap("_wrapcontent/0/0/_main_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("Text \"UI20830\""));
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => player.Gem == gem - 20);
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBegging>() == null);
+            Assert.Contains("_item_Text \"Mage Card\"", run.Screen());
+        }
+    }
 }
