@@ -67,6 +67,14 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon),
+        typeof(UIGuildTalkSlot),
+    };
+
+    // Windows that no button of src opens: a button named as the window's class on the prefab of the window it
+    // belongs with, calling what opens it (the chat opens through TalkManager.GetTalk, which fetches the lines first).
+    private static readonly Dictionary<string, (string, Action<GameObject>)[]> s_openers = new Dictionary<string, (string, Action<GameObject>)[]>
+    {
+        { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
 
     // Prefabs whose root carries a second component that the loading code asks of it.
@@ -100,6 +108,7 @@ public static class Prefabs
         { (typeof(UIGuildRankIcon), "_wrapcontent"), ("_scrollview", typeof(UIGuildRankIconChip), 3, 0) },
         { (typeof(UIGuildBattleMarket), "_beg_Grid"), ("_begView", typeof(UIGuildBeggingList), 3, 0) },
         { (typeof(UIGuildBegging), "_wrapcontent"), ("_scorllview", typeof(UIGuildChipSlot), 2, 4) },
+        { (typeof(UIGuildTalk), "_grid"), ("_scrollview", typeof(TalkPrefab), 3, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -172,6 +181,15 @@ public static class Prefabs
                 {
                     Build(slash < 0 ? go : go.transform.Find(child.Substring(0, slash)).gameObject, child.Substring(slash + 1), type);
                 }
+            }
+        }
+        (string, Action<GameObject>)[] openers;
+        if (s_openers.TryGetValue(path, out openers))
+        {
+            foreach ((string opener, Action<GameObject> open) in openers)
+            {
+                GameObject button = Build(go, opener, typeof(UISprite), typeof(BoxCollider), typeof(UIButton));
+                button.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => open(button)));
             }
         }
         return go;

@@ -180,4 +180,49 @@ public class GuildTests
             Assert.Contains("_item_Text \"Mage Card\"", run.Screen());
         }
     }
+
+    [Fact]
+    public void Guild_chat_shows_the_lines_with_banned_words_masked_refuses_an_empty_one_and_sends()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            TalkManager talk = Singleton<MainPlayer>.Instance.TalkInformation;
+            run.Tap("UIGuildTalk");
+            HostRun.RunUntil(() => run.Screen().Contains("_text \"Count me in\""));
+            run.Tap("guildBtn");
+            HostRun.RunUntil(() => run.Screen().Contains("_text \"no ******* here\""));
+            Assert.True(talk.isNowGuildTalk);
+            Assert.False(talk.GuildTalkHint);
+
+            run.Tap("_Guild_Talk_Btn");
+            Assert.Contains("Label \"UI20648\"", run.Screen());
+            HostRun.Frames(330);
+            run.Type("_guildinput", "Hi all");
+            run.Tap("_Guild_Talk_Btn");
+            HostRun.RunUntil(() => talk.GuildTalkList.Count == 3);
+            Assert.Equal("Hi all", talk.TempTalkList[talk.TempTalkList.Count - 1].TalkText);
+        }
+    }
+
+    [Fact]
+    public void A_guild_line_of_another_member_after_the_last_reading_is_a_hint()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            TalkManager talk = Singleton<MainPlayer>.Instance.TalkInformation;
+            bool done = false;
+            PlayerPrefs.SetString("IDReadTalkTime" + Singleton<Main>.Instance.PlayerUniqueLabel, "0");
+            talk.CheckTalkHint(() => done = true);
+            HostRun.RunUntil(() => done);
+            Assert.True(talk.GuildTalkHint);
+
+            talk.SetGuildRecord();
+            done = false;
+            talk.CheckTalkHint(() => done = true);
+            HostRun.RunUntil(() => done);
+            Assert.False(talk.GuildTalkHint);
+        }
+    }
 }
