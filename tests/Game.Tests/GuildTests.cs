@@ -56,7 +56,7 @@ public class GuildTests
     }
 
     [Fact]
-    public void A_guild_found_by_its_number_is_joined()
+    public void A_guild_found_by_its_number_is_joined_with_its_mercenaries()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -68,6 +68,11 @@ public class GuildTests
             run.Tap("_search_Result/_join_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuild>() != null);
             Assert.Equal(2, Singleton<MainPlayer>.Instance.GuildInformation.GuildMemberList.Count);
+            // Joining loads the guild's mercenaries (guild/loadmercenary) before the home opens.
+            MercenaryManager mercenaries = Singleton<MainPlayer>.Instance.Mercenarys;
+            Assert.True(mercenaries.hasDownload);
+            Assert.Equal(2, mercenaries.GuildMercenaryList[0].m_iAccountID);
+            Assert.Equal(25, mercenaries.GuildMercenaryList[0].m_Hero.m_iLevel);
         }
     }
 
