@@ -295,15 +295,17 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
-        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot),
     };
 
-    // Windows that no code opens, each by a button named as its class on the prefab of the window it
-    // belongs with, opening it by its path.
-    private static readonly Dictionary<string, (string, string)[]> s_opens = new Dictionary<string, (string, string)[]>
+    // Windows that no button of src opens: a button named as the window's class on the prefab of the window it
+    // belongs with, calling what opens it (ShowWindow by its path; the guild chat opens through
+    // TalkManager.GetTalk, which fetches the lines first).
+    private static readonly Dictionary<string, (string, Action<GameObject>)[]> s_opens = new Dictionary<string, (string, Action<GameObject>)[]>
     {
-        { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
-        { "UILocal/Prefabs/BackPack/UIBackpack", new[] { ("UIMelting", "UILocal/Prefabs/UIMelting") } },
+        { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
+        { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
+        { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
 
     // Inspector-set lists whose elements the prefab holds under another of its children (a wrap content's rows).
@@ -342,6 +344,7 @@ public static class Prefabs
         { (typeof(UIGuildRankIcon), "_wrapcontent"), ("_scrollview", typeof(UIGuildRankIconChip), 3, 0) },
         { (typeof(UIGuildBattleMarket), "_beg_Grid"), ("_begView", typeof(UIGuildBeggingList), 3, 0) },
         { (typeof(UIGuildBegging), "_wrapcontent"), ("_scorllview", typeof(UIGuildChipSlot), 2, 4) },
+        { (typeof(UIGuildTalk), "_grid"), ("_scrollview", typeof(TalkPrefab), 3, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -472,13 +475,13 @@ public static class Prefabs
                 go.GetComponent<Animation>().AddClip(new AnimationClip(), clip);
             }
         }
-        (string, string)[] opens;
+        (string, Action<GameObject>)[] opens;
         if (s_opens.TryGetValue(path, out opens))
         {
-            foreach ((string button, string window) in opens)
+            foreach ((string opener, Action<GameObject> open) in opens)
             {
-                Build(go, button, typeof(UIButton)).GetComponent<UIButton>().onClick
-                    .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(window)));
+                GameObject button = Build(go, opener, typeof(UISprite), typeof(BoxCollider), typeof(UIButton));
+                button.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => open(button)));
             }
         }
         return go;

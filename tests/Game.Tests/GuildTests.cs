@@ -56,7 +56,7 @@ public class GuildTests
     }
 
     [Fact]
-    public void A_guild_found_by_its_number_is_joined()
+    public void A_guild_found_by_its_number_is_joined_with_its_mercenaries()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -68,6 +68,11 @@ public class GuildTests
             run.Tap("_search_Result/_join_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuild>() != null);
             Assert.Equal(2, Singleton<MainPlayer>.Instance.GuildInformation.GuildMemberList.Count);
+            // Joining loads the guild's mercenaries (guild/loadmercenary) before the home opens.
+            MercenaryManager mercenaries = Singleton<MainPlayer>.Instance.Mercenarys;
+            Assert.True(mercenaries.hasDownload);
+            Assert.Equal(2, mercenaries.GuildMercenaryList[0].m_iAccountID);
+            Assert.Equal(25, mercenaries.GuildMercenaryList[0].m_Hero.m_iLevel);
         }
     }
 
@@ -155,6 +160,74 @@ public class GuildTests
             {
                 Assert.False(row._main_Btn.isEnabled);
             }
+        }
+    }
+
+    [Fact]
+    public void A_shard_is_begged_for_the_servers_price_in_gems_and_the_market_lists_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("_battle_market_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBattleMarket>() != null);
+            Assert.Contains("_item_Text \"Archer Card\"", run.Screen());
+            run.Tap("UIGuildBattleMarket/_main_Btn");
+            HostRun.Frames(2);
+
+            uint gem = player.Gem;
+            run.Tap("_wrapcontent/0/0/_main_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("Text \"UI20830\""));
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => player.Gem == gem - 20);
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBegging>() == null);
+            Assert.Contains("_item_Text \"Mage Card\"", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void Guild_chat_shows_the_lines_with_banned_words_masked_refuses_an_empty_one_and_sends()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            TalkManager talk = Singleton<MainPlayer>.Instance.TalkInformation;
+            run.Tap("UIGuildTalk");
+            HostRun.RunUntil(() => run.Screen().Contains("_text \"Count me in\""));
+            run.Tap("guildBtn");
+            HostRun.RunUntil(() => run.Screen().Contains("_text \"no ******* here\""));
+            Assert.True(talk.isNowGuildTalk);
+            Assert.False(talk.GuildTalkHint);
+
+            run.Tap("_Guild_Talk_Btn");
+            Assert.Contains("Label \"UI20648\"", run.Screen());
+            HostRun.Frames(330);
+            run.Type("_guildinput", "Hi all");
+            run.Tap("_Guild_Talk_Btn");
+            HostRun.RunUntil(() => talk.GuildTalkList.Count == 3);
+            Assert.Equal("Hi all", talk.TempTalkList[talk.TempTalkList.Count - 1].TalkText);
+        }
+    }
+
+    [Fact]
+    public void A_guild_line_of_another_member_after_the_last_reading_is_a_hint()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            TalkManager talk = Singleton<MainPlayer>.Instance.TalkInformation;
+            bool done = false;
+            PlayerPrefs.SetString("IDReadTalkTime" + Singleton<Main>.Instance.PlayerUniqueLabel, "0");
+            talk.CheckTalkHint(() => done = true);
+            HostRun.RunUntil(() => done);
+            Assert.True(talk.GuildTalkHint);
+
+            talk.SetGuildRecord();
+            done = false;
+            talk.CheckTalkHint(() => done = true);
+            HostRun.RunUntil(() => done);
+            Assert.False(talk.GuildTalkHint);
         }
     }
 }
