@@ -35,7 +35,90 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
+        { "UILocal/HUD/HUD_HPBar", typeof(HUDHPBarSprite) },
+        { "UILocal/HUD/HUD_BossHPBar", typeof(HUDBossHPBarSprite) },
+        { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
+        { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
     };
+
+    // Prefabs carrying more than one component the code asks of them.
+    private static readonly Dictionary<string, Type[]> s_more = new Dictionary<string, Type[]>
+    {
+        { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
+        { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
+        { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
+        { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+    };
+
+    // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
+    // dialogs and overlays that wait hidden until the code shows them.
+    private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
+    {
+        { "UILocal/Prefabs/ChessBoard/UIChessBoard", go =>
+            {
+                // Each place's hero icon is a HeroIcon with its own parts.
+                foreach (ChessObject place in go.GetComponent<UIChessBoard>().objectlist)
+                {
+                    Fill(place.heroicon.gameObject, place.heroicon);
+                }
+            }
+        },
+        { "UILocal/Prefabs/HUD_LevelOption", go =>
+            {
+                HUDLevelOption option = go.GetComponent<HUDLevelOption>();
+                option.AutoBtn.gameObject.AddComponent<UIButton>();
+                option.PauseBtn.gameObject.AddComponent<UIButton>();
+                Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+            }
+        },
+        { "UILocal/Prefabs/HUD_PlayerStats", go =>
+            {
+                // The portraits of the main PC and the members are HUDCharacter buttons.
+                foreach (string field in new[] { "prefabs_mainPlayer", "prefabs_member" })
+                {
+                    GameObject portrait = (GameObject)typeof(HUDCharacterState).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(go.GetComponent<HUDCharacterState>());
+                    portrait.AddComponent<UIButton>();
+                    Fill(portrait, portrait.AddComponent<HUDCharacter>());
+                }
+            }
+        },
+        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/HUD_BasePagePanel", go =>
+            {
+                HUDGameUI ui = go.GetComponent<HUDGameUI>();
+                Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
+                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish);
+            }
+        },
+    };
+
+    // A character model: its animation, its body's collider, and the bones that the fight code finds
+    // by name (Reference/APControl carries the hit collider; T_GP and T_CA hold what it carries,
+    // TopPos is over its head).
+    private static void BuildModel(GameObject model)
+    {
+        model.AddComponent<Animation>();
+        model.AddComponent<CharacterController>();
+        GameObject reference = Build(model, "Reference");
+        Build(reference, "APControl", typeof(CapsuleCollider));
+        Build(reference, "T_GP");
+        Build(reference, "T_CA");
+        Build(reference, "Hips");
+        Build(reference, "Spine");
+        Build(model, "TopPos").transform.localPosition = new Vector3(0f, 2f, 0f);
+    }
+
+    private static void Hide(params UnityEngine.Object[] objects)
+    {
+        foreach (UnityEngine.Object o in objects)
+        {
+            GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+            if (go != null)
+            {
+                go.SetActive(false);
+            }
+        }
+    }
 
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
@@ -57,7 +140,7 @@ public static class Prefabs
         { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
-        { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
+        { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
@@ -80,13 +163,33 @@ public static class Prefabs
     private static readonly HashSet<Type> s_panels = new HashSet<Type>
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
-        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero), typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon),
+        typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Ranking),
+        typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero), typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject),
     };
 
-    // Prefabs whose root carries a second component that the loading code asks of it.
-    private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
+    // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
+    private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
     {
-        { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
+        { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
+        { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Use"), typeof(UIPanel) },
+        { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
+    };
+
+    // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
+    // in, the cells' component and their number.
+    private static readonly Dictionary<(Type, string), (string, Type, int)> s_cells = new Dictionary<(Type, string), (string, Type, int)>
+    {
+        { (typeof(UIGuild), "_grid"), ("_scrollView", typeof(UIGuildMember), 3) },
+    };
+
+    // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
+    // the field holding that input, or null where the code reads the label alone.
+    private static readonly Dictionary<(Type, string), string> s_inputLabels = new Dictionary<(Type, string), string>
+    {
+        { (typeof(UIGuildFree), "_create_Input"), "_create_Input_Value" },
+        { (typeof(UIGuildFree), "_search_Input"), null },
     };
 
     // Registers every concrete subclass of windowBase in the game under the path getPath gives for it. Where
@@ -117,6 +220,11 @@ public static class Prefabs
             return null;
         }
         string name = path.Substring(path.LastIndexOf('/') + 1);
+        if (path.StartsWith("Texture/"))
+        {
+            // Missing art: a blank texture named as its file, or none where the path names no file.
+            return name == string.Empty ? null : new Texture2D(1, 1) { name = name };
+        }
         if (name.Length == 0)
         {
             // A folder's path names no asset.
@@ -131,8 +239,8 @@ public static class Prefabs
                 component = null;
             }
         }
-        Type second;
-        s_second.TryGetValue(path, out second);
+        Type[] more;
+        Type[] components = s_more.TryGetValue(path, out more) ? more : new[] { component };
         GameObject go = Build(null, name);
         (string, Type)[] children;
         if (s_children.TryGetValue(path, out children))
@@ -154,18 +262,28 @@ public static class Prefabs
                     foreach (string part in (slash < 0 ? string.Empty : child.Substring(0, slash)).Split('/', StringSplitOptions.RemoveEmptyEntries))
                     {
                         parent = parent.transform.Find(part) != null ? parent.transform.Find(part).gameObject : Build(parent, part);
+                        s_named.Add(parent);
                     }
-                    Build(parent, child.Substring(slash + 1), type);
+                    s_named.Add(Build(parent, child.Substring(slash + 1), type));
                 }
             }
         }
         // The prefab's own components come after the children above, whose names their fields may take.
-        foreach (Type c in new[] { component, second })
+        foreach (Type c in components)
         {
             if (c != null)
             {
                 Fill(go, go.AddComponent(c));
             }
+        }
+        if (path.StartsWith("Model/"))
+        {
+            BuildModel(go);
+        }
+        Action<GameObject> setup;
+        if (s_setup.TryGetValue(path, out setup))
+        {
+            setup(go);
         }
         return go;
     }
@@ -195,9 +313,26 @@ public static class Prefabs
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (IsInspectorSet(f) && f.GetValue(c) == null)
+                Type component;
+                if (IsInspectorSet(f) && f.GetValue(c) == null && !s_inputLabels.ContainsValue(f.Name))
                 {
-                    if (f.FieldType == typeof(GameObject))
+                    (string, Type, int) cells;
+                    if (s_cells.TryGetValue((t, f.Name), out cells))
+                    {
+                        UIScrollView view = (UIScrollView)t.GetField(cells.Item1).GetValue(c);
+                        view.movement = UIScrollView.Movement.Vertical;
+                        GameObject grid = Build(view.gameObject, f.Name);
+                        for (int i = 0; i < cells.Item3; i++)
+                        {
+                            Build(grid, i.ToString(), cells.Item2);
+                        }
+                        f.SetValue(c, grid.AddComponent(f.FieldType));
+                    }
+                    else if (f.FieldType == typeof(GameObject) && s_fieldComponents.TryGetValue((t, f.Name), out component))
+                    {
+                        f.SetValue(c, Build(go, f.Name, component));
+                    }
+                    else if (f.FieldType == typeof(GameObject))
                     {
                         // A child built under the field's name (s_children) is the one it holds.
                         Transform named = FindDeep(go.transform, f.Name);
@@ -216,6 +351,11 @@ public static class Prefabs
                             list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
                         }
                         f.SetValue(c, list);
+                    }
+                    else if (f.FieldType == typeof(UIButton))
+                    {
+                        // An NGUI button is a sprite with a collider.
+                        f.SetValue(c, Build(go, f.Name, typeof(UISprite), typeof(BoxCollider)).AddComponent(f.FieldType));
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                     {
@@ -262,14 +402,30 @@ public static class Prefabs
                     }
                 }
             }
+            foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
+            {
+                if (input.Key.Item1 == t)
+                {
+                    UILabel label = (UILabel)t.GetField(input.Key.Item2).GetValue(c);
+                    UIInput field = label.gameObject.AddComponent<UIInput>();
+                    field.label = label;
+                    if (input.Value != null)
+                    {
+                        t.GetField(input.Value).SetValue(c, field);
+                    }
+                }
+            }
         }
     }
+
+    // The objects built from s_children's paths, which the fields named like them take.
+    private static readonly HashSet<GameObject> s_named = new HashSet<GameObject>();
 
     private static Transform FindDeep(Transform t, string name)
     {
         for (int i = 0; i < t.childCount; i++)
         {
-            Transform found = t.GetChild(i).name == name ? t.GetChild(i) : FindDeep(t.GetChild(i), name);
+            Transform found = t.GetChild(i).name == name && s_named.Contains(t.GetChild(i).gameObject) ? t.GetChild(i) : FindDeep(t.GetChild(i), name);
             if (found != null)
             {
                 return found;

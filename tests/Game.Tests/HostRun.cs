@@ -27,7 +27,7 @@ public sealed class HostRun : IDisposable
         Program.Setup(root, Settings);
         Commands = new Commands(Settings, TextWriter.Null);
         Application.LoadLevel("LoginScene");
-        RunUntil(() => GameObject.Find("LicenseObj") != null);
+        StartOrStop(() => RunUntil(() => GameObject.Find("LicenseObj") != null));
     }
 
     // A started run that has agreed to the licence and logged in to the lobby as the stand-in's player.
@@ -36,8 +36,22 @@ public sealed class HostRun : IDisposable
         HostRun run = new HostRun();
         run.Tap("AgreeButton");
         run.Tap("EnterGame");
-        RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
+        run.StartOrStop(() => RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty));
         return run;
+    }
+
+    // A start that fails stops the run, so that the next test finds the port and the engine free.
+    private void StartOrStop(Action start)
+    {
+        try
+        {
+            start();
+        }
+        catch
+        {
+            Dispose();
+            throw;
+        }
     }
 
     public void Tap(string nameOrPath)
