@@ -32,6 +32,8 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/Prefabs/UIMineTeamSingle", typeof(UITeam) },
+        { "UILocal/Prefabs/UIMineWorldTeam", typeof(UITeam) },
         { "UILocal/Prefabs/LobbyUILoading01", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
@@ -54,6 +56,29 @@ public static class Prefabs
     // dialogs and overlays that wait hidden until the code shows them.
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
+        { "UILocal/Prefabs/Runes/UIRunesWorldWar", go =>
+            {
+                // Each world mine's four state panels (the second with its time label), its take, and its
+                // team's three hero icons.
+                UIRunesWorldWar war = go.GetComponent<UIRunesWorldWar>();
+                for (int i = 0; i < 3; i++)
+                {
+                    for (int state = 1; state <= 4; state++)
+                    {
+                        GameObject panel = Build(war.worldMineObject[i], "State" + state);
+                        if (state == 2)
+                        {
+                            Build(panel, "Label", typeof(UILabel));
+                        }
+                    }
+                    war.worldMineObject[i].AddComponent<Animation>();
+                    for (int icon = 0; icon < 3; icon++)
+                    {
+                        Build(war.teamGrid[i], "HeroIcon" + icon, typeof(UIHeroIcon));
+                    }
+                }
+            }
+        },
         { "UILocal/Prefabs/ChessBoard/UIChessBoard", go =>
             {
                 // Each place's hero icon is a HeroIcon with its own parts.
@@ -156,6 +181,13 @@ public static class Prefabs
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
         { "UIChessBoard.objectlist", 2 },
+        { "UIRunesWorldWar.worldMineObject", 3 }, { "UIRunesWorldWar.mineButton", 3 },
+        { "UIRunesWorldWar.mineButtonLabel", 3 }, { "UIRunesWorldWar.mineButtonSprite", 3 },
+        { "UIRunesWorldWar.mineStoneTexture", 3 }, { "UIRunesWorldWar.teamGrid", 3 },
+        { "UIRunesWorldWar.timeLabel", 3 }, { "UIRunesWorldWar.enemyName", 3 }, { "UIRunesWorldWar.playerTeam", 3 },
+        { "UIRunesWorldWar.enemyIcon", 3 }, { "UIRunesWorldWar.enemyLVLabel", 3 }, { "UIRunesWorldWar.mineNum", 3 },
+        { "UIRunesWorldWar.state2TopLabel", 3 }, { "UIRunesWorldWar.state2RobLabel", 3 },
+        { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
     };
 

@@ -59,11 +59,32 @@ public class MinePerson
     }
 
     /// <summary>
+    /// The mine's state from the server: in use, seconds left, digging heroes and its items.
+    /// </summary>
+    public virtual void Load(Dictionary<string, object> map)
+    {
+        m_bUsing = Convert.ToBoolean(map["Using"]);
+        m_EndTime = DateTime.UtcNow.AddSeconds(Convert.ToInt32(map["Time"]));
+        m_HeroIDList.Clear();
+        foreach (object id in map["Heros"] as List<object>)
+        {
+            m_HeroIDList.Add(Convert.ToInt32(id));
+        }
+        m_ItemList.Clear();
+        m_ItemAmountList.Clear();
+        foreach (KeyValuePair<string, object> item in map["Items"] as Dictionary<string, object>)
+        {
+            m_ItemList.Add(item.Key);
+            m_ItemAmountList.Add(Convert.ToInt32(item.Value));
+        }
+    }
+
+    /// <summary>
     /// Asks the server to start digging, then calls onFinished.
     /// </summary>
     public void UseMine(Action onFinished)
     {
-        throw new System.NotImplementedException();
+        _Send("mine/usemine", 7, onFinished);
     }
 
     /// <summary>
@@ -71,6 +92,56 @@ public class MinePerson
     /// </summary>
     public void EndMine(Action onFinished)
     {
-        throw new System.NotImplementedException();
+        _Send("mine/endmine", 0, onFinished);
+    }
+
+    /// <summary>
+    /// Sends the action for this mine (ID 0 the player's own) with the heroes of the team group, if
+    /// any; the reply's mine state is taken, and its reward (Items, Coin) given to the player.
+    /// </summary>
+    protected void _Send(string action, int teamGroup, Action onFinished)
+    {
+        List<int> heros = new List<int>();
+        if (teamGroup != 0 && Singleton<MainPlayer>.Instance.HeroTeam.m_GroupList.ContainsKey(teamGroup))
+        {
+            foreach (GroupInfo info in Singleton<MainPlayer>.Instance.HeroTeam.m_GroupList[teamGroup].m_Group.Values)
+            {
+                if (info.m_iID != 0)
+                {
+                    heros.Add(info.m_iID);
+                }
+            }
+        }
+        Dictionary<string, object> post = new Dictionary<string, object> { { "ID", MineID() }, { "Heros", heros } };
+        CUIWebService.RequestWithConnectUI(action, MiniJSON.Json.Serialize(post), true, true, result =>
+        {
+            if (MineManager._IsError(result))
+            {
+                return;
+            }
+            Dictionary<string, object> map = result.jsonValue.GetMap();
+            Load(map["Mine"] as Dictionary<string, object>);
+            if (map.ContainsKey("Reward"))
+            {
+                Dictionary<string, object> reward = map["Reward"] as Dictionary<string, object>;
+                foreach (KeyValuePair<string, object> item in reward["Items"] as Dictionary<string, object>)
+                {
+                    Singleton<MainPlayer>.Instance.AddItem(item.Key, Convert.ToInt32(item.Value));
+                }
+                Singleton<MainPlayer>.Instance.Coin += Convert.ToUInt32(reward["Coin"]);
+            }
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        });
+    }
+
+    /// <summary>
+    /// 0: the player's own mine.
+    /// </summary>
+    protected virtual int MineID()
+    {
+        return 0;
     }
 }

@@ -32,6 +32,30 @@ public class MineWorld : MinePerson
     /// </summary>
     public void GetEmptyMine(Action onFinished)
     {
-        throw new System.NotImplementedException();
+        _Send("mine/getemptymine", 8, onFinished);
+    }
+
+    protected override int MineID()
+    {
+        return m_iID;
+    }
+
+    /// <summary>
+    /// The world mine's owner and the owner's heroes, then its digging state.
+    /// </summary>
+    public override void Load(Dictionary<string, object> map)
+    {
+        m_iID = Convert.ToInt32(map["ID"]);
+        m_iOwnerID = Convert.ToInt32(map["OwnerID"]);
+        m_sOwnerName = Convert.ToString(map["OwnerName"]);
+        m_sGuildName = Convert.ToString(map["GuildName"]);
+        m_iOwnerLevel = Convert.ToInt32(map["OwnerLevel"]);
+        m_iOwnerIconHero = Convert.ToInt32(map["OwnerIconHero"]);
+        m_Heros.Clear();
+        foreach (object hero in map["OwnerHeros"] as List<object>)
+        {
+            m_Heros.Add(new Hero(hero as Dictionary<string, object>));
+        }
+        base.Load(map);
     }
 }

@@ -54,8 +54,12 @@ public class UITeam : CUIWindow
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The world mine whose owner the team challenges: the owner's heroes are the enemy team.
+    /// </summary>
     public void SetWorldMineEnemyTeam(MineWorld mineWorld)
     {
-        throw new System.NotImplementedException();
+        Singleton<BattleInfo>.Instance.PVPOpponentTeam.Clear();
+        Singleton<BattleInfo>.Instance.PVPOpponentTeam.AddRange(mineWorld.m_Heros);
     }
 }

@@ -141,4 +141,32 @@ public class ArenaTests
             Assert.DoesNotContain("m_Attr \"UI262015\"\n          m_Value \"+0\"", screen);
         }
     }
+
+    [Fact]
+    public void The_rune_war_digs_the_own_mine_and_challenges_a_world_mine_s_owner()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MineManager mines = Singleton<MainPlayer>.Instance.mineManager;
+            run.Tap("MenuPanel/RuneGather");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWar>() != null);
+            // The team window's confirmation starts the dig (UITeam.Init's onConfirm).
+            mines.m_MinePerson.UseMine(null);
+            HostRun.RunUntil(() => mines.m_MinePerson.m_bUsing);
+            Assert.InRange(mines.m_MinePerson.MineTimeCountDown(), 2990, 3000);
+
+            run.Tap("MenuPanel/RuneFight");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
+            Assert.Equal("Rook", Object.FindObjectOfType<UIRunesWorldWar>().enemyName[0].text);
+            Assert.Equal(MineManager.WorldMineType.Rune, mines.GetMineType(1));
+            // The challenge's team window (UIMineWorldTeam) gets the owner's heroes as the enemy team,
+            // and its confirmation challenges the mine.
+            run.Tap("mineButton0");
+            Object.FindObjectOfType<UITeam>().SetWorldMineEnemyTeam(mines.m_MineWorld[1]);
+            Assert.Equal(10201, Singleton<BattleInfo>.Instance.PVPOpponentTeam[0].m_iHeroID);
+            mines.ChallengeMine(1, null);
+            HostRun.RunUntil(() => Singleton<BattleInfo>.Instance.BattleType == Game.BattleType.Mine);
+            Assert.Equal(38, Singleton<BattleInfo>.Instance._enemyLevel);
+        }
+    }
 }
