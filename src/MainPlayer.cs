@@ -189,10 +189,13 @@ public class MainPlayer : Singleton<MainPlayer>
     /// "Staminatimer", "SkillPoint" with "SkillPointTimer", "PVPCount", "PVPHighestRank",
     /// "ExpeditionRecord", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
     /// (list of hero maps, see Hero), "Teams" (map of team group ID to a list of hero IDs by
-    /// slot) and "Stages" (map of level ID to {"Clear", "DailyClear", "Rank"}).
+    /// slot), "Stages" (map of level ID to {"Clear", "DailyClear", "Rank"}) and "GamePost" (list of
+    /// post maps, see GamePost, shown in their "Order").
     /// </summary>
     public void ParseLoginData(Dictionary<string, object> data)
     {
+        // A login starts with no guild known: the guild window asks the server (guild/getguildlist).
+        GuildInformation = new GuildManager();
         _Read(data, "AccountID", ref AccountID);
         _Read(data, "Name", ref Username);
         _Read(data, "Icon", ref IconHero);
@@ -290,6 +293,17 @@ public class MainPlayer : Singleton<MainPlayer>
                 m_StageRecord[levelID] = record;
                 _AddStageIndex(levelID);
             }
+        }
+
+        List<object> posts = data.ContainsKey("GamePost") ? data["GamePost"] as List<object> : null;
+        if (posts != null)
+        {
+            gamePostList.Clear();
+            foreach (object o in posts)
+            {
+                gamePostList.Add(new GamePost(o as Dictionary<string, object>));
+            }
+            gamePostList.Sort((x, y) => x.Order.CompareTo(y.Order));
         }
     }
 
@@ -460,7 +474,15 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void TeamPowerLevelUp(int power, Action onFinished)
     {
-        throw new System.NotImplementedException();
+        Dictionary<string, object> post = new Dictionary<string, object> { { "power", power }, { "level", teamPowerLevel + 1 } };
+        CUIWebService.RequestWithConnectUI("player/teampowerlevelup", MiniJSON.Json.Serialize(post), true, true, result =>
+        {
+            ++teamPowerLevel;
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        });
     }
     #endregion
 
@@ -836,9 +858,14 @@ public class MainPlayer : Singleton<MainPlayer>
         return count;
     }
 
+    /// <summary>
+    /// The bag's room for new equipment: the EquipItemBagMax setting.
+    /// </summary>
     public int GetEquipItemBagMax()
     {
-        throw new System.NotImplementedException();
+        int max;
+        int.TryParse(CommonData.Instance.GetSetting("EquipItemBagMax"), out max);
+        return max;
     }
 
     public bool IsNewEquipItemBagNotFull()
@@ -850,39 +877,204 @@ public class MainPlayer : Singleton<MainPlayer>
     /// Puts a reward item into the player's hands and reports how it was turned (money, hero,
     /// hero chips, stamina).
     /// </summary>
+    /// <remarks>
+    /// A hero card (value its hero) makes the hero when he isn't owned (flag1), its other copies
+    /// turning into his chips (flag2); for an owned hero all copies turn into chips (flag4). A
+    /// stamina item (Consumables of sub type 2) is only flagged (flag3), its stamina the caller's.
+    /// Anything else is added as it is, value its table ID.
+    /// </remarks>
     public void ParseItem(Item item, ref int value, ref bool flag1, ref bool flag2, ref bool flag3, ref bool flag4)
     {
-        throw new System.NotImplementedException();
-    }
-
-    public bool IsItemCombine(string id, int amount = 1, bool forHero = false)
-    {
-        throw new System.NotImplementedException();
-    }
-
-    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref long cost)
-    {
-        throw new System.NotImplementedException();
-    }
-
-    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref int cost,
-        ref Dictionary<string, int> planned)
-    {
-        throw new System.NotImplementedException();
+        value = 0;
+        flag1 = flag2 = flag3 = flag4 = false;
+        if (item.Type == ItemType.HeroCard)
+        {
+            int heroID = 0, chipID = 0, chips = 0;
+            item.ToHeroID(ref heroID);
+            item.ToChip(ref chipID, ref chips);
+            value = heroID;
+            int toChips = item.Amount;
+            if (GetHeroByID(heroID) == null)
+            {
+                Heros.AddHero(new Hero(heroID));
+                flag1 = true;
+                flag2 = item.Amount > 1;
+                --toChips;
+            }
+            else
+            {
+                flag4 = true;
+            }
+            if (chipID != 0 && toChips > 0)
+            {
+                AddItem(chipID, chips * toChips, true);
+            }
+        }
+        else if (item.Type == ItemType.Consumables && CommonData.Instance.mItemTable.GetValue<int>(item.tableID, "Item_SubType", 0) == 2)
+        {
+            flag3 = true;
+        }
+        else
+        {
+            value = item.tableID;
+            AddItem(item.ID, item.Amount, true);
+        }
     }
 
     /// <summary>
-    /// Asks the server to combine the item, then calls onFinished with whether it was combined,
-    /// or onTimeOut when the server does not answer.
+    /// Whether the held items (with combines of missing materials) and coins make amount of the
+    /// item; forHero asks it for a hero's equipment, whose coins are checked by the caller.
+    /// </summary>
+    public bool IsItemCombine(string id, int amount = 1, bool forHero = false)
+    {
+        Dictionary<string, int> needItems = new Dictionary<string, int>();
+        long cost = 0;
+        return IsItemCombineDictCost(id, amount, forHero, ref needItems, ref cost) && (forHero || Coin >= cost);
+    }
+
+    /// <summary>
+    /// IsItemCombineDictCost over the items the player holds.
+    /// </summary>
+    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref long cost)
+    {
+        Dictionary<string, int> planned = new Dictionary<string, int>();
+        foreach (Item item in m_ItemList.Values)
+        {
+            planned[item.ID] = item.Amount;
+        }
+        int intCost = 0;
+        bool ok = IsItemCombineDictCost(id, amount, forHero, ref needItems, ref intCost, ref planned);
+        cost += intCost;
+        return ok;
+    }
+
+    /// <summary>
+    /// Whether amount of the item can be combined from the items of planned (ID to amount still
+    /// free, used up as materials are taken): each material (Item.CombineMaterial, its count a
+    /// combine) is taken from planned, what is missing combined in turn. needItems gets each item
+    /// to combine with its number, materials before what they make; cost the coins
+    /// (Price_Combine a combine). An item without materials can't be combined.
+    /// </summary>
+    public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref int cost,
+        ref Dictionary<string, int> planned)
+    {
+        Item item = new Item(id, 1);
+        if (!item.IsNeedCombine())
+        {
+            return false;
+        }
+        foreach (KeyValuePair<int, int> material in item.CombineMaterial)
+        {
+            string materialID = material.Key.ToString();
+            int need = material.Value * amount;
+            int have;
+            planned.TryGetValue(materialID, out have);
+            int use = Math.Min(have, need);
+            planned[materialID] = have - use;
+            if (need > use && !IsItemCombineDictCost(materialID, need - use, forHero, ref needItems, ref cost, ref planned))
+            {
+                return false;
+            }
+        }
+        int combined;
+        needItems.TryGetValue(id, out combined);
+        needItems[id] = combined + amount;
+        cost += item.Price_Combine * amount;
+        return true;
+    }
+
+    /// <summary>
+    /// Asks the server to combine one of the item (player/combineitem), then takes its materials
+    /// and coins and adds it, and calls onFinished with whether it was combined, or onTimeOut when
+    /// the server does not answer. Without the materials nothing is sent and onFinished gets false.
     /// </summary>
     public void CombineItem(int id, Action<bool> onFinished = null, Action onTimeOut = null, bool showConnect = true)
     {
-        throw new System.NotImplementedException();
+        CombineItemDict(new Dictionary<string, int> { { id.ToString(), 1 } }, onFinished, onTimeOut, showConnect, "player/combineitem");
     }
 
+    /// <summary>
+    /// CombineItem of several items at once (item ID to the number of combines, materials first),
+    /// as player/combineitemdict.
+    /// </summary>
     public void CombineItemDict(Dictionary<string, int> items, Action<bool> onFinished, Action onTimeOut = null, bool showConnect = true)
     {
-        throw new System.NotImplementedException();
+        CombineItemDict(items, onFinished, onTimeOut, showConnect, "player/combineitemdict");
+    }
+
+    private void CombineItemDict(Dictionary<string, int> items, Action<bool> onFinished, Action onTimeOut, bool showConnect, string action)
+    {
+        Dictionary<string, int> planned = new Dictionary<string, int>();
+        foreach (Item item in m_ItemList.Values)
+        {
+            planned[item.ID] = item.Amount;
+        }
+        long cost = 0;
+        foreach (KeyValuePair<string, int> kv in items)
+        {
+            Item item = new Item(kv.Key, 1);
+            foreach (KeyValuePair<int, int> material in item.CombineMaterial)
+            {
+                int have;
+                planned.TryGetValue(material.Key.ToString(), out have);
+                planned[material.Key.ToString()] = have - material.Value * kv.Value;
+            }
+            int made;
+            planned.TryGetValue(kv.Key, out made);
+            planned[kv.Key] = made + kv.Value;
+            cost += (long)item.Price_Combine * kv.Value;
+        }
+        foreach (int left in planned.Values)
+        {
+            if (left < 0 || Coin < cost)
+            {
+                if (onFinished != null)
+                {
+                    onFinished(false);
+                }
+                return;
+            }
+        }
+        Dictionary<string, object> post = new Dictionary<string, object>();
+        foreach (KeyValuePair<string, int> kv in items)
+        {
+            post.Add(kv.Key, kv.Value);
+        }
+        if (items.Count == 1)
+        {
+            foreach (string key in items.Keys)
+            {
+                post["id"] = key;
+            }
+        }
+        Action<WebService.CWebServiceResult> onReply = result =>
+        {
+            foreach (KeyValuePair<string, int> kv in items)
+            {
+                foreach (KeyValuePair<int, int> material in new Item(kv.Key, 1).CombineMaterial)
+                {
+                    DeleteItem(material.Key, material.Value * kv.Value, true);
+                }
+                AddItem(kv.Key, kv.Value, true);
+            }
+            Coin -= (uint)cost;
+            if (fnUpdateUI != null)
+            {
+                fnUpdateUI();
+            }
+            if (onFinished != null)
+            {
+                onFinished(true);
+            }
+        };
+        if (onTimeOut != null)
+        {
+            CUIWebService.RequestWithConnectUI(action, MiniJSON.Json.Serialize(post), 0f, ReconnectType.None, onReply, null, onTimeOut);
+        }
+        else
+        {
+            CUIWebService.RequestWithConnectUI(action, MiniJSON.Json.Serialize(post), showConnect, true, onReply);
+        }
     }
 
     /// <summary>
@@ -890,7 +1082,19 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void UseEXPItemDictbyHero(string heroItemID, Dictionary<int, int> items)
     {
-        throw new System.NotImplementedException();
+        if (items.Count == 0)
+        {
+            return;
+        }
+        // The items are already taken and the exp given, one at a time as the player fed them
+        // (UIItemOnExp); the server hears the tally of each hero.
+        Dictionary<string, object> heros = new Dictionary<string, object>();
+        foreach (KeyValuePair<int, int> kv in items)
+        {
+            heros.Add(kv.Key.ToString(), kv.Value);
+        }
+        Dictionary<string, object> post = new Dictionary<string, object> { { "id", heroItemID }, { "heros", heros } };
+        CUIWebService.RequestWithConnectUI("player/useitem", MiniJSON.Json.Serialize(post), false, true);
     }
 
     public bool isItemBatterThenHave(Item item)
@@ -903,7 +1107,27 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public List<Hero> ListItemBatterThenHave(Item item)
     {
-        throw new System.NotImplementedException();
+        List<Hero> list = new List<Hero>();
+        if (item.Type != ItemType.NewEquip)
+        {
+            return list;
+        }
+        foreach (Hero hero in Heros.GetActiveHeroLists())
+        {
+            foreach (KeyValuePair<int, List<int>> part in hero.m_HeroParts.m_dictParts)
+            {
+                if (part.Value.Contains(item.iNewEquipType))
+                {
+                    Item worn = hero.GetPart(part.Key);
+                    if (worn == null || item.GetPowerValue(hero.MainItemAttr()) > worn.GetPowerValue(hero.MainItemAttr()))
+                    {
+                        list.Add(hero);
+                        break;
+                    }
+                }
+            }
+        }
+        return list;
     }
     #endregion
 
@@ -1009,9 +1233,32 @@ public class MainPlayer : Singleton<MainPlayer>
         return false;
     }
 
+    /// <summary>
+    /// The look of the hero's equipment slot: worn (eNormal), empty for a hero shown only
+    /// (demo), held in the bag (eHasItem, eLevelLimit below its use level), combinable (eCombine,
+    /// eCombineLevelLimit) or neither (eNoItem).
+    /// </summary>
     public UIEquipment.EType GetHeroEquipmentType(Hero hero, int index, bool demo)
     {
-        throw new System.NotImplementedException();
+        if (hero != null && hero.m_listEquipment[index].m_bEquip)
+        {
+            return UIEquipment.EType.eNormal;
+        }
+        if (demo || hero == null)
+        {
+            return UIEquipment.EType.eEmpty;
+        }
+        int itemID = hero.m_HeroEquipment.m_iItemID[index];
+        bool levelOK = hero.m_iLevel >= new Item(itemID, 1).UseLevel;
+        if (GetItemAmountByID(itemID) > 0)
+        {
+            return levelOK ? UIEquipment.EType.eHasItem : UIEquipment.EType.eLevelLimit;
+        }
+        if (IsItemCombine(itemID.ToString(), 1, true))
+        {
+            return levelOK ? UIEquipment.EType.eCombine : UIEquipment.EType.eCombineLevelLimit;
+        }
+        return UIEquipment.EType.eNoItem;
     }
 
     /// <summary>
@@ -1038,7 +1285,20 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void EquipItem(int heroID, int index, Action<bool> onFinished, Action onTimeOut)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        int itemID = hero.m_HeroEquipment.m_iItemID[index];
+        if (hero.m_listEquipment[index].m_bEquip || GetItemAmountByID(itemID) <= 0 || hero.m_iLevel < new Item(itemID, 1).UseLevel)
+        {
+            onFinished(false);
+            return;
+        }
+        Dictionary<string, object> post = new Dictionary<string, object> { { "id", heroID }, { "index", index } };
+        CUIWebService.RequestWithConnectUI("hero/equipitem", MiniJSON.Json.Serialize(post), 0f, ReconnectType.None, result =>
+        {
+            DeleteItem(itemID, 1, true);
+            hero.m_listEquipment[index].m_bEquip = true;
+            onFinished(true);
+        }, null, onTimeOut);
     }
 
     /// <summary>
@@ -1047,7 +1307,25 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void HeroEquipPart(int heroID, int part, string itemID, Action onFinished, int oldPower, int oldStar)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        Dictionary<string, object> post = new Dictionary<string, object> { { "id", heroID }, { "part", part }, { "itemid", itemID } };
+        CUIWebService.RequestWithConnectUI("hero/equipitem", MiniJSON.Json.Serialize(post), true, true, result =>
+        {
+            Hero.Part slot = hero.m_listParts[part];
+            if (slot.IsEquiped())
+            {
+                AddItem(slot.ID, 1, true);
+            }
+            Item item = GetItemByID(itemID);
+            slot.ID = itemID;
+            slot.m_iLevel = item != null ? item.EnchanceLevel : 0;
+            DeleteItem(itemID, 1, true);
+            Singleton<CUIManager>.Instance.ShowHeroForce(oldPower, heroID);
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        });
     }
     #endregion
 
@@ -1101,19 +1379,67 @@ public class MainPlayer : Singleton<MainPlayer>
         return false;
     }
 
+    /// <summary>
+    /// Whether a held part item fitting the hero's part has more power than the one it wears.
+    /// </summary>
     public bool IsHeroEquipRecommandHint(int heroID, int part)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        if (hero == null)
+        {
+            return false;
+        }
+        Item worn = hero.GetPart(part);
+        int power = worn != null ? worn.GetPowerValue(hero.MainItemAttr()) : 0;
+        foreach (Item item in GetPartEquipList(heroID, part))
+        {
+            if (hero.m_iLevel >= item.UseLevel && item.GetPowerValue(hero.MainItemAttr()) > power)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
+    /// <summary>
+    /// Whether any part the hero wears can be enchanced.
+    /// </summary>
     public bool IsEnchanceHint(int heroID)
     {
-        throw new System.NotImplementedException();
+        Hero hero = GetHeroByID(heroID);
+        if (hero == null)
+        {
+            return false;
+        }
+        for (int i = 0; i < hero.m_listParts.Count; ++i)
+        {
+            if (IsEnchanceHint(hero, i))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
+    /// <summary>
+    /// Whether the part worn in the slot is below the enchance table's top level while the player
+    /// holds an item that gives enchance exp (Item_EnchanceExp).
+    /// </summary>
     public bool IsEnchanceHint(Hero hero, int index)
     {
-        throw new System.NotImplementedException();
+        Hero.Part part = hero.m_listParts[index];
+        if (!part.IsEquiped() || part.m_iLevel >= CommonData.Instance.mEnchance.Count())
+        {
+            return false;
+        }
+        foreach (Item item in m_ItemList.Values)
+        {
+            if (item.Amount > 0 && CommonData.Instance.mItemTable.GetValue<int>(item.tableID, "Item_EnchanceExp", 0) > 0)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public bool IsChessBoardHint()
