@@ -61,6 +61,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
+        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -193,6 +194,8 @@ public static class Prefabs
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
+        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null) } },
+        { "UILocal/Prefabs/Relic/UIRelicEquipR", new[] { ("p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
         { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
@@ -263,6 +266,7 @@ public static class Prefabs
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
         { "UIChessBoard.objectlist", 2 },
+        { "UIRelic.relicList", 8 }, { "UIRelic.HintList", 8 },
         { "UIRunesWorldWar.worldMineObject", 3 }, { "UIRunesWorldWar.mineButton", 3 },
         { "UIRunesWorldWar.mineButtonLabel", 3 }, { "UIRunesWorldWar.mineButtonSprite", 3 },
         { "UIRunesWorldWar.mineStoneTexture", 3 }, { "UIRunesWorldWar.teamGrid", 3 },
@@ -278,7 +282,7 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
-        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIHeroIcon),
     };
 
     // Windows that no code opens, each by a button named as its class on the prefab of the window it

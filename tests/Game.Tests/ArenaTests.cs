@@ -169,4 +169,27 @@ public class ArenaTests
             Assert.Equal(38, Singleton<BattleInfo>.Instance._enemyLevel);
         }
     }
+
+    [Fact]
+    public void A_relic_levels_up_for_its_dust_and_without_it_shows_where_to_get_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Relic relic = Singleton<MainPlayer>.Instance.relicRecord.record[1];
+            Assert.True(Singleton<MainPlayer>.Instance.IsRelicHint());
+            Singleton<MainPlayer>.Instance.Dust = 100;
+            Assert.False(Singleton<MainPlayer>.Instance.IsRelicHint());
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
+            run.Tap("oneUPBtn");
+            Assert.NotNull(Object.FindObjectOfType<UIRelicMatApproach>());
+            Assert.Equal(1, relic.level);
+
+            Singleton<MainPlayer>.Instance.Dust = 1000;
+            run.Tap("oneUPBtn");
+            HostRun.RunUntil(() => relic.level == 2);
+            Assert.Equal(700u, Singleton<MainPlayer>.Instance.Dust);
+            Assert.Equal(5000, relic.getLevelCost());
+        }
+    }
 }
