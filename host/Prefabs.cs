@@ -68,6 +68,19 @@ public static class Prefabs
     // dialogs and overlays that wait hidden until the code shows them.
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
+        { "UILocal/Prefabs/Relic/UIRelicOnRune", go =>
+            {
+                // The four relic places, then the five relics of the bottom row, cells of its wrap named 0-4.
+                UIRelicOnRune rune = go.GetComponent<UIRelicOnRune>();
+                for (int i = 0; i < 5; i++)
+                {
+                    Transform cell = rune._RelicSlot[i + 4].transform;
+                    cell.parent = rune.WrapContentdown.transform;
+                    cell.name = i.ToString();
+                    cell.localPosition = new Vector3(i * 100f, 0f, 0f);
+                }
+            }
+        },
         { "UILocal/Prefabs/Runes/UIRunesWorldWar", go =>
             {
                 // Each world mine's four state panels (the second with its time label), its take, and its
@@ -195,6 +208,7 @@ public static class Prefabs
         { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
         { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null) } },
+        { "UILocal/Prefabs/Relic/UIRelicOnRune", new[] { ("scrollviewer", typeof(UIPanel)), ("RightScroll/p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/Relic/UIRelicEquipR", new[] { ("p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
         { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
@@ -267,6 +281,7 @@ public static class Prefabs
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
         { "UIChessBoard.objectlist", 2 },
         { "UIRelic.relicList", 8 }, { "UIRelic.HintList", 8 },
+        { "UIRelicOnRune._RelicSlot", 9 }, { "UIRelicOnRune.Sp_slotlock", 4 }, { "UIRelicOnRune.Lb_slotlock", 4 }, { "UIRelicOnRune.Btn_Menu", 4 }, { "UIRelicOnRune.Lb_RelicAttr", 6 },
         { "UIRunesWorldWar.worldMineObject", 3 }, { "UIRunesWorldWar.mineButton", 3 },
         { "UIRunesWorldWar.mineButtonLabel", 3 }, { "UIRunesWorldWar.mineButtonSprite", 3 },
         { "UIRunesWorldWar.mineStoneTexture", 3 }, { "UIRunesWorldWar.teamGrid", 3 },
@@ -282,7 +297,7 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
-        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIHeroIcon),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR), typeof(UIHeroIcon),
     };
 
     // Windows that no code opens, each by a button named as its class on the prefab of the window it

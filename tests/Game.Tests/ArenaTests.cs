@@ -192,4 +192,22 @@ public class ArenaTests
             Assert.Equal(5000, relic.getLevelCost());
         }
     }
+
+    [Fact]
+    public void Combining_all_runes_turns_each_full_set_into_the_next_level_and_keeps_the_rest()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.SetItem("81001", 7);
+            run.Tap("MenuPanel/Rune");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
+            Assert.Equal("ITEM80001", Object.FindObjectOfType<UIRelicOnRune>().Lb_RelicName.text);
+
+            run.Tap("Btn_CombineAll");
+            HostRun.RunUntil(() => player.GetItemAmountByID(81002) > 0);
+            Assert.Equal(2, player.GetItemAmountByID(81002));
+            Assert.Equal(1, player.GetItemAmountByID(81001));
+        }
+    }
 }
