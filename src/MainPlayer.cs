@@ -154,6 +154,10 @@ public class MainPlayer : Singleton<MainPlayer>
     public List<string> Storecontent = new List<string>();
     public Dictionary<string, int> Storehistory = new Dictionary<string, int>();
     public List<Mail> MailList = new List<Mail>();
+    /// <summary>
+    /// Whether this login's notices (the bulletin) were shown.
+    /// </summary>
+    public bool m_bBulletinShown = false;
     public List<GamePost> gamePostList = new List<GamePost>();
     public Dictionary<int, VipDailyInfo> VipDailyGift = new Dictionary<int, VipDailyInfo>();
     public Dictionary<string, Dictionary<int, RankBlock>> RankList = new Dictionary<string, Dictionary<int, RankBlock>>();
@@ -636,17 +640,35 @@ public class MainPlayer : Singleton<MainPlayer>
         return _SecondsTo(m_BossStaminaTime);
     }
 
+    /// <summary>
+    /// Seconds until the boss stamina is full: the point in progress comes at its timer, then one
+    /// each BossStaminaRecoveryTime (the VIP's) seconds up to the MaxWorldBossStamina setting.
+    /// </summary>
     public int AllBossStaminaCountDown()
     {
-        throw new System.NotImplementedException();
+        int max = int.Parse(CommonData.Instance.GetSetting("MaxWorldBossStamina"));
+        if (noUpdateBossStamina >= max)
+        {
+            return 0;
+        }
+        return (max - (int)noUpdateBossStamina - 1) * GetVIPService<int>("BossStaminaRecoveryTime") + BossStaminaCountDown();
     }
 
     /// <summary>
-    /// Whether add more boss stamina stays within the maximum.
+    /// Whether add more boss stamina stays within the maximum (MaxWorldBossStamina); when not and
+    /// showMessage is set, says so (UI321036, as the boss stamina purchase does).
     /// </summary>
     public bool CheckBossStamina(int add, bool showMessage)
     {
-        throw new System.NotImplementedException();
+        if (noUpdateBossStamina + add <= int.Parse(CommonData.Instance.GetSetting("MaxWorldBossStamina")))
+        {
+            return true;
+        }
+        if (showMessage)
+        {
+            Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI321036"));
+        }
+        return false;
     }
 
     public void SetBlackshipCountDown(int seconds)

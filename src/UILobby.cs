@@ -173,6 +173,13 @@ public class UILobby : MonoBehaviour
         MissionDirect();
         RefreshLobbyButton();
         SetIActivityRedNotifyNotify();
+        // The marquee runs in the lobby, and the notices show once a login, as the lobby first opens.
+        Singleton<CUIManager>.Instance.ShowAllMarquee();
+        if (!Singleton<MainPlayer>.Instance.m_bBulletinShown)
+        {
+            Singleton<MainPlayer>.Instance.m_bBulletinShown = true;
+            Singleton<CUIManager>.Instance.ShowBulletin();
+        }
     }
 
     private void RefreshMoney()

@@ -125,4 +125,33 @@ public class StageTests
             Assert.True(Singleton<MainPlayer>.Instance.questrecord.IsQuestClear(1));
         }
     }
+
+    [Fact]
+    public void The_lobby_opens_with_the_notices_and_the_marquee_and_a_tab_shows_its_notice()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            HostRun.RunUntil(() => GameObject.Find("UIBulletin") != null);
+            Assert.NotNull(GameObject.Find("UIMarquee"));
+            Assert.Equal("Welcome, heroes", Label("UIBulletin/Title"));
+            run.Tap("Notice1");
+            Assert.Equal("The server rests at dawn for one hour.", Label("UIBulletin/Content"));
+        }
+    }
+
+    [Fact]
+    public void Boss_stamina_fills_one_point_a_recovery_time_up_to_its_maximum()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            int recovery = player.GetVIPService<int>("BossStaminaRecoveryTime");
+            player.SetBossStamina(7, 100);
+            Assert.InRange(player.AllBossStaminaCountDown(), 2 * recovery + 99, 2 * recovery + 100);
+            Assert.True(player.CheckBossStamina(3, false));
+            Assert.False(player.CheckBossStamina(4, true));
+            player.SetBossStamina(10, 0);
+            Assert.Equal(0, player.AllBossStaminaCountDown());
+        }
+    }
 }
