@@ -47,6 +47,10 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
+        { "UILocal/Prefabs/ItemSlot", new[] { typeof(ItemSlot), typeof(BoxCollider), typeof(UIDragScrollView) } },
+        { "UILocal/Prefabs/Battle/Trophy", new[] { typeof(RaidsRewardCtrl), typeof(UIWidget), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { typeof(UIWidget), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/Battle/RaidsAdditionalReward", new[] { typeof(RaidsExAdd), typeof(UIWidget), typeof(BoxCollider) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -59,6 +63,8 @@ public static class Prefabs
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
         { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
         { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
+        { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
+        { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
             {
                 HUDLevelOption option = go.GetComponent<HUDLevelOption>();
@@ -119,6 +125,9 @@ public static class Prefabs
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { ("ClearSprite", typeof(BoxCollider)), ("ClearSprite/Success", typeof(UILabel)),
+            ("ClearSprite/TargetItem", null), ("ClearSprite/TargetItem/item", null),
+            ("ClearSprite/TargetItem/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },

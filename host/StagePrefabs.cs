@@ -112,4 +112,13 @@ public static class StagePrefabs
     {
         go.GetComponent<UIQuest>().m_Scroll.gameObject.AddComponent<UIPanel>();
     }
+
+    // A sweep's extra rewards: its item row lies in a clipped panel, and its buttons carry labels.
+    public static void RaidsExAdd(GameObject go)
+    {
+        RaidsExAdd add = go.GetComponent<RaidsExAdd>();
+        add.Scrollprent.transform.parent = Prefabs.Build(go, "Scroll", typeof(UIPanel)).transform;
+        Prefabs.Build(add.AgainBtn.gameObject, "Label", typeof(UILabel));
+        Prefabs.Build(add.OKBtn.gameObject, "Label", typeof(UILabel));
+    }
 }

@@ -154,4 +154,27 @@ public class StageTests
             Assert.Equal(0, player.AllBossStaminaCountDown());
         }
     }
+
+    [Fact]
+    public void A_sweep_needs_the_stamina_and_then_shows_its_rewards_and_counts_a_try()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(2);
+            run.Tap("Level_1");
+            Singleton<MainPlayer>.Instance.SetStamina(2, 0);
+            run.Tap("RaidsBtn");
+            HostRun.Frames(5);
+            Assert.Null(GameObject.Find("Raids"));
+            Assert.NotNull(GameObject.Find("UIBuyStaminaDialog"));
+
+            Singleton<MainPlayer>.Instance.SetStamina(60, 0);
+            run.Tap("UILevelInfo/RaidsRow/RaidsBtn");
+            HostRun.RunUntil(() => GameObject.Find("RaidsAdditionalReward") != null);
+            Assert.Equal(74u, Singleton<MainPlayer>.Instance.Stamina);
+            Assert.Equal(9, Singleton<MainPlayer>.Instance.GetItemAmountByID("50001"));
+            Assert.Equal(2, Singleton<MainPlayer>.Instance.GetStageRecordData(100101, "Clear"));
+        }
+    }
 }
