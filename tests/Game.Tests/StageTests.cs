@@ -177,4 +177,22 @@ public class StageTests
             Assert.Equal(2, Singleton<MainPlayer>.Instance.GetStageRecordData(100101, "Clear"));
         }
     }
+
+    [Fact]
+    public void The_full_reward_window_marks_the_phases_the_record_reached_and_counts_down_to_the_end()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            ActivityQuestMain main = new ActivityQuestMain { mainID = 5 };
+            main.phaseList.AddRange(new[] { 3, 6 });
+            main.phaseRewardList[3] = new System.Collections.Generic.List<Item> { new Item("60001", 2) };
+            main.phaseRewardList[6] = new System.Collections.Generic.List<Item> { new Item("2", 50) };
+            Singleton<MainPlayer>.Instance.activityQuestRecord.phaseRecord[5] = 4;
+            GameObject go = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/ActivityQuest/UIActivityQuestFullGet", ShowWindowParam.eMask, null);
+            go.GetComponent<UIActivityQuestFullGet>().Init(main, System.DateTime.Now.AddHours(2));
+            Assert.NotNull(GameObject.Find("Phase3/Reached"));
+            Assert.Null(GameObject.Find("Phase6/Reached"));
+            Assert.StartsWith("0d 01:59:", Label("UIActivityQuestFullGet/TimeLabel"));
+        }
+    }
 }
