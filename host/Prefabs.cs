@@ -63,6 +63,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
         { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
         { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
+        { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>

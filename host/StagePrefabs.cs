@@ -121,4 +121,20 @@ public static class StagePrefabs
         Prefabs.Build(add.AgainBtn.gameObject, "Label", typeof(UILabel));
         Prefabs.Build(add.OKBtn.gameObject, "Label", typeof(UILabel));
     }
+
+    // The boss hub's digit sprites of the best and the guild's damage (eight and ten digits).
+    public static void BossMain(GameObject go)
+    {
+        UIBossMain boss = go.GetComponent<UIBossMain>();
+        boss.BestDamageSpriteArray = new UISprite[8];
+        boss.GuildDamageSpriteArray = new UISprite[10];
+        for (int i = 0; i < boss.BestDamageSpriteArray.Length; i++)
+        {
+            boss.BestDamageSpriteArray[i] = Prefabs.Build(go, "BestDamage" + i, typeof(UISprite)).GetComponent<UISprite>();
+        }
+        for (int i = 0; i < boss.GuildDamageSpriteArray.Length; i++)
+        {
+            boss.GuildDamageSpriteArray[i] = Prefabs.Build(go, "GuildDamage" + i, typeof(UISprite)).GetComponent<UISprite>();
+        }
+    }
 }

@@ -195,4 +195,23 @@ public class StageTests
             Assert.StartsWith("0d 01:59:", Label("UIActivityQuestFullGet/TimeLabel"));
         }
     }
+
+    [Fact]
+    public void The_world_boss_hub_shows_the_boss_and_a_team_enters_its_fight()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            Assert.Equal("The Stone Giant", Label("UIBossMain/bossNameLabel"));
+            Assert.Equal("80%", Label("UIBossMain/bossHPLabel"));
+
+            run.Tap("fightButton");
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Application.loadedLevelName == "FightingScene");
+            Assert.Equal(4u, Singleton<MainPlayer>.Instance.noUpdateBossStamina);
+            Assert.Equal(9, Singleton<BattleInfo>.Instance.teamGroupID);
+        }
+    }
 }
