@@ -908,7 +908,7 @@ public class MainPlayer : Singleton<MainPlayer>
     /// A hero card (value its hero) makes the hero when he isn't owned (flag1), its other copies
     /// turning into his chips (flag2); for an owned hero all copies turn into chips (flag4). A
     /// stamina item (Consumables of sub type 2) is only flagged (flag3), its stamina the caller's.
-    /// Anything else is added as it is, value its table ID.
+    /// Anything else is added as it is, value 0: the callers show it as it came.
     /// </remarks>
     public void ParseItem(Item item, ref int value, ref bool flag1, ref bool flag2, ref bool flag3, ref bool flag4)
     {
@@ -943,7 +943,6 @@ public class MainPlayer : Singleton<MainPlayer>
         }
         else
         {
-            value = item.tableID;
             AddItem(item.ID, item.Amount, true);
         }
     }
