@@ -168,7 +168,7 @@ public class UILobby : MonoBehaviour
     /// </summary>
     public void SettingUI()
     {
-        Singleton<MainPlayer>.Instance.fnUpdateUI = RefreshMoney;
+        Singleton<MainPlayer>.Instance.fnUpdateUI += RefreshMoney;
         RefreshMoney();
         MissionDirect();
         RefreshLobbyButton();
