@@ -80,9 +80,13 @@ public class UITeam : CUIWindow
         _Refresh();
     }
 
+    /// <summary>
+    /// The world mine whose owner the team challenges: the owner's heroes are the enemy team.
+    /// </summary>
     public void SetWorldMineEnemyTeam(MineWorld mineWorld)
     {
-        throw new System.NotImplementedException();
+        Singleton<BattleInfo>.Instance.PVPOpponentTeam.Clear();
+        Singleton<BattleInfo>.Instance.PVPOpponentTeam.AddRange(mineWorld.m_Heros);
     }
 
     private HeroGroup _Group()
