@@ -137,6 +137,22 @@ public class HeroTests
     }
 
     [Fact]
+    public void The_fetter_stages_list_the_owned_heroes_with_a_stage_closed_without_its_activity()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/FetterStage");
+            HostRun.Frames(10);
+            string screen = run.Screen();
+            Assert.Contains("m_LevelName \"TrialoftheKnight\"", screen);
+            Assert.Contains("m_LevelName \"TrialoftheMage\"", screen);
+            Assert.Contains("m_NoOpen", screen);
+            run.Tap("Cell0");
+            Assert.DoesNotContain("UISelectDifficult", run.Screen().Split('\n')[1]);
+        }
+    }
+
+    [Fact]
     public void Combining_takes_each_material_times_the_count_combines_missing_materials_first_and_refuses_without_them()
     {
         using (HostRun run = HostRun.InLobby())
