@@ -45,6 +45,7 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
+        { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -61,12 +62,19 @@ public static class Prefabs
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
+        { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
     // dialogs and overlays that wait hidden until the code shows them.
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
+        { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
+        { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
+        { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
+        { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
+        { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
             {
                 HUDLevelOption option = go.GetComponent<HUDLevelOption>();
@@ -84,6 +92,17 @@ public static class Prefabs
                     portrait.AddComponent<UIButton>();
                     Fill(portrait, portrait.AddComponent<HUDCharacter>());
                 }
+            }
+        },
+        { "Table/BscJsonContainer", go =>
+            {
+                // The container lists the BSC texts of the poses, Table/Bsc/*.
+                List<TextAsset> texts = new List<TextAsset>();
+                foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(Engine.ResourcesFolder, "Table", "Bsc")))
+                {
+                    texts.Add(Resources.Load("Table/Bsc/" + System.IO.Path.GetFileNameWithoutExtension(file)) as TextAsset);
+                }
+                go.GetComponent<TextAssetCollector>().textCollects = texts.ToArray();
             }
         },
         { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
@@ -138,6 +157,8 @@ public static class Prefabs
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        // UIGifts hides its page dots' parent.
+        { "UILocal/Prefabs/UIGifts", new[] { ("points/point", (Type)null) } },
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
         { "UILocal/Prefabs/Gacha/summon_gold", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
         { "UILocal/Prefabs/Gacha/summon_Soul", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
@@ -146,6 +167,7 @@ public static class Prefabs
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
             ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
+        { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
@@ -367,6 +389,14 @@ public static class Prefabs
             // A folder's path names no asset.
             return null;
         }
+        if (path.StartsWith("Model/animation/"))
+        {
+            // A character's motion: a blank clip of one second.
+            AnimationClip clip = new AnimationClip();
+            clip.name = name;
+            clip.SetCurve(string.Empty, typeof(Transform), "blank", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+            return clip;
+        }
         if (path.StartsWith("Sound/"))
         {
             // A sound is a blank clip: the audio stand-in keeps what plays, nothing is heard.
@@ -380,7 +410,7 @@ public static class Prefabs
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {
-            component = s_game.GetType(name);
+            component = name.Length > 0 ? s_game.GetType(name) : null;
             if (component != null && (!typeof(Component).IsAssignableFrom(component) || component.IsAbstract))
             {
                 component = null;
@@ -484,7 +514,7 @@ public static class Prefabs
         return go;
     }
 
-    private static void Fill(GameObject go, Component c)
+    public static void Fill(GameObject go, Component c)
     {
         for (Type t = c.GetType(); t != null && t.Assembly == s_game; t = t.BaseType)
         {
@@ -644,7 +674,7 @@ public static class Prefabs
     };
 
     // Fields hidden in the inspector whose value the prefab still holds.
-    private static readonly HashSet<string> s_hidden = new HashSet<string> { "UIHeroDataGem.RankUpButton" };
+    private static readonly HashSet<string> s_hidden = new HashSet<string> { "UIHeroDataGem.RankUpButton", "UIGifts.lBtn", "UIGifts.rBtn" };
 
     private static bool IsInspectorSet(FieldInfo f)
     {

@@ -184,7 +184,8 @@ public class MainPlayer : Singleton<MainPlayer>
     /// <summary>
     /// Reads the game server's login reply. Keys absent from the reply leave their value as it
     /// is. Read: "AccountID", "Name", "Icon", "Level", "EXP", "VIP", "ChargeMoney", "NewGuide",
-    /// "FirstLogin", "ReNameCount", "GM" (1 for a game master account), the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
+    /// "FirstLogin", "ReNameCount", the beginner gift's pictures "NewGuidePic1" (today's) and "NewGuidePic2"
+    /// (the next one's), "GM" (1 for a game master account), the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
     /// "GuildCoin", "AramCoin", "BlackCoin", "GachaCoin", "Dust", "MeltingMoney", "Stamina" with
     /// "Staminatimer", "SkillPoint" with "SkillPointTimer", "PVPCount", "PVPHighestRank",
     /// "ExpeditionRecord", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
@@ -206,6 +207,8 @@ public class MainPlayer : Singleton<MainPlayer>
         _Read(data, "NewGuide", ref IsNewGuide);
         _Read(data, "FirstLogin", ref FirstLogin);
         _Read(data, "ReNameCount", ref ReNameCount);
+        _Read(data, "NewGuidePic1", ref newguidepic1);
+        _Read(data, "NewGuidePic2", ref newguidepic2);
         if (data.ContainsKey("GM"))
         {
             m_bGM = Convert.ToInt32(data["GM"]) == 1;
@@ -875,7 +878,9 @@ public class MainPlayer : Singleton<MainPlayer>
 
     /// <summary>
     /// Puts a reward item into the player's hands and reports how it was turned (money, hero,
-    /// hero chips, stamina).
+    /// hero chips, stamina). A hero card gives value = its hero; a card of a hero not yet owned
+    /// brings the hero (flag1), and the cards left turn to the hero's chips (flag2). Other items
+    /// and money are added as they are.
     /// </summary>
     /// <remarks>
     /// A hero card (value its hero) makes the hero when he isn't owned (flag1), its other copies
@@ -1723,11 +1728,27 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Asks the server for the mail box, then calls onLoaded.
+    /// Asks the server for the mail box (mail/loadmail: "mailList", the mails as Mail reads them),
+    /// then calls onLoaded.
     /// </summary>
     public void LoadMailBox(Action onLoaded)
     {
-        throw new System.NotImplementedException();
+        CUIWebService.RequestWithConnectUI("mail/loadmail", "{}", true, true, (result) =>
+        {
+            MailList.Clear();
+            List<object> mails = result.jsonValue.Get<List<object>>("mailList", null);
+            if (mails != null)
+            {
+                foreach (object mail in mails)
+                {
+                    MailList.Add(new Mail(mail as Dictionary<string, object>));
+                }
+            }
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        });
     }
 
     /// <summary>
