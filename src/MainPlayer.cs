@@ -877,59 +877,40 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Puts a reward item into the player's hands and reports how it was turned (money, hero,
-    /// hero chips, stamina). A hero card gives value = its hero; a card of a hero not yet owned
-    /// brings the hero (flag1), and the cards left turn to the hero's chips (flag2). Other items
-    /// and money are added as they are.
+    /// Puts a reward item into the player's hands and reports how it was turned (hero, hero chips,
+    /// stamina). A hero card gives value its hero: one not owned yet joins the player (flag1, his
+    /// other copies turning into his chips: flag2), for an owned one all copies turn into chips
+    /// (flag4); the callers list the chips. A stamina item (Consumables of sub type 2) is flagged (flag3). Any other
+    /// item or money is added as it is, value 0.
     /// </summary>
-    /// <remarks>
-    /// A hero card (value its hero) makes the hero when he isn't owned (flag1), its other copies
-    /// turning into his chips (flag2); for an owned hero all copies turn into chips (flag4). A
-    /// stamina item (Consumables of sub type 2) is only flagged (flag3), its stamina the caller's.
-    /// Anything else is added as it is, value its table ID.
-    /// </remarks>
     public void ParseItem(Item item, ref int value, ref bool flag1, ref bool flag2, ref bool flag3, ref bool flag4)
     {
         value = 0;
         flag1 = flag2 = flag3 = flag4 = false;
         if (item.Type == ItemType.HeroCard)
         {
-            int heroID = 0, chipID = 0, chips = 0;
-            item.ToHeroID(ref heroID);
-            item.ToChip(ref chipID, ref chips);
-            value = heroID;
-            int toChips = item.Amount;
-            if (GetHeroByID(heroID) == null)
+            item.ToHeroID(ref value);
+            if (GetHeroByID(value) == null)
             {
-                Heros.AddHero(new Hero(heroID));
+                Heros.AddHero(new Hero(value));
                 flag1 = true;
                 flag2 = item.Amount > 1;
-                --toChips;
             }
             else
             {
                 flag4 = true;
             }
-            if (chipID != 0 && toChips > 0)
-            {
-                AddItem(chipID, chips * toChips, true);
-            }
         }
-        else if (item.Type == ItemType.Consumables && CommonData.Instance.mItemTable.GetValue<int>(item.tableID, "Item_SubType", 0) == 2)
+        else if (item.Type == ItemType.Consumables && item.Item_SubType == 2)
         {
             flag3 = true;
         }
         else
         {
-            value = item.tableID;
             AddItem(item.ID, item.Amount, true);
         }
     }
 
-    /// <summary>
-    /// Whether the held items (with combines of missing materials) and coins make amount of the
-    /// item; forHero asks it for a hero's equipment, whose coins are checked by the caller.
-    /// </summary>
     public bool IsItemCombine(string id, int amount = 1, bool forHero = false)
     {
         Dictionary<string, int> needItems = new Dictionary<string, int>();
