@@ -189,6 +189,9 @@ public static class Prefabs
             ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIEnchance", EnchanceChildren() },
+        { "UILocal/Prefabs/UIHeroPartList", new[] { ("ItemIconParent/Equipment", typeof(UIEquipment)), ("m_Wrap/Cell0/Item", typeof(UIHeroItem)),
+            ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
+            ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
         { "UILocal/Prefabs/UIFetterView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Stage", typeof(UIFetterStage)),
             ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Stage", typeof(UIFetterStage)), ("m_Wrap/Cell2", typeof(UIButton)),
             ("m_Wrap/Cell2/Stage", typeof(UIFetterStage)), ("m_Classification0", typeof(UIButton)), ("m_Classification1", typeof(UIButton)),
@@ -670,7 +673,7 @@ public static class Prefabs
     private static readonly Dictionary<string, string> s_loads = new Dictionary<string, string>
     {
         { "UIHero.m_uiLoadIcon", "UILocal/Common/HeroIcon" }, { "UIHeroEquip.m_ItemLoader", "UILocal/Prefabs/ItemSlot" },
-        { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
+        { "UIHeroItem.ItemIconParent", "UILocal/Common/UIEquipment" }, { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
     };
 
     // Fields hidden in the inspector whose value the prefab still holds.
