@@ -153,6 +153,26 @@ public class HeroTests
     }
 
     [Fact]
+    public void Fast_sell_sells_the_equipment_of_the_chosen_colours_for_their_price()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("Btn_FastSell");
+            run.Tap("UIItemOnFastSell/Btn_OK");
+            HostRun.Frames(5);
+            // The one white (rank-digit 01) part: twice its sell price of 5.
+            Assert.Contains("Label_Price \"10\"", run.Screen());
+            run.Tap("UIItemOnFastSell2/Btn_OK");
+            HostRun.RunUntil(() => player.Coin == 500000 + 10);
+            Assert.Equal(0, player.GetItemAmountByID("04000601"));
+            Assert.Equal(1, player.GetItemAmountByID("04000200"));
+        }
+    }
+
+    [Fact]
     public void Combining_takes_each_material_times_the_count_combines_missing_materials_first_and_refuses_without_them()
     {
         using (HostRun run = HostRun.InLobby())
