@@ -939,13 +939,14 @@ public class MainPlayer : Singleton<MainPlayer>
     /// free, used up as materials are taken): each material (Item.CombineMaterial, its count a
     /// combine) is taken from planned, what is missing combined in turn. needItems gets each item
     /// to combine with its number, materials before what they make; cost the coins
-    /// (Price_Combine a combine). An item without materials can't be combined.
+    /// (Price_Combine a combine). An item without materials can't be combined, nor can a chip,
+    /// whose material columns name what it makes (UIItemOnCombine).
     /// </summary>
     public bool IsItemCombineDictCost(string id, int amount, bool forHero, ref Dictionary<string, int> needItems, ref int cost,
         ref Dictionary<string, int> planned)
     {
         Item item = new Item(id, 1);
-        if (!item.IsNeedCombine())
+        if (item.Type == ItemType.Chip || !item.IsNeedCombine())
         {
             return false;
         }

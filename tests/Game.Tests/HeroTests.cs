@@ -173,6 +173,26 @@ public class HeroTests
     }
 
     [Fact]
+    public void Chips_in_the_backpack_combine_into_the_item_they_make()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("Btn_Scroll");
+            HostRun.Frames(5);
+            run.Tap("ItemDetailBtn");
+            HostRun.Frames(5);
+            Assert.Contains("Label_Amount \"50/2\"", run.Screen());
+            run.Tap("UIItemOnCombine/Btn_Ok");
+            HostRun.RunUntil(() => player.GetItemAmountByID(30001) == 6);
+            Assert.Equal(48, player.GetItemAmountByID(60001));
+            Assert.Equal(500000u - 100, player.Coin);
+        }
+    }
+
+    [Fact]
     public void Combining_takes_each_material_times_the_count_combines_missing_materials_first_and_refuses_without_them()
     {
         using (HostRun run = HostRun.InLobby())
