@@ -327,6 +327,7 @@ public static class Prefabs
     {
         { (typeof(UIGacha), "card_Set"), typeof(UIGachaCardset) },
         { (typeof(UIGacha), "vip_card_Set"), typeof(UIGachaCardset) },
+        { (typeof(UIItemOnDetail), "ScrollBroad"), typeof(UIPanel) },
         { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
