@@ -33,6 +33,8 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        { "UILocal/Prefabs/UIMineTeamSingle", typeof(UITeam) },
+        { "UILocal/Prefabs/UIMineWorldTeam", typeof(UITeam) },
         { "UILocal/HUD/HUD_HPBar", typeof(HUDHPBarSprite) },
         { "UILocal/HUD/HUD_BossHPBar", typeof(HUDBossHPBarSprite) },
         { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
@@ -63,6 +65,11 @@ public static class Prefabs
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
+        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
+        { "UILocal/Prefabs/ItemSlot", new[] { typeof(ItemSlot), typeof(BoxCollider), typeof(UIDragScrollView) } },
+        { "UILocal/Prefabs/Battle/Trophy", new[] { typeof(RaidsRewardCtrl), typeof(UIWidget), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { typeof(UIWidget), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/Battle/RaidsAdditionalReward", new[] { typeof(RaidsExAdd), typeof(UIWidget), typeof(BoxCollider) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -75,6 +82,45 @@ public static class Prefabs
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
         { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
         { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
+        { "UILocal/Prefabs/Relic/UIRelicOnRune", go =>
+            {
+                // The four relic places, then the five relics of the bottom row, cells of its wrap named 0-4.
+                UIRelicOnRune rune = go.GetComponent<UIRelicOnRune>();
+                for (int i = 0; i < 5; i++)
+                {
+                    Transform cell = rune._RelicSlot[i + 4].transform;
+                    cell.parent = rune.WrapContentdown.transform;
+                    cell.name = i.ToString();
+                    cell.localPosition = new Vector3(i * 100f, 0f, 0f);
+                }
+            }
+        },
+        { "UILocal/Prefabs/Runes/UIRunesWorldWar", go =>
+            {
+                // Each world mine's four state panels (the second with its time label), its take, and its
+                // team's three hero icons.
+                UIRunesWorldWar war = go.GetComponent<UIRunesWorldWar>();
+                for (int i = 0; i < 3; i++)
+                {
+                    for (int state = 1; state <= 4; state++)
+                    {
+                        GameObject panel = Build(war.worldMineObject[i], "State" + state);
+                        if (state == 2)
+                        {
+                            Build(panel, "Label", typeof(UILabel));
+                        }
+                    }
+                    war.worldMineObject[i].AddComponent<Animation>();
+                    for (int icon = 0; icon < 3; icon++)
+                    {
+                        Build(war.teamGrid[i], "HeroIcon" + icon, typeof(UIHeroIcon));
+                    }
+                }
+            }
+        },
+        { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
+        { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
+        { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
             {
                 HUDLevelOption option = go.GetComponent<HUDLevelOption>();
@@ -167,6 +213,9 @@ public static class Prefabs
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
             ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
+        { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { ("ClearSprite", typeof(BoxCollider)), ("ClearSprite/Success", typeof(UILabel)),
+            ("ClearSprite/TargetItem", null), ("ClearSprite/TargetItem/item", null),
+            ("ClearSprite/TargetItem/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
@@ -204,6 +253,9 @@ public static class Prefabs
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
+        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null) } },
+        { "UILocal/Prefabs/Relic/UIRelicOnRune", new[] { ("scrollviewer", typeof(UIPanel)), ("RightScroll/p", typeof(SpringPanel)) } },
+        { "UILocal/Prefabs/Relic/UIRelicEquipR", new[] { ("p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
         { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
@@ -294,6 +346,15 @@ public static class Prefabs
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
         { "UIChessBoard.objectlist", 2 },
+        { "UIRelic.relicList", 8 }, { "UIRelic.HintList", 8 },
+        { "UIRelicOnRune._RelicSlot", 9 }, { "UIRelicOnRune.Sp_slotlock", 4 }, { "UIRelicOnRune.Lb_slotlock", 4 }, { "UIRelicOnRune.Btn_Menu", 4 }, { "UIRelicOnRune.Lb_RelicAttr", 6 },
+        { "UIRunesWorldWar.worldMineObject", 3 }, { "UIRunesWorldWar.mineButton", 3 },
+        { "UIRunesWorldWar.mineButtonLabel", 3 }, { "UIRunesWorldWar.mineButtonSprite", 3 },
+        { "UIRunesWorldWar.mineStoneTexture", 3 }, { "UIRunesWorldWar.teamGrid", 3 },
+        { "UIRunesWorldWar.timeLabel", 3 }, { "UIRunesWorldWar.enemyName", 3 }, { "UIRunesWorldWar.playerTeam", 3 },
+        { "UIRunesWorldWar.enemyIcon", 3 }, { "UIRunesWorldWar.enemyLVLabel", 3 }, { "UIRunesWorldWar.mineNum", 3 },
+        { "UIRunesWorldWar.state2TopLabel", 3 }, { "UIRunesWorldWar.state2RobLabel", 3 },
+        { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
     };
 
@@ -302,15 +363,17 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
-        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
     };
 
-    // Windows that no code opens, each by a button named as its class on the prefab of the window it
-    // belongs with, opening it by its path.
-    private static readonly Dictionary<string, (string, string)[]> s_opens = new Dictionary<string, (string, string)[]>
+    // Windows that no button of src opens: a button named as the window's class on the prefab of the window it
+    // belongs with, calling what opens it (ShowWindow by its path; the guild chat opens through
+    // TalkManager.GetTalk, which fetches the lines first).
+    private static readonly Dictionary<string, (string, Action<GameObject>)[]> s_opens = new Dictionary<string, (string, Action<GameObject>)[]>
     {
-        { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
-        { "UILocal/Prefabs/BackPack/UIBackpack", new[] { ("UIMelting", "UILocal/Prefabs/UIMelting") } },
+        { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
+        { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
+        { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
 
     // Inspector-set lists whose elements the prefab holds under another of its children (a wrap content's rows).
@@ -350,6 +413,7 @@ public static class Prefabs
         { (typeof(UIGuildRankIcon), "_wrapcontent"), ("_scrollview", typeof(UIGuildRankIconChip), 3, 0) },
         { (typeof(UIGuildBattleMarket), "_beg_Grid"), ("_begView", typeof(UIGuildBeggingList), 3, 0) },
         { (typeof(UIGuildBegging), "_wrapcontent"), ("_scorllview", typeof(UIGuildChipSlot), 2, 4) },
+        { (typeof(UIGuildTalk), "_grid"), ("_scrollview", typeof(TalkPrefab), 3, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -480,13 +544,13 @@ public static class Prefabs
                 go.GetComponent<Animation>().AddClip(new AnimationClip(), clip);
             }
         }
-        (string, string)[] opens;
+        (string, Action<GameObject>)[] opens;
         if (s_opens.TryGetValue(path, out opens))
         {
-            foreach ((string button, string window) in opens)
+            foreach ((string opener, Action<GameObject> open) in opens)
             {
-                Build(go, button, typeof(UIButton)).GetComponent<UIButton>().onClick
-                    .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(window)));
+                GameObject button = Build(go, opener, typeof(UISprite), typeof(BoxCollider), typeof(UIButton));
+                button.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => open(button)));
             }
         }
         return go;

@@ -125,4 +125,93 @@ public class StageTests
             Assert.True(Singleton<MainPlayer>.Instance.questrecord.IsQuestClear(1));
         }
     }
+
+    [Fact]
+    public void The_lobby_opens_with_the_notices_and_the_marquee_and_a_tab_shows_its_notice()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            HostRun.RunUntil(() => GameObject.Find("UIBulletin") != null);
+            Assert.NotNull(GameObject.Find("UIMarquee"));
+            Assert.Equal("Welcome, heroes", Label("UIBulletin/Title"));
+            run.Tap("Notice1");
+            Assert.Equal("The server rests at dawn for one hour.", Label("UIBulletin/Content"));
+        }
+    }
+
+    [Fact]
+    public void Boss_stamina_fills_one_point_a_recovery_time_up_to_its_maximum()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            int recovery = player.GetVIPService<int>("BossStaminaRecoveryTime");
+            player.SetBossStamina(7, 100);
+            Assert.InRange(player.AllBossStaminaCountDown(), 2 * recovery + 99, 2 * recovery + 100);
+            Assert.True(player.CheckBossStamina(3, false));
+            Assert.False(player.CheckBossStamina(4, true));
+            player.SetBossStamina(10, 0);
+            Assert.Equal(0, player.AllBossStaminaCountDown());
+        }
+    }
+
+    [Fact]
+    public void A_sweep_needs_the_stamina_and_then_shows_its_rewards_and_counts_a_try()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(2);
+            run.Tap("Level_1");
+            Singleton<MainPlayer>.Instance.SetStamina(2, 0);
+            run.Tap("RaidsBtn");
+            HostRun.Frames(5);
+            Assert.Null(GameObject.Find("Raids"));
+            Assert.NotNull(GameObject.Find("UIBuyStaminaDialog"));
+
+            Singleton<MainPlayer>.Instance.SetStamina(60, 0);
+            run.Tap("UILevelInfo/RaidsRow/RaidsBtn");
+            HostRun.RunUntil(() => GameObject.Find("RaidsAdditionalReward") != null);
+            Assert.Equal(74u, Singleton<MainPlayer>.Instance.Stamina);
+            Assert.Equal(9, Singleton<MainPlayer>.Instance.GetItemAmountByID("50001"));
+            Assert.Equal(2, Singleton<MainPlayer>.Instance.GetStageRecordData(100101, "Clear"));
+        }
+    }
+
+    [Fact]
+    public void The_full_reward_window_marks_the_phases_the_record_reached_and_counts_down_to_the_end()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            ActivityQuestMain main = new ActivityQuestMain { mainID = 5 };
+            main.phaseList.AddRange(new[] { 3, 6 });
+            main.phaseRewardList[3] = new System.Collections.Generic.List<Item> { new Item("60001", 2) };
+            main.phaseRewardList[6] = new System.Collections.Generic.List<Item> { new Item("2", 50) };
+            Singleton<MainPlayer>.Instance.activityQuestRecord.phaseRecord[5] = 4;
+            GameObject go = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/ActivityQuest/UIActivityQuestFullGet", ShowWindowParam.eMask, null);
+            go.GetComponent<UIActivityQuestFullGet>().Init(main, System.DateTime.Now.AddHours(2));
+            Assert.NotNull(GameObject.Find("Phase3/Reached"));
+            Assert.Null(GameObject.Find("Phase6/Reached"));
+            Assert.StartsWith("0d 01:59:", Label("UIActivityQuestFullGet/TimeLabel"));
+        }
+    }
+
+    [Fact]
+    public void The_world_boss_hub_shows_the_boss_and_a_team_enters_its_fight()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            Assert.Equal("The Stone Giant", Label("UIBossMain/bossNameLabel"));
+            Assert.Equal("80%", Label("UIBossMain/bossHPLabel"));
+
+            run.Tap("fightButton");
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Application.loadedLevelName == "FightingScene");
+            Assert.Equal(4u, Singleton<MainPlayer>.Instance.noUpdateBossStamina);
+            Assert.Equal(9, Singleton<BattleInfo>.Instance.teamGroupID);
+        }
+    }
 }
