@@ -246,6 +246,13 @@ public static class Prefabs
             ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIEnchance", EnchanceChildren() },
+        { "UILocal/Prefabs/UIHeroPartList", new[] { ("ItemIconParent/Equipment", typeof(UIEquipment)), ("m_Wrap/Cell0/Item", typeof(UIHeroItem)),
+            ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
+            ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
+        { "UILocal/Prefabs/UIFetterView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Stage", typeof(UIFetterStage)),
+            ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Stage", typeof(UIFetterStage)), ("m_Wrap/Cell2", typeof(UIButton)),
+            ("m_Wrap/Cell2/Stage", typeof(UIFetterStage)), ("m_Classification0", typeof(UIButton)), ("m_Classification1", typeof(UIButton)),
+            ("m_Classification2", typeof(UIButton)), ("m_Classification3", typeof(UIButton)), ("m_Classification4", typeof(UIButton)) } },
         { "UILocal/Prefabs/UIMelting", new[] { ("", typeof(Animation)), ("m_IconParents0/ItemSlot", typeof(ItemSlot)), ("m_IconParents0/ItemSlot", typeof(UIButton)),
             ("m_IconParents1/ItemSlot", typeof(ItemSlot)), ("m_IconParents1/ItemSlot", typeof(UIButton)), ("m_IconParents2/ItemSlot", typeof(ItemSlot)),
             ("m_IconParents2/ItemSlot", typeof(UIButton)), ("m_IconParents3/ItemSlot", typeof(ItemSlot)), ("m_IconParents3/ItemSlot", typeof(UIButton)),
@@ -341,7 +348,7 @@ public static class Prefabs
         { "CUITabWindow.m_Buttons", 3 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
-        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIMelting.m_IconParents", 4 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
+        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIMelting.m_IconParents", 4 }, { "UIFetterView.m_Classification", 5 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
@@ -391,6 +398,7 @@ public static class Prefabs
     {
         { (typeof(UIGacha), "card_Set"), typeof(UIGachaCardset) },
         { (typeof(UIGacha), "vip_card_Set"), typeof(UIGachaCardset) },
+        { (typeof(UIItemOnDetail), "ScrollBroad"), typeof(UIPanel) },
         { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
@@ -738,7 +746,7 @@ public static class Prefabs
     private static readonly Dictionary<string, string> s_loads = new Dictionary<string, string>
     {
         { "UIHero.m_uiLoadIcon", "UILocal/Common/HeroIcon" }, { "UIHeroEquip.m_ItemLoader", "UILocal/Prefabs/ItemSlot" },
-        { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
+        { "UIHeroItem.ItemIconParent", "UILocal/Common/UIEquipment" }, { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
     };
 
     // Fields hidden in the inspector whose value the prefab still holds.

@@ -137,6 +137,62 @@ public class HeroTests
     }
 
     [Fact]
+    public void The_fetter_stages_list_the_owned_heroes_with_a_stage_closed_without_its_activity()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/FetterStage");
+            HostRun.Frames(10);
+            string screen = run.Screen();
+            Assert.Contains("m_LevelName \"TrialoftheKnight\"", screen);
+            Assert.Contains("m_LevelName \"TrialoftheMage\"", screen);
+            Assert.Contains("m_NoOpen", screen);
+            run.Tap("Cell0");
+            Assert.DoesNotContain("UISelectDifficult", run.Screen().Split('\n')[1]);
+        }
+    }
+
+    [Fact]
+    public void Fast_sell_sells_the_equipment_of_the_chosen_colours_for_their_price()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("Btn_FastSell");
+            run.Tap("UIItemOnFastSell/Btn_OK");
+            HostRun.Frames(5);
+            // The one white (rank-digit 01) part: twice its sell price of 5.
+            Assert.Contains("Label_Price \"10\"", run.Screen());
+            run.Tap("UIItemOnFastSell2/Btn_OK");
+            HostRun.RunUntil(() => player.Coin == 500000 + 10);
+            Assert.Equal(0, player.GetItemAmountByID("04000601"));
+            Assert.Equal(1, player.GetItemAmountByID("04000200"));
+        }
+    }
+
+    [Fact]
+    public void Chips_in_the_backpack_combine_into_the_item_they_make()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("Btn_Scroll");
+            HostRun.Frames(5);
+            run.Tap("ItemDetailBtn");
+            HostRun.Frames(5);
+            Assert.Contains("Label_Amount \"50/2\"", run.Screen());
+            run.Tap("UIItemOnCombine/Btn_Ok");
+            HostRun.RunUntil(() => player.GetItemAmountByID(30001) == 6);
+            Assert.Equal(48, player.GetItemAmountByID(60001));
+            Assert.Equal(500000u - 100, player.Coin);
+        }
+    }
+
+    [Fact]
     public void Combining_takes_each_material_times_the_count_combines_missing_materials_first_and_refuses_without_them()
     {
         using (HostRun run = HostRun.InLobby())
