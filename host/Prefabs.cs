@@ -136,6 +136,9 @@ public static class Prefabs
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        // The activity shop's tab template stands in its grid; each cell of its list holds an item row.
+        { "UILocal/Prefabs/Shop/UIActivityShop", new[] { ("m_Grid/m_ShopButton", typeof(UIButton)), ("m_Grid/m_ShopButton/Label", typeof(UILabel)),
+            ("m_Grid/m_ShopButton/Notify", typeof(CUIHint)), ("m_Wrap/Cell0/Item", typeof(UIActivityShopItem)) } },
         // UIGifts hides its page dots' parent.
         { "UILocal/Prefabs/UIGifts", new[] { ("points/point", (Type)null) } },
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },

@@ -443,13 +443,15 @@ public class Main : Singleton<Main>
             // The features this server turns on (IsVersionEnable), the relics and the chess board are
             // known before the lobby opens, and the tutorial types the player has finished, kept here and
             // on the server; then the gift packs on sale (GiftsManager) and the level gifts' progress
-            // (PlayerLevelGift), which the gift windows and the IAP tabs count.
+            // (PlayerLevelGift), which the gift windows and the IAP tabs count, and the running activities
+            // (ActivityList), among them the activity shops.
             CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.relicRecord.LoadRelic(() =>
                 Singleton<MainPlayer>.Instance.ChessBoardList.LoadChessBoard(() =>
                 {
                     Singleton<NewGuide>.Instance.LoadRecord();
                     Singleton<NewGuide>.Instance.LoadCheckPoint(() => Singleton<MainPlayer>.Instance.giftManager.LoadGift(
-                        () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(onFinished)));
+                        () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(
+                        () => ActivityManager.LoadActivity(onFinished))));
                 })));
         }, (errorID) =>
         {

@@ -222,4 +222,21 @@ public class ShopTests
             Assert.Null(AppStoreManager.Instance.GetProductByProductID(gift.GoogleID));
         }
     }
+
+    [Fact]
+    public void The_activity_shop_of_a_running_activity_sells_its_row_for_its_price()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/ActivityShop");
+            HostRun.RunUntil(() => IsOpen(run, "UIActivityShop"));
+            Assert.Contains("m_Title \"Festival Shop\"", run.Screen());
+            run.Tap("m_Wrap/Cell0/Item/Button");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(gem - 50, player.Gem);
+            Assert.True(player.m_ActivityShop.IsBuyed(1, 1));
+        }
+    }
 }
