@@ -45,6 +45,7 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
+        { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -54,17 +55,26 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+        { "UILocal/Common/HeroIcon", new[] { typeof(UIHeroIcon), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/UIHeroStarUp", new[] { typeof(UIHeroStarUp), typeof(UIButton) } },
         // The level-up and unlock windows close on a tap anywhere on them.
         { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
+        { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
     // dialogs and overlays that wait hidden until the code shows them.
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
+        { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
+        { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
+        { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
+        { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
+        { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
             {
                 HUDLevelOption option = go.GetComponent<HUDLevelOption>();
@@ -82,6 +92,17 @@ public static class Prefabs
                     portrait.AddComponent<UIButton>();
                     Fill(portrait, portrait.AddComponent<HUDCharacter>());
                 }
+            }
+        },
+        { "Table/BscJsonContainer", go =>
+            {
+                // The container lists the BSC texts of the poses, Table/Bsc/*.
+                List<TextAsset> texts = new List<TextAsset>();
+                foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(Engine.ResourcesFolder, "Table", "Bsc")))
+                {
+                    texts.Add(Resources.Load("Table/Bsc/" + System.IO.Path.GetFileNameWithoutExtension(file)) as TextAsset);
+                }
+                go.GetComponent<TextAssetCollector>().textCollects = texts.ToArray();
             }
         },
         { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
@@ -149,6 +170,7 @@ public static class Prefabs
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
             ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
+        { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
@@ -169,6 +191,11 @@ public static class Prefabs
             ("GemUI/LoadEquipments3/Equipment", typeof(UIEquipment)), ("GemUI/LoadEquipments4/Equipment", typeof(UIEquipment)),
             ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
+        { "UILocal/Prefabs/UIEnchance", EnchanceChildren() },
+        { "UILocal/Prefabs/UIMelting", new[] { ("", typeof(Animation)), ("m_IconParents0/ItemSlot", typeof(ItemSlot)), ("m_IconParents0/ItemSlot", typeof(UIButton)),
+            ("m_IconParents1/ItemSlot", typeof(ItemSlot)), ("m_IconParents1/ItemSlot", typeof(UIButton)), ("m_IconParents2/ItemSlot", typeof(ItemSlot)),
+            ("m_IconParents2/ItemSlot", typeof(UIButton)), ("m_IconParents3/ItemSlot", typeof(ItemSlot)), ("m_IconParents3/ItemSlot", typeof(UIButton)),
+            ("m_TargetParent/ItemSlot", typeof(ItemSlot)) } },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
@@ -223,6 +250,25 @@ public static class Prefabs
         return children.ToArray();
     }
 
+    // The enhance window: its talk bubble fades in, the hero grid's rows ("0", "-1", ...) hold two cells ("0", "1")
+    // each with a hero icon, and each equipment place an icon.
+    private static (string, Type)[] EnchanceChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("m_TalkSprite", typeof(TweenAlpha)), ("m_TalkContent", typeof(TweenAlpha)) };
+        for (int row = 0; row < 3; row++)
+        {
+            for (int cell = 0; cell < 2; cell++)
+            {
+                children.Add(("m_Wrap/" + (-row) + "/" + cell + "/HeroIcon", typeof(UIHeroIcon)));
+            }
+        }
+        for (int i = 0; i < 6; i++)
+        {
+            children.Add(("EquipmentParent" + i + "/Equipment", typeof(UIEquipment)));
+        }
+        return children.ToArray();
+    }
+
     // A child button that sends the message to the object on a click (NGUI's UIButtonMessage).
     private static void Message(GameObject go, string button, string message)
     {
@@ -238,6 +284,7 @@ public static class Prefabs
         { "CUITabWindow.m_Buttons", 3 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
+        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIMelting.m_IconParents", 4 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
@@ -251,7 +298,7 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
-        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment),
     };
 
     // Windows that no code opens, each by a button named as its class on the prefab of the window it
@@ -259,7 +306,17 @@ public static class Prefabs
     private static readonly Dictionary<string, (string, string)[]> s_opens = new Dictionary<string, (string, string)[]>
     {
         { "UILocal/Prefabs/Shop/UIShop", new[] { ("UIShopOnSell", "UILocal/Prefabs/Shop/UIShopOnSell") } },
+        { "UILocal/Prefabs/BackPack/UIBackpack", new[] { ("UIMelting", "UILocal/Prefabs/UIMelting") } },
     };
+
+    // Inspector-set lists whose elements the prefab holds under another of its children (a wrap content's rows).
+    private static readonly Dictionary<string, string> s_listParents = new Dictionary<string, string>
+    {
+        { "UIItemOnExp.HeroExpGridCtrls", "WrapContent" },
+    };
+
+    // Inspector-set fields the prefab leaves empty (the code builds them when empty).
+    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon" };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
@@ -331,6 +388,14 @@ public static class Prefabs
             // A folder's path names no asset.
             return null;
         }
+        if (path.StartsWith("Model/animation/"))
+        {
+            // A character's motion: a blank clip of one second.
+            AnimationClip clip = new AnimationClip();
+            clip.name = name;
+            clip.SetCurve(string.Empty, typeof(Transform), "blank", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+            return clip;
+        }
         if (path.StartsWith("Sound/"))
         {
             // A sound is a blank clip: the audio stand-in keeps what plays, nothing is heard.
@@ -344,7 +409,7 @@ public static class Prefabs
         Type component;
         if (!s_windows.TryGetValue(path, out component) && !s_components.TryGetValue(path, out component))
         {
-            component = s_game.GetType(name);
+            component = name.Length > 0 ? s_game.GetType(name) : null;
             if (component != null && (!typeof(Component).IsAssignableFrom(component) || component.IsAbstract))
             {
                 component = null;
@@ -426,6 +491,7 @@ public static class Prefabs
     private static readonly Dictionary<string, string[]> s_clips = new Dictionary<string, string[]>
     {
         { "UILocal/Prefabs/UIHeroData", new[] { "UI_hero_rankup" } },
+        { "UILocal/Prefabs/UIMelting", new[] { "UIMelting_motion" } },
     };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type
@@ -447,7 +513,7 @@ public static class Prefabs
         return go;
     }
 
-    private static void Fill(GameObject go, Component c)
+    public static void Fill(GameObject go, Component c)
     {
         for (Type t = c.GetType(); t != null && t.Assembly == s_game; t = t.BaseType)
         {
@@ -495,9 +561,11 @@ public static class Prefabs
                     {
                         // An inspector-set list of components, as many as the table gives.
                         System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        string under;
+                        GameObject parent = s_listParents.TryGetValue(t.Name + "." + f.Name, out under) ? go.transform.Find(under).gameObject : go;
                         for (int i = 0; i < listCount; i++)
                         {
-                            list.Add(Build(go, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
+                            list.Add(Build(parent, f.Name + i, f.FieldType.GetGenericArguments()[0]).GetComponent(f.FieldType.GetGenericArguments()[0]));
                         }
                         f.SetValue(c, list);
                     }
@@ -609,7 +677,7 @@ public static class Prefabs
 
     private static bool IsInspectorSet(FieldInfo f)
     {
-        return !f.IsInitOnly && (!f.IsDefined(typeof(HideInInspector), false) || s_hidden.Contains(f.DeclaringType.Name + "." + f.Name)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+        return !f.IsInitOnly && !s_unset.Contains(f.DeclaringType.Name + "." + f.Name) && (!f.IsDefined(typeof(HideInInspector), false) || s_hidden.Contains(f.DeclaringType.Name + "." + f.Name)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
     }
 }
