@@ -168,6 +168,8 @@ public static class Prefabs
         { "UILocal/Prefabs/Gacha/UIGacha", new[] { ("_break_Black", typeof(UISprite)), ("card_White/ItemSlot", typeof(ItemSlot)),
             ("card_Green/ItemSlot", typeof(ItemSlot)), ("card_Blue/ItemSlot", typeof(ItemSlot)), ("card_Purple/ItemSlot01", typeof(ItemSlot)),
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
+            ("card_White", typeof(TweenPosition)), ("card_Green", typeof(TweenPosition)), ("card_Blue", typeof(TweenPosition)),
+            ("card_Purple", typeof(TweenPosition)), ("card_Gold", typeof(TweenPosition)),
             ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
         { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
