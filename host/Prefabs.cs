@@ -211,6 +211,9 @@ public static class Prefabs
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        // The activity shop's tab template stands in its grid; each cell of its list holds an item row.
+        { "UILocal/Prefabs/Shop/UIActivityShop", new[] { ("m_Grid/m_ShopButton", typeof(UIButton)), ("m_Grid/m_ShopButton/Label", typeof(UILabel)),
+            ("m_Grid/m_ShopButton/Notify", typeof(CUIHint)), ("m_Wrap/Cell0/Item", typeof(UIActivityShopItem)) } },
         // UIGifts hides its page dots' parent.
         { "UILocal/Prefabs/UIGifts", new[] { ("points/point", (Type)null) } },
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
@@ -219,6 +222,8 @@ public static class Prefabs
         { "UILocal/Prefabs/Gacha/UIGacha", new[] { ("_break_Black", typeof(UISprite)), ("card_White/ItemSlot", typeof(ItemSlot)),
             ("card_Green/ItemSlot", typeof(ItemSlot)), ("card_Blue/ItemSlot", typeof(ItemSlot)), ("card_Purple/ItemSlot01", typeof(ItemSlot)),
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
+            ("card_White", typeof(TweenPosition)), ("card_Green", typeof(TweenPosition)), ("card_Blue", typeof(TweenPosition)),
+            ("card_Purple", typeof(TweenPosition)), ("card_Gold", typeof(TweenPosition)),
             ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
         { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { ("ClearSprite", typeof(BoxCollider)), ("ClearSprite/Success", typeof(UILabel)),

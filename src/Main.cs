@@ -442,8 +442,9 @@ public class Main : Singleton<Main>
             Singleton<Option>.Instance.LoadAccountSetting();
             // The features this server turns on (IsVersionEnable), the relics, the chess board, the mail box
             // and the quests are known before the lobby opens, and the tutorial types the player has
-            // finished, kept here and on the server; then the gift packs on sale (GiftsManager) and the
-            // level gifts' progress (PlayerLevelGift), which the gift windows and the IAP tabs count.
+            // finished, kept here and on the server; then the gift packs on sale (GiftsManager), the
+            // level gifts' progress (PlayerLevelGift), which the gift windows and the IAP tabs count, and
+            // the running activities (ActivityList), among them the activity shops.
             CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.relicRecord.LoadRelic(() =>
                 Singleton<MainPlayer>.Instance.ChessBoardList.LoadChessBoard(() =>
                 Singleton<MainPlayer>.Instance.LoadMailBox(() =>
@@ -451,7 +452,8 @@ public class Main : Singleton<Main>
                 {
                     Singleton<NewGuide>.Instance.LoadRecord();
                     Singleton<NewGuide>.Instance.LoadCheckPoint(() => Singleton<MainPlayer>.Instance.giftManager.LoadGift(
-                        () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(onFinished)));
+                        () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(
+                        () => ActivityManager.LoadActivity(onFinished))));
                 })))));
         }, (errorID) =>
         {
