@@ -81,6 +81,7 @@ public static class Prefabs
     private static readonly Dictionary<string, Type> s_second = new Dictionary<string, Type>
     {
         { "UILocal/Prefabs/Shop/UIBlock_Shop", typeof(UIButton) },
+        { "UILocal/Prefabs/Battle/UIBattleGuildSlot", typeof(UIGuildInstanceList) },
     };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.

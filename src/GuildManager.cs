@@ -622,8 +622,20 @@ public class GuildManager
     /// Merges into the existing dictionaries. Matching keys are overwritten and new keys added, and
     /// keys not in the input are kept. Values are stored as strings.
     /// </summary>
+    /// <summary>
+    /// The levels' hint flags start at 0 the first time the guild's instances are read.
+    /// </summary>
+    private void InitHint()
+    {
+        if (GuildInstanceHint.Count == 0)
+        {
+            ClearHint();
+        }
+    }
+
     public void SetGuildInstaneceList(List<object> instancelist,List<object> playerinfo)
     {
+        InitHint();
         // Maps LevelID to Count in GuildInstancelist.
         for (int i = 0; i < playerinfo.Count; i++)
         {
@@ -669,6 +681,7 @@ public class GuildManager
                     Singleton<MainPlayer>.Instance.GuildInformation.GuildInstancelist = list[1] as Dictionary<string, object>;
                     Singleton<MainPlayer>.Instance.GuildInformation.GuildInstanceschedule = list[2] as Dictionary<string, object>;
                 }
+                Singleton<MainPlayer>.Instance.GuildInformation.InitHint();
                 // The callback runs whatever State the server returned.
                 if (onLoaded != null)
                 {

@@ -28,6 +28,10 @@ public class UIBattleGuildSlot : MonoBehaviour
     private int m_iLimit = 0;
     private List<object> m_listImfor = new List<object>();
 
+    /// <summary>
+    /// The slot's row is the guild instance row (UIGuildInstanceList) on the same prefab: its
+    /// buttons buy, reset or open the dungeon, and a buy or reset hands the new list on here.
+    /// </summary>
     public void SettingUI(int state, DateTime startTime, int point, int levelID, int limit)
     {
         m_iState = state;
@@ -35,12 +39,22 @@ public class UIBattleGuildSlot : MonoBehaviour
         m_iPoint = point;
         LevelID = levelID;
         m_iLimit = limit;
+        UIGuildInstanceList row = GetComponent<UIGuildInstanceList>();
+        // A buy (_openinstance) or a reset (_updateInstanceList) answers with the new list.
+        row._openinstance = () =>
+        {
+            updatelist = row._instancelist;
+            updateInstanceList();
+        };
+        row._updateInstanceList = row._openinstance;
+        row.SettingUI(state, startTime, point, levelID, panel2.depth);
         checkhint();
     }
 
     public void GetImfor(List<object> imfor)
     {
         m_listImfor = imfor;
+        GetComponent<UIGuildInstanceList>().GetImfor(imfor);
     }
 
     /// <summary>

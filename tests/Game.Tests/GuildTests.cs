@@ -230,4 +230,29 @@ public class GuildTests
             Assert.False(talk.GuildTalkHint);
         }
     }
+
+    [Fact]
+    public void A_guild_dungeon_is_bought_with_guild_stamina_and_opened()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            GuildManager guild = Singleton<MainPlayer>.Instance.GuildInformation;
+            run.Tap("_teamfight_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
+            HostRun.Frames(2);
+            Assert.Contains("_top_Title \"1-1 The Road\"", run.Screen());
+
+            guild.GuildInfor.stamina = 9;
+            run.Tap("_open_Btn");
+            Assert.Contains("Label \"Not Have Enough Guild Stamina\"", run.Screen());
+
+            guild.GuildInfor.stamina = 100;
+            run.Tap("_open_Btn");
+            HostRun.RunUntil(() => guild.GuildInfor.stamina == 90);
+            HostRun.Frames(2);
+            run.Tap("_goTo_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("_grade_Rate \"0/100\""));
+        }
+    }
 }
