@@ -255,4 +255,21 @@ public class GuildTests
             HostRun.RunUntil(() => run.Screen().Contains("_grade_Rate \"0/100\""));
         }
     }
+
+    [Fact]
+    public void A_member_leaves_from_the_player_card_and_the_guild_entry_lists_guilds_again()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            run.Tap("BackButton");
+            HostRun.Frames(30);
+            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            run.Tap("LeaveGuideBtn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.NowGuildID() == 0);
+            Assert.Equal(1001, Singleton<MainPlayer>.Instance.OldGuildID);
+            Assert.Contains("GuildBtnLabel \"UI20615\"", run.Screen());
+        }
+    }
 }
