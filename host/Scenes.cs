@@ -42,8 +42,15 @@ public static class Scenes
                 if (type != UIWindowType.None)
                 {
                     UIWindowType opens = type;
-                    Prefabs.Build(main.UIlobby.MenuPanel.gameObject, type.ToString(), typeof(UIButton)).GetComponent<UIButton>().onClick
-                        .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
+                    GameObject button = Prefabs.Build(main.UIlobby.MenuPanel.gameObject, type.ToString(), typeof(UIButton));
+                    button.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindowByType(opens)));
+                    if (type == UIWindowType.Hero)
+                    {
+                        // The tutorial's target in the lobby: its step (Lobby, "", Hero) points at the heroes button.
+                        NewGuideButton guide = button.AddComponent<NewGuideButton>();
+                        guide.m_sType = "Lobby";
+                        guide.m_sValue = type.ToString();
+                    }
                 }
             }
             // The back button sits on its panel, which shows while a window is open.
@@ -53,8 +60,12 @@ public static class Scenes
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "LobbyPlayerInfoSetting", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PlayerInfoSetting")
                     .GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = main.UIlobby.SettingUI));
-            Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "UIFreeStamina", typeof(UIButton)).GetComponent<UIButton>().onClick
-                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIFreeStamina")));
+            foreach (System.Type window in new[] { typeof(UIFreeStamina), typeof(UIVIPPost), typeof(UIHelper), typeof(UIIAP) })
+            {
+                string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
+                Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
+                    .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
+            }
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));
@@ -67,7 +78,27 @@ public static class Scenes
         Engine.RegisterScene("FightingScene", () =>
         {
             BuildCameras();
-            Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(TELRIRELTutorialState)).tag = "main_control";
+            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(NPCPool), typeof(TreasureObjectPool));
+            main.tag = "main_control";
+            // The camera follows the main PC (Scene3D.MainCameraCtrl, set in the scene).
+            TELRIRELMainController ctrl = main.GetComponent<TELRIRELMainController>();
+            // The HUD's camera is the UI camera.
+            System.Reflection.FieldInfo camera2D = typeof(TELRIRELMainController).GetField("camera2D", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Unset((Camera)camera2D.GetValue(ctrl));
+            camera2D.SetValue(ctrl, GameObject.FindGameObjectWithTag("CUICamera").GetComponent<Camera>());
+            Unset(ctrl.MainCameraCtrl);
+            ctrl.MainCameraCtrl = ctrl.CameraMain.gameObject.AddComponent<SmoothFollow>();
+            // The scene's most monsters on the field at once.
+            ctrl.edMaxEnemyLimit = 10;
+            // The characters, the chest and the tutorial are made at run time, not set in the scene.
+            Unset(ctrl.MainPC);
+            Unset(ctrl.Friend);
+            Unset(ctrl.SelectedChest);
+            Unset(ctrl.TutorialState);
+            Unset(ctrl.SaveController);
+            ctrl.MainPC = ctrl.Friend = null;
+            ctrl.SelectedChest = null;
+            ctrl.TutorialState = null;
         });
         Engine.RegisterScene("BattleReward", () => { Prefabs.Build(BuildCameras(), "BattleRewardPanel", typeof(BattleRewardPanel)); });
         Engine.RegisterScene("NetworkingScene", () =>
@@ -75,6 +106,15 @@ public static class Scenes
             BuildCameras();
             Prefabs.Build(null, "NetworkClientMain", typeof(NetworkClientMain)).tag = "main_control";
         });
+    }
+
+    // Removes a blank object that the prefab builder gave a field the scene leaves unset.
+    private static void Unset(Component component)
+    {
+        if (component != null)
+        {
+            UnityEngine.Object.DestroyImmediate(component.gameObject);
+        }
     }
 
     // The UI root (tagged NGUIRoot) with its camera (tagged CUICamera), and the main camera (tagged

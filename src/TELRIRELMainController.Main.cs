@@ -65,7 +65,9 @@ public partial class TELRIRELMainController : Scene3D
     {
         base.Awake();
         Instance = this;
-        SaveController = gameObject.GetComponent<PlayerPrefController>();
+        // The battle's save lives on BattleInfo, across the scenes.
+        SaveController = Singleton<BattleInfo>.Instance.SaveController;
+        SaveController.InitializeFightingController(this);
         OnChangeRoom += DestroyObjectsOfRoom;
     }
 
@@ -77,6 +79,126 @@ public partial class TELRIRELMainController : Scene3D
             Instance = null;
         }
         base.OnDestroy();
+    }
+    #endregion
+
+    #region Start
+    Dictionary<string, object> DungeonData;
+
+    void Start()
+    {
+        WaitForMainInitialized(Initialize);
+    }
+
+    /// <summary>
+    /// The stage's dungeon layout (ScenePageData/DungeonData/&lt;dungeonID&gt; of the entered
+    /// instance), then the scene is built.
+    /// </summary>
+    void Initialize()
+    {
+        if (!SaveController.Loaded)
+        {
+            AssetModelObj.GetAsset("ScenePageData/DungeonData/" + Singleton<BattleInfo>.Instance.dungeonID, OnDungeonDataLoaded);
+        }
+        StartCoroutine(_InitializeScene());
+    }
+
+    void OnDungeonDataLoaded(UnityEngine.Object asset)
+    {
+        TextAsset text = (TextAsset)asset;
+        if (text != null)
+        {
+            DungeonData = MiniJSON.Json.Deserialize(text.text) as Dictionary<string, object>;
+            Resources.UnloadAsset(text);
+        }
+        else
+        {
+            Debug.LogWarning("TELRIRELMainController : Failed to load dungeon data " + Singleton<BattleInfo>.Instance.dungeonID);
+        }
+    }
+
+    /// <summary>
+    /// The HUD, the dungeon, the team and the first room, step by step over frames; then the
+    /// loading page closes and the fight starts.
+    /// </summary>
+    IEnumerator _InitializeScene()
+    {
+        InitHUD();
+        iCtrlManager = new ICtrlManager(this);
+        DropDataManager = new DropManager();
+        DropDataManager.isUsingServer = IsUsingServer;
+        _Init();
+        SetDodgeChance();
+        if (Dungeon == null)
+        {
+            CreateDungeon(DungeonData);
+        }
+        SetBarFillAmount();
+        yield return null;
+
+        yield return StartCoroutine(_InitDungeon());
+        yield return StartCoroutine(_InitDungeon2());
+        yield return StartCoroutine(_InitDungeon3());
+
+        OnInitCompleted(OnInitComplete);
+    }
+
+    void InitHUD()
+    {
+        CreateJoystick();
+        GameObject go = Instantiate(loader.GetAsset("UILocal/Prefabs/HUD_BasePagePanel")) as GameObject;
+        go.transform.parent = Camera2D.transform;
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localScale = Vector3.one;
+        GameUI = go.GetComponent<HUDGameUI>();
+        GameUI.SetupScreen();
+        GameUI.SetControll(easyJoystick);
+        joystickAdapter = GameUI.Joystick;
+        GameUI.SetFront();
+        GameUI.SetBlack();
+        GameUI.SetupFightingState();
+        GameUI.gameObject.AddComponent<HUDPoolObjectPool>();
+        GameUI.m_ctrl.HUD_LevelOption.Initialize(this);
+        FightState.SetupUI(GameUI.m_ctrl.HUD_Bottom, GameUI.m_ctrl.HUD_LevelInfo);
+    }
+
+    /// <summary>
+    /// Once a room's rounds are fought: after the final room's the won stage returns to the lobby
+    /// by way of its reward; in another room the main PC goes on through the exit it reaches.
+    /// </summary>
+    void Update()
+    {
+        if (!isLoadingCompleted || State != GameState.FIGHTING || !FightState.CanQuitGame())
+            return;
+        if (IsFinalRoom)
+        {
+            if (manager.eResult == FightingBehavior.Manager.EResult.Win)
+            {
+                ChangeState(GameState.LEAVEROOM);
+                Scene3D.GoToLobbyScene(2f);
+            }
+            return;
+        }
+        DungeonRoomExit[] exits = Dungeon.CurrentRoom.Exits;
+        for (int i = 0; i < exits.Length; ++i)
+        {
+            if (exits[i].hasTarget && exits[i].CheckExit(MainPC))
+            {
+                ChangeRoom(exits[i].TargetRoomID, exits[i].TargetExitID);
+                return;
+            }
+        }
+    }
+
+    void OnInitComplete()
+    {
+        isLoadingCompleted = true;
+        GameUI.m_loading.OnClick = PlayStartFight;
+        GameUI.m_loading.OnInitComplete();
+        if (manager != null)
+        {
+            manager.ShowUI();
+        }
     }
     #endregion
 
@@ -156,7 +278,30 @@ public partial class TELRIRELMainController : Scene3D
     /// </summary>
     protected override GameObject CreateMainPC()
     {
-        throw new System.NotImplementedException();
+        BattleInfo battle = Singleton<BattleInfo>.Instance;
+        MainPlayer player = Singleton<MainPlayer>.Instance;
+        battle.team.Clear();
+        for (int i = 0, imax = player.GetTeamCount(battle.teamGroupID); i < imax; ++i)
+        {
+            Hero member = player.GetTeamMember(battle.teamGroupID, i);
+            if (member == null)
+                continue;
+            Hero hero = new Hero(member);
+            GameObject go = CharMaker.CreateCharacter(hero, EICtrlType.Player, CampType.PcCamp);
+            PCController pc = go.GetComponent<PCController>();
+            pc.TeamIndex = iCtrlManager.PlayerTeam.Count;
+            iCtrlManager.AddController(pc);
+            battle.team.Add(hero);
+            if (MainPC == null)
+            {
+                MainPC = pc;
+            }
+            else
+            {
+                pc.gameObject.SetActive(false);
+            }
+        }
+        return MainPC != null ? MainPC.gameObject : null;
     }
 
     /// <summary>
@@ -255,22 +400,41 @@ public partial class TELRIRELMainController : Scene3D
 
     public void OnToLobbyScene()
     {
-        throw new System.NotImplementedException();
+        // The fight stops and its result (stars and what was picked up) becomes BattleInfo.ClearInfo.
+        StopSomeGameLogic();
+        DropDataManager.SaveFinishedData();
     }
 
     public void StopSomeGameLogic()
     {
-        throw new System.NotImplementedException();
+        StopAllAI();
+        invincible = true;
+        FightState.ReadyQuitFighting();
+        FightState.CancelInvoke();
     }
 
     IEnumerator FightingRestart(float delay)
     {
-        throw new System.NotImplementedException();
+        // The room's fight begins: its first round, the AI of all but the main PC (which follows
+        // the auto button), and the fight state's rounds.
+        yield return new WaitForSeconds(delay);
+        ChangeState(GameState.FIGHTING);
+        if (!Dungeon.CurrentRoom.IsWaveDone)
+        {
+            Round = StartRound();
+        }
+        StartAllAINoMainPC();
+        FightState.RestartRound();
     }
 
     public void PlayStartFight()
     {
-        throw new System.NotImplementedException();
+        GameUI.FadeOut();
+        GameUI.ToggleHUD(true, true, true);
+        GameUI.ShowFightStart();
+        PauseController.Instance.ResetGameSpeed();
+        MainCameraCtrl.ChangeTarget(MainPC.transform, SmoothFollow.CameraState.NormalTargeting);
+        StartCoroutine(FightingRestart(0f));
     }
     #endregion
 
@@ -279,22 +443,28 @@ public partial class TELRIRELMainController : Scene3D
 
     public int StartRound()
     {
-        throw new System.NotImplementedException();
+        int index = Dungeon.GetRountStartIndex(Dungeon.CurrentRoom.RoomID);
+        return index < 0 ? 0 : (int)Dungeon.roundInfos[index].m_ID;
     }
 
     public void NextRound()
     {
-        throw new System.NotImplementedException();
+        // A level's rounds are numbered one after another (RoundInfo.MakeID).
+        ++Round;
     }
 
     public bool IsFinalRound()
     {
-        throw new System.NotImplementedException();
+        // Past the level's last round.
+        return Dungeon.GetRoundIndex(Round) < 0;
     }
 
     public bool IsRoundEnd()
     {
-        throw new System.NotImplementedException();
+        // Past the current room's last round.
+        int start = Dungeon.GetRountStartIndex(Dungeon.CurrentRoom.RoomID);
+        int index = Dungeon.GetRoundIndex(Round);
+        return start < 0 || index < start || index >= start + Dungeon.GetRoundsCount(Dungeon.CurrentRoom.RoomID);
     }
 
     public int edEnemyLimit;
@@ -435,9 +605,15 @@ public partial class TELRIRELMainController : Scene3D
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The team's portraits: tapping one changes the main PC to it (in PVP the camera's focus).
+    /// </summary>
     public void InitHUDCharacterState()
     {
-        throw new System.NotImplementedException();
+        if (IsPVPmode)
+            GameUI.InitPlayerState(iCtrlManager.PlayerTeam, ChangePVPFocus);
+        else
+            GameUI.InitPlayerState(iCtrlManager.PlayerTeam, ChangePC);
     }
 
     public void DestroyHUDCharacters()
@@ -517,27 +693,67 @@ public partial class TELRIRELMainController : Scene3D
 
     public IController SelectNearestTarget(IController self, Vector3 position, bool includeDead, List<IController> targets, float radius = 999f, bool checkVisible = true, bool checkZone = true, bool checkObstacle = false, bool checkPath = false)
     {
-        throw new System.NotImplementedException();
+        // The nearest of the targets within the radius of the position, leaving out the dead (unless
+        // asked), the hidden, those in another zone or room, and those behind an obstacle.
+        IController nearest = null;
+        float nearestSqr = radius * radius;
+        for (int i = 0; i < targets.Count; ++i)
+        {
+            IController target = targets[i];
+            if (!_CanSelect(self, target, includeDead, checkVisible, checkZone))
+                continue;
+            float sqr = MathFormula.SqrMagnitude2D(position, target.Position);
+            if (sqr > nearestSqr)
+                continue;
+            if ((checkObstacle || checkPath) && GridSystem != null && GridSystem.HaveObstacle(position, target.Position))
+                continue;
+            nearestSqr = sqr;
+            nearest = target;
+        }
+        return nearest;
     }
 
     public IController SelectNearestEnemyCampTarget(IController self, bool includeDObject = false, float radius = 999f)
     {
-        throw new System.NotImplementedException();
+        IController target = SelectNearestTarget(self, self.Position, false, iCtrlManager.GetGroupByCamp(self.Camp, false), radius);
+        if (target == null && includeDObject)
+            target = SelectNearestDObject(self, false, radius);
+        return target;
     }
 
     public IController SelectNearestDObject(IController self, bool includeDead, float radius)
     {
-        throw new System.NotImplementedException();
+        return SelectNearestTarget(self, self.Position, includeDead, iCtrlManager.DObjects, radius);
     }
 
     public int SelectRangeDiffCampTargetCount(IController self, float range, bool includeTower = true, bool includeDObject = false)
     {
-        throw new System.NotImplementedException();
+        List<IController> targets = new List<IController>(iCtrlManager.GetGroupByCamp(self.Camp, false));
+        if (includeDObject)
+            targets.AddRange(iCtrlManager.DObjects);
+        int count = 0;
+        for (int i = 0; i < targets.Count; ++i)
+        {
+            if (!includeTower && targets[i] is TrapController)
+                continue;
+            if (_CanSelect(self, targets[i], false, true, true) && MathFormula.SqrMagnitude2D(self.Position, targets[i].Position) <= range * range)
+                ++count;
+        }
+        return count;
     }
 
     public int SelectRangeTargetCount(Vector3 point, CampType camp, bool includeDead, List<IController> targets, float sqrMagnitude, bool checkVisible, bool checkZone)
     {
-        throw new System.NotImplementedException();
+        int count = 0;
+        for (int i = 0; i < targets.Count; ++i)
+        {
+            IController target = targets[i];
+            if (target == null || target.Camp == camp || !_CanSelect(null, target, includeDead, checkVisible, checkZone))
+                continue;
+            if (MathFormula.SqrMagnitude2D(point, target.Position) <= sqrMagnitude)
+                ++count;
+        }
+        return count;
     }
 
     /// <summary>
@@ -579,12 +795,39 @@ public partial class TELRIRELMainController : Scene3D
 
     public bool CheckInOtherRoomByHeight(Vector3 target, Vector3 self)
     {
-        throw new System.NotImplementedException();
+        // Floors more than a storey apart are other rooms.
+        return Mathf.Abs(target.y - self.y) > OtherRoomHeight;
     }
 
+    /// <summary>
+    /// Paths are searched on the current room's grid once it is built.
+    /// </summary>
     public bool CanDoPathfind
     {
-        get { throw new System.NotImplementedException(); }
+        get { return GridSystem != null && GridSystem.Initialized && Dungeon.State == Dungeon.RoomState.Waiting; }
+    }
+
+    /// <summary>
+    /// The height between two floors that makes them other rooms.
+    /// </summary>
+    const float OtherRoomHeight = 3f;
+
+    /// <summary>
+    /// Whether the target may be chosen: present, not self, alive unless the dead are asked for,
+    /// seen, and in the same zone and room.
+    /// </summary>
+    bool _CanSelect(IController self, IController target, bool includeDead, bool checkVisible, bool checkZone)
+    {
+        if (target == null || target == self || !target.gameObject.activeInHierarchy)
+            return false;
+        if (!includeDead && target.IsDead)
+            return false;
+        CharController charTarget = target as CharController;
+        if (checkVisible && charTarget != null && !charTarget.Visible)
+            return false;
+        if (checkZone && self != null && CheckInOtherRoomByHeight(target.Position, self.Position))
+            return false;
+        return true;
     }
 
     public void InterActCutsceneObject(IController ctrl)

@@ -1,0 +1,303 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Heroes and items as the host runs them from the lobby against the game-server stand-in, and the
+// rules of Hero's numbers they rest on.
+[Collection("Engine")]
+public class HeroTests
+{
+    [Fact]
+    public void A_hero_with_enough_soul_items_is_summoned_from_the_hero_list()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            Assert.Contains("m_BarValue \"Summon\"", run.Screen());
+            run.Tap("Cell0");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GetHeroByID(10501) != null);
+            Assert.Equal(0, Singleton<MainPlayer>.Instance.GetSoulItemAmount(10501));
+            Assert.Contains("UIGachaHero", run.Screen().Split('\n')[1]);
+        }
+    }
+
+    [Fact]
+    public void The_hero_detail_shows_the_card_gems_and_power_of_an_owned_hero()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            Hero knight = Singleton<MainPlayer>.Instance.GetHeroByID(10101);
+            string screen = run.Screen();
+            Assert.Contains("UIHeroData", screen.Split('\n')[1]);
+            Assert.Contains("TitleText \"[00FF00]Knight[-]\"", screen);
+            Assert.Contains("[FFFFFF]" + knight.Power + "[00FF00]+", screen);
+            Assert.Contains("StarUpLabel \"10/50\"", screen);
+        }
+    }
+
+    [Fact]
+    public void A_worn_slot_raises_power_and_quick_equip_then_rank_up_clears_the_slots_for_the_next_rank()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Hero knight = player.GetHeroByID(10101);
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            int power = knight.Power;
+            run.Tap("LoadEquipments0/Equipment/m_Button");
+            HostRun.Frames(5);
+            run.Tap("m_MainButton");
+            HostRun.RunUntil(() => knight.m_listEquipment[0].m_bEquip);
+            HostRun.Frames(10);
+            Assert.Equal(4, player.GetItemAmountByID(30001));
+            Assert.True(knight.Power > power);
+
+            run.Tap("RankUpButton");
+            HostRun.RunUntil(() => knight.m_listEquipment.TrueForAll(e => e.m_bEquip));
+            Assert.Equal(4, player.GetItemAmountByID(30006));
+            run.Tap("RankUpButton");
+            HostRun.RunUntil(() => knight.m_iRank == 3);
+            HostRun.Frames(5);
+            Assert.False(knight.m_listEquipment.Exists(e => e.m_bEquip));
+            Assert.Contains("UIHeroRankUp", run.Screen().Split('\n')[1]);
+        }
+    }
+
+    [Fact]
+    public void A_star_costs_the_soul_items_of_the_star_and_too_few_are_refused()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Hero mage = player.GetHeroByID(10201);
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell2");
+            HostRun.Frames(5);
+            run.Tap("StarUpButton");
+            HostRun.RunUntil(() => mage.m_iStar == 2);
+            HostRun.Frames(5);
+            Assert.Equal(0, player.GetSoulItemAmount(10201));
+            Assert.Contains("UIHeroStarUp", run.Screen().Split('\n')[1]);
+
+            // The next star costs 50 of them.
+            run.Tap("UIHeroStarUp/CloseButton");
+            HostRun.Frames(5);
+            run.Tap("StarUpButton");
+            Assert.Equal(2, mage.m_iStar);
+            Assert.Contains("Label \"Notenoughsoulstones\"", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void A_worn_part_is_enchanced_with_the_materials_chosen_and_none_chosen_is_refused()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Hero knight = Singleton<MainPlayer>.Instance.GetHeroByID(10101);
+            run.Tap("MenuPanel/Enchance");
+            HostRun.Frames(10);
+            run.Tap("EquipmentParent0/Equipment/m_Button");
+            run.Tap("SelectMaterial");
+            HostRun.Frames(5);
+            run.Tap("EnchanceButton");
+            Assert.Contains("Label \"Choosethematerialsfirst\"", run.Screen());
+            run.Tap("Material0");
+            run.Tap("EnchanceButton");
+            HostRun.RunUntil(() => knight.m_listParts[0].m_iLevel == 1);
+            HostRun.Frames(5);
+            Assert.Contains("EquipmentPlus \"[FF00ED]+1", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void Melting_the_four_white_equipment_turns_them_into_melting_money()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("UIMelting");
+            HostRun.Frames(5);
+            Assert.Equal("04000200", ((UIMelting)Object.FindObjectOfType(typeof(UIMelting))).GetComponentInChildren<ItemSlot>().ItemID);
+            run.Tap("m_ConfirmButton");
+            HostRun.RunUntil(() => player.MeltingMoney == 1040);
+            Assert.Equal(0, player.GetItemAmountByID("04000200"));
+            Assert.Equal(0, player.GetItemAmountByID("04000500"));
+        }
+    }
+
+    [Fact]
+    public void Combining_takes_each_material_times_the_count_combines_missing_materials_first_and_refuses_without_them()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            // 30001 is two 60001 and 100 coins a piece; 3 of them from 50 chips.
+            Dictionary<string, int> need = new Dictionary<string, int>();
+            long cost = 0;
+            Assert.True(player.IsItemCombineDictCost("30001", 3, false, ref need, ref cost));
+            Assert.Equal(3, need["30001"]);
+            Assert.Equal(300, cost);
+            // With only 5 chips free, two of three are combinable.
+            Dictionary<string, int> planned = new Dictionary<string, int> { { "60001", 5 } };
+            need.Clear();
+            int intCost = 0;
+            Assert.False(player.IsItemCombineDictCost("30001", 3, false, ref need, ref intCost, ref planned));
+            Assert.False(player.IsItemCombine("60001"));
+            Assert.False(player.IsItemCombine("30001", 26));
+
+            bool? combined = null;
+            player.CombineItem(30001, ok => combined = ok);
+            HostRun.RunUntil(() => combined != null);
+            Assert.True(combined);
+            Assert.Equal(6, player.GetItemAmountByID(30001));
+            Assert.Equal(48, player.GetItemAmountByID(60001));
+            Assert.Equal(500000u - 100, player.Coin);
+
+            player.DeleteItem(60001, 47);
+            combined = null;
+            player.CombineItem(30001, ok => combined = ok);
+            Assert.False(combined);
+            Assert.Equal(6, player.GetItemAmountByID(30001));
+        }
+    }
+
+    [Fact]
+    public void Selling_from_the_backpack_pays_the_price_times_the_amount_chosen()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("Btn_Equip");
+            HostRun.Frames(5);
+            run.Tap("ItemSellButton");
+            HostRun.Frames(5);
+            // The first equipment shown is one of five; Add raises the amount to 2, Max to all five.
+            run.Tap("Btn_Add");
+            Assert.Contains("Label_Earn_Money \"20\"", run.Screen());
+            run.Tap("Btn_OK");
+            HostRun.RunUntil(() => player.Coin == 500000 + 20);
+            Assert.Equal(3, player.GetItemAmountByID(30006));
+        }
+    }
+
+    [Fact]
+    public void An_exp_item_fed_to_a_hero_in_the_backpack_raises_his_exp_and_is_spent()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Hero knight = player.GetHeroByID(10101);
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("Btn_Consum");
+            HostRun.Frames(5);
+            run.Tap("0/button1");
+            run.Tap("ItemDetailBtn");
+            HostRun.Frames(5);
+            Assert.Contains("HeroName \"Knight\"", run.Screen());
+            run.Tap("HeroExpGridCtrls0/button0");
+            HostRun.Frames(5);
+            Assert.Equal(60, knight.m_iEXP);
+            Assert.Equal(9, player.GetItemAmountByID(50101));
+            run.Tap("UIItemOnExp/Btn_Close");
+            HostRun.RunUntil(() => !run.Screen().Split('\n')[1].Contains("UIItemOnExp"));
+        }
+    }
+
+    [Fact]
+    public void The_team_power_level_rises_when_the_heroes_power_fills_its_exp()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            Assert.Equal(0, Singleton<MainPlayer>.Instance.teamPowerLevel);
+            run.Tap("m_LevelUpButton");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.teamPowerLevel == 1);
+            HostRun.Frames(5);
+            string screen = run.Screen();
+            Assert.Contains("UITeamPowerLevelUp", screen.Split('\n')[1]);
+            Assert.Contains("m_NewVit \"[ffff00]UI2004[00ff00]+500\"", screen);
+        }
+    }
+
+    [Fact]
+    public void Attributes_grow_with_level_and_equipment_and_power_sums_them_and_the_skills()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Hero hero = new Hero(10101, 1, 3, 1);
+            // HeroAttribute's 10.00 plus the star's growth (1.50, 1.20) for two levels.
+            Assert.Equal(1300, hero.OriSTR);
+            Assert.Equal(1240, hero.OriAGI);
+            // HP 500.00, main STR: STR 13 * 2 + STR 13 * 4 + VIT 12.60 * 8 + AGI 12.40 * 2.
+            Assert.Equal(70360, hero.HP);
+            int power = hero.Power;
+            float ad = hero.GetOneTypeHeroAttrbute(ItemAttribute.AD, false);
+
+            hero.m_listEquipment[0].m_bEquip = true;
+            // Its AD 10.00 counts one for one in the ATK power.
+            Assert.Equal(ad + 1000, hero.GetOneTypeHeroAttrbute(ItemAttribute.AD, false));
+            Assert.Equal(power + 10, hero.Power);
+            hero.m_iSkillLevel[0] += 2;
+            Assert.Equal(power + 10 + 2 * CommonData.Instance.AddHeroSkillPower, hero.Power);
+
+            // The team level's 5.00 of each attribute count for power as a hero's own do.
+            Dictionary<ItemAttribute, int> team = Hero.GetTeamPowerAttr(1);
+            Assert.Equal(500, team[ItemAttribute.Vit]);
+            Assert.Equal((int)Hero.GetPowerByDict(Hero.GetFixedAttrForPower(HeroData.EMainAttr.Str, team), ItemAttribute.Str),
+                hero.GetLevelTeamAddPower(1));
+            Assert.True(hero.GetLevelTeamAddPower(1) > 0);
+            Assert.Equal(0, hero.GetLevelTeamAddPower(0));
+        }
+    }
+
+    [Fact]
+    public void Exp_fills_levels_up_to_the_cap_where_the_rest_is_lost_and_more_is_refused()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Hero hero = new Hero(10101, 1, 1, 1);
+            // HeroExp: 50 to leave level 1, 100 to leave level 2.
+            Assert.True(hero.AddExp(170, 5));
+            Assert.Equal(3, hero.m_iLevel);
+            Assert.Equal(20, hero.m_iEXP);
+            Assert.True(hero.AddExp(1000, 4));
+            Assert.Equal(4, hero.m_iLevel);
+            Assert.Equal(0, hero.m_iEXP);
+            Assert.False(hero.AddExp(10, 4));
+            Assert.Equal(0, hero.m_iEXP);
+        }
+    }
+
+    [Fact]
+    public void Stars_map_to_colour_steps_white_to_gold()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Assert.Equal(0, Hero.StarRank(0));
+            Assert.Equal(0, Hero.StarRank(1));
+            Assert.Equal(2, Hero.StarRank(3));
+            Assert.Equal(4, Hero.StarRank(5));
+            Assert.Equal(4, Hero.StarRank(7));
+            Assert.Equal("blue", CommonData.Instance.GetHeroStarColorString(3));
+            Assert.Equal("HeroFrame_gold", Hero.GetHeroStarTextureName(5));
+            // Rank 3 is the second step of green, rank 7 the first of purple.
+            Hero hero = new Hero(10101, 3, 1, 1);
+            Assert.Equal("[00FF00]Knight+1[-]", hero.ColorNamePlus());
+        }
+    }
+}
