@@ -67,6 +67,10 @@ public static class Prefabs
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
         { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
+        { "UILocal/Prefabs/ItemSlot", new[] { typeof(ItemSlot), typeof(BoxCollider), typeof(UIDragScrollView) } },
+        { "UILocal/Prefabs/Battle/Trophy", new[] { typeof(RaidsRewardCtrl), typeof(UIWidget), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { typeof(UIWidget), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/Battle/RaidsAdditionalReward", new[] { typeof(RaidsExAdd), typeof(UIWidget), typeof(BoxCollider) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -115,6 +119,9 @@ public static class Prefabs
                 }
             }
         },
+        { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
+        { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
+        { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
             {
                 HUDLevelOption option = go.GetComponent<HUDLevelOption>();
@@ -207,6 +214,9 @@ public static class Prefabs
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
             ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
+        { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { ("ClearSprite", typeof(BoxCollider)), ("ClearSprite/Success", typeof(UILabel)),
+            ("ClearSprite/TargetItem", null), ("ClearSprite/TargetItem/item", null),
+            ("ClearSprite/TargetItem/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
