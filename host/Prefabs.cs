@@ -57,6 +57,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+        { "UILocal/Prefabs/Battle/UIBattleGuildSlot", new[] { typeof(UIBattleGuildSlot), typeof(UIGuildInstanceList) } },
         { "UILocal/Common/HeroIcon", new[] { typeof(UIHeroIcon), typeof(BoxCollider) } },
         { "UILocal/Prefabs/UIHeroStarUp", new[] { typeof(UIHeroStarUp), typeof(UIButton) } },
         // The level-up and unlock windows close on a tap anywhere on them.
@@ -379,6 +380,9 @@ public static class Prefabs
         typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
     };
 
+    // Windows and rows whose buttons are sprites with colliders on the prefab.
+    private static readonly HashSet<Type> s_spriteButtons = new HashSet<Type> { typeof(UIGuildList), typeof(UIGuildManager) };
+
     // Windows that no button of src opens: a button named as the window's class on the prefab of the window it
     // belongs with, calling what opens it (ShowWindow by its path; the guild chat opens through
     // TalkManager.GetTalk, which fetches the lines first).
@@ -651,9 +655,9 @@ public static class Prefabs
                         }
                         f.SetValue(c, list);
                     }
-                    else if (f.FieldType == typeof(UIButton))
+                    else if (f.FieldType == typeof(UIButton) && s_spriteButtons.Contains(t))
                     {
-                        // An NGUI button is a sprite with a collider.
+                        // These windows' buttons are sprites with colliders, which their code turns off and repaints.
                         f.SetValue(c, Build(go, f.Name, typeof(UISprite), typeof(BoxCollider)).AddComponent(f.FieldType));
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
