@@ -210,4 +210,27 @@ public class ArenaTests
             Assert.Equal(1, player.GetItemAmountByID(81001));
         }
     }
+
+    [Fact]
+    public void An_aram_level_s_scores_go_to_fighters_of_the_two_camps_only()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            System.Collections.Generic.List<ArenaScoreTable> tables;
+            Assert.True(CommonData.Instance.TryGetArenaScoreTables(90021, out tables));
+            Assert.False(CommonData.Instance.TryGetArenaScoreTables(12345, out tables));
+            CommonData.Instance.TryGetArenaScoreTables(90021, out tables);
+            Assert.Equal(ArenaScoreTable.EType.Building, tables[0].Type);
+            Assert.Equal(50, tables[0].Score);
+
+            ArtTestController acter = new GameObject("acter").AddComponent<ArtTestController>();
+            acter.Camp = CampType.PcCamp;
+            Assert.True(tables[0].CanGetSorce(acter));
+            acter.Camp = CampType.EnemyCamp;
+            Assert.True(tables[0].CanGetSorce(acter));
+            acter.Camp = CampType.None;
+            Assert.False(tables[0].CanGetSorce(acter));
+            Assert.False(tables[0].CanGetSorce(null));
+        }
+    }
 }
