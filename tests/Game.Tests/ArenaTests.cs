@@ -233,4 +233,21 @@ public class ArenaTests
             Assert.False(tables[0].CanGetSorce(null));
         }
     }
+
+    [Fact]
+    public void A_relic_s_power_adds_its_level_s_and_its_star_s_rows()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            RelicRecord record = Singleton<MainPlayer>.Instance.relicRecord;
+            Relic relic = record.record[1];
+            // Its own 50, level 1's 10 and star 1's 15.
+            Assert.Equal(75, record.getPower(relic, HeroData.EMainAttr.Str));
+            relic.level = 2;
+            Assert.Equal(85, record.getPower(relic, HeroData.EMainAttr.Str));
+            relic.star = 2;
+            Assert.Equal(100, record.getPower(relic, HeroData.EMainAttr.Str));
+            Assert.Equal(3, relic.getMaxLevel());
+        }
+    }
 }
