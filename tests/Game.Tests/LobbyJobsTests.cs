@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// The lobby's own jobs as the host wires them (player card, options, top frame and stamina), and the
-// rules they rest on.
+// The lobby's own jobs as the host wires them (player card, options and sound, top frame and stamina, posts
+// and popups, tutorial, login side), and the rules they rest on.
 [Collection("Engine")]
 public class LobbyJobsTests
 {
@@ -40,6 +40,22 @@ public class LobbyJobsTests
     }
 
     [Fact]
+    public void The_player_card_leaves_the_guild_the_player_is_in()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer.Instance.GuildInformation.GuildInfor.guildid = 1001;
+            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            HostRun.Frames(5);
+            Assert.Contains("GuildBtnLabel \"UI30009\"", run.Screen());
+            run.Tap("LeaveGuideBtn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.NowGuildID() == 0);
+            Assert.Contains("GuildBtnLabel \"UI20615\"", run.Screen());
+        }
+    }
+
+    [Fact]
     public void Options_follow_the_window_reach_the_sound_and_are_read_back_on_the_next_start()
     {
         using (HostRun run = HostRun.InLobby())
@@ -47,6 +63,8 @@ public class LobbyJobsTests
             run.Tap("MenuPanel/Option");
             HostRun.Frames(5);
             Option.Model model = Option.Instance.currentModel;
+            // A battle's auto speed, kept per player with the options.
+            Option.Instance.autoFightingSpeed = 2;
             run.Tap("ModelBtn");
             run.Tap("StaminaFullBtn");
             run.Type("BGMSlider", "0.2");
@@ -65,6 +83,8 @@ public class LobbyJobsTests
             Assert.NotEqual(model, Option.Instance.currentModel);
             Assert.False(Option.Instance.notifyStaminaFull);
             Assert.Equal(0.2f, Option.Instance.bgmVolume, 3);
+            Option.Instance.LoadAccountSetting();
+            Assert.Equal(2, Option.Instance.autoFightingSpeed);
         }
     }
 
@@ -205,9 +225,8 @@ public class LobbyJobsTests
                 HostRun.Frames(60);
             }
             Assert.True(NewGuide.Instance.IsCurTargetType("Lobby"));
-            System.IO.File.WriteAllText("/tmp/dbg/t1.txt", run.Screen());
             run.Tap("MenuPanel/Hero");
-            HostRun.RunUntil(() => MainPlayer.Instance.GuideGiftCount == 1);
+            HostRun.RunUntil(() => MainPlayer.Instance.GuideGiftCount == 1 && run.Screen().Contains("UINewGuideGift"));
             Assert.Equal(0, NewGuide.Instance.GetCurTypeID());
             Assert.True(NewGuide.Instance.IsInFinishList(1));
         }
