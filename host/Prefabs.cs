@@ -64,14 +64,24 @@ public static class Prefabs
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
-        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
+        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
+        { "UILocal/Prefabs/ItemSlot", new[] { typeof(ItemSlot), typeof(BoxCollider), typeof(UIDragScrollView) } },
+        { "UILocal/Prefabs/Battle/Trophy", new[] { typeof(RaidsRewardCtrl), typeof(UIWidget), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { typeof(UIWidget), typeof(BoxCollider) } },
+        { "UILocal/Prefabs/Battle/RaidsAdditionalReward", new[] { typeof(RaidsExAdd), typeof(UIWidget), typeof(BoxCollider) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
     // dialogs and overlays that wait hidden until the code shows them.
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
+        { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
+        { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
+        { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
+        { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
+        { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
         { "UILocal/Prefabs/Relic/UIRelicOnRune", go =>
             {
                 // The four relic places, then the five relics of the bottom row, cells of its wrap named 0-4.
@@ -108,12 +118,9 @@ public static class Prefabs
                 }
             }
         },
-        { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
-        { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
-        { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
-        { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
-        { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
-        { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
+        { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
+        { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
+        { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
             {
                 HUDLevelOption option = go.GetComponent<HUDLevelOption>();
@@ -206,6 +213,9 @@ public static class Prefabs
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
             ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
+        { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { ("ClearSprite", typeof(BoxCollider)), ("ClearSprite/Success", typeof(UILabel)),
+            ("ClearSprite/TargetItem", null), ("ClearSprite/TargetItem/item", null),
+            ("ClearSprite/TargetItem/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
@@ -346,8 +356,7 @@ public static class Prefabs
     {
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
-        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot),
-        typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
+        typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
     };
 
     // Windows that no button of src opens: a button named as the window's class on the prefab of the window it
