@@ -16,11 +16,12 @@ public class ArenaTests
             Assert.Contains("Namelb \"Rook\"", run.Screen());
             Assert.Equal("150", Object.FindObjectOfType<UIPVP>().Ranklb.text);
 
-            // The team window's confirmation enters the fight (UITeam.Init's onFinished).
+            // The team window (team 2) with a hero picked enters the fight.
             run.Tap("OpponentList0/StartBtn");
             Assert.Equal(7, Singleton<BattleInfo>.Instance.OpponentID);
-            Singleton<BattleInfo>.Instance.EnterPVP();
-            HostRun.RunUntil(() => Singleton<BattleInfo>.Instance.PVPOpponentTeam.Count > 0);
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Application.loadedLevelName == "FightingScene");
             Assert.Equal(Game.BattleType.PVP, Singleton<BattleInfo>.Instance.BattleType);
             Assert.Equal(10201, Singleton<BattleInfo>.Instance.PVPOpponentTeam[0].m_iHeroID);
         }
