@@ -16,11 +16,12 @@ public class ArenaTests
             Assert.Contains("Namelb \"Rook\"", run.Screen());
             Assert.Equal("150", Object.FindObjectOfType<UIPVP>().Ranklb.text);
 
-            // The team window's confirmation enters the fight (UITeam.Init's onFinished).
+            // The team window (team 2) with a hero picked enters the fight.
             run.Tap("OpponentList0/StartBtn");
             Assert.Equal(7, Singleton<BattleInfo>.Instance.OpponentID);
-            Singleton<BattleInfo>.Instance.EnterPVP();
-            HostRun.RunUntil(() => Singleton<BattleInfo>.Instance.PVPOpponentTeam.Count > 0);
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Application.loadedLevelName == "FightingScene");
             Assert.Equal(Game.BattleType.PVP, Singleton<BattleInfo>.Instance.BattleType);
             Assert.Equal(10201, Singleton<BattleInfo>.Instance.PVPOpponentTeam[0].m_iHeroID);
         }
@@ -208,6 +209,46 @@ public class ArenaTests
             HostRun.RunUntil(() => player.GetItemAmountByID(81002) > 0);
             Assert.Equal(2, player.GetItemAmountByID(81002));
             Assert.Equal(1, player.GetItemAmountByID(81001));
+        }
+    }
+
+    [Fact]
+    public void An_aram_level_s_scores_go_to_fighters_of_the_two_camps_only()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            System.Collections.Generic.List<ArenaScoreTable> tables;
+            Assert.True(CommonData.Instance.TryGetArenaScoreTables(90021, out tables));
+            Assert.False(CommonData.Instance.TryGetArenaScoreTables(12345, out tables));
+            CommonData.Instance.TryGetArenaScoreTables(90021, out tables);
+            Assert.Equal(ArenaScoreTable.EType.Building, tables[0].Type);
+            Assert.Equal(50, tables[0].Score);
+
+            ArtTestController acter = new GameObject("acter").AddComponent<ArtTestController>();
+            acter.Camp = CampType.PcCamp;
+            Assert.True(tables[0].CanGetSorce(acter));
+            acter.Camp = CampType.EnemyCamp;
+            Assert.True(tables[0].CanGetSorce(acter));
+            acter.Camp = CampType.None;
+            Assert.False(tables[0].CanGetSorce(acter));
+            Assert.False(tables[0].CanGetSorce(null));
+        }
+    }
+
+    [Fact]
+    public void A_relic_s_power_adds_its_level_s_and_its_star_s_rows()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            RelicRecord record = Singleton<MainPlayer>.Instance.relicRecord;
+            Relic relic = record.record[1];
+            // Its own 50, level 1's 10 and star 1's 15.
+            Assert.Equal(75, record.getPower(relic, HeroData.EMainAttr.Str));
+            relic.level = 2;
+            Assert.Equal(85, record.getPower(relic, HeroData.EMainAttr.Str));
+            relic.star = 2;
+            Assert.Equal(100, record.getPower(relic, HeroData.EMainAttr.Str));
+            Assert.Equal(3, relic.getMaxLevel());
         }
     }
 }
