@@ -137,6 +137,18 @@ public class Main : Singleton<Main>
     }
 
     /// <summary>
+    /// Once the lobby has loaded, the tutorial goes on with the first type the player has still to do.
+    /// </summary>
+    private void OnLevelWasLoaded(int level)
+    {
+        GameObject main = GameObject.FindGameObjectWithTag("main_control");
+        if (Application.loadedLevelName == "LobbyScene3D" && main != null && main.GetComponent<LobbyMain>() != null)
+        {
+            main.GetComponent<LobbyMain>().InitializeEnd += () => Singleton<NewGuide>.Instance.CheckType();
+        }
+    }
+
+    /// <summary>
     /// Keeps the options, the auto-battle ones too, for the next start.
     /// </summary>
     private void OnApplicationQuit()
@@ -296,6 +308,8 @@ public class Main : Singleton<Main>
     public void ParseTableDatas()
     {
         m_bTableDataParsed = true;
+        // The tutorial's types are read from their table once.
+        Singleton<NewGuide>.Instance.Initialize();
     }
 
     /// <summary>
@@ -426,10 +440,19 @@ public class Main : Singleton<Main>
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
             // The player is known: read back the player's own options (the auto-battle ones).
             Singleton<Option>.Instance.LoadAccountSetting();
-            // The features this server turns on (IsVersionEnable), the mail box and the quests are
-            // known before the lobby opens.
-            CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.LoadMailBox(() =>
-                Singleton<MainPlayer>.Instance.questrecord.LoadQuestList(onFinished)));
+            // The features this server turns on (IsVersionEnable), the relics, the chess board, the mail box
+            // and the quests are known before the lobby opens, and the tutorial types the player has
+            // finished, kept here and on the server; then the gift packs on sale (GiftsManager) and the
+            // level gifts' progress (PlayerLevelGift), which the gift windows and the IAP tabs count.
+            CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.relicRecord.LoadRelic(() =>
+                Singleton<MainPlayer>.Instance.ChessBoardList.LoadChessBoard(() =>
+                Singleton<MainPlayer>.Instance.LoadMailBox(() =>
+                Singleton<MainPlayer>.Instance.questrecord.LoadQuestList(() =>
+                {
+                    Singleton<NewGuide>.Instance.LoadRecord();
+                    Singleton<NewGuide>.Instance.LoadCheckPoint(() => Singleton<MainPlayer>.Instance.giftManager.LoadGift(
+                        () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(onFinished)));
+                })))));
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);

@@ -1,25 +1,265 @@
 using UnityEngine;
 using Xunit;
 
-// The lobby's own jobs as the host wires them: player card, options, top frame and stamina, posts,
-// tutorial, login side.
+// The lobby's own jobs as the host wires them (player card, options and sound, top frame and stamina, posts
+// and popups, tutorial, login side), and the rules they rest on.
 [Collection("Engine")]
 public class LobbyJobsTests
 {
     [Fact]
-    public void The_player_card_refuses_a_banned_name_and_renames_through_the_server()
+    public void The_player_card_refuses_a_banned_name_renames_for_free_once_and_changes_the_icon()
     {
         using (HostRun run = HostRun.InLobby())
         {
             run.Tap("MenuPanel/LobbyPlayerInfoSetting");
             HostRun.Frames(5);
             run.Tap("ChangeNameBtn");
-            HostRun.Frames(5);
             run.Type("InputText", "bad,name");
             run.Tap("OKBtn");
-            string s = run.Screen();
-            System.IO.File.WriteAllText("/tmp/dbg/s.txt", s);
-            Assert.Contains(Localization.Get("UI30020"), s);
+            Assert.Contains(Localization.Get("UI30020"), run.Screen());
+
+            run.Type("InputText", "Hero2");
+            run.Tap("OKBtn");
+            Assert.Contains(Localization.Get("UI30016"), run.Screen());
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.Username == "Hero2");
+            Assert.Contains("PlayerName \"Hero2\"", run.Screen());
+            Assert.Equal(1, MainPlayer.Instance.ReNameCount);
+
+            run.Tap("ChangeIconBtn");
+            HostRun.Frames(5);
+            run.Tap("Row0/Icon2/button");
+            Assert.Equal("10201", MainPlayer.Instance.IconHero);
+
+            // Binding the account needs a Google sign-in, which the stand-in never gives.
+            run.Tap("BindBtn");
+            run.Tap("GoogleBtn");
+            Assert.Contains(Localization.Get("LS138"), run.Screen());
+            Assert.DoesNotContain("BindBtn", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void The_player_card_leaves_the_guild_the_player_is_in()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer.Instance.GuildInformation.GuildInfor.guildid = 1001;
+            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            HostRun.Frames(5);
+            Assert.Contains("GuildBtnLabel \"UI30009\"", run.Screen());
+            run.Tap("LeaveGuideBtn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.NowGuildID() == 0);
+            Assert.Contains("GuildBtnLabel \"UI20615\"", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void Options_follow_the_window_reach_the_sound_and_are_read_back_on_the_next_start()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Option");
+            HostRun.Frames(5);
+            Option.Model model = Option.Instance.currentModel;
+            // A battle's auto speed, kept per player with the options.
+            Option.Instance.autoFightingSpeed = 2;
+            run.Tap("ModelBtn");
+            run.Tap("StaminaFullBtn");
+            run.Type("BGMSlider", "0.2");
+            Assert.True(AudioController.IsPlaying("Sound/bgm/bgm_Lobby"));
+            Assert.Equal(0.2f, AudioController.GetCategory("Music").Volume, 3);
+            Assert.Contains("StaminaFullLabel \"Off\"", run.Screen());
+
+            run.Tap("PromoCodeTab");
+            run.Tap("PromoCodeBtn");
+            Assert.Contains(Localization.Get("PromoCodeEmpty"), run.Screen());
+            run.Type("PromoCodeInput", "CODE1");
+            run.Tap("PromoCodeBtn");
+            HostRun.RunUntil(() => run.Screen().Contains(Localization.Get("PromoCodeOK")));
+
+            Object.DestroyImmediate(Option.Instance.gameObject);
+            Assert.NotEqual(model, Option.Instance.currentModel);
+            Assert.False(Option.Instance.notifyStaminaFull);
+            Assert.Equal(0.2f, Option.Instance.bgmVolume, 3);
+            Option.Instance.LoadAccountSetting();
+            Assert.Equal(2, Option.Instance.autoFightingSpeed);
+        }
+    }
+
+    [Fact]
+    public void Stamina_is_bought_at_the_price_of_the_day_s_count_and_too_few_gems_open_the_gem_dialog()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/BuyStamina");
+            HostRun.Frames(5);
+            Assert.Contains("for 50 gems", run.Screen());
+            run.Tap("UIBuyStaminaDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.Stamina == 140);
+            Assert.Equal(2950u, MainPlayer.Instance.Gem);
+            HostRun.Frames(40);
+            Assert.Contains("Stamina \"[5DFF00]140[-]/[FF8200]90[-]\"", run.Screen());
+            // The second purchase costs the second row; past the table the last row's price stays.
+            Assert.Contains("for 100 gems", run.Screen());
+            run.Tap("UITopFrame/ShowStaminaInfoBtn");
+            Assert.Contains("buyCount \"299 / 300\"", run.Screen());
+            run.Tap("UIBuyStaminaDialog/CancelBtn");
+            HostRun.Frames(30);
+            MainPlayer.Instance.stamina_recovery_count = 7;
+            run.Tap("MenuPanel/BuyStamina");
+            HostRun.Frames(5);
+            Assert.Contains("for 200 gems", run.Screen());
+
+            MainPlayer.Instance.Gem = 10;
+            run.Tap("UIBuyStaminaDialog/OKBtn");
+            Assert.Contains(Localization.Get("UI3002"), run.Screen());
+        }
+    }
+
+    [Fact]
+    public void A_stamina_potion_a_free_meal_and_the_gold_hand_reach_the_player()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/BuyStamina");
+            HostRun.Frames(5);
+            run.Tap("StaminaItems0");
+            HostRun.RunUntil(() => MainPlayer.Instance.Stamina == 110);
+            Assert.Equal(9, MainPlayer.Instance.GetItemAmountByID(50001));
+            run.Tap("UIBuyStaminaDialog/CancelBtn");
+
+            MainPlayer.Instance.Stamina = 80;
+            MainPlayer.Instance.FreeStaminaRecord.Clear();
+            run.Tap("MenuPanel/UIFreeStamina");
+            HostRun.Frames(5);
+            run.Tap("GetBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.Stamina == 110);
+            HostRun.Frames(5);
+            Assert.DoesNotContain("GetBtn", run.Screen());
+            run.Tap("UIFreeStamina/CloseBtn");
+
+            run.Tap("MenuPanel/GoldHand");
+            HostRun.RunUntil(() => run.Screen().Contains("TimesLabel \"0 / 5\""));
+            run.Tap("BuyBtn");
+            HostRun.RunUntil(() => run.Screen().Contains("WindowDialog"));
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.Coin == 501000);
+            Assert.Equal(2990u, MainPlayer.Instance.Gem);
+
+            // VIP 0 buys no gold: the VIP dialog says which level does.
+            MainPlayer.Instance.VIP = 0;
+            run.Tap("BuyBtn");
+            HostRun.RunUntil(() => run.Screen().Contains(Localization.Get("VIPCoinRecoveryTime1Hint")));
+        }
+    }
+
+    [Fact]
+    public void The_stamina_limit_refuses_what_would_go_over_it_and_a_taken_meal_leaves_the_next()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer.Instance.Stamina = 990;
+            Assert.True(MainPlayer.Instance.CheckStamina(9));
+            Assert.False(MainPlayer.Instance.CheckStamina(10, true));
+            Assert.Contains(Localization.Get("UI1010"), run.Screen());
+
+            MainPlayer.Instance.FreeStaminaRecord.Clear();
+            int id = 0, next = 0;
+            Main.Instance.GetFreeStamina(ref id, ref next);
+            Assert.NotEqual(0, id);
+            Assert.True(MainPlayer.Instance.IsFreeStamina());
+            MainPlayer.Instance.FreeStaminaRecord.Add(id);
+            Main.Instance.GetFreeStamina(ref id, ref next);
+            Assert.Equal(0, id);
+            Assert.NotEqual(0, next);
+            Assert.False(MainPlayer.Instance.IsFreeStamina());
+        }
+    }
+
+    [Fact]
+    public void A_post_opens_the_window_it_names_and_a_level_up_shows_then_the_features_it_opens()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            HostRun.Frames(5);
+            run.Tap("PostBtn");
+            HostRun.Frames(5);
+            run.Tap("WebView_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("TimesLabel"));
+
+            CUIManager.Instance.ShowLevelUp(29, 30, 80, 140, null);
+            Assert.Contains("m_NewLevel \"30\"", run.Screen());
+            run.Tap("UILevelUp0714");
+            HostRun.Frames(30);
+            Assert.Contains("UISystemOpen", run.Screen().Split('\n')[1]);
+            for (int i = 0; i < 4; i++)
+            {
+                run.Tap("UISystemOpen");
+                HostRun.Frames(30);
+            }
+            Assert.DoesNotContain("UISystemOpen", run.Screen().Split('\n')[1]);
+
+            CUIManager.Instance.ShowForce(100, 150);
+            Assert.Contains("m_Change \"50\"", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void A_new_player_s_first_steps_run_from_the_lobby_story_then_the_heroes_button_then_the_gift()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // The stand-in's player has finished the tutorial (newguidecheckpoint); a new one has not.
+            typeof(NewGuide).GetField("FinishedList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(NewGuide.Instance, new System.Collections.Generic.List<int>());
+            NewGuide.Instance.CheckType();
+            Assert.Equal(1, NewGuide.Instance.GetCurTypeID());
+            HostRun.Frames(60);
+            Assert.Contains("_main_Text2 \"Welcome to the town.\"", run.Screen());
+            for (int i = 0; i < 4 && !NewGuide.Instance.IsCurTargetType("Lobby"); i++)
+            {
+                run.Tap("_confirm_Btn");
+                HostRun.Frames(60);
+            }
+            Assert.True(NewGuide.Instance.IsCurTargetType("Lobby"));
+            run.Tap("MenuPanel/Hero");
+            HostRun.RunUntil(() => MainPlayer.Instance.GuideGiftCount == 1 && run.Screen().Contains("UINewGuideGift"));
+            Assert.Equal(0, NewGuide.Instance.GetCurTypeID());
+            Assert.True(NewGuide.Instance.IsInFinishList(1));
+        }
+    }
+
+    [Fact]
+    public void The_login_screen_switches_the_language_chooses_the_server_and_logs_in_with_a_typed_account()
+    {
+        using (HostRun run = new HostRun())
+        {
+            run.Tap("languageBtn");
+            run.Tap("languageGrid/zh-TW");
+            Assert.Equal("zh-TW", Localization.language);
+            Assert.Contains("logo_cht", run.Screen());
+            run.Tap("languageBtn");
+            run.Tap("languageGrid/en-US");
+
+            run.Tap("SelectButton");
+            Assert.Contains("RecentServerName \"Local - Local\"", run.Screen());
+            run.Tap("ServerGrid/0/Button");
+            Assert.Contains("ServerName \"Local\"", run.Screen());
+
+            run.Tap("AgreeButton");
+            run.Tap("ISGameLogin");
+            run.Type("inputUsername", "player1");
+            run.Type("inputPassword", "pass1");
+            run.Tap("ConfirmBtn");
+            run.Tap("EnterGame");
+            HostRun.RunUntil(() => run.Screen().Contains("Bind your account"));
+            run.Tap("WindowDialog2/OKBtn");
+            HostRun.RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
+            Assert.Equal((int)LoginKind.Account, PlayerPrefs.GetInt("ID_Select_LoginType"));
+            Assert.Equal("pass1", PlayerPrefs.GetString("ID_Select_Password"));
         }
     }
 }

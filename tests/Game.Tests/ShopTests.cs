@@ -43,7 +43,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void Each_shop_takes_its_own_currency_and_refreshes_at_its_marks_in_order()
+    public void Each_shop_takes_its_own_currency_refreshes_at_its_marks_in_order_and_VIP_levels_follow_the_charge()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -55,6 +55,171 @@ public class ShopTests
             Assert.Equal(21 * 60, UIShop.NextRefreshTime(marks, new DateTime(2026, 1, 1, 12, 0, 0)));
             Assert.Equal(9 * 60, UIShop.NextRefreshTime(marks, new DateTime(2026, 1, 1, 22, 0, 0)));
             Assert.Equal(-1, UIShop.NextRefreshTime(new List<int>(), DateTime.Now));
+
+            Assert.Equal(0, UIStore.VIPLevelByCharge(99));
+            Assert.Equal(1, UIStore.VIPLevelByCharge(100));
+            Assert.Equal(2, UIStore.VIPLevelByCharge(999));
+            Assert.Equal(3, UIStore.VIPLevelByCharge(5000));
+        }
+    }
+
+    [Fact]
+    public void The_black_market_spins_a_free_prize_then_a_paid_one_for_the_next_cost()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            int potions = player.GetItemAmountByID("50001");
+            uint black = player.BlackCoin;
+            run.Tap("MenuPanel/Shop_Black");
+            HostRun.RunUntil(() => GameObject.Find("m_ItemBroad/UIShopLowPowerItem") != null);
+            run.Tap("m_btnStart");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(potions + 2, player.GetItemAmountByID("50001"));
+            Assert.Equal(black, player.BlackCoin);
+
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => !IsOpen(run, "ItemRewardDialog"));
+            run.Tap("m_btnStart");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(black - 20, player.BlackCoin);
+        }
+    }
+
+    [Fact]
+    public void The_on_sale_items_sell_all_for_their_price_in_coins()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint coin = player.Coin;
+            run.Tap("MenuPanel/Shop_Normal");
+            HostRun.RunUntil(() => GameObject.Find("UIShop/UIShopOnSell") != null);
+            run.Tap("UIShop/UIShopOnSell");
+            Assert.Contains("x [FCE630]150", run.Screen());
+            run.Tap("Btn_Sell");
+            HostRun.RunUntil(() => !IsOpen(run, "UIShopOnSell"));
+            Assert.Equal(coin + 150, player.Coin);
+            Assert.Equal(0, player.GetItemAmountByID("71001"));
+        }
+    }
+
+    [Fact]
+    public void The_store_lists_the_gem_packs_and_a_purchase_answers_unpaid_granting_nothing()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/Store");
+            HostRun.Frames(5);
+            Assert.Contains("\"60 Gems\"", run.Screen());
+            run.Tap("StoreGridCtrl/button0");
+            HostRun.Frames(5);
+            Assert.Contains(Localization.Get("UI60010"), run.Screen());
+            Assert.Equal(gem, player.Gem);
+            Assert.Empty(player.Storecontent);
+
+            run.Tap("MenuPanel/VIPGift");
+            HostRun.Frames(5);
+            Assert.Contains("VIP " + (player.VIP + 1), run.Screen());
+
+            // The IAP window's tabs: it opens on the gift packs', its third button shows the store's.
+            run.Tap("MenuPanel/UIIAP");
+            HostRun.Frames(5);
+            Assert.NotNull(GameObject.Find("UIIAP/UIGifts"));
+            run.Tap("UIIAP/m_Buttons2");
+            HostRun.Frames(5);
+            Assert.NotNull(GameObject.Find("UIIAP/UIStore/m_Grid/StoreGridCtrl"));
+        }
+    }
+
+    [Fact]
+    public void The_first_charge_offer_lists_the_first_purchase_bonuses_and_leads_to_the_store()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Singleton<MainPlayer>.Instance.ChargeMoney = 0;
+            run.Tap("MenuPanel/FirstCharge");
+            HostRun.Frames(5);
+            Assert.Contains("60 Gems First buy: +60 gems", run.Screen());
+            run.Tap("Btn_Charge");
+            HostRun.Frames(5);
+            Assert.True(IsOpen(run, "UIStore"));
+        }
+    }
+
+    [Fact]
+    public void A_gem_draw_shows_the_hero_the_reply_gives_and_a_draw_beyond_the_gems_is_refused()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Gacha");
+            HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
+            run.Tap("gem_CheckDown_Btn");
+            run.Tap("_newone_Btn");
+            HostRun.RunUntil(() => IsOpen(run, "UIGachaHero"));
+            // The reply's first card is hero 10201's card: its model stands in the hero window.
+            Assert.Contains("A10201", run.Screen());
+
+            player.Gem = 100;
+            run.Tap("_confirm_Btn");
+            HostRun.RunUntil(() => !IsOpen(run, "UIGachaHero"));
+            run.Tap("gem_CheckDown_Btn");
+            run.Tap("_newten_Btn");
+            HostRun.Frames(5);
+            Assert.True(IsOpen(run, "WindowDialog"));
+            Assert.Equal(100u, player.Gem);
+        }
+    }
+
+    [Fact]
+    public void Free_gems_offer_a_video_that_the_ad_stand_in_never_shows_so_nothing_is_given()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("MenuPanel/FreeGem");
+            HostRun.RunUntil(() => IsOpen(run, "WindowDialog"));
+            Assert.Contains("Videos watched today: 0 / 5", run.Screen());
+            run.Tap("OKBtn");
+            HostRun.Frames(5);
+            Assert.Equal(gem, Singleton<MainPlayer>.Instance.Gem);
+        }
+    }
+
+    [Fact]
+    public void A_gift_pack_loaded_at_login_sells_for_its_gems_once()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            Assert.Equal(1, player.giftManager.GiftCount);
+            run.Tap("MenuPanel/Gift");
+            HostRun.Frames(5);
+            run.Tap("UIGifts/Btn");
+            Assert.Contains(Localization.Get("UI160007").Replace("%cost", "100"), run.Screen());
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(gem - 100, player.Gem);
+            Assert.Equal(0, player.giftManager.GiftList[0].FakeAmount);
+        }
+    }
+
+    [Fact]
+    public void A_level_gift_reached_at_login_opens_the_limit_gifts_but_with_no_store_price_none_is_offered()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            LevelGift gift = Singleton<MainPlayer>.Instance.PlayerLevelGiftData.LevelGiftRecord[1];
+            Assert.True(gift.IsCanBuy);
+            run.Tap("MenuPanel/LevelGift");
+            HostRun.Frames(5);
+            Assert.True(IsOpen(run, "UILimitGift"));
+            Assert.Equal(0f, gift.Price_Real);
+            Assert.Null(AppStoreManager.Instance.GetProductByProductID(gift.GoogleID));
         }
     }
 }
