@@ -141,4 +141,73 @@ public class ArenaTests
             Assert.DoesNotContain("m_Attr \"UI262015\"\n          m_Value \"+0\"", screen);
         }
     }
+
+    [Fact]
+    public void The_rune_war_digs_the_own_mine_and_challenges_a_world_mine_s_owner()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MineManager mines = Singleton<MainPlayer>.Instance.mineManager;
+            run.Tap("MenuPanel/RuneGather");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWar>() != null);
+            // The team window's confirmation starts the dig (UITeam.Init's onConfirm).
+            mines.m_MinePerson.UseMine(null);
+            HostRun.RunUntil(() => mines.m_MinePerson.m_bUsing);
+            Assert.InRange(mines.m_MinePerson.MineTimeCountDown(), 2990, 3000);
+
+            run.Tap("MenuPanel/RuneFight");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
+            Assert.Equal("Rook", Object.FindObjectOfType<UIRunesWorldWar>().enemyName[0].text);
+            Assert.Equal(MineManager.WorldMineType.Rune, mines.GetMineType(1));
+            // The challenge's team window (UIMineWorldTeam) gets the owner's heroes as the enemy team,
+            // and its confirmation challenges the mine.
+            run.Tap("mineButton0");
+            Object.FindObjectOfType<UITeam>().SetWorldMineEnemyTeam(mines.m_MineWorld[1]);
+            Assert.Equal(10201, Singleton<BattleInfo>.Instance.PVPOpponentTeam[0].m_iHeroID);
+            mines.ChallengeMine(1, null);
+            HostRun.RunUntil(() => Singleton<BattleInfo>.Instance.BattleType == Game.BattleType.Mine);
+            Assert.Equal(38, Singleton<BattleInfo>.Instance._enemyLevel);
+        }
+    }
+
+    [Fact]
+    public void A_relic_levels_up_for_its_dust_and_without_it_shows_where_to_get_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Relic relic = Singleton<MainPlayer>.Instance.relicRecord.record[1];
+            Assert.True(Singleton<MainPlayer>.Instance.IsRelicHint());
+            Singleton<MainPlayer>.Instance.Dust = 100;
+            Assert.False(Singleton<MainPlayer>.Instance.IsRelicHint());
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
+            run.Tap("oneUPBtn");
+            Assert.NotNull(Object.FindObjectOfType<UIRelicMatApproach>());
+            Assert.Equal(1, relic.level);
+
+            Singleton<MainPlayer>.Instance.Dust = 1000;
+            run.Tap("oneUPBtn");
+            HostRun.RunUntil(() => relic.level == 2);
+            Assert.Equal(700u, Singleton<MainPlayer>.Instance.Dust);
+            Assert.Equal(5000, relic.getLevelCost());
+        }
+    }
+
+    [Fact]
+    public void Combining_all_runes_turns_each_full_set_into_the_next_level_and_keeps_the_rest()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.SetItem("81001", 7);
+            run.Tap("MenuPanel/Rune");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
+            Assert.Equal("ITEM80001", Object.FindObjectOfType<UIRelicOnRune>().Lb_RelicName.text);
+
+            run.Tap("Btn_CombineAll");
+            HostRun.RunUntil(() => player.GetItemAmountByID(81002) > 0);
+            Assert.Equal(2, player.GetItemAmountByID(81002));
+            Assert.Equal(1, player.GetItemAmountByID(81001));
+        }
+    }
 }
