@@ -11,8 +11,10 @@ using UnityEngine;
 public class Commands
 {
     public const string Help =
-        "tap NAME|PATH       tap an object (its UIButton onClick, or its OnClick)\n" +
-        "type NAME|PATH TEXT type text into an input field (a value 0..1 into a slider)\n" +
+        "tap NAME|PATH       tap an object (its UIButton onClick, or its OnClick), or an OnGUI button or toggle by caption\n" +
+        "type NAME|PATH TEXT type text into an input field (a value 0..1 into a slider), or an OnGUI text field by name\n" +
+        "key KEY             press and release a key (a KeyCode name, e.g. F12)\n" +
+        "daemon TYPE         make the daemon of that type (CDaemon<TYPE>.Create), e.g. CommandLineUI\n" +
         "screen              print the open windows and the active objects with their labels' texts\n" +
         "frames N            run N frames before the next command\n" +
         "load SCENE          load a scene\n" +
@@ -97,12 +99,25 @@ public class Commands
         {
             Application.LoadLevel(words[1]);
         }
-        else if ((verb == "tap" && words.Length == 2) || (verb == "type" && words.Length == 3))
+        else if (verb == "key" && words.Length == 2 && Enum.TryParse(words[1], true, out KeyCode key))
         {
-            GameObject go = GameObject.Find(words[1]);
-            if (go == null)
+            Input.Release(key);
+        }
+        else if (verb == "daemon" && words.Length == 2 && typeof(CDaemon).Assembly.GetType(words[1]) is Type daemon && daemon.IsSubclassOf(typeof(CDaemon)))
+        {
+            daemon.GetMethod("Create", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy).Invoke(null, null);
+        }
+        else if ((verb == "tap" && words.Length >= 2) || (verb == "type" && words.Length == 3))
+        {
+            string name = verb == "tap" ? line.Trim().Substring(3).Trim() : words[1];
+            GameObject go = GameObject.Find(name);
+            if (go == null && (verb == "tap" ? GUIInput.Press(name) : GUIInput.Type(name, words[2])))
             {
-                m_out.WriteLine("no active object " + words[1]);
+                // An OnGUI control drawn in the last frame: the next frame's pass takes it.
+            }
+            else if (go == null)
+            {
+                m_out.WriteLine("no active object " + name);
             }
             else if (verb == "tap")
             {
@@ -118,7 +133,7 @@ public class Commands
             }
             else if (go.GetComponent<UIInput>() == null)
             {
-                m_out.WriteLine(words[1] + " is no input field");
+                m_out.WriteLine(name + " is no input field");
             }
             else
             {
@@ -132,7 +147,7 @@ public class Commands
     }
 
     // The scene's name, the open windows, then each active object indented under its parent, with its
-    // label's text, its input's value, and whether it is a button.
+    // label's text, its input's value, and whether it is a button; then the OnGUI controls of the last frame.
     public static string Screen()
     {
         StringBuilder text = new StringBuilder("scene " + Application.loadedLevelName + "\n");
@@ -150,6 +165,14 @@ public class Commands
             if (go.transform.parent == null)
             {
                 Print(text, go.transform, 0);
+            }
+        }
+        if (GUIInput.LastFrame.Count > 0)
+        {
+            text.Append("gui:\n");
+            foreach (string control in GUIInput.LastFrame)
+            {
+                text.Append("  " + control + "\n");
             }
         }
         return text.ToString();

@@ -75,6 +75,14 @@ public static class Scenes
             BuildCameras();
             Prefabs.Build(null, "NetworkClientMain", typeof(NetworkClientMain)).tag = "main_control";
         });
+        // The makers' test scenes, each holding its tool: the web service test panel, and the log overlay
+        // set to show its console (it stays across loads, as its Awake keeps it).
+        Engine.RegisterScene("WebServiceTest", () => { BuildCameras(); new GameObject("WebServiceTest").AddComponent<WebServiceTest>(); });
+        Engine.RegisterScene("DebugMain", () =>
+        {
+            BuildCameras();
+            new GameObject("DebugMain").AddComponent<DebugMain>().visible = DebugMain.Visible.Console;
+        });
     }
 
     // The UI root (tagged NGUIRoot) with its camera (tagged CUICamera), and the main camera (tagged

@@ -389,6 +389,7 @@ public class CommandLineUI : CDaemon<CommandLineUI>
             else return false;
             return true;
         };
+        CommandLine.commandHandler += WebService.CWebService.CommandHandler;
 
         CommandLine.Initialize();
     }

@@ -49,7 +49,7 @@ namespace UnityEngine
             }
         }
 
-        // Runs one frame: pending level load, Start, Update, coroutines, Invoke, LateUpdate, end of frame, destruction.
+        // Runs one frame: pending level load, Start, Update, coroutines, Invoke, LateUpdate, OnGUI, end of frame, destruction.
         public static void Tick(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -87,6 +87,7 @@ namespace UnityEngine
                     Messages.Call(mb, "LateUpdate");
                 }
             }
+            GUIInput.Pass(s_behaviours.ToArray());
             StepCoroutines(true);
             RunDestroys();
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Event: an IMGUI event. OnGUI is never called here, so current stays null, as outside OnGUI in Unity.
+// Stand-in for UnityEngine.Event: an IMGUI event. set to a Repaint event while the engine's IMGUI pass calls OnGUI, null outside it, as in Unity.
 
 namespace UnityEngine
 {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GUI (immediate-mode GUI): state is kept, nothing is drawn and no control is ever pressed.
+// Stand-in for UnityEngine.GUI (immediate-mode GUI): state is kept; controls are recorded and pressed through GUIInput.
 using System;
 
 namespace UnityEngine
@@ -6,7 +6,6 @@ namespace UnityEngine
     public static class GUI
     {
         private static GUISkin s_skin;
-        private static string s_nextControlName;
         private static string s_focusedControl = string.Empty;
 
         public static GUISkin skin
@@ -25,25 +24,26 @@ namespace UnityEngine
 
         public static void Label(Rect position, string text)
         {
+            GUIInput.Label(text);
         }
 
         public static void Label(Rect position, string text, GUIStyle style)
         {
+            GUIInput.Label(text);
         }
 
         public static void DrawTexture(Rect position, Texture image)
         {
         }
 
-        // Nothing is shown, so nothing is clicked.
         public static bool Button(Rect position, string text)
         {
-            return false;
+            return GUIInput.Button(text);
         }
 
         public static void SetNextControlName(string name)
         {
-            s_nextControlName = name;
+            GUIInput.nextControlName = name;
         }
 
         // Focus moves only when asked; the name is kept so GetNameOfFocusedControl answers it.
@@ -57,9 +57,11 @@ namespace UnityEngine
             return s_focusedControl;
         }
 
-        // The window is not drawn; its function is not called and its rect is given back.
+        // The window's title and contents are drawn in place; its rect is given back.
         public static Rect ModalWindow(int id, Rect clientRect, GUI.WindowFunction func, string text)
         {
+            GUIInput.Label(text);
+            func(id);
             return clientRect;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GUILayout (immediate-mode GUI with automatic layout): nothing is drawn or pressed; values pass through.
+// Stand-in for UnityEngine.GUILayout (immediate-mode GUI with automatic layout): controls are recorded and pressed through GUIInput; layout passes through.
 
 namespace UnityEngine
 {
@@ -36,44 +36,47 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options)
         {
+            GUIInput.Label(text);
         }
 
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
         {
+            GUIInput.Label(text);
         }
 
         public static void Label(GUIContent content, params GUILayoutOption[] options)
         {
+            GUIInput.Label(content.text);
         }
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
-            return false;
+            return GUIInput.Button(text);
         }
 
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
         {
-            return false;
+            return GUIInput.Button(text);
         }
 
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
         {
-            return value;
+            return GUIInput.Toggle(value, text);
         }
 
         public static string TextField(string text, params GUILayoutOption[] options)
         {
-            return text;
+            return GUIInput.TextField(text);
         }
 
         public static string TextArea(string text, params GUILayoutOption[] options)
         {
-            return text;
+            return GUIInput.TextField(text);
         }
 
         public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options)
         {
-            return text;
+            return GUIInput.TextField(text);
         }
 
         public static void Space(float pixels)
@@ -139,9 +142,11 @@ namespace UnityEngine
         {
         }
 
-        // The window is not drawn; its function is not called and its rect is given back.
+        // The window's title and contents are drawn in place; its rect is given back.
         public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options)
         {
+            GUIInput.Label(text);
+            func(id);
             return screenRect;
         }
     }

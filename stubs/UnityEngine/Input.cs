@@ -1,9 +1,25 @@
-// Stand-in for UnityEngine.Input: no keyboard, mouse, joystick or touch screen is ever present, so nothing is pressed.
+// Stand-in for UnityEngine.Input: no mouse, joystick or touch screen is ever present; a key is pressed only when the host
+// releases one (Release), for the next frame.
 
 namespace UnityEngine
 {
     public static class Input
     {
+        private static KeyCode s_released = KeyCode.None;
+        private static int s_releasedFrame = -1;
+
+        // Not a Unity API: the key goes down and up in the next frame.
+        public static void Release(KeyCode key)
+        {
+            s_released = key;
+            s_releasedFrame = Time.frameCount + 1;
+        }
+
+        private static bool Released(KeyCode key)
+        {
+            return key == s_released && Time.frameCount == s_releasedFrame;
+        }
+
         public static bool anyKey
         {
             get { return false; }
@@ -31,12 +47,12 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key)
         {
-            return false;
+            return Released(key);
         }
 
         public static bool GetKeyDown(KeyCode key)
         {
-            return false;
+            return Released(key);
         }
 
         public static bool GetKeyDown(string name)
@@ -46,7 +62,7 @@ namespace UnityEngine
 
         public static bool GetKeyUp(KeyCode key)
         {
-            return false;
+            return Released(key);
         }
 
         public static bool GetButtonDown(string buttonName)

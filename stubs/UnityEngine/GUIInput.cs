@@ -1,0 +1,115 @@
+// Not a Unity API: the IMGUI pass of the UnityEngine stand-in. Each frame the engine calls OnGUI once (a
+// Repaint event) on the active behaviours that have it; the controls drawn are kept for the host's
+// screen print. The host's tap of a caption presses the next pass's button or toggle with that caption,
+// and its typing fills the next pass's text field of that name (GUI.SetNextControlName, else fieldN).
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace UnityEngine
+{
+    public static class GUIInput
+    {
+        private static readonly List<string> s_drawn = new List<string>();
+        private static List<string> s_lastFrame = new List<string>();
+        private static string s_pressed;
+        private static string s_fieldName;
+        private static string s_fieldText;
+        private static int s_fields;
+
+        internal static string nextControlName;
+
+        // The controls drawn in the last frame, one a line.
+        public static IList<string> LastFrame
+        {
+            get { return s_lastFrame; }
+        }
+
+        // True when a button or toggle of that caption was drawn in the last frame; its next pass presses it.
+        public static bool Press(string caption)
+        {
+            s_pressed = caption;
+            return s_lastFrame.Exists(line => line.EndsWith("] " + caption));
+        }
+
+        // True when a text field of that name was drawn in the last frame; its next pass takes the text.
+        public static bool Type(string name, string text)
+        {
+            s_fieldName = name;
+            s_fieldText = text;
+            return s_lastFrame.Exists(line => line.StartsWith("[field " + name + ":"));
+        }
+
+        internal static void Pass(Behaviour[] behaviours)
+        {
+            s_drawn.Clear();
+            s_fields = 0;
+            foreach (Behaviour b in behaviours)
+            {
+                MonoBehaviour mb = b as MonoBehaviour;
+                System.Reflection.MethodInfo onGUI = mb != null && mb.m_started && mb.isActiveAndEnabled ? Messages.Find(mb.GetType(), "OnGUI") : null;
+                if (onGUI != null)
+                {
+                    Event.current = new Event { type = EventType.Repaint };
+                    Messages.Invoke(mb, onGUI, null);
+                }
+            }
+            Event.current = null;
+            s_pressed = s_fieldName = null;
+            s_lastFrame = new List<string>(s_drawn);
+        }
+
+        // The caption without rich-text tags, as it is read on the screen.
+        private static string Plain(string text)
+        {
+            return Regex.Replace(text ?? string.Empty, "</?(b|i|size|color)(=[^>]*)?>", string.Empty).Trim();
+        }
+
+        internal static void Label(string text)
+        {
+            nextControlName = null;
+            if (!string.IsNullOrEmpty(Plain(text)))
+            {
+                s_drawn.Add("\"" + Plain(text) + "\"");
+            }
+        }
+
+        internal static bool Button(string text)
+        {
+            nextControlName = null;
+            string caption = Plain(text);
+            s_drawn.Add("[button] " + caption);
+            if (s_pressed != null && s_pressed == caption)
+            {
+                s_pressed = null;
+                return true;
+            }
+            return false;
+        }
+
+        internal static bool Toggle(bool value, string text)
+        {
+            nextControlName = null;
+            string caption = Plain(text);
+            if (s_pressed != null && s_pressed == caption)
+            {
+                s_pressed = null;
+                value = !value;
+            }
+            s_drawn.Add((value ? "[toggle on] " : "[toggle off] ") + caption);
+            return value;
+        }
+
+        internal static string TextField(string text)
+        {
+            string name = nextControlName ?? "field" + (++s_fields);
+            nextControlName = null;
+            if (s_fieldName != null && s_fieldName == name)
+            {
+                s_fieldName = null;
+                text = s_fieldText;
+            }
+            s_drawn.Add("[field " + name + ": " + text + "]");
+            return text;
+        }
+    }
+}
