@@ -53,6 +53,9 @@ public static class Scenes
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "LobbyPlayerInfoSetting", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PlayerInfoSetting")
                     .GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = main.UIlobby.SettingUI));
+            // The peer play's test panel, which LobbyMain.createNetworking turns on (no code of src calls it).
+            Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "createNetworking", typeof(UIButton)).GetComponent<UIButton>().onClick
+                .Add(new EventDelegate(main.createNetworking));
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "UIFreeStamina", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIFreeStamina")));
             // The name label prefab carries LobbyHUDName with its labels.
@@ -82,6 +85,23 @@ public static class Scenes
         {
             BuildCameras();
             new GameObject("DebugMain").AddComponent<DebugMain>().visible = DebugMain.Visible.Console;
+        });
+        // The effect replay tool: a character with a one-second pose, and the effect (a particle system)
+        // it binds to the character a quarter second into each replay.
+        Engine.RegisterScene("SFXTest", () =>
+        {
+            BuildCameras();
+            GameObject character = new GameObject("Character");
+            AnimationClip pose = new AnimationClip();
+            pose.SetCurve(string.Empty, typeof(Transform), "localPosition.y", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+            character.AddComponent<Animation>().AddClip(pose, "Attack");
+            GameObject sfx = new GameObject("SFX");
+            new GameObject("Particles").AddComponent<ParticleSystem>().transform.parent = sfx.transform;
+            SFXTest test = new GameObject("SFXTest").AddComponent<SFXTest>();
+            test.Character = character;
+            test.SFX = sfx;
+            test.Pose = "Attack";
+            test.WaitTime = 0.25f;
         });
     }
 

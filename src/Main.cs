@@ -426,8 +426,13 @@ public class Main : Singleton<Main>
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
             // The player is known: read back the player's own options (the auto-battle ones).
             Singleton<Option>.Instance.LoadAccountSetting();
-            // The features this server turns on (IsVersionEnable) are known before the lobby opens.
-            CommonData.Instance.GetVersionList(onFinished);
+            // The features this server turns on (IsVersionEnable) are known before the lobby opens, and
+            // with them the fight log's level (DebugInfo).
+            CommonData.Instance.GetVersionList(() =>
+            {
+                DebugFight.init();
+                onFinished();
+            });
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);

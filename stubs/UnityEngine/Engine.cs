@@ -14,6 +14,7 @@ namespace UnityEngine
         private static readonly List<KeyValuePair<string, Action>> s_scenes = new List<KeyValuePair<string, Action>>();
         private static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
         private static PendingLoad s_pendingLoad;
+        private static readonly List<Action> s_nextFrame = new List<Action>();
 
         // Resolves a Resources path to a prefab or other non-text asset; null for an unknown path, as in Unity.
         // Objects built while it runs are assets: they get no messages and are not in the scene.
@@ -58,6 +59,11 @@ namespace UnityEngine
                 PendingLoad load = s_pendingLoad;
                 s_pendingLoad = null;
                 LoadScene(load);
+            }
+            foreach (Action message in s_nextFrame.ToArray())
+            {
+                s_nextFrame.Remove(message);
+                message();
             }
             CallStarts();
             foreach (Behaviour b in s_behaviours.ToArray())
@@ -114,6 +120,7 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_invokes.Clear();
             s_destroys.Clear();
+            s_nextFrame.Clear();
             s_assets.Clear();
             s_pendingLoad = null;
             QuitRequested = false;
@@ -227,6 +234,22 @@ namespace UnityEngine
                     s_assets.Remove(pair.Key);
                 }
             }
+        }
+
+        // Sends the message to every active object at the start of the next frame, as the engine reports
+        // what happened outside the frame (a network answer).
+        internal static void SendNextFrame(string methodName, object value)
+        {
+            s_nextFrame.Add(() =>
+            {
+                foreach (GameObject go in SceneObjects())
+                {
+                    if (go && go.activeInHierarchy)
+                    {
+                        go.Deliver(methodName, value);
+                    }
+                }
+            });
         }
 
         // ---- destruction ----

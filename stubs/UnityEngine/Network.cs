@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Network (legacy networking): no peer is ever reached. This machine is never a
-// server or a client; connecting fails, and what would go to peers goes nowhere.
+// server or a client; a connection attempt fails in the next frame (OnFailedToConnect to every script), and
+// what would go to peers goes nowhere.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -80,7 +81,8 @@ namespace UnityEngine
         private static NetworkConnectionError Failed(string target)
         {
             Debug.LogWarning("Network: no peer can be reached here (" + target + ").");
-            return NetworkConnectionError.ConnectionFailed;
+            Engine.SendNextFrame("OnFailedToConnect", NetworkConnectionError.ConnectionFailed);
+            return NetworkConnectionError.NoError;
         }
 
         // Not connected, so there is nothing to end.
