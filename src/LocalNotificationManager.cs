@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Static facade that picks one implementation on first use. Android gets the native sender; every
-/// other platform gets a no-op.
+/// other platform gets a dummy that only prints what would be scheduled.
 /// </summary>
 public class LocalNotificationManager
 {
@@ -41,6 +41,7 @@ public class LocalNotificationManager
 		}
 		
 		public void RegisterNotification(NotificationInfo info) {
+			Debug.Log(string.Format("Notification {0} in {1} s: {2}", info.id, info.time, info.content));
 		}
 		
 		public void CancelNotification(int id) {
@@ -50,6 +51,7 @@ public class LocalNotificationManager
 		}
 		
 		public void SetBadgeNumber (int id, int count, float delay) {
+			Debug.Log(string.Format("Badge {0} set to {1} in {2:0} s", id, count, delay));
 		}
 		
 		public void RemoveBadge() {

@@ -11,9 +11,8 @@ namespace UnityEngine
     {
         private static readonly List<string> s_drawn = new List<string>();
         private static List<string> s_lastFrame = new List<string>();
-        private static string s_pressed;
-        private static string s_fieldName;
-        private static string s_fieldText;
+        private static readonly List<string> s_pressed = new List<string>();
+        private static readonly Dictionary<string, string> s_typed = new Dictionary<string, string>();
         private static int s_fields;
 
         internal static string nextControlName;
@@ -27,15 +26,14 @@ namespace UnityEngine
         // True when a button or toggle of that caption was drawn in the last frame; its next pass presses it.
         public static bool Press(string caption)
         {
-            s_pressed = caption;
+            s_pressed.Add(caption);
             return s_lastFrame.Exists(line => line.EndsWith("] " + caption));
         }
 
         // True when a text field of that name was drawn in the last frame; its next pass takes the text.
         public static bool Type(string name, string text)
         {
-            s_fieldName = name;
-            s_fieldText = text;
+            s_typed[name] = text;
             return s_lastFrame.Exists(line => line.StartsWith("[field " + name + ":"));
         }
 
@@ -54,7 +52,8 @@ namespace UnityEngine
                 }
             }
             Event.current = null;
-            s_pressed = s_fieldName = null;
+            s_pressed.Clear();
+            s_typed.Clear();
             s_lastFrame = new List<string>(s_drawn);
         }
 
@@ -78,9 +77,8 @@ namespace UnityEngine
             nextControlName = null;
             string caption = Plain(text);
             s_drawn.Add("[button] " + caption);
-            if (s_pressed != null && s_pressed == caption)
+            if (s_pressed.Remove(caption))
             {
-                s_pressed = null;
                 return true;
             }
             return false;
@@ -90,9 +88,8 @@ namespace UnityEngine
         {
             nextControlName = null;
             string caption = Plain(text);
-            if (s_pressed != null && s_pressed == caption)
+            if (s_pressed.Remove(caption))
             {
-                s_pressed = null;
                 value = !value;
             }
             s_drawn.Add((value ? "[toggle on] " : "[toggle off] ") + caption);
@@ -103,10 +100,10 @@ namespace UnityEngine
         {
             string name = nextControlName ?? "field" + (++s_fields);
             nextControlName = null;
-            if (s_fieldName != null && s_fieldName == name)
+            string typed;
+            if (s_typed.Remove(name, out typed))
             {
-                s_fieldName = null;
-                text = s_fieldText;
+                text = typed;
             }
             s_drawn.Add("[field " + name + ": " + text + "]");
             return text;

@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The makers' tools (OnGUI panels driven through the host), the peer play's test panel and the push
+// notifications scheduled at quit.
+[Collection("Engine")]
+public class ToolsTests
+{
+    private static List<string> CaptureLog()
+    {
+        List<string> log = new List<string>();
+        Application.RegisterLogCallback((condition, stackTrace, type) => log.Add(condition));
+        return log;
+    }
+
+    [Fact]
+    public void The_command_line_runs_its_own_commands_and_the_web_service_ones_and_names_an_unknown_one()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Commands.Execute("daemon CommandLineUI");
+            HostRun.Frames(2);
+            run.Commands.Execute("key F12");
+            HostRun.Frames(10);
+            foreach (string command in new[] { "webinfo", "setweburl", "fps", "nosuch" })
+            {
+                run.Type("CommandField", command);
+                run.Tap("Execute");
+                HostRun.Frames(3);
+            }
+            Assert.Contains("Web Service URL: http://127.0.0.1:44000/game/", CommandLine.log);
+            Assert.Contains("Usage: SetWebURL [URL]", CommandLine.log);
+            Assert.Contains("Unknown command \"nosuch\".", CommandLine.log);
+            Assert.True(CommandLineUI.DrawFPS);
+        }
+    }
+
+    [Fact]
+    public void The_web_service_test_logs_in_then_posts_an_action_through_the_picked_implementation()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Type old = WebService.CWebService.httpImpType;
+            try
+            {
+                run.Commands.Execute("load WebServiceTest");
+                HostRun.RunUntil(() => run.Screen().Contains("\"Account: [ 1, \"test\" ]\""));
+                run.Tap("HttpWebRequest");
+                run.Type("input", "masterserver/requesthostlist");
+                run.Tap("Submit");
+                HostRun.RunUntil(() => run.Screen().Contains("\"gameName\": \"player1\""));
+                Assert.Equal(typeof(WebProtocol.CHttpImp_HttpWebRequest), WebService.CWebService.httpImpType);
+            }
+            finally
+            {
+                WebService.CWebService.httpImpType = old;
+            }
+        }
+    }
+
+    [Fact]
+    public void Joining_a_listed_game_whose_peer_is_not_there_tries_the_facilitator_then_gives_up()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            List<string> log = CaptureLog();
+            run.Tap("createNetworking");
+            HostRun.Frames(2);
+            run.Tap("RefreshHost");
+            HostRun.RunUntil(() => run.Screen().Contains("[button] Join\n"));
+            run.Tap("Join");
+            HostRun.Frames(5);
+            Assert.Contains("Connecting via GUID (facilitator)...", log);
+            Assert.Equal(2, log.Count(line => line == "NetworkConnectionError: ConnectionFailed"));
+            Assert.DoesNotContain("Connecting", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void At_quit_the_reminders_still_ahead_are_scheduled_and_the_badge_at_eight_tomorrow_utc()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            List<string> log = CaptureLog();
+            Application.Quit();
+            double expected = (DateTime.UtcNow.Date.AddDays(1).AddHours(8) - DateTime.UtcNow).TotalSeconds;
+            string badge = log.Single(line => line.StartsWith("Badge 10 set to 1 in "));
+            Assert.InRange(double.Parse(badge.Split(' ')[6]), expected - 5, expected + 5);
+            Assert.NotEmpty(log.Where(line => line.StartsWith("Notification ")));
+            Assert.All(log.Where(line => line.StartsWith("Notification ")), line => Assert.True(long.Parse(line.Split(' ')[3]) > 0));
+        }
+    }
+
+    [Fact]
+    public void The_effect_test_binds_a_copy_of_the_effect_each_replay_for_the_length_of_the_pose()
+    {
+        using (HostRun run = new HostRun())
+        {
+            run.Commands.Execute("load SFXTest");
+            HostRun.RunUntil(() => GameObject.Find("Character/SFX(Clone)") != null);
+            HostRun.Frames(40);
+            Assert.Null(GameObject.Find("Character/SFX(Clone)"));
+        }
+    }
+
+    [Fact]
+    public void The_log_overlay_shows_warnings_and_shows_logs_once_they_are_switched_on()
+    {
+        using (HostRun run = new HostRun())
+        {
+            run.Commands.Execute("load DebugMain");
+            HostRun.Frames(2);
+            Debug.LogWarning("overlay warning");
+            Debug.Log("overlay log");
+            HostRun.Frames(1);
+            Assert.Contains("\"overlay warning\"", run.Screen());
+            Assert.DoesNotContain("\"overlay log\"", run.Screen());
+            run.Tap("Show logs");
+            HostRun.Frames(2);
+            Assert.Contains("\"overlay log\"", run.Screen());
+        }
+    }
+}
