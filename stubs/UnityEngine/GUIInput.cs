@@ -1,7 +1,7 @@
 // Not a Unity API: the IMGUI pass of the UnityEngine stand-in. Each frame the engine calls OnGUI once (a
 // Repaint event) on the active behaviours that have it; the controls drawn are kept for the host's
 // screen print. The host's tap of a caption presses the next pass's button or toggle with that caption,
-// and its typing fills the next pass's text field of that name (GUI.SetNextControlName, else fieldN).
+// and its typing fills the next pass's text field of that name (GUI.SetNextControlName, else fieldN, counted in each script's OnGUI).
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
@@ -40,7 +40,6 @@ namespace UnityEngine
         internal static void Pass(Behaviour[] behaviours)
         {
             s_drawn.Clear();
-            s_fields = 0;
             foreach (Behaviour b in behaviours)
             {
                 MonoBehaviour mb = b as MonoBehaviour;
@@ -48,6 +47,7 @@ namespace UnityEngine
                 if (onGUI != null)
                 {
                     Event.current = new Event { type = EventType.Repaint };
+                    s_fields = 0;
                     Messages.Invoke(mb, onGUI, null);
                 }
             }
