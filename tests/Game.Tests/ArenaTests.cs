@@ -1,0 +1,144 @@
+using UnityEngine;
+using Xunit;
+
+// Arena, formation PVP, rankings, ARAM, relics, runes, rune war and chess board, as the host wires them
+// from the lobby against the game-server stand-in, up to each battle's entry.
+[Collection("Engine")]
+public class ArenaTests
+{
+    [Fact]
+    public void The_arena_lists_the_opponents_and_a_challenge_enters_the_fighting_scene()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            Assert.Contains("Namelb \"Rook\"", run.Screen());
+            Assert.Equal("150", Object.FindObjectOfType<UIPVP>().Ranklb.text);
+
+            // The team window's confirmation enters the fight (UITeam.Init's onFinished).
+            run.Tap("OpponentList0/StartBtn");
+            Assert.Equal(7, Singleton<BattleInfo>.Instance.OpponentID);
+            Singleton<BattleInfo>.Instance.EnterPVP();
+            HostRun.RunUntil(() => Singleton<BattleInfo>.Instance.PVPOpponentTeam.Count > 0);
+            Assert.Equal(Game.BattleType.PVP, Singleton<BattleInfo>.Instance.BattleType);
+            Assert.Equal(10201, Singleton<BattleInfo>.Instance.PVPOpponentTeam[0].m_iHeroID);
+        }
+    }
+
+    [Fact]
+    public void A_lost_fight_in_the_log_offers_revenge_and_its_card_the_revenge_fight()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            run.Tap("LogBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVPLog>() != null);
+            HostRun.Frames(2);
+            run.Tap("Slot0/revengeBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<PVPOpponentInfo>() != null);
+            PVPOpponentInfo info = Object.FindObjectOfType<PVPOpponentInfo>();
+            Assert.Equal("Rook", info.Namelb.text);
+            Assert.True(info.RevengeBtn.gameObject.activeSelf);
+            Assert.Equal(7, info.oppID);
+        }
+    }
+
+    [Fact]
+    public void A_challenge_with_no_count_left_offers_the_vip_count_instead()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Singleton<MainPlayer>.Instance.PVPCount = int.Parse(CommonData.Instance.GetSetting("PVPCount"));
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            run.Tap("OpponentList0/StartBtn");
+            HostRun.Frames(5);
+            Assert.Null(Object.FindObjectOfType<UITeam>());
+            Assert.Contains("WindowDialog", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void The_rankings_list_each_kind_of_the_menu_and_its_sub_lists()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Ranking");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRanking>() != null);
+            Assert.Contains("L_PlayerName \"Rook\"", run.Screen());
+            Assert.Equal("150", Object.FindObjectOfType<UIRanking>().selfblock.L_PlayerRank1.text);
+
+            run.Tap("OutButton1/Btn");
+            Assert.Contains("L_PlayerName \"Wren\"", run.Screen());
+            run.Tap("OutButton0/Btn");
+            run.Tap("InButton1/Btn");
+            Assert.Contains("L_PlayerName \"player1\"", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void Formation_pvp_shows_the_lineups_and_the_team_editor_saves_one()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/FormationPVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIFormationPVP>() != null);
+            run.Tap("Teams0/_Choice_Btn");
+            Assert.NotNull(Object.FindObjectOfType<UIFormationTeam>());
+            run.Tap("HeroGrid/Hero_10101/m_Button");
+            run.Tap("HeroGrid/Hero_10201/m_Button");
+            run.Tap("TypeBtns1");
+            run.Tap("OKBtn");
+            HostRun.Frames(30);
+
+            FormationPVPHero lineup = Singleton<MainPlayer>.Instance.FormationPVPInfor.GetHeroGroup(1);
+            Assert.Equal(new[] { 10101, 10201, 0 }, new[] { lineup.MainHeroID, lineup.SupHeroID1, lineup.SupHeroID2 });
+            Assert.Equal(FormationType.ATK, lineup.TeamType);
+            Assert.Null(Object.FindObjectOfType<UIFormationTeam>());
+            Assert.Contains("Knight", Object.FindObjectOfType<UIFormationPVP>().Teams[0]._Main_Name.text);
+        }
+    }
+
+    [Fact]
+    public void The_aram_choice_shows_the_ranked_mode_and_its_fight_wants_a_hero()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/AramChoice");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
+            Assert.Equal("340", Object.FindObjectOfType<UIAramChoice>().Scorelb.text);
+
+            run.Tap("RankBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRank>() != null);
+            Assert.True(Singleton<MainPlayer>.Instance.aramManger.aramRankHeroDict.ContainsKey(10101));
+            run.Tap("_Enter_Fight_Btn");
+            Assert.Contains("UI20253", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void The_chess_board_opens_a_place_for_its_cost_and_sums_the_places_bonuses()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            uint coin = Singleton<MainPlayer>.Instance.Coin;
+            run.Tap("MenuPanel/Chessbaord");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIChessBoard>() != null);
+            Assert.Equal("UI262015+1", Object.FindObjectOfType<UIChessBoard>().objectlist[0]._name_Text.text);
+
+            run.Tap("objectlist1/_open_Btn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.ChessBoardList.ChessBoardData.ContainsKey(2));
+            Assert.Equal(coin - 2000, Singleton<MainPlayer>.Instance.Coin);
+            Assert.Equal("UI262017+1", Object.FindObjectOfType<UIChessBoard>().objectlist[1]._name_Text.text);
+
+            // The hero on the first place (HP) gives its share; the second place holds none (AD).
+            run.Tap("_total_Btn");
+            string screen = run.Screen();
+            Assert.Contains("m_Attr \"UI262017\"\n          m_Value \"+0\"", screen);
+            Assert.DoesNotContain("m_Attr \"UI262015\"\n          m_Value \"+0\"", screen);
+        }
+    }
+}

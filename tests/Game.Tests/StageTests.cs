@@ -1,0 +1,128 @@
+using UnityEngine;
+using Xunit;
+
+// Stages, team choice, mail, quests and activities from the lobby as the host wires them.
+[Collection("Engine")]
+public class StageTests
+{
+    private static string Label(string path)
+    {
+        return GameObject.Find(path).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void The_stage_map_shows_the_newest_stage_refuses_a_locked_level_and_opens_an_open_one()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(5);
+            Assert.Equal("Town Outskirts", Label("UIBattle/StageTitle"));
+            Assert.Equal("03/03", Label("StarReward/MainButtonLabel"));
+
+            // 1-3 opens after 1-2, which is not cleared: its node takes no tap.
+            run.Tap("Level_3");
+            HostRun.Frames(2);
+            Assert.Null(GameObject.Find("UILevelInfo"));
+
+            run.Tap("Level_2");
+            HostRun.Frames(2);
+            Assert.Equal("1-2 The Bridge", Label("UILevelInfo/LevelTitle"));
+            Assert.Contains("5/5", Label("DailyTimes"));
+        }
+    }
+
+    [Fact]
+    public void A_stage_star_chest_is_claimed_once_its_stars_are_reached()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(2);
+            run.Tap("StarReward/Box1");
+            run.Tap("RewardDialog/Button");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.True(Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 1));
+            Assert.Equal("Claimed", Label("RewardDialog/ButtonLabel"));
+            Assert.Equal(60, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+        }
+    }
+
+    [Fact]
+    public void The_team_choice_refuses_an_empty_team_and_a_team_enters_the_stage()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(2);
+            run.Tap("Level_2");
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            foreach (string hero in new[] { "Hero10101", "Hero10201", "Hero10301" })
+            {
+                run.Tap("TeamGrid/" + hero + "/m_Button");
+            }
+            run.Tap("FightButton");
+            Assert.Contains("Put a hero in the team first.", run.Screen());
+
+            run.Tap("HeroGrid/Hero10401/m_Button");
+            Assert.Equal(1, Singleton<MainPlayer>.Instance.GetTeamCount(1));
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+            Assert.Equal(100101, Singleton<BattleInfo>.Instance.levelID);
+            Assert.NotNull(GameObject.Find("UILoading"));
+        }
+    }
+
+    [Fact]
+    public void The_mail_box_lists_the_mails_and_one_is_read_and_one_taken()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Assert.Equal(3, Singleton<MainPlayer>.Instance.MailList.Count);
+            run.Tap("MenuPanel/Mail");
+            HostRun.Frames(2);
+            Assert.Equal("[FFFAAA]A gift for you[-]", Label("Mail0/title"));
+
+            run.Tap("Mail1");
+            HostRun.RunUntil(() => GameObject.Find("UIMail") != null);
+            Assert.Equal("[333333]Welcome to the town.[-]", Label("UIMail/Text"));
+            Assert.True(Singleton<MainPlayer>.Instance.MailList.Exists(m => m.MailIndex == 2 && m.isRead));
+            run.Tap("UIMail/closebtn");
+            HostRun.RunUntil(() => GameObject.Find("UIMail") == null && GameObject.Find("Mail0") != null);
+
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("Mail0");
+            HostRun.RunUntil(() => GameObject.Find("UIMail") != null);
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
+            Assert.Equal(2, Singleton<MainPlayer>.Instance.MailList.Count);
+        }
+    }
+
+    [Fact]
+    public void A_finished_quest_is_taken_and_an_unfinished_one_leads_to_its_guide_instead()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Quest");
+            HostRun.Frames(2);
+            Assert.Equal("0/1", Label("UIQuestData/Progress"));
+            run.Tap("UIQuestData/Button");
+            HostRun.Frames(2);
+            Assert.Equal("1-2 The Bridge", Label("UILevelInfo/LevelTitle"));
+            Assert.False(Singleton<MainPlayer>.Instance.questrecord.IsQuestClear(2));
+        }
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Quest");
+            run.Tap("m_DailyButton");
+            HostRun.Frames(5);
+            Assert.Equal("Done", Label("UIQuestData/Progress"));
+            run.Tap("UIQuestData/Button");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.True(Singleton<MainPlayer>.Instance.questrecord.IsQuestClear(1));
+        }
+    }
+}
