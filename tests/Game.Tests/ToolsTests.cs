@@ -123,4 +123,16 @@ public class ToolsTests
             Assert.Contains("\"overlay log\"", run.Screen());
         }
     }
+
+    [Fact]
+    public void A_game_master_flag_in_the_login_reply_opens_a_feature_above_the_players_level()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Assert.False(Singleton<MainPlayer>.Instance.IsGM());
+            Assert.False(CommonData.Instance.IsSystemOpen(10, "Expedition"));
+            Singleton<MainPlayer>.Instance.ParseLoginData(new Dictionary<string, object> { { "GM", 1 } });
+            Assert.True(CommonData.Instance.IsSystemOpen(10, "Expedition"));
+        }
+    }
 }
