@@ -135,4 +135,47 @@ public class ToolsTests
             Assert.True(CommonData.Instance.IsSystemOpen(10, "Expedition"));
         }
     }
+
+    [Fact]
+    public void A_request_carries_the_version_token_and_device_and_a_replied_token_is_sent_from_then_on()
+    {
+        using (HostRun run = new HostRun())
+        using (System.Net.HttpListener server = new System.Net.HttpListener())
+        {
+            string prefix = "http://127.0.0.1:" + new System.Random().Next(45000, 55000) + "/";
+            server.Prefixes.Add(prefix);
+            server.Start();
+            List<System.Collections.Specialized.NameValueCollection> requests = new List<System.Collections.Specialized.NameValueCollection>();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    System.Net.HttpListenerContext context = server.GetContext();
+                    requests.Add(context.Request.Headers);
+                    context.Response.AddHeader("TOKEN", "T" + i);
+                    byte[] body = System.Text.Encoding.UTF8.GetBytes("{}");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            });
+            string oldURL = WebService.CWebService.m_sBaseURL;
+            WebService.CWebService.m_sBaseURL = prefix;
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    WebService.CWebServiceResult got = null;
+                    WebService.CWebService.Request("login/test", "{}", null, r => got = r);
+                    HostRun.RunUntil(() => got != null);
+                }
+            }
+            finally
+            {
+                WebService.CWebService.m_sBaseURL = oldURL;
+            }
+            Assert.Equal(Singleton<Main>.Instance.GetMachineID(), requests[0]["DEVICE_UID"]);
+            Assert.NotNull(requests[0]["GAME_VERSION"]);
+            Assert.Equal("T0", requests[1]["GAME_TOKEN"]);
+        }
+    }
 }
