@@ -601,6 +601,11 @@ public static class Prefabs
 
     public static void Fill(GameObject go, Component c)
     {
+        // An NGUI button is tapped through its collider.
+        if (c is UIButton && go.GetComponent<Collider>() == null)
+        {
+            go.AddComponent<BoxCollider>();
+        }
         for (Type t = c.GetType(); t != null && t.Assembly == s_game; t = t.BaseType)
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -678,7 +683,7 @@ public static class Prefabs
                         {
                             ((UILoadCommon)part).m_sPath = load;
                         }
-                        if (s_panels.Contains(f.FieldType))
+                        if (s_panels.Contains(f.FieldType) || part is UIButton)
                         {
                             Fill(child, part);
                         }

@@ -199,8 +199,10 @@ public class MainPlayer : Singleton<MainPlayer>
     /// </summary>
     public void ParseLoginData(Dictionary<string, object> data)
     {
-        // A login starts with no guild known: the guild window asks the server (guild/getguildlist).
+        // A login starts with no guild known: the guild window asks the server (guild/getguildlist); its
+        // notices are still to be shown.
         GuildInformation = new GuildManager();
+        m_bBulletinShown = false;
         _Read(data, "AccountID", ref AccountID);
         _Read(data, "Name", ref Username);
         _Read(data, "Icon", ref IconHero);

@@ -42,7 +42,7 @@ public class GuildTests
             run.Type("_create_Input", "Knights");
             run.Tap("_create_CreateGuild_Btn");
             run.Tap("OKBtn");
-            Assert.Contains("Text \"UI3002\"", run.Screen());
+            Assert.Contains("Text \"" + Localization.Get("UI3002") + "\"", run.Screen());
             run.Tap("CancelBtn");
 
             Singleton<MainPlayer>.Instance.Gem = gem;

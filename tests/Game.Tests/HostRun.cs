@@ -30,13 +30,20 @@ public sealed class HostRun : IDisposable
         StartOrStop(() => RunUntil(() => GameObject.Find("LicenseObj") != null));
     }
 
-    // A started run that has agreed to the licence and logged in to the lobby as the stand-in's player.
-    public static HostRun InLobby()
+    // A started run that has agreed to the licence and logged in to the lobby as the stand-in's player, and
+    // (unless kept) closed the notices that the lobby opens with, as a player does first.
+    public static HostRun InLobby(bool keepNotices = false)
     {
         HostRun run = new HostRun();
         run.Tap("AgreeButton");
         run.Tap("EnterGame");
         run.StartOrStop(() => RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty));
+        if (!keepNotices)
+        {
+            run.StartOrStop(() => RunUntil(() => GameObject.Find("UIBulletin") != null));
+            run.Tap("UIBulletin/CloseButton");
+            run.StartOrStop(() => RunUntil(() => GameObject.Find("UIBulletin") == null));
+        }
         return run;
     }
 

@@ -129,7 +129,7 @@ public class StageTests
     [Fact]
     public void The_lobby_opens_with_the_notices_and_the_marquee_and_a_tab_shows_its_notice()
     {
-        using (HostRun run = HostRun.InLobby())
+        using (HostRun run = HostRun.InLobby(keepNotices: true))
         {
             HostRun.RunUntil(() => GameObject.Find("UIBulletin") != null);
             Assert.NotNull(GameObject.Find("UIMarquee"));
