@@ -381,7 +381,7 @@ public static class Prefabs
     };
 
     // Windows and rows whose buttons are sprites with colliders on the prefab.
-    private static readonly HashSet<Type> s_spriteButtons = new HashSet<Type> { typeof(UIGuildList), typeof(UIGuildManager) };
+    private static readonly HashSet<Type> s_spriteButtons = new HashSet<Type> { typeof(UIGuildList), typeof(UIGuildManager), typeof(UIEnchance) };
 
     // Windows that no button of src opens: a button named as the window's class on the prefab of the window it
     // belongs with, calling what opens it (ShowWindow by its path; the guild chat opens through
