@@ -151,22 +151,27 @@ public class ArenaTests
             MineManager mines = Singleton<MainPlayer>.Instance.mineManager;
             run.Tap("MenuPanel/RuneGather");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWar>() != null);
-            // The team window's confirmation starts the dig (UITeam.Init's onConfirm).
-            mines.m_MinePerson.UseMine(null);
+            // The dig's team window (UIMineTeamSingle): a hero, then its button starts the dig.
+            run.Tap("SingleDoBtn");
+            HostRun.Frames(2);
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
             HostRun.RunUntil(() => mines.m_MinePerson.m_bUsing);
             Assert.InRange(mines.m_MinePerson.MineTimeCountDown(), 2990, 3000);
+            HostRun.RunUntil(() => Object.FindObjectOfType<UITeam>() == null);
 
             run.Tap("MenuPanel/RuneFight");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
             Assert.Equal("Rook", Object.FindObjectOfType<UIRunesWorldWar>().enemyName[0].text);
             Assert.Equal(MineManager.WorldMineType.Rune, mines.GetMineType(1));
-            // The challenge's team window (UIMineWorldTeam) gets the owner's heroes as the enemy team,
-            // and its confirmation challenges the mine.
+            // The challenge's team window (UIMineWorldTeam) has the owner's heroes as the enemy team.
             run.Tap("mineButton0");
-            Object.FindObjectOfType<UITeam>().SetWorldMineEnemyTeam(mines.m_MineWorld[1]);
             Assert.Equal(10201, Singleton<BattleInfo>.Instance.PVPOpponentTeam[0].m_iHeroID);
-            mines.ChallengeMine(1, null);
-            HostRun.RunUntil(() => Singleton<BattleInfo>.Instance.BattleType == Game.BattleType.Mine);
+            HostRun.Frames(2);
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Application.loadedLevelName == "FightingScene");
+            Assert.Equal(Game.BattleType.Mine, Singleton<BattleInfo>.Instance.BattleType);
             Assert.Equal(38, Singleton<BattleInfo>.Instance._enemyLevel);
         }
     }
