@@ -60,6 +60,9 @@ public static class Scenes
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "LobbyPlayerInfoSetting", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PlayerInfoSetting")
                     .GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = main.UIlobby.SettingUI));
+            // The peer play's test panel, which LobbyMain.createNetworking turns on (no code of src calls it).
+            Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "createNetworking", typeof(UIButton)).GetComponent<UIButton>().onClick
+                .Add(new EventDelegate(main.createNetworking));
             foreach (System.Type window in new[] { typeof(UIFreeStamina), typeof(UIVIPPost), typeof(UIHelper), typeof(UIIAP) })
             {
                 string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
@@ -78,7 +81,7 @@ public static class Scenes
         Engine.RegisterScene("FightingScene", () =>
         {
             BuildCameras();
-            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(NPCPool), typeof(TreasureObjectPool));
+            GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(NPCPool), typeof(TreasureObjectPool), typeof(NewObjectPool<DamageBoard>), typeof(NewObjectPool<ScoreBoard>));
             main.tag = "main_control";
             // The camera follows the main PC (Scene3D.MainCameraCtrl, set in the scene).
             TELRIRELMainController ctrl = main.GetComponent<TELRIRELMainController>();
@@ -105,6 +108,31 @@ public static class Scenes
         {
             BuildCameras();
             Prefabs.Build(null, "NetworkClientMain", typeof(NetworkClientMain)).tag = "main_control";
+        });
+        // The makers' test scenes, each holding its tool: the web service test panel, and the log overlay
+        // set to show its console (it stays across loads, as its Awake keeps it).
+        Engine.RegisterScene("WebServiceTest", () => { BuildCameras(); new GameObject("WebServiceTest").AddComponent<WebServiceTest>(); });
+        Engine.RegisterScene("DebugMain", () =>
+        {
+            BuildCameras();
+            new GameObject("DebugMain").AddComponent<DebugMain>().visible = DebugMain.Visible.Console;
+        });
+        // The effect replay tool: a character with a one-second pose, and the effect (a particle system)
+        // it binds to the character a quarter second into each replay.
+        Engine.RegisterScene("SFXTest", () =>
+        {
+            BuildCameras();
+            GameObject character = new GameObject("Character");
+            AnimationClip pose = new AnimationClip();
+            pose.SetCurve(string.Empty, typeof(Transform), "localPosition.y", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+            character.AddComponent<Animation>().AddClip(pose, "Attack");
+            GameObject sfx = new GameObject("SFX");
+            new GameObject("Particles").AddComponent<ParticleSystem>().transform.parent = sfx.transform;
+            SFXTest test = new GameObject("SFXTest").AddComponent<SFXTest>();
+            test.Character = character;
+            test.SFX = sfx;
+            test.Pose = "Attack";
+            test.WaitTime = 0.25f;
         });
     }
 

@@ -433,7 +433,7 @@ public partial class TELRIRELMainController : Scene3D
         GameUI.ToggleHUD(true, true, true);
         GameUI.ShowFightStart();
         PauseController.Instance.ResetGameSpeed();
-        MainCameraCtrl.ChangeTarget(MainPC.transform, SmoothFollow.CameraState.NormalTargeting);
+        ResumeMainPC();
         StartCoroutine(FightingRestart(0f));
     }
     #endregion
@@ -474,7 +474,19 @@ public partial class TELRIRELMainController : Scene3D
 
     void _PreCreateOneEnemy(int monsterID)
     {
-        throw new System.NotImplementedException();
+        // One more of this monster waits in the pool (a goblin or a minion the room may call).
+        Game.MonsterInfo info = CommonData.Instance.GetMonsterInfo(monsterID);
+        if (!NewObjectPool<NPCController>.Instance.IsContainsSource(info.m_ModelName))
+        {
+            NewObjectPool<NPCController>.Instance.AddSource(info.m_ModelName, CharMaker.PreCreateMonster(info));
+        }
+        NPCController clone = NewObjectPool<NPCController>.Instance.CloneSource(info.m_ModelName);
+        if (clone != null)
+        {
+            clone.GetRef();
+            clone._Init();
+            PreCreateMonsterList.Add(clone);
+        }
     }
     #endregion
 
@@ -600,9 +612,17 @@ public partial class TELRIRELMainController : Scene3D
         }
     }
 
+    /// <summary>
+    /// The main PC comes onto the field (the team waits hidden while the room is entered): shown,
+    /// on the grid, followed by the camera, its AI as the auto button has it.
+    /// </summary>
     public void ResumeMainPC()
     {
-        throw new System.NotImplementedException();
+        MainPC.gameObject.SetActive(true);
+        MainPC.SetVisible(true);
+        MainPC.UpdateGrid();
+        MainCameraCtrl.ChangeTarget(MainPC.transform, SmoothFollow.CameraState.NormalTargeting);
+        RefreshAutoAIEnable();
     }
 
     /// <summary>
@@ -830,9 +850,18 @@ public partial class TELRIRELMainController : Scene3D
         return true;
     }
 
+    readonly CutsceneObjectManager cutsceneObjectManager = new CutsceneObjectManager();
+
+    /// <summary>
+    /// The room's cutscene object of the kind the dungeon waits on (an elevator) takes the
+    /// character in.
+    /// </summary>
     public void InterActCutsceneObject(IController ctrl)
     {
-        throw new System.NotImplementedException();
+        if (Dungeon.eCutsceneType == CutsceneObject.EType.None)
+            return;
+        cutsceneObjectManager.Init(Dungeon.CurrentRoom.GetComponentsInChildren<CutsceneObject>());
+        cutsceneObjectManager.PlayIn(ctrl as CharController, Dungeon.eCutsceneType);
     }
 
     public void InterActCutsceneObjectByMainPC()
@@ -1004,12 +1033,20 @@ public partial class TELRIRELMainController : Scene3D
 
     public void PickOneTreasure(TreasureObject treasure, PCController pc)
     {
-        throw new System.NotImplementedException();
+        // What is picked up joins the stage's collection (gold by its amount) and the treasure is done.
+        DropDataManager.AddItemToCurrentCollection(treasure.itemID, treasure.gold);
+        treasure.InterActEnd();
     }
 
     public void ToggleOffAllChestRadar()
     {
-        throw new System.NotImplementedException();
+        List<IController> chests = iCtrlManager.Chest;
+        for (int i = 0; i < chests.Count; ++i)
+        {
+            CharController chest = chests[i] as CharController;
+            if (chest != null && chest.HUDObject != null)
+                chest.ToggleRadar(false);
+        }
     }
     #endregion
 
