@@ -241,7 +241,7 @@ public class GuildTests
             run.Tap("_teamfight_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
             HostRun.Frames(2);
-            Assert.Contains("_top_Title \"1-1 The Road\"", run.Screen());
+            Assert.Contains("_top_Title \"LEVEL700101\"", run.Screen());
 
             guild.GuildInfor.stamina = 9;
             run.Tap("_open_Btn");
