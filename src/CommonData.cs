@@ -294,6 +294,8 @@ public class CommonData
                         m_VersionDict.Add(key, Convert.ToInt32(v.Value) == 1);
                     }
                 }
+                // The fight log's level follows the server's DebugInfo flag.
+                DebugFight.init();
 
                 if (onFinished != null)
                 {
