@@ -402,8 +402,7 @@ public static class Prefabs
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
     private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon" };
 
-    // Inspector-set fields whose object carries a component the code asks of it (a scroll view's panel), by window and
-    // field.
+    // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
     {
         { (typeof(UIGacha), "card_Set"), typeof(UIGachaCardset) },
@@ -413,8 +412,6 @@ public static class Prefabs
         { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
         { (typeof(UIGuild), "_respect_Use"), typeof(UIPanel) },
-        { (typeof(UIGuild), "_begView"), typeof(UIPanel) },
-        { (typeof(UIGuildnewInstance), "_scrollview"), typeof(UIPanel) },
         { (typeof(UIGuild), "_respect_Gain"), typeof(UIPanel) },
         { (typeof(UIGuildManager), "_manager_Manager_UI"), typeof(UIPanel) },
         { (typeof(UIGuildJoin), "_nopeople_UI"), typeof(UIPanel) },
@@ -621,10 +618,6 @@ public static class Prefabs
                             t.GetField(cells.Item1).SetValue(c, view);
                         }
                         view.movement = UIScrollView.Movement.Vertical;
-                        if (view.GetComponent<UIPanel>() == null)
-                        {
-                            view.gameObject.AddComponent<UIPanel>();
-                        }
                         GameObject grid = Build(view.gameObject, f.Name);
                         for (int i = 0; i < cells.Item3; i++)
                         {
@@ -639,10 +632,6 @@ public static class Prefabs
                     else if (f.FieldType == typeof(GameObject) && s_fieldComponents.TryGetValue((t, f.Name), out component))
                     {
                         f.SetValue(c, Build(go, f.Name, component));
-                    }
-                    else if (s_fieldComponents.TryGetValue((t, f.Name), out component))
-                    {
-                        f.SetValue(c, Build(go, f.Name, component, f.FieldType).GetComponent(f.FieldType));
                     }
                     else if (f.FieldType == typeof(GameObject))
                     {

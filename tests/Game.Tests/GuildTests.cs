@@ -35,14 +35,14 @@ public class GuildTests
             run.Tap("_create_Btn");
             run.Tap("_create_CreateGuild_Btn");
             run.Tap("OKBtn");
-            Assert.Contains("Label \"UI20648\"", run.Screen());
+            Assert.Contains("Label \"" + Localization.Get("UI20648") + "\"", run.Screen());
 
             uint gem = Singleton<MainPlayer>.Instance.Gem;
             Singleton<MainPlayer>.Instance.Gem = 499;
             run.Type("_create_Input", "Knights");
             run.Tap("_create_CreateGuild_Btn");
             run.Tap("OKBtn");
-            Assert.Contains("Text \"UI3002\"", run.Screen());
+            Assert.Contains("Text \"" + Localization.Get("UI3002") + "\"", run.Screen());
             run.Tap("CancelBtn");
 
             Singleton<MainPlayer>.Instance.Gem = gem;
@@ -90,7 +90,7 @@ public class GuildTests
             run.Tap("_respect_Gain_Btn");
             HostRun.RunUntil(() => player.Coin == coin + 150);
             run.Tap("_respect_Gain_Btn");
-            Assert.Contains("Label \"UI20724\"", run.Screen());
+            Assert.Contains("Label \"" + Localization.Get("UI20724") + "\"", run.Screen());
 
             run.Tap("1/_god_Btn");
             run.Tap("_respect_Free_Btn");
@@ -178,7 +178,7 @@ public class GuildTests
 
             uint gem = player.Gem;
             run.Tap("_wrapcontent/0/0/_main_Btn");
-            HostRun.RunUntil(() => run.Screen().Contains("Text \"UI20830\""));
+            HostRun.RunUntil(() => run.Screen().Contains("Text \"" + Localization.Get("UI20830") + "\""));
             run.Tap("OKBtn");
             HostRun.RunUntil(() => player.Gem == gem - 20);
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBegging>() == null);
@@ -201,7 +201,7 @@ public class GuildTests
             Assert.False(talk.GuildTalkHint);
 
             run.Tap("_Guild_Talk_Btn");
-            Assert.Contains("Label \"UI20648\"", run.Screen());
+            Assert.Contains("Label \"" + Localization.Get("UI20648") + "\"", run.Screen());
             HostRun.Frames(330);
             run.Type("_guildinput", "Hi all");
             run.Tap("_Guild_Talk_Btn");
@@ -241,7 +241,7 @@ public class GuildTests
             run.Tap("_teamfight_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
             HostRun.Frames(2);
-            Assert.Contains("_top_Title \"LEVEL700101\"", run.Screen());
+            Assert.Contains("_top_Title \"1-1 The Road\"", run.Screen());
 
             guild.GuildInfor.stamina = 9;
             run.Tap("_open_Btn");
@@ -269,7 +269,7 @@ public class GuildTests
             run.Tap("OKBtn");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.NowGuildID() == 0);
             Assert.Equal(1001, Singleton<MainPlayer>.Instance.OldGuildID);
-            Assert.Contains("GuildBtnLabel \"UI20615\"", run.Screen());
+            Assert.Contains("GuildBtnLabel \"" + Localization.Get("UI20615") + "\"", run.Screen());
         }
     }
 }
