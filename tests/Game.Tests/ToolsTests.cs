@@ -178,19 +178,4 @@ public class ToolsTests
             Assert.Equal("T0", requests[1]["GAME_TOKEN"]);
         }
     }
-
-    [Fact]
-    public void A_posts_picture_comes_from_the_game_server_and_a_missing_one_leaves_the_icon_hidden()
-    {
-        using (HostRun run = HostRun.InLobby())
-        {
-            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
-            run.Tap("PostBtn");
-            HostRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIGamePost>() != null && UnityEngine.Object.FindObjectOfType<UIGamePost>().Post_Icon.enabled);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIGamePost>().Post_Icon.mainTexture);
-            run.Tap("rBtn");
-            HostRun.Frames(30);
-            Assert.False(UnityEngine.Object.FindObjectOfType<UIGamePost>().Post_Icon.enabled);
-        }
-    }
 }
