@@ -57,6 +57,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
+        { "UILocal/Prefabs/Battle/UIBattleGuildSlot", new[] { typeof(UIBattleGuildSlot), typeof(UIGuildInstanceList) } },
         { "UILocal/Common/HeroIcon", new[] { typeof(UIHeroIcon), typeof(BoxCollider) } },
         { "UILocal/Prefabs/UIHeroStarUp", new[] { typeof(UIHeroStarUp), typeof(UIButton) } },
         // The level-up and unlock windows close on a tap anywhere on them.
@@ -151,6 +152,8 @@ public static class Prefabs
                 go.GetComponent<TextAssetCollector>().textCollects = texts.ToArray();
             }
         },
+        { "UILocal/HUD/HUD_HPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
+        { "UILocal/HUD/HUD_BossHPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
         { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
         { "UILocal/Prefabs/LoginScreen", go =>
             {
@@ -188,6 +191,12 @@ public static class Prefabs
         Build(model, "TopPos").transform.localPosition = new Vector3(0f, 2f, 0f);
     }
 
+    // An HP bar's row of buff icons.
+    private static void BuffIcons(HUDHPBarSprite bar)
+    {
+        bar.HUDBuff.buffs = new[] { Build(bar.HUDBuff.gameObject, "Buff", typeof(UISprite)).GetComponent<UISprite>() };
+    }
+
     private static void Hide(params UnityEngine.Object[] objects)
     {
         foreach (UnityEngine.Object o in objects)
@@ -203,6 +212,9 @@ public static class Prefabs
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
+        // The activity shop's tab template stands in its grid; each cell of its list holds an item row.
+        { "UILocal/Prefabs/Shop/UIActivityShop", new[] { ("m_Grid/m_ShopButton", typeof(UIButton)), ("m_Grid/m_ShopButton/Label", typeof(UILabel)),
+            ("m_Grid/m_ShopButton/Notify", typeof(CUIHint)), ("m_Wrap/Cell0/Item", typeof(UIActivityShopItem)) } },
         // UIGifts hides its page dots' parent.
         { "UILocal/Prefabs/UIGifts", new[] { ("points/point", (Type)null) } },
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
@@ -211,6 +223,8 @@ public static class Prefabs
         { "UILocal/Prefabs/Gacha/UIGacha", new[] { ("_break_Black", typeof(UISprite)), ("card_White/ItemSlot", typeof(ItemSlot)),
             ("card_Green/ItemSlot", typeof(ItemSlot)), ("card_Blue/ItemSlot", typeof(ItemSlot)), ("card_Purple/ItemSlot01", typeof(ItemSlot)),
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
+            ("card_White", typeof(TweenPosition)), ("card_Green", typeof(TweenPosition)), ("card_Blue", typeof(TweenPosition)),
+            ("card_Purple", typeof(TweenPosition)), ("card_Gold", typeof(TweenPosition)),
             ("card_White/flash_02_2", null), ("card_Green/flash_02_2", null), ("card_Blue/flash_02_2", null),
             ("card_Purple/ItemSlot01/flash_02_2", null), ("card_Gold/ItemSlot01/flash_02_2", null) } },
         { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { ("ClearSprite", typeof(BoxCollider)), ("ClearSprite/Success", typeof(UILabel)),
@@ -238,6 +252,13 @@ public static class Prefabs
             ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIEnchance", EnchanceChildren() },
+        { "UILocal/Prefabs/UIHeroPartList", new[] { ("ItemIconParent/Equipment", typeof(UIEquipment)), ("m_Wrap/Cell0/Item", typeof(UIHeroItem)),
+            ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
+            ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
+        { "UILocal/Prefabs/UIFetterView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Stage", typeof(UIFetterStage)),
+            ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Stage", typeof(UIFetterStage)), ("m_Wrap/Cell2", typeof(UIButton)),
+            ("m_Wrap/Cell2/Stage", typeof(UIFetterStage)), ("m_Classification0", typeof(UIButton)), ("m_Classification1", typeof(UIButton)),
+            ("m_Classification2", typeof(UIButton)), ("m_Classification3", typeof(UIButton)), ("m_Classification4", typeof(UIButton)) } },
         { "UILocal/Prefabs/UIMelting", new[] { ("", typeof(Animation)), ("m_IconParents0/ItemSlot", typeof(ItemSlot)), ("m_IconParents0/ItemSlot", typeof(UIButton)),
             ("m_IconParents1/ItemSlot", typeof(ItemSlot)), ("m_IconParents1/ItemSlot", typeof(UIButton)), ("m_IconParents2/ItemSlot", typeof(ItemSlot)),
             ("m_IconParents2/ItemSlot", typeof(UIButton)), ("m_IconParents3/ItemSlot", typeof(ItemSlot)), ("m_IconParents3/ItemSlot", typeof(UIButton)),
@@ -333,7 +354,7 @@ public static class Prefabs
         { "CUITabWindow.m_Buttons", 3 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
         { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
-        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIMelting.m_IconParents", 4 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
+        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIMelting.m_IconParents", 4 }, { "UIFetterView.m_Classification", 5 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
@@ -359,6 +380,9 @@ public static class Prefabs
         typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
     };
 
+    // Windows and rows whose buttons are sprites with colliders on the prefab.
+    private static readonly HashSet<Type> s_spriteButtons = new HashSet<Type> { typeof(UIGuildList), typeof(UIGuildManager) };
+
     // Windows that no button of src opens: a button named as the window's class on the prefab of the window it
     // belongs with, calling what opens it (ShowWindow by its path; the guild chat opens through
     // TalkManager.GetTalk, which fetches the lines first).
@@ -383,6 +407,7 @@ public static class Prefabs
     {
         { (typeof(UIGacha), "card_Set"), typeof(UIGachaCardset) },
         { (typeof(UIGacha), "vip_card_Set"), typeof(UIGachaCardset) },
+        { (typeof(UIItemOnDetail), "ScrollBroad"), typeof(UIPanel) },
         { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_search_Result"), typeof(UIGuildList) },
         { (typeof(UIGuildFree), "_scrollview"), typeof(UIPanel) },
@@ -630,9 +655,9 @@ public static class Prefabs
                         }
                         f.SetValue(c, list);
                     }
-                    else if (f.FieldType == typeof(UIButton))
+                    else if (f.FieldType == typeof(UIButton) && s_spriteButtons.Contains(t))
                     {
-                        // An NGUI button is a sprite with a collider.
+                        // These windows' buttons are sprites with colliders, which their code turns off and repaints.
                         f.SetValue(c, Build(go, f.Name, typeof(UISprite), typeof(BoxCollider)).AddComponent(f.FieldType));
                     }
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
@@ -730,7 +755,7 @@ public static class Prefabs
     private static readonly Dictionary<string, string> s_loads = new Dictionary<string, string>
     {
         { "UIHero.m_uiLoadIcon", "UILocal/Common/HeroIcon" }, { "UIHeroEquip.m_ItemLoader", "UILocal/Prefabs/ItemSlot" },
-        { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
+        { "UIHeroItem.ItemIconParent", "UILocal/Common/UIEquipment" }, { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
     };
 
     // Fields hidden in the inspector whose value the prefab still holds.
