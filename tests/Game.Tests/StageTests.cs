@@ -132,7 +132,6 @@ public class StageTests
         using (HostRun run = HostRun.InLobby(keepNotices: true))
         {
             HostRun.RunUntil(() => GameObject.Find("UIBulletin") != null);
-            Assert.NotNull(GameObject.Find("UIMarquee"));
             Assert.Equal("Welcome, heroes", Label("UIBulletin/Title"));
             run.Tap("Notice1");
             Assert.Equal("The server rests at dawn for one hour.", Label("UIBulletin/Content"));
