@@ -400,7 +400,7 @@ public static class Prefabs
     };
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
-    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon" };
+    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone" };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
@@ -416,6 +416,8 @@ public static class Prefabs
         { (typeof(UIGuildManager), "_manager_Manager_UI"), typeof(UIPanel) },
         { (typeof(UIGuildJoin), "_nopeople_UI"), typeof(UIPanel) },
         { (typeof(UIGuildIconList), "_buy_UI"), typeof(UIPanel) },
+        { (typeof(UIGuildGiftAssignList), "_object_prefab"), typeof(UIGuildGiftAssignListSlot) },
+        { (typeof(UIGuildGiftAssignListSlot), "_line_Perfab"), typeof(UIGuildGiftAssignListItem) },
         { (typeof(UIGuildRankIcon), "_buy_UI"), typeof(UIPanel) },
     };
 
@@ -431,6 +433,7 @@ public static class Prefabs
         { (typeof(UIGuildBattleMarket), "_beg_Grid"), ("_begView", typeof(UIGuildBeggingList), 3, 0) },
         { (typeof(UIGuildBegging), "_wrapcontent"), ("_scorllview", typeof(UIGuildChipSlot), 2, 4) },
         { (typeof(UIGuildTalk), "_grid"), ("_scrollview", typeof(TalkPrefab), 3, 0) },
+        { (typeof(UIGuildGiftAssign), "_grid"), ("_scrollview", typeof(UIGuildGiftAssignItemChip), 2, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with

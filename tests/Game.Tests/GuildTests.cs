@@ -257,6 +257,34 @@ public class GuildTests
     }
 
     [Fact]
+    public void The_leader_assigns_a_dungeon_gift_to_the_queued_member_once_a_day()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Singleton<MainPlayer>.Instance.guildgiftassgin = 0;
+            CreateGuild(run);
+            run.Tap("UIGuild/_manager_Btn");
+            run.Tap("_gift_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftAssign>() != null);
+            Assert.Contains("_item_Name \"[FFCC22]ITEM400001[-]\"", run.Screen());
+            run.Tap("_grid/0/_assign_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftAssignList>() != null);
+            string list = run.Screen();
+            Assert.True(list.IndexOf("_name \"member2\"") < list.IndexOf("_title \"" + Localization.Get("UI20813") + "\""));
+            Assert.True(list.IndexOf("_name \"player1\"") > list.IndexOf("_title \"" + Localization.Get("UI20813") + "\""));
+
+            run.Tap("_line_Father/_line_Perfab/_main_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => run.Screen().Contains("Label \"" + Localization.Get("UI20756") + "\""));
+            Assert.Null(Object.FindObjectOfType<UIGuildGiftAssign>());
+            Assert.Equal(1, Singleton<MainPlayer>.Instance.guildgiftassgin);
+            run.Tap("_gift_Btn");
+            Assert.Contains("Label \"" + Localization.Get("UI20815") + "\"", run.Screen());
+            Singleton<MainPlayer>.Instance.guildgiftassgin = 0;
+        }
+    }
+
+    [Fact]
     public void A_member_leaves_from_the_player_card_and_the_guild_entry_lists_guilds_again()
     {
         using (HostRun run = HostRun.InLobby())
