@@ -253,6 +253,8 @@ public class GuildTests
             HostRun.Frames(2);
             run.Tap("_goTo_Btn");
             HostRun.RunUntil(() => run.Screen().Contains("_grade_Rate \"0/100\""));
+            run.Tap("_ready_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UITeam>() != null);
         }
     }
 
