@@ -434,6 +434,7 @@ public static class Prefabs
         { (typeof(UIGuildBegging), "_wrapcontent"), ("_scorllview", typeof(UIGuildChipSlot), 2, 4) },
         { (typeof(UIGuildTalk), "_grid"), ("_scrollview", typeof(TalkPrefab), 3, 0) },
         { (typeof(UIGuildGiftAssign), "_grid"), ("_scrollview", typeof(UIGuildGiftAssignItemChip), 2, 0) },
+        { (typeof(UIGuildGiftRequest), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftRequestChip), 2, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with

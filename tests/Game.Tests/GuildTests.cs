@@ -287,6 +287,41 @@ public class GuildTests
     }
 
     [Fact]
+    public void A_member_queues_for_a_dungeon_gift_within_the_guilds_count_and_cancels()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            run.Tap("_teamfight_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
+            HostRun.Frames(2);
+            run.Tap("_open_Btn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
+            HostRun.Frames(2);
+            run.Tap("_goTo_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildInstanceInfor>() != null);
+            run.Tap("_gift_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftRequest>() != null);
+            Assert.Contains("_item_Name \"[FFCC22]ITEM400001[-]\"", run.Screen());
+
+            Singleton<MainPlayer>.Instance.guildgiftcount = 3;
+            run.Tap("_wrapcontent/0/_notRequest_Btn");
+            Assert.Contains("Label \"" + Localization.Get("UI20808") + "\"", run.Screen());
+
+            Singleton<MainPlayer>.Instance.guildgiftcount = 0;
+            run.Tap("_wrapcontent/0/_notRequest_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.guildgiftitem == "40000104");
+            Assert.Contains("_myrank \"" + Localization.Get("UI20767") + "\"", run.Screen());
+            HostRun.RunUntil(() => Object.FindObjectOfType<WindowDialog>() == null);
+            run.Tap("_wrapcontent/0/_haveRequest_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.guildgiftitem == "0");
+            Assert.Contains("_notRequest_Btn [button]", run.Screen());
+        }
+    }
+
+    [Fact]
     public void A_member_leaves_from_the_player_card_and_the_guild_entry_lists_guilds_again()
     {
         using (HostRun run = HostRun.InLobby())
