@@ -119,6 +119,28 @@ public static class Prefabs
                 }
             }
         },
+        { "UILocal/Prefabs/Activity/UIChargePlus", go =>
+            {
+                // The tabs and the quest rows are cells of vertical wraps (indices 0 down), two each; a row's
+                // reward slots are copies of the item slot prefab.
+                UIChargePlus plus = go.GetComponent<UIChargePlus>();
+                foreach ((UIWrapContent wrap, Type cell) in new[] { (plus.SubWrap, typeof(UIChargePlusSubBtn)), (plus.QuestWrap, typeof(ChargePlusSlot)) })
+                {
+                    wrap.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+                    for (int i = 0; i < 2; i++)
+                    {
+                        GameObject row = Build(wrap.gameObject, "Cell" + i, cell);
+                        row.transform.localPosition = new Vector3(0f, -i * wrap.itemSize, 0f);
+                        if (cell == typeof(ChargePlusSlot))
+                        {
+                            ChargePlusSlot slot = row.GetComponent<ChargePlusSlot>();
+                            UnityEngine.Object.DestroyImmediate(slot.itemPrefab);
+                            slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
+                        }
+                    }
+                }
+            }
+        },
         { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },

@@ -63,7 +63,7 @@ public static class Scenes
             // The peer play's test panel, which LobbyMain.createNetworking turns on (no code of src calls it).
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "createNetworking", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(main.createNetworking));
-            foreach (System.Type window in new[] { typeof(UIFreeStamina), typeof(UIVIPPost), typeof(UIHelper), typeof(UIIAP) })
+            foreach (System.Type window in new[] { typeof(UIFreeStamina), typeof(UIVIPPost), typeof(UIHelper), typeof(UIIAP), typeof(UIChargePlus) })
             {
                 string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
                 Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick

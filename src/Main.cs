@@ -444,7 +444,8 @@ public class Main : Singleton<Main>
             // and the quests are known before the lobby opens, and the tutorial types the player has
             // finished, kept here and on the server; then the gift packs on sale (GiftsManager), the
             // level gifts' progress (PlayerLevelGift), which the gift windows and the IAP tabs count, and
-            // the running activities (ActivityList), among them the activity shops.
+            // the running activities (ActivityList), among them the activity shops and the charge activities, and the
+            // static activities' progress (StaticActivityQuest), which the top-up window's quest refresh reads.
             CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.relicRecord.LoadRelic(() =>
                 Singleton<MainPlayer>.Instance.ChessBoardList.LoadChessBoard(() =>
                 Singleton<MainPlayer>.Instance.LoadMailBox(() =>
@@ -453,7 +454,7 @@ public class Main : Singleton<Main>
                     Singleton<NewGuide>.Instance.LoadRecord();
                     Singleton<NewGuide>.Instance.LoadCheckPoint(() => Singleton<MainPlayer>.Instance.giftManager.LoadGift(
                         () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(
-                        () => ActivityManager.LoadActivity(onFinished))));
+                        () => ActivityManager.LoadActivity(() => Singleton<MainPlayer>.Instance.staticactivituquest.LoadStaticActivityQuest(onFinished)))));
                 })))));
         }, (errorID) =>
         {

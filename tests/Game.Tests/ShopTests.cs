@@ -239,4 +239,21 @@ public class ShopTests
             Assert.True(player.m_ActivityShop.IsBuyed(1, 1));
         }
     }
+
+    [Fact]
+    public void The_top_up_window_lists_the_charge_groups_tasks_unfinished_first_and_a_task_leads_to_the_store()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/UIChargePlus");
+            HostRun.Frames(5);
+            string screen = run.Screen();
+            Assert.Contains("m_label \"Top-up Bonus\"", screen);
+            Assert.True(screen.IndexOf("\"Charge 300 gems\"") < screen.IndexOf("\"Charge 60 gems\""));
+            Assert.Contains("m_value \"100/300\"", screen);
+            run.Tap("QuestWrap/Cell0/m_btn");
+            HostRun.Frames(5);
+            Assert.True(IsOpen(run, "UIStore"));
+        }
+    }
 }
