@@ -141,6 +141,25 @@ public static class Prefabs
                 }
             }
         },
+        { "UILocal/Prefabs/Shop/UIGift", go =>
+            {
+                // The gift list is a vertical wrap in the scroll view (indices 0 down) whose ten cells are the
+                // pack slots, each a sprite button with its name and icon; each layout holds its own button and labels.
+                VIPGift gift = go.GetComponent<VIPGift>();
+                gift.scrollView.movement = UIScrollView.Movement.Vertical;
+                gift.scrollView.gameObject.AddComponent<UIPanel>();
+                gift._wrap.transform.parent = gift.scrollView.transform;
+                for (int i = 0; i < gift.packGridSlot.Length; i++)
+                {
+                    gift.packGridSlot[i] = Build(gift._wrap.gameObject, "Cell" + i, typeof(UISprite), typeof(UIButton));
+                    gift.packGridSlot[i].transform.localPosition = new Vector3(0f, -i * gift._wrap.itemSize, 0f);
+                    Build(gift.packGridSlot[i], "Lb_ItemName", typeof(UILabel));
+                    Build(gift.packGridSlot[i], "Texture", typeof(UITexture));
+                }
+                gift.btn_BuyLocal.transform.parent = gift.AmountLabelLocal.transform.parent = gift.localPack.transform;
+                gift.btn_BuyServer.transform.parent = gift.AmountLabelServer.transform.parent = gift.TimeLabelServer.transform.parent = gift.serverPack.transform;
+            }
+        },
         { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
@@ -412,6 +431,7 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
         { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
+        { "UILocal/Prefabs/Store/UIStore", new (string, Action<GameObject>)[] { ("VIPGift", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIGift")) } },
         { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
 

@@ -196,7 +196,7 @@ public class ShopTests
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
             uint gem = player.Gem;
-            Assert.Equal(1, player.giftManager.GiftCount);
+            Assert.Equal(2, player.giftManager.GiftCount);
             run.Tap("MenuPanel/Gift");
             HostRun.Frames(5);
             run.Tap("UIGifts/Btn");
@@ -254,6 +254,28 @@ public class ShopTests
             run.Tap("QuestWrap/Cell0/m_btn");
             HostRun.Frames(5);
             Assert.True(IsOpen(run, "UIStore"));
+        }
+    }
+
+    [Fact]
+    public void The_VIP_gift_window_buys_a_local_pack_through_its_own_action_for_its_gems()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/Store");
+            HostRun.Frames(5);
+            run.Tap("UIStore/VIPGift");
+            HostRun.Frames(5);
+            Assert.Contains("Lb_ItemName \"Daily Pack\"", run.Screen());
+            run.Tap("_wrap/Cell1");
+            run.Tap("btn_BuyLocal");
+            Assert.Contains(Localization.Get("UI160007").Replace("%cost", "50"), run.Screen());
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(gem - 50, player.Gem);
+            Assert.Equal(1, player.giftManager.Gift_record[0]);
         }
     }
 }
