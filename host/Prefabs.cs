@@ -231,6 +231,8 @@ public static class Prefabs
             ("ClearSprite/TargetItem", null), ("ClearSprite/TargetItem/item", null),
             ("ClearSprite/TargetItem/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
+        // A fetter row hides its name's parent for a hero not owned.
+        { "UILocal/Prefabs/Hero/UIHeroFetterItem", new[] { ("FetterName/mfetterName", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },

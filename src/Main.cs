@@ -440,8 +440,8 @@ public class Main : Singleton<Main>
             Singleton<MainPlayer>.Instance.ParseLoginData(result.jsonValue.GetMap());
             // The player is known: read back the player's own options (the auto-battle ones).
             Singleton<Option>.Instance.LoadAccountSetting();
-            // The features this server turns on (IsVersionEnable), the relics, the chess board, the mail box
-            // and the quests are known before the lobby opens, and the tutorial types the player has
+            // The features this server turns on (IsVersionEnable), the relics, the chess board, the mail box,
+            // the quests and the heroes' fetters are known before the lobby opens, and the tutorial types the player has
             // finished, kept here and on the server; then the gift packs on sale (GiftsManager), the
             // level gifts' progress (PlayerLevelGift), which the gift windows and the IAP tabs count, and
             // the running activities (ActivityList), among them the activity shops.
@@ -449,12 +449,13 @@ public class Main : Singleton<Main>
                 Singleton<MainPlayer>.Instance.ChessBoardList.LoadChessBoard(() =>
                 Singleton<MainPlayer>.Instance.LoadMailBox(() =>
                 Singleton<MainPlayer>.Instance.questrecord.LoadQuestList(() =>
+                Singleton<MainPlayer>.Instance.fetterManager.Load(() =>
                 {
                     Singleton<NewGuide>.Instance.LoadRecord();
                     Singleton<NewGuide>.Instance.LoadCheckPoint(() => Singleton<MainPlayer>.Instance.giftManager.LoadGift(
                         () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(
                         () => ActivityManager.LoadActivity(onFinished))));
-                })))));
+                }))))));
         }, (errorID) =>
         {
             DisplayLoginFail(errorID);

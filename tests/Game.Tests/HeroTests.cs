@@ -153,6 +153,30 @@ public class HeroTests
     }
 
     [Fact]
+    public void The_heros_fetters_loaded_at_login_level_up_for_soul_items_and_rank_up_for_materials()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Fetter fetter = Singleton<MainPlayer>.Instance.fetterManager.FetterRecord[10101][0];
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            run.Tap("FetterButton");
+            run.Tap("_grid/UIHeroFetterItem/levelUpBtn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => fetter.Level == 2);
+            Assert.Equal(5, Singleton<MainPlayer>.Instance.GetItemAmountByID(20101));
+            Assert.Contains("mfetterLvAttr \"3%\"", run.Screen());
+            run.Tap("_grid/UIHeroFetterItem/rankUpBtn");
+            HostRun.Frames(10);
+            run.Tap("UPBtn");
+            HostRun.RunUntil(() => fetter.Rank == 2);
+            Assert.Equal(15, Singleton<MainPlayer>.Instance.GetItemAmountByID(20201));
+        }
+    }
+
+    [Fact]
     public void Fast_sell_sells_the_equipment_of_the_chosen_colours_for_their_price()
     {
         using (HostRun run = HostRun.InLobby())
