@@ -55,6 +55,7 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
         { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
+        { "UILocal/Prefabs/PVP/UIAram_loading", new[] { typeof(UIAram_loading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
         { "UILocal/Prefabs/Battle/UIBattleGuildSlot", new[] { typeof(UIBattleGuildSlot), typeof(UIGuildInstanceList) } },
@@ -370,6 +371,7 @@ public static class Prefabs
         { "UIRunesWorldWar.state2TopLabel", 3 }, { "UIRunesWorldWar.state2RobLabel", 3 },
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
+        { "UIAram_loading.listhero", 4 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.

@@ -11,6 +11,7 @@ public class UIAramChoiceHero : MonoBehaviour
 
     public UIHeroIcon m_Icon;
     public GameObject m_ChoiceUI;
+    public UIButton m_ChoiceBtn;
 
     /// <summary>
     /// True when the hero in this slot is a guild mercenary.
@@ -25,6 +26,37 @@ public class UIAramChoiceHero : MonoBehaviour
     {
         m_fnRefresh = onRefresh;
         m_TeamIndex = teamIndex;
+        m_ChoiceBtn.onClick.Add(new EventDelegate(OnChoice));
+    }
+
+    /// <summary>
+    /// The picker: the team window of the mode's team group; its heroes become m_HeroList.
+    /// </summary>
+    private void OnChoice()
+    {
+        GameObject go = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UITeam", true, true);
+        if (go == null)
+        {
+            return;
+        }
+        UITeam team = go.GetComponent<UITeam>();
+        team.isShowFightWindow = false;
+        team.Init((int)m_TeamIndex, 0, () =>
+        {
+            m_HeroList.Clear();
+            for (int i = 0, max = Singleton<MainPlayer>.Instance.GetTeamCount((int)m_TeamIndex); i < max; i++)
+            {
+                Hero hero = Singleton<MainPlayer>.Instance.GetTeamMember((int)m_TeamIndex, i);
+                if (hero != null)
+                {
+                    m_HeroList.Add(hero.m_iHeroID);
+                }
+            }
+            if (m_fnRefresh != null)
+            {
+                m_fnRefresh();
+            }
+        }, UITeam.UIType.ARAMEnterFight);
     }
 
     public int getHero()

@@ -103,7 +103,7 @@ public class ArenaTests
     }
 
     [Fact]
-    public void The_aram_choice_shows_the_ranked_mode_and_its_fight_wants_a_hero()
+    public void The_aram_choice_shows_the_ranked_mode_whose_fight_wants_a_hero_and_enters_the_battle()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -116,6 +116,17 @@ public class ArenaTests
             Assert.True(Singleton<MainPlayer>.Instance.aramManger.aramRankHeroDict.ContainsKey(10101));
             run.Tap("_Enter_Fight_Btn");
             Assert.Contains("UI20253", run.Screen());
+
+            // The picker's team fills both places; the search sends arena/enterAram halfway through its real wait.
+            run.Tap("_choice1/m_ChoiceBtn");
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("HeroGrid/Hero10201/m_Button");
+            run.Tap("FightButton");
+            Assert.Equal(10201, Object.FindObjectOfType<UIAramRank>()._choice2.getHero());
+            run.Tap("_Enter_Fight_Btn");
+            HostRun.RunUntil(() => Application.loadedLevelName == "FightingScene");
+            Assert.Equal(Game.BattleType.ARAM, Singleton<BattleInfo>.Instance.BattleType);
+            Assert.Equal("Rook", Singleton<BattleInfo>.Instance._enemyName);
         }
     }
 
