@@ -256,6 +256,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroPartList", new[] { ("ItemIconParent/Equipment", typeof(UIEquipment)), ("m_Wrap/Cell0/Item", typeof(UIHeroItem)),
             ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
             ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
+        { "UILocal/Prefabs/PVP/UIAramStoryMode", new[] { ("scrollview", typeof(UIPanel)), ("_grid/Cell0", typeof(UIBattleAramSlot)) } },
         { "UILocal/Prefabs/UIFetterView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Stage", typeof(UIFetterStage)),
             ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Stage", typeof(UIFetterStage)), ("m_Wrap/Cell2", typeof(UIButton)),
             ("m_Wrap/Cell2/Stage", typeof(UIFetterStage)), ("m_Classification0", typeof(UIButton)), ("m_Classification1", typeof(UIButton)),

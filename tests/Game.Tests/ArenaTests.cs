@@ -131,6 +131,23 @@ public class ArenaTests
     }
 
     [Fact]
+    public void The_aram_story_mode_lists_its_levels_and_enters_one()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/AramChoice");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
+            run.Tap("StoryBtn");
+            HostRun.Frames(2);
+            Assert.Equal("LEVEL600101", Object.FindObjectOfType<UIBattleAramSlot>()._Level_Name.text);
+            run.Tap("Cell0/_Main_Btn");
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Application.loadedLevelName == "FightingScene");
+        }
+    }
+
+    [Fact]
     public void The_chess_board_opens_a_place_for_its_cost_and_sums_the_places_bonuses()
     {
         using (HostRun run = HostRun.InLobby())
