@@ -55,6 +55,7 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { typeof(HUDGameUI), typeof(UIPanel) } },
         { "UILocal/Prefabs/Battle/UILoading", new[] { typeof(UILoading), typeof(UIPanel) } },
+        { "UILocal/Prefabs/PVP/UIAram_loading", new[] { typeof(UIAram_loading), typeof(UIPanel) } },
         { "UILocal/Prefabs/HUD_Signpost", new[] { typeof(WorldToScreenTrans), typeof(LeaderArrow2) } },
         { "UILocal/Prefabs/Shop/UIBlock_Shop", new[] { typeof(UIBlock_Shop), typeof(UIButton) } },
         { "UILocal/Prefabs/Battle/UIBattleGuildSlot", new[] { typeof(UIBattleGuildSlot), typeof(UIGuildInstanceList) } },
@@ -117,6 +118,46 @@ public static class Prefabs
                         Build(war.teamGrid[i], "HeroIcon" + icon, typeof(UIHeroIcon));
                     }
                 }
+            }
+        },
+        { "UILocal/Prefabs/Activity/UIChargePlus", go =>
+            {
+                // The tabs and the quest rows are cells of vertical wraps (indices 0 down), two each; a row's
+                // reward slots are copies of the item slot prefab.
+                UIChargePlus plus = go.GetComponent<UIChargePlus>();
+                foreach ((UIWrapContent wrap, Type cell) in new[] { (plus.SubWrap, typeof(UIChargePlusSubBtn)), (plus.QuestWrap, typeof(ChargePlusSlot)) })
+                {
+                    wrap.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+                    for (int i = 0; i < 2; i++)
+                    {
+                        GameObject row = Build(wrap.gameObject, "Cell" + i, cell);
+                        row.transform.localPosition = new Vector3(0f, -i * wrap.itemSize, 0f);
+                        if (cell == typeof(ChargePlusSlot))
+                        {
+                            ChargePlusSlot slot = row.GetComponent<ChargePlusSlot>();
+                            slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
+                        }
+                    }
+                }
+            }
+        },
+        { "UILocal/Prefabs/Shop/UIGift", go =>
+            {
+                // The gift list is a vertical wrap in the scroll view (indices 0 down) whose ten cells are the
+                // pack slots, each a sprite button with its name and icon; each layout holds its own button and labels.
+                VIPGift gift = go.GetComponent<VIPGift>();
+                gift.scrollView.movement = UIScrollView.Movement.Vertical;
+                gift.scrollView.gameObject.AddComponent<UIPanel>();
+                gift._wrap.transform.parent = gift.scrollView.transform;
+                for (int i = 0; i < gift.packGridSlot.Length; i++)
+                {
+                    gift.packGridSlot[i] = Build(gift._wrap.gameObject, "Cell" + i, typeof(UISprite), typeof(UIButton));
+                    gift.packGridSlot[i].transform.localPosition = new Vector3(0f, -i * gift._wrap.itemSize, 0f);
+                    Build(gift.packGridSlot[i], "Lb_ItemName", typeof(UILabel));
+                    Build(gift.packGridSlot[i], "Texture", typeof(UITexture));
+                }
+                gift.btn_BuyLocal.transform.parent = gift.AmountLabelLocal.transform.parent = gift.localPack.transform;
+                gift.btn_BuyServer.transform.parent = gift.AmountLabelServer.transform.parent = gift.TimeLabelServer.transform.parent = gift.serverPack.transform;
             }
         },
         { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
@@ -231,6 +272,8 @@ public static class Prefabs
             ("ClearSprite/TargetItem", null), ("ClearSprite/TargetItem/item", null),
             ("ClearSprite/TargetItem/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
+        // A fetter row hides its name's parent for a hero not owned.
+        { "UILocal/Prefabs/Hero/UIHeroFetterItem", new[] { ("FetterName/mfetterName", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
@@ -255,6 +298,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroPartList", new[] { ("ItemIconParent/Equipment", typeof(UIEquipment)), ("m_Wrap/Cell0/Item", typeof(UIHeroItem)),
             ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
             ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
+        { "UILocal/Prefabs/PVP/UIAramStoryMode", new[] { ("scrollview", typeof(UIPanel)), ("_grid/Cell0", typeof(UIBattleAramSlot)) } },
         { "UILocal/Prefabs/UIFetterView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Stage", typeof(UIFetterStage)),
             ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Stage", typeof(UIFetterStage)), ("m_Wrap/Cell2", typeof(UIButton)),
             ("m_Wrap/Cell2/Stage", typeof(UIFetterStage)), ("m_Classification0", typeof(UIButton)), ("m_Classification1", typeof(UIButton)),
@@ -370,6 +414,7 @@ public static class Prefabs
         { "UIRunesWorldWar.state2TopLabel", 3 }, { "UIRunesWorldWar.state2RobLabel", 3 },
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
+        { "UIAram_loading.listhero", 4 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
@@ -390,6 +435,7 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
         { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
+        { "UILocal/Prefabs/Store/UIStore", new (string, Action<GameObject>)[] { ("VIPGift", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIGift")) } },
         { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
 

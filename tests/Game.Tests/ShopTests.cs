@@ -196,7 +196,7 @@ public class ShopTests
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
             uint gem = player.Gem;
-            Assert.Equal(1, player.giftManager.GiftCount);
+            Assert.Equal(2, player.giftManager.GiftCount);
             run.Tap("MenuPanel/Gift");
             HostRun.Frames(5);
             run.Tap("UIGifts/Btn");
@@ -237,6 +237,45 @@ public class ShopTests
             HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
             Assert.Equal(gem - 50, player.Gem);
             Assert.True(player.m_ActivityShop.IsBuyed(1, 1));
+        }
+    }
+
+    [Fact]
+    public void The_top_up_window_lists_the_charge_groups_tasks_unfinished_first_and_a_task_leads_to_the_store()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/UIChargePlus");
+            HostRun.Frames(5);
+            string screen = run.Screen();
+            Assert.Contains("m_label \"Top-up Bonus\"", screen);
+            Assert.True(screen.IndexOf("\"Charge 300 gems\"") < screen.IndexOf("\"Charge 60 gems\""));
+            Assert.Contains("m_value \"100/300\"", screen);
+            run.Tap("QuestWrap/Cell0/m_btn");
+            HostRun.Frames(5);
+            Assert.True(IsOpen(run, "UIStore"));
+        }
+    }
+
+    [Fact]
+    public void The_VIP_gift_window_buys_a_local_pack_through_its_own_action_for_its_gems()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/Store");
+            HostRun.Frames(5);
+            run.Tap("UIStore/VIPGift");
+            HostRun.Frames(5);
+            Assert.Contains("Lb_ItemName \"Daily Pack\"", run.Screen());
+            run.Tap("_wrap/Cell1");
+            run.Tap("btn_BuyLocal");
+            Assert.Contains(Localization.Get("UI160007").Replace("%cost", "50"), run.Screen());
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(gem - 50, player.Gem);
+            Assert.Equal(1, player.giftManager.Gift_record[0]);
         }
     }
 }
