@@ -79,6 +79,8 @@ public static class Prefabs
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        { "Model/drop/drop_money", WorldPrefabs.DropModel },
+        { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
         { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
         { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
@@ -256,6 +258,8 @@ public static class Prefabs
         // The activity shop's tab template stands in its grid; each cell of its list holds an item row.
         { "UILocal/Prefabs/Shop/UIActivityShop", new[] { ("m_Grid/m_ShopButton", typeof(UIButton)), ("m_Grid/m_ShopButton/Label", typeof(UILabel)),
             ("m_Grid/m_ShopButton/Notify", typeof(CUIHint)), ("m_Wrap/Cell0/Item", typeof(UIActivityShopItem)) } },
+        // The fight's picked-up counters: the gold's and the items', each with its count label.
+        { "UILocal/Prefabs/HUD_Rewards", new[] { ("qualityLevel0", typeof(UILabel)), ("qualityLevel1", typeof(UILabel)) } },
         // UIGifts hides its page dots' parent.
         { "UILocal/Prefabs/UIGifts", new[] { ("points/point", (Type)null) } },
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
@@ -404,6 +408,7 @@ public static class Prefabs
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
         { "UIChessBoard.objectlist", 2 },
+        { "HUDPlayerRewards.qualityLevel", 2 },
         { "UIRelic.relicList", 8 }, { "UIRelic.HintList", 8 },
         { "UIRelicOnRune._RelicSlot", 9 }, { "UIRelicOnRune.Sp_slotlock", 4 }, { "UIRelicOnRune.Lb_slotlock", 4 }, { "UIRelicOnRune.Btn_Menu", 4 }, { "UIRelicOnRune.Lb_RelicAttr", 6 },
         { "UIRunesWorldWar.worldMineObject", 3 }, { "UIRunesWorldWar.mineButton", 3 },

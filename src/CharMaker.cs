@@ -176,8 +176,11 @@ public static class CharMaker
         return manager;
     }
 
+    /// <summary>
+    /// The exit's door moves as a character does, by its pose's motions.
+    /// </summary>
     public static void InitExit(DungeonRoomExit exit)
     {
-        throw new System.NotImplementedException();
+        exit.InitExitAnimation(exit.poseID);
     }
 }

@@ -181,14 +181,39 @@ public class CollisionShape : MonoBehaviour
         return Vector3.Dot(normal, toZone) < 0f ? -normal : normal;
     }
 
+    /// <summary>
+    /// The shape stands on the grid vertices of its cells: each vertex it overlaps takes it into its
+    /// block and its edges' block.
+    /// </summary>
     public void SetGridEdgeBlock()
     {
-        throw new System.NotImplementedException();
+        List<GridVertex> vertices = new List<GridVertex>();
+        for (int i = 0; i < GridsInShape.Count; i++)
+        {
+            GridsInShape[i].CollectVertices(vertices);
+        }
+        for (int i = 0; i < vertices.Count; i++)
+        {
+            vertices[i].AddShape(this);
+        }
     }
 
+    /// <summary>
+    /// After the shape moved, changed its kind or left the grid, the vertices it touched work out
+    /// their block anew; those whose cells no longer hold it let it go.
+    /// </summary>
     public void ResetCalcEdgeBlock()
     {
-        throw new System.NotImplementedException();
+        for (int i = touchedGridVertices.Count - 1; i >= 0; i--)
+        {
+            GridVertex vertex = touchedGridVertices[i];
+            if (!System.Array.Exists(vertex.m_grids, g => g != null && g.m_Shapes.Contains(this)))
+            {
+                vertex.Remove(this);
+                touchedGridVertices.RemoveAt(i);
+            }
+            vertex.UpdateEdgeBlock();
+        }
     }
 
     public Dictionary<string, object> ToData()

@@ -217,6 +217,11 @@ public class DropManager
                 drop.Add(new KeyValuePair<string, int>(_ItemID(item), _Count(item)));
             }
             m_MonsterDrops.Enqueue(drop);
+            // What the room's monsters drop waits in the treasure pool.
+            foreach (KeyValuePair<string, int> item in drop)
+            {
+                TreasureManager.PrecreateTreasure(item.Key);
+            }
         }
         itemLeft[roomIndex] = 0;
         moneyLeft[roomIndex] = 0;

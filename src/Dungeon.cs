@@ -126,6 +126,7 @@ public class Dungeon : MonoBehaviour
         }
 
         System.Collections.Generic.Dictionary<string, object> rooms = dungeonData[DungeonDataKey.Rooms] as System.Collections.Generic.Dictionary<string, object>;
+        GridSystem grid = null;
         foreach (System.Collections.Generic.KeyValuePair<string, object> pair in rooms)
         {
             System.Collections.Generic.Dictionary<string, object> roomData = pair.Value as System.Collections.Generic.Dictionary<string, object>;
@@ -139,13 +140,35 @@ public class Dungeon : MonoBehaviour
             DungeonRoom room = go.AddComponent<DungeonRoom>();
             room.RoomID = pair.Key;
             room.DungeonAngle = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
-            room.GridSystem = go.AddComponent<GridSystem>();
-            // The grid's edges, which the room's art places: the blank room is its Scale wide and deep.
-            Vector3 half = go.transform.localScale * 0.5f;
-            room.GridSystem.Left = _AddMarker(go, "Left", new Vector3(-half.x, 0f, 0f));
-            room.GridSystem.Right = _AddMarker(go, "Right", new Vector3(half.x, 0f, 0f));
-            room.GridSystem.Botton = _AddMarker(go, "Botton", new Vector3(0f, 0f, -half.z));
-            room.GridSystem.Top = _AddMarker(go, "Top", new Vector3(0f, 0f, half.z));
+            // The rooms of a dungeon stand on one grid (Scene3D keeps the grid it is first given), laid
+            // out by the first room.
+            if (grid == null)
+            {
+                grid = go.AddComponent<GridSystem>();
+                // The grid's edges, which the room's art places: the blank room is its Scale wide and deep.
+                Vector3 half = go.transform.localScale * 0.5f;
+                grid.Left = _AddMarker(go, "Left", new Vector3(-half.x, 0f, 0f));
+                grid.Right = _AddMarker(go, "Right", new Vector3(half.x, 0f, 0f));
+                grid.Botton = _AddMarker(go, "Botton", new Vector3(0f, 0f, -half.z));
+                grid.Top = _AddMarker(go, "Top", new Vector3(0f, 0f, half.z));
+            }
+            room.GridSystem = grid;
+            // The room's exits as the layout places them ("Exits"), each joined to the room and exit
+            // it leads to when it names them.
+            System.Collections.Generic.List<object> exits = roomData.ContainsKey(DungeonDataKey.Exits) ? roomData[DungeonDataKey.Exits] as System.Collections.Generic.List<object> : new System.Collections.Generic.List<object>();
+            room.Exits = new DungeonRoomExit[exits.Count];
+            for (int i = 0; i < exits.Count; i++)
+            {
+                System.Collections.Generic.Dictionary<string, object> exitData = exits[i] as System.Collections.Generic.Dictionary<string, object>;
+                GameObject exitObject = new GameObject();
+                exitObject.transform.parent = go.transform;
+                room.Exits[i] = exitObject.AddComponent<DungeonRoomExit>();
+                room.Exits[i].InitExit(exitData);
+                if (exitData.ContainsKey(RoomExitDataKey.TargetRoomID) && exitData.ContainsKey(RoomExitDataKey.TargetExitID))
+                {
+                    room.Exits[i].ConnectExit(exitData);
+                }
+            }
             go.SetActive(false);
             m_Rooms[pair.Key] = room;
         }
@@ -229,6 +252,21 @@ public class Dungeon : MonoBehaviour
             }
         }
         Scene3D.Scene3DInstance.SetGridSystem();
+        // The room's exits stand on the grid from the first entry; their cells are the doors that
+        // part the room's zones.
+        System.Collections.Generic.List<Grid> doorGrids = new System.Collections.Generic.List<Grid>();
+        foreach (DungeonRoomExit exit in CurrentRoom.Exits)
+        {
+            if (exit.Shape == null)
+            {
+                exit.InitRoomDefault(CurrentRoom.GridSystem, doorGrids);
+            }
+            else
+            {
+                doorGrids.AddRange(exit.Shape.GridsInShape);
+            }
+        }
+        CurrentRoom.doorOpenEnd = false;
         if (fillBarAmount != null)
         {
             fillBarAmount();
@@ -241,8 +279,14 @@ public class Dungeon : MonoBehaviour
             {
                 if (exit != null && exit.name == exitID)
                 {
-                    mainPC.transform.position = exit.transform.position;
+                    mainPC.transform.position = exit.GetEntryPos();
                 }
+            }
+            // The zone the main PC stands in is where the room's fight and drops take place.
+            if (doorGrids.Count > 0)
+            {
+                CurrentRoom.GridSystem.UpdateZoneBaseOnDoor(doorGrids);
+                CurrentRoom.GridSystem.UpdateCurrentZone(doorGrids, CurrentRoom.Exits, mainPC.transform.position, true);
             }
             if (cameraCtrl != null)
             {
@@ -265,6 +309,13 @@ public class Dungeon : MonoBehaviour
         }
         main.StartCoroutine(GoToDungeonRoom(roomID, exitID, () =>
         {
+            // The team comes in where the main PC entered.
+            foreach (IController pc in main.iCtrlManager.PlayerTeam)
+            {
+                CharController character = pc as CharController;
+                character.SetPosition(main.MainPC.Position);
+                character.UpdateGrid();
+            }
             main.entryExitID = exitID;
             main.PreCreateEnemy(roomID);
             if (onArrived != null)

@@ -8,6 +8,7 @@ public struct DungeonDataKey
 {
     public static readonly string DungeonID = "DungeonID";
     public static readonly string Rooms = "Rooms";
+    public static readonly string Exits = "Exits";
     public static readonly string Pos = "Pos";
     public static readonly string Forward = "Forward";
     public static readonly string Scale = "Scale";

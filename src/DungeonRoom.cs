@@ -29,9 +29,28 @@ public class DungeonRoom : MonoBehaviour
 
     public bool IsWaveDone { get; private set; }
 
+    /// <summary>
+    /// The room's waves are fought: its exits that lead on open, and the first of them, the entry
+    /// aside, is where the team goes next.
+    /// </summary>
     public void SetWaveDone()
     {
         IsWaveDone = true;
+        TELRIRELMainController main = TELRIRELMainController.Instance;
+        main.Dungeon.NextExit = null;
+        for (int i = 0; i < Exits.Length; i++)
+        {
+            if (!Exits[i].hasTarget || Exits[i].ExitID == main.entryExitID)
+                continue;
+            if (main.Dungeon.NextExit == null)
+            {
+                main.Dungeon.NextExit = Exits[i];
+                main.nextExitID = Exits[i].ExitID;
+                main.nextExitTransform = Exits[i].transform;
+                main.nextExitPos = Exits[i].TargetPosition;
+            }
+            main.StartCoroutine(Exits[i].OpenDoor());
+        }
     }
 
     /// <summary>

@@ -91,11 +91,11 @@ public class Grid : Rectangle, System.IComparable
     }
 
     /// <summary>
-    /// A cell no shape stands on.
+    /// A cell no colliding shape stands on (an open door lets walkers through).
     /// </summary>
     public bool IsEmpty
     {
-        get { return m_Shapes.Count == 0; }
+        get { return !m_Shapes.Exists(shape => CollisionShape.HaveCollision(shape.gameObjectType)); }
     }
 
     public bool ContainsAnyDobject
@@ -170,9 +170,38 @@ public class Grid : Rectangle, System.IComparable
         return PathFindPos;
     }
 
+    /// <summary>
+    /// The cell is edge-blocked while any grid edge along it is blocked.
+    /// </summary>
     public void RecalcEdgeBlock()
     {
-        throw new System.NotImplementedException();
+        anyEdgeBlocked = EdgeBlock.EdgeNull;
+        if (m_DataCollector == null)
+            return;
+        for (int i = 0; i < m_DataCollector.edges.Count; ++i)
+        {
+            GridEdge edge = m_DataCollector.edges[i];
+            if (edge.blockedType == BlockedType.Blocked && edge.m_grids.Contains(this))
+            {
+                anyEdgeBlocked = EdgeBlock.EdgeBlocked;
+                return;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The grid vertices at this cell's corners, as the room's collector keeps them.
+    /// </summary>
+    public void CollectVertices(List<GridVertex> output)
+    {
+        if (m_DataCollector == null)
+            return;
+        for (int i = 0; i < m_DataCollector.vertices.Count; ++i)
+        {
+            GridVertex vertex = m_DataCollector.vertices[i];
+            if (System.Array.IndexOf(vertex.m_grids, this) >= 0 && !output.Contains(vertex))
+                output.Add(vertex);
+        }
     }
 
     /// <summary>
@@ -184,8 +213,12 @@ public class Grid : Rectangle, System.IComparable
         return (gValue + hValue).CompareTo(other.gValue + other.hValue);
     }
 
+    /// <summary>
+    /// One more shape folded into a vertex's or an edge's block: a shape that collides blocks, and
+    /// what is blocked stays blocked.
+    /// </summary>
     public static BlockedType GetBlockType(CollisionShape shape, bool haveCollision, BlockedType current)
     {
-        throw new System.NotImplementedException();
+        return haveCollision ? BlockedType.Blocked : current;
     }
 }

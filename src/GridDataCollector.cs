@@ -36,7 +36,21 @@ public class GridDataCollector : MonoBehaviour
     /// </summary>
     public void GetDatas(GridSystem gridSystem)
     {
-        throw new System.NotImplementedException();
+        // Each vertex and edge keeps the indices of its cells (and a vertex those of its edges);
+        // they are joined to the grid system's cells of those indices.
+        for (int i = 0; i < vertices.Count; i++)
+        {
+            int[] grids;
+            int[] edgeIndexes;
+            vertices[i].GetNonSerialized(out grids, out edgeIndexes);
+            gridSystem.RestoreNonSerializedGridVertex(vertices[i], grids, edgeIndexes);
+        }
+        for (int i = 0; i < edges.Count; i++)
+        {
+            int[] grids = edges[i].GetNonSerialized();
+            edges[i].m_grids.Clear();
+            gridSystem.RestoreNonSerializedGridEdge(edges[i], grids);
+        }
     }
 
     /// <summary>
@@ -44,6 +58,13 @@ public class GridDataCollector : MonoBehaviour
     /// </summary>
     public void RestoreDataToGrid(int id, Grid grid)
     {
-        throw new System.NotImplementedException();
+        Grid saved = gridNonSerialized[id];
+        if (saved == null || saved == grid)
+            return;
+        grid.zone = saved.zone;
+        grid.zoneBaseOnDoor = saved.zoneBaseOnDoor;
+        grid.GridHeight = saved.GridHeight;
+        grid.CanCaculateHeight = saved.CanCaculateHeight;
+        grid.anyEdgeBlocked = saved.anyEdgeBlocked;
     }
 }

@@ -164,7 +164,7 @@ public partial class TELRIRELMainController : Scene3D
 
     /// <summary>
     /// Once a room's rounds are fought: after the final room's the won stage returns to the lobby
-    /// by way of its reward; in another room the main PC goes on through the exit it reaches.
+    /// by way of its reward; in another room the main PC goes on through the exit it walks into.
     /// </summary>
     void Update()
     {
@@ -182,7 +182,7 @@ public partial class TELRIRELMainController : Scene3D
         DungeonRoomExit[] exits = Dungeon.CurrentRoom.Exits;
         for (int i = 0; i < exits.Length; ++i)
         {
-            if (exits[i].hasTarget && exits[i].CheckExit(MainPC))
+            if (exits[i].NeedMoveAndOpenDoorCheck(MainPC) && exits[i].CheckExit(MainPC))
             {
                 ChangeRoom(exits[i].TargetRoomID, exits[i].TargetExitID);
                 return;

@@ -527,6 +527,35 @@ public class TreasureManager : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// The pool's source of a drop's model (Model/drop/, a heal ball's SFX/), named as
+    /// CreateTreasure asks the pool for it, made once.
+    /// </summary>
+    public static void PrecreateTreasure(string iID)
+    {
+        bool isHealBall = TELRIRELMainController.Instance.DropDataManager.HealBallsContains(iID);
+        int ItemIDInt = isHealBall ? int.Parse(iID) : BattleInfo.getItemID_Int(iID);
+        if (!CommonData.Instance.mItemTable.HasKey(ItemIDInt))
+        {
+            return;
+        }
+        string ModelName = CommonData.Instance.mItemTable.GetValue<string>(ItemIDInt, "Item_DropModel", null);
+        int ItemQuality = isHealBall ? 0 : BattleInfo.getQuality(iID);
+        if (!isHealBall && iID != "100" && ItemQuality > 0 && !ContainQualityName(ModelName))
+        {
+            ModelName = ModelName + qualityName[ItemQuality];
+        }
+        if (NewObjectPool<TreasureObject>.Instance.IsContainsSource(ModelName))
+        {
+            return;
+        }
+        GameObject pSource = Instantiate(Resources.Load((isHealBall ? "SFX/" : "Model/drop/") + ModelName)) as GameObject;
+        pSource.name = ModelName;
+        TreasureObject tObj = pSource.AddComponent<TreasureObject>();
+        tObj.InitAtPrecreate();
+        NewObjectPool<TreasureObject>.Instance.AddSource(ModelName, tObj);
+    }
+
     public static int GetQuality(string modelName)
     {
         // The first match in table order wins, and -1 means there is no suffix.

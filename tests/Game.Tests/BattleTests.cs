@@ -20,9 +20,11 @@ public class BattleTests
             TELRIRELMainController main = TELRIRELMainController.Instance;
             Assert.Equal("FightingScene", Application.loadedLevelName);
             Assert.IsType<FightingBehavior.Default>(main.manager);
-            // Both rounds of the level are fought in the start room, the second with its own group.
+            // The level's first round is fought in the start room, the second, with its own group, in
+            // the room behind its exit.
             Assert.Equal(0, main.Dungeon.GetRountStartIndex("1001011"));
-            Assert.Equal(2, main.Dungeon.GetRoundsCount("1001011"));
+            Assert.Equal(1, main.Dungeon.GetRountStartIndex("1001012"));
+            Assert.Equal("1001012", main.Dungeon.CurrentRoom.Exits[1].TargetRoomID);
             Assert.Equal(1010001, main.Dungeon.roundInfos[1].enemyInfos[0].m_MonsterID);
             // The level's gold and item, from the enter reply, are the stage's drops.
             Assert.Equal(100, main.DropDataManager.moneyCount);
@@ -33,8 +35,12 @@ public class BattleTests
             HostRun.RunUntil(() => main.MainPC.CharAttr.HP < hp);
             Assert.Equal(10010101, main.Round);
 
-            // With the auto button the hero fights back: both rounds are won and the stage with them.
+            // With the auto button the hero fights back; the room cleared, he walks out by its open
+            // exit into the next room, and wins its round and the stage with it.
             run.Tap("AutoBtn");
+            HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012");
+            Assert.Equal("door2", main.nextExitID);
+            Assert.True((main.Dungeon.NextExit.transform.position - main.MainPC.Position).sqrMagnitude < main.Dungeon.NextExit.SqrExitRadus);
             HostRun.RunUntil(() => main.manager.eResult == FightingBehavior.Manager.EResult.Win);
             Assert.Equal(10010103, main.Round);
             Assert.Equal(5, main.FightState.KillCount);
