@@ -156,9 +156,25 @@ public static class CharMaker
         return npc;
     }
 
+    /// <summary>
+    /// The networked copy of a destructible object takes the monster's numbers, raised by the
+    /// level's force as a monster's are, in the object's type.
+    /// </summary>
     public static void SyncDObject(DObjectController dobject, float attrRate, int monsterID, int levelID, string dobjectType)
     {
-        throw new System.NotImplementedException();
+        CharCreateData data = new CharCreateData();
+        data.EnemyInfo = new Game.EnemyInfo(0, 0);
+        data.EnemyInfo.m_MonsterID = monsterID;
+        data.EnemyInfo.m_MonsterInfo = CommonData.Instance.GetMonsterInfo(monsterID);
+        data.skillIDs = data.EnemyInfo.m_MonsterInfo.m_SkillIDs;
+        dobject.monsterID = monsterID;
+        dobject.Init(data, dobjectType);
+        if (attrRate > 0f && dobject.CharAttr != null)
+        {
+            CharacterAttribute attr = dobject.CharAttr;
+            attr.MaxHP = Mathf.Max(1, (int)(attr.MaxHP * attrRate));
+            attr.HP = attr.MaxHP;
+        }
     }
 
     /// <summary>

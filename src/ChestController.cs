@@ -8,26 +8,54 @@ public class ChestController : DObjectController
     public string ChestType;
     public bool isOpening;
 
+    /// <summary>
+    /// Where the chest's radar mark stands on the HUD (the open-chest button is put there).
+    /// </summary>
     public Vector3 Radar2DPosition
     {
-        get { throw new System.NotImplementedException(); }
+        get { return RadarSprite.Radar2DPosition; }
     }
 
-    public void ChangeRadarTexture(int index)
+    HUDTargetRadarSprite RadarSprite
     {
-        throw new System.NotImplementedException();
-    }
-
-    public void UnselectChest(bool hideDialog)
-    {
-        throw new System.NotImplementedException();
+        get { return HUDObject.HUDRadarPosControl.radarSprite.GetComponent<HUDTargetRadarSprite>(); }
     }
 
     /// <summary>
-    /// Drops the chest into the room once its round is cleared.
+    /// The radar mark takes the colour of the index (the selected chest's first).
+    /// </summary>
+    public void ChangeRadarTexture(int index)
+    {
+        RadarSprite.SwitchSprite((HUDTargetRadarSprite.RadarColor)index);
+    }
+
+    /// <summary>
+    /// The chest is no longer the one the main PC would open: its mark turns back, and the open
+    /// key's dialog closes when asked.
+    /// </summary>
+    public void UnselectChest(bool hideDialog)
+    {
+        TELRIRELMainController main = TELRIRELMainController.Instance;
+        if (main.SelectedChest == this)
+        {
+            main.SelectedChest = null;
+        }
+        ChangeRadarTexture((int)HUDTargetRadarSprite.RadarColor.Radar_YELLOW);
+        if (hideDialog)
+        {
+            main.GameUI.ToggleKeyDialog(false);
+        }
+    }
+
+    /// <summary>
+    /// Drops the chest into the room once its round is cleared: from then on the main PC may
+    /// select and open it.
     /// </summary>
     public void ChestIn()
     {
-        throw new System.NotImplementedException();
+        eICtrlType = EICtrlType.Chest;
+        CanInterAct = true;
+        TELRIRELMainController.Instance.iCtrlManager.AddController(this);
+        HUDObject.HUDRadarPosControl.ToggleRadar(true);
     }
 }

@@ -200,7 +200,7 @@ public class CollisionShape : MonoBehaviour
 
     /// <summary>
     /// After the shape moved, changed its kind or left the grid, the vertices it touched work out
-    /// their block anew; those whose cells no longer hold it let it go.
+    /// their block anew (those whose cells no longer hold it let it go), and so do its cells.
     /// </summary>
     public void ResetCalcEdgeBlock()
     {
@@ -213,6 +213,10 @@ public class CollisionShape : MonoBehaviour
                 touchedGridVertices.RemoveAt(i);
             }
             vertex.UpdateEdgeBlock();
+        }
+        for (int i = 0; i < GridsInShape.Count; i++)
+        {
+            GridsInShape[i].RecalcEdgeBlock();
         }
     }
 

@@ -32,6 +32,13 @@ public class TrapController : DObjectController
     /// </summary>
     public static void SetBuilding(CharAnimation charAnimation, NetworkRemoteCharacter remote)
     {
-        throw new System.NotImplementedException();
+        // The building's footprint stands for the remote character on the grid, so that the two
+        // don't block each other apart.
+        TrapController trap = charAnimation.GetComponentInParent<TrapController>();
+        if (trap != null)
+        {
+            trap.networking = remote;
+            remote.SetCollisionShape(trap.Shape);
+        }
     }
 }

@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The fight's world pieces as the host wires them (the loot of a room, the camera's shake), then the
+// rules they rest on: the grid's blocks and the camera's focus.
+[Collection("Engine")]
+public class WorldTests
+{
+    // The drops of the monsters that die until done, as each hands its treasure manager what it
+    // drops (a manager comes into the room's list as it is handed them, and leaves it once emptied).
+    private static List<string> WatchDrops(TELRIRELMainController main, System.Func<bool> done)
+    {
+        List<string> drops = new List<string>();
+        HashSet<TreasureManager> before = new HashSet<TreasureManager>();
+        HostRun.RunUntil(() =>
+        {
+            HashSet<TreasureManager> now = new HashSet<TreasureManager>();
+            BetterList<TreasureManager> managers = main.Dungeon.CurrentRoom.treasureManagers;
+            for (int i = 0; i < managers.size; i++)
+            {
+                if (now.Add(managers[i]) && !before.Contains(managers[i]))
+                {
+                    drops.Add(string.Join(" ", managers[i].dropInfos.ConvertAll(d => d.Key + "x" + d.Value)));
+                }
+            }
+            before = now;
+            return done();
+        });
+        drops.Sort();
+        return drops;
+    }
+
+    [Fact]
+    public void Each_room_s_monsters_drop_its_share_of_the_level_s_gold_and_items_and_the_hero_s_blows_shake_the_camera()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            BattleInfo battle = Singleton<BattleInfo>.Instance;
+            battle.teamGroupID = 1;
+            battle.EnterInstance(100101, () => battle.ToFightingScene(true), false);
+            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            TELRIRELMainController main = TELRIRELMainController.Instance;
+            run.Tap("AutoBtn");
+
+            // The hero's attack pose shakes the camera, and the monsters with it.
+            HostRun.RunUntil(() => main.Monsters.Exists(m => m.GetComponentInChildren<ShakeGameObject>() != null));
+
+            // The level's 100 gold is halved over the two rooms: the first room's three monsters
+            // share 50, the remainder to the last, and their drops come out of the treasure pool.
+            Assert.Equal(new[] { "100x16", "100x16", "100x18" }, WatchDrops(main, () => main.Dungeon.CurrentRoom.RoomID == "1001012"));
+            Assert.Contains(main.TreasurePool.GetComponentsInChildren<TreasureObject>(true), t => t.name == "drop_money");
+
+            // The second room's two share the other 50, the first of them to die the level's item.
+            Assert.Equal(new[] { "100x25", "100x25 30001x1" }, WatchDrops(main, () => main.manager.eResult == FightingBehavior.Manager.EResult.Win));
+        }
+    }
+
+    [Fact]
+    public void A_colliding_shape_blocks_the_grid_vertices_and_edge_it_covers_until_it_lets_walkers_through()
+    {
+        GridDataCollector collector = new GameObject("grid").AddComponent<GridDataCollector>();
+        Grid left = new Grid(0, new Vector3(0.5f, 0f, 0.5f), Vector3.one, collector);
+        Grid right = new Grid(1, new Vector3(1.5f, 0f, 0.5f), Vector3.one, collector);
+        // The edge the two cells share, from (1, 0, 0) to (1, 0, 1).
+        GridVertex bottom = new GridVertex(new Vector3(1f, 0f, 0f), collector);
+        GridVertex top = new GridVertex(new Vector3(1f, 0f, 1f), collector);
+        bottom.m_grids[0] = top.m_grids[0] = left;
+        bottom.m_grids[1] = top.m_grids[1] = right;
+        GridEdge edge = new GridEdge(bottom, top, collector);
+        edge.m_grids.Add(left);
+        edge.m_grids.Add(right);
+
+        // A door standing on the edge, closed to walkers.
+        GameObject door = new GameObject("door");
+        door.transform.position = new Vector3(1f, 0f, 0.5f);
+        CollisionShape shape = door.AddComponent<CollisionShape>();
+        shape.Init(door.transform, 0.8f, GameObjectType.SceneObjects);
+        shape.GridsInShape.AddRange(new[] { left, right });
+        left.UpdateContains(shape);
+        right.UpdateContains(shape);
+        shape.SetGridEdgeBlock();
+        Assert.Equal(Grid.BlockedType.Blocked, bottom.blockedType);
+        Assert.Equal(Grid.BlockedType.Blocked, edge.blockedType);
+        Assert.Equal(Grid.EdgeBlock.EdgeBlocked, left.anyEdgeBlocked);
+        Assert.False(left.IsEmpty);
+
+        // Opened, it blocks nothing and its cells let walkers through.
+        shape.gameObjectType = GameObjectType.OpenedDoor;
+        shape.ResetCalcEdgeBlock();
+        Assert.Equal(Grid.BlockedType.NoBlocked, top.blockedType);
+        Assert.Equal(Grid.BlockedType.NoBlocked, edge.blockedType);
+        Assert.True(left.AllEdgeClear);
+        Assert.True(left.IsEmpty);
+
+        // Gone from its cells, the vertices let it go.
+        left.RemoveFromContains(shape);
+        right.RemoveFromContains(shape);
+        shape.ResetCalcEdgeBlock();
+        Assert.Empty(shape.touchedGridVertices);
+        Assert.DoesNotContain(shape, bottom.m_shapes);
+        Engine.Reset();
+    }
+
+    [Fact]
+    public void The_camera_flies_to_its_focus_holds_there_and_goes_back_to_its_target()
+    {
+        try
+        {
+            SmoothFollow camera = new GameObject("camera").AddComponent<SmoothFollow>();
+            Transform hero = new GameObject("hero").transform;
+            Transform spot = new GameObject("spot").transform;
+            spot.position = new Vector3(20f, 0f, 0f);
+            camera.ChangeTarget(hero, SmoothFollow.CameraState.NormalTargeting);
+            bool arrived = false, ended = false;
+            camera.FocusOn(spot, () => arrived = true, () => { }, () => ended = true);
+            Assert.Equal(SmoothFollow.CameraState.Focusing, camera.currentState);
+            Assert.False(camera.CanDoState(SmoothFollow.CameraState.Skill));
+
+            HostRun.RunUntil(() => arrived);
+            Assert.True(camera.transform.position.x > 19f);
+            Assert.False(ended);
+            HostRun.RunUntil(() => ended);
+            Assert.Same(hero, camera.target);
+            Assert.Equal(SmoothFollow.CameraState.NormalTargeting, camera.currentState);
+
+            // Focused to stay, it follows the new focus from then on.
+            camera.FocusOn(spot, false, null);
+            HostRun.Frames(60);
+            Assert.Same(spot, camera.target);
+        }
+        finally
+        {
+            Engine.Reset();
+        }
+    }
+}
