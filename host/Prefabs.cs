@@ -195,7 +195,23 @@ public static class Prefabs
         },
         { "UILocal/HUD/HUD_HPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
         { "UILocal/HUD/HUD_BossHPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
-        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/HUD_GamePadButton", go =>
+            {
+                HUDGamepadButton pad = go.GetComponent<HUDGamepadButton>();
+                Hide(pad.cutsceneBtnPosCtrl);
+                // The attack, skill and dodge buttons are rapid-fire buttons, each with its cooldown's slider,
+                // mask and seconds label.
+                foreach (string field in new[] { "_pMusoBtn", "_pSkillBtn", "_pSkill2Btn", "_pSkill3Btn", "_pDodgeBtn" })
+                {
+                    UIButton button = (UIButton)typeof(HUDGamepadButton).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pad);
+                    HUDPadRapidFire rapid = button.gameObject.AddComponent<HUDPadRapidFire>();
+                    rapid.uiButton = button;
+                    button.gameObject.AddComponent<UISlider>();
+                    rapid.maskSprite = Build(button.gameObject, "maskSprite", typeof(UISprite)).GetComponent<UISprite>();
+                    rapid.pCDLabel = Build(button.gameObject, "pCDLabel", typeof(UILabel)).GetComponent<UILabel>();
+                }
+            }
+        },
         { "UILocal/Prefabs/LoginScreen", go =>
             {
                 // Its buttons send their message to the window; its inputs show on a label of the dynamic font.

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 
-public partial class TELRIRELMainController : Scene3D
+public partial class TELRIRELMainController : Scene3D, IHUDControllerActor
 {
 	/// <summary>
 	/// Replaces a with the next hero in its exchange list. b takes a's slot in every camp and team
@@ -851,4 +851,53 @@ public partial class TELRIRELMainController : Scene3D
 		GameUI.ToggleHUD(true, false, true);
 		PlayStartFight();
 	}
+
+	#region HUD controller
+	// The gamepad's buttons (HUDGamepadButton.Init): attack, dodge, the three skills, then the
+	// gamepad keys for auto, pause and the first two team members after the main PC.
+	public void OnHCButton1()
+	{
+		MainPC.DoAttack();
+	}
+
+	public void OnHCButton2()
+	{
+		MainPC.DoDodge();
+	}
+
+	public void OnHCButton3()
+	{
+		MainPC.DoSkill(1);
+	}
+
+	public void OnHCButton4()
+	{
+		MainPC.DoSkill(2);
+	}
+
+	public void OnHCButton5()
+	{
+		MainPC.DoSkill(3);
+	}
+
+	public void OnHCButton6()
+	{
+		GameUI.m_ctrl.HUD_LevelOption.OnAutoButtonClick();
+	}
+
+	public void OnHCButton7()
+	{
+		GameUI.m_ctrl.HUD_LevelOption.OnPauseButtonClick();
+	}
+
+	public void OnHCButton8()
+	{
+		ChangePC(1);
+	}
+
+	public void OnHCButton9()
+	{
+		ChangePC(2);
+	}
+	#endregion
 }

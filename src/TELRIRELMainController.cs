@@ -392,6 +392,9 @@ public partial class TELRIRELMainController : Scene3D
         SetBarFillAmount();
         yield return null;
 
+        // The gamepad's buttons act on this controller.
+        GameUI.m_GamePad._HUDControllerActor = this;
+        GameUI.m_GamePad.Init();
         GameUI.ResetGamePadIcon();
         SetBarFillAmount();
         yield return null;
