@@ -108,9 +108,13 @@ public static class CharMaker
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The hero that the owner turns into by an exchange skill (type 400): a hero of the owner's
+    /// kind and camp at the skill's level, which FightEffect keeps aside until the exchange.
+    /// </summary>
     public static GameObject CreateExChangeCtrl(int heroID, int level, CharController owner)
     {
-        throw new System.NotImplementedException();
+        return CreateCharacter(new Hero(heroID, 1, level, 0), owner.eICtrlType, owner.Camp, false);
     }
 
     public static NPCController PreCreateMonster(Game.MonsterInfo monsterInfo)

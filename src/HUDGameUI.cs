@@ -40,6 +40,7 @@ public class HUDGameUI : UIPageManager
     public GameObject pVictory;
     public GameObject pLose;
     public GameObject pFinish;
+    public UILabel BossName;
 
     /// <summary>
     /// Called when the HUD timer is switched on, so a networked game can start its clock.
@@ -160,12 +161,23 @@ public class HUDGameUI : UIPageManager
 
     public void InitQTEEvent()
     {
-        throw new NotImplementedException();
+        // The QTE prompts get their own panel over the control page's.
+        QTEEvent.Init(m_ctrl.contents, m_ctrl.PagePanel.depth + 1);
     }
 
     public void PrecreateHUDBars()
     {
-        throw new NotImplementedException();
+        // The bars the fight will need wait in the pool on the HUD layer, made ahead of it.
+        HUDScreen hudScreen = m_base.HUD_Screen;
+        for (int i = 0; i < CurrentHUDNeed; i++)
+        {
+            GameObject go = new GameObject(typeof(HUDPoolObject).Name);
+            go.transform.parent = hudScreen.transform;
+            HUDPoolObject hudObject = go.AddComponent<HUDPoolObject>();
+            hudObject.sourceName = typeof(HUDPoolObject).Name;
+            hudObject.Initialize(go, hudScreen);
+            NewObjectPool<HUDPoolObject>.Instance.Add(hudObject);
+        }
     }
 
     public void ActiveHUDControlls()
@@ -248,9 +260,42 @@ public class HUDGameUI : UIPageManager
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// The controls that ToggleHUD hid, to show again as they were.
+    /// </summary>
+    List<GameObject> m_HiddenControls = new List<GameObject>();
+
     public void ToggleHUD(bool show, bool canMove = true, bool immediately = true)
     {
-        m_ctrl.contents.SetActive(show);
+        // The level option stays for its dialogs (pause, options), which show over the hidden
+        // HUD; its buttons go with the other controls.
+        if (show)
+        {
+            for (int i = 0; i < m_HiddenControls.Count; i++)
+            {
+                m_HiddenControls[i].SetActive(true);
+            }
+            m_HiddenControls.Clear();
+        }
+        else
+        {
+            List<GameObject> controls = new List<GameObject> { m_ctrl.HUD_LevelOption.PauseBtn.gameObject, m_ctrl.HUD_LevelOption.AutoBtn.gameObject };
+            foreach (Transform child in m_ctrl.contents.transform)
+            {
+                if (child != m_ctrl.HUD_LevelOption.transform)
+                {
+                    controls.Add(child.gameObject);
+                }
+            }
+            for (int i = 0; i < controls.Count; i++)
+            {
+                if (controls[i].activeSelf)
+                {
+                    controls[i].SetActive(false);
+                    m_HiddenControls.Add(controls[i]);
+                }
+            }
+        }
         EnableCharacterMove = canMove;
     }
 
@@ -280,7 +325,9 @@ public class HUDGameUI : UIPageManager
 
     public void IsUseCutsceneObject(bool use)
     {
-        throw new NotImplementedException();
+        // While the main PC rides a cutscene object (an elevator) the buttons and the joystick rest.
+        m_GamePad.ToggleButton(!use);
+        EnableCharacterMove = !use;
     }
 
     public void ToggleKeyDialog(bool show)
@@ -295,7 +342,9 @@ public class HUDGameUI : UIPageManager
 
     public void SetBossUI(bool show, string bossName)
     {
-        throw new NotImplementedException();
+        // The boss's name while it makes its entrance.
+        BossName.text = bossName;
+        BossName.gameObject.SetActive(show);
     }
 
     public GameObject CreateSignpost()
@@ -305,7 +354,10 @@ public class HUDGameUI : UIPageManager
 
     public GameObject CreateBtnArrow()
     {
-        throw new NotImplementedException();
+        // The arrow pointing at a button waits out of view until ButtonManager places it.
+        GameObject arrow = NGUITools.AddChild(m_ctrl.contents, Resources.Load("UILocal/Prefabs/HUD_BtnArrow") as GameObject);
+        arrow.transform.localPosition = OutScreenPos;
+        return arrow;
     }
     #endregion
 
@@ -391,12 +443,13 @@ public class HUDGameUI : UIPageManager
 
     public void ShowGainInfo(GainInfo.EGainInfoType type, int quality)
     {
-        throw new NotImplementedException();
+        // The reward board counts what was picked up: the gold up to the drops' total, or one item more.
+        m_ctrl.HUD_Rewards.GetReward(type == GainInfo.EGainInfoType.Gold);
     }
 
     public void ShowTreasureInfo(TreasureObject treasure, Transform dropName, string name)
     {
-        throw new NotImplementedException();
+        m_base.HUD_Treasure.AddTreasureInfo(treasure, dropName, name);
     }
 
     public void HideTreasureInfo(TreasureObject treasure)
@@ -505,7 +558,8 @@ public class HUDGameUI : UIPageManager
 
     public void SetFriendIcon(int index, Texture texture)
     {
-        throw new NotImplementedException();
+        // The mercenaries' portraits follow the players' on the same stack (HUDCharacterState.FriendInit).
+        m_ctrl.HUD_PlayerStats.character[Scene3D.Scene3DInstance.iCtrlManager.PlayerTeam.Count + index].SetTexture(texture, -1, -1);
     }
 
     public void SetEnemyIcon(int index, Texture texture)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// Mission banner at the bottom of the battle HUD, and the goblin mission mark.
@@ -6,6 +7,7 @@ using UnityEngine;
 public class HUDMissionInfo : MonoBehaviour
 {
     public GameObject m_GoblinMission;
+    public UILabel m_MissionLabel;
 
     public void SetGoblinMission(bool show)
     {
@@ -17,6 +19,22 @@ public class HUDMissionInfo : MonoBehaviour
     /// </summary>
     public void ShowMission(string text, float duration, float delay, bool sound, bool stay = false, bool timed = false)
     {
-        throw new System.NotImplementedException();
+        // The banner replaces the one shown; the page may have been turned off for the fight's start.
+        gameObject.SetActive(true);
+        StopAllCoroutines();
+        StartCoroutine(_ShowMission(text, duration, delay));
+    }
+
+    IEnumerator _ShowMission(string text, float duration, float delay)
+    {
+        m_MissionLabel.gameObject.SetActive(false);
+        if (delay > 0f)
+        {
+            yield return new WaitForSeconds(delay);
+        }
+        m_MissionLabel.text = text;
+        m_MissionLabel.gameObject.SetActive(true);
+        yield return new WaitForSeconds(duration);
+        m_MissionLabel.gameObject.SetActive(false);
     }
 }

@@ -12,6 +12,13 @@ public class SetParticleDepth : MonoBehaviour
 
     public void Init()
     {
-        throw new System.NotImplementedException();
+        // Sorted by the panel's order, then the widget depth: over the sprite in the sprite's panel,
+        // else at the panel's depth, with the offset on top.
+        UIPanel target = sprite != null ? sprite.panel : panel;
+        if (renderer == null || target == null)
+        {
+            return;
+        }
+        renderer.sortingOrder = target.sortingOrder + (sprite != null ? sprite.depth + 1 : target.depth) + Depth;
     }
 }

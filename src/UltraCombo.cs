@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// The ultra combo (UC) charging settings, read from the UC_setting table.
 /// </summary>
@@ -39,6 +41,14 @@ public class UltraCombo
     /// </summary>
     public int GetUltraComboMaxAmount(int levelIndex)
     {
-        throw new System.NotImplementedException();
+        // UC_MaxAmount lists the amount of each level; the levels past its end keep the last.
+        List<string> amounts;
+        if (!CommonData.Instance.mUltraComboTable.m_mapData.TryGetValue("UC_MaxAmount", out amounts) || amounts.Count == 0)
+        {
+            return 0;
+        }
+        int amount;
+        int.TryParse(amounts[System.Math.Min(levelIndex, amounts.Count - 1)], out amount);
+        return amount;
     }
 }
