@@ -48,6 +48,9 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
         { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
+        { "UILocal/HUD/HUD_QTE_2S", typeof(HUDQTE) },
+        { "UILocal/HUD/HUD_QTE_combo", typeof(HUDQTE) },
+        { "UILocal/HUD/HUD_QTE_Slash", typeof(HUDQTE) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -212,6 +215,9 @@ public static class Prefabs
                 }
             }
         },
+        // The QTE prompts' prefabs, one a kind (HUDQTEEvent.PrefabNames).
+        { "UILocal/HUD/HUD_QTE_combo", go => go.GetComponent<HUDQTE>().Type = HUDQTE.QTE_Type.MutiPress },
+        { "UILocal/HUD/HUD_QTE_Slash", go => go.GetComponent<HUDQTE>().Type = HUDQTE.QTE_Type.Slash },
         { "UILocal/Prefabs/LoginScreen", go =>
             {
                 // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
@@ -335,6 +341,7 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its

@@ -161,8 +161,15 @@ public class HUDGameUI : UIPageManager
 
     public void InitQTEEvent()
     {
-        // The QTE prompts get their own panel over the control page's.
-        QTEEvent.Init(m_ctrl.contents, m_ctrl.PagePanel.depth + 1);
+        // Made once the fight's controller holds this HUD (HUDQTEEvent removes itself before), with
+        // its own panel over the HUD's.
+        if (QTEEvent == null)
+        {
+            GameObject go = NGUITools.AddChild(gameObject);
+            go.name = "HUD_QTEEvent";
+            QTEEvent = go.AddComponent<HUDQTEEvent>();
+        }
+        QTEEvent.Init(gameObject, GetComponent<UIPanel>().depth + 1);
     }
 
     public void PrecreateHUDBars()

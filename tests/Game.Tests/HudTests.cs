@@ -1,0 +1,155 @@
+using UnityEngine;
+using Xunit;
+
+// The fight's controls as the host wires them, in a normal stage entered as the team choice enters
+// it, without auto-battle; then the rules of the HUD pieces they rest on.
+[Collection("Engine")]
+public class HudTests
+{
+    static TELRIRELMainController EnterStage()
+    {
+        BattleInfo battle = Singleton<BattleInfo>.Instance;
+        battle.teamGroupID = 1;
+        battle.EnterInstance(100101, () => battle.ToFightingScene(true), false);
+        HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+        TELRIRELMainController main = TELRIRELMainController.Instance;
+        HostRun.RunUntil(() => main.MonstersStillAlive.Count == 3);
+        return main;
+    }
+
+    [Fact]
+    public void A_skill_button_uses_the_heros_skill_while_its_cooldown_and_MP_allow()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterStage();
+            PCController hero = main.MainPC;
+            FightSkill skill = hero.Influence.m_Skills[0];
+            int mp = hero.CharAttr.MP;
+
+            run.Tap("_pSkillBtn");
+            Assert.True(hero.CharAnimation.IsPlayingSkill);
+            Assert.True(skill.IsCoolDowning);
+            Assert.Equal(mp - skill.MPCost, hero.CharAttr.MP);
+            HostRun.Frames(2);
+            Assert.Equal("5", GameObject.Find("_pSkillBtn/pCDLabel").GetComponent<UILabel>().text);
+
+            // Tapped again within its cooldown, nothing is spent.
+            HostRun.RunUntil(() => !hero.CharAnimation.IsPlayingSkill);
+            run.Tap("_pSkillBtn");
+            Assert.Equal(mp - skill.MPCost, hero.CharAttr.MP);
+
+            // Cooled down, but with too little MP, it is refused.
+            skill.CutLastCoolDownTime(-skill.CoolDown);
+            hero.CharAttr.MP = skill.MPCost - 1;
+            run.Tap("_pSkillBtn");
+            Assert.False(skill.IsCoolDowning);
+            Assert.False(hero.CharAnimation.IsPlayingSkill);
+        }
+    }
+
+    [Fact]
+    public void The_pause_button_stops_the_fight_under_its_dialog()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterStage();
+            run.Tap("PauseBtn");
+            Assert.True(PauseController.Instance.UIPause);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(main.GameUI.m_ctrl.HUD_LevelOption.PauseDialog.activeInHierarchy);
+            Assert.False(main.GameUI.m_GamePad.gameObject.activeInHierarchy);
+
+            // Nothing moves while paused: no blow lands, the level's clock stands.
+            int hp = main.MainPC.CharAttr.HP;
+            string time = main.GameUI.m_ctrl.HUD_LevelInfo.labTimeValue.text;
+            HostRun.Frames(90);
+            Assert.Equal(hp, main.MainPC.CharAttr.HP);
+            Assert.Equal(time, main.GameUI.m_ctrl.HUD_LevelInfo.labTimeValue.text);
+
+            // Continuing brings the controls back as they were (the enemy team's portraits stay hidden).
+            PauseController.Instance.UIPause = false;
+            main.GameUI.ToggleHUD(true);
+            Assert.True(main.GameUI.m_GamePad.gameObject.activeInHierarchy);
+            Assert.False(main.GameUI.m_ctrl.HUD_EnemyPlayerStats.gameObject.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+        }
+    }
+
+    [Fact]
+    public void The_auto_button_steps_the_speed_up_to_the_VIP_levels_limit()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterStage();
+            // VIP 1 fights at up to speed 2 (vip's AutoSpeed).
+            Assert.Equal(2, Singleton<BattleInfo>.Instance.MaxAutoSpeed);
+            run.Tap("AutoBtn");
+            Assert.True(Singleton<Option>.Instance.autoFightingEnabled);
+            run.Tap("AutoBtn");
+            Assert.Equal(2, Singleton<Option>.Instance.autoFightingSpeed);
+            Assert.Equal(1.5f, main.VIPspeedReal);
+
+            // Speed 3 needs VIP 2: the notice, back to speed 1, and auto-battle off.
+            run.Tap("AutoBtn");
+            Assert.Equal("VIP 2 unlocks this speed.", GameObject.Find("UIauto_finish/Label").GetComponent<UILabel>().text);
+            Assert.Equal(1, Singleton<Option>.Instance.autoFightingSpeed);
+            Assert.Equal(1f, main.VIPspeedReal);
+            Assert.False(Singleton<Option>.Instance.autoFightingEnabled);
+        }
+    }
+
+    [Fact]
+    public void The_fights_banners_and_bars_come_and_go_as_told()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterStage();
+            HUDGameUI ui = main.GameUI;
+
+            // The mission banner shows after its delay for its duration.
+            HUDMissionInfo mission = ui.m_ctrl.HUD_Bottom;
+            mission.ShowMission("Defeat them all", 1f, 1f, false);
+            Assert.False(mission.m_MissionLabel.gameObject.activeInHierarchy);
+            HostRun.Frames(40);
+            Assert.Equal("Defeat them all", mission.m_MissionLabel.text);
+            Assert.True(mission.m_MissionLabel.gameObject.activeInHierarchy);
+            HostRun.Frames(40);
+            Assert.False(mission.m_MissionLabel.gameObject.activeInHierarchy);
+
+            // The letterbox slides in and out, then calls back.
+            bool shown = false;
+            ui.pMovieScreen.Show(() => shown = true);
+            HostRun.RunUntil(() => shown);
+            Assert.True(ui.pMovieScreen.gameObject.activeSelf);
+            bool hidden = false;
+            ui.pMovieScreen.Hide(() => hidden = true);
+            HostRun.RunUntil(() => hidden);
+            Assert.False(ui.pMovieScreen.gameObject.activeSelf);
+
+            // The boss's name while it enters, and the controls at rest on a cutscene object.
+            ui.SetBossUI(true, "Goblin King");
+            Assert.Equal("Goblin King", ui.BossName.text);
+            ui.IsUseCutsceneObject(true);
+            Assert.False(ui.EnableCharacterMove);
+            Assert.False(ui.m_GamePad._pButtonsRapidFire[1].GetSceneEnabling().Enable);
+
+            // A QTE prompt slows the fight while it waits for its touch; the host has no touch screen, so
+            // it ends unmet and the time scale comes back.
+            ui.InitQTEEvent();
+            ui.AddQTE(HUDQTE.QTE_Type.MutiPress, 0f, 0f, 3, 0.1f, 0.5f, 0f, 0f, 0.5f);
+            HUDQTE qte = ui.QTEEvent.currentQTE;
+            Assert.Equal(HUDQTE.QTE_Type.MutiPress, qte.Type);
+            Assert.True(qte.gameObject.activeSelf);
+            Assert.Equal(0.5f, Time.timeScale);
+            HostRun.RunUntil(() => Time.timeScale == 1f);
+            Assert.False(qte.Succeed);
+            Assert.False(qte.gameObject.activeSelf);
+
+            // Each UC level holds more, and the levels past the table keep its last amount.
+            UltraCombo uc = main.GetUltraComboData();
+            Assert.Equal(150, uc.GetUltraComboMaxAmount(1));
+            Assert.Equal(200, uc.GetUltraComboMaxAmount(7));
+        }
+    }
+}
