@@ -51,6 +51,7 @@ public static class Prefabs
         { "UILocal/HUD/HUD_QTE_2S", typeof(HUDQTE) },
         { "UILocal/HUD/HUD_QTE_combo", typeof(HUDQTE) },
         { "UILocal/HUD/HUD_QTE_Slash", typeof(HUDQTE) },
+        { "UILocal/Prefabs/TreasureInfo", typeof(HUDTreasureInfo) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -342,6 +343,10 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
+        // The reward board's gold and item counts; a dropped treasure's name, with a label a quality giving its colours.
+        { "UILocal/Prefabs/HUD_Rewards", new[] { ("qualityLevel0/Label", typeof(UILabel)), ("qualityLevel1/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/TreasureInfo", new[] { ("Quality1", typeof(UILabel)), ("Quality2", typeof(UILabel)), ("Quality3", typeof(UILabel)),
+            ("Quality4", typeof(UILabel)), ("Quality5", typeof(UILabel)), ("Quality6", typeof(UILabel)) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
@@ -438,6 +443,7 @@ public static class Prefabs
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
         { "UIAram_loading.listhero", 4 },
+        { "HUDPlayerRewards.qualityLevel", 2 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.

@@ -392,9 +392,12 @@ public partial class TELRIRELMainController : Scene3D
         SetBarFillAmount();
         yield return null;
 
-        // The gamepad's buttons act on this controller.
+        // The gamepad's buttons act on this controller; the reward board and the dropped
+        // treasures' names get ready.
         GameUI.m_GamePad._HUDControllerActor = this;
         GameUI.m_GamePad.Init();
+        GameUI.m_ctrl.HUD_Rewards.Init();
+        GameUI.m_base.HUD_Treasure.InitTreasureInfoManager();
         GameUI.ResetGamePadIcon();
         SetBarFillAmount();
         yield return null;

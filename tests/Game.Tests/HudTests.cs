@@ -146,6 +146,14 @@ public class HudTests
             Assert.False(qte.Succeed);
             Assert.False(qte.gameObject.activeSelf);
 
+            // A picked-up item counts on the reward board (the stage drops one); a dropped treasure shows
+            // its name.
+            ui.ShowGainInfo(GainInfo.EGainInfoType.Item, 2);
+            Assert.Equal("1", GameObject.Find("qualityLevel1/Label").GetComponent<UILabel>().text);
+            TreasureObject treasure = new GameObject("Iron Gear").AddComponent<TreasureObject>();
+            ui.ShowTreasureInfo(treasure, null, "Iron Gear 1");
+            Assert.Equal("Iron Gear 1", treasure.TreasureInfo.label.text);
+
             // Each UC level holds more, and the levels past the table keep its last amount.
             UltraCombo uc = main.GetUltraComboData();
             Assert.Equal(150, uc.GetUltraComboMaxAmount(1));
