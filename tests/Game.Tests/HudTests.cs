@@ -154,6 +154,17 @@ public class HudTests
             ui.ShowTreasureInfo(treasure, null, "Iron Gear 1");
             Assert.Equal("Iron Gear 1", treasure.TreasureInfo.label.text);
 
+            // An exchange effect (skill type 400) makes the hero it turns its owner into ahead: out of the
+            // fight, of the owner's camp, at the effect's level.
+            EffectTable exchange = new EffectTable(4000001);
+            FightEffect effect = new FightEffect(ref exchange, main.MainPC);
+            effect.Init(1, 0);
+            PCController other = effect.pPreCreatePCtrl;
+            Assert.Equal(10201, other.CharAttr.HeroID);
+            Assert.Equal(main.MainPC.Camp, other.Camp);
+            Assert.False(other.gameObject.activeSelf);
+            Assert.Equal(-1, other.TeamIndex);
+
             // Each UC level holds more, and the levels past the table keep its last amount.
             UltraCombo uc = main.GetUltraComboData();
             Assert.Equal(150, uc.GetUltraComboMaxAmount(1));
