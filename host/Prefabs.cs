@@ -169,6 +169,8 @@ public static class Prefabs
                 option.AutoBtn.gameObject.AddComponent<UIButton>();
                 option.PauseBtn.gameObject.AddComponent<UIButton>();
                 Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+                // The pause dialog's continue button.
+                Message(option.PauseDialog, "ContinueBtn", "OnContinueClick");
             }
         },
         { "UILocal/Prefabs/HUD_PlayerStats", go =>
@@ -211,7 +213,7 @@ public static class Prefabs
             {
                 HUDGameUI ui = go.GetComponent<HUDGameUI>();
                 Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
-                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish);
+                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish, ui.RedScreen);
             }
         },
     };
@@ -319,6 +321,8 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
+        // The revive countdown shows on its label.
+        { "UILocal/Prefabs/HUD_BasePagePanel", new[] { ("DeadMessageCountdown/Label", typeof(UILabel)) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
@@ -465,6 +469,7 @@ public static class Prefabs
         { (typeof(UIGuildGiftAssignList), "_object_prefab"), typeof(UIGuildGiftAssignListSlot) },
         { (typeof(UIGuildGiftAssignListSlot), "_line_Perfab"), typeof(UIGuildGiftAssignListItem) },
         { (typeof(UIGuildRankIcon), "_buy_UI"), typeof(UIPanel) },
+        { (typeof(HUDLevelOption), "PauseDialog"), typeof(HUDOptionDialog) },
     };
 
     // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie

@@ -40,6 +40,7 @@ public class HUDGameUI : UIPageManager
     public GameObject pVictory;
     public GameObject pLose;
     public GameObject pFinish;
+    public GameObject RedScreen;
 
     /// <summary>
     /// Called when the HUD timer is switched on, so a networked game can start its clock.
@@ -58,6 +59,11 @@ public class HUDGameUI : UIPageManager
     public int CurrentHUDNeed = 0;
 
     public bool IsFading { get; private set; }
+
+    /// <summary>
+    /// Set once the fight's end is being shown: the HUD stays as it is from then on.
+    /// </summary>
+    bool m_bNeverCanToggle = false;
 
     public bool IsFadingBlackPage
     {
@@ -233,29 +239,69 @@ public class HUDGameUI : UIPageManager
         }
     }
 
+    /// <summary>
+    /// The red edge over the screen while the main PC's HP is low.
+    /// </summary>
     public void ShowRedScreen(bool yes)
     {
-        throw new NotImplementedException();
+        RedScreen.SetActive(yes);
     }
 
+    /// <summary>
+    /// The whole team is down: the fight waits behind the dialog that offers the next revive at
+    /// its gem price (ResumeChance, by the revive's number) or giving up; past the table's last
+    /// revive only giving up is left.
+    /// </summary>
     public void TurnOnDeadDialog()
     {
-        throw new NotImplementedException();
+        ToggleHUD(false, false);
+        int count = Singleton<MainPlayer>.Instance.ReviveCount + 1;
+        EventDelegate giveUp = new EventDelegate(() => FightingBehavior.Manager.Instance.LeaveInstanceToServer(true, true));
+        if (!CommonData.Instance.mResumeChanceTable.HasKey(count))
+        {
+            Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, Localization.Get("UI20346"), giveUp);
+            return;
+        }
+        uint price = CommonData.Instance.mResumeChanceTable.GetValue<uint>(count, "Gem", 0);
+        Singleton<CUIManager>.Instance.ShowDialog(string.Empty, string.Empty, Localization.Get("UI20346"), Localization.Get("UI20347") + " x" + price,
+            new EventDelegate(() => Revive(price)), giveUp);
+    }
+
+    /// <summary>
+    /// With too few gems the revive is refused before the server is asked, and the dead dialog
+    /// comes back; else the server takes the price (fighting/revive) and the team stands up again.
+    /// </summary>
+    void Revive(uint price)
+    {
+        if (Singleton<MainPlayer>.Instance.Gem < price)
+        {
+            Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, Localization.Get("UI20348"), new EventDelegate(TurnOnDeadDialog));
+            return;
+        }
+        Singleton<BattleInfo>.Instance.Revive(() =>
+        {
+            ToggleHUD(true);
+            Scene3D.Scene3DInstance.ReviveAll();
+        });
     }
 
     public void NeverCanToggle()
     {
-        throw new NotImplementedException();
+        m_bNeverCanToggle = true;
     }
 
     public void ToggleHUD(bool show, bool canMove = true, bool immediately = true)
     {
+        if (m_bNeverCanToggle)
+            return;
         m_ctrl.contents.SetActive(show);
         EnableCharacterMove = canMove;
     }
 
     public void ToggleHUDByIndex(int index, bool show = true, bool canMove = true, bool immediately = true)
     {
+        if (m_bNeverCanToggle)
+            return;
         Transform contents = m_ctrl.contents.transform;
         if (index < contents.childCount)
         {
@@ -414,9 +460,16 @@ public class HUDGameUI : UIPageManager
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// The seconds left before the main PC revives, shown while they count down; 0 hides them.
+    /// </summary>
     public void UpdateDeadMessage(float countTime)
     {
-        throw new NotImplementedException();
+        DeadMessageCountdown.gameObject.SetActive(countTime > 0f);
+        if (countTime > 0f)
+        {
+            DeadMessageCountdown.GetComponentInChildren<UILabel>().text = countTime.ToString();
+        }
     }
 
     public void ARAM_ShowDeadMessage(float reviveTime)

@@ -5,8 +5,13 @@ using UnityEngine;
 /// </summary>
 public class HUDOptionDialog : MonoBehaviour, IDialog
 {
+    /// <summary>
+    /// The pause ends: the dialog closes, the HUD comes back and time flows again.
+    /// </summary>
     public void OnContinueClick()
     {
-        throw new System.NotImplementedException();
+        gameObject.SetActive(false);
+        Scene3D.Scene3DInstance.GameUI.ToggleHUD(true);
+        PauseController.Instance.UIPause = false;
     }
 }

@@ -116,9 +116,14 @@ public class Influence : MonoBehaviour
         IsChangeAtkActived = false;
     }
 
+    /// <summary>
+    /// The character comes back from death with nothing acting on it; the caller refills its HP
+    /// and MP and returns it to the fight.
+    /// </summary>
     public IController Revive()
     {
-        throw new System.NotImplementedException();
+        Reset();
+        return CharController;
     }
 
     public void UpdateInfluences()
@@ -166,9 +171,17 @@ public class Influence : MonoBehaviour
         return m_DeBuffs.Exists(b => b.EffectID == effectID) || m_Buffs.Exists(b => b.EffectID == effectID);
     }
 
+    /// <summary>
+    /// Whether an effect of the character's skills fires on its death (a Dead condition).
+    /// </summary>
     public bool CheckConditionExistDead()
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < m_Skills.Length; ++i)
+        {
+            if (m_Skills[i] != null && m_Skills[i].m_FEffects.Exists(e => e.CheckConditionExistDead()))
+                return true;
+        }
+        return m_PassiveEffects.Exists(e => e.CheckConditionExistDead());
     }
 
     /// <summary>

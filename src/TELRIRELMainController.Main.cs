@@ -71,6 +71,14 @@ public partial class TELRIRELMainController : Scene3D
         OnChangeRoom += DestroyObjectsOfRoom;
     }
 
+    /// <summary>
+    /// Quitting mid-stage keeps the battle (PlayerPrefController) for the next start to resume.
+    /// </summary>
+    void OnApplicationQuit()
+    {
+        SaveController.OnApplicationQuitSave();
+    }
+
     protected override void OnDestroy()
     {
         OnChangeRoom -= DestroyObjectsOfRoom;
@@ -96,10 +104,7 @@ public partial class TELRIRELMainController : Scene3D
     /// </summary>
     void Initialize()
     {
-        if (!SaveController.Loaded)
-        {
-            AssetModelObj.GetAsset("ScenePageData/DungeonData/" + Singleton<BattleInfo>.Instance.dungeonID, OnDungeonDataLoaded);
-        }
+        AssetModelObj.GetAsset("ScenePageData/DungeonData/" + Singleton<BattleInfo>.Instance.dungeonID, OnDungeonDataLoaded);
         StartCoroutine(_InitializeScene());
     }
 
