@@ -173,6 +173,11 @@ public class Dungeon : MonoBehaviour
     {
         DropManager drops = TELRIRELMainController.Instance.DropDataManager;
         drops.Init(Singleton<BattleInfo>.Instance.DropInfo, m_Rooms.Count);
+        // A resumed battle takes the drops, the pick-ups and the team's state it was saved with.
+        if (TELRIRELMainController.Instance.SaveController.Loaded)
+        {
+            TELRIRELMainController.Instance.SaveController.LoadFightingDropData();
+        }
     }
 
     public System.Collections.IEnumerator FirstGoToRoom(string roomID, string exitID)

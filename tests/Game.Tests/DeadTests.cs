@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +55,54 @@ public class DeadTests
             HostRun.RunUntil(() => run.Screen().Contains("Text \"Gem cost x100\""));
             run.Tap("WindowDialog/CancelBtn");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+        }
+    }
+
+    [Fact]
+    public void A_stage_quit_midway_is_saved_and_the_next_start_goes_back_into_it_when_the_server_says_it_is_open()
+    {
+        string prefs = Path.GetTempFileName();
+        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        try
+        {
+            int hp;
+            using (HostRun run = HostRun.InLobby(false, prefs))
+            {
+                TELRIRELMainController main = EnterStage();
+                HostRun.RunUntil(() => main.MonstersStillAlive.Count == 3);
+                main.MainPC.CharAttr.SetHP(hp = main.MainPC.CharAttr.MaxHP / 2);
+                run.Commands.Execute("quit");
+            }
+
+            // The next start, against a copy of the stand-in whose checkrestart reply names the open battle.
+            string stubs = Path.Combine(HostRun.Root, "stubs", "GameServer");
+            foreach (string file in Directory.GetFiles(stubs, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(folder, Path.GetRelativePath(stubs, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            File.WriteAllText(Path.Combine(folder, "replies", "game", "fighting", "checkrestart.json"),
+                "{\"errorcode\": 0, \"levelID\": 100101, \"dungeonID\": 100101, \"instance\": \"{\\\"levelID\\\": 100101, \\\"money\\\": 100}\"}");
+            using (HostRun run = new HostRun(folder, prefs))
+            {
+                run.Tap("EnterGame");
+                HostRun.RunUntil(() => run.Screen().Contains("Text \"Go back into the battle you left?\""));
+                run.Tap("WindowDialog/OKBtn");
+                HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+                // The saved stage and its heroes as they were.
+                Assert.Equal("1001011", TELRIRELMainController.Instance.Dungeon.CurrentRoom.RoomID);
+                Assert.Equal(hp, TELRIRELMainController.Instance.MainPC.CharAttr.HP);
+                HostRun.RunUntil(() => TELRIRELMainController.Instance.MonstersStillAlive.Count == 3);
+            }
+        }
+        finally
+        {
+            File.Delete(prefs);
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }

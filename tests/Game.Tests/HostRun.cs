@@ -12,17 +12,17 @@ public sealed class HostRun : IDisposable
     public readonly HostSettings Settings;
     public readonly Commands Commands;
     private readonly GameServer m_server;
+    private readonly bool m_keepPrefs;
 
-    public HostRun()
+    // A run may have the stand-in serve a folder of its own (a copy with its own replies), and keep its
+    // PlayerPrefs file for the next start.
+    public HostRun(string serverFolder = null, string playerPrefsFile = null)
     {
-        string root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Game.slnx")))
-        {
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-        }
+        string root = Root;
         Settings = HostSettings.Load(Path.Combine(root, "host", "settings.json"));
-        Settings.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-        m_server = new GameServer(Settings.ServerPrefix, Path.Combine(root, "stubs", "GameServer"));
+        Settings.PlayerPrefsFile = playerPrefsFile ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+        m_keepPrefs = playerPrefsFile != null;
+        m_server = new GameServer(Settings.ServerPrefix, serverFolder ?? Path.Combine(root, "stubs", "GameServer"));
         m_server.Start();
         Program.Setup(root, Settings);
         Commands = new Commands(Settings, TextWriter.Null);
@@ -30,11 +30,25 @@ public sealed class HostRun : IDisposable
         StartOrStop(() => RunUntil(() => GameObject.Find("LicenseObj") != null));
     }
 
+    // The repository's folder, the one holding Game.slnx.
+    public static string Root
+    {
+        get
+        {
+            string root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Game.slnx")))
+            {
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            }
+            return root;
+        }
+    }
+
     // A started run that has agreed to the licence and logged in to the lobby as the stand-in's player, and
     // (unless kept) closed the notices that the lobby opens with, as a player does first.
-    public static HostRun InLobby(bool keepNotices = false)
+    public static HostRun InLobby(bool keepNotices = false, string playerPrefsFile = null)
     {
-        HostRun run = new HostRun();
+        HostRun run = new HostRun(null, playerPrefsFile);
         run.Tap("AgreeButton");
         run.Tap("EnterGame");
         run.StartOrStop(() => RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty));
@@ -102,6 +116,9 @@ public sealed class HostRun : IDisposable
     {
         Engine.Reset();
         m_server.Dispose();
-        File.Delete(Settings.PlayerPrefsFile);
+        if (!m_keepPrefs)
+        {
+            File.Delete(Settings.PlayerPrefsFile);
+        }
     }
 }
