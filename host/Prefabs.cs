@@ -48,6 +48,10 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
         { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
+        { "UILocal/HUD/HUD_QTE_2S", typeof(HUDQTE) },
+        { "UILocal/HUD/HUD_QTE_combo", typeof(HUDQTE) },
+        { "UILocal/HUD/HUD_QTE_Slash", typeof(HUDQTE) },
+        { "UILocal/Prefabs/TreasureInfo", typeof(HUDTreasureInfo) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -197,7 +201,26 @@ public static class Prefabs
         },
         { "UILocal/HUD/HUD_HPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
         { "UILocal/HUD/HUD_BossHPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
-        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/HUD_GamePadButton", go =>
+            {
+                HUDGamepadButton pad = go.GetComponent<HUDGamepadButton>();
+                Hide(pad.cutsceneBtnPosCtrl);
+                // The attack, skill and dodge buttons are rapid-fire buttons, each with its cooldown's slider,
+                // mask and seconds label.
+                foreach (string field in new[] { "_pMusoBtn", "_pSkillBtn", "_pSkill2Btn", "_pSkill3Btn", "_pDodgeBtn" })
+                {
+                    UIButton button = (UIButton)typeof(HUDGamepadButton).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pad);
+                    HUDPadRapidFire rapid = button.gameObject.AddComponent<HUDPadRapidFire>();
+                    rapid.uiButton = button;
+                    button.gameObject.AddComponent<UISlider>();
+                    rapid.maskSprite = Build(button.gameObject, "maskSprite", typeof(UISprite)).GetComponent<UISprite>();
+                    rapid.pCDLabel = Build(button.gameObject, "pCDLabel", typeof(UILabel)).GetComponent<UILabel>();
+                }
+            }
+        },
+        // The QTE prompts' prefabs, one a kind (HUDQTEEvent.PrefabNames).
+        { "UILocal/HUD/HUD_QTE_combo", go => go.GetComponent<HUDQTE>().Type = HUDQTE.QTE_Type.MutiPress },
+        { "UILocal/HUD/HUD_QTE_Slash", go => go.GetComponent<HUDQTE>().Type = HUDQTE.QTE_Type.Slash },
         { "UILocal/Prefabs/LoginScreen", go =>
             {
                 // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
@@ -323,6 +346,11 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
         // The revive countdown shows on its label.
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { ("DeadMessageCountdown/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
+        // The reward board's gold and item counts; a dropped treasure's name, with a label a quality giving its colours.
+        { "UILocal/Prefabs/HUD_Rewards", new[] { ("qualityLevel0/Label", typeof(UILabel)), ("qualityLevel1/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/TreasureInfo", new[] { ("Quality1", typeof(UILabel)), ("Quality2", typeof(UILabel)), ("Quality3", typeof(UILabel)),
+            ("Quality4", typeof(UILabel)), ("Quality5", typeof(UILabel)), ("Quality6", typeof(UILabel)) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
@@ -419,6 +447,7 @@ public static class Prefabs
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
         { "UIAram_loading.listhero", 4 },
+        { "HUDPlayerRewards.qualityLevel", 2 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
