@@ -34,9 +34,14 @@ public static class CharMaker
     /// </summary>
     public static Vector3 vObjPopPositon = TELRIRELMainController.OutPosition;
 
+    /// <summary>
+    /// A hero of the HeroData table at rank, level and star 1, or false when the table has no such
+    /// hero. An enemy's hero is the same; its camp is given when its character is built.
+    /// </summary>
     public static bool CreateHero(int heroID, out Hero hero, bool isEnemy)
     {
-        throw new System.NotImplementedException();
+        hero = CommonData.Instance.mHeroTable.HasKey(heroID) ? new Hero(heroID) : null;
+        return hero != null;
     }
 
     /// <summary>
@@ -93,19 +98,52 @@ public static class CharMaker
         return go;
     }
 
+    /// <summary>
+    /// The model (Model/&lt;model name&gt;, through the scene's loader where one is given) of a
+    /// character another machine runs, with its wing (-1 for none); its networking mirror moves it.
+    /// </summary>
     public static GameObject CreateRemoteCharacter(string modelName, int wingID, ResourcesLoader loader = null)
     {
-        throw new System.NotImplementedException();
+        Object asset = loader != null ? loader.GetAsset("Model/" + modelName) : Resources.Load("Model/" + modelName);
+        if (asset == null)
+        {
+            return null;
+        }
+        GameObject go = Object.Instantiate(asset) as GameObject;
+        go.name = modelName;
+        if (wingID > 0)
+        {
+            CreateWingFor(go, wingID);
+        }
+        return go;
     }
 
+    /// <summary>
+    /// Another player's hero as this client sees it: its model, which the mirror animates in the
+    /// pose poseID; the wing is added by the caller. boss is 0 for every player.
+    /// </summary>
     public static GameObject CreateRemotePlayerCharacter(string modelName, int poseID, int boss, ResourcesLoader loader)
     {
-        throw new System.NotImplementedException();
+        return CreateRemoteCharacter(modelName, -1, loader);
     }
 
+    /// <summary>
+    /// The wing's model (Model/&lt;WingArtTable's ModelName&gt;) on the character's back, or null
+    /// when the wing has no art row.
+    /// </summary>
     public static GameObject CreateWingFor(GameObject character, int wingID)
     {
-        throw new System.NotImplementedException();
+        string modelName = CommonData.Instance.mWingArtTable.GetValue<string>(wingID, "ModelName", string.Empty);
+        if (character == null || string.IsNullOrEmpty(modelName))
+        {
+            return null;
+        }
+        GameObject wing = Object.Instantiate(Resources.Load("Model/" + modelName)) as GameObject;
+        wing.name = modelName;
+        wing.transform.parent = character.transform;
+        wing.transform.localPosition = Vector3.zero;
+        wing.transform.localRotation = Quaternion.identity;
+        return wing;
     }
 
     public static GameObject CreateExChangeCtrl(int heroID, int level, CharController owner)

@@ -157,7 +157,24 @@ public class CharacterAttribute : MonoBehaviour
     /// </summary>
     public void InitCloneAttr(CharacterAttribute summoner, int percent)
     {
-        throw new System.NotImplementedException();
+        // The numbers a fight reads (HP, MP, attack, defence, their base attributes); the clone
+        // comes in whole, and keeps its own looks and range.
+        float rate = percent * 0.01f;
+        m_oriIntAttr.Clone(summoner.m_oriIntAttr);
+        MaxHP = Mathf.Max(1, (int)(summoner.MaxHP * rate));
+        MaxMP = (int)(summoner.MaxMP * rate);
+        AD = (int)(summoner.AD * rate);
+        AP = (int)(summoner.AP * rate);
+        AR = summoner.AR * rate;
+        MR = summoner.MR * rate;
+        m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.MaxHP, MaxHP);
+        m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.MaxMP, MaxMP);
+        m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.AD, AD);
+        m_oriIntAttr.SetValue(Game.CharIntAttr.AttrType.AP, AP);
+        m_eNormalAttackType = summoner.m_eNormalAttackType;
+        AttackSpeed = summoner.AttackSpeed;
+        HP = MaxHP;
+        MP = MaxMP;
     }
 
     public void CloneEquipAttr(CharacterAttribute source)

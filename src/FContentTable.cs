@@ -60,7 +60,17 @@ public class FContentTable
 
     public FContentTable(int id, int index)
     {
-        throw new System.NotImplementedException();
+        // A CreateHero step names its hero by HeroID; a position is "x,y,z".
+        GUtTableKey1List<int> table = CommonData.Instance.mFContentTable;
+        eTask = (ETask)table.GetValue<int>(id, index, "Task", 0);
+        TaskArg = table.GetValue<int>(id, index, "TaskArg", 0);
+        TaskArg2 = table.GetValue<int>(id, index, "TaskArg2", 0);
+        vector = Decode(table.GetValue<string>(id, index, "Vector", string.Empty));
+        localizationID = table.GetValue<string>(id, index, "LocalizationID", string.Empty);
+        if (eTask == ETask.CreateHero)
+        {
+            CharMaker.CreateHero(table.GetValue<int>(id, index, "HeroID", 0), out hero, false);
+        }
     }
 
     /// <summary>

@@ -36,7 +36,14 @@ public class FTutorialTable
 
     public FTutorialTable(int id, int index)
     {
-        throw new System.NotImplementedException();
+        // The row's moment (Timing, TimingArg: a round, a monster, ...) and its steps, the
+        // FContent rows of FContentID.
+        GUtTableKey1List<int> table = CommonData.Instance.mFTutorialTable;
+        eTiming = (ETiming)table.GetValue<int>(id, index, "Timing", 0);
+        TimingArg = table.GetValue<long>(id, index, "TimingArg", 0);
+        eType = (EType)table.GetValue<int>(id, index, "Type", 0);
+        FContentID = table.GetValue<int>(id, index, "FContentID", 0);
+        FContents = CommonData.Instance.GetFContents(FContentID);
     }
 
     public bool IsDone

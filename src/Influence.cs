@@ -146,19 +146,79 @@ public class Influence : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The buff an effect puts on its owner, by the effect's SkillType: 101 heals (EffectType 4 HP,
+    /// 5 MP) or raises an attribute, 102 raises defence, 103 attack or move speed, 104 resists
+    /// (its flag in Attr1), 105 guts, 107 revival, 108 changes the attack, 100 adds damage, 200 is
+    /// a debuff (its flag in Attr1), 300 a special buff waiting for its moment (its flag in Attr1),
+    /// 400 an exchange. Other effects (hits, summons of skills or poses) are no buff: null.
+    /// </summary>
+    public static Game.Buff CreateBuff(FightEffect effect, CharController owner)
+    {
+        switch (effect.SkillType)
+        {
+            case 100: return new Game.AdditionDamageBuff(effect, owner);
+            case 101: return effect.EffectType == 4 || effect.EffectType == 5 ? (Game.Buff)new Game.HealBuff(effect, owner) : new Game.AttrBuff(effect, owner);
+            case 102: return new Game.DefUpBuff(effect, owner);
+            case 103: return new Game.AttackSpeedUpBuff(effect, owner);
+            case 104: return new Game.Resistance(effect, owner);
+            case 105: return new Game.GutsBuff(effect, owner);
+            case 107: return new Game.RevivalBuff(effect, owner);
+            case 108: return new Game.ChangeAttackBuff(effect, owner);
+            case 200: return new Game.DeBuff(effect, owner);
+            case 300: return new Game.SpecialBuff(effect, owner, (Game.BuffFlag)effect.Attr1);
+            case 400: return new Game.ExchangeBuff(effect, owner);
+            default: return null;
+        }
+    }
+
+    /// <summary>
+    /// Puts the effect's buff on this character (from is the one who gives it). A buff of the same
+    /// effect already there stacks up to its limit instead. Guts, revival and special buffs wait
+    /// for their moment; the others take effect at once.
+    /// </summary>
     public void AddBuff(CharController from, FightEffect effect)
     {
-        throw new System.NotImplementedException();
+        Game.Buff same = m_Buffs.Find(b => b.EffectID == effect.EffectID) ?? m_DeBuffs.Find(b => b.EffectID == effect.EffectID);
+        if (same != null)
+        {
+            same.StackUP();
+            return;
+        }
+        Game.Buff buff = CreateBuff(effect, CharController);
+        if (buff == null)
+            return;
+        if (buff is Game.DeBuff)
+            m_DeBuffs.Add((Game.DeBuff)buff);
+        else
+            m_Buffs.Add(buff);
+        if (!(buff is Game.GutsBuff || buff is Game.RevivalBuff || buff is Game.SpecialBuff))
+            buff.Active(0);
     }
 
+    /// <summary>
+    /// The character gives itself the effect (its skill's, or a picked-up buff item's). Special
+    /// buffs are left to the skill's start (AddDoSkillSpecialBuff).
+    /// </summary>
     public void PassiveAddBuff(FightEffect effect)
     {
-        throw new System.NotImplementedException();
+        if (effect.SkillType != 300)
+            AddBuff(CharController, effect);
     }
 
+    /// <summary>
+    /// When a skill starts, its special buffs are put on the character, to fire at their moment.
+    /// </summary>
     public void AddDoSkillSpecialBuff(int skillIndex)
     {
-        throw new System.NotImplementedException();
+        if (!HaveSkill(skillIndex))
+            return;
+        List<FightEffect> effects = m_Skills[skillIndex].m_FEffects;
+        for (int i = 0; i < effects.Count; ++i)
+        {
+            if (effects[i].SkillType == 300)
+                AddBuff(CharController, effects[i]);
+        }
     }
 
     public bool CheckBuff(int effectID)
@@ -221,9 +281,13 @@ public class Influence : MonoBehaviour
         return speed;
     }
 
+    /// <summary>
+    /// The nearest living character to iCtrl: a foe for type 0, else one of its own camp.
+    /// </summary>
     public static IController GetNearestTarget(TELRIRELMainController main, int type, IController iCtrl)
     {
-        throw new System.NotImplementedException();
+        List<IController> group = main.iCtrlManager.GetGroupByCamp(iCtrl.Camp, type != 0);
+        return group == null ? null : main.SelectNearestTarget(iCtrl, iCtrl.Position, false, group);
     }
 
     public bool ActiveGutsBuff()
@@ -266,14 +330,39 @@ public class Influence : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The hero exchanged out hands its buffs and debuffs to the one coming in, as they stand.
+    /// </summary>
     public void TransferBuff2B(Influence b)
     {
-        throw new System.NotImplementedException();
+        List<Game.Buff> buffs = new List<Game.Buff>(m_Buffs);
+        buffs.AddRange(m_DeBuffs.ConvertAll(d => (Game.Buff)d));
+        m_Buffs.Clear();
+        m_DeBuffs.Clear();
+        for (int i = 0; i < buffs.Count; ++i)
+        {
+            Game.Buff buff = buffs[i];
+            bool active = buff.IsActived;
+            if (active)
+                buff.UnDo();
+            buff.Owner = b.CharController;
+            if (buff is Game.DeBuff)
+                b.m_DeBuffs.Add((Game.DeBuff)buff);
+            else
+                b.m_Buffs.Add(buff);
+            if (active)
+                buff.Active(0);
+        }
     }
+
+    /// <summary>
+    /// The minions this character has summoned and that still stand.
+    /// </summary>
+    public List<NPCController> m_Minions = new List<NPCController>();
 
     public void UnRegisterMinion(NPCController minion)
     {
-        throw new System.NotImplementedException();
+        m_Minions.Remove(minion);
     }
 
     public void PlayLoopSEs()
