@@ -146,6 +146,9 @@ public class Dungeon : MonoBehaviour
             room.GridSystem.Right = _AddMarker(go, "Right", new Vector3(half.x, 0f, 0f));
             room.GridSystem.Botton = _AddMarker(go, "Botton", new Vector3(0f, 0f, -half.z));
             room.GridSystem.Top = _AddMarker(go, "Top", new Vector3(0f, 0f, half.z));
+            // The room art's animated scene (its motions, such as the opening fight's) is a blank one.
+            room.GridSystem.SceneMotion = _AddMarker(go, "SceneMotion", Vector3.zero).transform;
+            room.GridSystem.SceneMotion.gameObject.AddComponent<Animation>();
             go.SetActive(false);
             m_Rooms[pair.Key] = room;
         }

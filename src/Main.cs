@@ -488,7 +488,11 @@ public class Main : Singleton<Main>
     /// </summary>
     public void ToTutorial()
     {
-        Singleton<BattleInfo>.Instance.ToFightingScene(true);
+        // No team window comes before the tutorial fight: its team is the level's (Level's Team),
+        // as for a resumed battle.
+        BattleInfo battle = Singleton<BattleInfo>.Instance;
+        battle.teamGroupID = CommonData.Instance.mLevelTable.GetValue<int>(battle.levelID, "Team", 0);
+        battle.ToFightingScene(true);
     }
 
     /// <summary>

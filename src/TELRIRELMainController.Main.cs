@@ -140,6 +140,14 @@ public partial class TELRIRELMainController : Scene3D
         yield return StartCoroutine(_InitDungeon2());
         yield return StartCoroutine(_InitDungeon3());
 
+        // A level with fighting tutorials (its FTutorial rows) plays them; the opening fight, a new
+        // player's first, starts with the buttons that its steps teach hidden.
+        List<FTutorialTable> tutorials = CommonData.Instance.GetFTutorial(LevelID);
+        if (tutorials.Count > 0)
+        {
+            TutorialState = TELRIRELTutorialState.CreateInstance(this, tutorials, IsOpeningDragon ? 1 : 0);
+        }
+
         OnInitCompleted(OnInitComplete);
     }
 

@@ -13,7 +13,8 @@ public sealed class HostRun : IDisposable
     public readonly Commands Commands;
     private readonly GameServer m_server;
 
-    public HostRun()
+    // serverFolder: the stand-in's files, stubs/GameServer unless a test gives its own copy.
+    public HostRun(string serverFolder = null)
     {
         string root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "Game.slnx")))
@@ -22,7 +23,7 @@ public sealed class HostRun : IDisposable
         }
         Settings = HostSettings.Load(Path.Combine(root, "host", "settings.json"));
         Settings.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-        m_server = new GameServer(Settings.ServerPrefix, Path.Combine(root, "stubs", "GameServer"));
+        m_server = new GameServer(Settings.ServerPrefix, serverFolder ?? Path.Combine(root, "stubs", "GameServer"));
         m_server.Start();
         Program.Setup(root, Settings);
         Commands = new Commands(Settings, TextWriter.Null);
