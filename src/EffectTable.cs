@@ -43,20 +43,21 @@ public class EffectTable
         TargetType = table.GetValue<int>(effectID, "TargetType", 0);
         StackLimit = table.GetValue<int>(effectID, "StackLimit", 1);
         ValueID = table.GetValue<int>(effectID, "ValueID", 0);
-        SFX_ID = _Read(table, effectID, "SFX_ID");
-        SFX_ID2 = _Read(table, effectID, "SFX2_ID");
+        // An empty SFX column is no effect (-1), which CommonData.GetSkillSFXTable skips.
+        SFX_ID = _Read(table, effectID, "SFX_ID", -1);
+        SFX_ID2 = _Read(table, effectID, "SFX2_ID", -1);
         Condition = _Read(table, effectID, "Condition");
         ConValue = _Read(table, effectID, "ConValue");
         Condition2 = _Read(table, effectID, "Condition2_");
         ConValue2 = _Read(table, effectID, "ConValue2_");
     }
 
-    static int[] _Read(GUtTableKey1<int> table, int effectID, string label)
+    static int[] _Read(GUtTableKey1<int> table, int effectID, string label, int df = 0)
     {
         int[] values = new int[Slots];
         for (int i = 0; i < Slots; i++)
         {
-            values[i] = table.GetValue<int>(effectID, label + (i + 1), 0);
+            values[i] = table.GetValue<int>(effectID, label + (i + 1), df);
         }
         return values;
     }
