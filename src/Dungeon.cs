@@ -151,6 +151,9 @@ public class Dungeon : MonoBehaviour
                 grid.Right = _AddMarker(go, "Right", new Vector3(half.x, 0f, 0f));
                 grid.Botton = _AddMarker(go, "Botton", new Vector3(0f, 0f, -half.z));
                 grid.Top = _AddMarker(go, "Top", new Vector3(0f, 0f, half.z));
+                // The room art's animated scene (its motions, such as the opening fight's) is a blank one.
+                grid.SceneMotion = _AddMarker(go, "SceneMotion", Vector3.zero).transform;
+                grid.SceneMotion.gameObject.AddComponent<Animation>();
             }
             room.GridSystem = grid;
             // The room's exits as the layout places them ("Exits"), each joined to the room and exit
