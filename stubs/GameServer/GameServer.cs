@@ -1,10 +1,13 @@
 // Stand-in for the game server and its portal: an HTTP server on 127.0.0.1 that serves files and knows no game rules.
 // A GET of /area/NAME answers with the file area/NAME (the area, time-zone and language lists);
-// a POST of /PATH answers with the file replies/PATH.json (the portal under /portal/, the game server under /game/).
+// a POST of /PATH answers with the file replies/PATH.json (the portal under /portal/, the game server under /game/),
+// or, where the request's params name a levelID and replies/PATH/LEVELID.json exists, with that file.
 // A path with no file gets 404.
 using System;
 using System.IO;
 using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 public sealed class GameServer : IDisposable
@@ -59,6 +62,11 @@ public sealed class GameServer : IDisposable
         string path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
         string file = context.Request.HttpMethod == "POST" ? Path.Combine(m_folder, "replies", path + ".json")
             : path.StartsWith("area/") ? Path.Combine(m_folder, path) : null;
+        string level = context.Request.HttpMethod == "POST" ? LevelID(context.Request) : null;
+        if (level != null && File.Exists(Path.Combine(m_folder, "replies", path, level + ".json")))
+        {
+            file = Path.Combine(m_folder, "replies", path, level + ".json");
+        }
         HttpListenerResponse response = context.Response;
         if (file != null && File.Exists(file))
         {
@@ -73,5 +81,24 @@ public sealed class GameServer : IDisposable
             response.StatusCode = 404;
         }
         response.Close();
+    }
+
+    // The levelID in the form field params: the JSON that the client sends as hex, after an 18-byte header
+    // (its XOR keys are zero, so the text is plain).
+    private static string LevelID(HttpListenerRequest request)
+    {
+        string form;
+        using (StreamReader reader = new StreamReader(request.InputStream))
+        {
+            form = reader.ReadToEnd();
+        }
+        Match hex = Regex.Match(form, "(?:^|&)params=([0-9A-F]*)");
+        if (!hex.Success || hex.Groups[1].Length < 36)
+        {
+            return null;
+        }
+        string json = Encoding.UTF8.GetString(Convert.FromHexString(hex.Groups[1].Value.Substring(36)));
+        Match level = Regex.Match(json, "\"levelID\":\\s*\"?(\\d+)");
+        return level.Success ? level.Groups[1].Value : null;
     }
 }
