@@ -22,6 +22,10 @@ public class UIBattleReward : CUIWindow
     public UILabel GoldLabel;
     public UILabel ExpLabel;
     public UILabel ItemLabel;
+    /// <summary>
+    /// What the mode counts: the guild dungeon's damage, the world boss's damage, the endless level.
+    /// </summary>
+    public UILabel ScoreLabel;
     public UIButton OKBtn;
 
     System.Action m_OnFinished;
@@ -58,32 +62,38 @@ public class UIBattleReward : CUIWindow
     {
         m_OnFinished = onFinished;
         RankLabel.text = new string('*', rank);
+        Singleton<BattleInfo>.Instance.returnDataToServer(() => _ShowReturnData(skip));
+    }
+
+    /// <summary>
+    /// The answer of the cleared battle (BattleInfo.returnData) gives the player the gold,
+    /// experience and items, which the window shows; then the OK button leaves (at once with skip).
+    /// </summary>
+    void _ShowReturnData(bool skip)
+    {
         BattleInfo battle = Singleton<BattleInfo>.Instance;
-        battle.returnDataToServer(() =>
+        MainPlayer player = Singleton<MainPlayer>.Instance;
+        CJsonValue reward = CJsonValue.CreateFromObject(battle.returnData);
+        int gold = reward.Get<int>("gold", 0);
+        int exp = reward.Get<int>("exp", 0);
+        player.SetMoney(MainPlayer.EMoney.eCoin, player.GetMoney(MainPlayer.EMoney.eCoin) + (uint)gold);
+        player.AddExp(exp);
+        List<string> names = new List<string>();
+        List<object> items = battle.returnData.ContainsKey("items") ? battle.returnData["items"] as List<object> : null;
+        for (int i = 0; items != null && i < items.Count; i++)
         {
-            MainPlayer player = Singleton<MainPlayer>.Instance;
-            CJsonValue reward = CJsonValue.CreateFromObject(battle.returnData);
-            int gold = reward.Get<int>("gold", 0);
-            int exp = reward.Get<int>("exp", 0);
-            player.SetMoney(MainPlayer.EMoney.eCoin, player.GetMoney(MainPlayer.EMoney.eCoin) + (uint)gold);
-            player.AddExp(exp);
-            List<string> names = new List<string>();
-            List<object> items = battle.returnData.ContainsKey("items") ? battle.returnData["items"] as List<object> : null;
-            for (int i = 0; items != null && i < items.Count; i++)
-            {
-                CJsonValue item = CJsonValue.CreateFromObject(items[i]);
-                int itemID = item.Get<int>("itemid", 0);
-                int count = item.Get<int>("count", 1);
-                player.AddItem(itemID, count);
-                names.Add(Localization.Get(CommonData.Instance.mItemTable.GetValue<string>(itemID, "Item_Name", itemID.ToString())) + " x" + count);
-            }
-            GoldLabel.text = gold.ToString();
-            ExpLabel.text = exp.ToString();
-            ItemLabel.text = string.Join(", ", names.ToArray());
-            OKBtn.gameObject.SetActive(true);
-            if (skip)
-                _OnOK();
-        });
+            CJsonValue item = CJsonValue.CreateFromObject(items[i]);
+            int itemID = item.Get<int>("itemid", 0);
+            int count = item.Get<int>("count", 1);
+            player.AddItem(itemID, count);
+            names.Add(Localization.Get(CommonData.Instance.mItemTable.GetValue<string>(itemID, "Item_Name", itemID.ToString())) + " x" + count);
+        }
+        GoldLabel.text = gold.ToString();
+        ExpLabel.text = exp.ToString();
+        ItemLabel.text = string.Join(", ", names.ToArray());
+        OKBtn.gameObject.SetActive(true);
+        if (skip)
+            _OnOK();
     }
 
     public void InitWorldBoss(Dictionary<int, Hero> heroList, System.Action onFinished)
@@ -101,9 +111,15 @@ public class UIBattleReward : CUIWindow
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// A guild dungeon fought: the damage it recorded for the guild is shown, its result goes to the
+    /// server (fighting/clearinstance, which answers the guild's points and the reward).
+    /// </summary>
     public void InitGuild(Dictionary<int, Hero> heroList, int guildHurt, System.Action onFinished, bool skip)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        ScoreLabel.text = guildHurt.ToString();
+        Singleton<BattleInfo>.Instance.returnDataToServer(() => _ShowReturnData(skip));
     }
 
     public void InitArena(UIType type, Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
