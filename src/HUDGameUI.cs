@@ -404,14 +404,30 @@ public class HUDGameUI : UIPageManager
         m_base.HUD_Treasure.RemoveTreasureInfo(treasure);
     }
 
+    /// <summary>
+    /// A world boss buff (Buff EffectType 2) shows its icon, the sprite named by the buff, on the
+    /// owner's HP bar while it lasts; WorldBossCloseIcon takes it off.
+    /// </summary>
     public void WorldBossAddIcon(CharController owner, string iconName)
     {
-        throw new NotImplementedException();
+        if (owner.HUDObject == null || owner.HUDObject.HUDHPBarPosControl == null)
+            return;
+        GameObject bar = owner.HUDObject.HUDHPBarPosControl.gameObject;
+        if (bar.transform.Find(iconName) == null)
+        {
+            GameObject icon = NGUITools.AddChild(bar);
+            icon.name = iconName;
+            icon.AddComponent<UISprite>().spriteName = iconName;
+        }
     }
 
     public void WorldBossCloseIcon(CharController owner, string iconName)
     {
-        throw new NotImplementedException();
+        if (owner.HUDObject == null || owner.HUDObject.HUDHPBarPosControl == null)
+            return;
+        Transform icon = owner.HUDObject.HUDHPBarPosControl.transform.Find(iconName);
+        if (icon != null)
+            Destroy(icon.gameObject);
     }
 
     public void UpdateDeadMessage(float countTime)

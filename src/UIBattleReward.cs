@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -96,9 +97,27 @@ public class UIBattleReward : CUIWindow
             _OnOK();
     }
 
+    /// <summary>
+    /// A world boss fight: the damage dealt goes to the server (fighting/clearWorldBoss), whose answer
+    /// the boss result window (UIClearBoss) shows over this one; then the OK button leaves.
+    /// </summary>
     public void InitWorldBoss(Dictionary<int, Hero> heroList, System.Action onFinished)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        WorldBossManager manager = Singleton<MainPlayer>.Instance.worldBossManager;
+        ScoreLabel.text = manager.PlayerDamage.ToString();
+        // ClearWorldBoss calls back as soon as it sends; its answer is ClearData.
+        manager.ClearData = null;
+        manager.ClearWorldBoss(manager.PlayerDamage, true, null);
+        StartCoroutine(_ShowClearBoss(manager));
+    }
+
+    IEnumerator _ShowClearBoss(WorldBossManager manager)
+    {
+        while (manager.ClearData == null)
+            yield return null;
+        Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Boss/UIClearBoss");
+        OKBtn.gameObject.SetActive(true);
     }
 
     public void InitMine(bool win, Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
