@@ -463,6 +463,8 @@ public static class Prefabs
         typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
         // The fight HUD's dialogue box (HUDGameUI.pUILive2D), which the tutorial's talks fill.
         typeof(UIAVG),
+        // The guild dungeon's round banner in the fight HUD.
+        typeof(HUDGuildCopies),
     };
 
     // Windows and rows whose buttons are sprites with colliders on the prefab.
