@@ -41,6 +41,7 @@ public static class Prefabs
         { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
         { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
         { "UILocal/SFX/sfx_diamondReward", typeof(UIPanel) },
+        { "UILocal/SFX/sfx_copperrReward", typeof(UIPanel) },
         { "UILocal/Prefabs/Gacha/summon_sliver", typeof(Animation) },
         { "UILocal/Prefabs/Gacha/summon_gold", typeof(Animation) },
         { "UILocal/Prefabs/Gacha/summon_Soul", typeof(Animation) },
@@ -48,6 +49,11 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
         { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
+        { "Model/Dobject/ARAM_Tower", typeof(TrapController) },
+        { "Model/Dobject/ARAM_Nexus", typeof(DObjectController) },
+        { "Model/Dobject/Rune", typeof(RuneSetting) },
+        { "UILocal/Prefabs/HUD_ARAM", typeof(HUDARAMInfo) },
+        { "UILocal/Prefabs/HUD_Mine", typeof(HUDARAMInfo) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -66,12 +72,17 @@ public static class Prefabs
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
+        { "UILocal/SFX/sfx_copperrReward", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
         { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/ItemSlot", new[] { typeof(ItemSlot), typeof(BoxCollider), typeof(UIDragScrollView) } },
         { "UILocal/Prefabs/Battle/Trophy", new[] { typeof(RaidsRewardCtrl), typeof(UIWidget), typeof(BoxCollider) } },
         { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { typeof(UIWidget), typeof(BoxCollider) } },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", new[] { typeof(RaidsExAdd), typeof(UIWidget), typeof(BoxCollider) } },
+        { "Model/Dobject/ARAM_Tower", new[] { typeof(BoxCollider) } },
+        { "Model/Dobject/ARAM_Nexus", new[] { typeof(BoxCollider) } },
+        { "Model/Dobject/Rune", new[] { typeof(BoxCollider) } },
+        { "UILocal/Prefabs/UIARAMResult", new[] { typeof(UIARAMResult), typeof(Animation) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -79,6 +90,11 @@ public static class Prefabs
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        // The ARAM buildings drop nothing (Unity serializes their list of drop vessels empty).
+        { "Model/Dobject/ARAM_Tower", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
+        { "Model/Dobject/ARAM_Nexus", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
+        // The mine battle's rune: its monster's numbers, and how far a hit moves the occupation.
+        { "Model/Dobject/Rune", go => { go.GetComponent<RuneSetting>().monsterID = 1000001; go.GetComponent<RuneSetting>().conversionRate = 100; } },
         { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
         { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
@@ -256,6 +272,11 @@ public static class Prefabs
         // The activity shop's tab template stands in its grid; each cell of its list holds an item row.
         { "UILocal/Prefabs/Shop/UIActivityShop", new[] { ("m_Grid/m_ShopButton", typeof(UIButton)), ("m_Grid/m_ShopButton/Label", typeof(UILabel)),
             ("m_Grid/m_ShopButton/Notify", typeof(CUIHint)), ("m_Wrap/Cell0/Item", typeof(UIActivityShopItem)) } },
+        // The ARAM result's two sides, each with its two heroes' scores, and the share button's label.
+        { "UILocal/Prefabs/UIARAMResult", new[] { ("m_LeftResult", typeof(UIARAMPlayerResult)), ("m_RightResult", typeof(UIARAMPlayerResult)),
+            ("m_LeftResult/m_CharScore1", typeof(UIARAMCharScore)), ("m_LeftResult/m_CharScore2", typeof(UIARAMCharScore)),
+            ("m_RightResult/m_CharScore1", typeof(UIARAMCharScore)), ("m_RightResult/m_CharScore2", typeof(UIARAMCharScore)),
+            ("m_ShareButton/Label", typeof(UILabel)) } },
         // UIGifts hides its page dots' parent.
         { "UILocal/Prefabs/UIGifts", new[] { ("points/point", (Type)null) } },
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
@@ -628,6 +649,7 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UIHeroData", new[] { "UI_hero_rankup" } },
         { "UILocal/Prefabs/UIMelting", new[] { "UIMelting_motion" } },
+        { "UILocal/Prefabs/UIARAMResult", new[] { "UIARAMResult_lift", "UIARAMResult_right" } },
     };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type

@@ -93,6 +93,13 @@ public static class Scenes
             ctrl.MainCameraCtrl = ctrl.CameraMain.gameObject.AddComponent<SmoothFollow>();
             // The scene's most monsters on the field at once.
             ctrl.edMaxEnemyLimit = 10;
+            // The ARAM lane's bases (each camp's heroes and lane armies start there) and the mine
+            // battle's places either side of the rune.
+            TELRIRELMainController.aramPCPos = new[] { new Vector3(-1f, 0f, -12f), new Vector3(1f, 0f, -12f) };
+            TELRIRELMainController.aramEnemyPos = new[] { new Vector3(-1f, 0f, 12f), new Vector3(1f, 0f, 12f) };
+            TELRIRELMainController.aramArmyPos = new[] { new Vector3(0f, 0f, -11f), new Vector3(0f, 0f, 11f) };
+            TELRIRELMainController.minePCPos = new[] { new Vector3(-1f, 0f, -6f), new Vector3(1f, 0f, -6f) };
+            TELRIRELMainController.mineEnemyPos = new[] { new Vector3(-1f, 0f, 6f), new Vector3(1f, 0f, 6f) };
             // The characters, the chest and the tutorial are made at run time, not set in the scene.
             Unset(ctrl.MainPC);
             Unset(ctrl.Friend);

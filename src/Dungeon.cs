@@ -90,6 +90,7 @@ public class Dungeon : MonoBehaviour
     private System.Collections.Generic.List<string> roundRoomIDs = new System.Collections.Generic.List<string>();
 
     private System.Collections.Generic.Dictionary<string, DungeonRoom> m_Rooms = new System.Collections.Generic.Dictionary<string, DungeonRoom>();
+    private System.Collections.Generic.Dictionary<string, object> m_DungeonData;
 
     /// <summary>
     /// Builds the dungeon from its saved layout: its ID, end room and exit, and each room of
@@ -100,6 +101,7 @@ public class Dungeon : MonoBehaviour
     {
         DungeonID = System.Convert.ToString(dungeonData[DungeonDataKey.DungeonID]);
         name = "Dungeon " + DungeonID;
+        m_DungeonData = dungeonData;
         EndRoomID = dungeonData.ContainsKey(DungeonDataKey.EndRoom) ? System.Convert.ToString(dungeonData[DungeonDataKey.EndRoom]) : string.Empty;
         EndExitID = dungeonData.ContainsKey(DungeonDataKey.EndExitID) ? System.Convert.ToString(dungeonData[DungeonDataKey.EndExitID]) : string.Empty;
         State = RoomState.NONE;
@@ -185,6 +187,7 @@ public class Dungeon : MonoBehaviour
         }
         TELRIRELMainController main = TELRIRELMainController.Instance;
         yield return main.StartCoroutine(GoToDungeonRoom(roomID, exitID, null, DungeonRoom.SceneDefaultType.ARAM, main.MainCameraCtrl, main.hideWallEffect, main.MainPC.gameObject, null));
+        _CreateRoomObjects(CurrentRoom);
         // The team starts where the entry exit stood, or else in the room's middle, on its grid.
         main.PCStartPos = System.Array.Exists(CurrentRoom.Exits, exit => exit != null && exit.name == exitID) ? main.MainPC.Position : CurrentRoom.transform.position;
         foreach (IController pc in main.iCtrlManager.PlayerTeam)
@@ -193,8 +196,27 @@ public class Dungeon : MonoBehaviour
             character.SetPosition(main.PCStartPos);
             character.UpdateGrid();
         }
+        // In ARAM both teams stand on the field from the start, each at its camp's base, named.
+        if (main.IsARAMmode)
+        {
+            _PlaceARAMTeam(main.iCtrlManager.PlayerTeam, TELRIRELMainController.aramPCPos);
+            _PlaceARAMTeam(main.iCtrlManager.EnemyTeam, TELRIRELMainController.aramEnemyPos);
+            main.PCStartPos = TELRIRELMainController.aramPCPos[0];
+        }
         main.entryExitID = exitID;
         main.PreCreateEnemy(roomID);
+    }
+
+    static void _PlaceARAMTeam(System.Collections.Generic.List<IController> team, Vector3[] bases)
+    {
+        for (int i = 0; i < team.Count; i++)
+        {
+            PCController pc = team[i] as PCController;
+            pc.gameObject.SetActive(true);
+            pc.SetPosition(bases[i % bases.Length]);
+            pc.UpdateGrid();
+            TELRIRELMainController.SetARAMName(pc);
+        }
     }
 
     /// <summary>
@@ -307,5 +329,62 @@ public class Dungeon : MonoBehaviour
     {
         int index = GetRoundIndex(roundID);
         return index < 0 ? null : roundInfos[index];
+    }
+
+    /// <summary>
+    /// The room's buildings as its layout places them ("Objects", room object records whose type
+    /// names the model, Model/Dobject/&lt;type&gt;): a mine battle's rune (the model's RuneSetting
+    /// names its monster and conversion rate), or an ARAM tower (TrapController, its tier in
+    /// "CanBeAttackaIndex") or core of its camp, with the numbers of its "MonsterID". The first tier
+    /// of towers can be attacked at once, the rest and the cores once the tier before them falls.
+    /// </summary>
+    void _CreateRoomObjects(DungeonRoom room)
+    {
+        System.Collections.Generic.Dictionary<string, object> roomData = (m_DungeonData[DungeonDataKey.Rooms] as System.Collections.Generic.Dictionary<string, object>)[room.RoomID] as System.Collections.Generic.Dictionary<string, object>;
+        System.Collections.Generic.List<object> objects = roomData.ContainsKey(DungeonDataKey.Objects) ? roomData[DungeonDataKey.Objects] as System.Collections.Generic.List<object> : null;
+        if (objects == null)
+            return;
+        Scene3D scene = Scene3D.Scene3DInstance;
+        foreach (object one in objects)
+        {
+            System.Collections.Generic.Dictionary<string, object> data = one as System.Collections.Generic.Dictionary<string, object>;
+            DungeonRoomObjectData objectData = new DungeonRoomObjectData(data);
+            GameObject go = Instantiate(scene.loader.GetAsset("Model/Dobject/" + objectData.objectType)) as GameObject;
+            go.name = objectData.objectType;
+            go.transform.parent = room.transform;
+            go.transform.position = objectData.position;
+            RuneSetting rune = go.GetComponent<RuneSetting>();
+            int monsterID = rune != null ? rune.monsterID : System.Convert.ToInt32(data[DungeonTrapDataKey.MonsterID]);
+            CharMaker.CharCreateData create = new CharMaker.CharCreateData();
+            create.EnemyInfo = new Game.EnemyInfo(0, 0) { m_MonsterID = monsterID, m_MonsterInfo = CommonData.Instance.GetMonsterInfo(monsterID), m_Camp = objectData.Camp };
+            if (rune != null)
+            {
+                MineController mine = go.AddComponent<MineController>();
+                mine.eICtrlType = EICtrlType.Mine;
+                mine.Init(create, rune.conversionRate);
+                scene.iCtrlManager.AddController(mine);
+                continue;
+            }
+            DObjectController building = go.GetComponent<DObjectController>();
+            building.Camp = objectData.Camp;
+            building.Init(create, objectData.objectType);
+            // The layout's buildings are all attackable ("CI"): the model's copy is the one registered.
+            building.SetRoomObjectData(objectData);
+            DObjectController model = scene.iCtrlManager.DObjects[scene.iCtrlManager.DObjects.Count - 1] as DObjectController;
+            model.Camp = objectData.Camp;
+            TrapController tower = model as TrapController;
+            if (tower == null)
+            {
+                // A core waits for the last tier of its camp's towers.
+                model.ToggleInterAct(false);
+                continue;
+            }
+            tower.canBeAttackIndex = System.Convert.ToInt32(data[DungeonTrapDataKey.CanBeAttackIndex]);
+            scene.iCtrlManager.RemoveController(tower);
+            tower.eICtrlType = EICtrlType.CanBeAttackTrap;
+            scene.iCtrlManager.AddController(tower);
+            (tower.Camp == CampType.PcCamp ? room.PlayerTowers : room.EnemyTowers).Add(tower);
+            tower.ToggleInterAct(tower.canBeAttackIndex == 1);
+        }
     }
 }

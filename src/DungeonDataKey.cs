@@ -19,4 +19,5 @@ public struct DungeonDataKey
     public static readonly string LevelID = "LevelID";
     public static readonly string Rounds = "Rounds";
     public static readonly string DObjectCount = "DObjectCount";
+    public static readonly string Objects = "Objects";
 }

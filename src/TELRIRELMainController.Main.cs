@@ -682,9 +682,16 @@ public partial class TELRIRELMainController : Scene3D
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// In ARAM a hero's bar carries its player's name: the player's own for the player's camp, the
+    /// opponent's (BattleInfo._enemyName) for the enemy's.
+    /// </summary>
     public static void SetARAMName(PCController pc)
     {
-        throw new System.NotImplementedException();
+        pc.AccountName = pc.Camp == CampType.PcCamp ? Singleton<MainPlayer>.Instance.Username : Singleton<BattleInfo>.Instance._enemyName;
+        pc.Add_ARAM_Type_Bar(HUDHPBarSprite.ARAM_Bar_Type.NORMAL);
+        pc.Update_ARAM_Type_Name(pc.AccountName);
+        pc.Update_ARAM_Type_MaxHp();
     }
 
     public static bool ARAM_FirstKill = true;
