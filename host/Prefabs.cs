@@ -48,6 +48,8 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
         { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
+        // The cave's window carries the special instances' window that its slots look for.
+        { "UILocal/Prefabs/Battle/UICaveInstance", typeof(UISpeciaInstance) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -161,6 +163,8 @@ public static class Prefabs
             }
         },
         { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
+        { "UILocal/Prefabs/Battle/UICaveInstance", SpecialPrefabs.CaveInstance },
+        { "UILocal/Prefabs/Battle/UISelectDifficult", SpecialPrefabs.SelectDifficult },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
@@ -436,6 +440,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
         { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
         { "UILocal/Prefabs/Store/UIStore", new (string, Action<GameObject>)[] { ("VIPGift", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIGift")) } },
+        { "UILocal/Prefabs/Battle/UICaveInstance", new (string, Action<GameObject>)[] { ("CaveTip", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Battle/CaveTip")) } },
         { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
 

@@ -69,6 +69,13 @@ public static class Scenes
                 Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
                     .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
             }
+            // The battle launcher and the level choice, which no code of src opens either.
+            foreach (System.Type window in new[] { typeof(UIIGee), typeof(UISelectLevel) })
+            {
+                string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
+                Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
+                    .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
+            }
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));

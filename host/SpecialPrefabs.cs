@@ -1,0 +1,47 @@
+// The special instances' prefab content that the code reads from its fields' objects: the cave window's
+// stage slots (SpecialInstanceSlot, four levels under the window it finds there) and the difficulty
+// window's level nodes (UILevel buttons, each with its picture).
+using UnityEngine;
+
+public static class SpecialPrefabs
+{
+    // Two stage slots in the scroll view's grid: the cave 9001 and the festival's stage 9002.
+    public static void CaveInstance(GameObject go)
+    {
+        GameObject grid = Prefabs.Build(go.GetComponent<UISpeciaInstance>().scrollpanel.gameObject, "Grid");
+        int[] stages = { 9001, 9002 };
+        for (int i = 0; i < stages.Length; i++)
+        {
+            GameObject cell = Prefabs.Build(grid, "Cell" + i);
+            cell.transform.localPosition = new Vector3(i * 300f, 0f, 0f);
+            GameObject slot = new GameObject("Stage" + stages[i]);
+            slot.SetActive(false);
+            slot.transform.parent = cell.transform;
+            Prefabs.Fill(slot, slot.AddComponent<UIButton>());
+            SpecialInstanceSlot stage = slot.AddComponent<SpecialInstanceSlot>();
+            Prefabs.Fill(slot, stage);
+            stage.stageID = stages[i];
+            slot.SetActive(true);
+        }
+    }
+
+    // Three level nodes, buttons named Level_1 to Level_3, each with its picture.
+    public static void SelectDifficult(GameObject go)
+    {
+        UISelectDifficult select = go.GetComponent<UISelectDifficult>();
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject node = new GameObject("Level_" + (i + 1));
+            node.SetActive(false);
+            node.transform.parent = select.panel.transform;
+            node.transform.localPosition = new Vector3(i * 200f, 0f, 0f);
+            Prefabs.Build(node, "Icon", typeof(UITexture));
+            node.AddComponent<UIButton>();
+            node.AddComponent<BoxCollider>();
+            UILevel level = node.AddComponent<UILevel>();
+            level.Type = LevelType.Level;
+            node.SetActive(true);
+            select.LevelList.Add(level);
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using UnityEngine;
+using Xunit;
+
+// The special instances (cave, festival, the battle launcher) from the lobby as the host wires them.
+[Collection("Engine")]
+public class SpecialInstanceTests
+{
+    private static string Label(string path)
+    {
+        return GameObject.Find(path).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void The_cave_lists_its_stages_refuses_a_locked_level_and_a_team_enters_an_open_one()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Cave");
+            HostRun.Frames(3);
+            Assert.Equal("The Deep Cave", Label("Stage9001/m_ActivityName"));
+            run.Tap("Stage9002");
+            Assert.Null(GameObject.Find("UISelectDifficult"));
+
+            run.Tap("Stage9001");
+            HostRun.Frames(3);
+            Assert.Equal("UI20004[5DFF00]3", Label("UISelectDifficult/Timescount"));
+            Assert.Null(GameObject.Find("Level_3"));
+            run.Tap("Level_2");
+            Assert.Contains("UI1007", run.Screen());
+            Assert.Null(GameObject.Find("UILevelInfo"));
+
+            run.Tap("Level_1");
+            HostRun.Frames(2);
+            Assert.Equal("Cave 1 The Mouth", Label("UILevelInfo/LevelTitle"));
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+            Assert.NotNull(GameObject.Find("UILoading"));
+        }
+    }
+
+    [Fact]
+    public void The_festival_opens_its_stage_with_the_activitys_tries()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/HolyNight");
+            HostRun.Frames(3);
+            Assert.Equal("Holy Night", Label("UISelectDifficult/Title"));
+            Assert.Equal("UI20004[5DFF00]2", Label("UISelectDifficult/Timescount"));
+            run.Tap("Level_1");
+            HostRun.Frames(2);
+            Assert.Equal("Holy Night 1 The Square", Label("UILevelInfo/LevelTitle"));
+        }
+    }
+
+    [Fact]
+    public void The_battle_launcher_enters_its_instance_with_its_own_team()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/UIIGee");
+            run.Tap("UIIGee/_btn1");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+            Assert.Equal(100, Singleton<BattleInfo>.Instance.teamGroupID);
+            Assert.NotNull(GameObject.Find("UILoading"));
+        }
+    }
+}
