@@ -164,6 +164,7 @@ public static class Prefabs
         },
         { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
         { "UILocal/Prefabs/Battle/UICaveInstance", SpecialPrefabs.CaveInstance },
+        { "UILocal/Prefabs/ActivityQuest/UIActivityQuest", SpecialPrefabs.ActivityQuest },
         { "UILocal/Prefabs/Battle/UISelectDifficult", SpecialPrefabs.SelectDifficult },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
@@ -419,6 +420,7 @@ public static class Prefabs
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
         { "UIAram_loading.listhero", 4 },
+        { "UIActivityQuest.TabBtnList", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.

@@ -44,4 +44,30 @@ public static class SpecialPrefabs
             select.LevelList.Add(level);
         }
     }
+
+    // The activity quests' subs and quest rows are cells of vertical wraps (indices 0 down), two each; a
+    // row's reward slots are copies of the item slot prefab.
+    public static void ActivityQuest(GameObject go)
+    {
+        UIActivityQuest quest = go.GetComponent<UIActivityQuest>();
+        quest.QuestPanel.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        quest.QuestWrap.transform.parent = quest.QuestPanel.transform;
+        quest.SubWrap.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        foreach ((UIWrapContent wrap, System.Type cell) in new[] { (quest.SubWrap, typeof(ActivityQuestSubBtn)), (quest.QuestWrap, typeof(ActivityQuestSlot)) })
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject row = Prefabs.Build(wrap.gameObject, "Cell" + i, cell);
+                row.transform.localPosition = new Vector3(0f, -i * wrap.itemSize, 0f);
+                ActivityQuestSlot slot = row.GetComponent<ActivityQuestSlot>();
+                if (slot != null)
+                {
+                    // A row's button sits under its shown part, its VIP label in a frame of its own.
+                    slot.m_btn.transform.parent = slot.showgo.transform;
+                    slot.Vip.transform.parent = Prefabs.Build(slot.showgo, "VipFrame").transform;
+                    slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
+                }
+            }
+        }
+    }
 }

@@ -445,7 +445,8 @@ public class Main : Singleton<Main>
             // finished, kept here and on the server; then the gift packs on sale (GiftsManager), the
             // level gifts' progress (PlayerLevelGift), which the gift windows and the IAP tabs count, and
             // the running activities (ActivityList), among them the activity shops and the charge activities, and the
-            // static activities' progress (StaticActivityQuest), which the top-up window's quest refresh reads.
+            // static activities' progress (StaticActivityQuest), which the top-up window's quest refresh reads, and
+            // the activity quests (ActivityQuestRecord), whose table part reads that progress.
             CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.relicRecord.LoadRelic(() =>
                 Singleton<MainPlayer>.Instance.ChessBoardList.LoadChessBoard(() =>
                 Singleton<MainPlayer>.Instance.LoadMailBox(() =>
@@ -455,7 +456,8 @@ public class Main : Singleton<Main>
                     Singleton<NewGuide>.Instance.LoadRecord();
                     Singleton<NewGuide>.Instance.LoadCheckPoint(() => Singleton<MainPlayer>.Instance.giftManager.LoadGift(
                         () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(
-                        () => ActivityManager.LoadActivity(() => Singleton<MainPlayer>.Instance.staticactivituquest.LoadStaticActivityQuest(onFinished)))));
+                        () => ActivityManager.LoadActivity(() => Singleton<MainPlayer>.Instance.staticactivituquest.LoadStaticActivityQuest(
+                        () => Singleton<MainPlayer>.Instance.activityQuestRecord.loadActivityQuest(onFinished))))));
                 }))))));
         }, (errorID) =>
         {

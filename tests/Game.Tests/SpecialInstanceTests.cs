@@ -67,4 +67,25 @@ public class SpecialInstanceTests
             Assert.NotNull(GameObject.Find("UILoading"));
         }
     }
+
+    [Fact]
+    public void The_activity_quests_loaded_at_login_give_a_finished_quests_reward_once()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            Assert.Equal("Festival Trials", Label("UIActivityQuest/MainContent"));
+            Assert.Equal("30/40", Label("QuestWrap/Cell1/m_value"));
+            Assert.Null(GameObject.Find("QuestWrap/Cell1/showgo/m_btn"));
+
+            run.Tap("QuestWrap/Cell0/showgo/m_btn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.Frames(3);
+            Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
+            Assert.Equal("UI220003", Label("QuestWrap/Cell1/notBtnLabel"));
+        }
+    }
 }
