@@ -70,4 +70,36 @@ public static class SpecialPrefabs
             }
         }
     }
+
+    // An expedition map: three level doors (ExpeditionStage, each its own level button and door animation).
+    public static void ExpeditionMap(GameObject go)
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject node = new GameObject("Level_" + (i + 1));
+            node.SetActive(false);
+            node.transform.parent = go.transform;
+            node.transform.localPosition = new Vector3(i * 300f - 300f, 0f, 0f);
+            node.AddComponent<UISprite>();
+            node.AddComponent<UIButton>();
+            node.AddComponent<BoxCollider>();
+            UILevel level = node.AddComponent<UILevel>();
+            level.Type = LevelType.Level;
+            ExpeditionStage stage = node.AddComponent<ExpeditionStage>();
+            stage.type = LevelType.Level;
+            stage.uiLevel = level;
+            stage.ani = node.AddComponent<Animation>();
+            stage.ani.AddClip(new AnimationClip(), "ID_infDungeon_door01_stay_w");
+            stage.ClearSprite = Prefabs.Build(node, "ClearSprite", typeof(UISprite));
+            node.SetActive(true);
+        }
+    }
+
+    // A door's effect: its opening burst and its loop, whose particle (with its material) the code gives the star texture.
+    public static void DoorEffect(GameObject go)
+    {
+        Prefabs.Build(go, "open_01");
+        GameObject particle = Prefabs.Build(Prefabs.Build(go, "01"), "sword_154", typeof(ParticleSystem), typeof(MeshRenderer));
+        particle.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Mobile/Particles/Additive"));
+    }
 }

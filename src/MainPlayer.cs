@@ -192,7 +192,8 @@ public class MainPlayer : Singleton<MainPlayer>
     /// (the next one's), "GM" (1 for a game master account), the money keys "Coin", "Gem", "ArenaCoin", "ExpeditionCoin",
     /// "GuildCoin", "AramCoin", "BlackCoin", "GachaCoin", "Dust", "MeltingMoney", "Stamina" with
     /// "Staminatimer", "SkillPoint" with "SkillPointTimer", "PVPCount", "PVPHighestRank",
-    /// "ExpeditionRecord", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
+    /// "ExpeditionRecord", the expedition's levels "ExpeditionLevel" (a list, three a map) and its
+    /// "ExpeditionDifficulty", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
     /// (list of hero maps, see Hero), "Teams" (map of team group ID to a list of hero IDs by
     /// slot), "Stages" (map of level ID to {"Clear", "DailyClear", "Rank"}) and "GamePost" (list of
     /// post maps, see GamePost, shown in their "Order").
@@ -233,6 +234,17 @@ public class MainPlayer : Singleton<MainPlayer>
         _Read(data, "PVPHighestRank", ref PVPHighestRank);
         _Read(data, "ExpeditionRecord", ref ExpeditionRecord);
         _Read(data, "TeamPowerLevel", ref teamPowerLevel);
+        List<object> expeditionLevels = data.ContainsKey("ExpeditionLevel") ? data["ExpeditionLevel"] as List<object> : null;
+        if (expeditionLevels != null)
+        {
+            // As the expedition's reset reply gives them (UIExpedition.RestCount).
+            expeditionManager.exLevel.Clear();
+            foreach (object level in expeditionLevels)
+            {
+                expeditionManager.exLevel.Add(Convert.ToInt32(level));
+            }
+        }
+        _Read(data, "ExpeditionDifficulty", ref expeditionManager.exDifficulty);
         if (data.ContainsKey("Stamina"))
         {
             int timer = data.ContainsKey("Staminatimer") ? Convert.ToInt32(data["Staminatimer"]) : 0;

@@ -88,4 +88,29 @@ public class SpecialInstanceTests
             Assert.Equal("UI220003", Label("QuestWrap/Cell1/notBtnLabel"));
         }
     }
+
+    [Fact]
+    public void The_expedition_map_opens_only_the_current_door_and_a_team_enters_its_level()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Expedition");
+            HostRun.Frames(30);
+            run.Tap("RestartBtn");
+            Assert.NotNull(GameObject.Find("WindowDialog"));
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.Frames(2);
+
+            run.Tap("Expedition_00/Level_2");
+            Assert.Null(GameObject.Find("UILevelInfo"));
+            run.Tap("Expedition_00/Level_1");
+            HostRun.Frames(2);
+            Assert.Equal("The Frozen Pass", Label("UILevelInfo/LevelTitle"));
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+            Assert.NotNull(GameObject.Find("UILoading"));
+        }
+    }
 }
