@@ -58,6 +58,8 @@ public static class Prefabs
         { "Model/Dobject/Rune", typeof(RuneSetting) },
         { "UILocal/Prefabs/HUD_ARAM", typeof(HUDARAMInfo) },
         { "UILocal/Prefabs/HUD_Mine", typeof(HUDARAMInfo) },
+        // The cave's window carries the special instances' window that its slots look for.
+        { "UILocal/Prefabs/Battle/UICaveInstance", typeof(UISpeciaInstance) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -183,6 +185,13 @@ public static class Prefabs
             }
         },
         { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
+        { "UILocal/Prefabs/Battle/UICaveInstance", SpecialPrefabs.CaveInstance },
+        { "UILocal/Prefabs/ActivityQuest/UIActivityQuest", SpecialPrefabs.ActivityQuest },
+        { "UILocal/Prefabs/Expedition/Expedition_00", SpecialPrefabs.ExpeditionMap },
+        { "UILocal/Prefabs/Expedition/Expedition_01", SpecialPrefabs.ExpeditionMap },
+        { "UILocal/Prefabs/Expedition/UIExpedition", go => SpecialPrefabs.DoorEffect(go.GetComponent<UIExpedition>().LevelStartSfx) },
+        { "UILocal/Prefabs/Expedition/sfx_Loop_Level", SpecialPrefabs.DoorEffect },
+        { "UILocal/Prefabs/Battle/UISelectDifficult", SpecialPrefabs.SelectDifficult },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
@@ -471,6 +480,7 @@ public static class Prefabs
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
         { "UIAram_loading.listhero", 4 },
+        { "UIActivityQuest.TabBtnList", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
@@ -496,6 +506,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
         { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
         { "UILocal/Prefabs/Store/UIStore", new (string, Action<GameObject>)[] { ("VIPGift", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIGift")) } },
+        { "UILocal/Prefabs/Battle/UICaveInstance", new (string, Action<GameObject>)[] { ("CaveTip", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Battle/CaveTip")) } },
         { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
 
