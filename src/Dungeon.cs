@@ -90,6 +90,7 @@ public class Dungeon : MonoBehaviour
     private System.Collections.Generic.List<string> roundRoomIDs = new System.Collections.Generic.List<string>();
 
     private System.Collections.Generic.Dictionary<string, DungeonRoom> m_Rooms = new System.Collections.Generic.Dictionary<string, DungeonRoom>();
+    private System.Collections.Generic.Dictionary<string, object> m_DungeonData;
 
     /// <summary>
     /// Builds the dungeon from its saved layout: its ID, end room and exit, and each room of
@@ -100,6 +101,7 @@ public class Dungeon : MonoBehaviour
     {
         DungeonID = System.Convert.ToString(dungeonData[DungeonDataKey.DungeonID]);
         name = "Dungeon " + DungeonID;
+        m_DungeonData = dungeonData;
         EndRoomID = dungeonData.ContainsKey(DungeonDataKey.EndRoom) ? System.Convert.ToString(dungeonData[DungeonDataKey.EndRoom]) : string.Empty;
         EndExitID = dungeonData.ContainsKey(DungeonDataKey.EndExitID) ? System.Convert.ToString(dungeonData[DungeonDataKey.EndExitID]) : string.Empty;
         State = RoomState.NONE;
@@ -126,6 +128,7 @@ public class Dungeon : MonoBehaviour
         }
 
         System.Collections.Generic.Dictionary<string, object> rooms = dungeonData[DungeonDataKey.Rooms] as System.Collections.Generic.Dictionary<string, object>;
+        GridSystem grid = null;
         foreach (System.Collections.Generic.KeyValuePair<string, object> pair in rooms)
         {
             System.Collections.Generic.Dictionary<string, object> roomData = pair.Value as System.Collections.Generic.Dictionary<string, object>;
@@ -139,13 +142,38 @@ public class Dungeon : MonoBehaviour
             DungeonRoom room = go.AddComponent<DungeonRoom>();
             room.RoomID = pair.Key;
             room.DungeonAngle = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
-            room.GridSystem = go.AddComponent<GridSystem>();
-            // The grid's edges, which the room's art places: the blank room is its Scale wide and deep.
-            Vector3 half = go.transform.localScale * 0.5f;
-            room.GridSystem.Left = _AddMarker(go, "Left", new Vector3(-half.x, 0f, 0f));
-            room.GridSystem.Right = _AddMarker(go, "Right", new Vector3(half.x, 0f, 0f));
-            room.GridSystem.Botton = _AddMarker(go, "Botton", new Vector3(0f, 0f, -half.z));
-            room.GridSystem.Top = _AddMarker(go, "Top", new Vector3(0f, 0f, half.z));
+            // The rooms of a dungeon stand on one grid (Scene3D keeps the grid it is first given), laid
+            // out by the first room.
+            if (grid == null)
+            {
+                grid = go.AddComponent<GridSystem>();
+                // The grid's edges, which the room's art places: the blank room is its Scale wide and deep.
+                Vector3 half = go.transform.localScale * 0.5f;
+                grid.Left = _AddMarker(go, "Left", new Vector3(-half.x, 0f, 0f));
+                grid.Right = _AddMarker(go, "Right", new Vector3(half.x, 0f, 0f));
+                grid.Botton = _AddMarker(go, "Botton", new Vector3(0f, 0f, -half.z));
+                grid.Top = _AddMarker(go, "Top", new Vector3(0f, 0f, half.z));
+                // The room art's animated scene (its motions, such as the opening fight's) is a blank one.
+                grid.SceneMotion = _AddMarker(go, "SceneMotion", Vector3.zero).transform;
+                grid.SceneMotion.gameObject.AddComponent<Animation>();
+            }
+            room.GridSystem = grid;
+            // The room's exits as the layout places them ("Exits"), each joined to the room and exit
+            // it leads to when it names them.
+            System.Collections.Generic.List<object> exits = roomData.ContainsKey(DungeonDataKey.Exits) ? roomData[DungeonDataKey.Exits] as System.Collections.Generic.List<object> : new System.Collections.Generic.List<object>();
+            room.Exits = new DungeonRoomExit[exits.Count];
+            for (int i = 0; i < exits.Count; i++)
+            {
+                System.Collections.Generic.Dictionary<string, object> exitData = exits[i] as System.Collections.Generic.Dictionary<string, object>;
+                GameObject exitObject = new GameObject();
+                exitObject.transform.parent = go.transform;
+                room.Exits[i] = exitObject.AddComponent<DungeonRoomExit>();
+                room.Exits[i].InitExit(exitData);
+                if (exitData.ContainsKey(RoomExitDataKey.TargetRoomID) && exitData.ContainsKey(RoomExitDataKey.TargetExitID))
+                {
+                    room.Exits[i].ConnectExit(exitData);
+                }
+            }
             go.SetActive(false);
             m_Rooms[pair.Key] = room;
         }
@@ -173,6 +201,11 @@ public class Dungeon : MonoBehaviour
     {
         DropManager drops = TELRIRELMainController.Instance.DropDataManager;
         drops.Init(Singleton<BattleInfo>.Instance.DropInfo, m_Rooms.Count);
+        // A resumed battle takes the drops, the pick-ups and the team's state it was saved with.
+        if (TELRIRELMainController.Instance.SaveController.Loaded)
+        {
+            TELRIRELMainController.Instance.SaveController.LoadFightingDropData();
+        }
     }
 
     public System.Collections.IEnumerator FirstGoToRoom(string roomID, string exitID)
@@ -185,6 +218,7 @@ public class Dungeon : MonoBehaviour
         }
         TELRIRELMainController main = TELRIRELMainController.Instance;
         yield return main.StartCoroutine(GoToDungeonRoom(roomID, exitID, null, DungeonRoom.SceneDefaultType.ARAM, main.MainCameraCtrl, main.hideWallEffect, main.MainPC.gameObject, null));
+        _CreateRoomObjects(CurrentRoom);
         // The team starts where the entry exit stood, or else in the room's middle, on its grid.
         main.PCStartPos = System.Array.Exists(CurrentRoom.Exits, exit => exit != null && exit.name == exitID) ? main.MainPC.Position : CurrentRoom.transform.position;
         foreach (IController pc in main.iCtrlManager.PlayerTeam)
@@ -193,8 +227,27 @@ public class Dungeon : MonoBehaviour
             character.SetPosition(main.PCStartPos);
             character.UpdateGrid();
         }
+        // In ARAM both teams stand on the field from the start, each at its camp's base, named.
+        if (main.IsARAMmode)
+        {
+            _PlaceARAMTeam(main.iCtrlManager.PlayerTeam, TELRIRELMainController.aramPCPos);
+            _PlaceARAMTeam(main.iCtrlManager.EnemyTeam, TELRIRELMainController.aramEnemyPos);
+            main.PCStartPos = TELRIRELMainController.aramPCPos[0];
+        }
         main.entryExitID = exitID;
         main.PreCreateEnemy(roomID);
+    }
+
+    static void _PlaceARAMTeam(System.Collections.Generic.List<IController> team, Vector3[] bases)
+    {
+        for (int i = 0; i < team.Count; i++)
+        {
+            PCController pc = team[i] as PCController;
+            pc.gameObject.SetActive(true);
+            pc.SetPosition(bases[i % bases.Length]);
+            pc.UpdateGrid();
+            TELRIRELMainController.SetARAMName(pc);
+        }
     }
 
     /// <summary>
@@ -229,6 +282,21 @@ public class Dungeon : MonoBehaviour
             }
         }
         Scene3D.Scene3DInstance.SetGridSystem();
+        // The room's exits stand on the grid from the first entry; their cells are the doors that
+        // part the room's zones.
+        System.Collections.Generic.List<Grid> doorGrids = new System.Collections.Generic.List<Grid>();
+        foreach (DungeonRoomExit exit in CurrentRoom.Exits)
+        {
+            if (exit.Shape == null)
+            {
+                exit.InitRoomDefault(CurrentRoom.GridSystem, doorGrids);
+            }
+            else
+            {
+                doorGrids.AddRange(exit.Shape.GridsInShape);
+            }
+        }
+        CurrentRoom.doorOpenEnd = false;
         if (fillBarAmount != null)
         {
             fillBarAmount();
@@ -241,8 +309,14 @@ public class Dungeon : MonoBehaviour
             {
                 if (exit != null && exit.name == exitID)
                 {
-                    mainPC.transform.position = exit.transform.position;
+                    mainPC.transform.position = exit.GetEntryPos();
                 }
+            }
+            // The zone the main PC stands in is where the room's fight and drops take place.
+            if (doorGrids.Count > 0)
+            {
+                CurrentRoom.GridSystem.UpdateZoneBaseOnDoor(doorGrids);
+                CurrentRoom.GridSystem.UpdateCurrentZone(doorGrids, CurrentRoom.Exits, mainPC.transform.position, true);
             }
             if (cameraCtrl != null)
             {
@@ -265,6 +339,13 @@ public class Dungeon : MonoBehaviour
         }
         main.StartCoroutine(GoToDungeonRoom(roomID, exitID, () =>
         {
+            // The team comes in where the main PC entered.
+            foreach (IController pc in main.iCtrlManager.PlayerTeam)
+            {
+                CharController character = pc as CharController;
+                character.SetPosition(main.MainPC.Position);
+                character.UpdateGrid();
+            }
             main.entryExitID = exitID;
             main.PreCreateEnemy(roomID);
             if (onArrived != null)
@@ -307,5 +388,62 @@ public class Dungeon : MonoBehaviour
     {
         int index = GetRoundIndex(roundID);
         return index < 0 ? null : roundInfos[index];
+    }
+
+    /// <summary>
+    /// The room's buildings as its layout places them ("Objects", room object records whose type
+    /// names the model, Model/Dobject/&lt;type&gt;): a mine battle's rune (the model's RuneSetting
+    /// names its monster and conversion rate), or an ARAM tower (TrapController, its tier in
+    /// "CanBeAttackaIndex") or core of its camp, with the numbers of its "MonsterID". The first tier
+    /// of towers can be attacked at once, the rest and the cores once the tier before them falls.
+    /// </summary>
+    void _CreateRoomObjects(DungeonRoom room)
+    {
+        System.Collections.Generic.Dictionary<string, object> roomData = (m_DungeonData[DungeonDataKey.Rooms] as System.Collections.Generic.Dictionary<string, object>)[room.RoomID] as System.Collections.Generic.Dictionary<string, object>;
+        System.Collections.Generic.List<object> objects = roomData.ContainsKey(DungeonDataKey.Objects) ? roomData[DungeonDataKey.Objects] as System.Collections.Generic.List<object> : null;
+        if (objects == null)
+            return;
+        Scene3D scene = Scene3D.Scene3DInstance;
+        foreach (object one in objects)
+        {
+            System.Collections.Generic.Dictionary<string, object> data = one as System.Collections.Generic.Dictionary<string, object>;
+            DungeonRoomObjectData objectData = new DungeonRoomObjectData(data);
+            GameObject go = Instantiate(scene.loader.GetAsset("Model/Dobject/" + objectData.objectType)) as GameObject;
+            go.name = objectData.objectType;
+            go.transform.parent = room.transform;
+            go.transform.position = objectData.position;
+            RuneSetting rune = go.GetComponent<RuneSetting>();
+            int monsterID = rune != null ? rune.monsterID : System.Convert.ToInt32(data[DungeonTrapDataKey.MonsterID]);
+            CharMaker.CharCreateData create = new CharMaker.CharCreateData();
+            create.EnemyInfo = new Game.EnemyInfo(0, 0) { m_MonsterID = monsterID, m_MonsterInfo = CommonData.Instance.GetMonsterInfo(monsterID), m_Camp = objectData.Camp };
+            if (rune != null)
+            {
+                MineController mine = go.AddComponent<MineController>();
+                mine.eICtrlType = EICtrlType.Mine;
+                mine.Init(create, rune.conversionRate);
+                scene.iCtrlManager.AddController(mine);
+                continue;
+            }
+            DObjectController building = go.GetComponent<DObjectController>();
+            building.Camp = objectData.Camp;
+            building.Init(create, objectData.objectType);
+            // The layout's buildings are all attackable ("CI"): the model's copy is the one registered.
+            building.SetRoomObjectData(objectData);
+            DObjectController model = scene.iCtrlManager.DObjects[scene.iCtrlManager.DObjects.Count - 1] as DObjectController;
+            model.Camp = objectData.Camp;
+            TrapController tower = model as TrapController;
+            if (tower == null)
+            {
+                // A core waits for the last tier of its camp's towers.
+                model.ToggleInterAct(false);
+                continue;
+            }
+            tower.canBeAttackIndex = System.Convert.ToInt32(data[DungeonTrapDataKey.CanBeAttackIndex]);
+            scene.iCtrlManager.RemoveController(tower);
+            tower.eICtrlType = EICtrlType.CanBeAttackTrap;
+            scene.iCtrlManager.AddController(tower);
+            (tower.Camp == CampType.PcCamp ? room.PlayerTowers : room.EnemyTowers).Add(tower);
+            tower.ToggleInterAct(tower.canBeAttackIndex == 1);
+        }
     }
 }
