@@ -34,10 +34,12 @@ public class HudTests
             HostRun.Frames(2);
             Assert.Equal("5", GameObject.Find("_pSkillBtn/pCDLabel").GetComponent<UILabel>().text);
 
-            // Tapped again within its cooldown, nothing is spent.
+            // Tapped again within its cooldown, nothing is spent (its hits may have given MP back).
             HostRun.RunUntil(() => !hero.CharAnimation.IsPlayingSkill);
+            mp = hero.CharAttr.MP;
             run.Tap("_pSkillBtn");
-            Assert.Equal(mp - skill.MPCost, hero.CharAttr.MP);
+            Assert.Equal(mp, hero.CharAttr.MP);
+            Assert.False(hero.CharAnimation.IsPlayingSkill);
 
             // Cooled down, but with too little MP, it is refused.
             skill.CutLastCoolDownTime(-skill.CoolDown);
