@@ -105,4 +105,27 @@ public class DeadTests
             }
         }
     }
+
+    [Fact]
+    public void A_save_is_resumed_only_with_its_dungeon_room_and_entry_which_the_battle_then_takes()
+    {
+        using (new HostRun())
+        {
+            BattleInfo battle = Singleton<BattleInfo>.Instance;
+            PlayerPrefs.SetString(PlayerPrefsKey.DungeonID, "100101");
+            PlayerPrefs.SetString(PlayerPrefsKey.DungeonRoom, "1001012");
+            Assert.False(battle.LoadSaveData());
+
+            PlayerPrefs.SetString(PlayerPrefsKey.EntryExitName, "door2");
+            Assert.True(battle.LoadSaveData());
+            Assert.Equal(100101, battle.dungeonID);
+            Assert.Equal("1001012", battle.roomID);
+            Assert.Equal("door2", battle.exitID);
+
+            // Settled or given up, the save is gone.
+            PlayerPrefController.ClearAllData();
+            Assert.False(PlayerPrefs.HasKey(PlayerPrefsKey.DungeonID));
+            Assert.False(battle.SaveController.Loaded);
+        }
+    }
 }
