@@ -41,6 +41,7 @@ public class HUDGameUI : UIPageManager
     public GameObject pLose;
     public GameObject pFinish;
     public GameObject RedScreen;
+    public UILabel BossName;
 
     /// <summary>
     /// Called when the HUD timer is switched on, so a networked game can start its clock.
@@ -166,12 +167,30 @@ public class HUDGameUI : UIPageManager
 
     public void InitQTEEvent()
     {
-        throw new NotImplementedException();
+        // Made once the fight's controller holds this HUD (HUDQTEEvent removes itself before), with
+        // its own panel over the HUD's.
+        if (QTEEvent == null)
+        {
+            GameObject go = NGUITools.AddChild(gameObject);
+            go.name = "HUD_QTEEvent";
+            QTEEvent = go.AddComponent<HUDQTEEvent>();
+        }
+        QTEEvent.Init(gameObject, GetComponent<UIPanel>().depth + 1);
     }
 
     public void PrecreateHUDBars()
     {
-        throw new NotImplementedException();
+        // The bars the fight will need wait in the pool on the HUD layer, made ahead of it.
+        HUDScreen hudScreen = m_base.HUD_Screen;
+        for (int i = 0; i < CurrentHUDNeed; i++)
+        {
+            GameObject go = new GameObject(typeof(HUDPoolObject).Name);
+            go.transform.parent = hudScreen.transform;
+            HUDPoolObject hudObject = go.AddComponent<HUDPoolObject>();
+            hudObject.sourceName = typeof(HUDPoolObject).Name;
+            hudObject.Initialize(go, hudScreen);
+            NewObjectPool<HUDPoolObject>.Instance.Add(hudObject);
+        }
     }
 
     public void ActiveHUDControlls()
@@ -290,11 +309,44 @@ public class HUDGameUI : UIPageManager
         m_bNeverCanToggle = true;
     }
 
+    /// <summary>
+    /// The controls that ToggleHUD hid, to show again as they were.
+    /// </summary>
+    List<GameObject> m_HiddenControls = new List<GameObject>();
+
     public void ToggleHUD(bool show, bool canMove = true, bool immediately = true)
     {
         if (m_bNeverCanToggle)
             return;
-        m_ctrl.contents.SetActive(show);
+        // The level option stays for its dialogs (pause, options), which show over the hidden
+        // HUD; its buttons go with the other controls.
+        if (show)
+        {
+            for (int i = 0; i < m_HiddenControls.Count; i++)
+            {
+                m_HiddenControls[i].SetActive(true);
+            }
+            m_HiddenControls.Clear();
+        }
+        else
+        {
+            List<GameObject> controls = new List<GameObject> { m_ctrl.HUD_LevelOption.PauseBtn.gameObject, m_ctrl.HUD_LevelOption.AutoBtn.gameObject };
+            foreach (Transform child in m_ctrl.contents.transform)
+            {
+                if (child != m_ctrl.HUD_LevelOption.transform)
+                {
+                    controls.Add(child.gameObject);
+                }
+            }
+            for (int i = 0; i < controls.Count; i++)
+            {
+                if (controls[i].activeSelf)
+                {
+                    controls[i].SetActive(false);
+                    m_HiddenControls.Add(controls[i]);
+                }
+            }
+        }
         EnableCharacterMove = canMove;
     }
 
@@ -326,7 +378,9 @@ public class HUDGameUI : UIPageManager
 
     public void IsUseCutsceneObject(bool use)
     {
-        throw new NotImplementedException();
+        // While the main PC rides a cutscene object (an elevator) the buttons and the joystick rest.
+        m_GamePad.ToggleButton(!use);
+        EnableCharacterMove = !use;
     }
 
     public void ToggleKeyDialog(bool show)
@@ -341,7 +395,9 @@ public class HUDGameUI : UIPageManager
 
     public void SetBossUI(bool show, string bossName)
     {
-        throw new NotImplementedException();
+        // The boss's name while it makes its entrance.
+        BossName.text = bossName;
+        BossName.gameObject.SetActive(show);
     }
 
     public GameObject CreateSignpost()
@@ -351,7 +407,10 @@ public class HUDGameUI : UIPageManager
 
     public GameObject CreateBtnArrow()
     {
-        throw new NotImplementedException();
+        // The arrow pointing at a button waits out of view until ButtonManager places it.
+        GameObject arrow = NGUITools.AddChild(m_ctrl.contents, Resources.Load("UILocal/Prefabs/HUD_BtnArrow") as GameObject);
+        arrow.transform.localPosition = OutScreenPos;
+        return arrow;
     }
     #endregion
 
@@ -437,12 +496,13 @@ public class HUDGameUI : UIPageManager
 
     public void ShowGainInfo(GainInfo.EGainInfoType type, int quality)
     {
-        throw new NotImplementedException();
+        // The reward board counts what was picked up: the gold up to the drops' total, or one item more.
+        m_ctrl.HUD_Rewards.GetReward(type == GainInfo.EGainInfoType.Gold);
     }
 
     public void ShowTreasureInfo(TreasureObject treasure, Transform dropName, string name)
     {
-        throw new NotImplementedException();
+        m_base.HUD_Treasure.AddTreasureInfo(treasure, dropName, name);
     }
 
     public void HideTreasureInfo(TreasureObject treasure)
@@ -450,14 +510,30 @@ public class HUDGameUI : UIPageManager
         m_base.HUD_Treasure.RemoveTreasureInfo(treasure);
     }
 
+    /// <summary>
+    /// A world boss buff (Buff EffectType 2) shows its icon, the sprite named by the buff, on the
+    /// owner's HP bar while it lasts; WorldBossCloseIcon takes it off.
+    /// </summary>
     public void WorldBossAddIcon(CharController owner, string iconName)
     {
-        throw new NotImplementedException();
+        if (owner.HUDObject == null || owner.HUDObject.HUDHPBarPosControl == null)
+            return;
+        GameObject bar = owner.HUDObject.HUDHPBarPosControl.gameObject;
+        if (bar.transform.Find(iconName) == null)
+        {
+            GameObject icon = NGUITools.AddChild(bar);
+            icon.name = iconName;
+            icon.AddComponent<UISprite>().spriteName = iconName;
+        }
     }
 
     public void WorldBossCloseIcon(CharController owner, string iconName)
     {
-        throw new NotImplementedException();
+        if (owner.HUDObject == null || owner.HUDObject.HUDHPBarPosControl == null)
+            return;
+        Transform icon = owner.HUDObject.HUDHPBarPosControl.transform.Find(iconName);
+        if (icon != null)
+            Destroy(icon.gameObject);
     }
 
     /// <summary>
@@ -558,7 +634,8 @@ public class HUDGameUI : UIPageManager
 
     public void SetFriendIcon(int index, Texture texture)
     {
-        throw new NotImplementedException();
+        // The mercenaries' portraits follow the players' on the same stack (HUDCharacterState.FriendInit).
+        m_ctrl.HUD_PlayerStats.character[Scene3D.Scene3DInstance.iCtrlManager.PlayerTeam.Count + index].SetTexture(texture, -1, -1);
     }
 
     public void SetEnemyIcon(int index, Texture texture)

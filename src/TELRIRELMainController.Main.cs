@@ -145,6 +145,14 @@ public partial class TELRIRELMainController : Scene3D
         yield return StartCoroutine(_InitDungeon2());
         yield return StartCoroutine(_InitDungeon3());
 
+        // A level with fighting tutorials (its FTutorial rows) plays them; the opening fight, a new
+        // player's first, starts with the buttons that its steps teach hidden.
+        List<FTutorialTable> tutorials = CommonData.Instance.GetFTutorial(LevelID);
+        if (tutorials.Count > 0)
+        {
+            TutorialState = TELRIRELTutorialState.CreateInstance(this, tutorials, IsOpeningDragon ? 1 : 0);
+        }
+
         OnInitCompleted(OnInitComplete);
     }
 
@@ -169,7 +177,7 @@ public partial class TELRIRELMainController : Scene3D
 
     /// <summary>
     /// Once a room's rounds are fought: after the final room's the won stage returns to the lobby
-    /// by way of its reward; in another room the main PC goes on through the exit it reaches.
+    /// by way of its reward; in another room the main PC goes on through the exit it walks into.
     /// </summary>
     void Update()
     {
@@ -187,7 +195,7 @@ public partial class TELRIRELMainController : Scene3D
         DungeonRoomExit[] exits = Dungeon.CurrentRoom.Exits;
         for (int i = 0; i < exits.Length; ++i)
         {
-            if (exits[i].hasTarget && exits[i].CheckExit(MainPC))
+            if (exits[i].NeedMoveAndOpenDoorCheck(MainPC) && exits[i].CheckExit(MainPC))
             {
                 ChangeRoom(exits[i].TargetRoomID, exits[i].TargetExitID);
                 return;
@@ -687,9 +695,16 @@ public partial class TELRIRELMainController : Scene3D
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// In ARAM a hero's bar carries its player's name: the player's own for the player's camp, the
+    /// opponent's (BattleInfo._enemyName) for the enemy's.
+    /// </summary>
     public static void SetARAMName(PCController pc)
     {
-        throw new System.NotImplementedException();
+        pc.AccountName = pc.Camp == CampType.PcCamp ? Singleton<MainPlayer>.Instance.Username : Singleton<BattleInfo>.Instance._enemyName;
+        pc.Add_ARAM_Type_Bar(HUDHPBarSprite.ARAM_Bar_Type.NORMAL);
+        pc.Update_ARAM_Type_Name(pc.AccountName);
+        pc.Update_ARAM_Type_MaxHp();
     }
 
     public static bool ARAM_FirstKill = true;
