@@ -2,8 +2,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Losing a stage as the host wires it: the dead dialog, its revive and giving up; quitting mid-stage and
-// resuming on the next start; then the rules they rest on.
+// Losing a stage as the host wires it: the dead dialog, its revive and giving up; the pause dialog's
+// continue; quitting mid-stage and resuming on the next start; then the rule of the save.
 [Collection("Engine")]
 public class DeadTests
 {
@@ -30,6 +30,7 @@ public class DeadTests
             // The whole team falls: the dead dialog offers the first revive at its price.
             HostRun.RunUntil(() => run.Screen().Contains("WindowDialog"));
             Assert.Contains("Text \"Gem cost x50\"", run.Screen());
+            Assert.Contains("RedScreen", run.Screen());
 
             // With too few gems the revive is refused, and the dialog comes back.
             MainPlayer.Instance.Gem = 10;
@@ -55,6 +56,21 @@ public class DeadTests
             HostRun.RunUntil(() => run.Screen().Contains("Text \"Gem cost x100\""));
             run.Tap("WindowDialog/CancelBtn");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+        }
+    }
+
+    [Fact]
+    public void The_pause_dialogs_continue_button_closes_it_and_lets_the_fight_go_on()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterStage();
+            run.Tap("PauseBtn");
+            Assert.Contains("ContinueBtn", run.Screen());
+            run.Tap("ContinueBtn");
+            Assert.False(PauseController.Instance.UIPause);
+            Assert.False(main.GameUI.m_ctrl.HUD_LevelOption.PauseDialog.activeSelf);
+            Assert.True(main.GameUI.m_GamePad.gameObject.activeInHierarchy);
         }
     }
 
