@@ -70,8 +70,7 @@ public class HudTests
             Assert.Equal(time, main.GameUI.m_ctrl.HUD_LevelInfo.labTimeValue.text);
 
             // Continuing brings the controls back as they were (the enemy team's portraits stay hidden).
-            PauseController.Instance.UIPause = false;
-            main.GameUI.ToggleHUD(true);
+            run.Tap("ContinueBtn");
             Assert.True(main.GameUI.m_GamePad.gameObject.activeInHierarchy);
             Assert.False(main.GameUI.m_ctrl.HUD_EnemyPlayerStats.gameObject.activeSelf);
             Assert.Equal(1f, Time.timeScale);
