@@ -172,4 +172,33 @@ public class HudTests
             Assert.Equal(200, uc.GetUltraComboMaxAmount(7));
         }
     }
+
+    [Fact]
+    public void A_UI_effect_is_drawn_just_over_the_sprite_it_belongs_to()
+    {
+        GameObject window = new GameObject("Window");
+        UIPanel panel = window.AddComponent<UIPanel>();
+        panel.sortingOrder = 5;
+        UISprite frame = new GameObject("Frame").AddComponent<UISprite>();
+        frame.transform.parent = window.transform;
+        frame.depth = 10;
+        GameObject effect = new GameObject("Effect");
+        GameObject glow = new GameObject("Glow");
+        glow.transform.parent = effect.transform;
+        glow.AddComponent<ParticleSystem>();
+        Renderer renderer = glow.AddComponent<Renderer>();
+
+        // The panel's order, then one over the sprite, then the offset.
+        effect.AddComponent<ParticleCollector>().SetParticleSprite(frame, 2);
+        Assert.Equal(5 + 11 + 2, renderer.sortingOrder);
+        // Without a sprite it sorts at the panel's own depth.
+        SetParticleDepth depth = glow.GetComponent<SetParticleDepth>();
+        depth.sprite = null;
+        depth.panel = panel;
+        panel.depth = 3;
+        depth.Init();
+        Assert.Equal(5 + 3 + 2, renderer.sortingOrder);
+        Object.Destroy(window);
+        Object.Destroy(effect);
+    }
 }
