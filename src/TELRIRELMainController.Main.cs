@@ -71,6 +71,14 @@ public partial class TELRIRELMainController : Scene3D
         OnChangeRoom += DestroyObjectsOfRoom;
     }
 
+    /// <summary>
+    /// Quitting mid-stage keeps the battle (PlayerPrefController) for the next start to resume.
+    /// </summary>
+    void OnApplicationQuit()
+    {
+        SaveController.OnApplicationQuitSave();
+    }
+
     protected override void OnDestroy()
     {
         OnChangeRoom -= DestroyObjectsOfRoom;
@@ -96,10 +104,7 @@ public partial class TELRIRELMainController : Scene3D
     /// </summary>
     void Initialize()
     {
-        if (!SaveController.Loaded)
-        {
-            AssetModelObj.GetAsset("ScenePageData/DungeonData/" + Singleton<BattleInfo>.Instance.dungeonID, OnDungeonDataLoaded);
-        }
+        AssetModelObj.GetAsset("ScenePageData/DungeonData/" + Singleton<BattleInfo>.Instance.dungeonID, OnDungeonDataLoaded);
         StartCoroutine(_InitializeScene());
     }
 
@@ -139,6 +144,14 @@ public partial class TELRIRELMainController : Scene3D
         yield return StartCoroutine(_InitDungeon());
         yield return StartCoroutine(_InitDungeon2());
         yield return StartCoroutine(_InitDungeon3());
+
+        // A level with fighting tutorials (its FTutorial rows) plays them; the opening fight, a new
+        // player's first, starts with the buttons that its steps teach hidden.
+        List<FTutorialTable> tutorials = CommonData.Instance.GetFTutorial(LevelID);
+        if (tutorials.Count > 0)
+        {
+            TutorialState = TELRIRELTutorialState.CreateInstance(this, tutorials, IsOpeningDragon ? 1 : 0);
+        }
 
         OnInitCompleted(OnInitComplete);
     }
@@ -682,9 +695,16 @@ public partial class TELRIRELMainController : Scene3D
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// In ARAM a hero's bar carries its player's name: the player's own for the player's camp, the
+    /// opponent's (BattleInfo._enemyName) for the enemy's.
+    /// </summary>
     public static void SetARAMName(PCController pc)
     {
-        throw new System.NotImplementedException();
+        pc.AccountName = pc.Camp == CampType.PcCamp ? Singleton<MainPlayer>.Instance.Username : Singleton<BattleInfo>.Instance._enemyName;
+        pc.Add_ARAM_Type_Bar(HUDHPBarSprite.ARAM_Bar_Type.NORMAL);
+        pc.Update_ARAM_Type_Name(pc.AccountName);
+        pc.Update_ARAM_Type_MaxHp();
     }
 
     public static bool ARAM_FirstKill = true;
