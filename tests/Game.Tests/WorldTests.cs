@@ -32,7 +32,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Each_room_s_monsters_drop_its_share_of_the_level_s_gold_and_items_and_the_hero_s_blows_shake_the_camera()
+    public void Each_room_s_monsters_drop_its_share_of_the_level_s_loot_which_the_hero_picks_up_and_his_blows_shake_the_camera()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -50,6 +50,8 @@ public class WorldTests
             // share 50, the remainder to the last, and their drops come out of the treasure pool.
             Assert.Equal(new[] { "100x16", "100x16", "100x18" }, WatchDrops(main, () => main.Dungeon.CurrentRoom.RoomID == "1001012"));
             Assert.Contains(main.TreasurePool.GetComponentsInChildren<TreasureObject>(true), t => t.name == "drop_money");
+            // They flew to the hero before he left the room: the collection holds the room's gold.
+            Assert.Equal(50, main.DropDataManager.collectedItems[DropManager.GoldID]);
 
             // The second room's two share the other 50, the first of them to die the level's item.
             Assert.Equal(new[] { "100x25", "100x25 30001x1" }, WatchDrops(main, () => main.manager.eResult == FightingBehavior.Manager.EResult.Win));
