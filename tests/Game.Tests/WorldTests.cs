@@ -59,6 +59,39 @@ public class WorldTests
     }
 
     [Fact]
+    public void A_dungeon_s_rooms_stand_on_one_grid_with_their_exits_joined_as_the_layout_says()
+    {
+        try
+        {
+            string folder = System.AppContext.BaseDirectory;
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(folder, "src", "Resources")))
+            {
+                folder = System.IO.Path.GetDirectoryName(folder.TrimEnd(System.IO.Path.DirectorySeparatorChar));
+            }
+            Dictionary<string, object> data = MiniJSON.Json.Deserialize(System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "src", "Resources", "ScenePageData", "DungeonData", "100101.json"))) as Dictionary<string, object>;
+            Dungeon dungeon = new GameObject().AddComponent<Dungeon>();
+            dungeon.Init(data, false);
+            DungeonRoom[] rooms = dungeon.GetComponentsInChildren<DungeonRoom>(true);
+            Assert.Equal(2, rooms.Length);
+            Assert.Same(rooms[0].GridSystem, rooms[1].GridSystem);
+            Assert.Equal("1001012", dungeon.EndRoomID);
+
+            // The start room's second exit leads into the next room by its first exit; an exit that
+            // names no target leads nowhere.
+            DungeonRoomExit exit = rooms[0].Exits[1];
+            Assert.Equal("door2", exit.ExitID);
+            Assert.Equal(12f, exit.transform.position.z, 3);
+            Assert.Equal("1001012", exit.TargetRoomID);
+            Assert.Equal("door1", exit.TargetExitID);
+            Assert.Null(rooms[0].Exits[0].TargetRoomID);
+        }
+        finally
+        {
+            Engine.Reset();
+        }
+    }
+
+    [Fact]
     public void A_colliding_shape_blocks_the_grid_vertices_and_edge_it_covers_until_it_lets_walkers_through()
     {
         GridDataCollector collector = new GameObject("grid").AddComponent<GridDataCollector>();
