@@ -10,12 +10,7 @@ public class TutorialTests
     // reply giving the opening level (100001).
     static string NewPlayerServer()
     {
-        string root = System.AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Game.slnx")))
-        {
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-        }
-        string from = Path.Combine(root, "stubs", "GameServer");
+        string from = Path.Combine(HostRun.Root, "stubs", "GameServer");
         string to = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString());
         foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
         {
