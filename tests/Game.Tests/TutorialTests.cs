@@ -26,7 +26,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void A_new_player_fights_the_opening_tutorial_before_the_lobby_and_a_start_after_its_end_goes_to_the_lobby()
+    public void A_new_player_fights_the_opening_tutorial_before_the_lobby_unless_it_is_skipped_or_ended_before()
     {
         string server = NewPlayerServer();
         using (HostRun run = new HostRun(server))
@@ -60,6 +60,16 @@ public class TutorialTests
             // The hero strikes the dragon; under 80% of its HP the opening ends, and the lobby follows.
             HostRun.RunUntil(() => main.Boss != null && main.Boss.CharAttr.HP < main.Boss.CharAttr.MaxHP * 0.8f);
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+        }
+        // The dialog's OK skips the tutorial: the player is no new one any more (player/newguidetype).
+        using (HostRun run = new HostRun(server))
+        {
+            run.Tap("AgreeButton");
+            run.Tap("EnterGame");
+            HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => UILobby.Instance != null);
+            Assert.Equal(0, Singleton<MainPlayer>.Instance.IsNewGuide);
         }
         // A later start with NewGuideFightingEnd kept (the end of a tutorial fought before the login
         // sets it) goes straight to the lobby.
