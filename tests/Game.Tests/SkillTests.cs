@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The rules that skills and buffs rest on.
+// The rules that skills and buffs rest on, and what CharMaker puts on a character.
 [Collection("Engine")]
 public class SkillTests
 {
@@ -53,5 +53,16 @@ public class SkillTests
         influence.PassiveAddBuff(Effect(1, 0, 1));
         Assert.Empty(influence.m_Buffs);
         Engine.Reset();
+    }
+
+    [Fact]
+    public void A_heros_wing_goes_on_the_lobby_characters_model()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            LobbyMain.Instance.ReplaceMainCharacterWing(1);
+            Assert.Equal("Wing_1", LobbyMain.Instance.MainCharacterWing.name);
+            Assert.Same(LobbyMain.Instance.MainCharacter.CharacterModel.transform, LobbyMain.Instance.MainCharacterWing.transform.parent);
+        }
     }
 }
