@@ -14,16 +14,22 @@ public class SkillTests
         return effect;
     }
 
+    static Influence Hero(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<CharacterAttribute>();
+        go.AddComponent<CharAnimation>();
+        go.AddComponent<PCController>();
+        return go.AddComponent<Influence>();
+    }
+
     [Fact]
-    public void A_buff_stacks_up_to_its_limit_and_goes_whole_when_its_time_runs_out()
+    public void A_buff_stacks_up_to_its_limit_passes_on_at_an_exchange_and_goes_whole_when_its_time_runs_out()
     {
         // The tables as the program loads them.
         HostRun.InLobby().Dispose();
-        GameObject go = new GameObject("hero");
-        CharacterAttribute attr = go.AddComponent<CharacterAttribute>();
-        Influence influence = go.AddComponent<Influence>();
-        go.AddComponent<CharAnimation>();
-        go.AddComponent<PCController>();
+        Influence influence = Hero("hero");
+        CharacterAttribute attr = influence.GetComponent<CharacterAttribute>();
         FightEffect speed = Effect(103, 1, 2);
 
         // Each stack adds Value percent of attack speed; the third stays at the limit.
@@ -36,14 +42,21 @@ public class SkillTests
         Assert.Equal(2f, attr.m_bonusFloatAttr.GetValue(Game.CharFloatAttr.AttrType.AtkSpeed), 3);
         Assert.True(influence.CheckBuff(speed.EffectID));
 
+        // An exchange hands it on as it stands, to the hero coming in.
+        Influence next = Hero("next");
+        influence.TransferBuff2B(next);
+        Assert.Empty(influence.m_Buffs);
+        Assert.Equal(0f, attr.m_bonusFloatAttr.GetValue(Game.CharFloatAttr.AttrType.AtkSpeed), 3);
+        Assert.Equal(2f, next.GetComponent<CharacterAttribute>().m_bonusFloatAttr.GetValue(Game.CharFloatAttr.AttrType.AtkSpeed), 3);
+
         // After its second the buff is undone and dropped.
         for (int i = 0; i < 40; i++)
         {
             Engine.Tick(1f / 30);
-            influence.UpdateInfluences();
+            next.UpdateInfluences();
         }
-        Assert.Empty(influence.m_Buffs);
-        Assert.Equal(0f, attr.m_bonusFloatAttr.GetValue(Game.CharFloatAttr.AttrType.AtkSpeed), 3);
+        Assert.Empty(next.m_Buffs);
+        Assert.Equal(0f, next.GetComponent<CharacterAttribute>().m_bonusFloatAttr.GetValue(Game.CharFloatAttr.AttrType.AtkSpeed), 3);
 
         // A debuff goes with the debuffs and binds as its flag says; a special buff waits for its
         // skill; an attack's effect is no buff.
