@@ -297,6 +297,8 @@ public class Influence : MonoBehaviour
         FightingFomula.HitShape shape = FightingFomula.CreateHitShape(self.Position, self.transform.forward, self.transform.right, self.CharAttr.BodySize, bscData, 1f, 1f);
         List<IController> foes = new List<IController>(main.iCtrlManager.GetGroupByCamp(self.Camp, false));
         foes.AddRange(main.iCtrlManager.DObjects);
+        // The mine battle's runes take the hits of both sides.
+        foes.AddRange(main.iCtrlManager.Mines);
         int hits = 0;
         for (int i = 0; i < foes.Count; ++i)
         {

@@ -91,9 +91,17 @@ public class UIBattleReward : CUIWindow
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The rune war's mine battle: the stars of a won one (the rune taken) or none, and the button
+    /// that leaves; the mines are read again when the world map opens.
+    /// </summary>
     public void InitMine(bool win, Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        RankLabel.text = win ? "***" : string.Empty;
+        OKBtn.gameObject.SetActive(true);
+        if (skip)
+            _OnOK();
     }
 
     public void InitExpedition(Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
