@@ -49,11 +49,17 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
         { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
+        { "UILocal/HUD/HUD_QTE_2S", typeof(HUDQTE) },
+        { "UILocal/HUD/HUD_QTE_combo", typeof(HUDQTE) },
+        { "UILocal/HUD/HUD_QTE_Slash", typeof(HUDQTE) },
+        { "UILocal/Prefabs/TreasureInfo", typeof(HUDTreasureInfo) },
         { "Model/Dobject/ARAM_Tower", typeof(TrapController) },
         { "Model/Dobject/ARAM_Nexus", typeof(DObjectController) },
         { "Model/Dobject/Rune", typeof(RuneSetting) },
         { "UILocal/Prefabs/HUD_ARAM", typeof(HUDARAMInfo) },
         { "UILocal/Prefabs/HUD_Mine", typeof(HUDARAMInfo) },
+        // The cave's window carries the special instances' window that its slots look for.
+        { "UILocal/Prefabs/Battle/UICaveInstance", typeof(UISpeciaInstance) },
     };
 
     // Prefabs carrying more components than the one their path names, which the code asks of them.
@@ -90,6 +96,8 @@ public static class Prefabs
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        { "Model/drop/drop_money", WorldPrefabs.DropModel },
+        { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
         // The ARAM buildings drop nothing (Unity serializes their list of drop vessels empty).
         { "Model/Dobject/ARAM_Tower", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
         { "Model/Dobject/ARAM_Nexus", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
@@ -177,6 +185,13 @@ public static class Prefabs
             }
         },
         { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
+        { "UILocal/Prefabs/Battle/UICaveInstance", SpecialPrefabs.CaveInstance },
+        { "UILocal/Prefabs/ActivityQuest/UIActivityQuest", SpecialPrefabs.ActivityQuest },
+        { "UILocal/Prefabs/Expedition/Expedition_00", SpecialPrefabs.ExpeditionMap },
+        { "UILocal/Prefabs/Expedition/Expedition_01", SpecialPrefabs.ExpeditionMap },
+        { "UILocal/Prefabs/Expedition/UIExpedition", go => SpecialPrefabs.DoorEffect(go.GetComponent<UIExpedition>().LevelStartSfx) },
+        { "UILocal/Prefabs/Expedition/sfx_Loop_Level", SpecialPrefabs.DoorEffect },
+        { "UILocal/Prefabs/Battle/UISelectDifficult", SpecialPrefabs.SelectDifficult },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
@@ -185,6 +200,8 @@ public static class Prefabs
                 option.AutoBtn.gameObject.AddComponent<UIButton>();
                 option.PauseBtn.gameObject.AddComponent<UIButton>();
                 Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+                // The pause dialog's continue button.
+                Message(option.PauseDialog, "ContinueBtn", "OnContinueClick");
             }
         },
         { "UILocal/Prefabs/HUD_PlayerStats", go =>
@@ -211,7 +228,26 @@ public static class Prefabs
         },
         { "UILocal/HUD/HUD_HPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
         { "UILocal/HUD/HUD_BossHPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
-        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/HUD_GamePadButton", go =>
+            {
+                HUDGamepadButton pad = go.GetComponent<HUDGamepadButton>();
+                Hide(pad.cutsceneBtnPosCtrl);
+                // The attack, skill and dodge buttons are rapid-fire buttons, each with its cooldown's slider,
+                // mask and seconds label.
+                foreach (string field in new[] { "_pMusoBtn", "_pSkillBtn", "_pSkill2Btn", "_pSkill3Btn", "_pDodgeBtn" })
+                {
+                    UIButton button = (UIButton)typeof(HUDGamepadButton).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pad);
+                    HUDPadRapidFire rapid = button.gameObject.AddComponent<HUDPadRapidFire>();
+                    rapid.uiButton = button;
+                    button.gameObject.AddComponent<UISlider>();
+                    rapid.maskSprite = Build(button.gameObject, "maskSprite", typeof(UISprite)).GetComponent<UISprite>();
+                    rapid.pCDLabel = Build(button.gameObject, "pCDLabel", typeof(UILabel)).GetComponent<UILabel>();
+                }
+            }
+        },
+        // The QTE prompts' prefabs, one a kind (HUDQTEEvent.PrefabNames).
+        { "UILocal/HUD/HUD_QTE_combo", go => go.GetComponent<HUDQTE>().Type = HUDQTE.QTE_Type.MutiPress },
+        { "UILocal/HUD/HUD_QTE_Slash", go => go.GetComponent<HUDQTE>().Type = HUDQTE.QTE_Type.Slash },
         { "UILocal/Prefabs/LoginScreen", go =>
             {
                 // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
@@ -227,7 +263,7 @@ public static class Prefabs
             {
                 HUDGameUI ui = go.GetComponent<HUDGameUI>();
                 Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
-                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish);
+                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish, ui.RedScreen);
             }
         },
     };
@@ -340,6 +376,13 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
+        // The revive countdown shows on its label.
+        { "UILocal/Prefabs/HUD_BasePagePanel", new[] { ("DeadMessageCountdown/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
+        // The reward board's gold and item counts; a dropped treasure's name, with a label a quality giving its colours.
+        { "UILocal/Prefabs/HUD_Rewards", new[] { ("qualityLevel0/Label", typeof(UILabel)), ("qualityLevel1/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/TreasureInfo", new[] { ("Quality1", typeof(UILabel)), ("Quality2", typeof(UILabel)), ("Quality3", typeof(UILabel)),
+            ("Quality4", typeof(UILabel)), ("Quality5", typeof(UILabel)), ("Quality6", typeof(UILabel)) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
@@ -425,6 +468,7 @@ public static class Prefabs
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
         { "UIChessBoard.objectlist", 2 },
+        { "HUDPlayerRewards.qualityLevel", 2 },
         { "UIRelic.relicList", 8 }, { "UIRelic.HintList", 8 },
         { "UIRelicOnRune._RelicSlot", 9 }, { "UIRelicOnRune.Sp_slotlock", 4 }, { "UIRelicOnRune.Lb_slotlock", 4 }, { "UIRelicOnRune.Btn_Menu", 4 }, { "UIRelicOnRune.Lb_RelicAttr", 6 },
         { "UIRunesWorldWar.worldMineObject", 3 }, { "UIRunesWorldWar.mineButton", 3 },
@@ -436,6 +480,7 @@ public static class Prefabs
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
         { "UIAram_loading.listhero", 4 },
+        { "UIActivityQuest.TabBtnList", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
@@ -444,6 +489,10 @@ public static class Prefabs
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
         typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
+        // The fight HUD's dialogue box (HUDGameUI.pUILive2D), which the tutorial's talks fill.
+        typeof(UIAVG),
+        // The guild dungeon's round banner in the fight HUD.
+        typeof(HUDGuildCopies),
     };
 
     // Windows and rows whose buttons are sprites with colliders on the prefab.
@@ -457,6 +506,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
         { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
         { "UILocal/Prefabs/Store/UIStore", new (string, Action<GameObject>)[] { ("VIPGift", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIGift")) } },
+        { "UILocal/Prefabs/Battle/UICaveInstance", new (string, Action<GameObject>)[] { ("CaveTip", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Battle/CaveTip")) } },
         { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
 
@@ -486,6 +536,7 @@ public static class Prefabs
         { (typeof(UIGuildGiftAssignList), "_object_prefab"), typeof(UIGuildGiftAssignListSlot) },
         { (typeof(UIGuildGiftAssignListSlot), "_line_Perfab"), typeof(UIGuildGiftAssignListItem) },
         { (typeof(UIGuildRankIcon), "_buy_UI"), typeof(UIPanel) },
+        { (typeof(HUDLevelOption), "PauseDialog"), typeof(HUDOptionDialog) },
     };
 
     // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
