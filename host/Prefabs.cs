@@ -517,7 +517,9 @@ public static class Prefabs
     };
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
-    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone" };
+    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone",
+        // A building of the fight is synchronised only in a networked fight, which makes its copy.
+        "IController.networking" };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
