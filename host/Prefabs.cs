@@ -182,6 +182,33 @@ public static class Prefabs
                 }
             }
         },
+        // The formation draft (which no code of src opens) from the formation window, against the opponent
+        // that the server's match gives.
+        { "UILocal/Prefabs/PVP/UIFormationPVP", go => Build(go, "UIFormationPvPHeroSelect", typeof(UIButton)).GetComponent<UIButton>().onClick
+            .Add(new EventDelegate(() => CUIWebService.RequestWithConnectUI("arena/matchformationpvp", "{}", true, true, result =>
+            {
+                UIFormationPvPHeroSelect select = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIFormationPvPHeroSelect").GetComponent<UIFormationPvPHeroSelect>();
+                select.eInfo = result.jsonValue.GetMap();
+                select.Init();
+            }))) },
+        // The draft's lineup portraits are buttons themselves, and each slot of the player's side has its arrow.
+        { "UILocal/Prefabs/PVP/UIFormationPvPHeroSelect", go =>
+            {
+                UIFormationPvPHeroSelect select = go.GetComponent<UIFormationPvPHeroSelect>();
+                foreach (HeadIcon icon in select.mHeroIcon)
+                {
+                    UnityEngine.Object.DestroyImmediate(icon.button.gameObject);
+                    icon.button = icon.gameObject.AddComponent<UIButton>();
+                    icon.gameObject.AddComponent<BoxCollider>();
+                }
+                for (int i = 0; i < 3; i++)
+                {
+                    select.mSelectspArrow.Add(Build(go, "mSelectspArrow" + i));
+                }
+            }
+        },
+        // The opponent's portraits in PVP are made as the player's are.
+        { "UILocal/Prefabs/HUD_EnemyPlayerStats", go => s_setup["UILocal/Prefabs/HUD_PlayerStats"](go) },
         { "Table/BscJsonContainer", go =>
             {
                 // The container lists the BSC texts of the poses, Table/Bsc/*.
@@ -414,6 +441,10 @@ public static class Prefabs
         { "UIRunesWorldWar.state2TopLabel", 3 }, { "UIRunesWorldWar.state2RobLabel", 3 },
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
+        { "UIFormationPvPHeroSelect.mSelectHero", 3 }, { "UIFormationPvPHeroSelect.mHeroIcon", 3 }, { "UIFormationPvPHeroSelect.mFType", 3 },
+        { "UIFormationPvPHeroSelect.mSelectlb", 3 }, { "UIFormationPvPHeroSelect.mSelectsp", 3 }, { "UIFormationPvPHeroSelect.eSelectHero", 3 },
+        { "UIFormationPvPHeroSelect.eHeroIcon", 3 }, { "UIFormationPvPHeroSelect.eFType", 3 }, { "UIFormationPvPHeroSelect.eSelectlb", 3 },
+        { "UIFormationPvPHeroSelect.eSelectsp", 3 }, { "UIFormationPvPHeroSelect.eSelectspArrow", 3 },
         { "UIAram_loading.listhero", 4 },
     };
 
@@ -452,6 +483,8 @@ public static class Prefabs
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
     {
         { (typeof(UIGacha), "card_Set"), typeof(UIGachaCardset) },
+        { (typeof(UIFormationPvPHeroSelect), "mMask"), typeof(UIPanel) },
+        { (typeof(UIFormationPvPHeroSelect), "eMask"), typeof(UIPanel) },
         { (typeof(UIGacha), "vip_card_Set"), typeof(UIGachaCardset) },
         { (typeof(UIItemOnDetail), "ScrollBroad"), typeof(UIPanel) },
         { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },

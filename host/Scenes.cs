@@ -93,6 +93,14 @@ public static class Scenes
             ctrl.MainCameraCtrl = ctrl.CameraMain.gameObject.AddComponent<SmoothFollow>();
             // The scene's most monsters on the field at once.
             ctrl.edMaxEnemyLimit = 10;
+            // The PVP teams' places, facing each other across the arena (the relay's and the sequence's
+            // first places stand nearer), and the place of a fourth or later hero.
+            ctrl.pvpPCPos = new[] { new Vector3(-4f, 0f, -4f), new Vector3(-6f, 0f, -2f), new Vector3(-2f, 0f, -6f) };
+            ctrl.pvpEnemyPos = new[] { new Vector3(4f, 0f, 4f), new Vector3(6f, 0f, 2f), new Vector3(2f, 0f, 6f) };
+            ctrl.pvp3PCPos = ctrl.pvp4PCPos = new[] { new Vector3(-3f, 0f, -3f) };
+            ctrl.pvp3EnemyPos = ctrl.pvp4EnemyPos = new[] { new Vector3(3f, 0f, 3f) };
+            ctrl.pvpPCOtherPos = new Vector3(-6f, 0f, -6f);
+            ctrl.pvpEnemyOtherPos = new Vector3(6f, 0f, 6f);
             // The characters, the chest and the tutorial are made at run time, not set in the scene.
             Unset(ctrl.MainPC);
             Unset(ctrl.Friend);

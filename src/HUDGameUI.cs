@@ -165,7 +165,17 @@ public class HUDGameUI : UIPageManager
 
     public void PrecreateHUDBars()
     {
-        throw new NotImplementedException();
+        // The bars the fight will need wait in the pool on the HUD layer, made ahead of it.
+        HUDScreen hudScreen = m_base.HUD_Screen;
+        for (int i = 0; i < CurrentHUDNeed; i++)
+        {
+            GameObject go = new GameObject(typeof(HUDPoolObject).Name);
+            go.transform.parent = hudScreen.transform;
+            HUDPoolObject hudObject = go.AddComponent<HUDPoolObject>();
+            hudObject.sourceName = typeof(HUDPoolObject).Name;
+            hudObject.Initialize(go, hudScreen);
+            NewObjectPool<HUDPoolObject>.Instance.Add(hudObject);
+        }
     }
 
     public void ActiveHUDControlls()

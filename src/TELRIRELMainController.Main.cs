@@ -193,7 +193,7 @@ public partial class TELRIRELMainController : Scene3D
     void OnInitComplete()
     {
         isLoadingCompleted = true;
-        GameUI.m_loading.OnClick = PlayStartFight;
+        GameUI.m_loading.OnClick = IsPVPmode ? (Action)StartPVPFight : PlayStartFight;
         GameUI.m_loading.OnInitComplete();
         if (manager != null)
         {
@@ -310,6 +310,18 @@ public partial class TELRIRELMainController : Scene3D
     /// </summary>
     public override void OnPCDead(PCController pc, PCController who)
     {
+        // In PVP a fallen side ends the fight (FinalShowHandle); in the best of three a fallen side
+        // gives the round to the other, and the second round won ends it.
+        if (GameMode(Game.BattleType.PVP2))
+        {
+            (manager as PVP2).OnPCDead();
+            if (manager.eResult != FightingBehavior.Manager.EResult.None)
+                FightState.PVPFinish(pc.Position);
+        }
+        else if (IsPVPmode)
+        {
+            FightState.FinalShowHandle(pc.Position, true);
+        }
         CheckPCAllDead(pc);
     }
 
@@ -577,13 +589,14 @@ public partial class TELRIRELMainController : Scene3D
     }
 
     /// <summary>
-    /// The main PC's AI runs while any source asks for it.
+    /// The main PC's AI runs while any source asks for it, and always in PVP but the sequence (no
+    /// joystick drives the hero there).
     /// </summary>
     void RefreshAutoAIEnable()
     {
         if (MainPC == null)
             return;
-        bool enable = false;
+        bool enable = GameMode(Game.BattleType.PVP, Game.BattleType.PVP2, Game.BattleType.PVP3);
         for (int i = 0; i < autoAIEnable.Length; ++i)
         {
             enable |= autoAIEnable[i];
@@ -642,44 +655,136 @@ public partial class TELRIRELMainController : Scene3D
         GameUI.m_ctrl.HUD_EnemyPlayerStats.DestroyHUDCharacters();
     }
 
+    /// <summary>
+    /// In a networked fight the opponents are the other members' characters, made as they join
+    /// (NetworkRemoteCharacter); here they get the enemy's portraits.
+    /// </summary>
     void CreateNetworkingOpponentTeam()
     {
-        throw new System.NotImplementedException();
+        GameUI.m_ctrl.HUD_EnemyPlayerStats.PVPInit();
     }
 
+    /// <summary>
+    /// The opponent's team (BattleInfo.PVPOpponentTeam), made hidden as the enemy's heroes, each
+    /// with its red bar and its portrait; they come in with PVPEnemyEnterGame.
+    /// </summary>
     void EXCreateEnemyPlayers()
     {
-        throw new System.NotImplementedException();
+        List<Hero> enemies = new List<Hero>();
+        CreateTeamMemberData(enemies, true);
+        for (int i = 0; i < enemies.Count; ++i)
+        {
+            GameObject go = CharMaker.CreateCharacter(enemies[i], EICtrlType.Enemy, CampType.EnemyCamp);
+            PCController pc = go.GetComponent<PCController>();
+            pc.teamType = PCController.TeamType.Enemy;
+            pc.TeamIndex = i;
+            iCtrlManager.AddController(pc);
+            pc.BindHUD(HUDHPBarSprite.BarColor.Red);
+            pc.gameObject.SetActive(false);
+        }
+        GameUI.m_ctrl.HUD_EnemyPlayerStats.PVPInit();
     }
 
+    /// <summary>
+    /// A PVP fight opens with the teams in their places, each hero facing its opponent, and their
+    /// entrance (RotateCutinCameraPVPStart), which then starts the fight.
+    /// </summary>
+    void StartPVPFight()
+    {
+        SetPVPPlayerPos();
+        SetPVPEnemyPos();
+        SetDefaultTarget();
+        Vector3[] pcPos = GameMode(Game.BattleType.PVP4) ? pvp4PCPos : GameMode(Game.BattleType.PVP3) ? pvp3PCPos : pvpPCPos;
+        Vector3[] enemyPos = GameMode(Game.BattleType.PVP4) ? pvp4EnemyPos : GameMode(Game.BattleType.PVP3) ? pvp3EnemyPos : pvpEnemyPos;
+        StartCoroutine(RotateCutinCameraPVPStart(0.5f, 1f, pcPos[0], enemyPos[0]));
+    }
+
+    /// <summary>
+    /// The next round of the best of three (count is the rounds begun before it; every round is
+    /// fought by the same teams): both teams made again, whole, in their places, hidden until
+    /// PVP2CharIn.
+    /// </summary>
     public void CreatePVP2Char(int count)
     {
-        throw new System.NotImplementedException();
+        MainPC = null;
+        CreateMainPC();
+        EXCreateEnemyPlayers();
+        SetPVPPlayerPos();
+        SetPVPEnemyPos();
     }
 
+    /// <summary>
+    /// The round's teams come in and fight, the main hero followed by the camera.
+    /// </summary>
     public void PVP2CharIn()
     {
-        throw new System.NotImplementedException();
+        PVPPlayerTeamEnterGame();
+        PVPEnemyEnterGame();
+        MainCameraCtrl.ChangeTarget(MainPC.transform, SmoothFollow.CameraState.NormalTargeting);
+        leaderArrow.PC = MainPC.transform;
+        SetDefaultTarget();
+        StartAllAI();
     }
 
+    /// <summary>
+    /// The time is up: the fight ends where it stands, a win only if the opponent's team has
+    /// fallen (Scene3D.GoToLobbyScene decides).
+    /// </summary>
     public void PVPEnd()
     {
-        throw new System.NotImplementedException();
+        FightState.PVPFinish(MainPC.Position);
     }
 
+    /// <summary>
+    /// The player's team comes onto the field: in its places in the world boss and the mine (the
+    /// PVP places are set before the entrance), each hero entering.
+    /// </summary>
     public void PVPPlayerTeamEnterGame()
     {
-        throw new System.NotImplementedException();
+        if (GameMode(Game.BattleType.WorldBoss))
+            SetWorldBossPlayerPos();
+        else if (GameMode(Game.BattleType.Mine))
+            SetMinePlayerPos();
+        for (int i = 0; i < iCtrlManager.PCTeam.Count; ++i)
+        {
+            (iCtrlManager.PCTeam[i] as PCController).PCIn();
+        }
     }
 
+    /// <summary>
+    /// The opponent's team comes onto the field (in the mine, to its places), each hero shown
+    /// entering.
+    /// </summary>
     public void PVPEnemyEnterGame()
     {
-        throw new System.NotImplementedException();
+        if (GameMode(Game.BattleType.Mine))
+            SetMineEnemyPos();
+        for (int i = 0; i < iCtrlManager.EnemyTeam.Count; ++i)
+        {
+            (iCtrlManager.EnemyTeam[i] as PCController).PCInForShow();
+        }
     }
 
+    /// <summary>
+    /// A side's heroes for the fight: the opponent's as the server sent them
+    /// (BattleInfo.PVPOpponentTeam), the player's copied from the battle's team group.
+    /// </summary>
     public static void CreateTeamMemberData(List<Hero> team, bool isEnemy)
     {
-        throw new System.NotImplementedException();
+        BattleInfo battle = Singleton<BattleInfo>.Instance;
+        team.Clear();
+        if (isEnemy)
+        {
+            team.AddRange(battle.PVPOpponentTeam);
+            return;
+        }
+        MainPlayer player = Singleton<MainPlayer>.Instance;
+        for (int i = 0, imax = player.GetTeamCount(battle.teamGroupID); i < imax; ++i)
+        {
+            Hero member = player.GetTeamMember(battle.teamGroupID, i);
+            if (member != null)
+                team.Add(new Hero(member));
+        }
     }
 
     public static void SetARAMName(PCController pc)

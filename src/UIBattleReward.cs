@@ -106,14 +106,50 @@ public class UIBattleReward : CUIWindow
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// An arena fight, won (eArena) or lost (eLose): its result goes to the server (arena/clearpvp),
+    /// and the window shows the rank before and after it and the daily reward the rank now earns.
+    /// The OK button then leaves.
+    /// </summary>
     public void InitArena(UIType type, Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        BattleInfo battle = Singleton<BattleInfo>.Instance;
+        battle.ClearPVP(type == UIType.eArena ? BattleInfo.PVPtype.win : BattleInfo.PVPtype.lose, () =>
+        {
+            RankLabel.text = battle.OldPVPrank + " > " + battle.PVPrank;
+            ShowItems(battle.itemlist, skip);
+        });
     }
 
+    /// <summary>
+    /// A formation PVP fight: its result (BattleInfo.pvptype) goes to the server
+    /// (arena/clearformationpvp), which may give a gift chest (shown in UIFormationPVP); the window
+    /// shows the score with its change. The OK button then leaves.
+    /// </summary>
     public void InitFormationPVP(UIType type, Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        BattleInfo battle = Singleton<BattleInfo>.Instance;
+        battle.ClearFormationPVP(battle.pvptype, () =>
+        {
+            int score = Singleton<MainPlayer>.Instance.FormationPVPInfor.Score;
+            RankLabel.text = score + " (" + (score - battle.OldFormationPVPScore).ToString("+0;-0") + ")";
+            ShowItems(new List<Item>(), skip);
+        });
+    }
+
+    void ShowItems(List<Item> items, bool skip)
+    {
+        List<string> names = new List<string>();
+        for (int i = 0; i < items.Count; i++)
+        {
+            names.Add(items[i].Name + " x" + items[i].Amount);
+        }
+        ItemLabel.text = string.Join(", ", names.ToArray());
+        OKBtn.gameObject.SetActive(true);
+        if (skip)
+            _OnOK();
     }
 
     public void InitEndlessLevel(Dictionary<int, Hero> heroList, System.Action onFinished)
