@@ -49,7 +49,7 @@ public class CharElevatorAI : MonoBehaviour
             return;
         Vector3 to = m_Path[0] - m_Char.Position;
         to.y = 0f;
-        float step = m_Char.CharAttr.MoveSpeed * Time.deltaTime;
+        float step = m_Char.GetMoveSpeed() * Time.deltaTime;
         if (to.magnitude <= step)
         {
             m_Char.SetPosition(new Vector3(m_Path[0].x, m_Char.Position.y, m_Path[0].z));
