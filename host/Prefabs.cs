@@ -293,6 +293,22 @@ public static class Prefabs
                     ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish, ui.RedScreen);
             }
         },
+        // The mercenary window's slot, which the window copies once a slot (the prefab's own stays hidden): a
+        // sent hero's recall under _have_Set, the send button under _not_Set.
+        { "UILocal/Prefabs/Guild/UIGuildMercenary", go =>
+            {
+                UIGuildMercenymy slot = go.GetComponent<UIGuildMercenary>()._merceny_Prefab.GetComponent<UIGuildMercenymy>();
+                foreach (Component part in new Component[] { slot._comeBack_Btn, slot._time_text, slot._coin, slot._gain_text, slot._back_Hint })
+                {
+                    part.transform.parent = slot._have_Set.transform;
+                }
+                foreach (Component part in new Component[] { slot._disPatch_Btn, slot._main_Text, slot._icon_Text, slot._disPatch_Hint })
+                {
+                    part.transform.parent = slot._not_Set.transform;
+                }
+                slot.gameObject.SetActive(false);
+            }
+        },
     };
 
     // A character model: its animation, its body's collider, and the bones that the fight code finds
@@ -410,6 +426,8 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_Rewards", new[] { ("qualityLevel0/Label", typeof(UILabel)), ("qualityLevel1/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/TreasureInfo", new[] { ("Quality1", typeof(UILabel)), ("Quality2", typeof(UILabel)), ("Quality3", typeof(UILabel)),
             ("Quality4", typeof(UILabel)), ("Quality5", typeof(UILabel)), ("Quality6", typeof(UILabel)) } },
+        // The mercenary window's tabs, each holding its list.
+        { "UILocal/Prefabs/Guild/UIGuildMercenary", new (string, Type)[] { ("_myMerceny_UI/_mymerceny_ScrollView", null), ("_myMerceny_UI/_mymerceny_ScrollView/_mymerceny_Grid", null), ("_guildMerceny_UI/_guildmerceny_ScrollView", null) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
@@ -572,6 +590,7 @@ public static class Prefabs
         { (typeof(UIGuildGiftAssignListSlot), "_line_Perfab"), typeof(UIGuildGiftAssignListItem) },
         { (typeof(UIGuildRankIcon), "_buy_UI"), typeof(UIPanel) },
         { (typeof(HUDLevelOption), "PauseDialog"), typeof(HUDOptionDialog) },
+        { (typeof(UIGuildMercenary), "_merceny_Prefab"), typeof(UIGuildMercenymy) },
     };
 
     // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
@@ -588,6 +607,8 @@ public static class Prefabs
         { (typeof(UIGuildTalk), "_grid"), ("_scrollview", typeof(TalkPrefab), 3, 0) },
         { (typeof(UIGuildGiftAssign), "_grid"), ("_scrollview", typeof(UIGuildGiftAssignItemChip), 2, 0) },
         { (typeof(UIGuildGiftRequest), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftRequestChip), 2, 0) },
+        { (typeof(UIGuildMercenary), "_guildmerceny_Grid"), ("_guildmerceny_ScrollView", typeof(UIGuildAllMercenary), 2, 3) },
+        { (typeof(UIGuildMercenaryList), "_grid"), ("_scrollview", typeof(UIGuildMercenaryHero), 2, 6) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -919,6 +940,7 @@ public static class Prefabs
     {
         { "UIHero.m_uiLoadIcon", "UILocal/Common/HeroIcon" }, { "UIHeroEquip.m_ItemLoader", "UILocal/Prefabs/ItemSlot" },
         { "UIHeroItem.ItemIconParent", "UILocal/Common/UIEquipment" }, { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
+        { "UIGuildAllMercenary._load", "UILocal/Common/HeroIcon" },
     };
 
     // Fields hidden in the inspector whose value the prefab still holds.

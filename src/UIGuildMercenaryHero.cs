@@ -87,9 +87,11 @@ public class UIGuildMercenaryHero : MonoBehaviour {
 						var hero = new Hero(MiniJSON.Json.Deserialize(Convert.ToString(Mercenary["HeroData"])) as Dictionary<string, object>);
 						
 						// 용병 사용 퀘스트 리스트갱신
-						MainPlayer.Instance.QuestAddRecord(eDailyType.UseMercenary, eContentsType.None, 1);
+						// This version's quests count a mercenary's use as the use of system 12, as
+						// BattleInfo records a hired one.
+						MainPlayer.Instance.QuestAddRecord((int)QuestType.UseSystem, 12, 1);
 						// 길드는 용병사용도 카운트 되므로 추가
-						MainPlayer.Instance.QuestAddRecord(eContentsType.GuildBasic, eRepeatType.UseMercenary, 1);
+						MainPlayer.Instance.QuestAddRecord(33, 12, 1);
 						
 						// 용병내 리스트에 추가
 						_merhero = new Mercenary(_hero.m_iHeroID, 0, _slot, DateTime.UtcNow, hero);

@@ -51,8 +51,9 @@ public class UIGuildMercenaryList : CUIWindow {
 		this._grid.onInitializeItem = (go, Wrap, index) =>
 		{
 			List<UIGuildMercenaryHero> ctrl = new List<UIGuildMercenaryHero>(); 
-			// The row must hold six UIGuildMercenaryHero cells, taken in hierarchy order.
-			go.gameObject.GetComponentsInChildren<UIGuildMercenaryHero>(ctrl);
+			// The row must hold six UIGuildMercenaryHero cells, taken in hierarchy order, hidden
+			// ones too: a row is filled again after its unused cells were hidden.
+			go.gameObject.GetComponentsInChildren<UIGuildMercenaryHero>(true, ctrl);
 			
 			int i = 0;
 			

@@ -139,7 +139,8 @@ public class UIGuildMercenymy : MonoBehaviour
                     Item cash = new Item(1, money);
                     items.Add(cash);
                    
-                    Singleton<CUIManager>.Instance.ShowRewardDialog(Localization.Get("UI20698"), string.Empty, items);
+                    // The dialog only shows the money, which is added to the coins below.
+                    Singleton<CUIManager>.Instance.ShowRewardDialog(Localization.Get("UI20698"), string.Empty, items, false);
                     Singleton<MainPlayer>.Instance.Coin += Convert.ToUInt32(money);
                     Singleton<CUIManager>.Instance.UpdateHintUI(HintType.eGuildMercenary);
                     if (UILobby.Instance != null)

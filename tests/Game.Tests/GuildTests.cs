@@ -322,6 +322,43 @@ public class GuildTests
     }
 
     [Fact]
+    public void A_member_recalls_a_mercenary_sent_long_ago_sends_another_and_cannot_recall_it_at_once()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            MercenaryManager mercenaries = Singleton<MainPlayer>.Instance.Mercenarys;
+            run.Tap("_hire_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenary>() != null);
+            run.Tap("_guildMerceny_Btn");
+            Assert.Contains("_playername \"member2\"", run.Screen());
+
+            // Slot 1 was sent a day ago (guild/loadmercenary): recalled for the server's money.
+            uint coin = Singleton<MainPlayer>.Instance.Coin;
+            run.Tap("_myMerceny_Btn");
+            run.Tap("_comeBack_Btn");
+            HostRun.RunUntil(() => !mercenaries.MercenaryList.ContainsKey(1));
+            Assert.Equal(coin + 500, Singleton<MainPlayer>.Instance.Coin);
+            HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() != null);
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() == null);
+
+            run.Tap("_disPatch_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenaryList>() != null);
+            run.Tap("_grid/0/0/_icon_Father/HeroIcon/m_Button");
+            Assert.Contains("Text \"" + Localization.Get("UI20790") + "\"", run.Screen());
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => mercenaries.MercenaryList.ContainsKey(0));
+            Assert.Equal(10101, mercenaries.MercenaryList[0].m_iHeroID);
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenaryList>() == null);
+
+            run.Tap("_comeBack_Btn");
+            Assert.Contains("Label \"" + Localization.Get("UI20718") + "\"", run.Screen());
+            Assert.True(mercenaries.MercenaryList.ContainsKey(0));
+        }
+    }
+
+    [Fact]
     public void A_member_leaves_from_the_player_card_and_the_guild_entry_lists_guilds_again()
     {
         using (HostRun run = HostRun.InLobby())
