@@ -169,6 +169,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Expedition/Expedition_01", SpecialPrefabs.ExpeditionMap },
         { "UILocal/Prefabs/Expedition/UIExpedition", go => SpecialPrefabs.DoorEffect(go.GetComponent<UIExpedition>().LevelStartSfx) },
         { "UILocal/Prefabs/Expedition/sfx_Loop_Level", SpecialPrefabs.DoorEffect },
+        { "UILocal/Prefabs/UITraceBack", SpecialPrefabs.TraceBack },
         { "UILocal/Prefabs/Battle/UISelectDifficult", SpecialPrefabs.SelectDifficult },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
@@ -424,7 +425,7 @@ public static class Prefabs
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
         { "UIAram_loading.listhero", 4 },
-        { "UIActivityQuest.TabBtnList", 3 },
+        { "UIActivityQuest.TabBtnList", 3 }, { "UITraceBack.m_RewardItemParent", 3 }, { "UIGrowingStamp.StampSlot", 4 }, { "UIStamp.slotList", 2 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.

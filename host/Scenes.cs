@@ -69,13 +69,17 @@ public static class Scenes
                 Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
                     .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
             }
-            // The battle launcher and the level choice, which no code of src opens either.
-            foreach (System.Type window in new[] { typeof(UIIGee), typeof(UISelectLevel) })
+            // The battle launcher, the level choice and the growing stamps, which no code of src opens either.
+            foreach (System.Type window in new[] { typeof(UIIGee), typeof(UISelectLevel), typeof(UIGrowingStamp) })
             {
                 string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
                 Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
                     .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
             }
+            // The trace back event's button, shown while the event is open, opens its window.
+            main.UIlobby.TraceBackButton.AddComponent<BoxCollider>();
+            main.UIlobby.TraceBackButton.AddComponent<UIButton>().onClick
+                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UITraceBack")));
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));

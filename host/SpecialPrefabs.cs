@@ -102,4 +102,29 @@ public static class SpecialPrefabs
         GameObject particle = Prefabs.Build(Prefabs.Build(go, "01"), "sword_154", typeof(ParticleSystem), typeof(MeshRenderer));
         particle.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Mobile/Particles/Additive"));
     }
+
+    // The trace back window: its three tabs, cells of a vertical wrap in the left scroll view, each a button
+    // with its label and hint; each reward place holds an item slot; the buy button scales when pressed.
+    public static void TraceBack(GameObject go)
+    {
+        UITraceBack back = go.GetComponent<UITraceBack>();
+        back.m_LeftScrollView.movement = UIScrollView.Movement.Vertical;
+        back.m_LeftScrollView.gameObject.AddComponent<UIPanel>();
+        back.m_LeftWrap.transform.parent = back.m_LeftScrollView.transform;
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject tab = Prefabs.Build(back.m_LeftWrap.gameObject, "Tab" + i, typeof(UIButton));
+            tab.transform.localPosition = new Vector3(0f, -i * back.m_LeftWrap.itemSize, 0f);
+            Prefabs.Build(tab, "Label", typeof(UILabel));
+            Prefabs.Build(tab, "Notify", typeof(CUIHint));
+        }
+        foreach (UILoadCommon place in back.m_RewardItemParent)
+        {
+            Prefabs.Build(place.gameObject, "ItemSlot", typeof(ItemSlot));
+        }
+        back.m_RewardBuyButton.gameObject.AddComponent<UIButtonScale>();
+        back.m_RewardReceiveButton.transform.parent = back.m_RewardReceive.transform;
+        back.m_RewardBuyButton.transform.parent = back.m_RewardBuy.transform;
+        back.m_RewardBuyPrice.transform.parent = back.m_RewardBuy.transform;
+    }
 }

@@ -446,7 +446,7 @@ public class Main : Singleton<Main>
             // level gifts' progress (PlayerLevelGift), which the gift windows and the IAP tabs count, and
             // the running activities (ActivityList), among them the activity shops and the charge activities, and the
             // static activities' progress (StaticActivityQuest), which the top-up window's quest refresh reads, and
-            // the activity quests (ActivityQuestRecord), whose table part reads that progress.
+            // the activity quests (ActivityQuestRecord), whose table part reads that progress, and the growing stamps.
             CommonData.Instance.GetVersionList(() => Singleton<MainPlayer>.Instance.relicRecord.LoadRelic(() =>
                 Singleton<MainPlayer>.Instance.ChessBoardList.LoadChessBoard(() =>
                 Singleton<MainPlayer>.Instance.LoadMailBox(() =>
@@ -457,7 +457,8 @@ public class Main : Singleton<Main>
                     Singleton<NewGuide>.Instance.LoadCheckPoint(() => Singleton<MainPlayer>.Instance.giftManager.LoadGift(
                         () => Singleton<MainPlayer>.Instance.PlayerLevelGiftData.GetGiftQuest(
                         () => ActivityManager.LoadActivity(() => Singleton<MainPlayer>.Instance.staticactivituquest.LoadStaticActivityQuest(
-                        () => Singleton<MainPlayer>.Instance.activityQuestRecord.loadActivityQuest(onFinished))))));
+                        () => Singleton<MainPlayer>.Instance.activityQuestRecord.loadActivityQuest(
+                        () => Singleton<MainPlayer>.Instance.growingStampRecord.load(onFinished)))))));
                 }))))));
         }, (errorID) =>
         {

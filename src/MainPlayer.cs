@@ -195,8 +195,11 @@ public class MainPlayer : Singleton<MainPlayer>
     /// "ExpeditionRecord", the expedition's levels "ExpeditionLevel" (a list, three a map) and its
     /// "ExpeditionDifficulty", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
     /// (list of hero maps, see Hero), "Teams" (map of team group ID to a list of hero IDs by
-    /// slot), "Stages" (map of level ID to {"Clear", "DailyClear", "Rank"}) and "GamePost" (list of
-    /// post maps, see GamePost, shown in their "Order").
+    /// slot), "Stages" (map of level ID to {"Clear", "DailyClear", "Rank"}), "GamePost" (list of
+    /// post maps, see GamePost, shown in their "Order") and, for a returning player, "TraceBack" (the
+    /// trace back event: "Open", "Receive" and "Buy" as 0 or 1, the "Charge" baseline, the "Day"s away,
+    /// the "Level" at leaving, the seconds since its start "Elapsed", and its "Record", tab to reward
+    /// ID to TraceBackRecord.Result).
     /// </summary>
     public void ParseLoginData(Dictionary<string, object> data)
     {
@@ -325,6 +328,37 @@ public class MainPlayer : Singleton<MainPlayer>
                 gamePostList.Add(new GamePost(o as Dictionary<string, object>));
             }
             gamePostList.Sort((x, y) => x.Order.CompareTo(y.Order));
+        }
+
+        Dictionary<string, object> traceBack = data.ContainsKey("TraceBack") ? data["TraceBack"] as Dictionary<string, object> : null;
+        if (traceBack != null)
+        {
+            int flag = 0;
+            _Read(traceBack, "Open", ref flag);
+            traceBackOpen = flag == 1;
+            flag = 0;
+            _Read(traceBack, "Receive", ref flag);
+            traceBackReceive = flag == 1;
+            flag = 0;
+            _Read(traceBack, "Buy", ref flag);
+            traceBackBuy = flag == 1;
+            _Read(traceBack, "Charge", ref traceBackCharge);
+            _Read(traceBack, "Day", ref traceBackDay);
+            _Read(traceBack, "Level", ref traceBackLevel);
+            int elapsed = 0;
+            _Read(traceBack, "Elapsed", ref elapsed);
+            traceBackStartTime = DateTime.Now.AddSeconds(-elapsed);
+            traceBackRecord.m_Record.Clear();
+            Dictionary<string, object> tabs = traceBack.ContainsKey("Record") ? traceBack["Record"] as Dictionary<string, object> : null;
+            foreach (KeyValuePair<string, object> tab in tabs ?? new Dictionary<string, object>())
+            {
+                Dictionary<int, int> results = new Dictionary<int, int>();
+                foreach (KeyValuePair<string, object> result in tab.Value as Dictionary<string, object>)
+                {
+                    results[Convert.ToInt32(result.Key)] = Convert.ToInt32(result.Value);
+                }
+                traceBackRecord.m_Record[Convert.ToInt32(tab.Key)] = results;
+            }
         }
     }
 

@@ -113,4 +113,50 @@ public class SpecialInstanceTests
             Assert.NotNull(GameObject.Find("UILoading"));
         }
     }
+
+    [Fact]
+    public void A_returning_player_takes_the_trace_back_gift_once_and_its_bundle_needs_the_gems()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            int before = Singleton<MainPlayer>.Instance.GetItemAmountByID("60001");
+            run.Tap("TraceBackButton");
+            HostRun.Frames(3);
+            Assert.StartsWith("Ends in 143:", Label("UITraceBack/m_CountDown"));
+            Assert.Equal("x30", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
+
+            run.Tap("m_RewardReceiveButton");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(before + 30, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+            Assert.True(Singleton<MainPlayer>.Instance.traceBackReceive);
+            run.Tap("ItemRewardDialog/OKBtn");
+            Assert.Equal("x60", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
+            run.Tap("m_RewardBuyButton");
+            Assert.Contains("Text \"Not enough gems\"", run.Screen());
+            Assert.False(Singleton<MainPlayer>.Instance.traceBackBuy);
+        }
+    }
+
+    [Fact]
+    public void A_growing_stamp_is_upgraded_with_its_materials_and_refused_without_them()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            int before = Singleton<MainPlayer>.Instance.GetItemAmountByID("60001");
+            run.Tap("MenuPanel/UIGrowingStamp");
+            HostRun.Frames(3);
+            Assert.Equal("Stamp of Strength LV: 1", Label("StampSlot0/Title"));
+            Assert.Equal("Not enough materials", Label("StampSlot1/BtnLb"));
+            run.Tap("StampSlot1/Btn");
+            Assert.Null(GameObject.Find("UIGrowingStsmpLevelUp"));
+
+            run.Tap("StampSlot0/Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") != null);
+            Assert.Equal("[FFE300]IT_STR_Attr[FFFFFF]5", Label("UIGrowingStsmpLevelUp/newLb"));
+            run.Tap("UIGrowingStsmpLevelUp/Btn");
+            HostRun.Frames(2);
+            Assert.Equal("Stamp of Strength LV: 2", Label("StampSlot0/Title"));
+            Assert.Equal(before - 5, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+        }
+    }
 }
