@@ -67,6 +67,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
+        { "UILocal/Prefabs/Boss/UIBossStamina", new[] { typeof(UIBossStamina), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
         { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
@@ -329,6 +330,9 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
+        // A boss reward row shows its part named GameObject while it holds a rank.
+        { "UILocal/Prefabs/Boss/UIBossReward", new[] { ("scrollview/wrapPlayer/0/GameObject", (Type)null), ("scrollview/wrapPlayer/1/GameObject", null),
+            ("scrollview/wrapPlayer/2/GameObject", null) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
@@ -425,7 +429,7 @@ public static class Prefabs
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
         { "UIAram_loading.listhero", 4 },
-        { "UIActivityQuest.TabBtnList", 3 }, { "UITraceBack.m_RewardItemParent", 3 }, { "UIGrowingStamp.StampSlot", 4 }, { "UIStamp.slotList", 2 },
+        { "UIActivityQuest.TabBtnList", 3 }, { "UITraceBack.m_RewardItemParent", 3 }, { "UIGrowingStamp.StampSlot", 4 }, { "UIStamp.slotList", 2 }, { "UIBossRewardSlot.itemSlot", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
@@ -447,6 +451,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
         { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
         { "UILocal/Prefabs/Store/UIStore", new (string, Action<GameObject>)[] { ("VIPGift", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIGift")) } },
+        { "UILocal/Prefabs/Boss/UIBossMain", new (string, Action<GameObject>)[] { ("UIClearBoss", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Boss/UIClearBoss")) } },
         { "UILocal/Prefabs/Battle/UICaveInstance", new (string, Action<GameObject>)[] { ("CaveTip", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Battle/CaveTip")) } },
         { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
@@ -493,6 +498,7 @@ public static class Prefabs
         { (typeof(UIGuildTalk), "_grid"), ("_scrollview", typeof(TalkPrefab), 3, 0) },
         { (typeof(UIGuildGiftAssign), "_grid"), ("_scrollview", typeof(UIGuildGiftAssignItemChip), 2, 0) },
         { (typeof(UIGuildGiftRequest), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftRequestChip), 2, 0) },
+        { (typeof(UIBossReward), "wrapPlayer"), ("scrollview", typeof(UIBossRewardSlot), 3, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with

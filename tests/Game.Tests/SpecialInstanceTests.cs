@@ -159,4 +159,41 @@ public class SpecialInstanceTests
             Assert.Equal(before - 5, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
         }
     }
+
+    [Fact]
+    public void Boss_stamina_is_bought_from_the_boss_hub_until_it_is_full()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            run.Tap("UIBossMain/AddStaminaBtn");
+            run.Tap("UIBuyBossStaminaDialog/OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2950);
+            Assert.Contains("Got 5 boss stamina.", run.Screen());
+            Assert.Equal(1, Singleton<MainPlayer>.Instance.boss_stamina_recovery_count);
+
+            Singleton<MainPlayer>.Instance.SetBossStamina(10, 0);
+            run.Tap("UIBuyBossStaminaDialog/OKBtn");
+            Assert.Contains("Boss stamina is full.", run.Screen());
+            Assert.Equal(2950u, Singleton<MainPlayer>.Instance.Gem);
+        }
+    }
+
+    [Fact]
+    public void The_boss_hub_lists_the_damage_ranks_rewards_and_reaches_the_clear_window()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            run.Tap("rewardBtn");
+            HostRun.Frames(2);
+            Assert.Equal("10UI321018", Label("wrapPlayer/2/rankLabel"));
+            Assert.Equal("x1", Label("wrapPlayer/0/itemSlot1/ItemAmount"));
+            run.Tap("Btn_Close");
+            run.Tap("UIBossMain/UIClearBoss");
+            Assert.NotNull(Object.FindObjectOfType<UIClearBoss>());
+        }
+    }
 }
