@@ -41,6 +41,7 @@ public static class Prefabs
         { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
         { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
         { "UILocal/SFX/sfx_diamondReward", typeof(UIPanel) },
+        { "UILocal/SFX/sfx_copperrReward", typeof(UIPanel) },
         { "UILocal/Prefabs/Gacha/summon_sliver", typeof(Animation) },
         { "UILocal/Prefabs/Gacha/summon_gold", typeof(Animation) },
         { "UILocal/Prefabs/Gacha/summon_Soul", typeof(Animation) },
@@ -48,6 +49,15 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
         { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
+        { "UILocal/HUD/HUD_QTE_2S", typeof(HUDQTE) },
+        { "UILocal/HUD/HUD_QTE_combo", typeof(HUDQTE) },
+        { "UILocal/HUD/HUD_QTE_Slash", typeof(HUDQTE) },
+        { "UILocal/Prefabs/TreasureInfo", typeof(HUDTreasureInfo) },
+        { "Model/Dobject/ARAM_Tower", typeof(TrapController) },
+        { "Model/Dobject/ARAM_Nexus", typeof(DObjectController) },
+        { "Model/Dobject/Rune", typeof(RuneSetting) },
+        { "UILocal/Prefabs/HUD_ARAM", typeof(HUDARAMInfo) },
+        { "UILocal/Prefabs/HUD_Mine", typeof(HUDARAMInfo) },
         // The cave's window carries the special instances' window that its slots look for.
         { "UILocal/Prefabs/Battle/UICaveInstance", typeof(UISpeciaInstance) },
     };
@@ -69,12 +79,17 @@ public static class Prefabs
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
         { "UILocal/Prefabs/Boss/UIBossStamina", new[] { typeof(UIBossStamina), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
+        { "UILocal/SFX/sfx_copperrReward", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
         { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/ItemSlot", new[] { typeof(ItemSlot), typeof(BoxCollider), typeof(UIDragScrollView) } },
         { "UILocal/Prefabs/Battle/Trophy", new[] { typeof(RaidsRewardCtrl), typeof(UIWidget), typeof(BoxCollider) } },
         { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { typeof(UIWidget), typeof(BoxCollider) } },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", new[] { typeof(RaidsExAdd), typeof(UIWidget), typeof(BoxCollider) } },
+        { "Model/Dobject/ARAM_Tower", new[] { typeof(BoxCollider) } },
+        { "Model/Dobject/ARAM_Nexus", new[] { typeof(BoxCollider) } },
+        { "Model/Dobject/Rune", new[] { typeof(BoxCollider) } },
+        { "UILocal/Prefabs/UIARAMResult", new[] { typeof(UIARAMResult), typeof(Animation) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -82,6 +97,13 @@ public static class Prefabs
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        { "Model/drop/drop_money", WorldPrefabs.DropModel },
+        { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
+        // The ARAM buildings drop nothing (Unity serializes their list of drop vessels empty).
+        { "Model/Dobject/ARAM_Tower", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
+        { "Model/Dobject/ARAM_Nexus", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
+        // The mine battle's rune: its monster's numbers, and how far a hit moves the occupation.
+        { "Model/Dobject/Rune", go => { go.GetComponent<RuneSetting>().monsterID = 1000001; go.GetComponent<RuneSetting>().conversionRate = 100; } },
         { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
         { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
@@ -180,6 +202,8 @@ public static class Prefabs
                 option.AutoBtn.gameObject.AddComponent<UIButton>();
                 option.PauseBtn.gameObject.AddComponent<UIButton>();
                 Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+                // The pause dialog's continue button.
+                Message(option.PauseDialog, "ContinueBtn", "OnContinueClick");
             }
         },
         { "UILocal/Prefabs/HUD_PlayerStats", go =>
@@ -206,7 +230,26 @@ public static class Prefabs
         },
         { "UILocal/HUD/HUD_HPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
         { "UILocal/HUD/HUD_BossHPBar", go => BuffIcons(go.GetComponent<HUDHPBarSprite>()) },
-        { "UILocal/Prefabs/HUD_GamePadButton", go => Hide(go.GetComponent<HUDGamepadButton>().cutsceneBtnPosCtrl) },
+        { "UILocal/Prefabs/HUD_GamePadButton", go =>
+            {
+                HUDGamepadButton pad = go.GetComponent<HUDGamepadButton>();
+                Hide(pad.cutsceneBtnPosCtrl);
+                // The attack, skill and dodge buttons are rapid-fire buttons, each with its cooldown's slider,
+                // mask and seconds label.
+                foreach (string field in new[] { "_pMusoBtn", "_pSkillBtn", "_pSkill2Btn", "_pSkill3Btn", "_pDodgeBtn" })
+                {
+                    UIButton button = (UIButton)typeof(HUDGamepadButton).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pad);
+                    HUDPadRapidFire rapid = button.gameObject.AddComponent<HUDPadRapidFire>();
+                    rapid.uiButton = button;
+                    button.gameObject.AddComponent<UISlider>();
+                    rapid.maskSprite = Build(button.gameObject, "maskSprite", typeof(UISprite)).GetComponent<UISprite>();
+                    rapid.pCDLabel = Build(button.gameObject, "pCDLabel", typeof(UILabel)).GetComponent<UILabel>();
+                }
+            }
+        },
+        // The QTE prompts' prefabs, one a kind (HUDQTEEvent.PrefabNames).
+        { "UILocal/HUD/HUD_QTE_combo", go => go.GetComponent<HUDQTE>().Type = HUDQTE.QTE_Type.MutiPress },
+        { "UILocal/HUD/HUD_QTE_Slash", go => go.GetComponent<HUDQTE>().Type = HUDQTE.QTE_Type.Slash },
         { "UILocal/Prefabs/LoginScreen", go =>
             {
                 // Its buttons send their message to the window; its inputs show on a label of the dynamic font.
@@ -222,7 +265,7 @@ public static class Prefabs
             {
                 HUDGameUI ui = go.GetComponent<HUDGameUI>();
                 Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
-                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish);
+                    ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish, ui.RedScreen);
             }
         },
     };
@@ -267,6 +310,11 @@ public static class Prefabs
         // The activity shop's tab template stands in its grid; each cell of its list holds an item row.
         { "UILocal/Prefabs/Shop/UIActivityShop", new[] { ("m_Grid/m_ShopButton", typeof(UIButton)), ("m_Grid/m_ShopButton/Label", typeof(UILabel)),
             ("m_Grid/m_ShopButton/Notify", typeof(CUIHint)), ("m_Wrap/Cell0/Item", typeof(UIActivityShopItem)) } },
+        // The ARAM result's two sides, each with its two heroes' scores, and the share button's label.
+        { "UILocal/Prefabs/UIARAMResult", new[] { ("m_LeftResult", typeof(UIARAMPlayerResult)), ("m_RightResult", typeof(UIARAMPlayerResult)),
+            ("m_LeftResult/m_CharScore1", typeof(UIARAMCharScore)), ("m_LeftResult/m_CharScore2", typeof(UIARAMCharScore)),
+            ("m_RightResult/m_CharScore1", typeof(UIARAMCharScore)), ("m_RightResult/m_CharScore2", typeof(UIARAMCharScore)),
+            ("m_ShareButton/Label", typeof(UILabel)) } },
         // UIGifts hides its page dots' parent.
         { "UILocal/Prefabs/UIGifts", new[] { ("points/point", (Type)null) } },
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
@@ -333,6 +381,13 @@ public static class Prefabs
         // A boss reward row shows its part named GameObject while it holds a rank.
         { "UILocal/Prefabs/Boss/UIBossReward", new[] { ("scrollview/wrapPlayer/0/GameObject", (Type)null), ("scrollview/wrapPlayer/1/GameObject", null),
             ("scrollview/wrapPlayer/2/GameObject", null) } },
+        // The revive countdown shows on its label.
+        { "UILocal/Prefabs/HUD_BasePagePanel", new[] { ("DeadMessageCountdown/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
+        // The reward board's gold and item counts; a dropped treasure's name, with a label a quality giving its colours.
+        { "UILocal/Prefabs/HUD_Rewards", new[] { ("qualityLevel0/Label", typeof(UILabel)), ("qualityLevel1/Label", typeof(UILabel)) } },
+        { "UILocal/Prefabs/TreasureInfo", new[] { ("Quality1", typeof(UILabel)), ("Quality2", typeof(UILabel)), ("Quality3", typeof(UILabel)),
+            ("Quality4", typeof(UILabel)), ("Quality5", typeof(UILabel)), ("Quality6", typeof(UILabel)) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
@@ -418,6 +473,7 @@ public static class Prefabs
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
         { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
         { "UIChessBoard.objectlist", 2 },
+        { "HUDPlayerRewards.qualityLevel", 2 },
         { "UIRelic.relicList", 8 }, { "UIRelic.HintList", 8 },
         { "UIRelicOnRune._RelicSlot", 9 }, { "UIRelicOnRune.Sp_slotlock", 4 }, { "UIRelicOnRune.Lb_slotlock", 4 }, { "UIRelicOnRune.Btn_Menu", 4 }, { "UIRelicOnRune.Lb_RelicAttr", 6 },
         { "UIRunesWorldWar.worldMineObject", 3 }, { "UIRunesWorldWar.mineButton", 3 },
@@ -438,6 +494,10 @@ public static class Prefabs
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
         typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
+        // The fight HUD's dialogue box (HUDGameUI.pUILive2D), which the tutorial's talks fill.
+        typeof(UIAVG),
+        // The guild dungeon's round banner in the fight HUD.
+        typeof(HUDGuildCopies),
     };
 
     // Windows and rows whose buttons are sprites with colliders on the prefab.
@@ -482,6 +542,7 @@ public static class Prefabs
         { (typeof(UIGuildGiftAssignList), "_object_prefab"), typeof(UIGuildGiftAssignListSlot) },
         { (typeof(UIGuildGiftAssignListSlot), "_line_Perfab"), typeof(UIGuildGiftAssignListItem) },
         { (typeof(UIGuildRankIcon), "_buy_UI"), typeof(UIPanel) },
+        { (typeof(HUDLevelOption), "PauseDialog"), typeof(HUDOptionDialog) },
     };
 
     // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
@@ -646,6 +707,7 @@ public static class Prefabs
     {
         { "UILocal/Prefabs/UIHeroData", new[] { "UI_hero_rankup" } },
         { "UILocal/Prefabs/UIMelting", new[] { "UIMelting_motion" } },
+        { "UILocal/Prefabs/UIARAMResult", new[] { "UIARAMResult_lift", "UIARAMResult_right" } },
     };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type
