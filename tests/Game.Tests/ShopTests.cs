@@ -224,6 +224,37 @@ public class ShopTests
     }
 
     [Fact]
+    public void The_vip_draw_needs_the_vip_levels_legend_draw_service()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("MenuPanel/Gacha");
+            HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
+            run.Tap("vip_CheckDown_Btn");
+            Assert.Contains("_newvip_cost \"500\"", run.Screen());
+            run.Tap("_newvipone_Btn");
+            Assert.Contains("Text \"[FF0000]No more buys today\"", run.Screen());
+            Assert.Equal(gem, Singleton<MainPlayer>.Instance.Gem);
+        }
+    }
+
+    [Fact]
+    public void A_level_gift_whose_quest_the_player_reached_since_is_recorded_and_timed_but_not_offered_without_a_price()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // Gift 2 (player level 30) stood at 0 on the server: the login's refresh reaches it, tells the
+            // server (quest/addLevelGiftRecord) and starts its time; with no store price it pops up nothing.
+            LevelGift gift = Singleton<MainPlayer>.Instance.PlayerLevelGiftData.LevelGiftRecord[2];
+            Assert.Equal(30, gift.Value);
+            Assert.True(gift.IsCanBuy);
+            Assert.InRange((gift.EndTime - Singleton<Main>.Instance.ServerTime).TotalSeconds, 86000, 86400);
+            Assert.False(gift.isNeedShow);
+        }
+    }
+
+    [Fact]
     public void The_activity_shop_of_a_running_activity_sells_its_row_for_its_price()
     {
         using (HostRun run = HostRun.InLobby())
