@@ -560,6 +560,7 @@ public static class Prefabs
         { (typeof(UIGuildGiftAssign), "_grid"), ("_scrollview", typeof(UIGuildGiftAssignItemChip), 2, 0) },
         { (typeof(UIGuildGiftRequest), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftRequestChip), 2, 0) },
         { (typeof(UIBossReward), "wrapPlayer"), ("scrollview", typeof(UIBossRewardSlot), 3, 0) },
+        { (typeof(UIGuildGiftDetail), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftAssignListItem), 3, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with

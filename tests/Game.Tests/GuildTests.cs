@@ -322,6 +322,46 @@ public class GuildTests
     }
 
     [Fact]
+    public void A_queued_member_sees_the_line_cuts_in_for_gems_and_moves_to_another_gift()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            run.Tap("_teamfight_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
+            HostRun.Frames(2);
+            run.Tap("_open_Btn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
+            HostRun.Frames(2);
+            run.Tap("_goTo_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildInstanceInfor>() != null);
+            run.Tap("_gift_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftRequest>() != null);
+            Singleton<MainPlayer>.Instance.guildgiftcount = 0;
+            run.Tap("_wrapcontent/0/_notRequest_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.guildgiftitem == "40000104");
+            HostRun.RunUntil(() => Object.FindObjectOfType<WindowDialog>() == null);
+
+            // The detail lists the line (member2 first, the player second); cutting in costs 10 gems a place.
+            run.Tap("_wrapcontent/0/_detail_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftDetail>() != null);
+            Assert.NotNull(GameObject.Find("UIGuildGiftDetail/_scrollview/_wrapcontent/1/_second"));
+            run.Tap("_cutline_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2990);
+            Object.FindObjectOfType<UIGuildGiftDetail>().OnUndo();
+            HostRun.RunUntil(() => Object.FindObjectOfType<WindowDialog>() == null && Object.FindObjectOfType<UIGuildGiftDetail>() == null);
+
+            // Asking for the other gift while in a line offers to move there (guild/cancelandapply).
+            run.Tap("_wrapcontent/1/_notRequest_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => GameObject.Find("UIGuildGiftRequest/_scrollview/_wrapcontent/1/_haveRequest_Btn") != null);
+            Assert.NotNull(GameObject.Find("UIGuildGiftRequest/_scrollview/_wrapcontent/0/_notRequest_Btn"));
+        }
+    }
+
+    [Fact]
     public void A_member_leaves_from_the_player_card_and_the_guild_entry_lists_guilds_again()
     {
         using (HostRun run = HostRun.InLobby())
