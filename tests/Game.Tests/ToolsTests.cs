@@ -17,6 +17,20 @@ public class ToolsTests
     }
 
     [Fact]
+    public void The_licence_and_privacy_pages_open_in_the_browser_off_a_phone_and_no_web_view_shows()
+    {
+        using (HostRun run = new HostRun())
+        {
+            List<string> log = CaptureLog();
+            run.Tap("LicenseButton");
+            run.Tap("PrivateButton");
+            Assert.Contains("OpenURL: https://portal.publisher.example/privacy/license/sdk.html?locale=en", log);
+            Assert.Contains("OpenURL: https://portal.publisher.example/privacy/index/sdk.html?locale=en", log);
+            Assert.DoesNotContain(log, line => line.StartsWith("WebViewObject"));
+        }
+    }
+
+    [Fact]
     public void The_command_line_runs_its_own_commands_and_the_web_service_ones_and_names_an_unknown_one()
     {
         using (HostRun run = HostRun.InLobby())
