@@ -34,10 +34,12 @@ public class HudTests
             HostRun.Frames(2);
             Assert.Equal("5", GameObject.Find("_pSkillBtn/pCDLabel").GetComponent<UILabel>().text);
 
-            // Tapped again within its cooldown, nothing is spent.
+            // Tapped again within its cooldown, nothing is spent (its hits may have given MP back).
             HostRun.RunUntil(() => !hero.CharAnimation.IsPlayingSkill);
+            mp = hero.CharAttr.MP;
             run.Tap("_pSkillBtn");
-            Assert.Equal(mp - skill.MPCost, hero.CharAttr.MP);
+            Assert.Equal(mp, hero.CharAttr.MP);
+            Assert.False(hero.CharAnimation.IsPlayingSkill);
 
             // Cooled down, but with too little MP, it is refused.
             skill.CutLastCoolDownTime(-skill.CoolDown);
@@ -68,8 +70,7 @@ public class HudTests
             Assert.Equal(time, main.GameUI.m_ctrl.HUD_LevelInfo.labTimeValue.text);
 
             // Continuing brings the controls back as they were (the enemy team's portraits stay hidden).
-            PauseController.Instance.UIPause = false;
-            main.GameUI.ToggleHUD(true);
+            run.Tap("ContinueBtn");
             Assert.True(main.GameUI.m_GamePad.gameObject.activeInHierarchy);
             Assert.False(main.GameUI.m_ctrl.HUD_EnemyPlayerStats.gameObject.activeSelf);
             Assert.Equal(1f, Time.timeScale);
@@ -154,10 +155,50 @@ public class HudTests
             ui.ShowTreasureInfo(treasure, null, "Iron Gear 1");
             Assert.Equal("Iron Gear 1", treasure.TreasureInfo.label.text);
 
+            // An exchange effect (skill type 400) makes the hero it turns its owner into ahead: out of the
+            // fight, of the owner's camp, at the effect's level.
+            EffectTable exchange = new EffectTable(4000001);
+            FightEffect effect = new FightEffect(ref exchange, main.MainPC);
+            effect.Init(1, 0);
+            PCController other = effect.pPreCreatePCtrl;
+            Assert.Equal(10201, other.CharAttr.HeroID);
+            Assert.Equal(main.MainPC.Camp, other.Camp);
+            Assert.False(other.gameObject.activeSelf);
+            Assert.Equal(-1, other.TeamIndex);
+
             // Each UC level holds more, and the levels past the table keep its last amount.
             UltraCombo uc = main.GetUltraComboData();
             Assert.Equal(150, uc.GetUltraComboMaxAmount(1));
             Assert.Equal(200, uc.GetUltraComboMaxAmount(7));
         }
+    }
+
+    [Fact]
+    public void A_UI_effect_is_drawn_just_over_the_sprite_it_belongs_to()
+    {
+        GameObject window = new GameObject("Window");
+        UIPanel panel = window.AddComponent<UIPanel>();
+        panel.sortingOrder = 5;
+        UISprite frame = new GameObject("Frame").AddComponent<UISprite>();
+        frame.transform.parent = window.transform;
+        frame.depth = 10;
+        GameObject effect = new GameObject("Effect");
+        GameObject glow = new GameObject("Glow");
+        glow.transform.parent = effect.transform;
+        glow.AddComponent<ParticleSystem>();
+        Renderer renderer = glow.AddComponent<Renderer>();
+
+        // The panel's order, then one over the sprite, then the offset.
+        effect.AddComponent<ParticleCollector>().SetParticleSprite(frame, 2);
+        Assert.Equal(5 + 11 + 2, renderer.sortingOrder);
+        // Without a sprite it sorts at the panel's own depth.
+        SetParticleDepth depth = glow.GetComponent<SetParticleDepth>();
+        depth.sprite = null;
+        depth.panel = panel;
+        panel.depth = 3;
+        depth.Init();
+        Assert.Equal(5 + 3 + 2, renderer.sortingOrder);
+        Object.Destroy(window);
+        Object.Destroy(effect);
     }
 }
