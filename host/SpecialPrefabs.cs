@@ -29,6 +29,9 @@ public static class SpecialPrefabs
     public static void SelectDifficult(GameObject go)
     {
         UISelectDifficult select = go.GetComponent<UISelectDifficult>();
+        // The stamina cost stands in a row of its own, which hides while no try is left.
+        select.staminaCost.transform.parent = Prefabs.Build(go, "StaminaRow").transform;
+        select.staminaCost2.transform.parent = Prefabs.Build(go, "StaminaRow2").transform;
         for (int i = 0; i < 3; i++)
         {
             GameObject node = new GameObject("Level_" + (i + 1));

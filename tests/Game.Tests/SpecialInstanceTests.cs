@@ -41,17 +41,32 @@ public class SpecialInstanceTests
     }
 
     [Fact]
-    public void The_festival_opens_its_stage_with_the_activitys_tries()
+    public void The_festivals_used_tries_are_bought_back_with_the_gems_and_its_stage_opens()
     {
         using (HostRun run = HostRun.InLobby())
         {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
             run.Tap("MenuPanel/HolyNight");
             HostRun.Frames(3);
             Assert.Equal("Holy Night", Label("UISelectDifficult/Title"));
+            Assert.Equal("[FF0000]UI1014", Label("UISelectDifficult/Timescount"));
+            run.Tap("BuyTimesBtn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.Gem == 2950);
             Assert.Equal("UI20004[5DFF00]2", Label("UISelectDifficult/Timescount"));
+            Assert.Equal(0, player.GetStageRecordData(900201, "DailyClear"));
             run.Tap("Level_1");
             HostRun.Frames(2);
             Assert.Equal("Holy Night 1 The Square", Label("UILevelInfo/LevelTitle"));
+
+            // Used up again, with too few gems the purchase opens the gem dialog and sends nothing.
+            player.GetStageRecord(900201)["DailyClear"] = 2;
+            player.Gem = 10;
+            Object.FindObjectOfType<UISelectDifficult>().Init(9002, 2);
+            run.Tap("BuyTimesBtn");
+            run.Tap("WindowDialog/OKBtn");
+            Assert.Contains("Text \"Not enough gems\"", run.Screen());
+            Assert.Equal(2, player.GetStageRecordData(900201, "DailyClear"));
         }
     }
 
