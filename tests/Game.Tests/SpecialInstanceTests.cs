@@ -101,6 +101,12 @@ public class SpecialInstanceTests
             HostRun.Frames(3);
             Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
             Assert.Equal("UI220003", Label("QuestWrap/Cell1/notBtnLabel"));
+
+            // The event's full rewards: the record (4) has reached phase 3, not 6.
+            run.Tap("FullBtn");
+            HostRun.Frames(2);
+            Assert.NotNull(GameObject.Find("Phase3/Reached"));
+            Assert.Null(GameObject.Find("Phase6/Reached"));
         }
     }
 
