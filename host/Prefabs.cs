@@ -77,6 +77,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
+        { "UILocal/Prefabs/Boss/UIBossStamina", new[] { typeof(UIBossStamina), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
         { "UILocal/SFX/sfx_copperrReward", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
@@ -191,6 +192,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Expedition/Expedition_01", SpecialPrefabs.ExpeditionMap },
         { "UILocal/Prefabs/Expedition/UIExpedition", go => SpecialPrefabs.DoorEffect(go.GetComponent<UIExpedition>().LevelStartSfx) },
         { "UILocal/Prefabs/Expedition/sfx_Loop_Level", SpecialPrefabs.DoorEffect },
+        { "UILocal/Prefabs/UITraceBack", SpecialPrefabs.TraceBack },
         { "UILocal/Prefabs/Battle/UISelectDifficult", SpecialPrefabs.SelectDifficult },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
@@ -419,6 +421,9 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
+        // A boss reward row shows its part named GameObject while it holds a rank.
+        { "UILocal/Prefabs/Boss/UIBossReward", new[] { ("scrollview/wrapPlayer/0/GameObject", (Type)null), ("scrollview/wrapPlayer/1/GameObject", null),
+            ("scrollview/wrapPlayer/2/GameObject", null) } },
         // The revive countdown shows on its label.
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { ("DeadMessageCountdown/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
@@ -529,7 +534,7 @@ public static class Prefabs
         { "UIFormationPvPHeroSelect.eHeroIcon", 3 }, { "UIFormationPvPHeroSelect.eFType", 3 }, { "UIFormationPvPHeroSelect.eSelectlb", 3 },
         { "UIFormationPvPHeroSelect.eSelectsp", 3 }, { "UIFormationPvPHeroSelect.eSelectspArrow", 3 },
         { "UIAram_loading.listhero", 4 },
-        { "UIActivityQuest.TabBtnList", 3 },
+        { "UIActivityQuest.TabBtnList", 3 }, { "UITraceBack.m_RewardItemParent", 3 }, { "UIGrowingStamp.StampSlot", 4 }, { "UIStamp.slotList", 2 }, { "UIBossRewardSlot.itemSlot", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
@@ -555,6 +560,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
         { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
         { "UILocal/Prefabs/Store/UIStore", new (string, Action<GameObject>)[] { ("VIPGift", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIGift")) } },
+        { "UILocal/Prefabs/Boss/UIBossMain", new (string, Action<GameObject>)[] { ("UIClearBoss", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Boss/UIClearBoss")) } },
         { "UILocal/Prefabs/Battle/UICaveInstance", new (string, Action<GameObject>)[] { ("CaveTip", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Battle/CaveTip")) } },
         { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
@@ -609,6 +615,8 @@ public static class Prefabs
         { (typeof(UIGuildGiftRequest), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftRequestChip), 2, 0) },
         { (typeof(UIGuildMercenary), "_guildmerceny_Grid"), ("_guildmerceny_ScrollView", typeof(UIGuildAllMercenary), 2, 3) },
         { (typeof(UIGuildMercenaryList), "_grid"), ("_scrollview", typeof(UIGuildMercenaryHero), 2, 6) },
+        { (typeof(UIBossReward), "wrapPlayer"), ("scrollview", typeof(UIBossRewardSlot), 3, 0) },
+        { (typeof(UIGuildGiftDetail), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftAssignListItem), 3, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
