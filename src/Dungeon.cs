@@ -201,10 +201,20 @@ public class Dungeon : MonoBehaviour
     {
         DropManager drops = TELRIRELMainController.Instance.DropDataManager;
         drops.Init(Singleton<BattleInfo>.Instance.DropInfo, m_Rooms.Count);
-        // A resumed battle takes the drops, the pick-ups and the team's state it was saved with.
-        if (TELRIRELMainController.Instance.SaveController.Loaded)
+        // A resumed battle takes the drops, the pick-ups and the team's state it was saved with,
+        // the rooms it had cleared and their objects, and the round it was in where that round is
+        // one of its room's: the fight goes on there (a loaded game, TELRIRELFightingState).
+        PlayerPrefController save = TELRIRELMainController.Instance.SaveController;
+        if (save.Loaded)
         {
-            TELRIRELMainController.Instance.SaveController.LoadFightingDropData();
+            save.LoadFightingDropData();
+            save.LoadRoomCachesData();
+            int round;
+            if (int.TryParse(save.LoadedRoundID, out round) && GetRoundIndex(round) >= 0 && roundRoomIDs[GetRoundIndex(round)] == save.LoadedRoomID)
+            {
+                TELRIRELMainController.Instance.Round = round;
+                TELRIRELMainController.Instance.FightState._bLoadGame = true;
+            }
         }
     }
 
@@ -235,6 +245,12 @@ public class Dungeon : MonoBehaviour
             main.PCStartPos = TELRIRELMainController.aramPCPos[0];
         }
         main.entryExitID = exitID;
+        // A room that a resumed battle had cleared (its RoomsCaches) stays cleared: its exits open.
+        RoomCache cache;
+        if (RoomsCaches.TryGetValue(roomID, out cache) && cache.K3_Wave_Done)
+        {
+            CurrentRoom.SetWaveDone();
+        }
         main.PreCreateEnemy(roomID);
     }
 

@@ -432,7 +432,8 @@ public partial class TELRIRELMainController : Scene3D
         // the auto button), and the fight state's rounds.
         yield return new WaitForSeconds(delay);
         ChangeState(GameState.FIGHTING);
-        if (!Dungeon.CurrentRoom.IsWaveDone)
+        // A loaded game goes on at the round it was saved in (Dungeon.InitDropData).
+        if (!Dungeon.CurrentRoom.IsWaveDone && !FightState._bLoadGame)
         {
             Round = StartRound();
         }

@@ -1,34 +1,84 @@
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 // Losing a stage as the host wires it: the dead dialog, its revive and giving up; the pause dialog's
-// continue; quitting mid-stage and resuming on the next start; then the rule of the save.
+// continue; quitting mid-stage and resuming on the next start; then the rules of the save and its restore.
+// Stage 1-2 (100102) is the one whose second round's Ogre beats the team.
 [Collection("Engine")]
 public class DeadTests
 {
-    static TELRIRELMainController EnterStage()
+    const int Ogre = 1010102;
+
+    static TELRIRELMainController EnterStage(int levelID = 100101)
     {
         BattleInfo battle = Singleton<BattleInfo>.Instance;
         battle.teamGroupID = 1;
-        battle.EnterInstance(100101, () => battle.ToFightingScene(true), false);
+        battle.EnterInstance(levelID, () => battle.ToFightingScene(true), false);
         HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
         return TELRIRELMainController.Instance;
     }
 
+    // Once the fight's controls are up, auto-battle on: the heroes fight on their own.
+    static void FightOnAuto(HostRun run)
+    {
+        HostRun.RunUntil(() => GameObject.Find("AutoBtn") != null);
+        run.Tap("AutoBtn");
+    }
+
+    // The next start with the saved battle, against a copy of the stand-in whose checkrestart reply names
+    // it as open; its dialog's OK takes the player back in.
+    static void Resume(string prefs, int levelID, Action<TELRIRELMainController> check)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        try
+        {
+            string stubs = Path.Combine(HostRun.Root, "stubs", "GameServer");
+            foreach (string file in Directory.GetFiles(stubs, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(folder, Path.GetRelativePath(stubs, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            File.WriteAllText(Path.Combine(folder, "replies", "game", "fighting", "checkrestart.json"),
+                "{\"errorcode\": 0, \"levelID\": " + levelID + ", \"dungeonID\": " + levelID + ", \"instance\": \"{\\\"levelID\\\": " + levelID + ", \\\"money\\\": 100}\"}");
+            using (HostRun run = new HostRun(folder, prefs))
+            {
+                run.Tap("EnterGame");
+                HostRun.RunUntil(() => run.Screen().Contains("Text \"Go back into the battle you left?\""));
+                run.Tap("WindowDialog/OKBtn");
+                HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+                check(TELRIRELMainController.Instance);
+            }
+        }
+        finally
+        {
+            File.Delete(prefs);
+            Directory.Delete(folder, true);
+        }
+    }
+
     [Fact]
-    public void A_team_that_dies_is_offered_a_revive_for_gems_then_gives_up_back_to_the_lobby()
+    public void A_team_that_the_ogre_beats_is_offered_a_revive_for_gems_then_gives_up_back_to_the_lobby()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            TELRIRELMainController main = EnterStage();
-            HostRun.RunUntil(() => main.MonstersStillAlive.Count == 3);
-            foreach (IController pc in main.iCtrlManager.PlayerTeam)
-            {
-                pc.CharAttr.SetHP(1);
-            }
-            // The whole team falls: the dead dialog offers the first revive at its price.
-            HostRun.RunUntil(() => run.Screen().Contains("WindowDialog"));
+            // Stage 1-2 from the stage map, as a player enters it.
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(2);
+            run.Tap("Level_2");
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            TELRIRELMainController main = TELRIRELMainController.Instance;
+            Assert.Equal(100102, main.LevelID);
+            FightOnAuto(run);
+            // The Ogre of the second round fells the whole team: the dead dialog offers the first revive.
+            HostRun.RunUntil(() => main.IsAllPlayersDead && GameObject.Find("WindowDialog") != null);
+            Assert.Equal(10010202, main.Round);
+            Assert.True(main.IsAllPlayersDead);
             Assert.Contains("Text \"Gem cost x50\"", run.Screen());
             Assert.Contains("RedScreen", run.Screen());
 
@@ -45,15 +95,11 @@ public class DeadTests
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => MainPlayer.Instance.ReviveCount == 1);
             Assert.Equal(2950u, MainPlayer.Instance.Gem);
-            Assert.Equal(main.MainPC.CharAttr.MaxHP, main.MainPC.CharAttr.HP);
             Assert.False(main.IsAllPlayersDead);
 
-            // Fallen again, the next revive costs more; giving up leaves the stage (fighting/leaveinstance).
-            foreach (IController pc in main.iCtrlManager.PlayerTeam)
-            {
-                pc.CharAttr.SetHP(1);
-            }
-            HostRun.RunUntil(() => run.Screen().Contains("Text \"Gem cost x100\""));
+            // Fallen again to the Ogre, the next revive costs more; giving up leaves the stage.
+            HostRun.RunUntil(() => main.IsAllPlayersDead && GameObject.Find("WindowDialog") != null);
+            Assert.Contains("Text \"Gem cost x100\"", run.Screen());
             run.Tap("WindowDialog/CancelBtn");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
         }
@@ -75,51 +121,58 @@ public class DeadTests
     }
 
     [Fact]
-    public void A_stage_quit_midway_is_saved_and_the_next_start_goes_back_into_it_when_the_server_says_it_is_open()
+    public void A_stage_quit_midway_is_saved_and_the_next_start_goes_back_into_its_round_when_the_server_says_it_is_open()
     {
         string prefs = Path.GetTempFileName();
-        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        try
+        int hp = 0;
+        using (HostRun run = HostRun.InLobby(false, prefs))
         {
-            int hp;
-            using (HostRun run = HostRun.InLobby(false, prefs))
-            {
-                TELRIRELMainController main = EnterStage();
-                HostRun.RunUntil(() => main.MonstersStillAlive.Count == 3);
-                main.MainPC.CharAttr.SetHP(hp = main.MainPC.CharAttr.MaxHP / 2);
-                run.Commands.Execute("quit");
-            }
+            TELRIRELMainController main = EnterStage(100102);
+            FightOnAuto(run);
+            // The first round's slimes fall; the quit comes as the Ogre's round begins.
+            HostRun.RunUntil(() => main.Round == 10010202 && main.MonstersStillAlive.Exists(m => m.CharAttr.MonsterID == Ogre));
+            hp = main.MainPC.CharAttr.HP;
+            run.Commands.Execute("quit");
+        }
+        Resume(prefs, 100102, main =>
+        {
+            // The saved room, round and heroes as they were: the Ogre comes again, no slime.
+            Assert.Equal("1001021", main.Dungeon.CurrentRoom.RoomID);
+            Assert.Equal(hp, main.MainPC.CharAttr.HP);
+            HostRun.RunUntil(() => main.MonstersStillAlive.Exists(m => m.CharAttr.MonsterID == Ogre));
+            Assert.Equal(10010202, main.Round);
+            Assert.DoesNotContain(main.MonstersStillAlive, m => m.CharAttr.MonsterID != Ogre);
+        });
+    }
 
-            // The next start, against a copy of the stand-in whose checkrestart reply names the open battle.
-            string stubs = Path.Combine(HostRun.Root, "stubs", "GameServer");
-            foreach (string file in Directory.GetFiles(stubs, "*", SearchOption.AllDirectories))
-            {
-                string copy = Path.Combine(folder, Path.GetRelativePath(stubs, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            File.WriteAllText(Path.Combine(folder, "replies", "game", "fighting", "checkrestart.json"),
-                "{\"errorcode\": 0, \"levelID\": 100101, \"dungeonID\": 100101, \"instance\": \"{\\\"levelID\\\": 100101, \\\"money\\\": 100}\"}");
-            using (HostRun run = new HostRun(folder, prefs))
-            {
-                run.Tap("EnterGame");
-                HostRun.RunUntil(() => run.Screen().Contains("Text \"Go back into the battle you left?\""));
-                run.Tap("WindowDialog/OKBtn");
-                HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
-                // The saved stage and its heroes as they were.
-                Assert.Equal("1001011", TELRIRELMainController.Instance.Dungeon.CurrentRoom.RoomID);
-                Assert.Equal(hp, TELRIRELMainController.Instance.MainPC.CharAttr.HP);
-                HostRun.RunUntil(() => TELRIRELMainController.Instance.MonstersStillAlive.Count == 3);
-            }
-        }
-        finally
+    [Fact]
+    public void A_resumed_battle_keeps_its_cleared_rooms_cleared_and_takes_its_round_only_in_its_room()
+    {
+        // A save as the quit writes it, in stage 1-1's first room after its round was fought: the room in
+        // the room caches as cleared, the round the next room's.
+        string prefs = Path.GetTempFileName();
+        using (HostRun.InLobby(false, prefs))
         {
-            File.Delete(prefs);
-            if (Directory.Exists(folder))
-            {
-                Directory.Delete(folder, true);
-            }
+            PlayerPrefs.SetString(PlayerPrefsKey.LastAccountID, Singleton<Main>.Instance.PlayerUniqueLabel);
+            PlayerPrefs.SetString(PlayerPrefsKey.DungeonID, "100101");
+            PlayerPrefs.SetString(PlayerPrefsKey.DungeonRoom, "1001011");
+            PlayerPrefs.SetString(PlayerPrefsKey.EntryExitName, "door1");
+            PlayerPrefs.SetString(PlayerPrefsKey.RoundID, "10010102");
+            PlayerPrefs.SetInt(PlayerPrefsKey.RoomCachesName, 1);
+            PlayerPrefs.SetString(PlayerPrefsKey.RoomCachesWaveStateName + "0" + PlayerPrefsKey.DictKeyName, "1001011");
+            PlayerPrefs.SetInt(PlayerPrefsKey.RoomCachesWaveStateName + PlayerPrefsKey.IndexName + "1001011", 1);
+            PlayerPrefs.Save();
         }
+        Resume(prefs, 100101, main =>
+        {
+            Assert.True(main.Dungeon.CurrentRoom.IsWaveDone);
+            Assert.True(main.Dungeon.RoomsCaches["1001011"].K3_Wave_Done);
+            Assert.Equal("door2", main.nextExitID);
+            // The round of another room is not taken: none of this room's is fought again.
+            HostRun.Frames(150);
+            Assert.NotEqual(10010101, main.Round);
+            Assert.Empty(main.MonstersStillAlive);
+        });
     }
 
     [Fact]

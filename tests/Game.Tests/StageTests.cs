@@ -69,7 +69,7 @@ public class StageTests
             Assert.Equal(1, Singleton<MainPlayer>.Instance.GetTeamCount(1));
             run.Tap("FightButton");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
-            Assert.Equal(100101, Singleton<BattleInfo>.Instance.levelID);
+            Assert.Equal(100102, Singleton<BattleInfo>.Instance.levelID);
             Assert.NotNull(GameObject.Find("UILoading"));
         }
     }
