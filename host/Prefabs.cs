@@ -77,6 +77,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UILevelUp0714", new[] { typeof(UILevelUp), typeof(UIButton) } },
         { "UILocal/Prefabs/UISystemOpen", new[] { typeof(UISystemOpen), typeof(UIButton) } },
         { "UILocal/Prefabs/NewStaminaInfo", new[] { typeof(StaminaInfo), typeof(UIPanel) } },
+        { "UILocal/Prefabs/Boss/UIBossStamina", new[] { typeof(UIBossStamina), typeof(UIPanel) } },
         { "UILocal/SFX/sfx_diamondReward", new[] { typeof(Animation) } },
         { "UILocal/SFX/sfx_copperrReward", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
@@ -191,6 +192,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Expedition/Expedition_01", SpecialPrefabs.ExpeditionMap },
         { "UILocal/Prefabs/Expedition/UIExpedition", go => SpecialPrefabs.DoorEffect(go.GetComponent<UIExpedition>().LevelStartSfx) },
         { "UILocal/Prefabs/Expedition/sfx_Loop_Level", SpecialPrefabs.DoorEffect },
+        { "UILocal/Prefabs/UITraceBack", SpecialPrefabs.TraceBack },
         { "UILocal/Prefabs/Battle/UISelectDifficult", SpecialPrefabs.SelectDifficult },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
@@ -215,6 +217,33 @@ public static class Prefabs
                 }
             }
         },
+        // The formation draft (which no code of src opens) from the formation window, against the opponent
+        // that the server's match gives.
+        { "UILocal/Prefabs/PVP/UIFormationPVP", go => Build(go, "UIFormationPvPHeroSelect", typeof(UIButton)).GetComponent<UIButton>().onClick
+            .Add(new EventDelegate(() => CUIWebService.RequestWithConnectUI("arena/matchformationpvp", "{}", true, true, result =>
+            {
+                UIFormationPvPHeroSelect select = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIFormationPvPHeroSelect").GetComponent<UIFormationPvPHeroSelect>();
+                select.eInfo = result.jsonValue.GetMap();
+                select.Init();
+            }))) },
+        // The draft's lineup portraits are buttons themselves, and each slot of the player's side has its arrow.
+        { "UILocal/Prefabs/PVP/UIFormationPvPHeroSelect", go =>
+            {
+                UIFormationPvPHeroSelect select = go.GetComponent<UIFormationPvPHeroSelect>();
+                foreach (HeadIcon icon in select.mHeroIcon)
+                {
+                    UnityEngine.Object.DestroyImmediate(icon.button.gameObject);
+                    icon.button = icon.gameObject.AddComponent<UIButton>();
+                    icon.gameObject.AddComponent<BoxCollider>();
+                }
+                for (int i = 0; i < 3; i++)
+                {
+                    select.mSelectspArrow.Add(Build(go, "mSelectspArrow" + i));
+                }
+            }
+        },
+        // The opponent's portraits in PVP are made as the player's are.
+        { "UILocal/Prefabs/HUD_EnemyPlayerStats", go => s_setup["UILocal/Prefabs/HUD_PlayerStats"](go) },
         { "Table/BscJsonContainer", go =>
             {
                 // The container lists the BSC texts of the poses, Table/Bsc/*.
@@ -376,6 +405,9 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
+        // A boss reward row shows its part named GameObject while it holds a rank.
+        { "UILocal/Prefabs/Boss/UIBossReward", new[] { ("scrollview/wrapPlayer/0/GameObject", (Type)null), ("scrollview/wrapPlayer/1/GameObject", null),
+            ("scrollview/wrapPlayer/2/GameObject", null) } },
         // The revive countdown shows on its label.
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { ("DeadMessageCountdown/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
@@ -479,8 +511,12 @@ public static class Prefabs
         { "UIRunesWorldWar.state2TopLabel", 3 }, { "UIRunesWorldWar.state2RobLabel", 3 },
         { "UIRunesWorldWar.guildNameLabel", 3 },
         { "UIFormationPVP.Teams", 3 }, { "UIFormationPVP.Gifts", 4 }, { "UIFormationTeam.Places", 3 }, { "UIFormationTeam.TypeBtns", 3 },
+        { "UIFormationPvPHeroSelect.mSelectHero", 3 }, { "UIFormationPvPHeroSelect.mHeroIcon", 3 }, { "UIFormationPvPHeroSelect.mFType", 3 },
+        { "UIFormationPvPHeroSelect.mSelectlb", 3 }, { "UIFormationPvPHeroSelect.mSelectsp", 3 }, { "UIFormationPvPHeroSelect.eSelectHero", 3 },
+        { "UIFormationPvPHeroSelect.eHeroIcon", 3 }, { "UIFormationPvPHeroSelect.eFType", 3 }, { "UIFormationPvPHeroSelect.eSelectlb", 3 },
+        { "UIFormationPvPHeroSelect.eSelectsp", 3 }, { "UIFormationPvPHeroSelect.eSelectspArrow", 3 },
         { "UIAram_loading.listhero", 4 },
-        { "UIActivityQuest.TabBtnList", 3 },
+        { "UIActivityQuest.TabBtnList", 3 }, { "UITraceBack.m_RewardItemParent", 3 }, { "UIGrowingStamp.StampSlot", 4 }, { "UIStamp.slotList", 2 }, { "UIBossRewardSlot.itemSlot", 3 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
@@ -506,6 +542,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
         { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
         { "UILocal/Prefabs/Store/UIStore", new (string, Action<GameObject>)[] { ("VIPGift", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIGift")) } },
+        { "UILocal/Prefabs/Boss/UIBossMain", new (string, Action<GameObject>)[] { ("UIClearBoss", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Boss/UIClearBoss")) } },
         { "UILocal/Prefabs/Battle/UICaveInstance", new (string, Action<GameObject>)[] { ("CaveTip", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Battle/CaveTip")) } },
         { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
@@ -517,12 +554,16 @@ public static class Prefabs
     };
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
-    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone" };
+    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone", "HUDGameUI.m_GamePad",
+        // A building of the fight is synchronised only in a networked fight, which makes its copy.
+        "IController.networking" };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
     {
         { (typeof(UIGacha), "card_Set"), typeof(UIGachaCardset) },
+        { (typeof(UIFormationPvPHeroSelect), "mMask"), typeof(UIPanel) },
+        { (typeof(UIFormationPvPHeroSelect), "eMask"), typeof(UIPanel) },
         { (typeof(UIGacha), "vip_card_Set"), typeof(UIGachaCardset) },
         { (typeof(UIItemOnDetail), "ScrollBroad"), typeof(UIPanel) },
         { (typeof(UIGuildFree), "_guild4"), typeof(UIGuildList) },
@@ -553,6 +594,8 @@ public static class Prefabs
         { (typeof(UIGuildTalk), "_grid"), ("_scrollview", typeof(TalkPrefab), 3, 0) },
         { (typeof(UIGuildGiftAssign), "_grid"), ("_scrollview", typeof(UIGuildGiftAssignItemChip), 2, 0) },
         { (typeof(UIGuildGiftRequest), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftRequestChip), 2, 0) },
+        { (typeof(UIBossReward), "wrapPlayer"), ("scrollview", typeof(UIBossRewardSlot), 3, 0) },
+        { (typeof(UIGuildGiftDetail), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftAssignListItem), 3, 0) },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with

@@ -69,13 +69,17 @@ public static class Scenes
                 Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
                     .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
             }
-            // The battle launcher and the level choice, which no code of src opens either.
-            foreach (System.Type window in new[] { typeof(UIIGee), typeof(UISelectLevel) })
+            // The battle launcher, the level choice and the growing stamps, which no code of src opens either.
+            foreach (System.Type window in new[] { typeof(UIIGee), typeof(UISelectLevel), typeof(UIGrowingStamp) })
             {
                 string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
                 Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
                     .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
             }
+            // The trace back event's button, shown while the event is open, opens its window.
+            main.UIlobby.TraceBackButton.AddComponent<BoxCollider>();
+            main.UIlobby.TraceBackButton.AddComponent<UIButton>().onClick
+                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UITraceBack")));
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));
@@ -107,6 +111,14 @@ public static class Scenes
             TELRIRELMainController.aramArmyPos = new[] { new Vector3(0f, 0f, -11f), new Vector3(0f, 0f, 11f) };
             TELRIRELMainController.minePCPos = new[] { new Vector3(-1f, 0f, -6f), new Vector3(1f, 0f, -6f) };
             TELRIRELMainController.mineEnemyPos = new[] { new Vector3(-1f, 0f, 6f), new Vector3(1f, 0f, 6f) };
+            // The PVP teams' places, facing each other across the arena (the relay's and the sequence's
+            // first places stand nearer), and the place of a fourth or later hero.
+            ctrl.pvpPCPos = new[] { new Vector3(-4f, 0f, -4f), new Vector3(-6f, 0f, -2f), new Vector3(-2f, 0f, -6f) };
+            ctrl.pvpEnemyPos = new[] { new Vector3(4f, 0f, 4f), new Vector3(6f, 0f, 2f), new Vector3(2f, 0f, 6f) };
+            ctrl.pvp3PCPos = ctrl.pvp4PCPos = new[] { new Vector3(-3f, 0f, -3f) };
+            ctrl.pvp3EnemyPos = ctrl.pvp4EnemyPos = new[] { new Vector3(3f, 0f, 3f) };
+            ctrl.pvpPCOtherPos = new Vector3(-6f, 0f, -6f);
+            ctrl.pvpEnemyOtherPos = new Vector3(6f, 0f, 6f);
             // The characters, the chest and the tutorial are made at run time, not set in the scene.
             Unset(ctrl.MainPC);
             Unset(ctrl.Friend);

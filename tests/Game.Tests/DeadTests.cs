@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class DeadTests
 {
-    const int Ogre = 1010102;
+    const int Ogre = 1200102;
 
     static TELRIRELMainController EnterStage(int levelID = 100101)
     {
