@@ -207,6 +207,19 @@ public static class Prefabs
                 }
             }
         },
+        // Formation PVP's loading page: the three lineups of each side, each on its panel.
+        { "UILocal/Prefabs/PVP/UIFormationLoading", go =>
+            {
+                UIFormationLoading loading = go.GetComponent<UIFormationLoading>();
+                for (int i = 0; i < 3; i++)
+                {
+                    loading.players[i] = Build(go, "players" + i, typeof(UIFormationPVPHero)).GetComponent<UIFormationPVPHero>();
+                    loading.enemys[i] = Build(go, "enemys" + i, typeof(UIFormationPVPHero)).GetComponent<UIFormationPVPHero>();
+                    loading.playerPanels[i] = loading.players[i].gameObject.AddComponent<UIPanel>();
+                    loading.enemyPanels[i] = loading.enemys[i].gameObject.AddComponent<UIPanel>();
+                }
+            }
+        },
         // The opponent's portraits in PVP are made as the player's are.
         { "UILocal/Prefabs/HUD_EnemyPlayerStats", go => s_setup["UILocal/Prefabs/HUD_PlayerStats"](go) },
         { "Table/BscJsonContainer", go =>
@@ -454,6 +467,8 @@ public static class Prefabs
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
         typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
+        // The guild dungeon's round banner in the fight HUD.
+        typeof(HUDGuildCopies),
     };
 
     // Windows and rows whose buttons are sprites with colliders on the prefab.

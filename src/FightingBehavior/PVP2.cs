@@ -69,23 +69,26 @@ namespace FightingBehavior
         System.Collections.IEnumerator DAndC()
         {
             mainCtrl.ChangeState(TELRIRELMainController.GameState.PreparePVP2);
-            // Both teams are removed and destroyed from the end of their lists.
+            // Both teams are removed and destroyed from the end of their lists (each hero is taken
+            // before RemoveController drops it from its list).
             for (int i = mainCtrl.iCtrlManager.PlayerTeam.Count - 1; i >= 0; --i)
             {
-                mainCtrl.iCtrlManager.RemoveController(mainCtrl.iCtrlManager.PlayerTeam[i]);
-                (mainCtrl.iCtrlManager.PlayerTeam[i] as CharController).CharAnimation.ReleaseSFXs();
-                Destroy((mainCtrl.iCtrlManager.PlayerTeam[i] as CharController).gameObject);
+                CharController pc = mainCtrl.iCtrlManager.PlayerTeam[i] as CharController;
+                mainCtrl.iCtrlManager.RemoveController(pc);
+                pc.CharAnimation.ReleaseSFXs();
+                Destroy(pc.gameObject);
             }
 
             for (int i = mainCtrl.iCtrlManager.EnemyTeam.Count - 1; i >= 0; --i)
             {
-                mainCtrl.iCtrlManager.RemoveController(mainCtrl.iCtrlManager.EnemyTeam[i]);
-                (mainCtrl.iCtrlManager.EnemyTeam[i] as CharController).CharAnimation.ReleaseSFXs();
-                Destroy((mainCtrl.iCtrlManager.EnemyTeam[i] as CharController).gameObject);
+                CharController pc = mainCtrl.iCtrlManager.EnemyTeam[i] as CharController;
+                mainCtrl.iCtrlManager.RemoveController(pc);
+                pc.CharAnimation.ReleaseSFXs();
+                Destroy(pc.gameObject);
             }
 
-            // Lists and instance ID sets are cleared only after the loops have finished indexing
-            // them.
+            // What the loops left (the fallen, already removed) and the instance ID sets are
+            // cleared after them.
             mainCtrl.iCtrlManager.PlayerTeam.Clear();
             mainCtrl.iCtrlManager.m_ControllerInstanceIDs[(int)Game.ControllerTag.PcController].Clear();
             mainCtrl.iCtrlManager.EnemyTeam.Clear();

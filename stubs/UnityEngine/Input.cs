@@ -57,7 +57,9 @@ namespace UnityEngine
 
         public static bool GetKeyDown(string name)
         {
-            return false;
+            // A key's name, as Unity names the keys ("l", "space"), is its KeyCode's.
+            KeyCode key;
+            return System.Enum.TryParse(name, true, out key) && Released(key);
         }
 
         public static bool GetKeyUp(KeyCode key)

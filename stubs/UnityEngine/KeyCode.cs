@@ -11,6 +11,7 @@ namespace UnityEngine
         LeftBracket = 91,
         Backslash = 92,
         RightBracket = 93,
+        L = 108,
         P = 112,
         UpArrow = 273,
         DownArrow = 274,
