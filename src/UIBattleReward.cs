@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -22,6 +23,10 @@ public class UIBattleReward : CUIWindow
     public UILabel GoldLabel;
     public UILabel ExpLabel;
     public UILabel ItemLabel;
+    /// <summary>
+    /// What the mode counts: the guild dungeon's damage, the world boss's damage, the endless level.
+    /// </summary>
+    public UILabel ScoreLabel;
     public UIButton OKBtn;
 
     System.Action m_OnFinished;
@@ -58,42 +63,74 @@ public class UIBattleReward : CUIWindow
     {
         m_OnFinished = onFinished;
         RankLabel.text = new string('*', rank);
-        BattleInfo battle = Singleton<BattleInfo>.Instance;
-        battle.returnDataToServer(() =>
-        {
-            MainPlayer player = Singleton<MainPlayer>.Instance;
-            CJsonValue reward = CJsonValue.CreateFromObject(battle.returnData);
-            int gold = reward.Get<int>("gold", 0);
-            int exp = reward.Get<int>("exp", 0);
-            player.SetMoney(MainPlayer.EMoney.eCoin, player.GetMoney(MainPlayer.EMoney.eCoin) + (uint)gold);
-            player.AddExp(exp);
-            List<string> names = new List<string>();
-            List<object> items = battle.returnData.ContainsKey("items") ? battle.returnData["items"] as List<object> : null;
-            for (int i = 0; items != null && i < items.Count; i++)
-            {
-                CJsonValue item = CJsonValue.CreateFromObject(items[i]);
-                int itemID = item.Get<int>("itemid", 0);
-                int count = item.Get<int>("count", 1);
-                player.AddItem(itemID, count);
-                names.Add(Localization.Get(CommonData.Instance.mItemTable.GetValue<string>(itemID, "Item_Name", itemID.ToString())) + " x" + count);
-            }
-            GoldLabel.text = gold.ToString();
-            ExpLabel.text = exp.ToString();
-            ItemLabel.text = string.Join(", ", names.ToArray());
-            OKBtn.gameObject.SetActive(true);
-            if (skip)
-                _OnOK();
-        });
+        Singleton<BattleInfo>.Instance.returnDataToServer(() => _ShowReturnData(skip));
     }
 
+    /// <summary>
+    /// The answer of the cleared battle (BattleInfo.returnData) gives the player the gold,
+    /// experience and items, which the window shows; then the OK button leaves (at once with skip).
+    /// </summary>
+    void _ShowReturnData(bool skip)
+    {
+        BattleInfo battle = Singleton<BattleInfo>.Instance;
+        MainPlayer player = Singleton<MainPlayer>.Instance;
+        CJsonValue reward = CJsonValue.CreateFromObject(battle.returnData);
+        int gold = reward.Get<int>("gold", 0);
+        int exp = reward.Get<int>("exp", 0);
+        player.SetMoney(MainPlayer.EMoney.eCoin, player.GetMoney(MainPlayer.EMoney.eCoin) + (uint)gold);
+        player.AddExp(exp);
+        List<string> names = new List<string>();
+        List<object> items = battle.returnData.ContainsKey("items") ? battle.returnData["items"] as List<object> : null;
+        for (int i = 0; items != null && i < items.Count; i++)
+        {
+            CJsonValue item = CJsonValue.CreateFromObject(items[i]);
+            int itemID = item.Get<int>("itemid", 0);
+            int count = item.Get<int>("count", 1);
+            player.AddItem(itemID, count);
+            names.Add(Localization.Get(CommonData.Instance.mItemTable.GetValue<string>(itemID, "Item_Name", itemID.ToString())) + " x" + count);
+        }
+        GoldLabel.text = gold.ToString();
+        ExpLabel.text = exp.ToString();
+        ItemLabel.text = string.Join(", ", names.ToArray());
+        OKBtn.gameObject.SetActive(true);
+        if (skip)
+            _OnOK();
+    }
+
+    /// <summary>
+    /// A world boss fight: the damage dealt goes to the server (fighting/clearWorldBoss), whose answer
+    /// the boss result window (UIClearBoss) shows over this one; then the OK button leaves.
+    /// </summary>
     public void InitWorldBoss(Dictionary<int, Hero> heroList, System.Action onFinished)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        WorldBossManager manager = Singleton<MainPlayer>.Instance.worldBossManager;
+        ScoreLabel.text = manager.PlayerDamage.ToString();
+        // ClearWorldBoss calls back as soon as it sends; its answer is ClearData.
+        manager.ClearData = null;
+        manager.ClearWorldBoss(manager.PlayerDamage, true, null);
+        StartCoroutine(_ShowClearBoss(manager));
     }
 
+    IEnumerator _ShowClearBoss(WorldBossManager manager)
+    {
+        while (manager.ClearData == null)
+            yield return null;
+        Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Boss/UIClearBoss");
+        OKBtn.gameObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// The rune war's mine battle: the stars of a won one (the rune taken) or none, and the button
+    /// that leaves; the mines are read again when the world map opens.
+    /// </summary>
     public void InitMine(bool win, Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        RankLabel.text = win ? "***" : string.Empty;
+        OKBtn.gameObject.SetActive(true);
+        if (skip)
+            _OnOK();
     }
 
     public void InitExpedition(Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
@@ -101,9 +138,15 @@ public class UIBattleReward : CUIWindow
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// A guild dungeon fought: the damage it recorded for the guild is shown, its result goes to the
+    /// server (fighting/clearinstance, which answers the guild's points and the reward).
+    /// </summary>
     public void InitGuild(Dictionary<int, Hero> heroList, int guildHurt, System.Action onFinished, bool skip)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        ScoreLabel.text = guildHurt.ToString();
+        Singleton<BattleInfo>.Instance.returnDataToServer(() => _ShowReturnData(skip));
     }
 
     /// <summary>

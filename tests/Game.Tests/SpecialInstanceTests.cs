@@ -1,0 +1,220 @@
+using UnityEngine;
+using Xunit;
+
+// The special instances (cave, festival, the battle launcher) from the lobby as the host wires them.
+[Collection("Engine")]
+public class SpecialInstanceTests
+{
+    private static string Label(string path)
+    {
+        return GameObject.Find(path).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void The_cave_lists_its_stages_refuses_a_locked_level_and_a_team_enters_an_open_one()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Cave");
+            HostRun.Frames(3);
+            Assert.Equal("The Deep Cave", Label("Stage9001/m_ActivityName"));
+            run.Tap("Stage9002");
+            Assert.Null(GameObject.Find("UISelectDifficult"));
+
+            run.Tap("Stage9001");
+            HostRun.Frames(3);
+            Assert.Equal("UI20004[5DFF00]3", Label("UISelectDifficult/Timescount"));
+            Assert.Null(GameObject.Find("Level_3"));
+            run.Tap("Level_2");
+            Assert.Contains("UI1007", run.Screen());
+            Assert.Null(GameObject.Find("UILevelInfo"));
+
+            run.Tap("Level_1");
+            HostRun.Frames(2);
+            Assert.Equal("Cave 1 The Mouth", Label("UILevelInfo/LevelTitle"));
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+            Assert.NotNull(GameObject.Find("UILoading"));
+        }
+    }
+
+    [Fact]
+    public void The_festivals_used_tries_are_bought_back_with_the_gems_and_its_stage_opens()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/HolyNight");
+            HostRun.Frames(3);
+            Assert.Equal("Holy Night", Label("UISelectDifficult/Title"));
+            Assert.Equal("[FF0000]UI1014", Label("UISelectDifficult/Timescount"));
+            run.Tap("BuyTimesBtn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.Gem == 2950);
+            Assert.Equal("UI20004[5DFF00]2", Label("UISelectDifficult/Timescount"));
+            Assert.Equal(0, player.GetStageRecordData(900201, "DailyClear"));
+            run.Tap("Level_1");
+            HostRun.Frames(2);
+            Assert.Equal("Holy Night 1 The Square", Label("UILevelInfo/LevelTitle"));
+
+            // Used up again, with too few gems the purchase opens the gem dialog and sends nothing.
+            player.GetStageRecord(900201)["DailyClear"] = 2;
+            player.Gem = 10;
+            Object.FindObjectOfType<UISelectDifficult>().Init(9002, 2);
+            run.Tap("BuyTimesBtn");
+            run.Tap("WindowDialog/OKBtn");
+            Assert.Contains("Text \"Not enough gems\"", run.Screen());
+            Assert.Equal(2, player.GetStageRecordData(900201, "DailyClear"));
+        }
+    }
+
+    [Fact]
+    public void The_battle_launcher_enters_its_instance_with_its_own_team()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/UIIGee");
+            run.Tap("UIIGee/_btn1");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+            Assert.Equal(100, Singleton<BattleInfo>.Instance.teamGroupID);
+            Assert.NotNull(GameObject.Find("UILoading"));
+        }
+    }
+
+    [Fact]
+    public void The_activity_quests_loaded_at_login_give_a_finished_quests_reward_once()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            Assert.Equal("Festival Trials", Label("UIActivityQuest/MainContent"));
+            Assert.Equal("30/40", Label("QuestWrap/Cell1/m_value"));
+            Assert.Null(GameObject.Find("QuestWrap/Cell1/showgo/m_btn"));
+
+            run.Tap("QuestWrap/Cell0/showgo/m_btn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.Frames(3);
+            Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
+            Assert.Equal("UI220003", Label("QuestWrap/Cell1/notBtnLabel"));
+
+            // The event's full rewards: the record (4) has reached phase 3, not 6.
+            run.Tap("FullBtn");
+            HostRun.Frames(2);
+            Assert.NotNull(GameObject.Find("Phase3/Reached"));
+            Assert.Null(GameObject.Find("Phase6/Reached"));
+        }
+    }
+
+    [Fact]
+    public void The_expedition_map_opens_only_the_current_door_and_a_team_enters_its_level()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Expedition");
+            HostRun.Frames(30);
+            run.Tap("RestartBtn");
+            Assert.NotNull(GameObject.Find("WindowDialog"));
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.Frames(2);
+
+            run.Tap("Expedition_00/Level_2");
+            Assert.Null(GameObject.Find("UILevelInfo"));
+            run.Tap("Expedition_00/Level_1");
+            HostRun.Frames(2);
+            Assert.Equal("The Frozen Pass", Label("UILevelInfo/LevelTitle"));
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+            Assert.NotNull(GameObject.Find("UILoading"));
+        }
+    }
+
+    [Fact]
+    public void A_returning_player_takes_the_trace_back_gift_once_and_its_bundle_needs_the_gems()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            int before = Singleton<MainPlayer>.Instance.GetItemAmountByID("60001");
+            run.Tap("TraceBackButton");
+            HostRun.Frames(3);
+            Assert.StartsWith("Ends in 143:", Label("UITraceBack/m_CountDown"));
+            Assert.Equal("x30", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
+
+            run.Tap("m_RewardReceiveButton");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(before + 30, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+            Assert.True(Singleton<MainPlayer>.Instance.traceBackReceive);
+            run.Tap("ItemRewardDialog/OKBtn");
+            Assert.Equal("x60", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
+            run.Tap("m_RewardBuyButton");
+            Assert.Contains("Text \"Not enough gems\"", run.Screen());
+            Assert.False(Singleton<MainPlayer>.Instance.traceBackBuy);
+        }
+    }
+
+    [Fact]
+    public void A_growing_stamp_is_upgraded_with_its_materials_and_refused_without_them()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            int before = Singleton<MainPlayer>.Instance.GetItemAmountByID("60001");
+            run.Tap("MenuPanel/UIGrowingStamp");
+            HostRun.Frames(3);
+            Assert.Equal("Stamp of Strength LV: 1", Label("StampSlot0/Title"));
+            Assert.Equal("Not enough materials", Label("StampSlot1/BtnLb"));
+            run.Tap("StampSlot1/Btn");
+            Assert.Null(GameObject.Find("UIGrowingStsmpLevelUp"));
+
+            run.Tap("StampSlot0/Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") != null);
+            Assert.Equal("[FFE300]IT_STR_Attr[FFFFFF]5", Label("UIGrowingStsmpLevelUp/newLb"));
+            run.Tap("UIGrowingStsmpLevelUp/Btn");
+            HostRun.Frames(2);
+            Assert.Equal("Stamp of Strength LV: 2", Label("StampSlot0/Title"));
+            Assert.Equal(before - 5, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+        }
+    }
+
+    [Fact]
+    public void Boss_stamina_is_bought_from_the_boss_hub_until_it_is_full()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            run.Tap("UIBossMain/AddStaminaBtn");
+            run.Tap("UIBuyBossStaminaDialog/OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2950);
+            Assert.Contains("Got 5 boss stamina.", run.Screen());
+            Assert.Equal(1, Singleton<MainPlayer>.Instance.boss_stamina_recovery_count);
+
+            Singleton<MainPlayer>.Instance.SetBossStamina(10, 0);
+            run.Tap("UIBuyBossStaminaDialog/OKBtn");
+            Assert.Contains("Boss stamina is full.", run.Screen());
+            Assert.Equal(2950u, Singleton<MainPlayer>.Instance.Gem);
+        }
+    }
+
+    [Fact]
+    public void The_boss_hub_lists_the_damage_ranks_rewards_and_reaches_the_clear_window()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            run.Tap("rewardBtn");
+            HostRun.Frames(2);
+            Assert.Equal("10UI321018", Label("wrapPlayer/2/rankLabel"));
+            Assert.Equal("x1", Label("wrapPlayer/0/itemSlot1/ItemAmount"));
+            run.Tap("Btn_Close");
+            run.Tap("UIBossMain/UIClearBoss");
+            Assert.NotNull(Object.FindObjectOfType<UIClearBoss>());
+        }
+    }
+}
