@@ -105,8 +105,8 @@ public static class Scenes
             TELRIRELMainController.aramPCPos = new[] { new Vector3(-1f, 0f, -12f), new Vector3(1f, 0f, -12f) };
             TELRIRELMainController.aramEnemyPos = new[] { new Vector3(-1f, 0f, 12f), new Vector3(1f, 0f, 12f) };
             TELRIRELMainController.aramArmyPos = new[] { new Vector3(0f, 0f, -11f), new Vector3(0f, 0f, 11f) };
-            TELRIRELMainController.minePCPos = new[] { new Vector3(-1f, 0f, -6f), new Vector3(1f, 0f, -6f) };
-            TELRIRELMainController.mineEnemyPos = new[] { new Vector3(-1f, 0f, 6f), new Vector3(1f, 0f, 6f) };
+            TELRIRELMainController.minePCPos = new[] { new Vector3(-0.5f, 0f, -1.5f), new Vector3(0.5f, 0f, -1.5f) };
+            TELRIRELMainController.mineEnemyPos = new[] { new Vector3(-0.5f, 0f, 1.5f), new Vector3(0.5f, 0f, 1.5f) };
             // The PVP teams' places, facing each other across the arena (the relay's and the sequence's
             // first places stand nearer), and the place of a fourth or later hero.
             ctrl.pvpPCPos = new[] { new Vector3(-4f, 0f, -4f), new Vector3(-6f, 0f, -2f), new Vector3(-2f, 0f, -6f) };

@@ -62,6 +62,7 @@ public class CollisionShape : MonoBehaviour
         Owner = collider.transform;
         AABB = collider.bounds;
         Radius = Mathf.Max(AABB.extents.x, AABB.extents.z);
+        CreateRectangle(AABB.center, AABB.size.x, AABB.size.z, collider.transform.eulerAngles.y);
     }
 
     /// <summary>

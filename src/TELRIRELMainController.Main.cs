@@ -206,7 +206,7 @@ public partial class TELRIRELMainController : Scene3D
     void OnInitComplete()
     {
         isLoadingCompleted = true;
-        GameUI.m_loading.OnClick = IsPVPmode ? (Action)StartPVPFight : PlayStartFight;
+        GameUI.m_loading.OnClick = IsPVPmode || GameMode(Game.BattleType.Mine) ? (Action)StartPVPFight : PlayStartFight;
         GameUI.m_loading.OnInitComplete();
         if (manager != null)
         {

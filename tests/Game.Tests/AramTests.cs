@@ -1,0 +1,138 @@
+using UnityEngine;
+using Xunit;
+
+// ARAM and the rune war's mine battle as the host wires them, fought from their windows to their
+// result; then the rules they rest on.
+[Collection("Engine")]
+public class AramTests
+{
+    [Fact]
+    public void A_ranked_aram_fight_is_fought_to_its_score_and_its_result_sent()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/AramChoice");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
+            run.Tap("RankBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRank>() != null);
+            run.Tap("_choice1/m_ChoiceBtn");
+            PutInTeam(run, 4, 10101);
+            PutInTeam(run, 4, 10201);
+            run.Tap("FightButton");
+            run.Tap("_Enter_Fight_Btn");
+            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            TELRIRELMainController main = TELRIRELMainController.Instance;
+            Assert.IsType<FightingBehavior.ARAM>(main.manager);
+            // The bases stand at the lane's ends: a tower each (the first tier, attackable) and a core behind it.
+            Assert.Equal(2, main.iCtrlManager.CanBeAttackTrap.Count);
+            Assert.True(main.iCtrlManager.CanBeAttackTrap.TrueForAll(t => t.CanInterAct));
+            Assert.Equal(2, main.iCtrlManager.DObjects.Count);
+            Assert.False(main.iCtrlManager.DObjects[0].CanInterAct);
+            Assert.Equal(2, main.iCtrlManager.EnemyTeam.Count);
+            Assert.True(main.iCtrlManager.EnemyTeam[0].gameObject.activeSelf);
+            // At the time limit the scores decide (a tie goes by the damage dealt); the loser's core
+            // falls, the result is sent (arena/clearAram: the reward, the new score) and shown.
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null && Object.FindObjectOfType<ItemRewardDialog>() != null);
+            UIARAMResult result = Object.FindObjectOfType<UIARAMResult>();
+            Assert.Equal(Singleton<BattleInfo>.Instance.pvptype == BattleInfo.PVPtype.win, result.m_LeftResult.m_Win.activeSelf);
+            Assert.Equal(Singleton<BattleInfo>.Instance.pvptype == BattleInfo.PVPtype.win ? "+20" : "-10", result.m_Score.text);
+            run.Tap("ItemRewardDialog/OKBtn");
+            run.Tap("m_CloseButton");
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+        }
+    }
+
+    [Fact]
+    public void An_aram_story_level_is_won_by_the_score_of_the_enemy_tower_that_falls()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // Entered as the story list's level slot enters it (its team group, then fighting/enterinstance).
+            BattleInfo battle = Singleton<BattleInfo>.Instance;
+            battle.teamGroupID = 1;
+            battle.EnterInstance(600101, () => battle.ToFightingScene(true), true);
+            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            TELRIRELMainController main = TELRIRELMainController.Instance;
+            Assert.Equal(Game.BattleType.ARAMStory, main.eBattleType);
+            // The level's computer team (ARAMLevelEnemyHero) stands at the enemy's base.
+            Assert.Equal(new[] { 10301, 10401 }, main.iCtrlManager.EnemyTeam.ConvertAll(e => e.CharAttr.HeroID));
+            HostRun.Frames(30);
+
+            // The enemy's tower falls to the main hero: a building's score (ArenaScore 90021, type 1), and
+            // the core behind it, the last tier, can be attacked.
+            IController core = main.iCtrlManager.DObjects.Find(d => d.Camp == CampType.EnemyCamp);
+            Assert.False(core.CanInterAct);
+            Hit(main, main.iCtrlManager.CanBeAttackTrap.Find(t => t.Camp == CampType.EnemyCamp));
+            Assert.Equal("50", main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM.leftScoreLabel.text);
+            Assert.True(core.CanInterAct);
+
+            // At the time limit the higher score wins; the story's win is reported (fighting/clearinstance)
+            // and shown, then the lobby.
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null);
+            Assert.Equal(UIARAMResult.Result.Score, Singleton<BattleInfo>.Instance.aramresult);
+            Assert.True(Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Win.activeSelf);
+            Assert.Equal("50", Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Score.text);
+            run.Tap("m_CloseButton");
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+        }
+    }
+
+    [Fact]
+    public void A_mine_battle_is_fought_for_the_rune_until_a_side_scores_100()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/RuneFight");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
+            run.Tap("mineButton0");
+            HostRun.Frames(2);
+            PutInTeam(run, 8, 10101);
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            TELRIRELMainController main = TELRIRELMainController.Instance;
+            Assert.IsType<FightingBehavior.Mine>(main.manager);
+            MineController rune = (MineController)main.iCtrlManager.Mines[0];
+            HostRun.Frames(100);
+
+            // The player's blows on the rune turn it blue: while the occupation holds, the player's side
+            // scores each second, until it reaches 100 and wins.
+            HostRun.RunUntil(() =>
+            {
+                Hit(main, rune);
+                HostRun.Frames(30);
+                return main.manager.eResult != FightingBehavior.Manager.EResult.None;
+            });
+            Assert.Equal(FightingBehavior.Manager.EResult.Win, main.manager.eResult);
+            Assert.Equal("100", main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM.leftScoreLabel.text);
+            Assert.Equal("0", main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM.rightScoreLabel.text);
+
+            // The battle's reward window (InitMine) shows the win and leaves for the lobby.
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIBattleReward>() != null && Object.FindObjectOfType<UIBattleReward>().OKBtn.gameObject.activeSelf);
+            Assert.Equal("***", Object.FindObjectOfType<UIBattleReward>().RankLabel.text);
+            run.Tap("UIBattleReward/OKBtn");
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+        }
+    }
+
+    // The team window's hero joins the battle's team unless an earlier run left it there.
+    private static void PutInTeam(HostRun run, int group, int heroID)
+    {
+        MainPlayer player = Singleton<MainPlayer>.Instance;
+        for (int i = 0; i < player.GetTeamCount(group); i++)
+        {
+            if (player.GetTeamMember(group, i) != null && player.GetTeamMember(group, i).m_iHeroID == heroID)
+                return;
+        }
+        run.Tap("HeroGrid/Hero" + heroID + "/m_Button");
+    }
+
+    // A blow of the main hero that takes all the building's HP.
+    private static void Hit(TELRIRELMainController main, IController building)
+    {
+        InterActiveInfo info = InterActiveInfo.Default;
+        info.m_Type = InterActType.HIT;
+        info.m_Activer = main.MainPC;
+        info.m_iDamage = building.CharAttr.HP;
+        building.InterAct(info);
+    }
+}
