@@ -548,9 +548,13 @@ public class HUDGameUI : UIPageManager
         }
     }
 
+    /// <summary>
+    /// The main PC has fallen in ARAM: the seconds until it revives count down on the dead message.
+    /// </summary>
     public void ARAM_ShowDeadMessage(float reviveTime)
     {
-        throw new NotImplementedException();
+        DeadMessageCountdown.Init(this, PauseController.Instance);
+        DeadMessageCountdown.Play(reviveTime);
     }
     #endregion
 

@@ -582,10 +582,37 @@ namespace FightingBehavior
             mainCtrl.GameUI.ToggleHUDTimer(true, timeLimit, 0f, TimeOut, HUDLevelInfo.ETimeType.Countdown);
         }
 
+        /// <summary>
+        /// A fallen hero comes back at its base after a wait that grows by 5 seconds with each of its
+        /// deaths (5, 10, 15 ...), as in the networked fight; its portrait counts the wait down, and
+        /// the main PC's shows on the dead message while the camera roams.
+        /// </summary>
+        void _OnPCDeadEnd(PCController pc)
+        {
+            pc.aramDeadCount++;
+            float reviveTime = 5f + (pc.aramDeadCount - 1) * 5;
+            if (pc.Camp == CampType.EnemyCamp)
+                main.GameUI.m_ctrl.HUD_EnemyPlayerStats.character[pc.TeamIndex].StartDeadTimer(reviveTime);
+            else
+                main.GameUI.m_ctrl.HUD_PlayerStats.character[pc.PCTeamIndex].StartDeadTimer(reviveTime);
+            TELRIRELMainController.ReviveAHero(pc, reviveTime);
+            if (main.IsMainPC(pc.gameObject))
+            {
+                main.GameUI.ARAM_ShowDeadMessage(reviveTime);
+                if (main.cameraMover != null)
+                {
+                    main.cameraMover.enabled = true;
+                    main.MainCameraCtrl.enabled = false;
+                }
+                main.GameUI.PushBlackPage();
+            }
+        }
+
         protected override void BindMethods()
         {
             base.BindMethods();
             ShowUI = _ShowUI;
+            OnPCDeadEnd = _OnPCDeadEnd;
             // OnICtrlDead is bound only when mainCtrl exists. Without it, no kills, deaths, scores
             // or tier unlocks are recorded.
             if (mainCtrl != null)

@@ -66,12 +66,20 @@ public class AramTests
             Assert.Equal("50", main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM.leftScoreLabel.text);
             Assert.True(core.CanInterAct);
 
+            // A fallen enemy hero scores for the player (type 3) and comes back at its base after its wait.
+            IController enemy = main.iCtrlManager.EnemyTeam[0];
+            Hit(main, enemy);
+            Assert.True(enemy.IsDead);
+            Assert.Equal("70", main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM.leftScoreLabel.text);
+            HostRun.RunUntil(() => !enemy.IsDead);
+            Assert.Equal(TELRIRELMainController.aramEnemyPos[0].z, enemy.Position.z, 1);
+
             // At the time limit the higher score wins; the story's win is reported (fighting/clearinstance)
             // and shown, then the lobby.
             HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null);
             Assert.Equal(UIARAMResult.Result.Score, Singleton<BattleInfo>.Instance.aramresult);
             Assert.True(Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Win.activeSelf);
-            Assert.Equal("50", Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Score.text);
+            Assert.Equal("70", Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Score.text);
             run.Tap("m_CloseButton");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
         }
