@@ -102,6 +102,12 @@ public class AramTests
             MineController rune = (MineController)main.iCtrlManager.Mines[0];
             HostRun.Frames(100);
 
+            // A blow of the enemy's side turns the occupation its way: the bar's blue share falls.
+            UISprite blue = main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM.blueBar;
+            Hit(main, rune, main.iCtrlManager.EnemyTeam[0]);
+            HostRun.Frames(30);
+            Assert.InRange(blue.fillAmount, 0f, 0.49f);
+
             // The player's blows on the rune turn it blue: while the occupation holds, the player's side
             // scores each second, until it reaches 100 and wins.
             HostRun.RunUntil(() =>
@@ -134,12 +140,12 @@ public class AramTests
         run.Tap("HeroGrid/Hero" + heroID + "/m_Button");
     }
 
-    // A blow of the main hero that takes all the building's HP.
-    private static void Hit(TELRIRELMainController main, IController building)
+    // A blow (of the main hero, unless another is named) that takes all the building's HP.
+    private static void Hit(TELRIRELMainController main, IController building, IController by = null)
     {
         InterActiveInfo info = InterActiveInfo.Default;
         info.m_Type = InterActType.HIT;
-        info.m_Activer = main.MainPC;
+        info.m_Activer = by ?? main.MainPC;
         info.m_iDamage = building.CharAttr.HP;
         building.InterAct(info);
     }
