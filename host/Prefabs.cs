@@ -141,6 +141,19 @@ public static class Prefabs
                 }
             }
         },
+        { "UILocal/Prefabs/Battle/UIEndlessInstance", go =>
+            {
+                // The endless levels are a vertical wrap (indices 0 down) in the scroll view, four rows.
+                UIEndlessInstance endless = go.GetComponent<UIEndlessInstance>();
+                endless._scrollview.movement = UIScrollView.Movement.Vertical;
+                endless._scrollview.gameObject.AddComponent<UIPanel>();
+                endless._grid.transform.parent = endless._scrollview.transform;
+                for (int i = 0; i < 4; i++)
+                {
+                    Build(endless._grid.gameObject, "Cell" + i, typeof(EndlessInstanceSlot)).transform.localPosition = new Vector3(0f, -i * endless._grid.itemSize, 0f);
+                }
+            }
+        },
         { "UILocal/Prefabs/Shop/UIGift", go =>
             {
                 // The gift list is a vertical wrap in the scroll view (indices 0 down) whose ten cells are the

@@ -343,7 +343,8 @@ public class DropManager
         int rank = 1;
         if (!main.iCtrlManager.PlayerTeam.Exists(pc => pc.IsDead))
             rank++;
-        if (main.GameUI.m_ctrl.HUD_LevelInfo.GetCurrentTime() > 0)
+        // A mode without a timer (endless, expedition) starts no clock, so it earns no time star.
+        if (main.GameUI.m_ctrl.HUD_LevelInfo.haveTiming && main.GameUI.m_ctrl.HUD_LevelInfo.GetCurrentTime() > 0)
             rank++;
         Dictionary<string, object> finishedData = new Dictionary<string, object>();
         finishedData.Add("levelID", Singleton<BattleInfo>.Instance.levelID);

@@ -172,7 +172,10 @@ public partial class TELRIRELMainController : Scene3D
             return;
         if (IsFinalRoom)
         {
-            if (manager.eResult == FightingBehavior.Manager.EResult.Win)
+            // The endless, expedition and pyramid modes set no result of their own: theirs is won
+            // once the final room's rounds are fought.
+            if (manager.eResult == FightingBehavior.Manager.EResult.Win || (manager.eResult == FightingBehavior.Manager.EResult.None
+                && GameMode(Game.BattleType.Unlimited, Game.BattleType.Expedition, Game.BattleType.Pyramid)))
             {
                 ChangeState(GameState.LEAVEROOM);
                 Scene3D.GoToLobbyScene(2f);

@@ -151,8 +151,17 @@ public class UIBattleReward : CUIWindow
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// An endless level cleared: its result goes to the server (fighting/clearinstance), after which
+    /// the player stands one endless level further, the level the window shows.
+    /// </summary>
     public void InitEndlessLevel(Dictionary<int, Hero> heroList, System.Action onFinished)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        Singleton<BattleInfo>.Instance.returnDataToServer(() =>
+        {
+            ScoreLabel.text = Singleton<MainPlayer>.Instance.endlessLevel.ToString();
+            _ShowReturnData(false);
+        });
     }
 }
