@@ -125,9 +125,18 @@ public class UIBattleReward : CUIWindow
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// An expedition level cleared: its result, with the heroes' HP, MP and UC at the end, goes to the
+    /// server (fighting/clearinstance); the expedition goes on from the next level with them.
+    /// </summary>
     public void InitExpedition(Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        Singleton<BattleInfo>.Instance.returnDataToServer(() =>
+        {
+            ScoreLabel.text = Singleton<MainPlayer>.Instance.ExpeditionRecord.ToString();
+            _ShowReturnData(skip);
+        });
     }
 
     /// <summary>
