@@ -1,0 +1,230 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The battle modes as the host wires them, each entered as its window enters it (or, where no window of
+// this build enters it, as BattleTests enters a stage), fought with auto-battle to its result and reward.
+[Collection("Engine")]
+public class BattleModeTests
+{
+    private static TELRIRELMainController Fight()
+    {
+        HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+        return TELRIRELMainController.Instance;
+    }
+
+    private static TELRIRELMainController Enter(int levelID)
+    {
+        BattleInfo battle = Singleton<BattleInfo>.Instance;
+        battle.teamGroupID = 1;
+        battle.EnterInstance(levelID, () => battle.ToFightingScene(true), false);
+        return Fight();
+    }
+
+    private static UIBattleReward Reward()
+    {
+        HostRun.RunUntil(() => Object.FindObjectOfType<UIBattleReward>() != null && Object.FindObjectOfType<UIBattleReward>().OKBtn.gameObject.activeSelf);
+        return Object.FindObjectOfType<UIBattleReward>();
+    }
+
+    private static void BackToLobby(HostRun run, UIBattleReward reward)
+    {
+        run.Tap(reward.name + "/OKBtn");
+        HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+    }
+
+    [Fact]
+    public void An_elite_stage_opened_by_its_normal_level_is_fought_from_the_elite_map()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Battle_Elite");
+            HostRun.Frames(2);
+            run.Tap("Level_1");
+            run.Tap("ReadyBtn");
+            run.Tap("FightButton");
+            TELRIRELMainController main = Fight();
+            Assert.Equal(200101, main.LevelID);
+            Assert.IsType<FightingBehavior.Default>(main.manager);
+            Assert.Equal(68u, Singleton<MainPlayer>.Instance.Stamina);
+
+            run.Tap("AutoBtn");
+            UIBattleReward reward = Reward();
+            Assert.Equal("***", reward.RankLabel.text);
+            Assert.Equal(1, Singleton<MainPlayer>.Instance.GetStageRecordData(200101, "Clear"));
+            BackToLobby(run, reward);
+        }
+    }
+
+    [Fact]
+    public void A_guild_dungeon_records_the_guilds_damage_and_its_time_running_out_ends_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Singleton<MainPlayer>.Instance.GuildInformation = new GuildManager();
+            run.Tap("MenuPanel/Guild");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildFree>() != null);
+            run.Tap("_create_Btn");
+            run.Type("_create_Input", "Knights");
+            run.Tap("_create_CreateGuild_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuild>() != null);
+            run.Tap("_teamfight_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
+            HostRun.Frames(2);
+            run.Tap("_open_Btn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
+            HostRun.Frames(2);
+            run.Tap("_goTo_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildInstanceInfor>() != null);
+            run.Tap("_ready_Btn");
+            run.Tap("FightButton");
+            TELRIRELMainController main = Fight();
+            Assert.IsType<FightingBehavior.GuildCopies>(main.manager);
+
+            // The first round's three monsters score 10 each (their Enemy rows); then the clock runs out.
+            run.Tap("AutoBtn");
+            HostRun.RunUntil(() => main.FightState.KillCount == 3);
+            Assert.Equal("30", main.GameUI.m_ctrl.HUD_LevelInfo.labScore.text);
+            main.GameUI.m_ctrl.HUD_LevelInfo.SetTime(1);
+            HostRun.RunUntil(() => main.manager.eResult == FightingBehavior.Manager.EResult.Lose);
+
+            // The damage still goes to the guild (fighting/clearinstance, which answers its points).
+            UIBattleReward reward = Reward();
+            Assert.Equal("30", reward.ScoreLabel.text);
+            Assert.Equal(130, Singleton<MainPlayer>.Instance.GuildInformation.OldGuildPoint);
+            BackToLobby(run, reward);
+        }
+    }
+
+    [Fact]
+    public void An_endless_level_is_fought_from_its_list_and_the_next_one_opens()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Singleton<MainPlayer>.Instance.endlessLevel = 0;
+            run.Tap("MenuPanel/Endless");
+            HostRun.RunUntil(() => GameObject.Find("Cell0/main_Btn") != null);
+            HostRun.Frames(60);
+            // A level past the next one is refused.
+            run.Tap("Cell1/main_Btn");
+            Assert.Contains("Label \"UI250006\"", run.Screen());
+
+            run.Tap("Cell0/main_Btn");
+            run.Tap("FightButton");
+            TELRIRELMainController main = Fight();
+            Assert.IsType<FightingBehavior.Unlimited>(main.manager);
+            run.Tap("AutoBtn");
+            UIBattleReward reward = Reward();
+            Assert.Equal("1", reward.ScoreLabel.text);
+            Assert.Equal("60", reward.GoldLabel.text);
+            Assert.Equal(0, Singleton<MainPlayer>.Instance.bestendlesslevel);
+            BackToLobby(run, reward);
+
+            // Level 2 is next.
+            run.Tap("MenuPanel/Endless");
+            HostRun.RunUntil(() => GameObject.Find("Cell1/enterFight") != null);
+            Assert.Equal("Level 2", GameObject.Find("Cell1/level_Text").GetComponent<UILabel>().text);
+        }
+    }
+
+    [Fact]
+    public void Clearing_an_endless_record_level_sets_the_best_level()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.endlessLevel = 1;
+            player.bestendlesslevel = 0;
+            Enter(800102);
+            run.Tap("AutoBtn");
+            UIBattleReward reward = Reward();
+            Assert.Equal("2", reward.ScoreLabel.text);
+            Assert.Equal(2, player.bestendlesslevel);
+        }
+    }
+
+    [Fact]
+    public void The_world_boss_fight_sends_the_damage_dealt_and_shows_the_bosss_result()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            run.Tap("fightButton");
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            TELRIRELMainController main = Fight();
+            Assert.IsType<FightingBehavior.WorldBoss>(main.manager);
+
+            // A world boss buff's icon stands on its owner's HP bar while it lasts.
+            HostRun.RunUntil(() => main.MonstersStillAlive.Count == 1);
+            CharController boss = main.MonstersStillAlive[0] as CharController;
+            main.GameUI.WorldBossAddIcon(boss, "Icon_Rage");
+            Assert.NotNull(boss.HUDObject.HUDHPBarPosControl.transform.Find("Icon_Rage"));
+            main.GameUI.WorldBossCloseIcon(boss, "Icon_Rage");
+            HostRun.Frames(1);
+            Assert.Null(boss.HUDObject.HUDHPBarPosControl.transform.Find("Icon_Rage"));
+
+            // The hero's hits on the boss are counted; its fall ends the fight.
+            run.Tap("AutoBtn");
+            UIBattleReward reward = Reward();
+            int damage = Singleton<MainPlayer>.Instance.worldBossManager.PlayerDamage;
+            Assert.True(damage > 0);
+            Assert.Equal(damage.ToString(), reward.ScoreLabel.text);
+            UIClearBoss clear = Object.FindObjectOfType<UIClearBoss>();
+            Assert.Equal("The Stone Giant", clear.bossNameLabel.text);
+            HostRun.RunUntil(() => clear.damageLabel.text == "1000");
+            Assert.NotNull(Object.FindObjectOfType<ItemRewardDialog>());
+            BackToLobby(run, reward);
+        }
+    }
+
+    [Fact]
+    public void An_expedition_level_starts_and_ends_with_the_heroes_hp_carried_between_levels()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.ExpeditionRecord = 0;
+            player.expeditionManager.exHeroDict.Clear();
+            player.expeditionManager.exHeroDict[10101] = new ExpeditionHero(10101, 50, 100, 0);
+            TELRIRELMainController main = Enter(300101);
+            Assert.IsType<FightingBehavior.Expedition>(main.manager);
+            CharacterAttribute knight = main.iCtrlManager.PlayerTeam.Find(pc => pc.CharAttr.HeroID == 10101).CharAttr;
+            Assert.Equal(knight.MaxHP / 2, knight.HP);
+
+            run.Tap("AutoBtn");
+            UIBattleReward reward = Reward();
+            Assert.Equal("1", reward.ScoreLabel.text);
+            Assert.Equal(1, player.ExpeditionRecord);
+            // The heroes' state at the end, in percent rounded up, is the next level's start.
+            Assert.InRange(player.expeditionManager.exHeroDict[10101].Hp, 1, 50);
+            Assert.Equal(100, player.expeditionManager.exHeroDict[10201].Hp);
+        }
+    }
+
+    [Fact]
+    public void A_pyramid_level_is_fought_to_its_reward()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = Enter(700001);
+            Assert.IsType<FightingBehavior.Pyramid>(main.manager);
+            run.Tap("AutoBtn");
+            UIBattleReward reward = Reward();
+            Assert.Equal("90", reward.GoldLabel.text);
+            Assert.Equal(1, Singleton<MainPlayer>.Instance.GetStageRecordData(700001, "Clear"));
+        }
+    }
+
+    [Fact]
+    public void A_table_cleared_on_leaving_a_battle_reads_its_text_again()
+    {
+        GUtTableKey1<int> groups = new GUtTableKey1<int>("LevelGroup", false);
+        groups.ParseText("Table,Type\n1001,1\n5001,6\n");
+        groups.Clear();
+        Assert.Equal(new List<int> { 1001, 5001 }, groups.GetIDList());
+        Assert.Equal(6, groups.GetValue<int>(5001, "Type"));
+    }
+}
