@@ -154,6 +154,16 @@ public static class Prefabs
                 }
             }
         },
+        { "UILocal/Prefabs/Battle/UISelectDifficult", go =>
+            {
+                // A festival's or a cave's difficulties: three level buttons.
+                UISelectDifficult select = go.GetComponent<UISelectDifficult>();
+                for (int i = 0; i < 3; i++)
+                {
+                    select.LevelList.Add(Build(select.panel.gameObject, "Level_" + (i + 1), typeof(UIButton), typeof(UILevel)).GetComponent<UILevel>());
+                }
+            }
+        },
         { "UILocal/Prefabs/Shop/UIGift", go =>
             {
                 // The gift list is a vertical wrap in the scroll view (indices 0 down) whose ten cells are the
@@ -312,6 +322,8 @@ public static class Prefabs
             ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
             ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
         { "UILocal/Prefabs/PVP/UIAramStoryMode", new[] { ("scrollview", typeof(UIPanel)), ("_grid/Cell0", typeof(UIBattleAramSlot)) } },
+        // The activities' lists scroll.
+        { "UILocal/Prefabs/Activity/UIActivity", new[] { ("Lscroll", typeof(UIScrollView)), ("Rscroll", typeof(UIScrollView)) } },
         { "UILocal/Prefabs/UIFetterView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Stage", typeof(UIFetterStage)),
             ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Stage", typeof(UIFetterStage)), ("m_Wrap/Cell2", typeof(UIButton)),
             ("m_Wrap/Cell2/Stage", typeof(UIFetterStage)), ("m_Classification0", typeof(UIButton)), ("m_Classification1", typeof(UIButton)),

@@ -57,6 +57,33 @@ public class BattleModeTests
     }
 
     [Fact]
+    public void A_festival_difficulty_is_chosen_from_the_running_festival_and_fought()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Activity");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIActivity>() != null);
+            run.Tap("GoBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UISelectDifficult>() != null);
+            HostRun.Frames(2);
+            // The hard difficulty opens once the normal one is cleared.
+            run.Tap("Level_2");
+            Assert.Contains("Label \"UI1007\"", run.Screen());
+            run.Tap("Level_1");
+            HostRun.RunUntil(() => GameObject.Find("UILevelInfo/LevelTitle") != null);
+            Assert.Equal("Harvest Festival: Normal", GameObject.Find("UILevelInfo/LevelTitle").GetComponent<UILabel>().text);
+            run.Tap("ReadyBtn");
+            run.Tap("FightButton");
+            TELRIRELMainController main = Fight();
+            Assert.IsType<FightingBehavior.Festival>(main.manager);
+            run.Tap("AutoBtn");
+            UIBattleReward reward = Reward();
+            Assert.Equal("120", reward.GoldLabel.text);
+            Assert.True(Singleton<MainPlayer>.Instance.IsLevelOpen(900102));
+        }
+    }
+
+    [Fact]
     public void A_guild_dungeon_records_the_guilds_damage_and_its_time_running_out_ends_it()
     {
         using (HostRun run = HostRun.InLobby())
