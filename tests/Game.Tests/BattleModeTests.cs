@@ -172,6 +172,34 @@ public class BattleModeTests
     }
 
     [Fact]
+    public void A_new_endless_run_goes_to_the_record_level_for_gems()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // As after a reset: back at level 0 with level 2 as the record.
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.endlessLevel = 0;
+            player.bestendlesslevel = 2;
+            player.endlesscount = 1;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/Endless");
+            HostRun.RunUntil(() => GameObject.Find("_fast_Btn") != null);
+            run.Tap("_fast_Btn");
+            HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.Frames(5);
+            run.Tap("_reward1_Btn");
+            HostRun.Frames(5);
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() != null);
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.Frames(2);
+            Assert.Equal(2, player.endlessLevel);
+            Assert.Equal(gem + 40 - 50, player.Gem);
+        }
+    }
+
+    [Fact]
     public void The_world_boss_fight_sends_the_damage_dealt_and_shows_the_bosss_result()
     {
         using (HostRun run = HostRun.InLobby())
