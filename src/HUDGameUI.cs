@@ -40,6 +40,8 @@ public class HUDGameUI : UIPageManager
     public GameObject pVictory;
     public GameObject pLose;
     public GameObject pFinish;
+    public GameObject RedScreen;
+    public UILabel BossName;
 
     /// <summary>
     /// Called when the HUD timer is switched on, so a networked game can start its clock.
@@ -58,6 +60,11 @@ public class HUDGameUI : UIPageManager
     public int CurrentHUDNeed = 0;
 
     public bool IsFading { get; private set; }
+
+    /// <summary>
+    /// Set once the fight's end is being shown: the HUD stays as it is from then on.
+    /// </summary>
+    bool m_bNeverCanToggle = false;
 
     public bool IsFadingBlackPage
     {
@@ -160,12 +167,30 @@ public class HUDGameUI : UIPageManager
 
     public void InitQTEEvent()
     {
-        throw new NotImplementedException();
+        // Made once the fight's controller holds this HUD (HUDQTEEvent removes itself before), with
+        // its own panel over the HUD's.
+        if (QTEEvent == null)
+        {
+            GameObject go = NGUITools.AddChild(gameObject);
+            go.name = "HUD_QTEEvent";
+            QTEEvent = go.AddComponent<HUDQTEEvent>();
+        }
+        QTEEvent.Init(gameObject, GetComponent<UIPanel>().depth + 1);
     }
 
     public void PrecreateHUDBars()
     {
-        throw new NotImplementedException();
+        // The bars the fight will need wait in the pool on the HUD layer, made ahead of it.
+        HUDScreen hudScreen = m_base.HUD_Screen;
+        for (int i = 0; i < CurrentHUDNeed; i++)
+        {
+            GameObject go = new GameObject(typeof(HUDPoolObject).Name);
+            go.transform.parent = hudScreen.transform;
+            HUDPoolObject hudObject = go.AddComponent<HUDPoolObject>();
+            hudObject.sourceName = typeof(HUDPoolObject).Name;
+            hudObject.Initialize(go, hudScreen);
+            NewObjectPool<HUDPoolObject>.Instance.Add(hudObject);
+        }
     }
 
     public void ActiveHUDControlls()
@@ -233,29 +258,102 @@ public class HUDGameUI : UIPageManager
         }
     }
 
+    /// <summary>
+    /// The red edge over the screen while the main PC's HP is low.
+    /// </summary>
     public void ShowRedScreen(bool yes)
     {
-        throw new NotImplementedException();
+        RedScreen.SetActive(yes);
     }
 
+    /// <summary>
+    /// The whole team is down: the fight waits behind the dialog that offers the next revive at
+    /// its gem price (ResumeChance, by the revive's number) or giving up; past the table's last
+    /// revive only giving up is left.
+    /// </summary>
     public void TurnOnDeadDialog()
     {
-        throw new NotImplementedException();
+        ToggleHUD(false, false);
+        int count = Singleton<MainPlayer>.Instance.ReviveCount + 1;
+        EventDelegate giveUp = new EventDelegate(() => FightingBehavior.Manager.Instance.LeaveInstanceToServer(true, true));
+        if (!CommonData.Instance.mResumeChanceTable.HasKey(count))
+        {
+            Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, Localization.Get("UI20346"), giveUp);
+            return;
+        }
+        uint price = CommonData.Instance.mResumeChanceTable.GetValue<uint>(count, "Gem", 0);
+        Singleton<CUIManager>.Instance.ShowDialog(string.Empty, string.Empty, Localization.Get("UI20346"), Localization.Get("UI20347") + " x" + price,
+            new EventDelegate(() => Revive(price)), giveUp);
+    }
+
+    /// <summary>
+    /// With too few gems the revive is refused before the server is asked, and the dead dialog
+    /// comes back; else the server takes the price (fighting/revive) and the team stands up again.
+    /// </summary>
+    void Revive(uint price)
+    {
+        if (Singleton<MainPlayer>.Instance.Gem < price)
+        {
+            Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, Localization.Get("UI20348"), new EventDelegate(TurnOnDeadDialog));
+            return;
+        }
+        Singleton<BattleInfo>.Instance.Revive(() =>
+        {
+            ToggleHUD(true);
+            Scene3D.Scene3DInstance.ReviveAll();
+        });
     }
 
     public void NeverCanToggle()
     {
-        throw new NotImplementedException();
+        m_bNeverCanToggle = true;
     }
+
+    /// <summary>
+    /// The controls that ToggleHUD hid, to show again as they were.
+    /// </summary>
+    List<GameObject> m_HiddenControls = new List<GameObject>();
 
     public void ToggleHUD(bool show, bool canMove = true, bool immediately = true)
     {
-        m_ctrl.contents.SetActive(show);
+        if (m_bNeverCanToggle)
+            return;
+        // The level option stays for its dialogs (pause, options), which show over the hidden
+        // HUD; its buttons go with the other controls.
+        if (show)
+        {
+            for (int i = 0; i < m_HiddenControls.Count; i++)
+            {
+                m_HiddenControls[i].SetActive(true);
+            }
+            m_HiddenControls.Clear();
+        }
+        else
+        {
+            List<GameObject> controls = new List<GameObject> { m_ctrl.HUD_LevelOption.PauseBtn.gameObject, m_ctrl.HUD_LevelOption.AutoBtn.gameObject };
+            foreach (Transform child in m_ctrl.contents.transform)
+            {
+                if (child != m_ctrl.HUD_LevelOption.transform)
+                {
+                    controls.Add(child.gameObject);
+                }
+            }
+            for (int i = 0; i < controls.Count; i++)
+            {
+                if (controls[i].activeSelf)
+                {
+                    controls[i].SetActive(false);
+                    m_HiddenControls.Add(controls[i]);
+                }
+            }
+        }
         EnableCharacterMove = canMove;
     }
 
     public void ToggleHUDByIndex(int index, bool show = true, bool canMove = true, bool immediately = true)
     {
+        if (m_bNeverCanToggle)
+            return;
         Transform contents = m_ctrl.contents.transform;
         if (index < contents.childCount)
         {
@@ -280,7 +378,9 @@ public class HUDGameUI : UIPageManager
 
     public void IsUseCutsceneObject(bool use)
     {
-        throw new NotImplementedException();
+        // While the main PC rides a cutscene object (an elevator) the buttons and the joystick rest.
+        m_GamePad.ToggleButton(!use);
+        EnableCharacterMove = !use;
     }
 
     public void ToggleKeyDialog(bool show)
@@ -295,7 +395,9 @@ public class HUDGameUI : UIPageManager
 
     public void SetBossUI(bool show, string bossName)
     {
-        throw new NotImplementedException();
+        // The boss's name while it makes its entrance.
+        BossName.text = bossName;
+        BossName.gameObject.SetActive(show);
     }
 
     public GameObject CreateSignpost()
@@ -305,7 +407,10 @@ public class HUDGameUI : UIPageManager
 
     public GameObject CreateBtnArrow()
     {
-        throw new NotImplementedException();
+        // The arrow pointing at a button waits out of view until ButtonManager places it.
+        GameObject arrow = NGUITools.AddChild(m_ctrl.contents, Resources.Load("UILocal/Prefabs/HUD_BtnArrow") as GameObject);
+        arrow.transform.localPosition = OutScreenPos;
+        return arrow;
     }
     #endregion
 
@@ -391,12 +496,13 @@ public class HUDGameUI : UIPageManager
 
     public void ShowGainInfo(GainInfo.EGainInfoType type, int quality)
     {
-        throw new NotImplementedException();
+        // The reward board counts what was picked up: the gold up to the drops' total, or one item more.
+        m_ctrl.HUD_Rewards.GetReward(type == GainInfo.EGainInfoType.Gold);
     }
 
     public void ShowTreasureInfo(TreasureObject treasure, Transform dropName, string name)
     {
-        throw new NotImplementedException();
+        m_base.HUD_Treasure.AddTreasureInfo(treasure, dropName, name);
     }
 
     public void HideTreasureInfo(TreasureObject treasure)
@@ -430,9 +536,16 @@ public class HUDGameUI : UIPageManager
             Destroy(icon.gameObject);
     }
 
+    /// <summary>
+    /// The seconds left before the main PC revives, shown while they count down; 0 hides them.
+    /// </summary>
     public void UpdateDeadMessage(float countTime)
     {
-        throw new NotImplementedException();
+        DeadMessageCountdown.gameObject.SetActive(countTime > 0f);
+        if (countTime > 0f)
+        {
+            DeadMessageCountdown.GetComponentInChildren<UILabel>().text = countTime.ToString();
+        }
     }
 
     public void ARAM_ShowDeadMessage(float reviveTime)
@@ -521,7 +634,8 @@ public class HUDGameUI : UIPageManager
 
     public void SetFriendIcon(int index, Texture texture)
     {
-        throw new NotImplementedException();
+        // The mercenaries' portraits follow the players' on the same stack (HUDCharacterState.FriendInit).
+        m_ctrl.HUD_PlayerStats.character[Scene3D.Scene3DInstance.iCtrlManager.PlayerTeam.Count + index].SetTexture(texture, -1, -1);
     }
 
     public void SetEnemyIcon(int index, Texture texture)

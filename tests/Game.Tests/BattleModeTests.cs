@@ -79,7 +79,7 @@ public class BattleModeTests
             run.Tap("AutoBtn");
             UIBattleReward reward = Reward();
             Assert.Equal("120", reward.GoldLabel.text);
-            Assert.True(Singleton<MainPlayer>.Instance.IsLevelOpen(900102));
+            Assert.True(Singleton<MainPlayer>.Instance.IsLevelOpen(900302));
         }
     }
 
@@ -129,7 +129,9 @@ public class BattleModeTests
     {
         using (HostRun run = HostRun.InLobby())
         {
+            // The player object outlives a run here: this one starts the endless levels afresh.
             Singleton<MainPlayer>.Instance.endlessLevel = 0;
+            Singleton<MainPlayer>.Instance.bestendlesslevel = 0;
             run.Tap("MenuPanel/Endless");
             HostRun.RunUntil(() => GameObject.Find("Cell0/main_Btn") != null);
             HostRun.Frames(60);
@@ -236,7 +238,7 @@ public class BattleModeTests
     }
 
     [Fact]
-    public void An_expedition_level_starts_and_ends_with_the_heroes_hp_carried_between_levels()
+    public void An_expedition_level_entered_from_its_map_starts_and_ends_with_the_heroes_hp_carried()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -244,7 +246,15 @@ public class BattleModeTests
             player.ExpeditionRecord = 0;
             player.expeditionManager.exHeroDict.Clear();
             player.expeditionManager.exHeroDict[10101] = new ExpeditionHero(10101, 50, 100, 0);
-            TELRIRELMainController main = Enter(300101);
+            run.Tap("MenuPanel/Expedition");
+            HostRun.Frames(30);
+            run.Tap("Expedition_00/Level_1");
+            HostRun.Frames(2);
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            run.Tap("FightButton");
+            TELRIRELMainController main = Fight();
+            Assert.Equal(900501, main.LevelID);
             Assert.IsType<FightingBehavior.Expedition>(main.manager);
             CharacterAttribute knight = main.iCtrlManager.PlayerTeam.Find(pc => pc.CharAttr.HeroID == 10101).CharAttr;
             Assert.Equal(knight.MaxHP / 2, knight.HP);
@@ -260,11 +270,13 @@ public class BattleModeTests
     }
 
     [Fact]
-    public void A_pyramid_level_is_fought_to_its_reward()
+    public void A_pyramid_level_entered_from_its_launcher_is_fought_to_its_reward()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            TELRIRELMainController main = Enter(700001);
+            run.Tap("MenuPanel/UIIGee");
+            run.Tap("_btn1");
+            TELRIRELMainController main = Fight();
             Assert.IsType<FightingBehavior.Pyramid>(main.manager);
             run.Tap("AutoBtn");
             UIBattleReward reward = Reward();

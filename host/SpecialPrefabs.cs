@@ -1,0 +1,105 @@
+// The special instances' prefab content that the code reads from its fields' objects: the cave window's
+// stage slots (SpecialInstanceSlot, four levels under the window it finds there) and the difficulty
+// window's level nodes (UILevel buttons, each with its picture).
+using UnityEngine;
+
+public static class SpecialPrefabs
+{
+    // Two stage slots in the scroll view's grid: the cave 9001 and the festival's stage 9002.
+    public static void CaveInstance(GameObject go)
+    {
+        GameObject grid = Prefabs.Build(go.GetComponent<UISpeciaInstance>().scrollpanel.gameObject, "Grid");
+        int[] stages = { 9001, 9002 };
+        for (int i = 0; i < stages.Length; i++)
+        {
+            GameObject cell = Prefabs.Build(grid, "Cell" + i);
+            cell.transform.localPosition = new Vector3(i * 300f, 0f, 0f);
+            GameObject slot = new GameObject("Stage" + stages[i]);
+            slot.SetActive(false);
+            slot.transform.parent = cell.transform;
+            Prefabs.Fill(slot, slot.AddComponent<UIButton>());
+            SpecialInstanceSlot stage = slot.AddComponent<SpecialInstanceSlot>();
+            Prefabs.Fill(slot, stage);
+            stage.stageID = stages[i];
+            slot.SetActive(true);
+        }
+    }
+
+    // Three level nodes, buttons named Level_1 to Level_3, each with its picture.
+    public static void SelectDifficult(GameObject go)
+    {
+        UISelectDifficult select = go.GetComponent<UISelectDifficult>();
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject node = new GameObject("Level_" + (i + 1));
+            node.SetActive(false);
+            node.transform.parent = select.panel.transform;
+            node.transform.localPosition = new Vector3(i * 200f, 0f, 0f);
+            Prefabs.Build(node, "Icon", typeof(UITexture));
+            node.AddComponent<UIButton>();
+            node.AddComponent<BoxCollider>();
+            UILevel level = node.AddComponent<UILevel>();
+            level.Type = LevelType.Level;
+            node.SetActive(true);
+            select.LevelList.Add(level);
+        }
+    }
+
+    // The activity quests' subs and quest rows are cells of vertical wraps (indices 0 down), two each; a
+    // row's reward slots are copies of the item slot prefab.
+    public static void ActivityQuest(GameObject go)
+    {
+        UIActivityQuest quest = go.GetComponent<UIActivityQuest>();
+        quest.QuestPanel.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        quest.QuestWrap.transform.parent = quest.QuestPanel.transform;
+        quest.SubWrap.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        foreach ((UIWrapContent wrap, System.Type cell) in new[] { (quest.SubWrap, typeof(ActivityQuestSubBtn)), (quest.QuestWrap, typeof(ActivityQuestSlot)) })
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject row = Prefabs.Build(wrap.gameObject, "Cell" + i, cell);
+                row.transform.localPosition = new Vector3(0f, -i * wrap.itemSize, 0f);
+                ActivityQuestSlot slot = row.GetComponent<ActivityQuestSlot>();
+                if (slot != null)
+                {
+                    // A row's button sits under its shown part, its VIP label in a frame of its own.
+                    slot.m_btn.transform.parent = slot.showgo.transform;
+                    slot.Vip.transform.parent = Prefabs.Build(slot.showgo, "VipFrame").transform;
+                    slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
+                }
+            }
+        }
+    }
+
+    // An expedition map: three level doors (ExpeditionStage, each its own level button and door animation).
+    public static void ExpeditionMap(GameObject go)
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject node = new GameObject("Level_" + (i + 1));
+            node.SetActive(false);
+            node.transform.parent = go.transform;
+            node.transform.localPosition = new Vector3(i * 300f - 300f, 0f, 0f);
+            node.AddComponent<UISprite>();
+            node.AddComponent<UIButton>();
+            node.AddComponent<BoxCollider>();
+            UILevel level = node.AddComponent<UILevel>();
+            level.Type = LevelType.Level;
+            ExpeditionStage stage = node.AddComponent<ExpeditionStage>();
+            stage.type = LevelType.Level;
+            stage.uiLevel = level;
+            stage.ani = node.AddComponent<Animation>();
+            stage.ani.AddClip(new AnimationClip(), "ID_infDungeon_door01_stay_w");
+            stage.ClearSprite = Prefabs.Build(node, "ClearSprite", typeof(UISprite));
+            node.SetActive(true);
+        }
+    }
+
+    // A door's effect: its opening burst and its loop, whose particle (with its material) the code gives the star texture.
+    public static void DoorEffect(GameObject go)
+    {
+        Prefabs.Build(go, "open_01");
+        GameObject particle = Prefabs.Build(Prefabs.Build(go, "01"), "sword_154", typeof(ParticleSystem), typeof(MeshRenderer));
+        particle.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Mobile/Particles/Additive"));
+    }
+}
