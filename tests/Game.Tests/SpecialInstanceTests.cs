@@ -41,17 +41,32 @@ public class SpecialInstanceTests
     }
 
     [Fact]
-    public void The_festival_opens_its_stage_with_the_activitys_tries()
+    public void The_festivals_used_tries_are_bought_back_with_the_gems_and_its_stage_opens()
     {
         using (HostRun run = HostRun.InLobby())
         {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
             run.Tap("MenuPanel/HolyNight");
             HostRun.Frames(3);
             Assert.Equal("Holy Night", Label("UISelectDifficult/Title"));
+            Assert.Equal("[FF0000]UI1014", Label("UISelectDifficult/Timescount"));
+            run.Tap("BuyTimesBtn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.Gem == 2950);
             Assert.Equal("UI20004[5DFF00]2", Label("UISelectDifficult/Timescount"));
+            Assert.Equal(0, player.GetStageRecordData(900201, "DailyClear"));
             run.Tap("Level_1");
             HostRun.Frames(2);
             Assert.Equal("Holy Night 1 The Square", Label("UILevelInfo/LevelTitle"));
+
+            // Used up again, with too few gems the purchase opens the gem dialog and sends nothing.
+            player.GetStageRecord(900201)["DailyClear"] = 2;
+            player.Gem = 10;
+            Object.FindObjectOfType<UISelectDifficult>().Init(9002, 2);
+            run.Tap("BuyTimesBtn");
+            run.Tap("WindowDialog/OKBtn");
+            Assert.Contains("Text \"Not enough gems\"", run.Screen());
+            Assert.Equal(2, player.GetStageRecordData(900201, "DailyClear"));
         }
     }
 
@@ -86,6 +101,12 @@ public class SpecialInstanceTests
             HostRun.Frames(3);
             Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
             Assert.Equal("UI220003", Label("QuestWrap/Cell1/notBtnLabel"));
+
+            // The event's full rewards: the record (4) has reached phase 3, not 6.
+            run.Tap("FullBtn");
+            HostRun.Frames(2);
+            Assert.NotNull(GameObject.Find("Phase3/Reached"));
+            Assert.Null(GameObject.Find("Phase6/Reached"));
         }
     }
 
@@ -111,6 +132,89 @@ public class SpecialInstanceTests
             run.Tap("FightButton");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
             Assert.NotNull(GameObject.Find("UILoading"));
+        }
+    }
+
+    [Fact]
+    public void A_returning_player_takes_the_trace_back_gift_once_and_its_bundle_needs_the_gems()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            int before = Singleton<MainPlayer>.Instance.GetItemAmountByID("60001");
+            run.Tap("TraceBackButton");
+            HostRun.Frames(3);
+            Assert.StartsWith("Ends in 143:", Label("UITraceBack/m_CountDown"));
+            Assert.Equal("x30", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
+
+            run.Tap("m_RewardReceiveButton");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(before + 30, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+            Assert.True(Singleton<MainPlayer>.Instance.traceBackReceive);
+            run.Tap("ItemRewardDialog/OKBtn");
+            Assert.Equal("x60", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
+            run.Tap("m_RewardBuyButton");
+            Assert.Contains("Text \"Not enough gems\"", run.Screen());
+            Assert.False(Singleton<MainPlayer>.Instance.traceBackBuy);
+        }
+    }
+
+    [Fact]
+    public void A_growing_stamp_is_upgraded_with_its_materials_and_refused_without_them()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            int before = Singleton<MainPlayer>.Instance.GetItemAmountByID("60001");
+            run.Tap("MenuPanel/UIGrowingStamp");
+            HostRun.Frames(3);
+            Assert.Equal("Stamp of Strength LV: 1", Label("StampSlot0/Title"));
+            Assert.Equal("Not enough materials", Label("StampSlot1/BtnLb"));
+            run.Tap("StampSlot1/Btn");
+            Assert.Null(GameObject.Find("UIGrowingStsmpLevelUp"));
+
+            run.Tap("StampSlot0/Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") != null);
+            Assert.Equal("[FFE300]IT_STR_Attr[FFFFFF]5", Label("UIGrowingStsmpLevelUp/newLb"));
+            run.Tap("UIGrowingStsmpLevelUp/Btn");
+            HostRun.Frames(2);
+            Assert.Equal("Stamp of Strength LV: 2", Label("StampSlot0/Title"));
+            Assert.Equal(before - 5, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+        }
+    }
+
+    [Fact]
+    public void Boss_stamina_is_bought_from_the_boss_hub_until_it_is_full()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            run.Tap("UIBossMain/AddStaminaBtn");
+            run.Tap("UIBuyBossStaminaDialog/OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2950);
+            Assert.Contains("Got 5 boss stamina.", run.Screen());
+            Assert.Equal(1, Singleton<MainPlayer>.Instance.boss_stamina_recovery_count);
+
+            Singleton<MainPlayer>.Instance.SetBossStamina(10, 0);
+            run.Tap("UIBuyBossStaminaDialog/OKBtn");
+            Assert.Contains("Boss stamina is full.", run.Screen());
+            Assert.Equal(2950u, Singleton<MainPlayer>.Instance.Gem);
+        }
+    }
+
+    [Fact]
+    public void The_boss_hub_lists_the_damage_ranks_rewards_and_reaches_the_clear_window()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            run.Tap("rewardBtn");
+            HostRun.Frames(2);
+            Assert.Equal("10UI321018", Label("wrapPlayer/2/rankLabel"));
+            Assert.Equal("x1", Label("wrapPlayer/0/itemSlot1/ItemAmount"));
+            run.Tap("Btn_Close");
+            run.Tap("UIBossMain/UIClearBoss");
+            Assert.NotNull(Object.FindObjectOfType<UIClearBoss>());
         }
     }
 }
