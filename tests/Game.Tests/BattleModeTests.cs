@@ -238,6 +238,27 @@ public class BattleModeTests
     }
 
     [Fact]
+    public void Leaving_the_world_boss_fight_clears_it_and_goes_straight_to_the_lobby_without_a_reward()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            run.Tap("fightButton");
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            TELRIRELMainController main = Fight();
+            WorldBossManager manager = Singleton<MainPlayer>.Instance.worldBossManager;
+            manager.ClearData = null;
+            main.manager.LeaveInstanceToServer(true, false);
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+            // fighting/clearWorldBoss was sent (its answer came) and no reward screen was passed.
+            HostRun.RunUntil(() => manager.ClearData != null);
+            Assert.Null(Object.FindObjectOfType<UIBattleReward>());
+        }
+    }
+
+    [Fact]
     public void An_expedition_level_entered_from_its_map_starts_and_ends_with_the_heroes_hp_carried()
     {
         using (HostRun run = HostRun.InLobby())
