@@ -96,6 +96,18 @@ public class GUtTable
     }
 
     /// <summary>
+    /// A table cleared on leaving a battle (BattleInfo.ToOtherScene) reads its text again when next
+    /// used: rows is the count of its keys now.
+    /// </summary>
+    protected void Reload(int rows)
+    {
+        if (rows == 0 && m_sText.Length > 0)
+        {
+            ParseText(m_sText);
+        }
+    }
+
+    /// <summary>
     /// Takes the label row; labels are the cells after the key columns.
     /// </summary>
     public virtual void SetSLabel(string[] sLabel)

@@ -45,18 +45,9 @@ public class GUtTableKey1<T> : GUtTable
         m_listID.Add(key);
     }
 
-    // A table cleared on leaving a battle (BattleInfo.ToOtherScene) reads its text again when next used.
-    private void Reload()
-    {
-        if (m_listID.Count == 0 && m_sText.Length > 0)
-        {
-            ParseText(m_sText);
-        }
-    }
-
     private string[] GetRow(T id)
     {
-        Reload();
+        Reload(m_listID.Count);
         string[] row;
         if (m_mapRow.TryGetValue(id, out row))
         {
@@ -73,19 +64,19 @@ public class GUtTableKey1<T> : GUtTable
 
     public int Count()
     {
-        Reload();
+        Reload(m_listID.Count);
         return m_listID.Count;
     }
 
     public bool HasKey(T id)
     {
-        Reload();
+        Reload(m_listID.Count);
         return m_mapRow.ContainsKey(id) || m_mapLine.ContainsKey(id);
     }
 
     public List<T> GetIDList()
     {
-        Reload();
+        Reload(m_listID.Count);
         return m_listID;
     }
 

@@ -35,22 +35,26 @@ public class GUtTableKey1List<T> : GUtTable
 
     public bool HasKey(T id)
     {
+        Reload(m_listID.Count);
         return m_mapRows.ContainsKey(id);
     }
 
     public List<T> GetIDList()
     {
+        Reload(m_listID.Count);
         return m_listID;
     }
 
     public int GetIDCount(T id)
     {
+        Reload(m_listID.Count);
         List<string[]> rows;
         return m_mapRows.TryGetValue(id, out rows) ? rows.Count : 0;
     }
 
     public T2 GetValue<T2>(T id, int index, string sLabel, T2 df = default(T2))
     {
+        Reload(m_listID.Count);
         List<string[]> rows;
         string[] row = null;
         if (m_mapRows.TryGetValue(id, out rows) && index >= 0 && index < rows.Count)
@@ -65,6 +69,7 @@ public class GUtTableKey1List<T> : GUtTable
     /// </summary>
     public List<T2> GetValueList<T2>(T id, string sLabel)
     {
+        Reload(m_listID.Count);
         List<T2> list = new List<T2>();
         List<string[]> rows;
         if (m_mapRows.TryGetValue(id, out rows))

@@ -314,5 +314,10 @@ public class BattleModeTests
         groups.Clear();
         Assert.Equal(new List<int> { 1001, 5001 }, groups.GetIDList());
         Assert.Equal(6, groups.GetValue<int>(5001, "Type"));
+
+        GUtTableKey1List<int> values = new GUtTableKey1List<int>("EffectValue");
+        values.ParseText("Table,CoolDown\n1,2\n1,3\n");
+        values.Clear();
+        Assert.Equal(3, values.GetValue<int>(1, 1, "CoolDown"));
     }
 }
