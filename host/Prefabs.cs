@@ -414,6 +414,8 @@ public static class Prefabs
             ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
             ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
         { "UILocal/Prefabs/PVP/UIAramStoryMode", new[] { ("scrollview", typeof(UIPanel)), ("_grid/Cell0", typeof(UIBattleAramSlot)) } },
+        // The fight's four finish banners (the first, shown when a mode is lost, and three more).
+        { "UILocal/Prefabs/FinishText", new[] { ("Finish0", (Type)null), ("Finish1", (Type)null), ("Finish2", (Type)null), ("Finish3", (Type)null) } },
         // The activities' lists scroll.
         { "UILocal/Prefabs/Activity/UIActivity", new[] { ("Lscroll", typeof(UIScrollView)), ("Rscroll", typeof(UIScrollView)) } },
         { "UILocal/Prefabs/UIFetterView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Stage", typeof(UIFetterStage)),

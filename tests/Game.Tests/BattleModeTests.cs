@@ -174,6 +174,24 @@ public class BattleModeTests
     }
 
     [Fact]
+    public void An_endless_run_ends_when_the_team_falls()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.endlessLevel = 2;
+            player.bestendlesslevel = 2;
+            // Level 3's Ogre fells the whole team: the run is lost, left (fighting/leaveinstance) without a reward.
+            TELRIRELMainController main = Enter(800103);
+            run.Tap("AutoBtn");
+            HostRun.RunUntil(() => main.manager.eResult == FightingBehavior.Manager.EResult.Lose);
+            Assert.True(main.IsAllPlayersDead);
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+            Assert.Equal(2, player.endlessLevel);
+        }
+    }
+
+    [Fact]
     public void A_new_endless_run_goes_to_the_record_level_for_gems()
     {
         using (HostRun run = HostRun.InLobby())
