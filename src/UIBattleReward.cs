@@ -133,9 +133,18 @@ public class UIBattleReward : CUIWindow
             _OnOK();
     }
 
+    /// <summary>
+    /// An expedition level cleared: its result, with the heroes' HP, MP and UC at the end, goes to the
+    /// server (fighting/clearinstance); the expedition goes on from the next level with them.
+    /// </summary>
     public void InitExpedition(Dictionary<int, Hero> heroList, System.Action onFinished, bool skip)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        Singleton<BattleInfo>.Instance.returnDataToServer(() =>
+        {
+            ScoreLabel.text = Singleton<MainPlayer>.Instance.ExpeditionRecord.ToString();
+            _ShowReturnData(skip);
+        });
     }
 
     /// <summary>
@@ -195,8 +204,17 @@ public class UIBattleReward : CUIWindow
             _OnOK();
     }
 
+    /// <summary>
+    /// An endless level cleared: its result goes to the server (fighting/clearinstance), after which
+    /// the player stands one endless level further, the level the window shows.
+    /// </summary>
     public void InitEndlessLevel(Dictionary<int, Hero> heroList, System.Action onFinished)
     {
-        throw new System.NotImplementedException();
+        m_OnFinished = onFinished;
+        Singleton<BattleInfo>.Instance.returnDataToServer(() =>
+        {
+            ScoreLabel.text = Singleton<MainPlayer>.Instance.endlessLevel.ToString();
+            _ShowReturnData(false);
+        });
     }
 }

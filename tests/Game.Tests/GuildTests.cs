@@ -322,6 +322,83 @@ public class GuildTests
     }
 
     [Fact]
+    public void A_queued_member_sees_the_line_cuts_in_for_gems_and_moves_to_another_gift()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            run.Tap("_teamfight_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
+            HostRun.Frames(2);
+            run.Tap("_open_Btn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
+            HostRun.Frames(2);
+            run.Tap("_goTo_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildInstanceInfor>() != null);
+            run.Tap("_gift_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftRequest>() != null);
+            Singleton<MainPlayer>.Instance.guildgiftcount = 0;
+            run.Tap("_wrapcontent/0/_notRequest_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.guildgiftitem == "40000104");
+            HostRun.RunUntil(() => Object.FindObjectOfType<WindowDialog>() == null);
+
+            // The detail lists the line (member2 first, the player second); cutting in costs 10 gems a place.
+            run.Tap("_wrapcontent/0/_detail_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftDetail>() != null);
+            Assert.NotNull(GameObject.Find("UIGuildGiftDetail/_scrollview/_wrapcontent/1/_second"));
+            run.Tap("_cutline_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2990);
+            Object.FindObjectOfType<UIGuildGiftDetail>().OnUndo();
+            HostRun.RunUntil(() => Object.FindObjectOfType<WindowDialog>() == null && Object.FindObjectOfType<UIGuildGiftDetail>() == null);
+
+            // Asking for the other gift while in a line offers to move there (guild/cancelandapply).
+            run.Tap("_wrapcontent/1/_notRequest_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => GameObject.Find("UIGuildGiftRequest/_scrollview/_wrapcontent/1/_haveRequest_Btn") != null);
+            Assert.NotNull(GameObject.Find("UIGuildGiftRequest/_scrollview/_wrapcontent/0/_notRequest_Btn"));
+        }
+    }
+
+    [Fact]
+    public void A_member_recalls_a_mercenary_sent_long_ago_sends_another_and_cannot_recall_it_at_once()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            MercenaryManager mercenaries = Singleton<MainPlayer>.Instance.Mercenarys;
+            run.Tap("_hire_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenary>() != null);
+            run.Tap("_guildMerceny_Btn");
+            Assert.Contains("_playername \"member2\"", run.Screen());
+
+            // Slot 1 was sent a day ago (guild/loadmercenary): recalled for the server's money.
+            uint coin = Singleton<MainPlayer>.Instance.Coin;
+            run.Tap("_myMerceny_Btn");
+            run.Tap("_comeBack_Btn");
+            HostRun.RunUntil(() => !mercenaries.MercenaryList.ContainsKey(1));
+            Assert.Equal(coin + 500, Singleton<MainPlayer>.Instance.Coin);
+            HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() != null);
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() == null);
+
+            run.Tap("_disPatch_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenaryList>() != null);
+            run.Tap("_grid/0/0/_icon_Father/HeroIcon/m_Button");
+            Assert.Contains("Text \"" + Localization.Get("UI20790") + "\"", run.Screen());
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => mercenaries.MercenaryList.ContainsKey(0));
+            Assert.Equal(10101, mercenaries.MercenaryList[0].m_iHeroID);
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenaryList>() == null);
+
+            run.Tap("_comeBack_Btn");
+            Assert.Contains("Label \"" + Localization.Get("UI20718") + "\"", run.Screen());
+            Assert.True(mercenaries.MercenaryList.ContainsKey(0));
+        }
+    }
+
+    [Fact]
     public void A_member_leaves_from_the_player_card_and_the_guild_entry_lists_guilds_again()
     {
         using (HostRun run = HostRun.InLobby())
