@@ -99,6 +99,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
         { "Model/drop/drop_money", WorldPrefabs.DropModel },
         { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
+        { "Model/drop/drop_money_loop", WorldPrefabs.DropModel },
         // The ARAM buildings drop nothing (Unity serializes their list of drop vessels empty).
         { "Model/Dobject/ARAM_Tower", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
         { "Model/Dobject/ARAM_Nexus", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },

@@ -398,6 +398,12 @@ public partial class TELRIRELMainController : Scene3D
         GameUI.m_GamePad.Init();
         GameUI.m_ctrl.HUD_Rewards.Init();
         GameUI.m_base.HUD_Treasure.InitTreasureInfoManager();
+        // The drops that a resumed battle had left on the room's ground (its TreasureObjectData) lie there again.
+        List<DungeonRoomObjectData> treasures = GetTreasureObjectInThisRoom();
+        if (treasures.Count > 0)
+        {
+            CharMaker.InitTreasure(new GameObject("New_TreasureManager")).Init(treasures);
+        }
         GameUI.ResetGamePadIcon();
         SetBarFillAmount();
         yield return null;

@@ -146,7 +146,7 @@ public class DeadTests
     }
 
     [Fact]
-    public void A_resumed_battle_keeps_its_cleared_rooms_cleared_and_takes_its_round_only_in_its_room()
+    public void A_resumed_battle_keeps_its_cleared_rooms_cleared_with_the_drops_on_their_ground_and_takes_its_round_only_in_its_room()
     {
         // A save as the quit writes it, in stage 1-1's first room after its round was fought: the room in
         // the room caches as cleared, the round the next room's.
@@ -161,10 +161,16 @@ public class DeadTests
             PlayerPrefs.SetInt(PlayerPrefsKey.RoomCachesName, 1);
             PlayerPrefs.SetString(PlayerPrefsKey.RoomCachesWaveStateName + "0" + PlayerPrefsKey.DictKeyName, "1001011");
             PlayerPrefs.SetInt(PlayerPrefsKey.RoomCachesWaveStateName + PlayerPrefsKey.IndexName + "1001011", 1);
+            // And 40 gold that lay on its ground.
+            DungeonRoomObjectData gold = new DungeonRoomObjectData("1001011", "100", new GameObject().transform, false) { goldAmount = 40 };
+            PlayerPrefs.SetInt(PlayerPrefsKey.RoomObjectDataTreasureName, 1);
+            PlayerPrefs.SetString(PlayerPrefsKey.RoomObjectDataTreasureName + PlayerPrefsKey.ListCountName + 0, MiniJSON.Json.Serialize(gold.ToData()));
             PlayerPrefs.Save();
         }
         Resume(prefs, 100101, main =>
         {
+            // The gold lies there again, in a treasure manager of the room.
+            Assert.Contains(main.TreasureManagerCollecter.GetComponentsInChildren<TreasureObject>(), t => t.name == "Gold(40)");
             Assert.True(main.Dungeon.CurrentRoom.IsWaveDone);
             Assert.True(main.Dungeon.RoomsCaches["1001011"].K3_Wave_Done);
             Assert.Equal("door2", main.nextExitID);
