@@ -245,13 +245,21 @@ public class Dungeon : MonoBehaviour
             main.PCStartPos = TELRIRELMainController.aramPCPos[0];
         }
         main.entryExitID = exitID;
-        // A room that a resumed battle had cleared (its RoomsCaches) stays cleared: its exits open.
+        _ApplyRoomCache(roomID);
+        main.PreCreateEnemy(roomID);
+    }
+
+    /// <summary>
+    /// A room that the battle had cleared (its RoomsCaches, a resumed battle's too) stays cleared:
+    /// its exits open.
+    /// </summary>
+    void _ApplyRoomCache(string roomID)
+    {
         RoomCache cache;
         if (RoomsCaches.TryGetValue(roomID, out cache) && cache.K3_Wave_Done)
         {
             CurrentRoom.SetWaveDone();
         }
-        main.PreCreateEnemy(roomID);
     }
 
     static void _PlaceARAMTeam(System.Collections.Generic.List<IController> team, Vector3[] bases)
@@ -363,6 +371,7 @@ public class Dungeon : MonoBehaviour
                 character.UpdateGrid();
             }
             main.entryExitID = exitID;
+            _ApplyRoomCache(roomID);
             main.PreCreateEnemy(roomID);
             if (onArrived != null)
             {

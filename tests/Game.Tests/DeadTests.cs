@@ -158,9 +158,12 @@ public class DeadTests
             PlayerPrefs.SetString(PlayerPrefsKey.DungeonRoom, "1001011");
             PlayerPrefs.SetString(PlayerPrefsKey.EntryExitName, "door1");
             PlayerPrefs.SetString(PlayerPrefsKey.RoundID, "10010102");
-            PlayerPrefs.SetInt(PlayerPrefsKey.RoomCachesName, 1);
+            PlayerPrefs.SetInt(PlayerPrefsKey.RoomCachesName, 2);
             PlayerPrefs.SetString(PlayerPrefsKey.RoomCachesWaveStateName + "0" + PlayerPrefsKey.DictKeyName, "1001011");
             PlayerPrefs.SetInt(PlayerPrefsKey.RoomCachesWaveStateName + PlayerPrefsKey.IndexName + "1001011", 1);
+            // The next room too, as a room walked back into.
+            PlayerPrefs.SetString(PlayerPrefsKey.RoomCachesWaveStateName + "1" + PlayerPrefsKey.DictKeyName, "1001012");
+            PlayerPrefs.SetInt(PlayerPrefsKey.RoomCachesWaveStateName + PlayerPrefsKey.IndexName + "1001012", 1);
             // And 40 gold that lay on its ground.
             DungeonRoomObjectData gold = new DungeonRoomObjectData("1001011", "100", new GameObject().transform, false) { goldAmount = 40 };
             PlayerPrefs.SetInt(PlayerPrefsKey.RoomObjectDataTreasureName, 1);
@@ -177,6 +180,13 @@ public class DeadTests
             // The round of another room is not taken: none of this room's is fought again.
             HostRun.Frames(150);
             Assert.NotEqual(10010101, main.Round);
+            Assert.Empty(main.MonstersStillAlive);
+
+            // Going through the exit into a room cleared before, it stays cleared: no round comes again.
+            main.ChangeRoom("1001012", "door1");
+            HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.Dungeon.State == Dungeon.RoomState.Waiting);
+            HostRun.Frames(150);
+            Assert.True(main.Dungeon.CurrentRoom.IsWaveDone);
             Assert.Empty(main.MonstersStillAlive);
         });
     }
