@@ -83,8 +83,8 @@ public class HUDGameUI : UIPageManager
     }
 
     /// <summary>
-    /// The owner's HP bar and radar in the colour given: made on the owner the first time, set up
-    /// again for the owner on a reused one.
+    /// The owner's HP bar and radar in the colour given: taken from the pool or made the first time,
+    /// set up again for the owner on a reused one.
     /// </summary>
     public static void BindHUD(IController owner, ref HUDPoolObject hudObject, HUDHPBarSprite.BarColor color)
     {
@@ -96,6 +96,13 @@ public class HUDGameUI : UIPageManager
     public static void BindHUD(GameObject owner, ref HUDPoolObject hudObject, HUDHPBarSprite.BarColor color)
     {
         HUDScreen hudScreen = Scene3D.Scene3DInstance.GameUI.m_base.HUD_Screen;
+        if (hudObject == null && NewObjectPool<HUDPoolObject>.Instance.GetPoolCount(typeof(HUDPoolObject).Name) > 0)
+        {
+            // A bar that waits in the pool (made ahead, or given back by a character that is done) is taken first.
+            hudObject = NewObjectPool<HUDPoolObject>.Instance.Get(typeof(HUDPoolObject).Name);
+            hudObject.name = owner.name + "_HUD";
+            hudObject.transform.parent = hudScreen.transform;
+        }
         if (hudObject == null)
         {
             // Its own object on the HUD layer, which the pool takes back when the owner is done.

@@ -51,6 +51,20 @@ public class HudTests
     }
 
     [Fact]
+    public void The_bars_of_the_monsters_that_fell_wait_in_the_pool_for_the_next_rooms()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterStage();
+            System.Collections.Generic.List<HUDPoolObject> bars = main.MonstersStillAlive.ConvertAll(m => m.HUDObject);
+            run.Tap("AutoBtn");
+            HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.MonstersStillAlive.Count == 2);
+            Assert.All(main.MonstersStillAlive, m => Assert.Contains(m.HUDObject, bars));
+            Assert.All(main.MonstersStillAlive, m => Assert.Same(main.GameUI.m_base.HUD_Screen.transform, m.HUDObject.transform.parent));
+        }
+    }
+
+    [Fact]
     public void The_pause_button_stops_the_fight_under_its_dialog()
     {
         using (HostRun run = HostRun.InLobby())
