@@ -167,6 +167,19 @@ public static class Prefabs
                 }
             }
         },
+        { "UILocal/Prefabs/Battle/UIEndlessInstance", go =>
+            {
+                // The endless levels are a vertical wrap (indices 0 down) in the scroll view, four rows.
+                UIEndlessInstance endless = go.GetComponent<UIEndlessInstance>();
+                endless._scrollview.movement = UIScrollView.Movement.Vertical;
+                endless._scrollview.gameObject.AddComponent<UIPanel>();
+                endless._grid.transform.parent = endless._scrollview.transform;
+                for (int i = 0; i < 4; i++)
+                {
+                    Build(endless._grid.gameObject, "Cell" + i, typeof(EndlessInstanceSlot)).transform.localPosition = new Vector3(0f, -i * endless._grid.itemSize, 0f);
+                }
+            }
+        },
         { "UILocal/Prefabs/Shop/UIGift", go =>
             {
                 // The gift list is a vertical wrap in the scroll view (indices 0 down) whose ten cells are the
@@ -402,6 +415,10 @@ public static class Prefabs
             ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
             ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
         { "UILocal/Prefabs/PVP/UIAramStoryMode", new[] { ("scrollview", typeof(UIPanel)), ("_grid/Cell0", typeof(UIBattleAramSlot)) } },
+        // The fight's four finish banners (the first, shown when a mode is lost, and three more).
+        { "UILocal/Prefabs/FinishText", new[] { ("Finish0", (Type)null), ("Finish1", (Type)null), ("Finish2", (Type)null), ("Finish3", (Type)null) } },
+        // The activities' lists scroll.
+        { "UILocal/Prefabs/Activity/UIActivity", new[] { ("Lscroll", typeof(UIScrollView)), ("Rscroll", typeof(UIScrollView)) } },
         { "UILocal/Prefabs/UIFetterView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Stage", typeof(UIFetterStage)),
             ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Stage", typeof(UIFetterStage)), ("m_Wrap/Cell2", typeof(UIButton)),
             ("m_Wrap/Cell2/Stage", typeof(UIFetterStage)), ("m_Classification0", typeof(UIButton)), ("m_Classification1", typeof(UIButton)),
