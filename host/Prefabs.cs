@@ -99,6 +99,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
         { "Model/drop/drop_money", WorldPrefabs.DropModel },
         { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
+        { "Model/drop/drop_money_loop", WorldPrefabs.DropModel },
         // The ARAM buildings drop nothing (Unity serializes their list of drop vessels empty).
         { "Model/Dobject/ARAM_Tower", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
         { "Model/Dobject/ARAM_Nexus", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
@@ -163,6 +164,19 @@ public static class Prefabs
                             slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
                         }
                     }
+                }
+            }
+        },
+        { "UILocal/Prefabs/Battle/UIEndlessInstance", go =>
+            {
+                // The endless levels are a vertical wrap (indices 0 down) in the scroll view, four rows.
+                UIEndlessInstance endless = go.GetComponent<UIEndlessInstance>();
+                endless._scrollview.movement = UIScrollView.Movement.Vertical;
+                endless._scrollview.gameObject.AddComponent<UIPanel>();
+                endless._grid.transform.parent = endless._scrollview.transform;
+                for (int i = 0; i < 4; i++)
+                {
+                    Build(endless._grid.gameObject, "Cell" + i, typeof(EndlessInstanceSlot)).transform.localPosition = new Vector3(0f, -i * endless._grid.itemSize, 0f);
                 }
             }
         },
@@ -239,6 +253,19 @@ public static class Prefabs
                 for (int i = 0; i < 3; i++)
                 {
                     select.mSelectspArrow.Add(Build(go, "mSelectspArrow" + i));
+                }
+            }
+        },
+        // Formation PVP's loading page: the three lineups of each side, each on its panel.
+        { "UILocal/Prefabs/PVP/UIFormationLoading", go =>
+            {
+                UIFormationLoading loading = go.GetComponent<UIFormationLoading>();
+                for (int i = 0; i < 3; i++)
+                {
+                    loading.players[i] = Build(go, "players" + i, typeof(UIFormationPVPHero)).GetComponent<UIFormationPVPHero>();
+                    loading.enemys[i] = Build(go, "enemys" + i, typeof(UIFormationPVPHero)).GetComponent<UIFormationPVPHero>();
+                    loading.playerPanels[i] = loading.players[i].gameObject.AddComponent<UIPanel>();
+                    loading.enemyPanels[i] = loading.enemys[i].gameObject.AddComponent<UIPanel>();
                 }
             }
         },
@@ -401,6 +428,10 @@ public static class Prefabs
             ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
             ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
         { "UILocal/Prefabs/PVP/UIAramStoryMode", new[] { ("scrollview", typeof(UIPanel)), ("_grid/Cell0", typeof(UIBattleAramSlot)) } },
+        // The fight's four finish banners (the first, shown when a mode is lost, and three more).
+        { "UILocal/Prefabs/FinishText", new[] { ("Finish0", (Type)null), ("Finish1", (Type)null), ("Finish2", (Type)null), ("Finish3", (Type)null) } },
+        // The activities' lists scroll.
+        { "UILocal/Prefabs/Activity/UIActivity", new[] { ("Lscroll", typeof(UIScrollView)), ("Rscroll", typeof(UIScrollView)) } },
         { "UILocal/Prefabs/UIFetterView", new[] { ("m_Scroll", typeof(UIPanel)), ("m_Wrap/Cell0", typeof(UIButton)), ("m_Wrap/Cell0/Stage", typeof(UIFetterStage)),
             ("m_Wrap/Cell1", typeof(UIButton)), ("m_Wrap/Cell1/Stage", typeof(UIFetterStage)), ("m_Wrap/Cell2", typeof(UIButton)),
             ("m_Wrap/Cell2/Stage", typeof(UIFetterStage)), ("m_Classification0", typeof(UIButton)), ("m_Classification1", typeof(UIButton)),
