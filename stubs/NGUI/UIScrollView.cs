@@ -136,9 +136,13 @@ public class UIScrollView : MonoBehaviour
         }
     }
 
-    // Lines the content's contentPivot corner up with the clip region's.
+    // Lines the content's contentPivot corner up with the clip region's (as NGUI, only while enabled and active).
     public void ResetPosition()
     {
+        if (!enabled || !gameObject.activeInHierarchy)
+        {
+            return;
+        }
         int p = (int)contentPivot;
         float px = (p % 3) * 0.5f;
         float py = (p / 3) * 0.5f;

@@ -126,6 +126,8 @@ public class GuildTests
             run.Tap("_manager_Kick_Btn");
             run.Tap("OKBtn");
             HostRun.RunUntil(() => guild.GuildMemberList.Count == 1);
+            HostRun.Frames(5);
+            Assert.Contains("_name \"player1\"", run.Screen());
 
             run.Tap("_join_Btn");
             HostRun.RunUntil(() => run.Screen().Contains("_name \"newcomer3\""));
