@@ -89,7 +89,7 @@ public static class Scenes
             typeof(LobbyMain).GetField("JoystickPrefabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(lobby.GetComponent<LobbyMain>(), Prefabs.Build(lobby, "JoystickPrefab", typeof(EasyJoystickAdapter)));
         });
-        Engine.RegisterScene("FightingScene", () =>
+        System.Action fightingScene = () =>
         {
             BuildCameras();
             GameObject main = Prefabs.Build(null, "TELRIRELMainController", typeof(TELRIRELMainController), typeof(TELRIRELFightingState), typeof(NPCPool), typeof(TreasureObjectPool), typeof(NewObjectPool<DamageBoard>), typeof(NewObjectPool<ScoreBoard>));
@@ -128,7 +128,8 @@ public static class Scenes
             ctrl.MainPC = ctrl.Friend = null;
             ctrl.SelectedChest = null;
             ctrl.TutorialState = null;
-        });
+        };
+        Engine.RegisterScene("FightingScene", fightingScene);
         Engine.RegisterScene("BattleReward", () => { Prefabs.Build(BuildCameras(), "BattleRewardPanel", typeof(BattleRewardPanel)); });
         Engine.RegisterScene("NetworkingScene", () =>
         {
@@ -160,6 +161,39 @@ public static class Scenes
             test.Pose = "Attack";
             test.WaitTime = 0.25f;
         });
+        // The model test scene: the fight's scene of the stage entered, and once the fight is loaded the
+        // model test character on the team leader's model beside the main PC, built and set up (Init) as a
+        // character is, with the fight HUD's joystick to move it.
+        Engine.RegisterScene("ArtTestController", () =>
+        {
+            fightingScene();
+            TELRIRELMainController ctrl = GameObject.FindGameObjectWithTag("main_control").GetComponent<TELRIRELMainController>();
+            // The joystick's zone and thumb sizes, in the UI's pixels, as the scene's inspector sets them.
+            EasyJoystick joystick = (EasyJoystick)typeof(TELRIRELMainController).GetField("easyJoystick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ctrl);
+            joystick.ZoneRadius = 100f;
+            joystick.TouchSize = 60f;
+            ctrl.StartCoroutine(AddArtTestCharacter(ctrl));
+        });
+    }
+
+    // The model test scene's set-up: once the fight is loaded, the team leader's model with the fight's
+    // character parts and ArtTestController, initialised from the hero, one step right of the main PC.
+    private static System.Collections.IEnumerator AddArtTestCharacter(TELRIRELMainController ctrl)
+    {
+        while (!ctrl.isLoadingCompleted)
+        {
+            yield return null;
+        }
+        Hero hero = Singleton<BattleInfo>.Instance.team[0];
+        GameObject go = Object.Instantiate(Resources.Load("Model/" + hero.m_HeroData.m_sModelName)) as GameObject;
+        go.name = "ArtTestController";
+        go.AddComponent<CharacterAttribute>();
+        go.AddComponent<Influence>();
+        go.AddComponent<CharAnimation>();
+        ArtTestController art = go.AddComponent<ArtTestController>();
+        art.Camp = CampType.PcCamp;
+        art.Init(new CharMaker.CharCreateData { Hero = hero, skillIDs = hero.m_HeroData.m_iSkillID });
+        art.SetPosition(ctrl.MainPC.Position + Vector3.right);
     }
 
     // Removes a blank object that the prefab builder gave a field the scene leaves unset.

@@ -121,6 +121,32 @@ public class ToolsTests
     }
 
     [Fact]
+    public void The_model_test_character_stands_beside_the_main_pc_and_walks_where_the_joystick_pushes()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            BattleInfo battle = Singleton<BattleInfo>.Instance;
+            battle.teamGroupID = 1;
+            battle.EnterInstance(100101, () => battle.ToFightingScene(true), false);
+            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            run.Commands.Execute("load ArtTestController");
+            HostRun.RunUntil(() => GameObject.Find("ArtTestController") != null);
+            ArtTestController art = GameObject.Find("ArtTestController").GetComponent<ArtTestController>();
+            HostRun.Frames(2);
+            Vector3 start = art.Position;
+            Assert.Equal(0.1f, start.y);
+            Assert.Equal(TELRIRELMainController.Instance.MainPC.Position.x + 1f, start.x);
+
+            EasyJoystick joystick = TELRIRELMainController.Instance.GameUI.Joystick.JoystickControl;
+            joystick.JoystickTouch = new Vector2(0f, joystick.ZoneRadius);
+            HostRun.Frames(30);
+            Assert.True((art.Position - start).magnitude > 0.5f);
+            Assert.Equal(0.1f, art.Position.y);
+            Assert.Equal(AnimationHandler.AnimationID.MOVE, art.CharAnimation.PlayingAnimationID);
+        }
+    }
+
+    [Fact]
     public void The_log_overlay_shows_warnings_and_shows_logs_once_they_are_switched_on()
     {
         using (HostRun run = new HostRun())
