@@ -224,18 +224,32 @@ public class ShopTests
     }
 
     [Fact]
-    public void The_vip_draw_needs_the_vip_levels_legend_draw_service()
+    public void A_vip_draw_shows_the_hero_the_reply_gives_and_a_vip_level_without_the_legend_draw_service_is_refused()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
             run.Tap("MenuPanel/Gacha");
             HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
             run.Tap("vip_CheckDown_Btn");
             Assert.Contains("_newvip_cost \"500\"", run.Screen());
+            // VIP 1 has the legend draw (vip's LegendGacha): six cards, the first hero 10201's.
             run.Tap("_newvipone_Btn");
-            Assert.Contains("Text \"[FF0000]No more buys today\"", run.Screen());
-            Assert.Equal(gem, Singleton<MainPlayer>.Instance.Gem);
+            HostRun.RunUntil(() => IsOpen(run, "UIGachaHero"));
+            Assert.Contains("A10201", run.Screen());
+            Assert.Equal(gem - 500, player.Gem);
+            run.Tap("_confirm_Btn");
+            HostRun.RunUntil(() => GameObject.Find("vip_card_Set/card6/card_White") != null);
+            run.Tap("end_Btn");
+            HostRun.RunUntil(() => GameObject.Find("vip_card_Set/card6/card_White") == null);
+
+            // VIP 0 lacks it: the VIP dialog names the level that has it, and nothing is drawn.
+            player.VIP = 0;
+            run.Tap("vip_CheckDown_Btn");
+            run.Tap("_newvipone_Btn");
+            Assert.Contains("VIP 1 unlocks the legend draw.", run.Screen());
+            Assert.Equal(gem - 500, player.Gem);
         }
     }
 
