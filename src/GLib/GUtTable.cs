@@ -97,11 +97,12 @@ public class GUtTable
 
     /// <summary>
     /// A table cleared on leaving a battle (BattleInfo.ToOtherScene) reads its text again when next
-    /// used: rows is the count of its keys now.
+    /// used: rows is the count of its keys now. A text with no row under its labels (m_iRows 1) is
+    /// not read again on every use.
     /// </summary>
     protected void Reload(int rows)
     {
-        if (rows == 0 && m_sText.Length > 0)
+        if (rows == 0 && m_iRows > 1)
         {
             ParseText(m_sText);
         }
