@@ -128,24 +128,22 @@ public class Influence : MonoBehaviour
 
     public void UpdateInfluences()
     {
-        // Each buff runs its time; those that have run out are undone and dropped.
-        for (int i = m_DeBuffs.Count - 1; i >= 0; --i)
+        _UpdateBuffs(m_DeBuffs);
+        _UpdateBuffs(m_Buffs);
+    }
+
+    /// <summary>
+    /// Each buff runs its time; those that have run out are undone and dropped.
+    /// </summary>
+    static void _UpdateBuffs<T>(List<T> buffs) where T : Game.Buff
+    {
+        for (int i = buffs.Count - 1; i >= 0; --i)
         {
-            m_DeBuffs[i].Update();
-            if (m_DeBuffs[i].IsExpired)
+            buffs[i].Update();
+            if (buffs[i].IsExpired)
             {
-                Game.DeBuff expired = m_DeBuffs[i];
-                m_DeBuffs.RemoveAt(i);
-                expired.UnDo();
-            }
-        }
-        for (int i = m_Buffs.Count - 1; i >= 0; --i)
-        {
-            m_Buffs[i].Update();
-            if (m_Buffs[i].IsExpired)
-            {
-                Game.Buff expired = m_Buffs[i];
-                m_Buffs.RemoveAt(i);
+                T expired = buffs[i];
+                buffs.RemoveAt(i);
                 expired.UnDo();
             }
         }

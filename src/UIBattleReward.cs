@@ -91,10 +91,7 @@ public class UIBattleReward : CUIWindow
         }
         GoldLabel.text = gold.ToString();
         ExpLabel.text = exp.ToString();
-        ItemLabel.text = string.Join(", ", names.ToArray());
-        OKBtn.gameObject.SetActive(true);
-        if (skip)
-            _OnOK();
+        _ShowItemNames(names, skip);
     }
 
     /// <summary>
@@ -198,6 +195,14 @@ public class UIBattleReward : CUIWindow
         {
             names.Add(items[i].Name + " x" + items[i].Amount);
         }
+        _ShowItemNames(names, skip);
+    }
+
+    /// <summary>
+    /// The items given, then the OK button that leaves (at once with skip).
+    /// </summary>
+    void _ShowItemNames(List<string> names, bool skip)
+    {
         ItemLabel.text = string.Join(", ", names.ToArray());
         OKBtn.gameObject.SetActive(true);
         if (skip)
