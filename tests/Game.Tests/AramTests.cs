@@ -128,6 +128,34 @@ public class AramTests
         }
     }
 
+    [Fact]
+    public void The_attack_button_strikes_the_rune_beside_the_main_heros_starting_place()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/RuneFight");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
+            run.Tap("mineButton0");
+            HostRun.Frames(2);
+            PutInTeam(run, 8, 10101);
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            HUDARAMInfo hud = TELRIRELMainController.Instance.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
+
+            // The teams stand either side of the rune: the main hero's first blow, struck before the
+            // other side's hero comes round it, takes the rune in its reach and turns the bar blue.
+            HostRun.RunUntil(() =>
+            {
+                run.Tap("_pMusoBtn");
+                HostRun.Frames(3);
+                return hud.blueBar.fillAmount > 0.5f;
+            });
+            HostRun.Frames(150);
+            Assert.NotEqual("0", hud.leftScoreLabel.text);
+            Assert.Equal("0", hud.rightScoreLabel.text);
+        }
+    }
+
     // The team window's hero joins the battle's team unless an earlier run left it there.
     private static void PutInTeam(HostRun run, int group, int heroID)
     {
