@@ -74,7 +74,7 @@ public static class SpecialPrefabs
         }
     }
 
-    // An expedition map: three level doors (ExpeditionStage, each its own level button and door animation).
+    // An expedition map: three level doors (ExpeditionStage, each its own level button, door animation and rock).
     public static void ExpeditionMap(GameObject go)
     {
         for (int i = 0; i < 3; i++)
@@ -94,6 +94,12 @@ public static class SpecialPrefabs
             stage.ani = node.AddComponent<Animation>();
             stage.ani.AddClip(new AnimationClip(), "ID_infDungeon_door01_stay_w");
             stage.ClearSprite = Prefabs.Build(node, "ClearSprite", typeof(UISprite));
+            // The rock before the door: the end of its start clip (the map's number, the level's; a second
+            // long) opens the next door after a clear.
+            AnimationClip rock = new AnimationClip();
+            rock.SetCurve(string.Empty, typeof(Transform), "localPosition.y", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+            stage.RockAni = Prefabs.Build(node, "Rock", typeof(Animation)).GetComponent<Animation>();
+            stage.RockAni.AddClip(rock, "UIexpedition0" + go.name.Substring(go.name.Length - 1) + "_" + (i + 1) + "_start");
             node.SetActive(true);
         }
     }

@@ -305,6 +305,20 @@ public class BattleModeTests
             // The heroes' state at the end, in percent rounded up, is the next level's start.
             Assert.InRange(player.expeditionManager.exHeroDict[10101].Hp, 1, 50);
             Assert.Equal(100, player.expeditionManager.exHeroDict[10201].Hp);
+
+            // Back on the map the cleared level's rock opens the next door, whose level starts with that HP.
+            BackToLobby(run, reward);
+            run.Tap("MenuPanel/Expedition");
+            HostRun.Frames(60);
+            run.Tap("Expedition_00/Level_2");
+            HostRun.Frames(2);
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            run.Tap("FightButton");
+            main = Fight();
+            Assert.Equal(900502, main.LevelID);
+            knight = main.iCtrlManager.PlayerTeam.Find(pc => pc.CharAttr.HeroID == 10101).CharAttr;
+            Assert.InRange(knight.HP, 1, knight.MaxHP / 2);
         }
     }
 
