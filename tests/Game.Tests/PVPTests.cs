@@ -177,7 +177,7 @@ public class PVPTests
     }
 
     [Fact]
-    public void The_sequence_brings_in_the_next_enemy_as_one_falls()
+    public void The_sequence_brings_in_the_next_enemy_as_one_falls_and_ends_with_the_last()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -192,6 +192,11 @@ public class PVPTests
             HostRun.RunUntil(() => first.IsDead);
             Assert.False(second.gameObject.activeSelf);
             HostRun.RunUntil(() => second.gameObject.activeSelf);
+            // The last enemy fallen ends the fight, won, with the arena's reward, though the mode runs
+            // no timer whose time its end could read.
+            Fell(second);
+            RunUntilTheReward();
+            Assert.Equal(BattleInfo.PVPtype.win, Singleton<BattleInfo>.Instance.pvptype);
         }
     }
 }
