@@ -401,6 +401,9 @@ public static class Prefabs
             ("ClearSprite/TargetItem", null), ("ClearSprite/TargetItem/item", null),
             ("ClearSprite/TargetItem/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIQuestData", new[] { ("RewardItemAmount", typeof(UILabel)) } },
+        // The reward dialog's small grid holds four item rows (more items go to its wrap content).
+        { "UILocal/Prefabs/ItemRewardDialog", new[] { ("WrapContent_S/0", typeof(RewardItem)), ("WrapContent_S/1", typeof(RewardItem)),
+            ("WrapContent_S/2", typeof(RewardItem)), ("WrapContent_S/3", typeof(RewardItem)) } },
         // A fetter row hides its name's parent for a hero not owned.
         { "UILocal/Prefabs/Hero/UIHeroFetterItem", new[] { ("FetterName/mfetterName", typeof(UILabel)) } },
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },

@@ -250,7 +250,8 @@ public class BattleModeTests
             UIClearBoss clear = Object.FindObjectOfType<UIClearBoss>();
             Assert.Equal("The Stone Giant", clear.bossNameLabel.text);
             HostRun.RunUntil(() => clear.damageLabel.text == "1000");
-            Assert.NotNull(Object.FindObjectOfType<ItemRewardDialog>());
+            // The answer's reward is listed in the dialog's grid.
+            Assert.Contains("ItemAmount \"x [FFFF00]20[-]\"", run.Screen());
             BackToLobby(run, reward);
         }
     }
