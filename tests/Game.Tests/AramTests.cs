@@ -90,14 +90,7 @@ public class AramTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            run.Tap("MenuPanel/RuneFight");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
-            run.Tap("mineButton0");
-            HostRun.Frames(2);
-            PutInTeam(run, 8, 10101);
-            run.Tap("FightButton");
-            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
-            TELRIRELMainController main = TELRIRELMainController.Instance;
+            TELRIRELMainController main = EnterMine(run);
             Assert.IsType<FightingBehavior.Mine>(main.manager);
             MineController rune = (MineController)main.iCtrlManager.Mines[0];
             HostRun.Frames(100);
@@ -133,14 +126,7 @@ public class AramTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            run.Tap("MenuPanel/RuneFight");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
-            run.Tap("mineButton0");
-            HostRun.Frames(2);
-            PutInTeam(run, 8, 10101);
-            run.Tap("FightButton");
-            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
-            HUDARAMInfo hud = TELRIRELMainController.Instance.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
+            HUDARAMInfo hud = EnterMine(run).GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
 
             // The teams stand either side of the rune: the main hero's first blow, struck before the
             // other side's hero comes round it, takes the rune in its reach and turns the bar blue.
@@ -154,6 +140,19 @@ public class AramTests
             Assert.NotEqual("0", hud.leftScoreLabel.text);
             Assert.Equal("0", hud.rightScoreLabel.text);
         }
+    }
+
+    // The rune war's first mine challenged from its window with the Knight, up to the loaded fight.
+    private static TELRIRELMainController EnterMine(HostRun run)
+    {
+        run.Tap("MenuPanel/RuneFight");
+        HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
+        run.Tap("mineButton0");
+        HostRun.Frames(2);
+        PutInTeam(run, 8, 10101);
+        run.Tap("FightButton");
+        HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+        return TELRIRELMainController.Instance;
     }
 
     // The team window's hero joins the battle's team unless an earlier run left it there.
