@@ -33,6 +33,28 @@ public class BattleModeTests
         HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
     }
 
+    // The world boss fight from the boss hub, with hero 10101 put in the team.
+    private static TELRIRELMainController EnterWorldBoss(HostRun run)
+    {
+        run.Tap("MenuPanel/WorldBoss");
+        HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+        run.Tap("fightButton");
+        run.Tap("HeroGrid/Hero10101/m_Button");
+        run.Tap("FightButton");
+        return Fight();
+    }
+
+    // An expedition level from its door on the expedition map, fought by the team as it stands.
+    private static TELRIRELMainController EnterExpeditionLevel(HostRun run, string door)
+    {
+        run.Tap(door);
+        HostRun.Frames(2);
+        run.Tap("ReadyBtn");
+        HostRun.Frames(2);
+        run.Tap("FightButton");
+        return Fight();
+    }
+
     [Fact]
     public void An_elite_stage_opened_by_its_normal_level_is_fought_from_the_elite_map()
     {
@@ -88,22 +110,7 @@ public class BattleModeTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            Singleton<MainPlayer>.Instance.GuildInformation = new GuildManager();
-            run.Tap("MenuPanel/Guild");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildFree>() != null);
-            run.Tap("_create_Btn");
-            run.Type("_create_Input", "Knights");
-            run.Tap("_create_CreateGuild_Btn");
-            run.Tap("OKBtn");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuild>() != null);
-            run.Tap("_teamfight_Btn");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
-            HostRun.Frames(2);
-            run.Tap("_open_Btn");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
-            HostRun.Frames(2);
-            run.Tap("_goTo_Btn");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildInstanceInfor>() != null);
+            GuildTests.OpenGuildDungeon(run);
             run.Tap("_ready_Btn");
             run.Tap("FightButton");
             TELRIRELMainController main = Fight();
@@ -224,12 +231,7 @@ public class BattleModeTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            run.Tap("MenuPanel/WorldBoss");
-            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
-            run.Tap("fightButton");
-            run.Tap("HeroGrid/Hero10101/m_Button");
-            run.Tap("FightButton");
-            TELRIRELMainController main = Fight();
+            TELRIRELMainController main = EnterWorldBoss(run);
             Assert.IsType<FightingBehavior.WorldBoss>(main.manager);
 
             // A world boss buff's icon stands on its owner's HP bar while it lasts.
@@ -261,12 +263,7 @@ public class BattleModeTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            run.Tap("MenuPanel/WorldBoss");
-            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
-            run.Tap("fightButton");
-            run.Tap("HeroGrid/Hero10101/m_Button");
-            run.Tap("FightButton");
-            TELRIRELMainController main = Fight();
+            TELRIRELMainController main = EnterWorldBoss(run);
             WorldBossManager manager = Singleton<MainPlayer>.Instance.worldBossManager;
             manager.ClearData = null;
             main.manager.LeaveInstanceToServer(true, false);
@@ -288,12 +285,7 @@ public class BattleModeTests
             player.expeditionManager.exHeroDict[10101] = new ExpeditionHero(10101, 50, 100, 0);
             run.Tap("MenuPanel/Expedition");
             HostRun.Frames(30);
-            run.Tap("Expedition_00/Level_1");
-            HostRun.Frames(2);
-            run.Tap("ReadyBtn");
-            HostRun.Frames(2);
-            run.Tap("FightButton");
-            TELRIRELMainController main = Fight();
+            TELRIRELMainController main = EnterExpeditionLevel(run, "Expedition_00/Level_1");
             Assert.Equal(900501, main.LevelID);
             Assert.IsType<FightingBehavior.Expedition>(main.manager);
             CharacterAttribute knight = main.iCtrlManager.PlayerTeam.Find(pc => pc.CharAttr.HeroID == 10101).CharAttr;
@@ -311,12 +303,7 @@ public class BattleModeTests
             BackToLobby(run, reward);
             run.Tap("MenuPanel/Expedition");
             HostRun.Frames(60);
-            run.Tap("Expedition_00/Level_2");
-            HostRun.Frames(2);
-            run.Tap("ReadyBtn");
-            HostRun.Frames(2);
-            run.Tap("FightButton");
-            main = Fight();
+            main = EnterExpeditionLevel(run, "Expedition_00/Level_2");
             Assert.Equal(900502, main.LevelID);
             knight = main.iCtrlManager.PlayerTeam.Find(pc => pc.CharAttr.HeroID == 10101).CharAttr;
             Assert.InRange(knight.HP, 1, knight.MaxHP / 2);

@@ -25,6 +25,21 @@ public class GuildTests
         HostRun.RunUntil(() => Object.FindObjectOfType<UIGuild>() != null);
     }
 
+    // Creates the stand-in's guild, opens its first dungeon for guild stamina and waits for the dungeon's
+    // details (UIGuildInstanceInfor).
+    internal static void OpenGuildDungeon(HostRun run)
+    {
+        CreateGuild(run);
+        run.Tap("_teamfight_Btn");
+        HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
+        HostRun.Frames(2);
+        run.Tap("_open_Btn");
+        HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
+        HostRun.Frames(2);
+        run.Tap("_goTo_Btn");
+        HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildInstanceInfor>() != null);
+    }
+
     [Fact]
     public void Creating_a_guild_needs_a_name_and_the_gems_then_opens_its_home()
     {
@@ -293,15 +308,7 @@ public class GuildTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            CreateGuild(run);
-            run.Tap("_teamfight_Btn");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
-            HostRun.Frames(2);
-            run.Tap("_open_Btn");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
-            HostRun.Frames(2);
-            run.Tap("_goTo_Btn");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildInstanceInfor>() != null);
+            OpenGuildDungeon(run);
             run.Tap("_gift_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftRequest>() != null);
             Assert.Contains("_item_Name \"[FFCC22]ITEM400001[-]\"", run.Screen());
@@ -328,15 +335,7 @@ public class GuildTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            CreateGuild(run);
-            run.Tap("_teamfight_Btn");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
-            HostRun.Frames(2);
-            run.Tap("_open_Btn");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
-            HostRun.Frames(2);
-            run.Tap("_goTo_Btn");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildInstanceInfor>() != null);
+            OpenGuildDungeon(run);
             run.Tap("_gift_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftRequest>() != null);
             Singleton<MainPlayer>.Instance.guildgiftcount = 0;
