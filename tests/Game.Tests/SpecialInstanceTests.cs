@@ -10,6 +10,19 @@ public class SpecialInstanceTests
         return GameObject.Find(path).GetComponent<UILabel>().text;
     }
 
+    // Taps a level, checks its window's title and sends the team in: the stamina is paid, the battle loads.
+    private static void SendTeamToLevel(HostRun run, string level, string title)
+    {
+        run.Tap(level);
+        HostRun.Frames(2);
+        Assert.Equal(title, Label("UILevelInfo/LevelTitle"));
+        run.Tap("ReadyBtn");
+        HostRun.Frames(2);
+        run.Tap("FightButton");
+        HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+        Assert.NotNull(GameObject.Find("UILoading"));
+    }
+
     [Fact]
     public void The_cave_lists_its_stages_refuses_a_locked_level_and_a_team_enters_an_open_one()
     {
@@ -29,14 +42,7 @@ public class SpecialInstanceTests
             Assert.Contains("UI1007", run.Screen());
             Assert.Null(GameObject.Find("UILevelInfo"));
 
-            run.Tap("Level_1");
-            HostRun.Frames(2);
-            Assert.Equal("Cave 1 The Mouth", Label("UILevelInfo/LevelTitle"));
-            run.Tap("ReadyBtn");
-            HostRun.Frames(2);
-            run.Tap("FightButton");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
-            Assert.NotNull(GameObject.Find("UILoading"));
+            SendTeamToLevel(run, "Level_1", "Cave 1 The Mouth");
         }
     }
 
@@ -124,14 +130,7 @@ public class SpecialInstanceTests
 
             run.Tap("Expedition_00/Level_2");
             Assert.Null(GameObject.Find("UILevelInfo"));
-            run.Tap("Expedition_00/Level_1");
-            HostRun.Frames(2);
-            Assert.Equal("The Frozen Pass", Label("UILevelInfo/LevelTitle"));
-            run.Tap("ReadyBtn");
-            HostRun.Frames(2);
-            run.Tap("FightButton");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
-            Assert.NotNull(GameObject.Find("UILoading"));
+            SendTeamToLevel(run, "Expedition_00/Level_1", "The Frozen Pass");
         }
     }
 
