@@ -12,12 +12,7 @@ public class BattleTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            BattleInfo battle = Singleton<BattleInfo>.Instance;
-            battle.teamGroupID = 1;
-            battle.EnterInstance(100101, () => battle.ToFightingScene(true), false);
-            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
-
-            TELRIRELMainController main = TELRIRELMainController.Instance;
+            TELRIRELMainController main = DeadTests.EnterStage();
             Assert.Equal("FightingScene", Application.loadedLevelName);
             Assert.IsType<FightingBehavior.Default>(main.manager);
             // The level's first round is fought in the start room, the second, with its own group, in

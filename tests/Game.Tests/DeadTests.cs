@@ -11,7 +11,7 @@ public class DeadTests
 {
     const int Ogre = 1200102;
 
-    static TELRIRELMainController EnterStage(int levelID = 100101)
+    internal static TELRIRELMainController EnterStage(int levelID = 100101)
     {
         BattleInfo battle = Singleton<BattleInfo>.Instance;
         battle.teamGroupID = 1;
@@ -65,11 +65,7 @@ public class DeadTests
         using (HostRun run = HostRun.InLobby())
         {
             // Stage 1-2 from the stage map, as a player enters it.
-            run.Tap("MenuPanel/Battle");
-            HostRun.Frames(2);
-            run.Tap("Level_2");
-            run.Tap("ReadyBtn");
-            HostRun.Frames(2);
+            StageTests.OpenTeamChoice(run);
             run.Tap("FightButton");
             HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
             TELRIRELMainController main = TELRIRELMainController.Instance;

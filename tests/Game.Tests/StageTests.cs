@@ -10,6 +10,16 @@ public class StageTests
         return GameObject.Find(path).GetComponent<UILabel>().text;
     }
 
+    // Stage 1-2 (Level_2) from the stage map, as a player opens it, and its team choice.
+    internal static void OpenTeamChoice(HostRun run)
+    {
+        run.Tap("MenuPanel/Battle");
+        HostRun.Frames(2);
+        run.Tap("Level_2");
+        run.Tap("ReadyBtn");
+        HostRun.Frames(2);
+    }
+
     [Fact]
     public void The_stage_map_shows_the_newest_stage_refuses_a_locked_level_and_opens_an_open_one()
     {
@@ -53,11 +63,7 @@ public class StageTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            run.Tap("MenuPanel/Battle");
-            HostRun.Frames(2);
-            run.Tap("Level_2");
-            run.Tap("ReadyBtn");
-            HostRun.Frames(2);
+            OpenTeamChoice(run);
             foreach (string hero in new[] { "Hero10101", "Hero10201", "Hero10301" })
             {
                 run.Tap("TeamGrid/" + hero + "/m_Button");

@@ -36,11 +36,7 @@ public class WorldTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            BattleInfo battle = Singleton<BattleInfo>.Instance;
-            battle.teamGroupID = 1;
-            battle.EnterInstance(100101, () => battle.ToFightingScene(true), false);
-            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
-            TELRIRELMainController main = TELRIRELMainController.Instance;
+            TELRIRELMainController main = DeadTests.EnterStage();
             run.Tap("AutoBtn");
 
             // The hero's attack pose shakes the camera, and the monsters with it.
