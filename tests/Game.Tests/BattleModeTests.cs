@@ -15,10 +15,7 @@ public class BattleModeTests
 
     private static TELRIRELMainController Enter(int levelID)
     {
-        BattleInfo battle = Singleton<BattleInfo>.Instance;
-        battle.teamGroupID = 1;
-        battle.EnterInstance(levelID, () => battle.ToFightingScene(true), false);
-        return Fight();
+        return DeadTests.EnterStage(levelID);
     }
 
     private static UIBattleReward Reward()

@@ -8,11 +8,7 @@ public class HudTests
 {
     static TELRIRELMainController EnterStage()
     {
-        BattleInfo battle = Singleton<BattleInfo>.Instance;
-        battle.teamGroupID = 1;
-        battle.EnterInstance(100101, () => battle.ToFightingScene(true), false);
-        HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
-        TELRIRELMainController main = TELRIRELMainController.Instance;
+        TELRIRELMainController main = DeadTests.EnterStage();
         HostRun.RunUntil(() => main.MonstersStillAlive.Count == 3);
         return main;
     }
