@@ -34,18 +34,25 @@ public static class SpecialPrefabs
         select.staminaCost2.transform.parent = Prefabs.Build(go, "StaminaRow2").transform;
         for (int i = 0; i < 3; i++)
         {
-            GameObject node = new GameObject("Level_" + (i + 1));
-            node.SetActive(false);
-            node.transform.parent = select.panel.transform;
-            node.transform.localPosition = new Vector3(i * 200f, 0f, 0f);
-            Prefabs.Build(node, "Icon", typeof(UITexture));
-            node.AddComponent<UIButton>();
-            node.AddComponent<BoxCollider>();
-            UILevel level = node.AddComponent<UILevel>();
-            level.Type = LevelType.Level;
-            node.SetActive(true);
+            UILevel level = LevelNode(select.panel.transform, i, new Vector3(i * 200f, 0f, 0f));
+            Prefabs.Build(level.gameObject, "Icon", typeof(UITexture));
+            level.gameObject.SetActive(true);
             select.LevelList.Add(level);
         }
+    }
+
+    // A level button named Level_1 and on (i from 0), built inactive for the caller to complete and show.
+    private static UILevel LevelNode(Transform parent, int i, Vector3 position)
+    {
+        GameObject node = new GameObject("Level_" + (i + 1));
+        node.SetActive(false);
+        node.transform.parent = parent;
+        node.transform.localPosition = position;
+        node.AddComponent<UIButton>();
+        node.AddComponent<BoxCollider>();
+        UILevel level = node.AddComponent<UILevel>();
+        level.Type = LevelType.Level;
+        return level;
     }
 
     // The activity quests' subs and quest rows are cells of vertical wraps (indices 0 down), two each; a
@@ -79,15 +86,9 @@ public static class SpecialPrefabs
     {
         for (int i = 0; i < 3; i++)
         {
-            GameObject node = new GameObject("Level_" + (i + 1));
-            node.SetActive(false);
-            node.transform.parent = go.transform;
-            node.transform.localPosition = new Vector3(i * 300f - 300f, 0f, 0f);
+            UILevel level = LevelNode(go.transform, i, new Vector3(i * 300f - 300f, 0f, 0f));
+            GameObject node = level.gameObject;
             node.AddComponent<UISprite>();
-            node.AddComponent<UIButton>();
-            node.AddComponent<BoxCollider>();
-            UILevel level = node.AddComponent<UILevel>();
-            level.Type = LevelType.Level;
             ExpeditionStage stage = node.AddComponent<ExpeditionStage>();
             stage.type = LevelType.Level;
             stage.uiLevel = level;

@@ -231,12 +231,7 @@ public class Dungeon : MonoBehaviour
         _CreateRoomObjects(CurrentRoom);
         // The team starts where the entry exit stood, or else in the room's middle, on its grid.
         main.PCStartPos = System.Array.Exists(CurrentRoom.Exits, exit => exit != null && exit.name == exitID) ? main.MainPC.Position : CurrentRoom.transform.position;
-        foreach (IController pc in main.iCtrlManager.PlayerTeam)
-        {
-            CharController character = pc as CharController;
-            character.SetPosition(main.PCStartPos);
-            character.UpdateGrid();
-        }
+        _PlaceTeam(main.PCStartPos);
         // In ARAM both teams stand on the field from the start, each at its camp's base, named.
         if (main.IsARAMmode)
         {
@@ -259,6 +254,16 @@ public class Dungeon : MonoBehaviour
         if (RoomsCaches.TryGetValue(roomID, out cache) && cache.K3_Wave_Done)
         {
             CurrentRoom.SetWaveDone();
+        }
+    }
+
+    static void _PlaceTeam(Vector3 position)
+    {
+        foreach (IController pc in TELRIRELMainController.Instance.iCtrlManager.PlayerTeam)
+        {
+            CharController character = pc as CharController;
+            character.SetPosition(position);
+            character.UpdateGrid();
         }
     }
 
@@ -364,12 +369,7 @@ public class Dungeon : MonoBehaviour
         main.StartCoroutine(GoToDungeonRoom(roomID, exitID, () =>
         {
             // The team comes in where the main PC entered.
-            foreach (IController pc in main.iCtrlManager.PlayerTeam)
-            {
-                CharController character = pc as CharController;
-                character.SetPosition(main.MainPC.Position);
-                character.UpdateGrid();
-            }
+            _PlaceTeam(main.MainPC.Position);
             main.entryExitID = exitID;
             _ApplyRoomCache(roomID);
             main.PreCreateEnemy(roomID);

@@ -106,14 +106,23 @@ public class HUDGameUI : UIPageManager
         if (hudObject == null)
         {
             // Its own object on the HUD layer, which the pool takes back when the owner is done.
-            GameObject go = new GameObject(owner.name + "_HUD");
-            go.transform.parent = hudScreen.transform;
-            hudObject = go.AddComponent<HUDPoolObject>();
-            hudObject.sourceName = typeof(HUDPoolObject).Name;
-            hudObject.Initialize(go, hudScreen);
+            hudObject = _NewHUDBar(owner.name + "_HUD", hudScreen);
         }
         hudObject.Register(hudScreen);
         hudObject.HUDHPBarPosControl.SetBarColor(color);
+    }
+
+    /// <summary>
+    /// A new bar object of the pool's kind on the HUD layer.
+    /// </summary>
+    static HUDPoolObject _NewHUDBar(string name, HUDScreen hudScreen)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = hudScreen.transform;
+        HUDPoolObject hudObject = go.AddComponent<HUDPoolObject>();
+        hudObject.sourceName = typeof(HUDPoolObject).Name;
+        hudObject.Initialize(go, hudScreen);
+        return hudObject;
     }
 
     /// <summary>
@@ -191,12 +200,7 @@ public class HUDGameUI : UIPageManager
         HUDScreen hudScreen = m_base.HUD_Screen;
         for (int i = 0; i < CurrentHUDNeed; i++)
         {
-            GameObject go = new GameObject(typeof(HUDPoolObject).Name);
-            go.transform.parent = hudScreen.transform;
-            HUDPoolObject hudObject = go.AddComponent<HUDPoolObject>();
-            hudObject.sourceName = typeof(HUDPoolObject).Name;
-            hudObject.Initialize(go, hudScreen);
-            NewObjectPool<HUDPoolObject>.Instance.Add(hudObject);
+            NewObjectPool<HUDPoolObject>.Instance.Add(_NewHUDBar(typeof(HUDPoolObject).Name, hudScreen));
         }
     }
 

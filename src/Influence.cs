@@ -191,12 +191,20 @@ public class Influence : MonoBehaviour
         Game.Buff buff = CreateBuff(effect, CharController);
         if (buff == null)
             return;
+        _Hold(buff);
+        if (!(buff is Game.GutsBuff || buff is Game.RevivalBuff || buff is Game.SpecialBuff))
+            buff.Active(0);
+    }
+
+    /// <summary>
+    /// The buff joins this character's debuffs or buffs, by its kind.
+    /// </summary>
+    void _Hold(Game.Buff buff)
+    {
         if (buff is Game.DeBuff)
             m_DeBuffs.Add((Game.DeBuff)buff);
         else
             m_Buffs.Add(buff);
-        if (!(buff is Game.GutsBuff || buff is Game.RevivalBuff || buff is Game.SpecialBuff))
-            buff.Active(0);
     }
 
     /// <summary>
@@ -357,10 +365,7 @@ public class Influence : MonoBehaviour
             if (active)
                 buff.UnDo();
             buff.Owner = b.CharController;
-            if (buff is Game.DeBuff)
-                b.m_DeBuffs.Add((Game.DeBuff)buff);
-            else
-                b.m_Buffs.Add(buff);
+            b._Hold(buff);
             if (active)
                 buff.Active(0);
         }

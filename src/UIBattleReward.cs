@@ -125,9 +125,7 @@ public class UIBattleReward : CUIWindow
     {
         m_OnFinished = onFinished;
         RankLabel.text = win ? "***" : string.Empty;
-        OKBtn.gameObject.SetActive(true);
-        if (skip)
-            _OnOK();
+        _ShowItemNames(new List<string>(), skip);
     }
 
     /// <summary>
