@@ -231,15 +231,6 @@ public static class Prefabs
                 }
             }
         },
-        // The formation draft (which no code of src opens) from the formation window, against the opponent
-        // that the server's match gives.
-        { "UILocal/Prefabs/PVP/UIFormationPVP", go => Build(go, "UIFormationPvPHeroSelect", typeof(UIButton)).GetComponent<UIButton>().onClick
-            .Add(new EventDelegate(() => CUIWebService.RequestWithConnectUI("arena/matchformationpvp", "{}", true, true, result =>
-            {
-                UIFormationPvPHeroSelect select = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIFormationPvPHeroSelect").GetComponent<UIFormationPvPHeroSelect>();
-                select.eInfo = result.jsonValue.GetMap();
-                select.Init();
-            }))) },
         // The draft's lineup portraits are buttons themselves, and each slot of the player's side has its arrow.
         { "UILocal/Prefabs/PVP/UIFormationPvPHeroSelect", go =>
             {
@@ -587,16 +578,13 @@ public static class Prefabs
     private static readonly HashSet<Type> s_spriteButtons = new HashSet<Type> { typeof(UIGuildList), typeof(UIGuildManager), typeof(UIEnchance) };
 
     // Windows that no button of src opens: a button named as the window's class on the prefab of the window it
-    // belongs with, calling what opens it (ShowWindow by its path; the guild chat opens through
-    // TalkManager.GetTalk, which fetches the lines first).
+    // belongs with, opening it by its path.
     private static readonly Dictionary<string, (string, Action<GameObject>)[]> s_opens = new Dictionary<string, (string, Action<GameObject>)[]>
     {
         { "UILocal/Prefabs/Shop/UIShop", new (string, Action<GameObject>)[] { ("UIShopOnSell", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShopOnSell")) } },
         { "UILocal/Prefabs/BackPack/UIBackpack", new (string, Action<GameObject>)[] { ("UIMelting", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIMelting")) } },
         { "UILocal/Prefabs/Store/UIStore", new (string, Action<GameObject>)[] { ("VIPGift", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIGift")) } },
-        { "UILocal/Prefabs/Boss/UIBossMain", new (string, Action<GameObject>)[] { ("UIClearBoss", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Boss/UIClearBoss")) } },
         { "UILocal/Prefabs/Battle/UICaveInstance", new (string, Action<GameObject>)[] { ("CaveTip", button => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Battle/CaveTip")) } },
-        { "UILocal/Prefabs/Guild/UIGuild", new (string, Action<GameObject>)[] { ("UIGuildTalk", button => Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(button, true, false)) } },
     };
 
     // Inspector-set lists whose elements the prefab holds under another of its children (a wrap content's rows).

@@ -55,14 +55,10 @@ public static class Scenes
             }
             // The back button sits on its panel, which shows while a window is open.
             main.UIlobby.BackButton.transform.parent = main.UIlobby.BackButtonPanel.transform;
-            // Windows that no code of src opens, with a button named as the class on the menu; the player
-            // card's opener hands it the lobby's refresh for when it closes.
-            Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "LobbyPlayerInfoSetting", typeof(UIButton)).GetComponent<UIButton>().onClick
-                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PlayerInfoSetting")
-                    .GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = main.UIlobby.SettingUI));
             // The peer play's test panel, which LobbyMain.createNetworking turns on (no code of src calls it).
             Prefabs.Build(main.UIlobby.MenuPanel.gameObject, "createNetworking", typeof(UIButton)).GetComponent<UIButton>().onClick
                 .Add(new EventDelegate(main.createNetworking));
+            // Windows that no code of src opens, with a button named as the class on the menu.
             foreach (System.Type window in new[] { typeof(UIFreeStamina), typeof(UIVIPPost), typeof(UIHelper), typeof(UIIAP), typeof(UIChargePlus) })
             {
                 string path = ((CUIWindow)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(window)).GetPath();
@@ -76,10 +72,6 @@ public static class Scenes
                 Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
                     .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
             }
-            // The trace back event's button, shown while the event is open, opens its window.
-            main.UIlobby.TraceBackButton.AddComponent<BoxCollider>();
-            main.UIlobby.TraceBackButton.AddComponent<UIButton>().onClick
-                .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UITraceBack")));
             // The name label prefab carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
             main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));
@@ -162,7 +154,7 @@ public static class Scenes
             test.WaitTime = 0.25f;
         });
         // The model test scene: the fight's scene of the stage entered, and once the fight is loaded the
-        // model test character on the team leader's model beside the main PC, built and set up (Init) as a
+        // model test character on the team leader's model beside the main PC, set up by CharMaker as a
         // character is, with the fight HUD's joystick to move it.
         Engine.RegisterScene("ArtTestController", () =>
         {
@@ -176,8 +168,8 @@ public static class Scenes
         });
     }
 
-    // The model test scene's set-up: once the fight is loaded, the team leader's model with the fight's
-    // character parts and ArtTestController, initialised from the hero, one step right of the main PC.
+    // The model test scene's object: once the fight is loaded, the team leader's model one step right of
+    // the main PC, which CharMaker sets up as a character with ArtTestController.
     private static System.Collections.IEnumerator AddArtTestCharacter(TELRIRELMainController ctrl)
     {
         while (!ctrl.isLoadingCompleted)
@@ -187,13 +179,7 @@ public static class Scenes
         Hero hero = Singleton<BattleInfo>.Instance.team[0];
         GameObject go = Object.Instantiate(Resources.Load("Model/" + hero.m_HeroData.m_sModelName)) as GameObject;
         go.name = "ArtTestController";
-        go.AddComponent<CharacterAttribute>();
-        go.AddComponent<Influence>();
-        go.AddComponent<CharAnimation>();
-        ArtTestController art = go.AddComponent<ArtTestController>();
-        art.Camp = CampType.PcCamp;
-        art.Init(new CharMaker.CharCreateData { Hero = hero, skillIDs = hero.m_HeroData.m_iSkillID });
-        art.SetPosition(ctrl.MainPC.Position + Vector3.right);
+        CharMaker.SetUpCharacter<ArtTestController>(go, hero, EICtrlType.None, CampType.PcCamp).SetPosition(ctrl.MainPC.Position + Vector3.right);
     }
 
     // Removes a blank object that the prefab builder gave a field the scene leaves unset.

@@ -64,19 +64,29 @@ public static class CharMaker
         string modelName = hero.m_HeroData.m_sModelName;
         GameObject go = Object.Instantiate(Resources.Load("Model/" + modelName)) as GameObject;
         go.name = modelName;
-        AddFightComponents(go);
-        PCController pc = go.AddComponent<PCController>();
-        pc.eICtrlType = eICtrlType;
-        pc.Camp = camp;
-        CharCreateData data = new CharCreateData();
-        data.Hero = hero;
-        data.skillIDs = hero.m_HeroData.m_iSkillID;
-        pc.Init(data);
+        PCController pc = SetUpCharacter<PCController>(go, hero, eICtrlType, camp);
         if (sync && onPlayerCreated != null)
         {
             onPlayerCreated(pc, modelName, hero.m_HeroData.m_iPoseID, 0, 0, 1, eICtrlType, camp);
         }
         return go;
+    }
+
+    /// <summary>
+    /// Sets up a hero's model as a fighting character: its fight components and a controller T of
+    /// the given type and camp, initialised from the hero with its four skills.
+    /// </summary>
+    public static T SetUpCharacter<T>(GameObject go, Hero hero, EICtrlType eICtrlType, CampType camp) where T : CharController
+    {
+        AddFightComponents(go);
+        T ctrl = go.AddComponent<T>();
+        ctrl.eICtrlType = eICtrlType;
+        ctrl.Camp = camp;
+        CharCreateData data = new CharCreateData();
+        data.Hero = hero;
+        data.skillIDs = hero.m_HeroData.m_iSkillID;
+        ctrl.Init(data);
+        return ctrl;
     }
 
     /// <summary>

@@ -110,9 +110,34 @@ public class TalkManager
     }
 
     /// <summary>
-    /// Asks the server whether new lines came, sets the hints, then calls onLoaded.
+    /// Asks the server for the world lines, which are kept (the lobby's marquee scrolls them), and
+    /// whether new world and guild lines came; sets the hints, then calls onLoaded.
     /// </summary>
     public void CheckTalkHint(Action onLoaded)
+    {
+        CUIWebService.RequestWithConnectUI("player/gettalk", "{}", false, false, (WebService.CWebServiceResult result) =>
+        {
+            List<object> list = result.jsonValue.GetList();
+            if (Convert.ToString((list[0] as Dictionary<string, object>)["State"]) == "OK")
+            {
+                TalkList.Clear();
+                foreach (object line in list[1] as List<object>)
+                {
+                    TalkList.Add(new TalkData(line as Dictionary<string, object>, TalkType.Talk));
+                }
+                WorldTalkHint = _HasNewLine(TalkList, "IDReadTalkTime2");
+                Singleton<CUIManager>.Instance.UpdateHintUI(HintType.eWorldTalk);
+                Singleton<CUIManager>.Instance.UpdateHintUI(HintType.eTalk);
+            }
+            _CheckGuildTalkHint(onLoaded);
+        });
+    }
+
+    /// <summary>
+    /// Asks the server whether new guild lines came (none outside a guild), sets the hint, then
+    /// calls onLoaded.
+    /// </summary>
+    private void _CheckGuildTalkHint(Action onLoaded)
     {
         if (Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.guildid == 0)
         {
@@ -128,18 +153,12 @@ public class TalkManager
             List<object> list = result.jsonValue.GetList();
             if (Convert.ToString((list[0] as Dictionary<string, object>)["State"]) == "OK")
             {
-                // A line of another member sent after the guild lines were last read.
-                string read = PlayerPrefs.GetString("IDReadTalkTime" + Singleton<Main>.Instance.PlayerUniqueLabel);
-                DateTime readTime = GLib.GUtTime.UnixTimeToDateTime(read == string.Empty ? 0 : Convert.ToInt64(read)).Add(Singleton<Main>.Instance.ServerNowDiff());
-                GuildTalkHint = false;
+                List<TalkData> talks = new List<TalkData>();
                 foreach (object line in list[1] as List<object>)
                 {
-                    TalkData talk = new TalkData(line as Dictionary<string, object>, TalkType.Talk);
-                    if (talk.AccountID != Singleton<MainPlayer>.Instance.AccountID && talk.TalkTime > readTime)
-                    {
-                        GuildTalkHint = true;
-                    }
+                    talks.Add(new TalkData(line as Dictionary<string, object>, TalkType.Talk));
                 }
+                GuildTalkHint = _HasNewLine(talks, "IDReadTalkTime");
                 Singleton<CUIManager>.Instance.UpdateHintUI(HintType.eGuildTalk);
                 Singleton<CUIManager>.Instance.UpdateHintUI(HintType.eTalk);
             }
@@ -148,5 +167,16 @@ public class TalkManager
                 onLoaded();
             }
         });
+    }
+
+    /// <summary>
+    /// Whether a line of another player was sent after the lines were last read (the time kept
+    /// under readKey).
+    /// </summary>
+    private bool _HasNewLine(List<TalkData> talks, string readKey)
+    {
+        string read = PlayerPrefs.GetString(readKey + Singleton<Main>.Instance.PlayerUniqueLabel);
+        DateTime readTime = GLib.GUtTime.UnixTimeToDateTime(read == string.Empty ? 0 : Convert.ToInt64(read)).Add(Singleton<Main>.Instance.ServerNowDiff());
+        return talks.Exists(talk => talk.AccountID != Singleton<MainPlayer>.Instance.AccountID && talk.TalkTime > readTime);
     }
 }

@@ -13,6 +13,10 @@ public class UIFormationPVP : CUIWindow
     public List<FormationGiftSlot> Gifts = new List<FormationGiftSlot>();
     public UIButton LogBtn;
     public UIButton CloseBtn;
+    /// <summary>
+    /// Asks the server for an opponent and opens the draft against it.
+    /// </summary>
+    public UIButton MatchBtn;
 
     private List<object> m_Log = new List<object>();
 
@@ -25,6 +29,7 @@ public class UIFormationPVP : CUIWindow
     {
         LogBtn.onClick.Add(new EventDelegate(OnLogBtn));
         CloseBtn.onClick.Add(new EventDelegate(OnClose));
+        MatchBtn.onClick.Add(new EventDelegate(OnMatchBtn));
         Refresh();
     }
 
@@ -66,5 +71,22 @@ public class UIFormationPVP : CUIWindow
             log.IsPVP = false;
             log.Init(m_Log, string.Empty);
         }
+    }
+
+    /// <summary>
+    /// The draft (UIFormationPvPHeroSelect) against the opponent of arena/matchformationpvp.
+    /// </summary>
+    private void OnMatchBtn()
+    {
+        CUIWebService.RequestWithConnectUI("arena/matchformationpvp", "{}", true, true, (WebService.CWebServiceResult result) =>
+        {
+            GameObject go = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIFormationPvPHeroSelect");
+            if (go != null)
+            {
+                UIFormationPvPHeroSelect select = go.GetComponent<UIFormationPvPHeroSelect>();
+                select.eInfo = result.jsonValue.GetMap();
+                select.Init();
+            }
+        });
     }
 }

@@ -51,9 +51,19 @@ public class UILobby : MonoBehaviour
     public GameObject ActivityRedNotify;
 
     /// <summary>
-    /// The trace-back event's button, shown while the event is open.
+    /// The trace-back event's button, shown while the event is open; it opens the event's window.
     /// </summary>
-    public GameObject TraceBackButton;
+    public UIButton TraceBackButton;
+
+    /// <summary>
+    /// Opens the player card, which runs SettingUI again as it closes.
+    /// </summary>
+    public UIButton PlayerInfoButton;
+
+    /// <summary>
+    /// Opens the chat on the world talk.
+    /// </summary>
+    public UIButton TalkButton;
 
     public UIPanel LobbyHUDNamePanel;
     public GameObject LobbyHUDNamePrefab;
@@ -147,6 +157,25 @@ public class UILobby : MonoBehaviour
             }
         }));
         EnterButton.gameObject.SetActiveSafe(false);
+
+        TraceBackButton.onClick.Add(new EventDelegate(() =>
+        {
+            Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UITraceBack");
+        }));
+
+        PlayerInfoButton.onClick.Add(new EventDelegate(() =>
+        {
+            GameObject go = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PlayerInfoSetting");
+            if (go != null)
+            {
+                go.GetComponent<LobbyPlayerInfoSetting>().RefreshPlayer = SettingUI;
+            }
+        }));
+
+        TalkButton.onClick.Add(new EventDelegate(() =>
+        {
+            Singleton<MainPlayer>.Instance.TalkInformation.GetTalk(TalkButton.gameObject, true, false);
+        }));
     }
 
     /// <summary>
@@ -163,18 +192,22 @@ public class UILobby : MonoBehaviour
     }
 
     /// <summary>
-    /// Once the lobby has loaded: the gem counter shows the player's gems and follows each change
-    /// (MainPlayer.fnUpdateUI), and the mission arrow follows the missions.
+    /// Once the lobby has loaded, and again as the player card closes: the gem counter shows the
+    /// player's gems and follows each change (MainPlayer.fnUpdateUI, joined once), and the mission
+    /// arrow follows the missions.
     /// </summary>
     public void SettingUI()
     {
+        Singleton<MainPlayer>.Instance.fnUpdateUI -= RefreshMoney;
         Singleton<MainPlayer>.Instance.fnUpdateUI += RefreshMoney;
         RefreshMoney();
         MissionDirect();
         RefreshLobbyButton();
         SetIActivityRedNotifyNotify();
-        // The marquee runs in the lobby, and the notices show once a login, as the lobby first opens.
+        // The marquee runs in the lobby and scrolls the world talk, which the talk hints' check loads;
+        // the notices show once a login, as the lobby first opens.
         Singleton<CUIManager>.Instance.ShowAllMarquee();
+        Singleton<MainPlayer>.Instance.TalkInformation.CheckTalkHint(null);
         if (!Singleton<MainPlayer>.Instance.m_bBulletinShown)
         {
             Singleton<MainPlayer>.Instance.m_bBulletinShown = true;
@@ -240,7 +273,7 @@ public class UILobby : MonoBehaviour
     /// </summary>
     public void RefreshLobbyButton()
     {
-        TraceBackButton.SetActiveSafe(Singleton<MainPlayer>.Instance.traceBackOpen);
+        TraceBackButton.gameObject.SetActiveSafe(Singleton<MainPlayer>.Instance.traceBackOpen);
     }
 
     /// <summary>

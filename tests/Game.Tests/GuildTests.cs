@@ -210,7 +210,7 @@ public class GuildTests
         {
             CreateGuild(run);
             TalkManager talk = Singleton<MainPlayer>.Instance.TalkInformation;
-            run.Tap("UIGuildTalk");
+            run.Tap("TalkButton");
             HostRun.RunUntil(() => run.Screen().Contains("_text \"Count me in\""));
             run.Tap("guildBtn");
             HostRun.RunUntil(() => run.Screen().Contains("_text \"no ******* here\""));
@@ -407,7 +407,7 @@ public class GuildTests
             CreateGuild(run);
             run.Tap("BackButton");
             HostRun.Frames(30);
-            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            run.Tap("PlayerInfoButton");
             run.Tap("LeaveGuideBtn");
             run.Tap("OKBtn");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.NowGuildID() == 0);

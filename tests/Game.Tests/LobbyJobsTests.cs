@@ -11,7 +11,7 @@ public class LobbyJobsTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            run.Tap("PlayerInfoButton");
             HostRun.Frames(5);
             run.Tap("ChangeNameBtn");
             run.Type("InputText", "bad,name");
@@ -45,13 +45,17 @@ public class LobbyJobsTests
         using (HostRun run = HostRun.InLobby())
         {
             MainPlayer.Instance.GuildInformation.GuildInfor.guildid = 1001;
-            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            run.Tap("PlayerInfoButton");
             HostRun.Frames(5);
             Assert.Contains("GuildBtnLabel \"UI30009\"", run.Screen());
             run.Tap("LeaveGuideBtn");
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => MainPlayer.Instance.NowGuildID() == 0);
             Assert.Contains("GuildBtnLabel \"UI20615\"", run.Screen());
+            // The card's close runs the lobby's SettingUI again, which follows the gems only once.
+            run.Tap("PlayerInfoSetting/CloseBtn");
+            HostRun.RunUntil(() => GameObject.Find("PlayerInfoSetting") == null);
+            Assert.Single(MainPlayer.Instance.fnUpdateUI.GetInvocationList(), d => d.Target == UILobby.Instance);
         }
     }
 
@@ -183,7 +187,7 @@ public class LobbyJobsTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            run.Tap("MenuPanel/LobbyPlayerInfoSetting");
+            run.Tap("PlayerInfoButton");
             HostRun.Frames(5);
             run.Tap("PostBtn");
             HostRun.Frames(5);

@@ -83,7 +83,7 @@ public class PVPTests
                 HostRun.Frames(30);
             }
             // The draft against the match's opponent (arena/matchformationpvp): each turn ended at once (L).
-            run.Tap("UIFormationPVP/UIFormationPvPHeroSelect");
+            run.Tap("UIFormationPVP/MatchBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIFormationPvPHeroSelect>() != null);
             Assert.Equal("Rook", Object.FindObjectOfType<UIFormationPvPHeroSelect>().eGuild.text);
             for (int i = 0; i < 4; i++)

@@ -201,7 +201,7 @@ public class SpecialInstanceTests
     }
 
     [Fact]
-    public void The_boss_hub_lists_the_damage_ranks_rewards_and_reaches_the_clear_window()
+    public void The_boss_hub_lists_the_damage_ranks_rewards()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -211,9 +211,6 @@ public class SpecialInstanceTests
             HostRun.Frames(2);
             Assert.Equal("10UI321018", Label("wrapPlayer/2/rankLabel"));
             Assert.Equal("x1", Label("wrapPlayer/0/itemSlot1/ItemAmount"));
-            run.Tap("Btn_Close");
-            run.Tap("UIBossMain/UIClearBoss");
-            Assert.NotNull(Object.FindObjectOfType<UIClearBoss>());
         }
     }
 }

@@ -141,6 +141,9 @@ public class StageTests
             Assert.Equal("Welcome, heroes", Label("UIBulletin/Title"));
             run.Tap("Notice1");
             Assert.Equal("The server rests at dawn for one hour.", Label("UIBulletin/Content"));
+            // The lobby loads the world talk, whose lines of other players are new, and the marquee scrolls them.
+            HostRun.RunUntil(() => run.Screen().Contains("Label \"wanderer: Anyone for a raid?\""));
+            Assert.True(Singleton<MainPlayer>.Instance.TalkInformation.WorldTalkHint);
         }
     }
 
