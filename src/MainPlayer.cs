@@ -947,11 +947,11 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Puts a reward item into the player's hands and reports how it was turned (hero, hero chips,
-    /// stamina). A hero card gives value its hero: one not owned yet joins the player (flag1, his
+    /// Puts a reward item into the player's hands and reports how it was turned (hero, hero chips).
+    /// A hero card gives value its hero: one not owned yet joins the player (flag1, his
     /// other copies turning into his chips: flag2), for an owned one all copies turn into chips
-    /// (flag4); the callers list the chips. A stamina item (Consumables of sub type 2) is flagged
-    /// (flag3). Any other item or money is added as it is, value 0.
+    /// (flag4); the callers list the chips. Any other item (a stamina potion too) or money is added as
+    /// it is, value 0; no item here is turned into gems (flag3).
     /// </summary>
     public void ParseItem(Item item, ref int value, ref bool flag1, ref bool flag2, ref bool flag3, ref bool flag4)
     {
@@ -970,10 +970,6 @@ public class MainPlayer : Singleton<MainPlayer>
             {
                 flag4 = true;
             }
-        }
-        else if (item.Type == ItemType.Consumables && item.Item_SubType == 2)
-        {
-            flag3 = true;
         }
         else
         {

@@ -78,12 +78,15 @@ public class UIBattleStarRewardDialog : MonoBehaviour
 		ItemGrid.Reposition();
 		StarAmount.text = GotStar.ToString("00") + "/" + CheckStar.ToString("00");
 
+		// The dialog is opened again for each box: its handlers replace the last box's.
+		CloseButton.onClick.Clear();
 		CloseButton.onClick.Add(new EventDelegate(delegate() {
 			this.gameObject.SetActiveSafe(false);
 		}));
 
 		RefreshButton();
 		// The request sends the 1-based box index under "star" and the per-level star map as JSON.
+		Button.onClick.Clear();
 		Button.onClick.Add(new EventDelegate(delegate() {
 			if(GotStar >= CheckStar) {
 				Dictionary<string, string> parameters = new Dictionary<string, string>();

@@ -227,6 +227,8 @@ public class UIQuestData : MonoBehaviour
             // object compares equal to null.
             if (Progress == null)
                 return;
+            // The reply's handlers replace the cached pass's, so the button takes the gift once.
+            Button.onClick.Clear();
             MainPlayer.Instance.VipDailyGift.Clear();
             #region 取得vip setting
             Dictionary<string, object> _response = result.jsonValue.GetMap();

@@ -59,8 +59,8 @@ public class UIRelicLvR : MonoBehaviour
         {
             // The break view releases any input lock and hides leftover success or fail effects
             // from a previous level-up.
-            m_UIRelic.UnLockAll();
             NewGuide.Instance.UnlockAll();
+            m_UIRelic.UnLockAll();
             BreakGo.SetActiveSafe(true);
             LvGo.SetActiveSafe(false);
             transform.FindChild("LvUP/sfx_LV_success").gameObject.SetActive(false);
@@ -184,8 +184,8 @@ public class UIRelicLvR : MonoBehaviour
                 }));
             }, delegate()
             {
-                m_UIRelic.UnLockAll();
                 NewGuide.Instance.UnlockAll();
+                m_UIRelic.UnLockAll();
                 transform.FindChild("LvUP/sfx_LV_success").gameObject.SetActive(false);
                 transform.FindChild("LvUP/sfx_LV_fail").gameObject.SetActive(false);
                 if (newGuideOneUPBtn != null)
@@ -228,8 +228,8 @@ public class UIRelicLvR : MonoBehaviour
                 }));
             }, delegate()
             {
-                m_UIRelic.UnLockAll();
                 NewGuide.Instance.UnlockAll();
+                m_UIRelic.UnLockAll();
                 transform.FindChild("LvUP/sfx_LV_success").gameObject.SetActive(false);
                 transform.FindChild("LvUP/sfx_LV_fail").gameObject.SetActive(false);
                 int newpower = MainPlayer.Instance.Heros.GetHero(10101).GetOtherAddPower();
@@ -270,8 +270,8 @@ public class UIRelicLvR : MonoBehaviour
                     m_UIRelic.Refresh();
                 }));
             }, delegate() {
-                m_UIRelic.UnLockAll();
                 NewGuide.Instance.UnlockAll();
+                m_UIRelic.UnLockAll();
                 transform.FindChild("LvUP/sfx_LV_success").gameObject.SetActive(false);
                 transform.FindChild("LvUP/sfx_LV_fail").gameObject.SetActive(false);
                 int newpower = MainPlayer.Instance.Heros.GetHero(10101).GetOtherAddPower();

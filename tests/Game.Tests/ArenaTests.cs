@@ -211,19 +211,19 @@ public class ArenaTests
         {
             Relic relic = Singleton<MainPlayer>.Instance.relicRecord.record[1];
             Assert.True(Singleton<MainPlayer>.Instance.IsRelicHint());
-            Singleton<MainPlayer>.Instance.Dust = 100;
-            Assert.False(Singleton<MainPlayer>.Instance.IsRelicHint());
             run.Tap("MenuPanel/Relic");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
-            run.Tap("oneUPBtn");
-            Assert.NotNull(Object.FindObjectOfType<UIRelicMatApproach>());
-            Assert.Equal(1, relic.level);
-
-            Singleton<MainPlayer>.Instance.Dust = 1000;
             run.Tap("oneUPBtn");
             HostRun.RunUntil(() => relic.level == 2);
             Assert.Equal(700u, Singleton<MainPlayer>.Instance.Dust);
             Assert.Equal(5000, relic.getLevelCost());
+            Assert.False(Singleton<MainPlayer>.Instance.IsRelicHint());
+
+            // The button comes back after the level-up's animation; now the dust is too little.
+            HostRun.Frames(60);
+            run.Tap("oneUPBtn");
+            Assert.NotNull(Object.FindObjectOfType<UIRelicMatApproach>());
+            Assert.Equal(2, relic.level);
         }
     }
 
@@ -233,7 +233,6 @@ public class ArenaTests
         using (HostRun run = HostRun.InLobby())
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
-            player.SetItem("81001", 7);
             run.Tap("MenuPanel/Rune");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
             Assert.Equal("ITEM80001", Object.FindObjectOfType<UIRelicOnRune>().Lb_RelicName.text);

@@ -275,11 +275,14 @@ public class ShopTests
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
             uint gem = player.Gem;
+            int potions = player.GetItemAmountByID("50001");
             run.Tap("MenuPanel/ActivityShop");
             HostRun.RunUntil(() => IsOpen(run, "UIActivityShop"));
             Assert.Contains("m_Title \"Festival Shop\"", run.Screen());
             run.Tap("m_Wrap/Cell0/Item/Button");
             HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Contains("Small_Name \"[000000]Stamina Potion[-]\"", run.Screen());
+            Assert.Equal(potions + 2, player.GetItemAmountByID("50001"));
             Assert.Equal(gem - 50, player.Gem);
             Assert.True(player.m_ActivityShop.IsBuyed(1, 1));
         }

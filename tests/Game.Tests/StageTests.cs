@@ -55,6 +55,16 @@ public class StageTests
             Assert.True(Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 1));
             Assert.Equal("Claimed", Label("RewardDialog/ButtonLabel"));
             Assert.Equal(60, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+
+            // The dialog opened again for Box2 claims it with one request.
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.Frames(10);
+            run.Tap("RewardDialog/CloseButton");
+            run.Tap("StarReward/Box2");
+            run.Tap("RewardDialog/Button");
+            HostRun.Frames(10);
+            Assert.True(Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 2));
+            Assert.Equal(70, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
         }
     }
 
@@ -129,6 +139,15 @@ public class StageTests
             run.Tap("UIQuestData/Button");
             HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
             Assert.True(Singleton<MainPlayer>.Instance.questrecord.IsQuestClear(1));
+
+            // The refreshed tab leads with the monthly card, whose gift is now cached: taken once.
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.Frames(10);
+            run.Tap("UIQuestData/Button");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            HostRun.Frames(10);
+            Assert.Equal(gem + 20, Singleton<MainPlayer>.Instance.Gem);
         }
     }
 
