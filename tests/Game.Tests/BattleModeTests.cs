@@ -87,7 +87,7 @@ public class BattleModeTests
             HostRun.Frames(2);
             // The hard difficulty opens once the normal one is cleared.
             run.Tap("Level_2");
-            Assert.Contains("Label \"UI1007\"", run.Screen());
+            Assert.Contains("Label \"Opens at level 5.\"", run.Screen());
             run.Tap("Level_1");
             HostRun.RunUntil(() => GameObject.Find("UILevelInfo/LevelTitle") != null);
             Assert.Equal("Harvest Festival: Normal", GameObject.Find("UILevelInfo/LevelTitle").GetComponent<UILabel>().text);

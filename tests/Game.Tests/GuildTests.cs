@@ -195,7 +195,7 @@ public class GuildTests
 
             uint gem = player.Gem;
             run.Tap("_wrapcontent/0/0/_main_Btn");
-            HostRun.RunUntil(() => run.Screen().Contains("Text \"" + Localization.Get("UI20830") + "\""));
+            HostRun.RunUntil(() => run.Screen().Contains("Text \"Give Knight Card for 20 gems?\""));
             run.Tap("OKBtn");
             HostRun.RunUntil(() => player.Gem == gem - 20);
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBegging>() == null);
@@ -321,7 +321,7 @@ public class GuildTests
             run.Tap("_wrapcontent/0/_notRequest_Btn");
             run.Tap("OKBtn");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.guildgiftitem == "40000104");
-            Assert.Contains("_myrank \"" + Localization.Get("UI20767") + "\"", run.Screen());
+            Assert.Contains("_myrank \"Place 2 in line\"", run.Screen());
             HostRun.RunUntil(() => Object.FindObjectOfType<WindowDialog>() == null);
             run.Tap("_wrapcontent/0/_haveRequest_Btn");
             run.Tap("OKBtn");

@@ -151,7 +151,7 @@ public class LobbyJobsTests
             // VIP 0 buys no gold: the VIP dialog says which level does.
             MainPlayer.Instance.VIP = 0;
             run.Tap("BuyBtn");
-            HostRun.RunUntil(() => run.Screen().Contains(Localization.Get("VIPCoinRecoveryTime1Hint")));
+            HostRun.RunUntil(() => run.Screen().Contains("VIP 1 buys more gold a day."));
         }
     }
 

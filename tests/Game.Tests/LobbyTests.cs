@@ -30,7 +30,7 @@ public class LobbyTests
             run.Tap("MenuPanel/Expedition");
             HostRun.Frames(5);
             Assert.Null(GameObject.Find("UIExpedition"));
-            Assert.Contains(Singleton<CUIManager>.Instance.GetSystemLockMessage("Expedition"), run.Screen());
+            Assert.Contains("Label \"Opens at level 15.\"", run.Screen());
 
             // Pyramid's feature (IGee) is off in the stand-in's versionlist: its character is not in the town.
             Assert.Null(GameObject.Find("MotionCharacterCollecter/Pyramid"));

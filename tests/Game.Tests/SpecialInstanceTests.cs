@@ -39,7 +39,7 @@ public class SpecialInstanceTests
             Assert.Equal("UI20004[5DFF00]3", Label("UISelectDifficult/Timescount"));
             Assert.Null(GameObject.Find("Level_3"));
             run.Tap("Level_2");
-            Assert.Contains("UI1007", run.Screen());
+            Assert.Contains("Label \"Opens at level 40.\"", run.Screen());
             Assert.Null(GameObject.Find("UILevelInfo"));
 
             SendTeamToLevel(run, "Level_1", "Cave 1 The Mouth");
