@@ -120,12 +120,11 @@ public static class Scenes
             ctrl.pvpPCOtherPos = new Vector3(-6f, 0f, -6f);
             ctrl.pvpEnemyOtherPos = new Vector3(6f, 0f, 6f);
             // The characters, the chest and the tutorial are made at run time, not set in the scene.
-            Unset(ctrl.MainPC);
             Unset(ctrl.Friend);
             Unset(ctrl.SelectedChest);
             Unset(ctrl.TutorialState);
             Unset(ctrl.SaveController);
-            ctrl.MainPC = ctrl.Friend = null;
+            ctrl.Friend = null;
             ctrl.SelectedChest = null;
             ctrl.TutorialState = null;
         };

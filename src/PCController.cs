@@ -1603,6 +1603,9 @@ public class PCController : CharController
                         PlayHitSounds();
                     }
 
+                    // The portrait shows the HP that the hit left.
+                    UpdateCurrentHUDStatus();
+
                 }
                 break;
             case InterActType.HEAL:

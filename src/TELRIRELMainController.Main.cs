@@ -308,11 +308,7 @@ public partial class TELRIRELMainController : Scene3D
             pc.TeamIndex = iCtrlManager.PlayerTeam.Count;
             iCtrlManager.AddController(pc);
             battle.team.Add(hero);
-            if (MainPC == null)
-            {
-                MainPC = pc;
-            }
-            else
+            if (pc != MainPC)
             {
                 pc.gameObject.SetActive(false);
             }
@@ -520,7 +516,10 @@ public partial class TELRIRELMainController : Scene3D
     #endregion
 
     #region Characters
-    public PCController MainPC;
+    /// <summary>
+    /// The hero in the team's first slot, the one the player commands (ChangePC swaps him in).
+    /// </summary>
+    public PCController MainPC { get { return iCtrlManager != null && iCtrlManager.PlayerTeam.Count > 0 ? iCtrlManager.PlayerTeam[0] as PCController : null; } }
     public PCController Friend;
     public ChestController SelectedChest;
     public FormationType[] pFormationType = new FormationType[3];
@@ -723,7 +722,6 @@ public partial class TELRIRELMainController : Scene3D
     /// </summary>
     public void CreatePVP2Char(int count)
     {
-        MainPC = null;
         CreateMainPC();
         EXCreateEnemyPlayers();
         SetPVPPlayerPos();

@@ -29,6 +29,9 @@ public class BattleTests
             int hp = main.MainPC.CharAttr.HP;
             HostRun.RunUntil(() => main.MainPC.CharAttr.HP < hp);
             Assert.Equal(10010101, main.Round);
+            // The hit shows on his portrait; the members off the field take none of it.
+            Assert.Contains("hpLabel \"" + main.MainPC.CharAttr.HP + "/" + main.MainPC.CharAttr.MaxHP + "\"", run.Screen());
+            Assert.All(main.iCtrlManager.PCTeam, pc => Assert.True(pc == main.MainPC || pc.CharAttr.HP == pc.CharAttr.MaxHP));
 
             // With the auto button the hero fights back; the room cleared, he walks out by its open
             // exit into the next room, and wins its round and the stage with it.
