@@ -318,6 +318,8 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_BasePagePanel", go =>
             {
                 HUDGameUI ui = go.GetComponent<HUDGameUI>();
+                // The stages' QTE prompts: the fight's loading makes their HUDQTEEvent (the field stays empty).
+                ui.NeedQTEEvent = true;
                 Hide(ui.DeadMessageCountdown, ui.HUDQuickResume, ui.HUDSelectBtn, ui.pMovieScreen, ui.pHUDGuildCopies, ui.pUILive2D,
                     ui.HUD_ResistBreak, ui.pVictory, ui.pLose, ui.pFinish, ui.RedScreen);
             }
@@ -606,7 +608,7 @@ public static class Prefabs
     };
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
-    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone", "HUDGameUI.m_GamePad",
+    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone", "HUDGameUI.m_GamePad", "HUDGameUI.QTEEvent",
         // A building of the fight is synchronised only in a networked fight, which makes its copy.
         "IController.networking" };
 

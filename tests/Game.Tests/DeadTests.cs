@@ -71,7 +71,17 @@ public class DeadTests
             TELRIRELMainController main = TELRIRELMainController.Instance;
             Assert.Equal(100102, main.LevelID);
             FightOnAuto(run);
-            // The Ogre of the second round fells the whole team: the dead dialog offers the first revive.
+            // The Ogre's blow (its pose's QTE frame) brings up a prompt that slows the fight; the host has
+            // no touch screen, so it ends unmet and the time scale comes back.
+            float scale = Time.timeScale;
+            HostRun.RunUntil(() => main.GameUI.QTEEvent != null && main.GameUI.QTEEvent.currentQTE != null && main.GameUI.QTEEvent.currentQTE.gameObject.activeSelf);
+            HUDQTE qte = main.GameUI.QTEEvent.currentQTE;
+            Assert.Equal(HUDQTE.QTE_Type.MutiPress, qte.Type);
+            Assert.Equal(0.5f, Time.timeScale);
+            HostRun.RunUntil(() => Time.timeScale == scale);
+            Assert.False(qte.Succeed);
+            Assert.False(qte.gameObject.activeSelf);
+            // The Ogre of the second round fells the team, one hero after another: the dead dialog offers the first revive.
             HostRun.RunUntil(() => main.IsAllPlayersDead && GameObject.Find("WindowDialog") != null);
             Assert.Equal(10010202, main.Round);
             Assert.True(main.IsAllPlayersDead);

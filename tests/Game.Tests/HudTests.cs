@@ -145,18 +145,6 @@ public class HudTests
             Assert.False(ui.EnableCharacterMove);
             Assert.False(ui.m_GamePad._pButtonsRapidFire[1].GetSceneEnabling().Enable);
 
-            // A QTE prompt slows the fight while it waits for its touch; the host has no touch screen, so
-            // it ends unmet and the time scale comes back.
-            ui.InitQTEEvent();
-            ui.AddQTE(HUDQTE.QTE_Type.MutiPress, 0f, 0f, 3, 0.1f, 0.5f, 0f, 0f, 0.5f);
-            HUDQTE qte = ui.QTEEvent.currentQTE;
-            Assert.Equal(HUDQTE.QTE_Type.MutiPress, qte.Type);
-            Assert.True(qte.gameObject.activeSelf);
-            Assert.Equal(0.5f, Time.timeScale);
-            HostRun.RunUntil(() => Time.timeScale == 1f);
-            Assert.False(qte.Succeed);
-            Assert.False(qte.gameObject.activeSelf);
-
             // A picked-up item counts on the reward board (the stage drops one); a dropped treasure shows
             // its name.
             ui.ShowGainInfo(GainInfo.EGainInfoType.Item, 2);
