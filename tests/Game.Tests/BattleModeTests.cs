@@ -7,7 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class BattleModeTests
 {
-    private static TELRIRELMainController Fight()
+    internal static TELRIRELMainController Fight()
     {
         HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
         return TELRIRELMainController.Instance;
@@ -18,7 +18,7 @@ public class BattleModeTests
         return DeadTests.EnterStage(levelID);
     }
 
-    private static UIBattleReward Reward()
+    internal static UIBattleReward Reward()
     {
         HostRun.RunUntil(() => Object.FindObjectOfType<UIBattleReward>() != null && Object.FindObjectOfType<UIBattleReward>().OKBtn.gameObject.activeSelf);
         return Object.FindObjectOfType<UIBattleReward>();
@@ -313,13 +313,16 @@ public class BattleModeTests
         using (HostRun run = HostRun.InLobby())
         {
             run.Tap("MenuPanel/UIIGee");
-            run.Tap("_btn1");
+            run.Tap("_btn2");
             TELRIRELMainController main = Fight();
             Assert.IsType<FightingBehavior.Pyramid>(main.manager);
+            // The second floor is fought as itself, in the floors' dungeon.
+            Assert.Equal(700002, main.LevelID);
+            Assert.Equal("7000011", main.Dungeon.CurrentRoom.RoomID);
             run.Tap("AutoBtn");
             UIBattleReward reward = Reward();
-            Assert.Equal("90", reward.GoldLabel.text);
-            Assert.Equal(1, Singleton<MainPlayer>.Instance.GetStageRecordData(700001, "Clear"));
+            Assert.Equal("100", reward.GoldLabel.text);
+            Assert.Equal(1, Singleton<MainPlayer>.Instance.GetStageRecordData(700002, "Clear"));
         }
     }
 

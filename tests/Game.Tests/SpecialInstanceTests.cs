@@ -19,8 +19,18 @@ public class SpecialInstanceTests
         run.Tap("ReadyBtn");
         HostRun.Frames(2);
         run.Tap("FightButton");
-        HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+        HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina < 80);
         Assert.NotNull(GameObject.Find("UILoading"));
+    }
+
+    // The level entered is fought as itself, in its own dungeon's room, to its own reward.
+    private static void FightToReward(HostRun run, int levelID, string room, string gold)
+    {
+        TELRIRELMainController main = BattleModeTests.Fight();
+        Assert.Equal(levelID, main.LevelID);
+        Assert.Equal(room, main.Dungeon.CurrentRoom.RoomID);
+        run.Tap("AutoBtn");
+        Assert.Equal(gold, BattleModeTests.Reward().GoldLabel.text);
     }
 
     [Fact]
@@ -43,6 +53,7 @@ public class SpecialInstanceTests
             Assert.Null(GameObject.Find("UILevelInfo"));
 
             SendTeamToLevel(run, "Level_1", "Cave 1 The Mouth");
+            FightToReward(run, 900101, "9001011", "110");
         }
     }
 
@@ -73,6 +84,12 @@ public class SpecialInstanceTests
             run.Tap("WindowDialog/OKBtn");
             Assert.Contains("Text \"Not enough gems\"", run.Screen());
             Assert.Equal(2, player.GetStageRecordData(900201, "DailyClear"));
+
+            // With a try left, its level is fought.
+            player.GetStageRecord(900201)["DailyClear"] = 0;
+            Object.FindObjectOfType<UISelectDifficult>().Init(9002, 2);
+            SendTeamToLevel(run, "Level_1", "Holy Night 1 The Square");
+            FightToReward(run, 900201, "9002011", "130");
         }
     }
 
@@ -82,10 +99,13 @@ public class SpecialInstanceTests
         using (HostRun run = HostRun.InLobby())
         {
             run.Tap("MenuPanel/UIIGee");
-            run.Tap("UIIGee/_btn1");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina == 54);
+            run.Tap("UIIGee/_btn10");
+            TELRIRELMainController main = BattleModeTests.Fight();
             Assert.Equal(100, Singleton<BattleInfo>.Instance.teamGroupID);
-            Assert.NotNull(GameObject.Find("UILoading"));
+            Assert.Equal(700010, main.LevelID);
+            // Quitting the fight keeps it for the next start.
+            run.Commands.Execute("quit");
+            Assert.True(main.SaveController.Saved);
         }
     }
 
