@@ -271,6 +271,8 @@ public static class Prefabs
         },
         // The opponent's portraits in PVP are made as the player's are.
         { "UILocal/Prefabs/HUD_EnemyPlayerStats", go => s_setup["UILocal/Prefabs/HUD_PlayerStats"](go) },
+        // The leader's arrow places itself by the signpost's own projection.
+        { "UILocal/Prefabs/HUD_Signpost", go => go.GetComponent<LeaderArrow2>().worldToScreenTrans = go.GetComponent<WorldToScreenTrans>() },
         { "Table/BscJsonContainer", go =>
             {
                 // The container lists the BSC texts of the poses, Table/Bsc/*.
@@ -608,7 +610,7 @@ public static class Prefabs
     };
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
-    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone", "HUDGameUI.m_GamePad", "HUDGameUI.QTEEvent",
+    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone", "HUDGameUI.m_GamePad", "HUDGameUI.QTEEvent", "LeaderArrow2.worldToScreenTrans",
         // A building of the fight is synchronised only in a networked fight, which makes its copy.
         "IController.networking" };
 
