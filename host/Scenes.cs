@@ -106,8 +106,8 @@ public static class Scenes
             ctrl.edMaxEnemyLimit = 10;
             // The ARAM lane's bases (each camp's heroes and lane armies start there) and the mine
             // battle's places either side of the rune.
-            TELRIRELMainController.aramPCPos = new[] { new Vector3(-1f, 0f, -12f), new Vector3(1f, 0f, -12f) };
-            TELRIRELMainController.aramEnemyPos = new[] { new Vector3(-1f, 0f, 12f), new Vector3(1f, 0f, 12f) };
+            TELRIRELMainController.aramPCPos = new[] { new Vector3(-3f, 0f, -12f), new Vector3(3f, 0f, -12f) };
+            TELRIRELMainController.aramEnemyPos = new[] { new Vector3(-3f, 0f, 12f), new Vector3(3f, 0f, 12f) };
             TELRIRELMainController.aramArmyPos = new[] { new Vector3(0f, 0f, -11f), new Vector3(0f, 0f, 11f) };
             TELRIRELMainController.minePCPos = new[] { new Vector3(-0.5f, 0f, -1.5f), new Vector3(0.5f, 0f, -1.5f) };
             TELRIRELMainController.mineEnemyPos = new[] { new Vector3(-0.5f, 0f, 1.5f), new Vector3(0.5f, 0f, 1.5f) };

@@ -91,11 +91,12 @@ public class CharAI : iAI
     }
 
     /// <summary>
-    /// Where to walk to reach the scene object picked first.
+    /// Where to walk to reach the object targeted (a building, a treasure or a chest), the place its
+    /// FindObject measures to.
     /// </summary>
     protected Vector3 GetDobjectPosition(ref Grid grid)
     {
-        return PrioritySceneObject.TargetPosition(m_CharControl);
+        return Target.FindTargetPosition(m_CharControl);
     }
 
     protected Vector3 GetFocusPosition()

@@ -497,9 +497,11 @@ public class PauseController : MonoBehaviour
 
     public void ResetTimeScale()
     {
-        // Pause wins and gives 0. Otherwise the fast-forward factor applies, so 2 runs at double
-        // speed.
-        Time.timeScale = IsPauseGame ? 0f : 1f * ARAMFsatForwardSpeed;
+        // Pause wins and gives 0. Otherwise auto-battle runs at its speed (which SpecialPauseCtrl
+        // sets to the fast-forward speed while it catches up), else the fast-forward factor
+        // applies, so 2 runs at double speed.
+        TELRIRELMainController main = TELRIRELMainController.Instance;
+        Time.timeScale = IsPauseGame ? 0f : (main != null && main.IsAutoBattle ? main.VIPspeedReal : ARAMFsatForwardSpeed);
     }
 
     public void ResetPhysicsTime()

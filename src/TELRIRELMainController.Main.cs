@@ -584,7 +584,8 @@ public partial class TELRIRELMainController : Scene3D
         return true;
     }
 
-    public bool IsAllMonstersDead { get { return AllDead(iCtrlManager.Monster); } }
+    // In ARAM the fight's enemies are the whole enemy camp: its heroes, lane armies and buildings.
+    public bool IsAllMonstersDead { get { return AllDead(IsARAMmode ? iCtrlManager.EnemyCampGroup : iCtrlManager.Monster); } }
     public bool IsAllMinionsDead { get { return AllDead(iCtrlManager.MonsterMinion); } }
     public bool IsAllPlayersDead { get { return AllDead(iCtrlManager.PlayerTeam); } }
     public bool IsAllEnemyPlayersDead { get { return AllDead(iCtrlManager.EnemyTeam); } }
@@ -595,7 +596,13 @@ public partial class TELRIRELMainController : Scene3D
     public bool VIPAutoOpenChest;
     public bool AutoPickMoney;
     public float VIPspeed = 1f;
-    public float VIPspeedReal = 1f;
+    float _VIPspeedReal = 1f;
+    /// <summary>
+    /// The auto-battle's real speed (SetAutoSpeed): the fight runs at it while auto-battle is on
+    /// (PauseController.ResetTimeScale).
+    /// </summary>
+    public float VIPspeedReal { get { return _VIPspeedReal; } set { _VIPspeedReal = value; PauseController.Instance.ResetTimeScale(); } }
+    public bool IsAutoBattle { get { return autoAIEnable[(int)EAutoAIEnable.AutoBtn]; } }
 
     bool[] autoAIEnable = new bool[(int)EAutoAIEnable.Max];
 
@@ -603,6 +610,7 @@ public partial class TELRIRELMainController : Scene3D
     {
         autoAIEnable[(int)eAutoAIEnable] = value;
         RefreshAutoAIEnable();
+        PauseController.Instance.ResetTimeScale();
     }
 
     /// <summary>

@@ -30,9 +30,18 @@ public class AramTests
             Assert.False(main.iCtrlManager.DObjects[0].CanInterAct);
             Assert.Equal(2, main.iCtrlManager.EnemyTeam.Count);
             Assert.True(main.iCtrlManager.EnemyTeam[0].gameObject.activeSelf);
+            // Both teams and the lane armies fight on their AI (the main hero too, on auto-battle):
+            // a fallen hero scores for the other side.
+            run.Tap("AutoBtn");
+            HUDARAMInfo hud = main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
+            HostRun.RunUntil(() => hud.leftScoreLabel.text != "0" || hud.rightScoreLabel.text != "0");
             // At the time limit the scores decide (a tie goes by the damage dealt); the loser's core
             // falls, the result is sent (arena/clearAram: the reward, the new score) and shown.
+            FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
             HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null && Object.FindObjectOfType<ItemRewardDialog>() != null);
+            Assert.NotEqual(0, aram.pcScore[0] + aram.enemyScore[0]);
+            if (aram.pcScore[0] != aram.enemyScore[0])
+                Assert.Equal(aram.pcScore[0] > aram.enemyScore[0] ? BattleInfo.PVPtype.win : BattleInfo.PVPtype.lose, Singleton<BattleInfo>.Instance.pvptype);
             UIARAMResult result = Object.FindObjectOfType<UIARAMResult>();
             Assert.Equal(Singleton<BattleInfo>.Instance.pvptype == BattleInfo.PVPtype.win, result.m_LeftResult.m_Win.activeSelf);
             Assert.Equal(Singleton<BattleInfo>.Instance.pvptype == BattleInfo.PVPtype.win ? "+20" : "-10", result.m_Score.text);

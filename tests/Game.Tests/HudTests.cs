@@ -100,6 +100,11 @@ public class HudTests
             run.Tap("AutoBtn");
             Assert.Equal(2, Singleton<Option>.Instance.autoFightingSpeed);
             Assert.Equal(1.5f, main.VIPspeedReal);
+            // The fight runs at that speed: ten frames of 1/30 s move its clock by 1.5 times 1/3 s.
+            Assert.Equal(1.5f, Time.timeScale);
+            float start = Time.time;
+            HostRun.Frames(10);
+            Assert.Equal(0.5f, Time.time - start, 3);
 
             // Speed 3 needs VIP 2: the notice, back to speed 1, and auto-battle off.
             run.Tap("AutoBtn");
@@ -107,6 +112,7 @@ public class HudTests
             Assert.Equal(1, Singleton<Option>.Instance.autoFightingSpeed);
             Assert.Equal(1f, main.VIPspeedReal);
             Assert.False(Singleton<Option>.Instance.autoFightingEnabled);
+            Assert.Equal(1f, Time.timeScale);
         }
     }
 
