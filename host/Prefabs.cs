@@ -180,6 +180,20 @@ public static class Prefabs
                 }
             }
         },
+        { "UILocal/Prefabs/Guild/UIGuildFree", go =>
+            {
+                // The guild list is a vertical wrap (indices 0 down) in the scroll view, four rows.
+                UIGuildFree free = go.GetComponent<UIGuildFree>();
+                UIScrollView view = free._scrollview.AddComponent<UIScrollView>();
+                view.movement = UIScrollView.Movement.Vertical;
+                free._grid.transform.parent = free._scrollview.transform;
+                for (int i = 0; i < 4; i++)
+                {
+                    Build(free._grid.gameObject, "Cell" + i, typeof(UIGuildList)).transform.localPosition = new Vector3(0f, -i * free._grid.itemSize, 0f);
+                }
+                Clip(view, free._grid, 4);
+            }
+        },
         { "UILocal/Prefabs/Shop/UIGift", go =>
             {
                 // The gift list is a vertical wrap in the scroll view (indices 0 down) whose ten cells are the
@@ -413,10 +427,12 @@ public static class Prefabs
         { "UILocal/Prefabs/UIAVG", new[] { ("_confirm_Btn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/UIVIPPost", new[] { ("content/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },
-        { "UILocal/Prefabs/UISelectServer", new[] { ("ServerGrid/0", (Type)null), ("ServerGrid/0/Button", typeof(UIButton)),
-            ("ServerGrid/0/Button/Server", typeof(UILabel)), ("ServerGrid/0/Button/Status", typeof(UILabel)), ("ServerGrid/1", null),
-            ("ServerGrid/1/Button", typeof(UIButton)), ("ServerGrid/1/Button/Server", typeof(UILabel)), ("ServerGrid/1/Button/Status", typeof(UILabel)),
-            ("AreaGrid/0", typeof(UIButton)), ("AreaGrid/0/Server", typeof(UILabel)), ("AreaGrid/1", typeof(UIButton)), ("AreaGrid/1/Server", typeof(UILabel)) } },
+        // Each grid stands in its page.
+        { "UILocal/Prefabs/UISelectServer", new[] { ("m_goServer/ServerGrid", (Type)null), ("m_goServer/ServerGrid/0", null), ("m_goServer/ServerGrid/0/Button", typeof(UIButton)),
+            ("m_goServer/ServerGrid/0/Button/Server", typeof(UILabel)), ("m_goServer/ServerGrid/0/Button/Status", typeof(UILabel)), ("m_goServer/ServerGrid/1", null),
+            ("m_goServer/ServerGrid/1/Button", typeof(UIButton)), ("m_goServer/ServerGrid/1/Button/Server", typeof(UILabel)), ("m_goServer/ServerGrid/1/Button/Status", typeof(UILabel)),
+            ("m_goArea/AreaGrid", null), ("m_goArea/AreaGrid/0", typeof(UIButton)), ("m_goArea/AreaGrid/0/Server", typeof(UILabel)), ("m_goArea/AreaGrid/1", typeof(UIButton)),
+            ("m_goArea/AreaGrid/1/Server", typeof(UILabel)) } },
         { "UILocal/Prefabs/SelectIcon", new[] { ("scrollviewpanel", typeof(UIScrollView)), ("WrapContent/Row0", typeof(IconGridCtrl)),
             ("WrapContent/Row0/Icon1", typeof(HeadIcon)), ("WrapContent/Row0/Icon2", typeof(HeadIcon)), ("WrapContent/Row0/Icon3", typeof(HeadIcon)), ("WrapContent/Row0/Icon4", typeof(HeadIcon)) } },
         { "UILocal/Prefabs/UIHeroView", HeroViewChildren() },
@@ -653,6 +669,13 @@ public static class Prefabs
         { (typeof(UIGuildGiftDetail), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftAssignListItem), 3, 0) },
     };
 
+    // Components whose parts stand under one of their own objects, by component: that object's field.
+    private static readonly Dictionary<Type, string> s_contents = new Dictionary<Type, string>
+    {
+        { typeof(PVPLogSlot), "go" },
+        { typeof(UIHeroItem), "ItemContent" },
+    };
+
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
     // the field holding that input, or null where the code reads the label alone.
     private static readonly Dictionary<(Type, string), string> s_inputLabels = new Dictionary<(Type, string), string>
@@ -854,6 +877,7 @@ public static class Prefabs
                             }
                         }
                         f.SetValue(c, grid.AddComponent(f.FieldType));
+                        Clip(view, (UIWrapContent)f.GetValue(c), cells.Item3);
                     }
                     else if (f.FieldType == typeof(GameObject) && s_fieldComponents.TryGetValue((t, f.Name), out component))
                     {
@@ -899,6 +923,11 @@ public static class Prefabs
                         GameObject child = named != null ? named.gameObject : Build(go, f.Name);
                         Component part = child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType);
                         f.SetValue(c, part);
+                        if (part is UINumberAnimation && child.GetComponent<UILabel>() == null)
+                        {
+                            // A number animation counts on its object's label.
+                            child.AddComponent<UILabel>();
+                        }
                         string load;
                         if (part is UILoadCommon && s_loads.TryGetValue(t.Name + "." + f.Name, out load))
                         {
@@ -936,6 +965,19 @@ public static class Prefabs
                     }
                 }
             }
+            string content;
+            if (s_contents.TryGetValue(t, out content))
+            {
+                // The parts stand under the object that the code shows and hides.
+                Transform holder = ((GameObject)t.GetField(content).GetValue(c)).transform;
+                foreach (Transform part in go.transform.Cast<Transform>().ToArray())
+                {
+                    if (part != holder)
+                    {
+                        part.parent = holder;
+                    }
+                }
+            }
             foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
             {
                 if (input.Key.Item1 == t)
@@ -963,6 +1005,13 @@ public static class Prefabs
             }
         }
         return null;
+    }
+
+    // A scroll view's clip region around the cells of its vertical wrap (indices 0 down), so that laying its
+    // content out moves none of them out of view.
+    public static void Clip(UIScrollView view, UIWrapContent wrap, int cells)
+    {
+        view.panel.baseClipRegion = new Vector4(0f, -(cells - 1) * wrap.itemSize * 0.5f, wrap.itemSize, cells * wrap.itemSize);
     }
 
     private static bool IsAbove(GameObject go, Type type)

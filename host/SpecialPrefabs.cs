@@ -72,8 +72,9 @@ public static class SpecialPrefabs
                 ActivityQuestSlot slot = row.GetComponent<ActivityQuestSlot>();
                 if (slot != null)
                 {
-                    // A row's button sits under its shown part, its VIP label in a frame of its own.
+                    // A row's button (with its label) sits under its shown part, its VIP label in a frame of its own.
                     slot.m_btn.transform.parent = slot.showgo.transform;
+                    slot.m_btnLabel.transform.parent = slot.m_btn.transform;
                     slot.Vip.transform.parent = Prefabs.Build(slot.showgo, "VipFrame").transform;
                     slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
                 }
@@ -128,6 +129,16 @@ public static class SpecialPrefabs
             Prefabs.Build(tab, "Label", typeof(UILabel));
             Prefabs.Build(tab, "Notify", typeof(CUIHint));
         }
+        // The quest list's template row, which ShowQuest copies: its name, reward grid, button with its label,
+        // state and progress.
+        back.m_QuestScroll.movement = UIScrollView.Movement.Vertical;
+        back.m_QuestWrap.transform.parent = back.m_QuestScroll.transform;
+        GameObject row = Prefabs.Build(back.m_QuestWrap.gameObject, "Row0");
+        Prefabs.Build(row, "Name", typeof(UILabel));
+        Prefabs.Build(row, "Grid", typeof(UIGrid));
+        Prefabs.Build(Prefabs.Build(row, "Button", typeof(UIButton)), "Label", typeof(UILabel));
+        Prefabs.Build(row, "State", typeof(UILabel));
+        Prefabs.Build(row, "Progress", typeof(UILabel));
         foreach (UILoadCommon place in back.m_RewardItemParent)
         {
             Prefabs.Build(place.gameObject, "ItemSlot", typeof(ItemSlot));

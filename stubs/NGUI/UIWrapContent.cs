@@ -74,11 +74,12 @@ public class UIWrapContent : MonoBehaviour
         return minIndex == maxIndex || (minIndex <= realIndex && realIndex <= maxIndex);
     }
 
-    // Lays the cells out afresh and fills every one of them.
+    // Lays the cells out afresh and fills every one of them; as NGUI's first wrap does, the cells in range
+    // show again after their filling.
     public void Init()
     {
         SortBasedOnScrollMovement();
-        Reset();
+        FillAll(true);
     }
 
     // Fills every cell again where it stands.
@@ -88,9 +89,14 @@ public class UIWrapContent : MonoBehaviour
         {
             SortBasedOnScrollMovement();
         }
+        FillAll(false);
+    }
+
+    private void FillAll(bool show)
+    {
         for (int i = 0; i < mChildren.Count; ++i)
         {
-            UpdateItem(mChildren[i], i);
+            UpdateItem(mChildren[i], i, show);
         }
         UpdateScale();
     }
@@ -168,12 +174,14 @@ public class UIWrapContent : MonoBehaviour
                 continue;
             }
             t.localPosition = pos;
-            UpdateItem(t, i);
+            UpdateItem(t, i, true);
         }
         UpdateScale();
     }
 
-    private void UpdateItem(Transform item, int wrapIndex)
+    // With show, a cell in range shows after onInitializeItem even where that hid it, as NGUI's culling
+    // shows the cells in view after each wrap.
+    private void UpdateItem(Transform item, int wrapIndex, bool show)
     {
         int realIndex = IndexOf(item);
         if (!InRange(realIndex))
@@ -188,6 +196,10 @@ public class UIWrapContent : MonoBehaviour
         if (onInitializeItem != null)
         {
             onInitializeItem(item.gameObject, wrapIndex, realIndex);
+        }
+        if (show && cullContent)
+        {
+            item.gameObject.SetActive(true);
         }
     }
 

@@ -139,6 +139,7 @@ namespace UnityEngine
             copy.layer = source.layer;
             copy.speed = source.speed;
             copy.wrapMode = source.wrapMode;
+            copy.QueuedClone = true;
             m_states.Add(copy);
             if (queue == QueueMode.PlayNow || !isPlaying)
             {
@@ -156,8 +157,11 @@ namespace UnityEngine
             List<AnimationEvent> passed = new List<AnimationEvent>();
             foreach (AnimationState state in m_states.ToArray())
             {
+                state.Settle();
                 state.CollectEvents(passed);
             }
+            // Unity deletes a queued clone once it has played.
+            m_states.RemoveAll(state => state.Deleted);
             foreach (AnimationEvent evt in passed)
             {
                 bool received = false;

@@ -18,6 +18,7 @@ namespace UnityEngine
         private float m_sampled = -1f;
         // Ended by itself with events up to its end not fired yet.
         private bool m_endPending;
+        private bool m_deleted;
 
         internal AnimationState(Animation animation, AnimationClip clip, string name)
         {
@@ -103,10 +104,41 @@ namespace UnityEngine
             set { time = value * length; }
         }
 
-        // A state in a condition is true while it exists, as Unity's tracked references are.
+        // A state in a condition is true while it exists, as Unity's tracked references are; a deleted one
+        // (a queued clone that has played) equals null.
         public static implicit operator bool(AnimationState state)
         {
-            return (object)state != null;
+            return (object)state != null && !state.m_deleted;
+        }
+
+        public static bool operator ==(AnimationState a, AnimationState b)
+        {
+            bool aLive = a;
+            bool bLive = b;
+            return aLive && bLive ? ReferenceEquals(a, b) : aLive == bLive;
+        }
+
+        public static bool operator !=(AnimationState a, AnimationState b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object other)
+        {
+            return this == other as AnimationState;
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        // A copy made by CrossFadeQueued, which Unity deletes once it has played to its end.
+        internal bool QueuedClone { get; set; }
+
+        internal bool Deleted
+        {
+            get { return m_deleted; }
         }
 
         private float Elapsed
@@ -116,7 +148,7 @@ namespace UnityEngine
 
         // The clock runs: a Once (or Default) state stops when it reaches its end, as Unity stops it;
         // ClampForever holds, Loop and PingPong go on.
-        private void Settle()
+        internal void Settle()
         {
             if (!m_enabled)
             {
@@ -129,6 +161,7 @@ namespace UnityEngine
                 Stop();
                 m_sampled = sampled;
                 m_endPending = true;
+                m_deleted = QueuedClone;
             }
         }
 

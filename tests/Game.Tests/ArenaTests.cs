@@ -37,7 +37,7 @@ public class ArenaTests
             run.Tap("LogBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIPVPLog>() != null);
             HostRun.Frames(2);
-            run.Tap("Slot0/revengeBtn");
+            run.Tap("Slot0/go/revengeBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<PVPOpponentInfo>() != null);
             PVPOpponentInfo info = Object.FindObjectOfType<PVPOpponentInfo>();
             Assert.Equal("Rook", info.Namelb.text);
@@ -168,6 +168,12 @@ public class ArenaTests
             string screen = run.Screen();
             Assert.Contains("m_Attr \"UI262017\"\n          m_Value \"+0\"", screen);
             Assert.DoesNotContain("m_Attr \"UI262015\"\n          m_Value \"+0\"", screen);
+
+            // The hero choice lists the heroes; the second takes the first place (chess_board/setherochessboard).
+            run.Tap("objectlist0/_addHero_Btn");
+            run.Tap("slot2/m_Icon/m_Button");
+            run.Tap("confirm_Btn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.ChessBoardList.GetChessBoardPosHero(1) == 10201);
         }
     }
 

@@ -46,7 +46,11 @@ public class GuildTests
         using (HostRun run = HostRun.InLobby())
         {
             OpenGuildList(run);
-            Assert.Contains("_guild_Name \"Wolves\"", run.Screen());
+            string list = run.Screen();
+            foreach (string name in new[] { "Knights", "Dragons", "Elders", "Wolves" })
+            {
+                Assert.Contains("_guild_Name \"" + name + "\"", list);
+            }
             run.Tap("_create_Btn");
             run.Tap("_create_CreateGuild_Btn");
             run.Tap("OKBtn");
@@ -143,6 +147,8 @@ public class GuildTests
             HostRun.RunUntil(() => guild.GuildMemberList.Count == 1);
             HostRun.Frames(5);
             Assert.Contains("_name \"player1\"", run.Screen());
+            // The guild's home lists its one member too.
+            Assert.Contains(" Name \"player1\"", run.Screen());
 
             run.Tap("_join_Btn");
             HostRun.RunUntil(() => run.Screen().Contains("_name \"newcomer3\""));

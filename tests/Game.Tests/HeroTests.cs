@@ -59,6 +59,10 @@ public class HeroTests
             HostRun.Frames(10);
             Assert.Equal(4, player.GetItemAmountByID(30001));
             Assert.True(knight.Power > power);
+            // The power change shows UIForce, which closes once its count has run.
+            Assert.NotNull(Object.FindObjectOfType<UIForce>());
+            HostRun.Frames(60);
+            Assert.Null(Object.FindObjectOfType<UIForce>());
 
             run.Tap("RankUpButton");
             HostRun.RunUntil(() => knight.m_listEquipment.TrueForAll(e => e.m_bEquip));

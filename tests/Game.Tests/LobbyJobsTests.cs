@@ -246,6 +246,8 @@ public class LobbyJobsTests
 
             run.Tap("SelectButton");
             Assert.Contains("RecentServerName \"Local - Local\"", run.Screen());
+            // The server page lists the servers alone, not the area grid's buttons.
+            Assert.DoesNotContain("Server \"\"", run.Screen());
             run.Tap("ServerGrid/0/Button");
             Assert.Contains("ServerName \"Local\"", run.Screen());
 

@@ -154,6 +154,12 @@ public class SpecialInstanceTests
             run.Tap("m_RewardBuyButton");
             Assert.Contains("Text \"Not enough gems\"", run.Screen());
             Assert.False(Singleton<MainPlayer>.Instance.traceBackBuy);
+
+            // The login and charge tabs list their quests.
+            run.Tap("Tab1");
+            Assert.NotNull(GameObject.Find("m_QuestWrap/Row0"));
+            run.Tap("Tab2");
+            Assert.Equal("(0/0)", Label("m_QuestWrap/Row0/Progress"));
         }
     }
 

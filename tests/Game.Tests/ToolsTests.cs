@@ -115,8 +115,11 @@ public class ToolsTests
         {
             run.Commands.Execute("load SFXTest");
             HostRun.RunUntil(() => GameObject.Find("Character/SFX(Clone)") != null);
+            GameObject first = GameObject.Find("Character/SFX(Clone)");
             HostRun.Frames(40);
-            Assert.Null(GameObject.Find("Character/SFX(Clone)"));
+            Assert.True(first == null);
+            // The pose plays again, and its effect with it.
+            HostRun.RunUntil(() => GameObject.Find("Character/SFX(Clone)") != null);
         }
     }
 
