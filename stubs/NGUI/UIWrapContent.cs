@@ -21,9 +21,11 @@ public class UIWrapContent : MonoBehaviour
 
     private List<Transform> mChildren = new List<Transform>();
 
+    // Lays the cells out and fills them; those that their filling hid stay hidden.
     protected void Start()
     {
-        Init();
+        SortBasedOnScrollMovement();
+        FillAll(false);
     }
 
     protected void Update()
@@ -74,8 +76,8 @@ public class UIWrapContent : MonoBehaviour
         return minIndex == maxIndex || (minIndex <= realIndex && realIndex <= maxIndex);
     }
 
-    // Lays the cells out afresh and fills every one of them; as NGUI's first wrap does, the cells in range
-    // show again after their filling.
+    // Lays the cells out afresh and fills every one of them; as NGUI's wrap does, the cells in range show
+    // again after their filling.
     public void Init()
     {
         SortBasedOnScrollMovement();
