@@ -341,12 +341,11 @@ public class Dungeon : MonoBehaviour
                     mainPC.transform.position = exit.GetEntryPos();
                 }
             }
-            // The zone the main PC stands in is where the room's fight and drops take place.
-            if (doorGrids.Count > 0)
-            {
-                CurrentRoom.GridSystem.UpdateZoneBaseOnDoor(doorGrids);
-                CurrentRoom.GridSystem.UpdateCurrentZone(doorGrids, CurrentRoom.Exits, mainPC.transform.position, true);
-            }
+            // The zone the main PC stands in is where the room's fight and drops take place; a room
+            // with no doors is the one zone he stands in.
+            System.Collections.Generic.List<Grid> zoneGrids = doorGrids.Count > 0 ? doorGrids : new System.Collections.Generic.List<Grid> { CurrentRoom.GridSystem.GetGrid(mainPC.transform.position) };
+            CurrentRoom.GridSystem.UpdateZoneBaseOnDoor(zoneGrids);
+            CurrentRoom.GridSystem.UpdateCurrentZone(doorGrids, CurrentRoom.Exits, mainPC.transform.position, true);
             if (cameraCtrl != null)
             {
                 cameraCtrl.ChangeTarget(mainPC.transform, SmoothFollow.CameraState.NormalTargeting);
