@@ -88,7 +88,10 @@ public class AramTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null);
             Assert.Equal(UIARAMResult.Result.Score, Singleton<BattleInfo>.Instance.aramresult);
             Assert.True(Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Win.activeSelf);
-            Assert.Equal("70", Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Score.text);
+            // The lane's fight runs on (a fallen minion scores 5): the result shows the score it ended on.
+            int pcScore = ((FightingBehavior.ARAM)main.manager).pcScore[0];
+            Assert.InRange(pcScore, 70, 1000);
+            Assert.Equal(pcScore.ToString(), Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Score.text);
             run.Tap("m_CloseButton");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
         }
