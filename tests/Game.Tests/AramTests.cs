@@ -85,11 +85,12 @@ public class AramTests
 
             // At the time limit the higher score wins; the story's win is reported (fighting/clearinstance)
             // and shown, then the lobby.
+            FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
             HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null);
             Assert.Equal(UIARAMResult.Result.Score, Singleton<BattleInfo>.Instance.aramresult);
             Assert.True(Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Win.activeSelf);
             // The lane's fight runs on (a fallen minion scores 5): the result shows the score it ended on.
-            int pcScore = ((FightingBehavior.ARAM)main.manager).pcScore[0];
+            int pcScore = aram.pcScore[0];
             Assert.InRange(pcScore, 70, 1000);
             Assert.Equal(pcScore.ToString(), Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Score.text);
             run.Tap("m_CloseButton");
