@@ -143,15 +143,14 @@ public class CollisionShape : MonoBehaviour
     {
         if (shapeType == ShapeTypes.Box)
             return Rectangle.EdgeIntersectionCheck(from, to, Rectangle, ref hitPos);
-        // The point where the segment enters the circle (its start, when that lies inside).
+        // The point of the segment nearest the circle's centre.
         Vector3 center = Owner.position;
         Vector3 segment = new Vector3(to.x - from.x, 0f, to.z - from.z);
-        Vector3 offset = new Vector3(from.x - center.x, 0f, from.z - center.z);
-        float a = segment.sqrMagnitude, b = Vector3.Dot(offset, segment), c = offset.sqrMagnitude - Radius * Radius;
-        float t = c <= 0f ? 0f : a > 0f && b * b - a * c >= 0f ? (-b - Mathf.Sqrt(b * b - a * c)) / a : -1f;
-        if (t < 0f || t > 1f)
+        float t = segment.sqrMagnitude > 0f ? Mathf.Clamp01(Vector3.Dot(new Vector3(center.x - from.x, 0f, center.z - from.z), segment) / segment.sqrMagnitude) : 0f;
+        Vector3 nearest = from + (to - from) * t;
+        if (MathFormula.SqrMagnitude2D(nearest, center) > Radius * Radius)
             return false;
-        hitPos = from + (to - from) * t;
+        hitPos = nearest;
         return true;
     }
 
