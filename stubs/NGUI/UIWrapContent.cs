@@ -21,11 +21,10 @@ public class UIWrapContent : MonoBehaviour
 
     private List<Transform> mChildren = new List<Transform>();
 
-    // Lays the cells out and fills them; those that their filling hid stay hidden.
+    // Lays the cells out and fills them; as NGUI's first wrap does, the cells in range show again after their filling.
     protected void Start()
     {
-        SortBasedOnScrollMovement();
-        FillAll(false);
+        Init();
     }
 
     protected void Update()

@@ -170,8 +170,11 @@ public class ArenaTests
             Assert.DoesNotContain("m_Attr \"UI262015\"\n          m_Value \"+0\"", screen);
 
             // The hero choice lists the heroes; the second takes the first place (chess_board/setherochessboard).
+            // With frames between the taps, as a run fed from a file has: the wrap's own start keeps the rows shown.
             run.Tap("objectlist0/_addHero_Btn");
+            HostRun.Frames(10);
             run.Tap("slot2/m_Icon/m_Button");
+            HostRun.Frames(10);
             run.Tap("confirm_Btn");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.ChessBoardList.GetChessBoardPosHero(1) == 10201);
         }
