@@ -106,13 +106,14 @@ public class ICtrlManager
         // A fallen hero stays in his team, where the leader's change and the revives find him; he
         // leaves only his camp's group.
         bool fallenHero = ctrl.IsDead && (ctrl.eICtrlType == EICtrlType.Player || ctrl.eICtrlType == EICtrlType.Friend || ctrl.eICtrlType == EICtrlType.Enemy);
-        for (int i = 0; i < m_Controllers.Length; ++i)
-        {
-            if (!fallenHero)
-                m_Controllers[i].Remove(ctrl);
-        }
         if (!fallenHero)
+        {
+            for (int i = 0; i < m_Controllers.Length; ++i)
+            {
+                m_Controllers[i].Remove(ctrl);
+            }
             PCTeam.Remove(ctrl);
+        }
         CampGroupRemoveItem(ctrl);
     }
 
