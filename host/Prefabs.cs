@@ -97,6 +97,8 @@ public static class Prefabs
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        // The story box's text is as wide as the box, so its typed lines wrap at that width, not at each word.
+        { "UILocal/Prefabs/UIAVG", go => go.GetComponent<UIAVG>()._main_Text2.width = 800 },
         { "Model/drop/drop_money", WorldPrefabs.DropModel },
         { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
         { "Model/drop/drop_money_loop", WorldPrefabs.DropModel },
@@ -120,6 +122,13 @@ public static class Prefabs
                     cell.parent = rune.WrapContentdown.transform;
                     cell.name = i.ToString();
                     cell.localPosition = new Vector3(i * 100f, 0f, 0f);
+                }
+                // The rune list is a vertical wrap (indices 0 down) of rows of three item slot buttons, three rows.
+                for (int i = 0; i < 3; i++)
+                {
+                    GameObject row = Build(rune.RightScroll.r_Wrap.gameObject, i.ToString(), typeof(RelicWrapSlot));
+                    row.transform.localPosition = new Vector3(0f, -i * 94f, 0f);
+                    row.GetComponent<RelicWrapSlot>().Relics.ForEach(slot => Fill(slot.gameObject, slot.gameObject.AddComponent<UIButton>()));
                 }
             }
         },
@@ -565,7 +574,7 @@ public static class Prefabs
         { "UIChessBoard.objectlist", 2 },
         { "HUDPlayerRewards.qualityLevel", 2 },
         { "UIRelic.relicList", 8 }, { "UIRelic.HintList", 8 },
-        { "UIRelicOnRune._RelicSlot", 9 }, { "UIRelicOnRune.Sp_slotlock", 4 }, { "UIRelicOnRune.Lb_slotlock", 4 }, { "UIRelicOnRune.Btn_Menu", 4 }, { "UIRelicOnRune.Lb_RelicAttr", 6 },
+        { "UIRelicOnRune._RelicSlot", 9 }, { "RelicWrapSlot.Relics", 3 }, { "UIRelicOnRune.Sp_slotlock", 4 }, { "UIRelicOnRune.Lb_slotlock", 4 }, { "UIRelicOnRune.Btn_Menu", 4 }, { "UIRelicOnRune.Lb_RelicAttr", 6 },
         { "UIRunesWorldWar.worldMineObject", 3 }, { "UIRunesWorldWar.mineButton", 3 },
         { "UIRunesWorldWar.mineButtonLabel", 3 }, { "UIRunesWorldWar.mineButtonSprite", 3 },
         { "UIRunesWorldWar.mineStoneTexture", 3 }, { "UIRunesWorldWar.teamGrid", 3 },

@@ -26,9 +26,18 @@ public class ItemSlot : MonoBehaviour
     public void SetItem(Item item, bool showTip = true, ItemSlotType type = ItemSlotType.None, bool showAmount = true)
     {
         m_item = item;
-        ItemID = item.ID;
         m_bShowTip = showTip;
         m_eType = type;
+        if (item == null)
+        {
+            // A place with no item (the Add or Black cell): no icon and no amount.
+            ItemID = string.Empty;
+            ItemIcon.mainTexture = null;
+            ItemAmount.gameObject.SetActiveSafe(false);
+            Show();
+            return;
+        }
+        ItemID = item.ID;
         ItemIcon.mainTexture = Resources.Load("Texture/Icon/" + item.Icon, typeof(Texture)) as Texture;
         ItemAmount.text = "x" + item.Amount.ToString();
         ItemAmount.gameObject.SetActiveSafe(showAmount);

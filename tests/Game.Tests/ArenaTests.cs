@@ -71,6 +71,8 @@ public class ArenaTests
             Assert.Contains("L_PlayerName \"Rook\"", run.Screen());
             Assert.Equal("150", Object.FindObjectOfType<UIRanking>().selfblock.L_PlayerRank1.text);
 
+            // The kinds' names are the server's (UI140010, UI140002), not the rank format UI140001.
+            Assert.DoesNotContain("%rank", run.Screen());
             run.Tap("OutButton1/Btn");
             Assert.Contains("L_PlayerName \"Wren\"", run.Screen());
             run.Tap("OutButton0/Btn");
@@ -250,6 +252,10 @@ public class ArenaTests
             HostRun.RunUntil(() => player.GetItemAmountByID(81002) > 0);
             Assert.Equal(2, player.GetItemAmountByID(81002));
             Assert.Equal(1, player.GetItemAmountByID(81001));
+            // The rune list shows them, and its last cell, the Add cell, holds no item and no amount.
+            HostRun.Frames(5);
+            Assert.Contains("ItemAmount \"x1\"", run.Screen());
+            Assert.DoesNotContain("ItemAmount \"\"", run.Screen());
         }
     }
 

@@ -223,6 +223,10 @@ public class LobbyJobsTests
             Assert.Equal(1, NewGuide.Instance.GetCurTypeID());
             HostRun.Frames(60);
             Assert.Contains("_main_Text2 \"Welcome to the town.\"", run.Screen());
+            run.Tap("_confirm_Btn");
+            HostRun.Frames(60);
+            // The typed line wraps at the box's width, not at each word.
+            Assert.Contains("Your heroes wait for you", run.Screen());
             for (int i = 0; i < 4 && !NewGuide.Instance.IsCurTargetType("Lobby"); i++)
             {
                 run.Tap("_confirm_Btn");
