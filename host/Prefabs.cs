@@ -176,7 +176,17 @@ public static class Prefabs
                 endless._grid.transform.parent = endless._scrollview.transform;
                 for (int i = 0; i < 4; i++)
                 {
-                    Build(endless._grid.gameObject, "Cell" + i, typeof(EndlessInstanceSlot)).transform.localPosition = new Vector3(0f, -i * endless._grid.itemSize, 0f);
+                    GameObject cell = Build(endless._grid.gameObject, "Cell" + i, typeof(EndlessInstanceSlot));
+                    cell.transform.localPosition = new Vector3(0f, -i * endless._grid.itemSize, 0f);
+                    // A level's parts stand under _data_UI, which the list's end rows hide to show _set_UI instead.
+                    EndlessInstanceSlot slot = cell.GetComponent<EndlessInstanceSlot>();
+                    foreach (Transform part in cell.transform.Cast<Transform>().ToArray())
+                    {
+                        if (part.gameObject != slot._data_UI && part.gameObject != slot._set_UI)
+                        {
+                            part.parent = slot._data_UI.transform;
+                        }
+                    }
                 }
             }
         },

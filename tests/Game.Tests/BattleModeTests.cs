@@ -137,13 +137,15 @@ public class BattleModeTests
             Singleton<MainPlayer>.Instance.endlessLevel = 0;
             Singleton<MainPlayer>.Instance.bestendlesslevel = 0;
             run.Tap("MenuPanel/Endless");
-            HostRun.RunUntil(() => GameObject.Find("Cell0/main_Btn") != null);
+            HostRun.RunUntil(() => GameObject.Find("Cell0/_data_UI/main_Btn") != null);
             HostRun.Frames(60);
+            // The list's end row (its cap) shows no level of its own: each level stands once.
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Screen(), "level_Text \"Level 1\""));
             // A level past the next one is refused.
-            run.Tap("Cell1/main_Btn");
+            run.Tap("Cell1/_data_UI/main_Btn");
             Assert.Contains("Label \"UI250006\"", run.Screen());
 
-            run.Tap("Cell0/main_Btn");
+            run.Tap("Cell0/_data_UI/main_Btn");
             run.Tap("FightButton");
             TELRIRELMainController main = Fight();
             Assert.IsType<FightingBehavior.Unlimited>(main.manager);
@@ -156,8 +158,8 @@ public class BattleModeTests
 
             // Level 2 is next.
             run.Tap("MenuPanel/Endless");
-            HostRun.RunUntil(() => GameObject.Find("Cell1/enterFight") != null);
-            Assert.Equal("Level 2", GameObject.Find("Cell1/level_Text").GetComponent<UILabel>().text);
+            HostRun.RunUntil(() => GameObject.Find("Cell1/_data_UI/enterFight") != null);
+            Assert.Equal("Level 2", GameObject.Find("Cell1/_data_UI/level_Text").GetComponent<UILabel>().text);
         }
     }
 
