@@ -332,11 +332,11 @@ public static class Prefabs
             }
         },
         // The mercenary window's slot, which the window copies once a slot (the prefab's own stays hidden): a
-        // sent hero's recall under _have_Set, the send button under _not_Set.
+        // sent hero's icon and recall under _have_Set, the send button under _not_Set.
         { "UILocal/Prefabs/Guild/UIGuildMercenary", go =>
             {
                 UIGuildMercenymy slot = go.GetComponent<UIGuildMercenary>()._merceny_Prefab.GetComponent<UIGuildMercenymy>();
-                foreach (Component part in new Component[] { slot._comeBack_Btn, slot._time_text, slot._coin, slot._gain_text, slot._back_Hint })
+                foreach (Component part in new Component[] { slot._comeBack_Btn, slot._comeBack_Btn_Text, slot._hero_father.transform, slot._time_text, slot._coin, slot._gain_text, slot._back_Hint })
                 {
                     part.transform.parent = slot._have_Set.transform;
                 }
@@ -345,6 +345,25 @@ public static class Prefabs
                     part.transform.parent = slot._not_Set.transform;
                 }
                 slot.gameObject.SetActive(false);
+            }
+        },
+        // The icon shops' buy popups hold their buttons and texts; the gift list's slot and line templates stay hidden.
+        { "UILocal/Prefabs/Guild/UIGuildIconList", go =>
+            {
+                UIGuildIconList list = go.GetComponent<UIGuildIconList>();
+                Under(list._buy_UI, list._buy_Btn, list._canel_Btn, list._buy_Main_Text, list._buy_Btn_Text, list._canel_Btn_Text, list._cost_text, list._buy_Icon, list._buy_Rank);
+            }
+        },
+        { "UILocal/Prefabs/Guild/UIGuildRankIcon", go =>
+            {
+                UIGuildRankIcon rank = go.GetComponent<UIGuildRankIcon>();
+                Under(rank._buy_UI, rank._buy_Buy_Btn, rank._buy_Cancel_Btn, rank._buy_Main_Text, rank._buy_Cost, rank._buy_Buy_Btn_Text, rank._buy_Cancel_Btn_Text, rank._buy_Icon);
+            }
+        },
+        { "UILocal/Prefabs/Guild/UIGuildGiftAssignList", go =>
+            {
+                GameObject slot = go.GetComponent<UIGuildGiftAssignList>()._object_prefab;
+                Hide(slot, slot.GetComponent<UIGuildGiftAssignListSlot>()._line_Perfab);
             }
         },
     };
@@ -369,6 +388,14 @@ public static class Prefabs
     private static void BuffIcons(HUDHPBarSprite bar)
     {
         bar.HUDBuff.buffs = new[] { Build(bar.HUDBuff.gameObject, "Buff", typeof(UISprite)).GetComponent<UISprite>() };
+    }
+
+    private static void Under(GameObject parent, params Component[] parts)
+    {
+        foreach (Component part in parts)
+        {
+            part.transform.parent = parent.transform;
+        }
     }
 
     private static void Hide(params UnityEngine.Object[] objects)

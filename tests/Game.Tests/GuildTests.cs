@@ -162,6 +162,8 @@ public class GuildTests
             run.Tap("_grid/1/0/_main_Btn");
             run.Tap("_buy_Btn");
             HostRun.RunUntil(() => guild.GuildInfor.stamina == 90);
+            // The buy popup closes with its question.
+            Assert.DoesNotContain("_buy_Main_Text", run.Screen());
         }
     }
 
@@ -297,6 +299,8 @@ public class GuildTests
             string list = run.Screen();
             Assert.True(list.IndexOf("_name \"member2\"") < list.IndexOf("_title \"" + Localization.Get("UI20813") + "\""));
             Assert.True(list.IndexOf("_name \"player1\"") > list.IndexOf("_title \"" + Localization.Get("UI20813") + "\""));
+            // One line a member: the list's slot and line templates stay hidden.
+            Assert.Equal(2, Object.FindObjectsOfType<UIGuildGiftAssignListItem>().Length);
 
             run.Tap("_line_Father/_line_Perfab/_main_Btn");
             run.Tap("OKBtn");
@@ -389,6 +393,8 @@ public class GuildTests
             HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() != null);
             run.Tap("OKBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() == null);
+            // The recalled slot offers a send without its hero.
+            Assert.DoesNotContain("_hero_father", run.Screen());
 
             run.Tap("_disPatch_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenaryList>() != null);
