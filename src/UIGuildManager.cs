@@ -887,7 +887,7 @@ public class UIGuildManager : CUIWindow {
                             // places state 0. The old leader becomes state 2.
                             _manager_memberdata[0].state = 2;
 
-                            Singleton<MainPlayer>.Instance.GuildInformation.ChangePower(temp.account, 0, 2);
+                            Singleton<MainPlayer>.Instance.GuildInformation.ChangePower(temp.account, 2, 0);
 
                             // The player no longer holds state 0, so the owner is told through
                             // _becomeNormal and this window closes.

@@ -168,6 +168,24 @@ public class GuildTests
     }
 
     [Fact]
+    public void The_leader_hands_the_lead_to_a_member_and_becomes_a_member()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            GuildManager guild = Singleton<MainPlayer>.Instance.GuildInformation;
+            run.Tap("UIGuild/_manager_Btn");
+            run.Tap("UIGuildManager/_manager_Btn");
+            run.Tap("_manager_grid/1/_main_Btn");
+            run.Tap("_manager_Creater_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildManager>() == null);
+            Assert.Equal(0, guild.FindmemberState(2));
+            Assert.Equal(2, guild.FindState());
+        }
+    }
+
+    [Fact]
     public void An_officer_may_not_disband_nor_manage_the_leader()
     {
         using (HostRun run = HostRun.InLobby())
