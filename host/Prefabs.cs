@@ -358,6 +358,13 @@ public static class Prefabs
             {
                 UIGuildRankIcon rank = go.GetComponent<UIGuildRankIcon>();
                 Under(rank._buy_UI, rank._buy_Buy_Btn, rank._buy_Cancel_Btn, rank._buy_Main_Text, rank._buy_Cost, rank._buy_Buy_Btn_Text, rank._buy_Cancel_Btn_Text, rank._buy_Icon);
+                // Each row's buttons and texts stand under the state that shows them.
+                foreach (UIGuildRankIconChip chip in go.GetComponentsInChildren<UIGuildRankIconChip>())
+                {
+                    Under(chip._canBuy, chip._canBuy_Btn, chip._canBuy_Text, chip._buy_Text, chip._buy_Cost);
+                    Under(chip._canNotBuy, chip._canNotBuy_Text, chip._explain_Text);
+                    Under(chip._use, chip._use_Btn, chip._use_Text, chip._haveBuy);
+                }
             }
         },
         { "UILocal/Prefabs/Guild/UIGuildGiftAssignList", go =>

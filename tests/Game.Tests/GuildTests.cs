@@ -164,6 +164,11 @@ public class GuildTests
             HostRun.RunUntil(() => guild.GuildInfor.stamina == 90);
             // The buy popup closes with its question.
             Assert.DoesNotContain("_buy_Main_Text", run.Screen());
+
+            // The rank icons: a row that may be bought offers no use.
+            run.Tap("_rank_Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIGuildRankIcon/_scrollview/_wrapcontent/1/_canBuy") != null);
+            Assert.False(GameObject.Find("UIGuildRankIcon/_scrollview/_wrapcontent/1").GetComponent<UIGuildRankIconChip>()._use_Btn.gameObject.activeInHierarchy);
         }
     }
 
