@@ -162,6 +162,31 @@ public class GuildTests
             run.Tap("_grid/1/0/_main_Btn");
             run.Tap("_buy_Btn");
             HostRun.RunUntil(() => guild.GuildInfor.stamina == 90);
+            // The buy popup closes with its question.
+            Assert.DoesNotContain("_buy_Main_Text", run.Screen());
+
+            // The rank icons: a row that may be bought offers no use.
+            run.Tap("_rank_Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIGuildRankIcon/_scrollview/_wrapcontent/1/_canBuy") != null);
+            Assert.False(GameObject.Find("UIGuildRankIcon/_scrollview/_wrapcontent/1").GetComponent<UIGuildRankIconChip>()._use_Btn.gameObject.activeInHierarchy);
+        }
+    }
+
+    [Fact]
+    public void The_leader_hands_the_lead_to_a_member_and_becomes_a_member()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            GuildManager guild = Singleton<MainPlayer>.Instance.GuildInformation;
+            run.Tap("UIGuild/_manager_Btn");
+            run.Tap("UIGuildManager/_manager_Btn");
+            run.Tap("_manager_grid/1/_main_Btn");
+            run.Tap("_manager_Creater_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildManager>() == null);
+            Assert.Equal(0, guild.FindmemberState(2));
+            Assert.Equal(2, guild.FindState());
         }
     }
 
@@ -297,6 +322,8 @@ public class GuildTests
             string list = run.Screen();
             Assert.True(list.IndexOf("_name \"member2\"") < list.IndexOf("_title \"" + Localization.Get("UI20813") + "\""));
             Assert.True(list.IndexOf("_name \"player1\"") > list.IndexOf("_title \"" + Localization.Get("UI20813") + "\""));
+            // One line a member: the list's slot and line templates stay hidden.
+            Assert.Equal(2, Object.FindObjectsOfType<UIGuildGiftAssignListItem>().Length);
 
             run.Tap("_line_Father/_line_Perfab/_main_Btn");
             run.Tap("OKBtn");
@@ -389,6 +416,8 @@ public class GuildTests
             HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() != null);
             run.Tap("OKBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() == null);
+            // The recalled slot offers a send without its hero.
+            Assert.DoesNotContain("_hero_father", run.Screen());
 
             run.Tap("_disPatch_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenaryList>() != null);
