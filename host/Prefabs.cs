@@ -101,7 +101,8 @@ public static class Prefabs
         { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
         { "Model/drop/drop_money_loop", WorldPrefabs.DropModel },
         // The ARAM buildings drop nothing (Unity serializes their list of drop vessels empty).
-        { "Model/Dobject/ARAM_Tower", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
+        // The tower's reach (its trigger box, serialized in Unity), which the ARAM AI takes as the range around it.
+        { "Model/Dobject/ARAM_Tower", go => { go.GetComponent<DObjectController>().VesselIndexs = new List<int>(); go.GetComponent<TrapController>().triggerBox = new Bounds(Vector3.zero, new Vector3(6f, 2f, 6f)); } },
         { "Model/Dobject/ARAM_Nexus", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
         // The mine battle's rune: its monster's numbers, and how far a hit moves the occupation.
         { "Model/Dobject/Rune", go => { go.GetComponent<RuneSetting>().monsterID = 1000001; go.GetComponent<RuneSetting>().conversionRate = 100; } },

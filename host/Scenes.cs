@@ -100,7 +100,8 @@ public static class Scenes
             // battle's places either side of the rune.
             TELRIRELMainController.aramPCPos = new[] { new Vector3(-3f, 0f, -12f), new Vector3(3f, 0f, -12f) };
             TELRIRELMainController.aramEnemyPos = new[] { new Vector3(-3f, 0f, 12f), new Vector3(3f, 0f, 12f) };
-            TELRIRELMainController.aramArmyPos = new[] { new Vector3(0f, 0f, -11f), new Vector3(0f, 0f, 11f) };
+            // The lane armies start beside their tower, not in the cells it blocks behind it.
+            TELRIRELMainController.aramArmyPos = new[] { new Vector3(2f, 0f, -11f), new Vector3(-2f, 0f, 11f) };
             TELRIRELMainController.minePCPos = new[] { new Vector3(-0.5f, 0f, -1.5f), new Vector3(0.5f, 0f, -1.5f) };
             TELRIRELMainController.mineEnemyPos = new[] { new Vector3(-0.5f, 0f, 1.5f), new Vector3(0.5f, 0f, 1.5f) };
             // The PVP teams' places, facing each other across the arena (the relay's and the sequence's
