@@ -860,7 +860,8 @@ public partial class TELRIRELMainController : Scene3D
             float sqr = MathFormula.SqrMagnitude2D(position, target.Position);
             if (sqr > nearestSqr)
                 continue;
-            if ((checkObstacle || checkPath) && GridSystem != null && GridSystem.HaveObstacle(position, target.Position))
+            // A building stands in the cells of its own footprint: the line to it leaves destructible objects out.
+            if ((checkObstacle || checkPath) && GridSystem != null && GridSystem.HaveObstacle(position, target.Position, target is DObjectController))
                 continue;
             nearestSqr = sqr;
             nearest = target;

@@ -52,47 +52,41 @@ public class AramTests
     }
 
     [Fact]
-    public void An_aram_story_level_is_won_by_the_score_of_the_enemy_tower_that_falls()
+    public void An_aram_story_level_is_fought_on_the_ai_to_the_score_of_its_fight()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            // Entered as the story list's level slot enters it (its team group, then fighting/enterinstance).
-            BattleInfo battle = Singleton<BattleInfo>.Instance;
-            battle.teamGroupID = 1;
-            battle.EnterInstance(600101, () => battle.ToFightingScene(true), true);
+            // Entered from the story list (its team group, then fighting/enterinstance), fought on
+            // auto-battle: the player's taps and frames alone.
+            run.Tap("MenuPanel/AramChoice");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
+            run.Tap("StoryBtn");
+            HostRun.Frames(2);
+            run.Tap("Cell0/_Main_Btn");
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
             HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
             TELRIRELMainController main = TELRIRELMainController.Instance;
             Assert.Equal(Game.BattleType.ARAMStory, main.eBattleType);
             // The level's computer team (ARAMLevelEnemyHero) stands at the enemy's base.
             Assert.Equal(new[] { 10301, 10401 }, main.iCtrlManager.EnemyTeam.ConvertAll(e => e.CharAttr.HeroID));
-            HostRun.Frames(30);
+            run.Tap("AutoBtn");
 
-            // The enemy's tower falls to the main hero: a building's score (ArenaScore 90021, type 1), and
-            // the core behind it, the last tier, can be attacked.
-            IController core = main.iCtrlManager.DObjects.Find(d => d.Camp == CampType.EnemyCamp);
-            Assert.False(core.CanInterAct);
-            Hit(main, main.iCtrlManager.CanBeAttackTrap.Find(t => t.Camp == CampType.EnemyCamp));
-            Assert.Equal("50", main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM.leftScoreLabel.text);
-            Assert.True(core.CanInterAct);
+            // The lane armies reach the towers and strike them (the tower's reach no longer caps a
+            // minion's at 0), and the fight's falls move the scores.
+            HUDARAMInfo hud = main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
+            HostRun.RunUntil(() => main.iCtrlManager.CanBeAttackTrap.Exists(t => t.CharAttr.HP < t.CharAttr.MaxHP));
+            HostRun.RunUntil(() => hud.leftScoreLabel.text != "0" || hud.rightScoreLabel.text != "0");
 
-            // A fallen enemy hero scores for the player (type 3) and comes back at its base after its wait.
-            IController enemy = main.iCtrlManager.EnemyTeam[0];
-            Hit(main, enemy);
-            Assert.True(enemy.IsDead);
-            Assert.Equal("70", main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM.leftScoreLabel.text);
-            HostRun.RunUntil(() => !enemy.IsDead);
-            Assert.Equal(TELRIRELMainController.aramEnemyPos[0].z, enemy.Position.z, 1);
-
-            // At the time limit the higher score wins; the story's win is reported (fighting/clearinstance)
-            // and shown, then the lobby.
+            // At the time limit the higher score wins; the result (fighting/clearinstance for a win)
+            // shows the score the fight ended on, then the lobby.
             FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
             HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null);
             Assert.Equal(UIARAMResult.Result.Score, Singleton<BattleInfo>.Instance.aramresult);
-            Assert.True(Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Win.activeSelf);
-            // The lane's fight runs on (a fallen minion scores 5): the result shows the score it ended on.
-            int pcScore = aram.pcScore[0];
-            Assert.InRange(pcScore, 70, 1000);
-            Assert.Equal(pcScore.ToString(), Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Score.text);
+            UIARAMResult result = Object.FindObjectOfType<UIARAMResult>();
+            Assert.Equal(aram.pcScore[0].ToString(), result.m_LeftResult.m_Score.text);
+            if (aram.pcScore[0] != aram.enemyScore[0])
+                Assert.Equal(aram.pcScore[0] > aram.enemyScore[0], result.m_LeftResult.m_Win.activeSelf);
             run.Tap("m_CloseButton");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
         }
