@@ -860,8 +860,7 @@ public partial class TELRIRELMainController : Scene3D
             float sqr = MathFormula.SqrMagnitude2D(position, target.Position);
             if (sqr > nearestSqr)
                 continue;
-            // A building stands in the cells of its own footprint: the line to it leaves destructible objects out.
-            if ((checkObstacle || checkPath) && GridSystem != null && GridSystem.HaveObstacle(position, target.Position, target is DObjectController))
+            if ((checkObstacle || checkPath) && GridSystem != null && GridSystem.HaveObstacle(position, target.Position))
                 continue;
             nearestSqr = sqr;
             nearest = target;
