@@ -386,6 +386,8 @@ public static class Prefabs
                 }
             }
         },
+        // The gift list's wrap culls nothing: its filling hides the rows past the drops.
+        { "UILocal/Prefabs/Guild/UIGuildGiftAssign", go => go.GetComponent<UIGuildGiftAssign>()._grid.cullContent = false },
         { "UILocal/Prefabs/Guild/UIGuildGiftAssignList", go =>
             {
                 GameObject slot = go.GetComponent<UIGuildGiftAssignList>()._object_prefab;

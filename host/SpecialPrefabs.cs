@@ -78,6 +78,15 @@ public static class SpecialPrefabs
                     slot.Vip.transform.parent = Prefabs.Build(slot.showgo, "VipFrame").transform;
                     slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
                 }
+                ActivityQuestSubBtn sub = row.GetComponent<ActivityQuestSubBtn>();
+                if (sub != null)
+                {
+                    // A sub's button is its sprite, with its label and mark on it: hiding the sprite hides the sub.
+                    Object.DestroyImmediate(sub.m_sprite.gameObject);
+                    sub.m_sprite = sub.m_btn.gameObject.AddComponent<UISprite>();
+                    sub.m_label.transform.parent = sub.m_btn.transform;
+                    sub.Notify.transform.parent = sub.m_btn.transform;
+                }
             }
         }
     }

@@ -98,6 +98,7 @@ public class UIScrollView : MonoBehaviour
     }
 
     // Scrolls so that x = 0 shows the content's left edge and 1 its right edge; y = 0 its top and 1 its bottom. Stops any spring.
+    // Content without size (all its widgets hidden) stays where it is, as NGUI's does.
     public void SetDragAmount(float x, float y, bool updateScrollbars)
     {
         SpringPanel sp = GetComponent<SpringPanel>();
@@ -106,6 +107,10 @@ public class UIScrollView : MonoBehaviour
             sp.enabled = false;
         }
         Bounds b = bounds;
+        if (b.min.x == b.max.x || b.min.y == b.max.y)
+        {
+            return;
+        }
         Vector2 centre;
         Vector2 size;
         ClipRect(out centre, out size);

@@ -317,6 +317,8 @@ public class GuildTests
             run.Tap("_gift_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftAssign>() != null);
             Assert.Contains("_item_Name \"[FFCC22]ITEM400001[-]\"", run.Screen());
+            // One row for the one drop, no blank row under it.
+            Assert.Single(Object.FindObjectsOfType<UIGuildGiftAssignItemChip>());
             run.Tap("_grid/0/_assign_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftAssignList>() != null);
             string list = run.Screen();

@@ -10,6 +10,12 @@ public class SpecialInstanceTests
         return GameObject.Find(path).GetComponent<UILabel>().text;
     }
 
+    // The labels of the activity quests' sub buttons on screen.
+    private static string[] SubButtons()
+    {
+        return System.Array.ConvertAll(System.Array.FindAll(Object.FindObjectsOfType<ActivityQuestSubBtn>(), s => s.m_btn.gameObject.activeInHierarchy), s => s.m_label.text);
+    }
+
     // Taps a level, checks its window's title and sends the team in: the stamina is paid, the battle loads.
     private static void SendTeamToLevel(HostRun run, string level, string title)
     {
@@ -118,6 +124,7 @@ public class SpecialInstanceTests
             run.Tap("MenuPanel/ActivityQuest");
             HostRun.Frames(3);
             Assert.Equal("Festival Trials", Label("UIActivityQuest/MainContent"));
+            Assert.Equal(new[] { "Grow Strong" }, SubButtons());
             Assert.Equal("30/40", Label("QuestWrap/Cell1/m_value"));
             Assert.Null(GameObject.Find("QuestWrap/Cell1/showgo/m_btn"));
 
@@ -127,6 +134,8 @@ public class SpecialInstanceTests
             HostRun.Frames(3);
             Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
             Assert.Equal("UI220003", Label("QuestWrap/Cell1/notBtnLabel"));
+            // The one sub still shows once, with no blank button beside it.
+            Assert.Equal(new[] { "Grow Strong" }, SubButtons());
 
             // The event's full rewards: the record (4) has reached phase 3, not 6.
             run.Tap("FullBtn");
