@@ -143,14 +143,16 @@ public class CollisionShape : MonoBehaviour
     {
         if (shapeType == ShapeTypes.Box)
             return Rectangle.EdgeIntersectionCheck(from, to, Rectangle, ref hitPos);
-        // The point of the segment nearest the circle's centre.
+        // The point of the segment nearest the circle's centre; the segment crosses the circle half
+        // a chord before the line's nearest point (after it, when from stands inside).
         Vector3 center = Owner.position;
         Vector3 segment = new Vector3(to.x - from.x, 0f, to.z - from.z);
-        float t = segment.sqrMagnitude > 0f ? Mathf.Clamp01(Vector3.Dot(new Vector3(center.x - from.x, 0f, center.z - from.z), segment) / segment.sqrMagnitude) : 0f;
-        Vector3 nearest = from + (to - from) * t;
+        float t = segment.sqrMagnitude > 0f ? Vector3.Dot(new Vector3(center.x - from.x, 0f, center.z - from.z), segment) / segment.sqrMagnitude : 0f;
+        Vector3 nearest = from + (to - from) * Mathf.Clamp01(t);
         if (MathFormula.SqrMagnitude2D(nearest, center) > Radius * Radius)
             return false;
-        hitPos = nearest;
+        float halfChord = segment.sqrMagnitude > 0f ? Mathf.Sqrt(Mathf.Max(0f, Radius * Radius - MathFormula.SqrMagnitude2D(from + (to - from) * t, center))) / segment.magnitude : 0f;
+        hitPos = from + (to - from) * Mathf.Clamp01(MathFormula.SqrMagnitude2D(from, center) > Radius * Radius ? t - halfChord : t + halfChord);
         return true;
     }
 

@@ -395,7 +395,8 @@ public class Influence : MonoBehaviour
 
     public void _OnEventAttackPoint(BscFrameData bscData)
     {
-        // The attack's box in front of the character hits every foe on the field standing in it.
+        // The attack's box in front of the character hits every foe on the field standing in it (a
+        // building where the line to it meets its outline).
         CharController self = CharController;
         TELRIRELMainController main = TELRIRELMainController.Instance;
         FightSkill skill = GetFightSkill(self.CharAnimation.PlayingAnimationID);
@@ -408,7 +409,7 @@ public class Influence : MonoBehaviour
         for (int i = 0; i < foes.Count; ++i)
         {
             IController target = foes[i];
-            if (target == null || target.IsDead || target.Camp == self.Camp || !target.gameObject.activeSelf || !shape.Contains(target.Position))
+            if (target == null || target.IsDead || target.Camp == self.Camp || !target.gameObject.activeSelf || !shape.Contains(target.FindTargetPosition(self)))
                 continue;
             __OnEventAttackPoint(bscData, skill, self.transform, target, self.CharAttr);
             ++hits;

@@ -342,21 +342,24 @@ public class PCController : CharController
         base.ResetData(data);
 
         // 掛載AI
-        AutoCharAI _AI = null;
+        CharAI _AI = null;
         // The AI component is attached only when the battle controller exists. It starts disabled.
+        // Heroes of an ARAM fight (ranked or story) fight on the ARAM AI.
         if (TELRIRELMainController.Instance != null)
         {
-            _AI = gameObject.GetComponent<AutoCharAI>();
+            bool aram = TELRIRELMainController.Instance.IsARAMmode;
+            _AI = aram ? (CharAI)gameObject.GetComponent<ARAMCharAI>() : gameObject.GetComponent<AutoCharAI>();
             if (_AI == null)
             {
-                _AI = gameObject.AddComponent<AutoCharAI>();
+                _AI = aram ? (CharAI)gameObject.AddComponent<ARAMCharAI>() : gameObject.AddComponent<AutoCharAI>();
             }
         }
 
         if (_AI != null)
         {
             _AI.Init();
-            _AI.InitSkillBehavior(data.skillIDs);
+            if (_AI is AutoCharAI)
+                ((AutoCharAI)_AI).InitSkillBehavior(data.skillIDs);
             _AI.enabled = false;
             this.AI = _AI;
         }

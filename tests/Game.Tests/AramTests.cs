@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -30,11 +31,11 @@ public class AramTests
             Assert.False(main.iCtrlManager.DObjects[0].CanInterAct);
             Assert.Equal(2, main.iCtrlManager.EnemyTeam.Count);
             Assert.True(main.iCtrlManager.EnemyTeam[0].gameObject.activeSelf);
-            // Both teams and the lane armies fight on their AI (the main hero too, on auto-battle):
-            // a fallen hero scores for the other side.
+            // Both teams fight on the ARAM AI (the main hero too, on auto-battle), the lane armies on
+            // theirs: the heroes strike the towers, and a camp's fallen tower opens its core to attack.
             run.Tap("AutoBtn");
-            HUDARAMInfo hud = main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
-            HostRun.RunUntil(() => hud.leftScoreLabel.text != "0" || hud.rightScoreLabel.text != "0");
+            Assert.True(main.iCtrlManager.PCTeam.Concat(main.iCtrlManager.EnemyTeam).All(h => ((CharController)h).AI is ARAMCharAI));
+            HostRun.RunUntil(() => main.iCtrlManager.DObjects.Exists(d => d.CanInterAct));
             // At the time limit the scores decide (a tie goes by the damage dealt); the loser's core
             // falls, the result is sent (arena/clearAram: the reward, the new score) and shown.
             FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
@@ -72,10 +73,9 @@ public class AramTests
             Assert.Equal(new[] { 10301, 10401 }, main.iCtrlManager.EnemyTeam.ConvertAll(e => e.CharAttr.HeroID));
             run.Tap("AutoBtn");
 
-            // The lane armies reach the towers and strike them (the tower's reach no longer caps a
-            // minion's at 0), and the fight's falls move the scores.
+            // The heroes fight on the ARAM AI, and the fight's falls move the scores.
             HUDARAMInfo hud = main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
-            HostRun.RunUntil(() => main.iCtrlManager.CanBeAttackTrap.Exists(t => t.CharAttr.HP < t.CharAttr.MaxHP));
+            Assert.IsType<ARAMCharAI>(((CharController)main.MainPC).AI);
             HostRun.RunUntil(() => hud.leftScoreLabel.text != "0" || hud.rightScoreLabel.text != "0");
 
             // At the time limit the higher score wins; the result (fighting/clearinstance for a win)
