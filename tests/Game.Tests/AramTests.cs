@@ -32,10 +32,11 @@ public class AramTests
             Assert.Equal(2, main.iCtrlManager.EnemyTeam.Count);
             Assert.True(main.iCtrlManager.EnemyTeam[0].gameObject.activeSelf);
             // Both teams fight on the ARAM AI (the main hero too, on auto-battle), the lane armies on
-            // theirs: the heroes strike the towers, and a camp's fallen tower opens its core to attack.
+            // theirs: a fallen hero, minion or tower scores for the other side.
             run.Tap("AutoBtn");
             Assert.True(main.iCtrlManager.PCTeam.Concat(main.iCtrlManager.EnemyTeam).All(h => ((CharController)h).AI is ARAMCharAI));
-            HostRun.RunUntil(() => main.iCtrlManager.DObjects.Exists(d => d.CanInterAct));
+            HUDARAMInfo hud = main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
+            HostRun.RunUntil(() => hud.leftScoreLabel.text != "0" || hud.rightScoreLabel.text != "0");
             // At the time limit the scores decide (a tie goes by the damage dealt); the loser's core
             // falls, the result is sent (arena/clearAram: the reward, the new score) and shown.
             FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
