@@ -202,14 +202,22 @@ public class BattleModeTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            // As after a reset: back at level 0 with level 2 as the record.
+            // As after fighting levels 1 and 2; a reset is bought, then used: back at level 0.
             MainPlayer player = Singleton<MainPlayer>.Instance;
-            player.endlessLevel = 0;
+            player.endlessLevel = 2;
             player.bestendlesslevel = 2;
-            player.endlesscount = 1;
             uint gem = player.Gem;
             run.Tap("MenuPanel/Endless");
             HostRun.RunUntil(() => GameObject.Find("_fast_Btn") != null);
+            for (int i = 0; i < 2; i++)
+            {
+                run.Tap("_reset_Btn");
+                HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);
+                run.Tap("WindowDialog/OKBtn");
+                HostRun.Frames(30);
+            }
+            Assert.Equal(0, player.endlessLevel);
+            Assert.Contains("_rule_Text \"Resets left today: 0\"", run.Screen());
             run.Tap("_fast_Btn");
             HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);
             run.Tap("WindowDialog/OKBtn");
