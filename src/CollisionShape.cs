@@ -84,7 +84,8 @@ public class CollisionShape : MonoBehaviour
 
     public void InitGrids(GridSystem gridSystem)
     {
-        // The cells the footprint now covers hold it; those it left let it go.
+        // The cells the footprint now covers hold it; those it left let it go. Their grid vertices
+        // are the points a unit paths to on the footprint.
         GridsOutShape.Clear();
         GridsOutShape.AddRange(GridsInShape);
         GridsInShape.Clear();
@@ -94,10 +95,13 @@ public class CollisionShape : MonoBehaviour
             if (!GridsInShape.Contains(GridsOutShape[i]))
                 GridsOutShape[i].RemoveFromContains(this);
         }
+        List<GridVertex> vertices = new List<GridVertex>();
         for (int i = 0; i < GridsInShape.Count; i++)
         {
             GridsInShape[i].UpdateContains(this);
+            GridsInShape[i].CollectVertices(vertices);
         }
+        VerticesInShape = vertices.ConvertAll(v => v.Position);
     }
 
     public void CreateRectangle(Vector3 position, float width, float height, float angle)
