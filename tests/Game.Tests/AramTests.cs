@@ -35,11 +35,10 @@ public class AramTests
             // theirs: a fallen hero, minion or tower scores for the other side.
             run.Tap("AutoBtn");
             Assert.True(main.iCtrlManager.PCTeam.Concat(main.iCtrlManager.EnemyTeam).All(h => ((CharController)h).AI is ARAMCharAI));
-            HUDARAMInfo hud = main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
-            HostRun.RunUntil(() => hud.leftScoreLabel.text != "0" || hud.rightScoreLabel.text != "0");
+            FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
+            HostRun.RunUntil(() => aram.pcScore[0] + aram.enemyScore[0] != 0);
             // At the time limit the scores decide (a tie goes by the damage dealt); the loser's core
             // falls, the result is sent (arena/clearAram: the reward, the new score) and shown.
-            FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
             HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null && Object.FindObjectOfType<ItemRewardDialog>() != null);
             Assert.NotEqual(0, aram.pcScore[0] + aram.enemyScore[0]);
             if (aram.pcScore[0] != aram.enemyScore[0])
