@@ -155,7 +155,8 @@ public class CollisionShape : MonoBehaviour
         Vector3 nearest = from + (to - from) * Mathf.Clamp01(t);
         if (MathFormula.SqrMagnitude2D(nearest, center) > Radius * Radius)
             return false;
-        float halfChord = segment.sqrMagnitude > 0f ? Mathf.Sqrt(Mathf.Max(0f, Radius * Radius - MathFormula.SqrMagnitude2D(from + (to - from) * t, center))) / segment.magnitude : 0f;
+        Vector3 lineNearest = from + (to - from) * t;
+        float halfChord = segment.sqrMagnitude > 0f ? Mathf.Sqrt(Mathf.Max(0f, Radius * Radius - MathFormula.SqrMagnitude2D(lineNearest, center))) / segment.magnitude : 0f;
         hitPos = from + (to - from) * Mathf.Clamp01(MathFormula.SqrMagnitude2D(from, center) > Radius * Radius ? t - halfChord : t + halfChord);
         return true;
     }
