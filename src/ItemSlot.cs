@@ -39,8 +39,12 @@ public class ItemSlot : MonoBehaviour
         }
         ItemID = item.ID;
         ItemIcon.mainTexture = Resources.Load("Texture/Icon/" + item.Icon, typeof(Texture)) as Texture;
-        ItemAmount.text = "x" + item.Amount.ToString();
-        ItemAmount.gameObject.SetActiveSafe(showAmount);
+        // Without showAmount the caller fills, or hides, the amount label itself.
+        if (showAmount)
+        {
+            ItemAmount.text = "x" + item.Amount.ToString();
+            ItemAmount.gameObject.SetActiveSafe(true);
+        }
         Show();
     }
 

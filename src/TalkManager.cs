@@ -87,6 +87,14 @@ public class TalkManager
     {
         TempTalkList = new List<TalkData>(isGuildTalk ? GuildTalkList : TalkList);
         SortTalk(TempTalkList);
+        // A line sent (UIGuildTalk.UseTalking) reads both read times: a channel never read reads as 0.
+        foreach (string key in new[] { "IDReadTalkTime", "IDReadTalkTime2" })
+        {
+            if (!PlayerPrefs.HasKey(key + Singleton<Main>.Instance.PlayerUniqueLabel))
+            {
+                PlayerPrefs.SetString(key + Singleton<Main>.Instance.PlayerUniqueLabel, "0");
+            }
+        }
         if (isGuildTalk)
         {
             SetGuildRecord();

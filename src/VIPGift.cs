@@ -325,8 +325,8 @@ public class VIPGift : CUIWindow
 
     #region 購買後處理相關
     /// <summary>
-    /// Adds one purchase to the record and recomputes what is left. For example, Amount 3 with 2
-    /// bought becomes 3 bought and 0 left, so the gift is removed.
+    /// Recomputes what is left after a purchase, which Gift.BuyGift has added to the record. For
+    /// example, Amount 3 with 3 bought leaves 0, so the gift is removed.
     /// </summary>
     public void BuyOK(int nowIndex)
     {
@@ -334,7 +334,6 @@ public class VIPGift : CUIWindow
 
         int tempGiftAmount = (int)Singleton<MainPlayer>.Instance.giftManager.GiftList[nowIndex].Amount;
         
-        Singleton<MainPlayer>.Instance.giftManager.Gift_record[tempIndex]  = Singleton<MainPlayer>.Instance.giftManager.Gift_record[tempIndex] +1;
 		int tempHasAmount = Singleton<MainPlayer>.Instance.giftManager.Gift_record[tempIndex];
 
 		

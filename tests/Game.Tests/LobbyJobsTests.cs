@@ -129,6 +129,7 @@ public class LobbyJobsTests
         {
             run.Tap("MenuPanel/BuyStamina");
             HostRun.Frames(5);
+            Assert.Contains("ItemAmount \"x10\"", run.Screen());
             run.Tap("StaminaItems0");
             HostRun.RunUntil(() => MainPlayer.Instance.Stamina == 110);
             Assert.Equal(9, MainPlayer.Instance.GetItemAmountByID(50001));
@@ -148,14 +149,36 @@ public class LobbyJobsTests
             HostRun.RunUntil(() => run.Screen().Contains("TimesLabel \"0 / 5\""));
             run.Tap("BuyBtn");
             HostRun.RunUntil(() => run.Screen().Contains("WindowDialog"));
+            HostRun.Frames(10);
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => MainPlayer.Instance.Coin == 501000);
             Assert.Equal(2990u, MainPlayer.Instance.Gem);
+            // The day's second buy (the server's count 1) takes buy_money's second row.
+            Singleton<CUIManager>.Instance.ShowBuyCoinDialog(1, CurrencyType.Coin);
+            HostRun.Frames(10);
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => MainPlayer.Instance.Coin == 502000);
+            Assert.Equal(2970u, MainPlayer.Instance.Gem);
 
             // VIP 0 buys no gold: the VIP dialog says which level does.
             MainPlayer.Instance.VIP = 0;
             run.Tap("BuyBtn");
             HostRun.RunUntil(() => run.Screen().Contains("VIP 1 buys more gold a day."));
+        }
+    }
+
+    [Fact]
+    public void A_new_player_s_world_line_is_sent_and_shows()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // A new player has never opened the guild chat, whose read time the send reads too.
+            run.Tap("TalkButton");
+            HostRun.RunUntil(() => run.Screen().Contains("_text \"Count me in\""));
+            run.Type("_input", "Hi all");
+            run.Tap("_Talk_Btn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => run.Screen().Contains("_text \"Hi all\""));
         }
     }
 

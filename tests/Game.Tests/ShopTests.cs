@@ -279,6 +279,10 @@ public class ShopTests
             run.Tap("MenuPanel/ActivityShop");
             HostRun.RunUntil(() => IsOpen(run, "UIActivityShop"));
             Assert.Contains("m_Title \"Festival Shop\"", run.Screen());
+            // The time left is the shop's own (activityall's EndTime), not an int's limit.
+            Activity shop = player.m_ActivityShop.m_ActivityShopList[0];
+            int days = (int)(shop.m_tEndTime - Singleton<Main>.Instance.ServerTime.Add(Singleton<Main>.Instance.ServerNowDiff())).TotalDays;
+            Assert.Contains(Localization.Get("UI3016").Replace("%day", days.ToString()).Replace("%time", string.Empty), run.Screen());
             run.Tap("m_Wrap/Cell0/Item/Button");
             HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
             Assert.Contains("Small_Name \"[000000]Stamina Potion[-]\"", run.Screen());
@@ -323,7 +327,10 @@ public class ShopTests
             run.Tap("OKBtn");
             HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
             Assert.Equal(gem - 50, player.Gem);
+            // One purchase counts once: the pack of two stays with one left.
+            run.Tap("ItemRewardDialog/OKBtn");
             Assert.Equal(1, player.giftManager.Gift_record[0]);
+            Assert.Equal(2, player.giftManager.GiftCount);
         }
     }
 }
