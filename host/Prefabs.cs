@@ -158,8 +158,9 @@ public static class Prefabs
         },
         { "UILocal/Prefabs/Activity/UIChargePlus", go =>
             {
-                // The tabs and the quest rows are cells of vertical wraps (indices 0 down), two each; a row's
-                // reward slots are copies of the item slot prefab.
+                // The tabs and the quest rows are cells of vertical wraps (indices 0 down), two each; a tab is a
+                // sprite button holding its label and hint, which the code hides past the groups; a row's reward
+                // slots are copies of the item slot prefab.
                 UIChargePlus plus = go.GetComponent<UIChargePlus>();
                 foreach ((UIWrapContent wrap, Type cell) in new[] { (plus.SubWrap, typeof(UIChargePlusSubBtn)), (plus.QuestWrap, typeof(ChargePlusSlot)) })
                 {
@@ -172,6 +173,14 @@ public static class Prefabs
                         {
                             ChargePlusSlot slot = row.GetComponent<ChargePlusSlot>();
                             slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
+                        }
+                        else
+                        {
+                            UIChargePlusSubBtn tab = row.GetComponent<UIChargePlusSubBtn>();
+                            UnityEngine.Object.DestroyImmediate(tab.m_btn.gameObject);
+                            tab.m_btn = tab.m_sprite.gameObject.AddComponent<UIButton>();
+                            Fill(tab.m_sprite.gameObject, tab.m_btn);
+                            Under(tab.m_sprite.gameObject, tab.m_label, tab.Notify.transform);
                         }
                     }
                 }
@@ -387,8 +396,19 @@ public static class Prefabs
                 }
             }
         },
-        // The gift list's wrap culls nothing: its filling hides the rows past the drops.
+        // The gift list's, the members' and the hero cards' wraps cull nothing: their filling hides the cells past the list.
         { "UILocal/Prefabs/Guild/UIGuildGiftAssign", go => go.GetComponent<UIGuildGiftAssign>()._grid.cullContent = false },
+        { "UILocal/Prefabs/Guild/UIGuild", go => go.GetComponent<UIGuild>()._grid.cullContent = false },
+        { "UILocal/Prefabs/UIHeroView", go => go.GetComponent<UIHeroView>().m_Wrap.cullContent = false },
+        // The log is a vertical wrap (indices 0 down) in its scroll view, around its two slots.
+        { "UILocal/Prefabs/PVP/UIPVPLog", go =>
+            {
+                UIWrapContent wrap = go.GetComponent<UIPVPLog>().wrap;
+                UIScrollView view = wrap.gameObject.AddComponent<UIScrollView>();
+                view.movement = UIScrollView.Movement.Vertical;
+                Clip(view, wrap, 2);
+            }
+        },
         { "UILocal/Prefabs/Guild/UIGuildGiftAssignList", go =>
             {
                 GameObject slot = go.GetComponent<UIGuildGiftAssignList>()._object_prefab;
@@ -721,6 +741,7 @@ public static class Prefabs
     private static readonly Dictionary<Type, string> s_contents = new Dictionary<Type, string>
     {
         { typeof(PVPLogSlot), "go" },
+        { typeof(UIGuildJoinMember), "_child" },
         { typeof(UIHeroItem), "ItemContent" },
     };
 

@@ -181,7 +181,8 @@ public class UIWrapContent : MonoBehaviour
     }
 
     // With show, a cell in range shows after onInitializeItem even where that hid it, as NGUI's culling
-    // shows the cells in view after each wrap.
+    // shows the cells in view after each wrap. Culling nothing, a cell out of range is filled where it lies,
+    // as NGUI fills each cell it lays out.
     private void UpdateItem(Transform item, int wrapIndex, bool show)
     {
         int realIndex = IndexOf(item);
@@ -190,10 +191,13 @@ public class UIWrapContent : MonoBehaviour
             if (cullContent)
             {
                 item.gameObject.SetActive(false);
+                return;
             }
-            return;
         }
-        item.gameObject.SetActive(true);
+        else
+        {
+            item.gameObject.SetActive(true);
+        }
         if (onInitializeItem != null)
         {
             onInitializeItem(item.gameObject, wrapIndex, realIndex);

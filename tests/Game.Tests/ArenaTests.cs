@@ -37,6 +37,9 @@ public class ArenaTests
             run.Tap("LogBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIPVPLog>() != null);
             HostRun.Frames(2);
+            // Each entry has its row: the lost fight, then a won defence.
+            string screen = run.Screen();
+            Assert.True(screen.IndexOf("m_name \"Rook\"") < screen.IndexOf("m_name \"Wren\""));
             run.Tap("Slot0/go/revengeBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<PVPOpponentInfo>() != null);
             PVPOpponentInfo info = Object.FindObjectOfType<PVPOpponentInfo>();

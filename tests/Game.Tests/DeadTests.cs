@@ -31,16 +31,9 @@ public class DeadTests
     // it as open; its dialog's OK takes the player back in.
     static void Resume(string prefs, int levelID, Action<TELRIRELMainController> check)
     {
-        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        string folder = HostRun.ServerCopy();
         try
         {
-            string stubs = Path.Combine(HostRun.Root, "stubs", "GameServer");
-            foreach (string file in Directory.GetFiles(stubs, "*", SearchOption.AllDirectories))
-            {
-                string copy = Path.Combine(folder, Path.GetRelativePath(stubs, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
             File.WriteAllText(Path.Combine(folder, "replies", "game", "fighting", "checkrestart.json"),
                 "{\"errorcode\": 0, \"levelID\": " + levelID + ", \"dungeonID\": " + levelID + ", \"instance\": \"{\\\"levelID\\\": " + levelID + ", \\\"money\\\": 100}\"}");
             using (HostRun run = new HostRun(folder, prefs))

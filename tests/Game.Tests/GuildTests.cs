@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -71,6 +73,31 @@ public class GuildTests
             Assert.Contains("_guild_Name \"Knights\"", run.Screen());
             Assert.Equal(gem - 500, Singleton<MainPlayer>.Instance.Gem);
             Assert.Equal(1001, Singleton<MainPlayer>.Instance.NowGuildID());
+        }
+    }
+
+    [Fact]
+    public void A_guild_founded_alone_lists_its_founder_and_no_blank_rows()
+    {
+        // A copy of the stand-in whose new guild holds the player alone.
+        string folder = HostRun.ServerCopy();
+        string create = Path.Combine(folder, "replies", "game", "guild", "createguild.json");
+        File.WriteAllText(create, Regex.Replace(File.ReadAllText(create), ",\\s*\\{\"AccountID\": 2[^}]*\\}", string.Empty));
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                CreateGuild(run);
+                HostRun.Frames(5);
+                Assert.Single(Singleton<MainPlayer>.Instance.GuildInformation.GuildMemberList);
+                string screen = run.Screen();
+                Assert.Contains("Name \"player1\"", screen);
+                Assert.DoesNotContain("_god_Btn", screen);
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
         }
     }
 
@@ -152,7 +179,9 @@ public class GuildTests
 
             run.Tap("_join_Btn");
             HostRun.RunUntil(() => run.Screen().Contains("_name \"newcomer3\""));
-            run.Tap("_grid/0/_sure_Btn");
+            // The one request's row alone shows its buttons.
+            Assert.Single(Regex.Matches(run.Screen(), "_sure_Btn \\["));
+            run.Tap("_grid/0/_child/_sure_Btn");
             HostRun.RunUntil(() => guild.GuildMemberList.Count == 2);
             run.Tap("_join_Close_Btn");
 

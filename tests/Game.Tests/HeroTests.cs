@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +40,29 @@ public class HeroTests
             Assert.Contains("[FFFFFF]" + knight.Power + "[00FF00]+", screen);
             Assert.Contains("StarUpLabel \"10/50\"", screen);
         }
+    }
+
+    [Fact]
+    public void A_filter_of_the_hero_list_shows_only_its_heroes()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            // Strength: the Knight alone; intelligence: the Mage, the Archer and the Priest.
+            run.Tap("m_Classification1");
+            HostRun.Frames(10);
+            Assert.Equal(new[] { "Knight" }, CardNames(run));
+            run.Tap("m_Classification3");
+            HostRun.Frames(10);
+            Assert.Equal(new[] { "Archer", "Mage", "Priest" }, CardNames(run).OrderBy(n => n));
+        }
+    }
+
+    // The names on the hero cards shown.
+    private static IEnumerable<string> CardNames(HostRun run)
+    {
+        return Regex.Matches(run.Screen(), "m_NameText \"\\[\\w+\\](\\w+)").Select(m => m.Groups[1].Value);
     }
 
     [Fact]

@@ -44,11 +44,25 @@ public sealed class HostRun : IDisposable
         }
     }
 
+    // A copy of the game-server stand-in's folder, whose replies a test may change.
+    public static string ServerCopy()
+    {
+        string from = Path.Combine(Root, "stubs", "GameServer");
+        string to = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(to, Path.GetRelativePath(from, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        return to;
+    }
+
     // A started run that has agreed to the licence and logged in to the lobby as the stand-in's player, and
     // (unless kept) closed the notices that the lobby opens with, as a player does first.
-    public static HostRun InLobby(bool keepNotices = false, string playerPrefsFile = null)
+    public static HostRun InLobby(bool keepNotices = false, string playerPrefsFile = null, string serverFolder = null)
     {
-        HostRun run = new HostRun(null, playerPrefsFile);
+        HostRun run = new HostRun(serverFolder, playerPrefsFile);
         run.Tap("AgreeButton");
         run.Tap("EnterGame");
         run.StartOrStop(() => RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty));

@@ -299,6 +299,9 @@ public class ShopTests
             Assert.Contains("m_label \"Top-up Bonus\"", screen);
             Assert.True(screen.IndexOf("\"Charge 300 gems\"") < screen.IndexOf("\"Charge 60 gems\""));
             Assert.Contains("m_value \"100/300\"", screen);
+            // One group, one tab: the second tab's label and button are hidden with its sprite.
+            UIChargePlusSubBtn tab = GameObject.Find("SubWrap/Cell1").GetComponent<UIChargePlusSubBtn>();
+            Assert.False(tab.m_label.gameObject.activeInHierarchy || tab.m_btn.gameObject.activeInHierarchy);
             run.Tap("QuestWrap/Cell0/m_btn");
             HostRun.Frames(5);
             Assert.True(IsOpen(run, "UIStore"));

@@ -10,14 +10,7 @@ public class TutorialTests
     // reply giving the opening level (100001).
     static string NewPlayerServer()
     {
-        string from = Path.Combine(HostRun.Root, "stubs", "GameServer");
-        string to = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString());
-        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(to, Path.GetRelativePath(from, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
+        string to = HostRun.ServerCopy();
         string login = Path.Combine(to, "replies", "game", "login", "login.json");
         File.WriteAllText(login, File.ReadAllText(login).Replace("\"NewGuide\": 0", "\"NewGuide\": 1"));
         string enter = Path.Combine(to, "replies", "game", "fighting", "enterinstance.json");
