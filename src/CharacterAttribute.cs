@@ -24,10 +24,25 @@ public class CharacterAttribute : MonoBehaviour
 
     public int HP;
     public int MaxHP;
-    public int MP;
     public int MaxMP;
-    public int UC;
     public int MaxUC;
+    private int m_MP;
+    private int m_UC;
+
+    /// <summary>
+    /// MP and UC stop at their maximum: the UC skill wants a full gauge (UC == MaxUC).
+    /// </summary>
+    public int MP
+    {
+        get { return m_MP; }
+        set { m_MP = Mathf.Min(value, MaxMP); }
+    }
+
+    public int UC
+    {
+        get { return m_UC; }
+        set { m_UC = Mathf.Min(value, MaxUC); }
+    }
     public int Arrow;
     public int MaxArrow;
     public int Resist;

@@ -549,6 +549,10 @@ public class HUDCharacterState : MonoBehaviour
 		character[index].SetMP(tempMP);
 		character[index].SetUC(tempUC);
 
+		// The labels were not swapped: each portrait shows its own hero's numbers again.
+		(Scene3DInstance.iCtrlManager.PlayerTeam[0] as PCController).UpdateCurrentHUDStatus();
+		(Scene3DInstance.iCtrlManager.PlayerTeam[index] as PCController).UpdateCurrentHUDStatus();
+
 		// The swap cooldown timer runs only outside PVP modes, and only if the character leaving
 		// was alive.
 		if (character[index].hp.fillAmount > 0 && !Scene3DInstance.GameMode(Game.BattleType.PVP, Game.BattleType.PVP2, Game.BattleType.PVP3, Game.BattleType.PVP4))

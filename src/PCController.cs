@@ -913,6 +913,8 @@ public class PCController : CharController
         }
 
         skill.AppointingCoolDownTime();
+        // The portrait shows what was spent (an emptied UC gauge too).
+        UpdateCurrentHUDStatus();
     }
 
     protected void _SkillCostHP(FightSkill skill)

@@ -2,7 +2,8 @@ using UnityEngine;
 using Xunit;
 
 // The fight's controls as the host wires them, in a normal stage entered as the team choice enters
-// it, without auto-battle; then the rules of the HUD pieces they rest on.
+// it, without auto-battle; the portraits and gauges as a fight on auto moves them; then the rules of
+// the HUD pieces they rest on.
 [Collection("Engine")]
 public class HudTests
 {
@@ -43,6 +44,51 @@ public class HudTests
             run.Tap("_pSkillBtn");
             Assert.False(skill.IsCoolDowning);
             Assert.False(hero.CharAnimation.IsPlayingSkill);
+        }
+    }
+
+    [Fact]
+    public void After_a_leader_change_each_portrait_shows_its_own_heros_HP_and_UC()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // Stage 1-2's Ogre fells the leader on auto, and the next hero comes in.
+            TELRIRELMainController main = DeadTests.EnterStage(100102);
+            PCController leader = main.MainPC;
+            HostRun.RunUntil(() => GameObject.Find("AutoBtn") != null);
+            run.Tap("AutoBtn");
+            HostRun.RunUntil(() => main.MainPC != leader);
+            System.Collections.Generic.List<HUDCharacter> portraits = main.GameUI.m_ctrl.HUD_PlayerStats.character;
+            Assert.Equal("0/" + leader.CharAttr.MaxHP, portraits[leader.TeamIndex].hpLabel.text);
+            for (int i = 0; i < portraits.Count; i++)
+            {
+                CharacterAttribute attr = main.iCtrlManager.PlayerTeam[i].CharAttr;
+                Assert.Equal(attr.HP + "/" + attr.MaxHP, portraits[i].hpLabel.text);
+                Assert.Equal(attr.UC + "/" + attr.MaxUC, portraits[i].ucLabel.text);
+            }
+        }
+    }
+
+    [Fact]
+    public void UC_and_MP_stop_at_their_maximum_and_a_full_UC_gauge_plays_the_UC_skill()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterStage();
+            PCController hero = main.MainPC;
+            HUDCharacter portrait = main.GameUI.m_ctrl.HUD_PlayerStats.character[0];
+            // On auto the first room is cleared: its round charges UC by twice the gauge (QC_Charging
+            // 2) and the room's clear MP by a whole bar (QC_Charging_MP 1); both stop full.
+            run.Tap("AutoBtn");
+            HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.MonstersStillAlive.Count == 2);
+            Assert.Equal("100/100", portrait.ucLabel.text);
+            Assert.Equal(hero.CharAttr.MaxMP + "/" + hero.CharAttr.MaxMP, portrait.mpLabel.text);
+
+            // With the gauge full, the UC skill's button plays it and empties the gauge.
+            HostRun.RunUntil(() => hero.CharAnimation.CanPlaySkill);
+            run.Tap("_pSkill3Btn");
+            Assert.Equal(AnimationHandler.AnimationID.SKILL_03, hero.CharAnimation.PlayingAnimationID);
+            Assert.Equal("0/100", portrait.ucLabel.text);
         }
     }
 
