@@ -13,7 +13,7 @@ using UnityEngine;
 /// </summary>
 public static class CommandLine
 {
-    private const BindingFlags MemberFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+    private const BindingFlags MemberFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.FlattenHierarchy;
 
     private static readonly string[] s_builtIns = { "call", "timescale", "?" };
 

@@ -286,6 +286,16 @@ public class DebugMain : MonoBehaviour
     void Update()
     {
         CheckVisibleState_Mobile();
+
+        // The frames per second, counted over at least a second of real time.
+        frames++;
+        timePassed += Time.unscaledDeltaTime;
+        if (timePassed >= 1f)
+        {
+            fps = Mathf.RoundToInt(frames / timePassed);
+            frames = 0;
+            timePassed = 0f;
+        }
     }
 
     void OnGUI()

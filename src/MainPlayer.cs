@@ -1725,8 +1725,8 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// A level is open once cleared, or when the level its OpenLevelSet names is cleared, or
-    /// when it names none.
+    /// A level is open once cleared, or when the player's level reaches its TeamLevel and the
+    /// level its OpenLevelSet names is cleared (or it names none).
     /// </summary>
     public bool IsLevelOpen(int levelID)
     {
@@ -1735,7 +1735,7 @@ public class MainPlayer : Singleton<MainPlayer>
             return true;
         }
         int openLevel = CommonData.Instance.mLevelTable.GetValue<int>(levelID, "OpenLevelSet", 0);
-        return openLevel == 0 || GetStageRecord(openLevel) != null;
+        return Level >= CommonData.Instance.mLevelTable.GetValue<int>(levelID, "TeamLevel", 0) && (openLevel == 0 || GetStageRecord(openLevel) != null);
     }
 
     public bool IsStageStarRecord(int stageID, int index)

@@ -106,8 +106,17 @@ public class UIFormationTeam : CUIWindow
         Typelb.text = m_Type.ToString();
     }
 
+    /// <summary>
+    /// A lineup without its main hero is refused, as the other team windows refuse an empty team
+    /// (the draft shows each lineup's main hero).
+    /// </summary>
     private void OnOK()
     {
+        if (m_Picked[0] == 0)
+        {
+            Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI20012"));
+            return;
+        }
         FormationPVPHero lineup = new FormationPVPHero();
         lineup.MainHeroID = m_Picked[0];
         lineup.SupHeroID1 = m_Picked[1];

@@ -77,6 +77,13 @@ public class PVPTests
             for (int i = 0; i < 3; i++)
             {
                 run.Tap("Teams" + i + "/_Choice_Btn");
+                if (i == 0)
+                {
+                    // A lineup with no hero is refused, as the other team windows refuse an empty team.
+                    run.Tap("OKBtn");
+                    Assert.Contains("Label \"" + Localization.Get("UI20012") + "\"", run.Screen());
+                    Assert.Null(Singleton<MainPlayer>.Instance.FormationPVPInfor.GetHeroGroup(1));
+                }
                 run.Tap("HeroGrid/" + mains[i] + "/m_Button");
                 run.Tap("TypeBtns" + i);
                 run.Tap("OKBtn");

@@ -57,6 +57,24 @@ public class SpecialInstanceTests
             run.Tap("Level_2");
             Assert.Contains("Label \"Opens at level 40.\"", run.Screen());
             Assert.Null(GameObject.Find("UILevelInfo"));
+            // Cave 2 needs both Cave 1 cleared and the player at its team level (the window opened again).
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.UpdateRank(900101, 3);
+            for (int level = 30; level <= 40; level += 10)
+            {
+                player.Level = level;
+                HostRun.Frames(40);
+                run.Tap("BackButton");
+                HostRun.Frames(10);
+                run.Tap("Stage9001");
+                HostRun.Frames(3);
+                run.Tap("Level_2");
+                HostRun.Frames(10);
+                Assert.Equal(level == 40, GameObject.Find("UILevelInfo") != null);
+            }
+            Assert.Equal("Cave 2 The Depths", Label("UILevelInfo/LevelTitle"));
+            run.Tap("BackButton");
+            HostRun.Frames(10);
 
             SendTeamToLevel(run, "Level_1", "Cave 1 The Mouth");
             FightToReward(run, 900101, "9001011", "110");
@@ -78,24 +96,27 @@ public class SpecialInstanceTests
             HostRun.RunUntil(() => player.Gem == 2950);
             Assert.Equal("UI20004[5DFF00]2", Label("UISelectDifficult/Timescount"));
             Assert.Equal(0, player.GetStageRecordData(900201, "DailyClear"));
-            run.Tap("Level_1");
-            HostRun.Frames(2);
-            Assert.Equal("Holy Night 1 The Square", Label("UILevelInfo/LevelTitle"));
 
-            // Used up again, with too few gems the purchase opens the gem dialog and sends nothing.
+            // With a try left, its level is fought.
+            SendTeamToLevel(run, "Level_1", "Holy Night 1 The Square");
+            FightToReward(run, 900201, "9002011", "130");
+
+            // Used up again, the level's window counts the festival's tries and its Ready offers to buy
+            // them instead of the team; with too few gems the purchase opens the gem dialog and sends nothing.
+            run.Tap("UIBattleReward/OKBtn");
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
             player.GetStageRecord(900201)["DailyClear"] = 2;
             player.Gem = 10;
-            Object.FindObjectOfType<UISelectDifficult>().Init(9002, 2);
-            run.Tap("BuyTimesBtn");
+            run.Tap("MenuPanel/HolyNight");
+            HostRun.Frames(3);
+            run.Tap("Level_1");
+            HostRun.Frames(2);
+            Assert.Equal("[FF0000]0/2[-]", Label("DailyTimes"));
+            run.Tap("ReadyBtn");
+            Assert.Null(GameObject.Find("UITeam"));
             run.Tap("WindowDialog/OKBtn");
             Assert.Contains("Text \"Not enough gems\"", run.Screen());
             Assert.Equal(2, player.GetStageRecordData(900201, "DailyClear"));
-
-            // With a try left, its level is fought.
-            player.GetStageRecord(900201)["DailyClear"] = 0;
-            Object.FindObjectOfType<UISelectDifficult>().Init(9002, 2);
-            SendTeamToLevel(run, "Level_1", "Holy Night 1 The Square");
-            FightToReward(run, 900201, "9002011", "130");
         }
     }
 
@@ -205,13 +226,17 @@ public class SpecialInstanceTests
             run.Tap("StampSlot1/Btn");
             Assert.Null(GameObject.Find("UIGrowingStsmpLevelUp"));
 
-            run.Tap("StampSlot0/Btn");
-            HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") != null);
-            Assert.Equal("[FFE300]IT_STR_Attr[FFFFFF]5", Label("UIGrowingStsmpLevelUp/newLb"));
-            run.Tap("UIGrowingStsmpLevelUp/Btn");
-            HostRun.Frames(2);
-            Assert.Equal("Stamp of Strength LV: 2", Label("StampSlot0/Title"));
-            Assert.Equal(before - 5, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+            // Each level's upgrade has its cost (5 items a level) and its bonus (2.5 a level).
+            for (int level = 2; level <= 3; level++)
+            {
+                run.Tap("StampSlot0/Btn");
+                HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") != null);
+                Assert.Equal("[FFE300]" + Localization.Get("IT_STR_Attr") + "[FFFFFF]" + (2.5f * level), Label("UIGrowingStsmpLevelUp/newLb"));
+                run.Tap("UIGrowingStsmpLevelUp/Btn");
+                HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") == null);
+                Assert.Equal("Stamp of Strength LV: " + level, Label("StampSlot0/Title"));
+            }
+            Assert.Equal(before - 15, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
         }
     }
 

@@ -65,6 +65,20 @@ public class StageTests
             HostRun.Frames(10);
             Assert.True(Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 2));
             Assert.Equal(70, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+
+            // The elite stage has its own chests (StarReward's row): at none of its stars, none is claimed.
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.Frames(10);
+            run.Tap("BackButton");
+            HostRun.Frames(10);
+            run.Tap("MenuPanel/Battle_Elite");
+            HostRun.Frames(2);
+            Assert.Equal("00/03", Label("StarReward/MainButtonLabel"));
+            run.Tap("StarReward/Box1");
+            Assert.Equal("00/01", Label("RewardDialog/StarAmount"));
+            run.Tap("RewardDialog/Button");
+            HostRun.Frames(10);
+            Assert.False(Singleton<MainPlayer>.Instance.IsStageStarRecord(2001, 1));
         }
     }
 

@@ -49,6 +49,12 @@ public class ToolsTests
             Assert.Contains("Usage: SetWebURL [URL]", CommandLine.log);
             Assert.Contains("Unknown command \"nosuch\".", CommandLine.log);
             Assert.True(CommandLineUI.DrawFPS);
+
+            // A singleton's Instance, inherited from Singleton<T>, is reached by its class name.
+            run.Type("CommandField", "call -w MainPlayer.Instance.Level");
+            run.Tap("Execute");
+            HostRun.Frames(3);
+            Assert.Contains("\"MainPlayer.Instance.Level = 30\"", run.Screen());
         }
     }
 
@@ -156,6 +162,9 @@ public class ToolsTests
         {
             run.Commands.Execute("load DebugMain");
             HostRun.Frames(2);
+            // Its corner label counts the frames a second over the time passed (a frame is 1/30 s here).
+            HostRun.Frames(31);
+            Assert.Contains("\"30\"", run.Screen());
             Debug.LogWarning("overlay warning");
             Debug.Log("overlay log");
             HostRun.Frames(1);
