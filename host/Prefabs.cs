@@ -298,6 +298,17 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_EnemyPlayerStats", go => s_setup["UILocal/Prefabs/HUD_PlayerStats"](go) },
         // The leader's arrow places itself by the signpost's own projection.
         { "UILocal/Prefabs/HUD_Signpost", go => go.GetComponent<LeaderArrow2>().worldToScreenTrans = go.GetComponent<WorldToScreenTrans>() },
+        // The combine's badges, each with its message, wait hidden until a combine shows one.
+        { "UILocal/Prefabs/BackPack/UIItemOnCombine", go =>
+            {
+                UIItemOnCombine combine = go.GetComponent<UIItemOnCombine>();
+                Under(combine.Combine_Success.gameObject, combine.Msg_Success);
+                Under(combine.Combine_Error.gameObject, combine.Msg_Error);
+                Hide(combine.Combine_Success, combine.Combine_Error);
+            }
+        },
+        // The backpack lists chips under its Scroll tab and has no Chip tab of its own.
+        { "UILocal/Prefabs/BackPack/UIBackpack", go => Hide(go.GetComponent<UIBackpackSetting>().Btn_Chip, go.GetComponent<UIBackpackSetting>().Lb_Chip) },
         { "Table/BscJsonContainer", go =>
             {
                 // The container lists the BSC texts of the poses, Table/Bsc/*.

@@ -852,12 +852,17 @@ public class MainPlayer : Singleton<MainPlayer>
             SetMoney(TabletoMoneyType(tableID), (uint)Math.Max(0, amount));
             return;
         }
+        Item item = GetItemByID(id);
         if (amount <= 0)
         {
+            // A window holding the item reads it used up.
+            if (item != null)
+            {
+                item.Amount = 0;
+            }
             m_ItemList.Remove(id);
             return;
         }
-        Item item = GetItemByID(id);
         if (item == null)
         {
             item = new Item(id, amount);

@@ -84,6 +84,11 @@ public class UIHero : MonoBehaviour
         }
         else if (m_Type == EType.eNormal)
         {
+            // A card shown before for another type gets its slots back.
+            foreach (GameObject go in m_Equipments)
+            {
+                go.SetActiveSafe(true);
+            }
 
             m_Icon.Init(hero, click, UIHeroIcon.Type.eNormal);
         }

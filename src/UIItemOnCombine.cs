@@ -71,7 +71,8 @@ public class UIItemOnCombine : CUIWindow
         {
             Label_Amount.text = "Target Item Error";
         }       
-        Label_Price.text = _item.Price_Combine.ToString();
+        // The coins taken are the target's combine price (MainPlayer.CombineItem), not the chip's.
+        Label_Price.text = new Item(ItemID_Target, 0).Price_Combine.ToString();
         // Cleared before adding, so reopening with another item keeps a single handler bound to
         // the latest item.
         Btn_Ok.onClick.Clear();
@@ -82,7 +83,7 @@ public class UIItemOnCombine : CUIWindow
     {
         // The coin check runs first. A shortage opens the no-coin dialog and skips the amount
         // check.
-        if (Singleton<MainPlayer>.Instance.Coin < _item.Price_Combine)
+        if (Singleton<MainPlayer>.Instance.Coin < new Item(ItemID_Target, 0).Price_Combine)
         {
             Singleton<CUIManager>.Instance.ShowNoCoinDialog(this);
             return;

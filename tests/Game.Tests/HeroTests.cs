@@ -19,6 +19,12 @@ public class HeroTests
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GetHeroByID(10501) != null);
             Assert.Equal(0, Singleton<MainPlayer>.Instance.GetSoulItemAmount(10501));
             Assert.Contains("UIGachaHero", run.Screen().Split('\n')[1]);
+            // The Knight's card moves up to Cell0, which showed the Warrior's (no slots), and shows his six slots.
+            run.Tap("_confirm_Btn");
+            HostRun.Frames(10);
+            UIHero card = GameObject.Find("m_Wrap/Cell0").GetComponentInChildren<UIHero>();
+            Assert.Equal(10101, card.m_HeroID);
+            Assert.All(card.m_Equipments, slot => Assert.True(slot.activeSelf));
         }
     }
 
@@ -72,6 +78,31 @@ public class HeroTests
             HostRun.Frames(5);
             Assert.False(knight.m_listEquipment.Exists(e => e.m_bEquip));
             Assert.Contains("UIHeroRankUp", run.Screen().Split('\n')[1]);
+        }
+    }
+
+    [Fact]
+    public void Rank_up_makes_the_hero_stronger_than_he_was_with_the_gear_it_uses_up()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Hero mage = Singleton<MainPlayer>.Instance.GetHeroByID(10201);
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell2");
+            HostRun.Frames(10);
+            run.Tap("RankUpButton");
+            HostRun.RunUntil(() => mage.m_listEquipment.TrueForAll(e => e.m_bEquip));
+            int hp = mage.HP;
+            int power = mage.Power;
+            run.Tap("RankUpButton");
+            HostRun.RunUntil(() => mage.m_iRank == 2);
+            HostRun.Frames(5);
+            string screen = run.Screen();
+            Assert.Contains("HPOldValue \"" + hp + "\"", screen);
+            Assert.Contains("PowerOldValue \"" + power + "\"", screen);
+            Assert.True(mage.HP > hp);
+            Assert.True(mage.Power > power);
         }
     }
 
@@ -208,15 +239,47 @@ public class HeroTests
             MainPlayer player = Singleton<MainPlayer>.Instance;
             run.Tap("MenuPanel/Item");
             HostRun.Frames(10);
+            // Chips are listed under the Scroll tab; the backpack has no Chip tab.
+            Assert.DoesNotContain("Btn_Chip", run.Screen());
             run.Tap("Btn_Scroll");
             HostRun.Frames(5);
             run.Tap("ItemDetailBtn");
             HostRun.Frames(5);
-            Assert.Contains("Label_Amount \"50/2\"", run.Screen());
+            string screen = run.Screen();
+            Assert.Contains("Label_Amount \"50/2\"", screen);
+            // The price shown is the gear's, which is taken; no badge shows before a combine.
+            Assert.Contains("Label_Price \"100\"", screen);
+            Assert.DoesNotContain("Combine_Error", screen);
+            Assert.DoesNotContain("Combine_Success", screen);
             run.Tap("UIItemOnCombine/Btn_Ok");
             HostRun.RunUntil(() => player.GetItemAmountByID(30001) == 6);
             Assert.Equal(48, player.GetItemAmountByID(60001));
             Assert.Equal(500000u - 100, player.Coin);
+        }
+    }
+
+    [Fact]
+    public void The_last_chips_combined_read_0_and_the_next_tap_shows_the_error()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.DeleteItem(60001, 48);
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("Btn_Scroll");
+            HostRun.Frames(5);
+            run.Tap("ItemDetailBtn");
+            HostRun.Frames(5);
+            run.Tap("UIItemOnCombine/Btn_Ok");
+            HostRun.RunUntil(() => player.GetItemAmountByID(30001) == 6);
+            HostRun.Frames(60);
+            run.Tap("UIItemOnCombine/Btn_Ok");
+            string screen = run.Screen();
+            Assert.Contains("Label_Amount \"0/2\"", screen);
+            Assert.Contains("Msg_Error \"UI50013\"", screen);
+            Assert.DoesNotContain("Combine_Success", screen);
+            Assert.Equal(6, player.GetItemAmountByID(30001));
         }
     }
 
@@ -308,13 +371,21 @@ public class HeroTests
         {
             run.Tap("MenuPanel/Hero");
             HostRun.Frames(10);
-            Assert.Equal(0, Singleton<MainPlayer>.Instance.teamPowerLevel);
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Assert.Equal(1, player.teamPowerLevel);
             run.Tap("m_LevelUpButton");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.teamPowerLevel == 1);
+            HostRun.RunUntil(() => player.teamPowerLevel == 2);
             HostRun.Frames(5);
             string screen = run.Screen();
             Assert.Contains("UITeamPowerLevelUp", screen.Split('\n')[1]);
             Assert.Contains("m_NewVit \"[ffff00]UI2004[00ff00]+500\"", screen);
+            // Level 1's 500 is taken off and level 2 takes its own 1000, which the heroes' power doesn't fill.
+            run.Tap("UITeamPowerLevelUp/m_Button");
+            HostRun.Frames(5);
+            Assert.Contains("m_Exp \"" + (player.maxTeamPower + player.HeroCountTeamPower - 500) + "/1000\"", run.Screen());
+            run.Tap("m_LevelUpButton");
+            HostRun.Frames(30);
+            Assert.Equal(2, player.teamPowerLevel);
         }
     }
 
@@ -339,13 +410,13 @@ public class HeroTests
             hero.m_iSkillLevel[0] += 2;
             Assert.Equal(power + 10 + 2 * CommonData.Instance.AddHeroSkillPower, hero.Power);
 
-            // The team level's 5.00 of each attribute count for power as a hero's own do.
-            Dictionary<ItemAttribute, int> team = Hero.GetTeamPowerAttr(1);
+            // Team level 2's 5.00 of each attribute count for power as a hero's own do; the first level, 1, gives none.
+            Dictionary<ItemAttribute, int> team = Hero.GetTeamPowerAttr(2);
             Assert.Equal(500, team[ItemAttribute.Vit]);
             Assert.Equal((int)Hero.GetPowerByDict(Hero.GetFixedAttrForPower(HeroData.EMainAttr.Str, team), ItemAttribute.Str),
-                hero.GetLevelTeamAddPower(1));
-            Assert.True(hero.GetLevelTeamAddPower(1) > 0);
-            Assert.Equal(0, hero.GetLevelTeamAddPower(0));
+                hero.GetLevelTeamAddPower(2));
+            Assert.True(hero.GetLevelTeamAddPower(2) > 0);
+            Assert.Equal(0, hero.GetLevelTeamAddPower(1));
         }
     }
 
