@@ -469,5 +469,8 @@ public class Dungeon : MonoBehaviour
             (tower.Camp == CampType.PcCamp ? room.PlayerTowers : room.EnemyTowers).Add(tower);
             tower.ToggleInterAct(tower.canBeAttackIndex == 1);
         }
+        // The buildings stand on the room's cells: its zones are worked out again, their cells in
+        // none, so that a path is searched round them.
+        room.GridSystem.UpdateStaticObjectData();
     }
 }

@@ -129,11 +129,12 @@ public class AramTests
     }
 
     [Fact]
-    public void The_attack_button_strikes_the_rune_beside_the_main_heros_starting_place()
+    public void The_attack_button_strikes_the_rune_and_rooks_hero_comes_round_it_to_strike_back()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            HUDARAMInfo hud = EnterMine(run).GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
+            TELRIRELMainController main = EnterMine(run);
+            HUDARAMInfo hud = main.GameUI.m_ctrl.HUD_LevelInfo.HUD_ARAM;
 
             // The teams stand either side of the rune: the main hero's first blow, struck before the
             // other side's hero comes round it, takes the rune in its reach and turns the bar blue.
@@ -143,9 +144,12 @@ public class AramTests
                 HostRun.Frames(3);
                 return hud.blueBar.fillAmount > 0.5f;
             });
-            HostRun.Frames(150);
-            Assert.NotEqual("0", hud.leftScoreLabel.text);
-            Assert.Equal("0", hud.rightScoreLabel.text);
+
+            // Rook's hero, on the AI, walks round the rune to the main hero and strikes him; his
+            // blows take the rune back, and his side scores.
+            HostRun.RunUntil(() => hud.rightScoreLabel.text != "0" || main.manager.eResult != FightingBehavior.Manager.EResult.None);
+            Assert.NotEqual("0", hud.rightScoreLabel.text);
+            Assert.True(main.MainPC.CharAttr.HP < main.MainPC.CharAttr.MaxHP);
         }
     }
 
