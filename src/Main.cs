@@ -131,6 +131,9 @@ public class Main : Singleton<Main>
     private void Awake()
     {
         DontDestroyOnLoad(gameObject);
+        // The texts shipped in Resources, so that the login reads in words (its version label, its
+        // connecting texts) before its startup data brings the tables again.
+        LocalizationEx.LoadResourceTable(string.Empty, true);
         // The sound's categories, at Option's volumes and following them.
         Singleton<GameSoundManager>.Instance.Init();
         m_bInitialized = true;

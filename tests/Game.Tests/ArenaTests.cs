@@ -239,6 +239,20 @@ public class ArenaTests
     }
 
     [Fact]
+    public void The_relic_resonance_page_shows_the_resonance_level()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
+            HostRun.Frames(5);
+            run.Tap("LevelLinkBtn");
+            // A text filled by string.Format (UI290028): no relic has reached a resonance tier.
+            Assert.Equal("Resonance level 0", Object.FindObjectOfType<UIRelicLink>().NowLevel.text);
+        }
+    }
+
+    [Fact]
     public void Combining_all_runes_turns_each_full_set_into_the_next_level_and_keeps_the_rest()
     {
         using (HostRun run = HostRun.InLobby())

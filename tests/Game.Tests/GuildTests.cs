@@ -112,6 +112,8 @@ public class GuildTests
             Assert.Contains("Label \"" + Localization.Get("UI20724") + "\"", run.Screen());
 
             run.Tap("1/_god_Btn");
+            // A text filled by Replace: the free respect's points (RespectFree) in UI20656.
+            Assert.Contains("_respect_Free_Title \"Pay respect (+2)\"", run.Screen());
             run.Tap("_respect_Free_Btn");
             HostRun.RunUntil(() => player.Respect == 1);
             Assert.Equal(78u, player.Stamina);

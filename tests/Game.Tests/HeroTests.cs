@@ -97,7 +97,7 @@ public class HeroTests
             HostRun.Frames(5);
             run.Tap("StarUpButton");
             Assert.Equal(2, mage.m_iStar);
-            Assert.Contains("Label \"Notenoughsoulstones\"", run.Screen());
+            Assert.Contains("Label \"Not enough soul stones\"", run.Screen());
         }
     }
 
@@ -113,7 +113,7 @@ public class HeroTests
             run.Tap("SelectMaterial");
             HostRun.Frames(5);
             run.Tap("EnchanceButton");
-            Assert.Contains("Label \"Choosethematerialsfirst\"", run.Screen());
+            Assert.Contains("Label \"Choose the materials first\"", run.Screen());
             run.Tap("Material0");
             run.Tap("EnchanceButton");
             HostRun.RunUntil(() => knight.m_listParts[0].m_iLevel == 1);
@@ -148,8 +148,8 @@ public class HeroTests
             run.Tap("MenuPanel/FetterStage");
             HostRun.Frames(10);
             string screen = run.Screen();
-            Assert.Contains("m_LevelName \"TrialoftheKnight\"", screen);
-            Assert.Contains("m_LevelName \"TrialoftheMage\"", screen);
+            Assert.Contains("m_LevelName \"Trial of the Knight\"", screen);
+            Assert.Contains("m_LevelName \"Trial of the Mage\"", screen);
             Assert.Contains("m_NoOpen", screen);
             run.Tap("Cell0");
             Assert.DoesNotContain("UISelectDifficult", run.Screen().Split('\n')[1]);
@@ -314,7 +314,7 @@ public class HeroTests
             HostRun.Frames(5);
             string screen = run.Screen();
             Assert.Contains("UITeamPowerLevelUp", screen.Split('\n')[1]);
-            Assert.Contains("m_NewVit \"[ffff00]UI2004[00ff00]+500\"", screen);
+            Assert.Contains("m_NewVit \"[ffff00]" + Localization.Get("UI2004") + "[00ff00]+500\"", screen);
         }
     }
 

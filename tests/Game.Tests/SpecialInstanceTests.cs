@@ -52,7 +52,7 @@ public class SpecialInstanceTests
 
             run.Tap("Stage9001");
             HostRun.Frames(3);
-            Assert.Equal("UI20004[5DFF00]3", Label("UISelectDifficult/Timescount"));
+            Assert.Equal(Localization.Get("UI20004") + "[5DFF00]3", Label("UISelectDifficult/Timescount"));
             Assert.Null(GameObject.Find("Level_3"));
             run.Tap("Level_2");
             Assert.Contains("Label \"Opens at level 40.\"", run.Screen());
@@ -76,7 +76,7 @@ public class SpecialInstanceTests
             run.Tap("BuyTimesBtn");
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => player.Gem == 2950);
-            Assert.Equal("UI20004[5DFF00]2", Label("UISelectDifficult/Timescount"));
+            Assert.Equal(Localization.Get("UI20004") + "[5DFF00]2", Label("UISelectDifficult/Timescount"));
             Assert.Equal(0, player.GetStageRecordData(900201, "DailyClear"));
             run.Tap("Level_1");
             HostRun.Frames(2);
@@ -244,7 +244,7 @@ public class SpecialInstanceTests
             HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
             run.Tap("rewardBtn");
             HostRun.Frames(2);
-            Assert.Equal("10UI321018", Label("wrapPlayer/2/rankLabel"));
+            Assert.Equal("10" + Localization.Get("UI321018"), Label("wrapPlayer/2/rankLabel"));
             Assert.Equal("x1", Label("wrapPlayer/0/itemSlot1/ItemAmount"));
         }
     }

@@ -39,6 +39,8 @@ public class StageTests
             HostRun.Frames(2);
             Assert.Equal("1-2 The Bridge", Label("UILevelInfo/LevelTitle"));
             Assert.Contains("5/5", Label("DailyTimes"));
+            // A text followed by its value (UI20031 + the level's power / 3).
+            Assert.Equal("Hero power: 33", Label("UILevelInfo/HeroPower"));
         }
     }
 

@@ -21,4 +21,15 @@ public class StartTests
             Assert.Equal((int)LoginKind.Guest, PlayerPrefs.GetInt("ID_Select_LoginType", -1));
         }
     }
+
+    [Fact]
+    public void A_first_start_shows_the_version_in_words_on_the_login_screen()
+    {
+        // A first start of the program: no text is loaded yet.
+        Localization.dictionary = null;
+        using (HostRun run = new HostRun())
+        {
+            Assert.Contains("version \"Version 1.0.0\"", run.Screen());
+        }
+    }
 }
