@@ -71,7 +71,7 @@ public class ArenaTests
             Assert.Contains("L_PlayerName \"Rook\"", run.Screen());
             Assert.Equal("150", Object.FindObjectOfType<UIRanking>().selfblock.L_PlayerRank1.text);
 
-            // The kinds' names are the server's (UI140010, UI140002), not the rank format UI140001.
+            // The kinds' names are the server's (UI140010, UI140020), not the rank format UI140001.
             Assert.DoesNotContain("%rank", run.Screen());
             run.Tap("OutButton1/Btn");
             Assert.Contains("L_PlayerName \"Wren\"", run.Screen());

@@ -160,6 +160,20 @@ public class LobbyJobsTests
     }
 
     [Fact]
+    public void The_VIP_post_lists_each_service_of_the_next_level_in_words()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/UIVIPPost");
+            HostRun.Frames(10);
+            string screen = run.Screen();
+            Assert.Contains("VIPlb \"VIP 2\"", screen);
+            // vip's EndlessLevelCount: 3 at VIP 2, 1 at VIP 0.
+            Assert.Contains("Label \"Buy 3 infinite dungeon resets a day\"", screen);
+        }
+    }
+
+    [Fact]
     public void The_stamina_limit_refuses_what_would_go_over_it_and_a_taken_meal_leaves_the_next()
     {
         using (HostRun run = HostRun.InLobby())

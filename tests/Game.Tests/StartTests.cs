@@ -25,7 +25,8 @@ public class StartTests
     [Fact]
     public void A_first_start_shows_the_version_in_words_on_the_login_screen()
     {
-        // A first start of the program: no text is loaded yet.
+        // A first start of the program: no object and no text yet.
+        Engine.Reset();
         Localization.dictionary = null;
         using (HostRun run = new HostRun())
         {
