@@ -25,8 +25,8 @@ public class StartTests
     [Fact]
     public void A_first_start_shows_the_version_in_words_on_the_login_screen()
     {
-        // A first start of the program: no object and no text yet.
-        Engine.Reset();
+        // A first start of the program: no Main (an earlier run's teardown may leave one) and no text yet.
+        Object.DestroyImmediate(Main.Instance.gameObject);
         Localization.dictionary = null;
         using (HostRun run = new HostRun())
         {
