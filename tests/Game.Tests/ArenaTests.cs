@@ -74,7 +74,7 @@ public class ArenaTests
             Assert.Contains("L_PlayerName \"Rook\"", run.Screen());
             Assert.Equal("150", Object.FindObjectOfType<UIRanking>().selfblock.L_PlayerRank1.text);
 
-            // The kinds' names are the server's (UI140010, UI140002), not the rank format UI140001.
+            // The kinds' names are the server's (UI140010, UI140020), not the rank format UI140001.
             Assert.DoesNotContain("%rank", run.Screen());
             run.Tap("OutButton1/Btn");
             Assert.Contains("L_PlayerName \"Wren\"", run.Screen());
@@ -238,6 +238,20 @@ public class ArenaTests
             run.Tap("oneUPBtn");
             Assert.NotNull(Object.FindObjectOfType<UIRelicMatApproach>());
             Assert.Equal(2, relic.level);
+        }
+    }
+
+    [Fact]
+    public void The_relic_resonance_page_shows_the_resonance_level()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
+            HostRun.Frames(5);
+            run.Tap("LevelLinkBtn");
+            // A text filled by string.Format (UI290028): no relic has reached a resonance tier.
+            Assert.Equal("Resonance level 0", Object.FindObjectOfType<UIRelicLink>().NowLevel.text);
         }
     }
 

@@ -153,7 +153,7 @@ public class HeroTests
             HostRun.Frames(5);
             run.Tap("StarUpButton");
             Assert.Equal(2, mage.m_iStar);
-            Assert.Contains("Label \"Notenoughsoulstones\"", run.Screen());
+            Assert.Contains("Label \"Not enough soul stones\"", run.Screen());
         }
     }
 
@@ -169,7 +169,7 @@ public class HeroTests
             run.Tap("SelectMaterial");
             HostRun.Frames(5);
             run.Tap("EnchanceButton");
-            Assert.Contains("Label \"Choosethematerialsfirst\"", run.Screen());
+            Assert.Contains("Label \"Choose the materials first\"", run.Screen());
             run.Tap("Material0");
             run.Tap("EnchanceButton");
             HostRun.RunUntil(() => knight.m_listParts[0].m_iLevel == 1);
@@ -204,8 +204,8 @@ public class HeroTests
             run.Tap("MenuPanel/FetterStage");
             HostRun.Frames(10);
             string screen = run.Screen();
-            Assert.Contains("m_LevelName \"TrialoftheKnight\"", screen);
-            Assert.Contains("m_LevelName \"TrialoftheMage\"", screen);
+            Assert.Contains("m_LevelName \"Trial of the Knight\"", screen);
+            Assert.Contains("m_LevelName \"Trial of the Mage\"", screen);
             Assert.Contains("m_NoOpen", screen);
             run.Tap("Cell0");
             Assert.DoesNotContain("UISelectDifficult", run.Screen().Split('\n')[1]);
@@ -403,7 +403,7 @@ public class HeroTests
             HostRun.Frames(5);
             string screen = run.Screen();
             Assert.Contains("UITeamPowerLevelUp", screen.Split('\n')[1]);
-            Assert.Contains("m_NewVit \"[ffff00]UI2004[00ff00]+500\"", screen);
+            Assert.Contains("m_NewVit \"[ffff00]" + Localization.Get("UI2004") + "[00ff00]+500\"", screen);
             // Level 1's 500 is taken off and level 2 takes its own 1000, which the heroes' power doesn't fill.
             run.Tap("UITeamPowerLevelUp/m_Button");
             HostRun.Frames(5);

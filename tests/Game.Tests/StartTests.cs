@@ -21,4 +21,16 @@ public class StartTests
             Assert.Equal((int)LoginKind.Guest, PlayerPrefs.GetInt("ID_Select_LoginType", -1));
         }
     }
+
+    [Fact]
+    public void A_first_start_shows_the_version_in_words_on_the_login_screen()
+    {
+        // A first start of the program: no Main (an earlier run's teardown may leave one) and no text yet.
+        Object.DestroyImmediate(Main.Instance.gameObject);
+        Localization.dictionary = null;
+        using (HostRun run = new HostRun())
+        {
+            Assert.Contains("version \"Version 1.0.0\"", run.Screen());
+        }
+    }
 }
