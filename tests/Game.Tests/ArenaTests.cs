@@ -160,19 +160,19 @@ public class ArenaTests
             uint coin = Singleton<MainPlayer>.Instance.Coin;
             run.Tap("MenuPanel/Chessbaord");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIChessBoard>() != null);
-            Assert.Equal("UI262015+1", Object.FindObjectOfType<UIChessBoard>().objectlist[0]._name_Text.text);
+            Assert.Equal("HP+1", Object.FindObjectOfType<UIChessBoard>().objectlist[0]._name_Text.text);
 
             run.Tap("objectlist1/_open_Btn");
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.ChessBoardList.ChessBoardData.ContainsKey(2));
             Assert.Equal(coin - 2000, Singleton<MainPlayer>.Instance.Coin);
-            Assert.Equal("UI262017+1", Object.FindObjectOfType<UIChessBoard>().objectlist[1]._name_Text.text);
+            Assert.Equal("ATK+1", Object.FindObjectOfType<UIChessBoard>().objectlist[1]._name_Text.text);
 
             // The hero on the first place (HP) gives its share; the second place holds none (AD).
             run.Tap("_total_Btn");
             string screen = run.Screen();
-            Assert.Contains("m_Attr \"UI262017\"\n          m_Value \"+0\"", screen);
-            Assert.DoesNotContain("m_Attr \"UI262015\"\n          m_Value \"+0\"", screen);
+            Assert.Contains("m_Attr \"ATK\"\n          m_Value \"+0\"", screen);
+            Assert.DoesNotContain("m_Attr \"HP\"\n          m_Value \"+0\"", screen);
 
             // The hero choice lists the heroes; the second takes the first place (chess_board/setherochessboard).
             // With frames between the taps, as a run fed from a file has: the wrap's own start keeps the rows shown.

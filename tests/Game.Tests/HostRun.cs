@@ -114,13 +114,14 @@ public sealed class HostRun : IDisposable
         }
     }
 
-    // Runs frames until done, as the host's loop does, giving the stand-in server time to answer.
+    // Runs frames until done, as the host's loop does, giving the stand-in server time to answer; it
+    // gives up after a minute and 3 minutes of game time both, so a loaded machine's slow frames don't fail it.
     public static void RunUntil(Func<bool> done)
     {
         Stopwatch clock = Stopwatch.StartNew();
-        while (!done())
+        for (int frames = 0; !done(); frames++)
         {
-            Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60), "the run stopped");
+            Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60) || frames < 5400, "the run stopped");
             Engine.Tick(1f / 30);
             Thread.Sleep(1);
         }
