@@ -65,6 +65,7 @@ public class DropManager
     /// The drops each monster of the current room gives, in the order they die.
     /// </summary>
     readonly Queue<List<KeyValuePair<string, int>>> m_MonsterDrops = new Queue<List<KeyValuePair<string, int>>>();
+    int m_RoomIndex;
 
     /// <summary>
     /// The instance's drops as the server gave them on entry: "levelDrop" and "stageDrop" lists of
@@ -185,9 +186,11 @@ public class DropManager
     public void InitMonsterTreasuresForEachRoom(Dungeon dungeon, string roomID, bool hasEliteEnemy, bool hasBoss, bool intoGoblin)
     {
         // The room's share of gold and items goes to its monsters: the gold evenly, the items one
-        // each to the first monsters, the remainder of the gold to the last.
+        // each to the first monsters, the remainder of the gold to the last. The share is spent as
+        // they drop it (GetItemsFromMonster), so a save keeps what is still to drop.
         m_MonsterDrops.Clear();
         int roomIndex = Mathf.Clamp(new List<string>(_RoomIDs(dungeon)).IndexOf(roomID), 0, itemLeft.Length - 1);
+        m_RoomIndex = roomIndex;
         int monsters = 0;
         int start = dungeon.GetRountStartIndex(roomID);
         for (int i = start, end = start + dungeon.GetRoundsCount(roomID); i >= 0 && i < end; i++)
@@ -223,8 +226,6 @@ public class DropManager
                 TreasureManager.PrecreateTreasure(item.Key);
             }
         }
-        itemLeft[roomIndex] = 0;
-        moneyLeft[roomIndex] = 0;
     }
 
     static IEnumerable<string> _RoomIDs(Dungeon dungeon)
@@ -278,7 +279,15 @@ public class DropManager
     {
         if (m_MonsterDrops.Count > 0)
         {
-            output.AddRange(m_MonsterDrops.Dequeue());
+            List<KeyValuePair<string, int>> drop = m_MonsterDrops.Dequeue();
+            foreach (KeyValuePair<string, int> item in drop)
+            {
+                if (item.Key == GoldID)
+                    moneyLeft[m_RoomIndex] -= item.Value;
+                else
+                    itemLeft[m_RoomIndex]--;
+            }
+            output.AddRange(drop);
         }
     }
 

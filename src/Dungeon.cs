@@ -203,17 +203,25 @@ public class Dungeon : MonoBehaviour
         drops.Init(Singleton<BattleInfo>.Instance.DropInfo, m_Rooms.Count);
         // A resumed battle takes the drops, the pick-ups and the team's state it was saved with,
         // the rooms it had cleared and their objects, and the round it was in where that round is
-        // one of its room's: the fight goes on there (a loaded game, TELRIRELFightingState).
+        // one of its room's: the fight goes on there (a loaded game, TELRIRELFightingState). A later
+        // room's round (a quit after the room's last round, before the next was explained) leaves
+        // the room cleared.
         PlayerPrefController save = TELRIRELMainController.Instance.SaveController;
         if (save.Loaded)
         {
             save.LoadFightingDropData();
             save.LoadRoomCachesData();
             int round;
-            if (int.TryParse(save.LoadedRoundID, out round) && GetRoundIndex(round) >= 0 && roundRoomIDs[GetRoundIndex(round)] == save.LoadedRoomID)
+            int index = int.TryParse(save.LoadedRoundID, out round) ? GetRoundIndex(round) : -1;
+            int start = GetRountStartIndex(save.LoadedRoomID);
+            if (index >= 0 && roundRoomIDs[index] == save.LoadedRoomID)
             {
                 TELRIRELMainController.Instance.Round = round;
                 TELRIRELMainController.Instance.FightState._bLoadGame = true;
+            }
+            else if (start >= 0 && index > start)
+            {
+                RoomsCaches[save.LoadedRoomID] = new RoomCache(true);
             }
         }
     }

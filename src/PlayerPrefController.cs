@@ -433,6 +433,8 @@ public class PlayerPrefController : MonoBehaviour {
                 }
             }
         }
+        // The stage's item count goes with its restored drops (the resumed instance carries none).
+        m_Fight.DropDataManager.itemCount = m_Fight.DropDataManager.stageDrop.Count + m_Fight.DropDataManager.levelDrop.Count;
         //load objectDrop
         if (PlayerPrefs.HasKey(PlayerPrefsKey.objectDropName))
         {

@@ -29,7 +29,7 @@ public class DeadTests
 
     // The next start with the saved battle, against a copy of the stand-in whose checkrestart reply names
     // it as open; its dialog's OK takes the player back in.
-    static void Resume(string prefs, int levelID, Action<TELRIRELMainController> check)
+    static void Resume(string prefs, int levelID, Action<HostRun, TELRIRELMainController> check)
     {
         string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         try
@@ -49,7 +49,7 @@ public class DeadTests
                 HostRun.RunUntil(() => run.Screen().Contains("Text \"Go back into the battle you left?\""));
                 run.Tap("WindowDialog/OKBtn");
                 HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
-                check(TELRIRELMainController.Instance);
+                check(run, TELRIRELMainController.Instance);
             }
         }
         finally
@@ -140,7 +140,7 @@ public class DeadTests
             hp = main.MainPC.CharAttr.HP;
             run.Commands.Execute("quit");
         }
-        Resume(prefs, 100102, main =>
+        Resume(prefs, 100102, (run, main) =>
         {
             // The saved room, round and heroes as they were: the Ogre comes again, no slime.
             Assert.Equal("1001021", main.Dungeon.CurrentRoom.RoomID);
@@ -148,6 +148,54 @@ public class DeadTests
             HostRun.RunUntil(() => main.MonstersStillAlive.Exists(m => m.CharAttr.MonsterID == Ogre));
             Assert.Equal(10010202, main.Round);
             Assert.DoesNotContain(main.MonstersStillAlive, m => m.CharAttr.MonsterID != Ogre);
+        });
+    }
+
+    [Fact]
+    public void A_stage_quit_as_its_first_room_is_won_resumes_with_the_room_cleared_and_is_fought_on_to_its_reward()
+    {
+        string prefs = Path.GetTempFileName();
+        using (HostRun run = HostRun.InLobby(false, prefs))
+        {
+            TELRIRELMainController main = EnterStage();
+            FightOnAuto(run);
+            // The quit comes as the first room's round is won, before the next round is explained.
+            HostRun.RunUntil(() => main.Round == 10010102 && !main.Dungeon.CurrentRoom.IsWaveDone);
+            run.Commands.Execute("quit");
+        }
+        Resume(prefs, 100101, (run, main) =>
+        {
+            // The room stays won: none of its slimes comes back.
+            HostRun.Frames(150);
+            Assert.True(main.Dungeon.CurrentRoom.IsWaveDone);
+            Assert.Empty(main.MonstersStillAlive);
+            // On into the next room, whose round is fought with the level's drops, and to the reward.
+            FightOnAuto(run);
+            HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.MonstersStillAlive.Count > 0);
+            HostRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIBattleReward>() != null);
+        });
+    }
+
+    [Fact]
+    public void A_stage_quit_in_a_room_resumes_with_the_drops_its_monsters_had_still_to_give()
+    {
+        string prefs = Path.GetTempFileName();
+        using (HostRun run = HostRun.InLobby(false, prefs))
+        {
+            TELRIRELMainController main = EnterStage();
+            FightOnAuto(run);
+            // The quit comes as the second room's monsters come, with the first room's gold picked up.
+            HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.MonstersStillAlive.Count > 0);
+            run.Commands.Execute("quit");
+        }
+        Resume(prefs, 100101, (run, main) =>
+        {
+            // Fought again, the room's monsters drop its share: the stage's gold and item are all collected.
+            DropManager drops = main.DropDataManager;
+            FightOnAuto(run);
+            HostRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIBattleReward>() != null);
+            Assert.Equal(100, drops.collectedItems[DropManager.GoldID]);
+            Assert.Equal(1, drops.collectedItems["30001"]);
         });
     }
 
@@ -176,7 +224,7 @@ public class DeadTests
             PlayerPrefs.SetString(PlayerPrefsKey.RoomObjectDataTreasureName + PlayerPrefsKey.ListCountName + 0, MiniJSON.Json.Serialize(gold.ToData()));
             PlayerPrefs.Save();
         }
-        Resume(prefs, 100101, main =>
+        Resume(prefs, 100101, (run, main) =>
         {
             // The gold lies there again, in a treasure manager of the room.
             Assert.Contains(main.TreasureManagerCollecter.GetComponentsInChildren<TreasureObject>(), t => t.name == "Gold(40)");
