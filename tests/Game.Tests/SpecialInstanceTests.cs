@@ -222,6 +222,8 @@ public class SpecialInstanceTests
             run.Tap("MenuPanel/UIGrowingStamp");
             HostRun.Frames(3);
             Assert.Equal("Stamp of Strength LV: 1", Label("StampSlot0/Title"));
+            // The bonus's name (IT_STR_Attr) before its value, in words.
+            Assert.Equal("[FFE300]Strength[FFFFFF] 2.5\n", Label("StampSlot0/statuslabel"));
             Assert.Equal("Not enough materials", Label("StampSlot1/BtnLb"));
             run.Tap("StampSlot1/Btn");
             Assert.Null(GameObject.Find("UIGrowingStsmpLevelUp"));
