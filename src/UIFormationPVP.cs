@@ -74,10 +74,19 @@ public class UIFormationPVP : CUIWindow
     }
 
     /// <summary>
-    /// The draft (UIFormationPvPHeroSelect) against the opponent of arena/matchformationpvp.
+    /// The draft (UIFormationPvPHeroSelect) against the opponent of arena/matchformationpvp. The draft
+    /// shows each lineup's main hero, so a lineup without one is refused first, as its editor refuses it.
     /// </summary>
     private void OnMatchBtn()
     {
+        for (int i = 1; i <= Teams.Count; ++i)
+        {
+            if (Singleton<MainPlayer>.Instance.FormationPVPInfor.GetIndexMainHeroID(i) == 0)
+            {
+                Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI20012"));
+                return;
+            }
+        }
         CUIWebService.RequestWithConnectUI("arena/matchformationpvp", "{}", true, true, (WebService.CWebServiceResult result) =>
         {
             GameObject go = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/PVP/UIFormationPvPHeroSelect");

@@ -73,6 +73,11 @@ public class PVPTests
             // The three lineups, each with its main hero and type.
             run.Tap("MenuPanel/FormationPVP");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIFormationPVP>() != null);
+            // The draft shows each lineup's main hero: with the lineups not set, the match is refused.
+            run.Tap("UIFormationPVP/MatchBtn");
+            Assert.Contains("Label \"" + Localization.Get("UI20012") + "\"", run.Screen());
+            HostRun.Frames(30);
+            Assert.Null(Object.FindObjectOfType<UIFormationPvPHeroSelect>());
             string[] mains = { "Hero_10101", "Hero_10201", "Hero_10301" };
             for (int i = 0; i < 3; i++)
             {
