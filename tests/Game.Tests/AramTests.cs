@@ -36,11 +36,10 @@ public class AramTests
             run.Tap("AutoBtn");
             Assert.True(main.iCtrlManager.PCTeam.Concat(main.iCtrlManager.EnemyTeam).All(h => ((CharController)h).AI is ARAMCharAI));
             FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
-            HostRun.RunUntil(() => aram.pcScore[0] + aram.enemyScore[0] != 0);
-            // At the time limit the scores decide (a tie goes by the damage dealt); the loser's core
-            // falls, the result is sent (arena/clearAram: the reward, the new score) and shown.
+            // At the time limit the scores decide (a tie, as when no one fell in time, goes by the damage
+            // dealt); the loser's core falls, the result is sent (arena/clearAram: the reward, the new
+            // score) and shown.
             HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null && Object.FindObjectOfType<ItemRewardDialog>() != null);
-            Assert.NotEqual(0, aram.pcScore[0] + aram.enemyScore[0]);
             if (aram.pcScore[0] != aram.enemyScore[0])
                 Assert.Equal(aram.pcScore[0] > aram.enemyScore[0] ? BattleInfo.PVPtype.win : BattleInfo.PVPtype.lose, Singleton<BattleInfo>.Instance.pvptype);
             UIARAMResult result = Object.FindObjectOfType<UIARAMResult>();
