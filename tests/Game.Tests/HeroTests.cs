@@ -21,6 +21,8 @@ public class HeroTests
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GetHeroByID(10501) != null);
             Assert.Equal(0, Singleton<MainPlayer>.Instance.GetSoulItemAmount(10501));
             Assert.Contains("UIGachaHero", run.Screen().Split('\n')[1]);
+            // The hero's title, which the name is added to, reads as words.
+            Assert.DoesNotContain("HEROTITLE", run.Screen());
             // The Knight's card moves up to Cell0, which showed the Warrior's (no slots), and shows his six slots.
             run.Tap("_confirm_Btn");
             HostRun.Frames(10);
@@ -85,6 +87,8 @@ public class HeroTests
             int power = knight.Power;
             run.Tap("LoadEquipments0/Equipment/m_Button");
             HostRun.Frames(5);
+            // The item's attribute names, which their values are added to, read as words.
+            Assert.DoesNotContain("UI2005", run.Screen());
             run.Tap("m_MainButton");
             HostRun.RunUntil(() => knight.m_listEquipment[0].m_bEquip);
             HostRun.Frames(10);

@@ -324,6 +324,8 @@ public class ShopTests
             run.Tap("UIStore/VIPGift");
             HostRun.Frames(5);
             Assert.Contains("Lb_ItemName \"Daily Pack\"", run.Screen());
+            // The time left keeps a space between the days and the clock.
+            Assert.Matches("TimeLabelServer \"[^\"]* days \\d\\d:", run.Screen());
             run.Tap("_wrap/Cell1");
             run.Tap("btn_BuyLocal");
             Assert.Contains(Localization.Get("UI160007").Replace("%cost", "50"), run.Screen());
