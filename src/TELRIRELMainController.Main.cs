@@ -448,6 +448,9 @@ public partial class TELRIRELMainController : Scene3D
         {
             Round = StartRound();
         }
+        // A quit saves the room's fight again (PlayerPrefController.SaveOnChangeRoom stops it while
+        // the room changes).
+        CanSave = true;
         StartAllAINoMainPC();
         FightState.RestartRound();
     }

@@ -173,16 +173,21 @@ public class DeadTests
     public void A_stage_quit_in_a_room_resumes_with_the_drops_its_monsters_had_still_to_give()
     {
         string prefs = Path.GetTempFileName();
+        int second;
         using (HostRun run = HostRun.InLobby(false, prefs))
         {
             TELRIRELMainController main = EnterStage();
             FightOnAuto(run);
             // The quit comes as the second room's monsters come, with the first room's gold picked up.
             HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.MonstersStillAlive.Count > 0);
+            // Two seconds into the room's fight the quit saves where it is, not where the room was entered.
+            HostRun.Frames(60);
+            second = main.GameUI.m_ctrl.HUD_LevelInfo.Second;
             run.Commands.Execute("quit");
         }
         Resume(prefs, 100101, (run, main) =>
         {
+            Assert.InRange(main.GameUI.m_ctrl.HUD_LevelInfo.Second, second - 1, second);
             // Fought again, the room's monsters drop its share: the stage's gold and item are all collected.
             DropManager drops = main.DropDataManager;
             FightOnAuto(run);
