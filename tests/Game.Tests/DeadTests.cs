@@ -180,7 +180,9 @@ public class DeadTests
             FightOnAuto(run);
             // The quit comes as the second room's monsters come, with the first room's gold picked up.
             HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.MonstersStillAlive.Count > 0);
-            // Two seconds into the room's fight the quit saves where it is, not where the room was entered.
+            // With auto off, two seconds into the room's fight, the quit saves where it is, not where the
+            // room was entered.
+            run.Tap("AutoBtn");
             HostRun.Frames(60);
             second = main.GameUI.m_ctrl.HUD_LevelInfo.Second;
             run.Commands.Execute("quit");
