@@ -95,13 +95,22 @@ public class CollisionShape : MonoBehaviour
             if (!GridsInShape.Contains(GridsOutShape[i]))
                 GridsOutShape[i].RemoveFromContains(this);
         }
-        List<GridVertex> vertices = new List<GridVertex>();
         for (int i = 0; i < GridsInShape.Count; i++)
         {
             GridsInShape[i].UpdateContains(this);
+        }
+        VerticesInShape = _GridVerticesInShape().ConvertAll(v => v.Position);
+    }
+
+    // The grid vertices of the cells in the shape, each once.
+    List<GridVertex> _GridVerticesInShape()
+    {
+        List<GridVertex> vertices = new List<GridVertex>();
+        for (int i = 0; i < GridsInShape.Count; i++)
+        {
             GridsInShape[i].CollectVertices(vertices);
         }
-        VerticesInShape = vertices.ConvertAll(v => v.Position);
+        return vertices;
     }
 
     public void CreateRectangle(Vector3 position, float width, float height, float angle)
@@ -195,11 +204,7 @@ public class CollisionShape : MonoBehaviour
     /// </summary>
     public void SetGridEdgeBlock()
     {
-        List<GridVertex> vertices = new List<GridVertex>();
-        for (int i = 0; i < GridsInShape.Count; i++)
-        {
-            GridsInShape[i].CollectVertices(vertices);
-        }
+        List<GridVertex> vertices = _GridVerticesInShape();
         for (int i = 0; i < vertices.Count; i++)
         {
             vertices[i].AddShape(this);
