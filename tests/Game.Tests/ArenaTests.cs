@@ -120,7 +120,7 @@ public class ArenaTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRank>() != null);
             Assert.True(Singleton<MainPlayer>.Instance.aramManger.aramRankHeroDict.ContainsKey(10101));
             run.Tap("_Enter_Fight_Btn");
-            Assert.Contains("UI20253", run.Screen());
+            Assert.Contains(Localization.Get("UI20253"), run.Screen());
 
             // The picker's team fills both places; the search sends arena/enterAram halfway through its real wait.
             run.Tap("_choice1/m_ChoiceBtn");

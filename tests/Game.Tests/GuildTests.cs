@@ -324,7 +324,7 @@ public class GuildTests
 
             guild.GuildInfor.stamina = 9;
             run.Tap("_open_Btn");
-            Assert.Contains("Label \"Not Have Enough Guild Stamina\"", run.Screen());
+            Assert.Contains("Label \"" + Localization.Get("Not Have Enough Guild Stamina") + "\"", run.Screen());
 
             guild.GuildInfor.stamina = 100;
             run.Tap("_open_Btn");

@@ -90,7 +90,7 @@ public class SpecialInstanceTests
             run.Tap("MenuPanel/HolyNight");
             HostRun.Frames(3);
             Assert.Equal("Holy Night", Label("UISelectDifficult/Title"));
-            Assert.Equal("[FF0000]UI1014", Label("UISelectDifficult/Timescount"));
+            Assert.Equal("[FF0000]" + Localization.Get("UI1014"), Label("UISelectDifficult/Timescount"));
             run.Tap("BuyTimesBtn");
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => player.Gem == 2950);
@@ -154,7 +154,7 @@ public class SpecialInstanceTests
             run.Tap("ItemRewardDialog/OKBtn");
             HostRun.Frames(3);
             Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
-            Assert.Equal("UI220003", Label("QuestWrap/Cell1/notBtnLabel"));
+            Assert.Equal(Localization.Get("UI220003"), Label("QuestWrap/Cell1/notBtnLabel"));
             // The one sub still shows once, with no blank button beside it.
             Assert.Equal(new[] { "Grow Strong" }, SubButtons());
 
