@@ -306,7 +306,7 @@ public class HeroTests
             run.Tap("UIItemOnCombine/Btn_Ok");
             string screen = run.Screen();
             Assert.Contains("Label_Amount \"0/2\"", screen);
-            Assert.Contains("Msg_Error \"UI50013\"", screen);
+            Assert.Contains("Msg_Error \"" + Localization.Get("UI50013") + "\"", screen);
             Assert.DoesNotContain("Combine_Success", screen);
             Assert.Equal(6, player.GetItemAmountByID(30001));
         }
