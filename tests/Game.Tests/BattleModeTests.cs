@@ -143,7 +143,7 @@ public class BattleModeTests
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Screen(), "level_Text \"Level 1\""));
             // A level past the next one is refused.
             run.Tap("Cell1/_data_UI/main_Btn");
-            Assert.Contains("Label \"UI250006\"", run.Screen());
+            Assert.Contains("Label \"" + Localization.Get("UI250006") + "\"", run.Screen());
 
             run.Tap("Cell0/_data_UI/main_Btn");
             run.Tap("FightButton");

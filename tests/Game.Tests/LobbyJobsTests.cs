@@ -47,11 +47,11 @@ public class LobbyJobsTests
             MainPlayer.Instance.GuildInformation.GuildInfor.guildid = 1001;
             run.Tap("PlayerInfoButton");
             HostRun.Frames(5);
-            Assert.Contains("GuildBtnLabel \"UI30009\"", run.Screen());
+            Assert.Contains("GuildBtnLabel \"" + Localization.Get("UI30009") + "\"", run.Screen());
             run.Tap("LeaveGuideBtn");
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => MainPlayer.Instance.NowGuildID() == 0);
-            Assert.Contains("GuildBtnLabel \"UI20615\"", run.Screen());
+            Assert.Contains("GuildBtnLabel \"" + Localization.Get("UI20615") + "\"", run.Screen());
             // The card's close runs the lobby's SettingUI again, which follows the gems only once.
             run.Tap("PlayerInfoSetting/CloseBtn");
             HostRun.RunUntil(() => GameObject.Find("PlayerInfoSetting") == null);
