@@ -36,7 +36,7 @@ public class PushNotification : Singleton<PushNotification>
             {
                 for (EPushNotification ePush = EPushNotification.eStaminaFull; ePush < EPushNotification.eMaxNotify; ++ePush)
                 {
-                    if(ePush == EPushNotification.e1200Stamina || ePush == EPushNotification.e1200Stamina || ePush == EPushNotification.e1200Stamina)
+                    if(ePush == EPushNotification.e1200Stamina || ePush == EPushNotification.e1800Stamina || ePush == EPushNotification.e2100Stamina)
                     {
                         RemoveNotification((int)ePush);
                     }

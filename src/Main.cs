@@ -189,13 +189,13 @@ public class Main : Singleton<Main>
     }
 
     /// <summary>
-    /// The server's offset from UTC in hours.
+    /// The server's offset from UTC in whole hours, cut as GetTimeZone cuts the device's.
     /// </summary>
     public int ServerUTCHour()
     {
         // The server's clock reaches here through its replies' Date header and is kept in the
         // device's zone (CWebService.serverTime), so its offset is that zone's at the server's time.
-        return (int)Math.Round(TimeZoneInfo.Local.GetUtcOffset(ServerTime).TotalHours);
+        return TimeZoneInfo.Local.GetUtcOffset(ServerTime).Hours;
     }
 
     /// <summary>

@@ -715,7 +715,7 @@ public class MainPlayer : Singleton<MainPlayer>
 
     /// <summary>
     /// Seconds until the boss stamina is full: the point in progress comes at its timer, then one
-    /// each BossStaminaRecoveryTime (the VIP's) seconds up to the MaxWorldBossStamina setting.
+    /// each BossStaminaRecoveryTime (BossManager's) seconds up to the MaxWorldBossStamina setting.
     /// </summary>
     public int AllBossStaminaCountDown()
     {
@@ -724,7 +724,7 @@ public class MainPlayer : Singleton<MainPlayer>
         {
             return 0;
         }
-        return (max - (int)noUpdateBossStamina - 1) * GetVIPService<int>("BossStaminaRecoveryTime") + BossStaminaCountDown();
+        return (max - (int)noUpdateBossStamina - 1) * new BossManager().BossStaminaRecoveryTime + BossStaminaCountDown();
     }
 
     /// <summary>

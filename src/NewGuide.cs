@@ -1152,7 +1152,7 @@ public class NewGuide : Singleton<NewGuide>
 									if(obj != null)
 									{
 										UINewGuideGift ui = obj.GetComponent<UINewGuideGift>();
-										ui.SetingUI(Singleton<MainPlayer>.Instance.guidegiftcount,pic);
+										ui.SetingUI(Singleton<MainPlayer>.Instance.GuideGiftCount,pic);
 									}
 								});	
 							}

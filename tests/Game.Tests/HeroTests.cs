@@ -33,6 +33,27 @@ public class HeroTests
     }
 
     [Fact]
+    public void A_part_of_the_bag_is_listed_for_the_heroes_of_its_equip_type_and_its_detail_names_them()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell2");
+            HostRun.Frames(10);
+            run.Tap("ShowEquipmentButton");
+            HostRun.Frames(10);
+            // The Mage wears no head part: the bag's Bronze Part 1 is his head list's row.
+            Assert.Contains(Localization.Get("ITEM40001") + "[-]\"", run.Screen());
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("ItemDetailBtn");
+            HostRun.Frames(10);
+            Assert.Contains("HeroName \"Mage\"", run.Screen());
+        }
+    }
+
+    [Fact]
     public void The_hero_detail_shows_the_card_gems_and_power_of_an_owned_hero()
     {
         using (HostRun run = HostRun.InLobby())

@@ -75,6 +75,11 @@ public class LobbyJobsTests
             Assert.True(AudioController.IsPlaying("Sound/bgm/bgm_Lobby"));
             Assert.Equal(0.2f, AudioController.GetCategory("Music").Volume, 3);
             Assert.Contains("StaminaFullLabel \"Off\"", run.Screen());
+            // The three meals' reminders, as a start before noon schedules them; Off removes each.
+            for (int id = 1; id <= 3; id++)
+                PushNotification.Instance.AddPushNotification(id, Localization.Get("UI" + (131001 + id)), 3600);
+            run.Tap("StaminaGainedBtn");
+            Assert.DoesNotContain(PushNotification.Instance.PushInfoList.Keys, id => id >= 1 && id <= 3);
 
             run.Tap("PromoCodeTab");
             run.Tap("PromoCodeBtn");
@@ -108,7 +113,7 @@ public class LobbyJobsTests
             // The second purchase costs the second row; past the table the last row's price stays.
             Assert.Contains("for 100 gems", run.Screen());
             run.Tap("UITopFrame/ShowStaminaInfoBtn");
-            Assert.Contains("buyCount \"299 / 300\"", run.Screen());
+            Assert.Contains("buyCount \"9 / 10\"", run.Screen());
             run.Tap("UIBuyStaminaDialog/CancelBtn");
             HostRun.Frames(30);
             MainPlayer.Instance.stamina_recovery_count = 7;
@@ -119,6 +124,28 @@ public class LobbyJobsTests
             MainPlayer.Instance.Gem = 10;
             run.Tap("UIBuyStaminaDialog/OKBtn");
             Assert.Contains(Localization.Get("UI3002"), run.Screen());
+        }
+    }
+
+    [Fact]
+    public void In_a_half_hour_zone_the_free_meal_s_tip_names_the_hours_of_the_table()
+    {
+        string tz = System.Environment.GetEnvironmentVariable("TZ");
+        System.Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+        System.TimeZoneInfo.ClearCachedData();
+        try
+        {
+            using (HostRun run = HostRun.InLobby())
+            {
+                run.Tap("MenuPanel/UIFreeStamina");
+                HostRun.Frames(5);
+                Assert.Matches("Tip \"From (0|12|18):00 to (12|18|0):00", run.Screen());
+            }
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("TZ", tz);
+            System.TimeZoneInfo.ClearCachedData();
         }
     }
 
@@ -272,6 +299,7 @@ public class LobbyJobsTests
             Assert.True(NewGuide.Instance.IsCurTargetType("Lobby"));
             run.Tap("MenuPanel/Hero");
             HostRun.RunUntil(() => MainPlayer.Instance.GuideGiftCount == 1 && run.Screen().Contains("UINewGuideGift"));
+            Assert.Contains("Count \"1 / 1\"", run.Screen());
             Assert.Equal(0, NewGuide.Instance.GetCurTypeID());
             Assert.True(NewGuide.Instance.IsInFinishList(1));
         }

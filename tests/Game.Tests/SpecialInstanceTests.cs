@@ -253,6 +253,7 @@ public class SpecialInstanceTests
             run.Tap("UIBuyBossStaminaDialog/OKBtn");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2950);
             Assert.Contains("Got 5 boss stamina.", run.Screen());
+            Assert.Contains("Bought today: [5DFF00]1/5[-]", run.Screen());
             Assert.Equal(1, Singleton<MainPlayer>.Instance.boss_stamina_recovery_count);
 
             Singleton<MainPlayer>.Instance.SetBossStamina(10, 0);

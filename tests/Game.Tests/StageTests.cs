@@ -188,9 +188,8 @@ public class StageTests
         using (HostRun run = HostRun.InLobby())
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
-            int recovery = player.GetVIPService<int>("BossStaminaRecoveryTime");
             player.SetBossStamina(7, 100);
-            Assert.InRange(player.AllBossStaminaCountDown(), 2 * recovery + 99, 2 * recovery + 100);
+            Assert.InRange(player.AllBossStaminaCountDown(), 2 * 3600 + 99, 2 * 3600 + 100);
             Assert.True(player.CheckBossStamina(3, false));
             Assert.False(player.CheckBossStamina(4, true));
             player.SetBossStamina(10, 0);
