@@ -98,7 +98,7 @@ public class UIOption : CUIWindow
     private void _Refresh()
     {
         Option option = Singleton<Option>.Instance;
-        ModelLabel.text = option.currentModel.ToString();
+        ModelLabel.text = Localization.Get("Option" + option.currentModel);
         PowerSavingLabel.text = _OnOff(option.powerSaving);
         StaminaGainedLabel.text = _OnOff(option.notifyStaminaGained);
         StoreRefreshedLabel.text = _OnOff(option.notifyStoreRefreshed);

@@ -144,7 +144,7 @@ public class ArenaTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
             run.Tap("StoryBtn");
             HostRun.Frames(2);
-            Assert.Equal("LEVEL600101", Object.FindObjectOfType<UIBattleAramSlot>()._Level_Name.text);
+            Assert.Equal(Localization.Get("LEVEL600101"), Object.FindObjectOfType<UIBattleAramSlot>()._Level_Name.text);
             run.Tap("Cell0/_Main_Btn");
             run.Tap("HeroGrid/Hero10101/m_Button");
             run.Tap("FightButton");
@@ -263,7 +263,7 @@ public class ArenaTests
             MainPlayer player = Singleton<MainPlayer>.Instance;
             run.Tap("MenuPanel/Rune");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
-            Assert.Equal("ITEM80001", Object.FindObjectOfType<UIRelicOnRune>().Lb_RelicName.text);
+            Assert.Equal(Localization.Get("ITEM80001"), Object.FindObjectOfType<UIRelicOnRune>().Lb_RelicName.text);
 
             run.Tap("Btn_CombineAll");
             HostRun.RunUntil(() => player.GetItemAmountByID(81002) > 0);

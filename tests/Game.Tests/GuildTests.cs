@@ -347,7 +347,7 @@ public class GuildTests
             run.Tap("UIGuild/_manager_Btn");
             run.Tap("_gift_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftAssign>() != null);
-            Assert.Contains("_item_Name \"[FFCC22]ITEM400001[-]\"", run.Screen());
+            Assert.Contains("_item_Name \"[FFCC22]" + Localization.Get("ITEM400001") + "[-]\"", run.Screen());
             // One row for the one drop, no blank row under it.
             Assert.Single(Object.FindObjectsOfType<UIGuildGiftAssignItemChip>());
             run.Tap("_grid/0/_assign_Btn");
@@ -377,7 +377,7 @@ public class GuildTests
             OpenGuildDungeon(run);
             run.Tap("_gift_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftRequest>() != null);
-            Assert.Contains("_item_Name \"[FFCC22]ITEM400001[-]\"", run.Screen());
+            Assert.Contains("_item_Name \"[FFCC22]" + Localization.Get("ITEM400001") + "[-]\"", run.Screen());
 
             Singleton<MainPlayer>.Instance.guildgiftcount = 3;
             run.Tap("_wrapcontent/0/_notRequest_Btn");

@@ -237,6 +237,15 @@ public class HeroTests
             run.Tap("UPBtn");
             HostRun.RunUntil(() => fetter.Rank == 2);
             Assert.Equal(15, Singleton<MainPlayer>.Instance.GetItemAmountByID(20201));
+            // The Warrior's row: not owned, in words.
+            Assert.DoesNotContain("UI80133", run.Screen());
+            Assert.Contains(Localization.Get("UI80133"), run.Screen());
+
+            // Level 3 needs the Mage (rank 1, "+0" on its card) at rank 2, which its card names "+1".
+            run.Tap("_grid/UIHeroFetterItem/levelUpBtn");
+            Assert.Contains("mheroRank \"+0\"", run.Screen());
+            Assert.Contains("Label \"" + string.Format(Localization.Get("UI80138"), 1) + "\"", run.Screen());
+            Assert.Contains("+1", string.Format(Localization.Get("UI80138"), 1));
         }
     }
 

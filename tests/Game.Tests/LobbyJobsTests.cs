@@ -70,6 +70,10 @@ public class LobbyJobsTests
             // A battle's auto speed, kept per player with the options.
             Option.Instance.autoFightingSpeed = 2;
             run.Tap("ModelBtn");
+            // The model's label is its text, not the enum's name.
+            string modelKey = "Option" + Option.Instance.currentModel;
+            Assert.NotEqual(modelKey, Localization.Get(modelKey));
+            Assert.Contains("ModelLabel \"" + Localization.Get(modelKey) + "\"", run.Screen());
             run.Tap("StaminaFullBtn");
             run.Type("BGMSlider", "0.2");
             Assert.True(AudioController.IsPlaying("Sound/bgm/bgm_Lobby"));

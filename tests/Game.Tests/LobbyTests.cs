@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,27 @@ public class LobbyTests
             Assert.True((LobbyMain.Instance.MainCharacter.Position - npc.Position).magnitude < 3f);
             Assert.Same(npc, LobbyMain.Instance.currentSelectedNPC);
             Assert.Contains("EnterButton", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void The_lobby_s_loading_page_shows_one_of_the_counted_hints_in_words()
+    {
+        using (HostRun run = new HostRun())
+        {
+            run.Tap("AgreeButton");
+            run.Tap("EnterGame");
+            string hint = string.Empty;
+            HostRun.RunUntil(() =>
+            {
+                GameObject tip = GameObject.Find("LobbyUILoadingObject/Tip");
+                hint = tip != null ? tip.GetComponent<UILabel>().text : string.Empty;
+                return hint != string.Empty;
+            });
+            // LoadingHint0 holds the count of the hints LoadingHint1, LoadingHint2, ...
+            int count = int.Parse(Localization.Get("LoadingHint0"));
+            Assert.DoesNotContain("LoadingHint", hint);
+            Assert.Contains(hint, Enumerable.Range(1, count).Select(i => Localization.Get("LoadingHint" + i)));
         }
     }
 

@@ -22,6 +22,9 @@ public class ShopTests
             int potions = player.GetItemAmountByID("50001");
             run.Tap("MenuPanel/Shop_Normal");
             HostRun.RunUntil(() => GameObject.Find("m_Grid/ShopGridCtrl/UIBlock_Shop") != null);
+            // The shop's talk is its settings row's ShopTalk, in words.
+            Assert.NotEqual("SHOPTALK1", Localization.Get("SHOPTALK1"));
+            Assert.Equal(Localization.Get("SHOPTALK1"), UnityEngine.Object.FindObjectOfType<UIShop>().NPC_Talk.text);
             run.Tap("m_Grid/ShopGridCtrl/UIBlock_Shop");
             run.Tap("Btn_Buy");
             HostRun.RunUntil(() => !IsOpen(run, "UIShopOnBuy"));
