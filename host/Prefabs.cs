@@ -407,6 +407,20 @@ public static class Prefabs
                 }
             }
         },
+        // The manager's notice and member pages hold their parts (the list with its member's panel), which the
+        // first page hides.
+        { "UILocal/Prefabs/Guild/UIGuildManager", go =>
+            {
+                UIGuildManager m = go.GetComponent<UIGuildManager>();
+                Under(m._post_UI, m._post_Change_Btn, m._post_Close_Btn, m._post_Title_Label, m._post_Button_Label, m._post_Input, m._post_Input_Main);
+                Under(m._manager_Manager_UI, m._manager_Normal_Icon, m._manager_Creater_Btn, m._manager_Cancel_Btn, m._manager_Cadre_Btn, m._manager_Kick_Btn,
+                    m._manager_Manager_Close_Btn, m._manager_Name_Text, m._manager_Level_Text, m._manager_CreaterBtn_Text, m._manager_CancelBtn_Text,
+                    m._manager_CadreBtn_Text, m._manager_KickBtn_Text);
+                Under(m._managerlist_UI, m._manager_Close_Btn, m._manager_Sort_Time_Btn, m._manager_Sort_Active_Btn, m._manager_Sort_Battle_Btn,
+                    m._manager_Title_Text, m._manager_Member_Text, m._manager_SortTimeBtn_Text, m._manager_SortActiveBtn_Text,
+                    m._manager_SortBattleBtn_Text, m._manager_Manager_UI.transform, m._manager_scrollview);
+            }
+        },
         // The gift list's, the members' and the hero cards' wraps cull nothing: their filling hides the cells past the list.
         { "UILocal/Prefabs/Guild/UIGuildGiftAssign", go => go.GetComponent<UIGuildGiftAssign>()._grid.cullContent = false },
         { "UILocal/Prefabs/Guild/UIGuild", go => go.GetComponent<UIGuild>()._grid.cullContent = false },
@@ -420,6 +434,8 @@ public static class Prefabs
                 Clip(view, wrap, 2);
             }
         },
+        // A stamp's upgrade label stands on its button, which it hides at the last level.
+        { "UILocal/Prefabs/GrowingStamp/UIGrowingStamp", go => go.GetComponent<UIGrowingStamp>().StampSlot.ForEach(stamp => Under(stamp.Btn.gameObject, stamp.BtnLb)) },
         { "UILocal/Prefabs/Guild/UIGuildGiftAssignList", go =>
             {
                 GameObject slot = go.GetComponent<UIGuildGiftAssignList>()._object_prefab;
@@ -565,6 +581,8 @@ public static class Prefabs
             ("Quality4", typeof(UILabel)), ("Quality5", typeof(UILabel)), ("Quality6", typeof(UILabel)) } },
         // The mercenary window's tabs, each holding its list.
         { "UILocal/Prefabs/Guild/UIGuildMercenary", new (string, Type)[] { ("_myMerceny_UI/_mymerceny_ScrollView", null), ("_myMerceny_UI/_mymerceny_ScrollView/_mymerceny_Grid", null), ("_guildMerceny_UI/_guildmerceny_ScrollView", null) } },
+        // The tip and its icon are panels (the icon's drawn above); the price stands in its group with the coin.
+        { "UILocal/Prefabs/Battle/UITip", new[] { ("", typeof(UIPanel)), ("icon", typeof(UIPanel)), ("Money/MoneyNumber", typeof(UILabel)) } },
     };
 
     // The hero list's classification buttons and cells: each cell a button holding a hero card with its
@@ -667,6 +685,7 @@ public static class Prefabs
         { "UIFormationPvPHeroSelect.eSelectsp", 3 }, { "UIFormationPvPHeroSelect.eSelectspArrow", 3 },
         { "UIAram_loading.listhero", 4 },
         { "UIActivityQuest.TabBtnList", 3 }, { "UITraceBack.m_RewardItemParent", 3 }, { "UIGrowingStamp.StampSlot", 4 }, { "UIStamp.slotList", 2 }, { "UIBossRewardSlot.itemSlot", 3 },
+        { "UIRelicAttrAll.m_title", 11 }, { "UIRelicAttrAll.m_str", 11 }, { "UIRelicAttrAll.m_dex", 11 }, { "UIRelicAttrAll.m_int", 11 }, { "UIRelicAttrAll.m_vit", 11 },
     };
 
     // Panels of a window whose own inspector-set fields are filled as the window's are.
@@ -698,6 +717,8 @@ public static class Prefabs
     private static readonly Dictionary<string, string> s_listParents = new Dictionary<string, string>
     {
         { "UIItemOnExp.HeroExpGridCtrls", "WrapContent" },
+        // A stamp's material row, which it hides at the last level.
+        { "UIStamp.slotList", "Materials" },
     };
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
@@ -1039,9 +1060,11 @@ public static class Prefabs
                 {
                     // An inspector-set list, as an array above.
                     Type element = f.FieldType.GetGenericArguments()[0];
+                    string under;
+                    GameObject parent = s_listParents.TryGetValue(t.Name + "." + f.Name, out under) ? Build(go, under) : go;
                     for (int i = 0; i < count; i++)
                     {
-                        list.Add(Build(go, f.Name + i, element).GetComponent(element));
+                        list.Add(Build(parent, f.Name + i, element).GetComponent(element));
                     }
                 }
             }

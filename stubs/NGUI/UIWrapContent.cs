@@ -32,12 +32,13 @@ public class UIWrapContent : MonoBehaviour
         WrapContent();
     }
 
+    // The scroll view above, found as NGUI finds it, whether active or not (a list laid out while its page is hidden).
     private bool horizontal
     {
         get
         {
-            UIScrollView sv = GetComponentInParent<UIScrollView>();
-            return sv == null || sv.movement != UIScrollView.Movement.Vertical;
+            UIScrollView[] sv = GetComponentsInParent<UIScrollView>(true);
+            return sv.Length == 0 || sv[0].movement != UIScrollView.Movement.Vertical;
         }
     }
 

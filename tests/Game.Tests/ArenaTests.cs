@@ -256,6 +256,37 @@ public class ArenaTests
     }
 
     [Fact]
+    public void The_relics_all_status_lists_each_attribute_with_its_sum()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
+            run.Tap("AllStatusBtn");
+            // The relic's HP (100, in hundredths), doubled in the column of its main attribute (Str).
+            UIRelicAttrAll all = Object.FindObjectOfType<UIRelicAttrAll>();
+            Assert.Equal(CommonData.Instance.ItemAttrToString(ItemAttribute.HP), all.m_title[0].text);
+            Assert.Equal("2.00", all.m_str[0].text);
+            Assert.Equal("1.00", all.m_vit[0].text);
+        }
+    }
+
+    [Fact]
+    public void Pressing_a_rune_of_the_list_shows_its_tip()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Rune");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
+            HostRun.Frames(5);
+            GameObject.Find("r_Wrap/0/Relics0").SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+            Assert.Equal(new Item("81001", 1).ColorName, Object.FindObjectOfType<UIBattleTip>().Name.text);
+            run.Tap("r_Wrap/0/Relics0");
+            Assert.NotNull(Object.FindObjectOfType<UIRuneOnClick>());
+        }
+    }
+
+    [Fact]
     public void Combining_all_runes_turns_each_full_set_into_the_next_level_and_keeps_the_rest()
     {
         using (HostRun run = HostRun.InLobby())

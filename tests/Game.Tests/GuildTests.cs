@@ -159,6 +159,9 @@ public class GuildTests
             CreateGuild(run);
             GuildManager guild = Singleton<MainPlayer>.Instance.GuildInformation;
             run.Tap("UIGuild/_manager_Btn");
+            // The first page shows neither the member rows nor the member's panel.
+            Assert.DoesNotContain("_main_Btn", run.Screen());
+            Assert.DoesNotContain("_manager_Kick_Btn", run.Screen());
             run.Tap("_post_Btn");
             run.Type("_post_Input_Main", "Hello");
             run.Tap("_post_Change_Btn");

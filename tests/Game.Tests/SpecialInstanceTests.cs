@@ -224,7 +224,7 @@ public class SpecialInstanceTests
             Assert.Equal("Stamp of Strength LV: 1", Label("StampSlot0/Title"));
             // The bonus's name (IT_STR_Attr) before its value, in words.
             Assert.Equal("[FFE300]Strength[FFFFFF] 2.5\n", Label("StampSlot0/statuslabel"));
-            Assert.Equal("Not enough materials", Label("StampSlot1/BtnLb"));
+            Assert.Equal("Not enough materials", Label("StampSlot1/Btn/BtnLb"));
             run.Tap("StampSlot1/Btn");
             Assert.Null(GameObject.Find("UIGrowingStsmpLevelUp"));
 
@@ -239,6 +239,17 @@ public class SpecialInstanceTests
                 Assert.Equal("Stamp of Strength LV: " + level, Label("StampSlot0/Title"));
             }
             Assert.Equal(before - 15, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+
+            // The upgrade to the last level (60) leaves the stamp's title, without its materials and button.
+            Singleton<MainPlayer>.Instance.growingStampRecord.record[0].level = 59;
+            Singleton<MainPlayer>.Instance.AddItem("60001", 295);
+            Object.FindObjectOfType<UIGrowingStamp>().SetUI();
+            run.Tap("StampSlot0/Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") != null);
+            run.Tap("UIGrowingStsmpLevelUp/Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") == null);
+            Assert.Equal("Stamp of Strength LV: 60", Label("StampSlot0/Title"));
+            Assert.Null(GameObject.Find("StampSlot0/Btn"));
         }
     }
 
