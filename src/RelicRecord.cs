@@ -723,13 +723,13 @@ public class RelicRecord
 
  /// <summary>
  /// Reads each stat column of the relic row, scales it by rate and adds it into attr. Enum values
- /// between HP and MAX that have no case are skipped. Missing columns read as 0, but setAttr still
+ /// from Str to MAX that have no case are skipped. Missing columns read as 0, but setAttr still
  /// adds a key for them.
  /// </summary>
  public void updateRelicMainAttr(ref Dictionary<ItemAttribute, int> attr, int rid, float rate)
  {
   int val = 0;
-  for (int i = (int)ItemAttribute.HP, connt = (int)ItemAttribute.MAX; i < connt; i++)
+  for (int i = (int)ItemAttribute.Str, connt = (int)ItemAttribute.MAX; i < connt; i++)
   {
 
    switch ((ItemAttribute)i)
@@ -813,7 +813,7 @@ public class RelicRecord
  {
   int val = 0;
   int tid = mlv - 1;
-  for (int i = (int)ItemAttribute.HP, connt = (int)ItemAttribute.MAX; i < connt; i++)
+  for (int i = (int)ItemAttribute.Str, connt = (int)ItemAttribute.MAX; i < connt; i++)
   {
    switch ((ItemAttribute)i)
    {
@@ -902,7 +902,7 @@ public class RelicRecord
    if (mlv >= lv)
    {
     id = i;
-    for (int j = (int)ItemAttribute.HP, connt = (int)ItemAttribute.MAX; j < connt; j++)
+    for (int j = (int)ItemAttribute.Str, connt = (int)ItemAttribute.MAX; j < connt; j++)
     {
 
      switch ((ItemAttribute)j)
@@ -990,7 +990,7 @@ public class RelicRecord
    return;
   int val = 0;
   int id = mlv - 1;
-  for (int i = (int)ItemAttribute.HP, connt = (int)ItemAttribute.MAX; i < connt; i++)
+  for (int i = (int)ItemAttribute.Str, connt = (int)ItemAttribute.MAX; i < connt; i++)
   {
    switch ((ItemAttribute)i)
    {

@@ -263,11 +263,11 @@ public class ArenaTests
             run.Tap("MenuPanel/Relic");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
             run.Tap("AllStatusBtn");
-            // The relic's HP (100, in hundredths), doubled in the column of its main attribute (Str).
+            // The relic's attack (20, in hundredths) leads, doubled in the column of its main attribute (Str).
             UIRelicAttrAll all = Object.FindObjectOfType<UIRelicAttrAll>();
-            Assert.Equal(CommonData.Instance.ItemAttrToString(ItemAttribute.HP), all.m_title[0].text);
-            Assert.Equal("2.00", all.m_str[0].text);
-            Assert.Equal("1.00", all.m_vit[0].text);
+            Assert.Equal(CommonData.Instance.ItemAttrToString(ItemAttribute.AD), all.m_title[0].text);
+            Assert.Equal("0.40", all.m_str[0].text);
+            Assert.Equal("0.20", all.m_vit[0].text);
         }
     }
 
