@@ -265,12 +265,17 @@ public static class Prefabs
         },
         { "UILocal/Prefabs/HUD_PlayerStats", go =>
             {
-                // The portraits of the main PC and the members are HUDCharacter buttons.
+                // The portraits of the main PC and the members are HUDCharacters, prefabs of their own (not in the HUD's tree);
+                // a member's is a button (HUDButton.Init takes the object's own), the main PC's none.
                 foreach (string field in new[] { "prefabs_mainPlayer", "prefabs_member" })
                 {
                     GameObject portrait = (GameObject)typeof(HUDCharacterState).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(go.GetComponent<HUDCharacterState>());
-                    portrait.AddComponent<UIButton>();
+                    if (field == "prefabs_member")
+                    {
+                        Fill(portrait, portrait.AddComponent<UIButton>());
+                    }
                     Fill(portrait, portrait.AddComponent<HUDCharacter>());
+                    portrait.transform.parent = null;
                 }
             }
         },
@@ -701,7 +706,7 @@ public static class Prefabs
     };
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
-    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone", "HUDGameUI.m_GamePad", "HUDGameUI.QTEEvent", "LeaderArrow2.worldToScreenTrans",
+    private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone", "HUDGameUI.m_GamePad", "HUDGameUI.QTEEvent", "LeaderArrow2.worldToScreenTrans", "HUDButton.uiButton",
         // A building of the fight is synchronised only in a networked fight, which makes its copy.
         "IController.networking" };
 

@@ -930,6 +930,8 @@ public class BattleInfo : Singleton<BattleInfo>
                                                   if (tmpDungeonId == dungeonID)
                                                   {
                                                       clinetData = true;
+                                                      // The save keeps the drops left, the instance the stage's gold.
+                                                      DropInfo.Add("money", new CJsonValue(tmpReturnData["instance"] as string).GetMap()["money"]);
 
                                                       if (getLevelBattleType(levelID) == Game.BattleType.Expedition)
                                                       {

@@ -65,6 +65,7 @@ public class HUDCharacter : HUDButton
         m_State = state;
         m_bFriend = friend;
         Init(parentPanel, true, true);
+        AddOnClickAction(() => m_State._ChangeMethod(buttonIndex));
     }
 
     public void SetButton(int index)

@@ -162,6 +162,8 @@ public class DeadTests
             HostRun.Frames(150);
             Assert.True(main.Dungeon.CurrentRoom.IsWaveDone);
             Assert.Empty(main.MonstersStillAlive);
+            // The HUD counts the gold picked up to the stage's, as a fresh stage's.
+            Assert.Equal(100, main.DropDataManager.moneyCount);
             // On into the next room, whose round is fought with the level's drops, and to the reward.
             FightOnAuto(run);
             HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.MonstersStillAlive.Count > 0);

@@ -70,6 +70,24 @@ public class HudTests
     }
 
     [Fact]
+    public void A_tap_on_a_members_portrait_brings_him_on_as_leader_unless_he_has_fallen()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterStage();
+            PCController leader = main.MainPC;
+            IController member = main.iCtrlManager.PlayerTeam[1];
+            run.Tap("HUD_PlayerStats/prefabs_member");
+            Assert.Same(member, main.MainPC);
+            // The first leader, now on that portrait, is refused once he has fallen.
+            HostRun.RunUntil(() => main.GameUI.CanChangePC(1) && !main.IsChangingPC(1));
+            leader.CharAttr.HP = 0;
+            run.Tap("HUD_PlayerStats/prefabs_member");
+            Assert.Same(member, main.MainPC);
+        }
+    }
+
+    [Fact]
     public void UC_and_MP_stop_at_their_maximum_and_a_full_UC_gauge_plays_the_UC_skill()
     {
         using (HostRun run = HostRun.InLobby())
