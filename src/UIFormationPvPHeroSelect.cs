@@ -97,10 +97,10 @@ public class UIFormationPvPHeroSelect : CUIWindow
         mName.text = Singleton<MainPlayer>.Instance.Username;
         mGuild.text = Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.guildname;
 
-        Singleton<BattleInfo>.Instance._guildName = eInfo["Name"].ToString();
+        Singleton<BattleInfo>.Instance._enemyName = eInfo["Name"].ToString();
 
         string guildName = eInfo["GuildName"].ToString();
-        Singleton<BattleInfo>.Instance._enemyName = !string.IsNullOrEmpty(guildName) ? guildName : Localization.Get("UI20722");
+        Singleton<BattleInfo>.Instance._guildName = !string.IsNullOrEmpty(guildName) ? guildName : Localization.Get("UI20722");
 
         eName.text = Singleton<BattleInfo>.Instance._enemyName;
         eGuild.text = Singleton<BattleInfo>.Instance._guildName;

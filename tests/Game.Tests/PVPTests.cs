@@ -97,7 +97,8 @@ public class PVPTests
             // The draft against the match's opponent (arena/matchformationpvp): each turn ended at once (L).
             run.Tap("UIFormationPVP/MatchBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIFormationPvPHeroSelect>() != null);
-            Assert.Equal("Rook", Object.FindObjectOfType<UIFormationPvPHeroSelect>().eGuild.text);
+            Assert.Equal("Rook", Object.FindObjectOfType<UIFormationPvPHeroSelect>().eName.text);
+            Assert.Equal("Owls", Object.FindObjectOfType<UIFormationPvPHeroSelect>().eGuild.text);
             for (int i = 0; i < 4; i++)
             {
                 run.Commands.Execute("key L");
