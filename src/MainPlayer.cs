@@ -62,7 +62,7 @@ public class MainPlayer : Singleton<MainPlayer>
     #endregion
 
     #region Stamina and timers
-    public uint Stamina;
+    private uint m_Stamina;
     public int stamina_recovery_count;
     public uint noUpdateBossStamina;
     public int boss_stamina_recovery_count;
@@ -626,8 +626,30 @@ public class MainPlayer : Singleton<MainPlayer>
         }
     }
 
+    /// <summary>
+    /// The stamina, with the points whose time has come (see StaminaCountDown).
+    /// </summary>
+    public uint Stamina
+    {
+        get
+        {
+            StaminaCountDown();
+            return m_Stamina;
+        }
+        set { m_Stamina = value; }
+    }
+
+    /// <summary>
+    /// Seconds until the next point. A point whose time has passed is added while the stamina is
+    /// below the level's MaxStamina, and the next one falls StaminaRecoveryTime seconds later.
+    /// </summary>
     public int StaminaCountDown()
     {
+        while (m_StaminaTime <= DateTime.UtcNow && m_Stamina < CommonData.Instance.mUserLevelTable.GetValue<int>(Level, "MaxStamina"))
+        {
+            m_Stamina++;
+            m_StaminaTime = m_StaminaTime.AddSeconds(int.Parse(CommonData.Instance.GetSetting("StaminaRecoveryTime")));
+        }
         return _SecondsTo(m_StaminaTime);
     }
 

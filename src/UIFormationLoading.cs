@@ -18,9 +18,9 @@ public class UIFormationLoading : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		leftTeam.text = MainPlayer.Instance.Username;
-		rightTeam.text = BattleInfo.Instance._guildName;
+		rightTeam.text = BattleInfo.Instance._enemyName;
 		leftName.text = MainPlayer.Instance.GuildInformation.GuildInfor.guildname;
-		rightName.text = BattleInfo.Instance._enemyName;
+		rightName.text = BattleInfo.Instance._guildName;
 
 		// Every hero panel gets sorting order 5.
 		for (int i = playerPanels.Length-1; i >= 0; i--)

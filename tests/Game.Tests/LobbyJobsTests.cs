@@ -109,6 +109,15 @@ public class LobbyJobsTests
             run.Tap("MenuPanel/BuyStamina");
             HostRun.Frames(5);
             Assert.Contains("for 50 gems", run.Screen());
+            // A point whose time has passed comes below the level's MaxStamina (90), and the next one
+            // StaminaRecoveryTime (360 s) later; the top frame shows it by itself.
+            MainPlayer.Instance.SetStamina(88, -1);
+            HostRun.Frames(40);
+            Assert.Contains("Stamina \"[FF8200]89/90[-]\"", run.Screen());
+            Assert.InRange(MainPlayer.Instance.StaminaCountDown(), 350, 359);
+            MainPlayer.Instance.SetStamina(89, -400);
+            HostRun.Frames(40);
+            Assert.Contains("Stamina \"[5DFF00]90[-]/[FF8200]90[-]\"", run.Screen());
             run.Tap("UIBuyStaminaDialog/OKBtn");
             HostRun.RunUntil(() => MainPlayer.Instance.Stamina == 140);
             Assert.Equal(2950u, MainPlayer.Instance.Gem);

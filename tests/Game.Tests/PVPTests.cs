@@ -104,6 +104,10 @@ public class PVPTests
                 run.Commands.Execute("key L");
                 HostRun.Frames(5);
             }
+            // The loading page: the opponent's name and guild on the right, where the player's stand on the left.
+            HostRun.RunUntil(() => run.Screen().Contains("rightTeam"));
+            Assert.Contains("rightTeam \"Rook\"", run.Screen());
+            Assert.Contains("rightName \"Owls\"", run.Screen());
             HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.State == TELRIRELMainController.GameState.FIGHTING);
             TELRIRELMainController main = TELRIRELMainController.Instance;
             Assert.IsType<FightingBehavior.PVP3>(main.manager);
