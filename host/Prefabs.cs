@@ -424,11 +424,36 @@ public static class Prefabs
                 Under(m._managerlist_UI, m._manager_Close_Btn, m._manager_Sort_Time_Btn, m._manager_Sort_Active_Btn, m._manager_Sort_Battle_Btn,
                     m._manager_Title_Text, m._manager_Member_Text, m._manager_SortTimeBtn_Text, m._manager_SortActiveBtn_Text,
                     m._manager_SortBattleBtn_Text, m._manager_Manager_UI.transform, m._manager_scrollview);
+                // The member list culls nothing, as the home's: its filling hides the rows past the list.
+                m._manager_grid.cullContent = false;
             }
         },
         // The gift list's, the members' and the hero cards' wraps cull nothing: their filling hides the cells past the list.
         { "UILocal/Prefabs/Guild/UIGuildGiftAssign", go => go.GetComponent<UIGuildGiftAssign>()._grid.cullContent = false },
-        { "UILocal/Prefabs/Guild/UIGuild", go => go.GetComponent<UIGuild>()._grid.cullContent = false },
+        { "UILocal/Prefabs/Guild/UIGuild", go =>
+            {
+                UIGuild guild = go.GetComponent<UIGuild>();
+                guild._grid.cullContent = false;
+                // The two respect popups hold their buttons and texts.
+                Under(guild._respect_Use, guild._respect_Free_Btn, guild._respect_Normal_Btn, guild._respect_Gem_Btn, guild._respect_Close_Btn, guild._respect_Free_text,
+                    guild._respect_Normal_text, guild._respect_Gem_text, guild._respect_Normal_Cost_text, guild._respect_Gem_Cost_text, guild._respect_Free_Title,
+                    guild._respect_Normal_Title, guild._respect_Gem_Title2);
+                Under(guild._respect_Gain, guild._respect_Gain_Close_Btn, guild._respect_Gain_Btn, guild._respect_Gain_Explain, guild._respect_Gain_Gain);
+            }
+        },
+        // The settings' main page and its three popups hold their parts.
+        { "UILocal/Prefabs/Guild/UIGuildSetting", go =>
+            {
+                UIGuildSetting s = go.GetComponent<UIGuildSetting>();
+                Under(s._main_UI, s._icon_Btn, s._icon_Button_Text, s._icon_Title, s._icon_Icon, s._rank_Btn, s._rank_Button_Text, s._rank_Icon, s._type_Btn, s._type_Title,
+                    s._type_Text, s._level_Btn, s._level_Title, s._level_Text2, s._gift_Btn, s._gift_Title, s._gift_Text4, s._confirm_Btn, s._confirm_Button_Text);
+                Under(s._setting_UI, s._setting_All_Btn, s._setting_Line_Btn, s._setting_Not_Btn, s._setting_Close_Btn, s._setting_All_Btn_Text, s._setting_Line_Btn_Text,
+                    s._setting_Not_Btn_Text, s._type_TopInfor_Text);
+                Under(s._level_UI, s._level_Close_Btn, s._level_Confirm_Btn, s._level_Text, s._level_Confirm_Button_Text, s._level_Input);
+                Under(s._gift_UI, s._gift_UI_Btn, s._gift_UI_Close_Btn, s._gift_UI_Button_Text, s._gift_UI_Title, s._gift_UI_Text1, s._gift_UI_Text3, s._gift_UI_Text4,
+                    s._gift_UI_Text5, s._gift_Input2);
+            }
+        },
         { "UILocal/Prefabs/UIHeroView", go => go.GetComponent<UIHeroView>().m_Wrap.cullContent = false },
         // The log is a vertical wrap (indices 0 down) in its scroll view, around its two slots.
         { "UILocal/Prefabs/PVP/UIPVPLog", go =>

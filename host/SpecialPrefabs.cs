@@ -63,6 +63,8 @@ public static class SpecialPrefabs
         quest.QuestPanel.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
         quest.QuestWrap.transform.parent = quest.QuestPanel.transform;
         quest.SubWrap.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        // The fund's buy panel holds its button, text and picture.
+        quest.BuyBtn.transform.parent = quest.BuyText.transform.parent = quest.BuyTexture.transform.parent = quest.Buy_UI.transform;
         foreach ((UIWrapContent wrap, System.Type cell) in new[] { (quest.SubWrap, typeof(ActivityQuestSubBtn)), (quest.QuestWrap, typeof(ActivityQuestSlot)) })
         {
             for (int i = 0; i < 2; i++)

@@ -93,6 +93,11 @@ public class GuildTests
                 string screen = run.Screen();
                 Assert.Contains("Name \"player1\"", screen);
                 Assert.DoesNotContain("_god_Btn", screen);
+                // The manager's member list too shows the one row, no blank ones with their buttons.
+                run.Tap("UIGuild/_manager_Btn");
+                run.Tap("UIGuildManager/_manager_Btn");
+                HostRun.Frames(5);
+                Assert.Single(Regex.Matches(run.Screen(), "_main_Btn \\["));
             }
         }
         finally
@@ -130,6 +135,9 @@ public class GuildTests
             CreateGuild(run);
             MainPlayer player = Singleton<MainPlayer>.Instance;
             Assert.Contains("Name \"member2\"", run.Screen());
+            // The respect popups' parts wait with them, hidden.
+            Assert.DoesNotContain("_respect_Free_Btn", run.Screen());
+            Assert.DoesNotContain("_respect_Gain_Btn", run.Screen());
             uint coin = player.Coin;
             run.Tap("_getgod_Btn");
             HostRun.RunUntil(() => run.Screen().Contains("_respect_Gain_Gain \"150\""));
@@ -191,6 +199,13 @@ public class GuildTests
             run.Tap("_join_Close_Btn");
 
             run.Tap("_setting_Btn");
+            // The settings show their main page; each popup's parts show with it alone.
+            Assert.Contains("_icon_Btn", run.Screen());
+            Assert.DoesNotContain("_setting_All_Btn", run.Screen());
+            Assert.DoesNotContain("_gift_UI_Btn", run.Screen());
+            run.Tap("_level_Btn");
+            Assert.Contains("_level_Confirm_Btn", run.Screen());
+            run.Tap("_level_Close_Btn");
             run.Tap("_icon_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildIconList>() != null);
             run.Tap("_grid/1/0/_main_Btn");

@@ -148,6 +148,8 @@ public class SpecialInstanceTests
             Assert.Equal(new[] { "Grow Strong" }, SubButtons());
             Assert.Equal("30/40", Label("QuestWrap/Cell1/m_value"));
             Assert.Null(GameObject.Find("QuestWrap/Cell1/showgo/m_btn"));
+            // The fund's buy panel stays hidden with its button.
+            Assert.Null(GameObject.Find("BuyBtn"));
 
             run.Tap("QuestWrap/Cell0/showgo/m_btn");
             HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
