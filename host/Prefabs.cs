@@ -728,6 +728,8 @@ public static class Prefabs
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
     private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone", "HUDGameUI.m_GamePad", "HUDGameUI.QTEEvent", "LeaderArrow2.worldToScreenTrans", "HUDButton.uiButton",
+        // A chat line's item slot, made under its item's object when the line first shows a part request.
+        "UIGuildTalkSlot._main_Item",
         // A building of the fight is synchronised only in a networked fight, which makes its copy.
         "IController.networking" };
 
@@ -780,6 +782,21 @@ public static class Prefabs
         { typeof(PVPLogSlot), "go" },
         { typeof(UIGuildJoinMember), "_child" },
         { typeof(UIHeroItem), "ItemContent" },
+    };
+
+    // Parts of a component that stand under another of its objects, which the code shows and hides, by
+    // component: that object's field with its parts' fields (a button's label stands on its button).
+    private static readonly Dictionary<Type, (string, string[])[]> s_holders = new Dictionary<Type, (string, string[])[]>
+    {
+        // A chat line's part request: the request's buttons, its tip and the item stand in the chip's part.
+        { typeof(UIGuildTalkSlot), new[] { ("_request_UI", new[] { "_tip_Btn", "_beg_Btn", "_amount_Text" }), ("_tip_UI", new[] { "_tipclose_Btn", "_chip_Count" }),
+            ("_chip_UI", new[] { "_chipname", "_chiptime", "_item_Text", "_item_Object", "_givechip_Name", "_request_UI", "_tip_UI" }) } },
+        { typeof(UIGuildMercenaryHero), new[] { ("_have_Use", new[] { "_use_Text" }) } },
+        { typeof(UIGuildInstanceList), new[] { ("_goTo_Btn", new[] { "_goTo_Button_Text" }), ("_choice_Btn", new[] { "_choice_Button_Text" }),
+            ("_limit_Btn", new[] { "_limit_Btn_Text" }), ("_open_Btn", new[] { "_open_Btn_Text" }) } },
+        { typeof(UIGuildGiftRequestChip), new[] { ("_detail_Btn", new[] { "_detail_Button_Text" }), ("_haveRequest_Btn", new[] { "_haveRequest_Button_Text" }),
+            ("_notRequest_Btn", new[] { "_notRequest_Button_Text" }) } },
+        { typeof(UIGuildMember), new[] { ("_god_Btn", new[] { "God_Btn_Label" }) } },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -1086,6 +1103,17 @@ public static class Prefabs
                     }
                 }
             }
+            (string, string[])[] holders;
+            if (s_holders.TryGetValue(t, out holders))
+            {
+                foreach ((string holder, string[] parts) in holders)
+                {
+                    foreach (string part in parts)
+                    {
+                        Part(t, c, part).parent = Part(t, c, holder);
+                    }
+                }
+            }
             foreach (KeyValuePair<(Type, string), string> input in s_inputLabels)
             {
                 if (input.Key.Item1 == t)
@@ -1100,6 +1128,13 @@ public static class Prefabs
                 }
             }
         }
+    }
+
+    // The object that a component's field of a GameObject or Component type holds.
+    private static Transform Part(Type t, Component c, string field)
+    {
+        object part = t.GetField(field).GetValue(c);
+        return part is GameObject go ? go.transform : ((Component)part).transform;
     }
 
     private static Transform FindDeep(Transform t, string name)

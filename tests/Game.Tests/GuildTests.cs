@@ -221,6 +221,10 @@ public class GuildTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildManager>() == null);
             Assert.Equal(0, guild.FindmemberState(2));
             Assert.Equal(2, guild.FindState());
+            // The player's own row offers no respect, nor its label.
+            HostRun.Frames(2);
+            UIGuildMember own = System.Array.Find(Object.FindObjectsOfType<UIGuildMember>(), m => m._accountid == Singleton<MainPlayer>.Instance.AccountID);
+            Assert.False(own.God_Btn_Label.gameObject.activeInHierarchy);
         }
     }
 
@@ -279,6 +283,8 @@ public class GuildTests
             HostRun.RunUntil(() => run.Screen().Contains("_text \"Count me in\""));
             run.Tap("guildBtn");
             HostRun.RunUntil(() => run.Screen().Contains("_text \"no ******* here\""));
+            // A chat line shows none of a part request's parts.
+            Assert.DoesNotMatch("_chipname|_chiptime|_tip_Btn|_beg_Btn", run.Screen());
             Assert.True(talk.isNowGuildTalk);
             Assert.False(talk.GuildTalkHint);
 
@@ -333,6 +339,10 @@ public class GuildTests
             run.Tap("_open_Btn");
             HostRun.RunUntil(() => guild.GuildInfor.stamina == 90);
             HostRun.Frames(2);
+            // The opened dungeon shows its one button with its label.
+            string list = run.Screen();
+            Assert.Contains("_goTo_Button_Text \"" + Localization.Get("UI20735") + "\"", list);
+            Assert.DoesNotMatch("_open_Btn_Text|_choice_Button_Text|_limit_Btn_Text", list);
             run.Tap("_goTo_Btn");
             HostRun.RunUntil(() => run.Screen().Contains("_grade_Rate \"0/100\""));
             run.Tap("_ready_Btn");
@@ -380,7 +390,10 @@ public class GuildTests
             OpenGuildDungeon(run);
             run.Tap("_gift_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftRequest>() != null);
-            Assert.Contains("_item_Name \"[FFCC22]" + Localization.Get("ITEM400001") + "[-]\"", run.Screen());
+            string gifts = run.Screen();
+            Assert.Contains("_item_Name \"[FFCC22]" + Localization.Get("ITEM400001") + "[-]\"", gifts);
+            // A row not in the line shows its request's button alone, with its label.
+            Assert.DoesNotMatch("_detail_Button_Text|_haveRequest_Button_Text", gifts);
 
             Singleton<MainPlayer>.Instance.guildgiftcount = 3;
             run.Tap("_wrapcontent/0/_notRequest_Btn");
@@ -457,6 +470,8 @@ public class GuildTests
 
             run.Tap("_disPatch_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenaryList>() != null);
+            // None of the heroes is sent now.
+            Assert.DoesNotContain("_use_Text", run.Screen());
             run.Tap("_grid/0/0/_icon_Father/HeroIcon/m_Button");
             Assert.Contains("Text \"" + Localization.Get("UI20790") + "\"", run.Screen());
             run.Tap("OKBtn");
