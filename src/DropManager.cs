@@ -76,7 +76,7 @@ public class DropManager
     {
         _ReadList(dropInfo, "stageDrop", stageDrop);
         _ReadList(dropInfo, "levelDrop", levelDrop);
-        moneyCount = dropInfo.ContainsKey("money") ? System.Convert.ToInt32(dropInfo["money"]) : 0;
+        int money = dropInfo.ContainsKey("money") ? System.Convert.ToInt32(dropInfo["money"]) : 0;
         itemCount = stageDrop.Count + levelDrop.Count;
         roomCount = Mathf.Max(1, roomCount);
         itemLeft = new int[roomCount];
@@ -84,7 +84,7 @@ public class DropManager
         for (int i = 0; i < roomCount; i++)
         {
             itemLeft[i] = itemCount / roomCount + (i == roomCount - 1 ? itemCount % roomCount : 0);
-            moneyLeft[i] = moneyCount / roomCount + (i == roomCount - 1 ? moneyCount % roomCount : 0);
+            moneyLeft[i] = money / roomCount + (i == roomCount - 1 ? money % roomCount : 0);
         }
         CurrRoomTotalVesselCount = new int[0];
     }
@@ -111,6 +111,9 @@ public class DropManager
         return item.data.ContainsKey("count") ? System.Convert.ToInt32(item.data["count"]) : 1;
     }
     public bool specChestIn;
+    /// <summary>
+    /// The gold picked up so far, which the HUD's reward board counts to.
+    /// </summary>
     public int moneyCount;
     public int itemCount;
     public int[] itemLeft;
@@ -331,6 +334,8 @@ public class DropManager
         int count;
         collectedItems.TryGetValue(isGold ? GoldID : itemID, out count);
         collectedItems[isGold ? GoldID : itemID] = count + (isGold ? gold : 1);
+        if (isGold)
+            moneyCount += gold;
     }
 
     public void SaveDropData(PlayerPrefController saver)
@@ -347,6 +352,7 @@ public class DropManager
     {
         collectedItems.Clear();
         saver.LoadCurrentCollection(ref collectedItems);
+        collectedItems.TryGetValue(GoldID, out moneyCount);
     }
 
     public void SaveFinishedData()

@@ -507,7 +507,7 @@ public class HUDGameUI : UIPageManager
 
     public void ShowGainInfo(GainInfo.EGainInfoType type, int quality)
     {
-        // The reward board counts what was picked up: the gold up to the drops' total, or one item more.
+        // The reward board counts what was picked up: the gold up to the gold collected, or one item more.
         m_ctrl.HUD_Rewards.GetReward(type == GainInfo.EGainInfoType.Gold);
     }
 

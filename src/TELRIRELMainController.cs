@@ -397,6 +397,14 @@ public partial class TELRIRELMainController : Scene3D
         GameUI.m_GamePad._HUDControllerActor = this;
         GameUI.m_GamePad.Init();
         GameUI.m_ctrl.HUD_Rewards.Init();
+        // A resumed battle's board starts from the gold and items picked up before the quit.
+        int items = 0;
+        foreach (KeyValuePair<string, int> item in DropDataManager.collectedItems)
+        {
+            if (item.Key != DropManager.GoldID && !DropDataManager.HealBallsContains(item.Key))
+                items += item.Value;
+        }
+        GameUI.m_ctrl.HUD_Rewards.LoadCurrentCount(DropDataManager.moneyCount, items);
         GameUI.m_base.HUD_Treasure.InitTreasureInfoManager();
         // The drops that a resumed battle had left on the room's ground (its TreasureObjectData) lie there again.
         List<DungeonRoomObjectData> treasures = GetTreasureObjectInThisRoom();

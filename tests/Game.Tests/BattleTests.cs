@@ -21,8 +21,8 @@ public class BattleTests
             Assert.Equal(1, main.Dungeon.GetRountStartIndex("1001012"));
             Assert.Equal("1001012", main.Dungeon.CurrentRoom.Exits[1].TargetRoomID);
             Assert.Equal(1010001, main.Dungeon.roundInfos[1].enemyInfos[0].m_MonsterID);
-            // The level's gold and item, from the enter reply, are the stage's drops.
-            Assert.Equal(100, main.DropDataManager.moneyCount);
+            // The level's gold and item, from the enter reply, are the stage's drops, the gold shared over its rooms.
+            Assert.Equal(new[] { 50, 50 }, main.DropDataManager.moneyLeft);
             Assert.Equal(1, main.DropDataManager.itemCount);
             // The fight starts: the first round's three monsters come and hit the main PC.
             HostRun.RunUntil(() => main.MonstersStillAlive.Count == 3);

@@ -162,8 +162,6 @@ public class DeadTests
             HostRun.Frames(150);
             Assert.True(main.Dungeon.CurrentRoom.IsWaveDone);
             Assert.Empty(main.MonstersStillAlive);
-            // The HUD counts the gold picked up to the stage's, as a fresh stage's.
-            Assert.Equal(100, main.DropDataManager.moneyCount);
             // On into the next room, whose round is fought with the level's drops, and to the reward.
             FightOnAuto(run);
             HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.MonstersStillAlive.Count > 0);
@@ -192,6 +190,8 @@ public class DeadTests
         Resume(prefs, 100101, (run, main) =>
         {
             Assert.InRange(main.GameUI.m_ctrl.HUD_LevelInfo.Second, second - 1, second);
+            // The reward board starts from the first room's gold, picked up before the quit.
+            Assert.Equal("50", main.GameUI.m_ctrl.HUD_Rewards.qualityLevel[0].GetComponentInChildren<UILabel>(true).text);
             // Fought again, the room's monsters drop its share: the stage's gold and item are all collected.
             DropManager drops = main.DropDataManager;
             FightOnAuto(run);

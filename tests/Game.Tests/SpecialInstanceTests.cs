@@ -19,13 +19,14 @@ public class SpecialInstanceTests
     // Taps a level, checks its window's title and sends the team in: the stamina is paid, the battle loads.
     private static void SendTeamToLevel(HostRun run, string level, string title)
     {
+        uint stamina = Singleton<MainPlayer>.Instance.Stamina;
         run.Tap(level);
         HostRun.Frames(2);
         Assert.Equal(title, Label("UILevelInfo/LevelTitle"));
         run.Tap("ReadyBtn");
         HostRun.Frames(2);
         run.Tap("FightButton");
-        HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina < 80);
+        HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Stamina < stamina);
         Assert.NotNull(GameObject.Find("UILoading"));
     }
 
@@ -78,6 +79,16 @@ public class SpecialInstanceTests
 
             SendTeamToLevel(run, "Level_1", "Cave 1 The Mouth");
             FightToReward(run, 900101, "9001011", "110");
+
+            // Cave 2 is fought as itself in the caves' dungeon, to its own reward.
+            run.Tap("UIBattleReward/OKBtn");
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+            run.Tap("MenuPanel/Cave");
+            HostRun.Frames(3);
+            run.Tap("Stage9001");
+            HostRun.Frames(3);
+            SendTeamToLevel(run, "Level_2", "Cave 2 The Depths");
+            FightToReward(run, 900102, "9001011", "120");
         }
     }
 

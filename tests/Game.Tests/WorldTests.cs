@@ -46,8 +46,10 @@ public class WorldTests
             // share 50, the remainder to the last, and their drops come out of the treasure pool.
             Assert.Equal(new[] { "100x16", "100x16", "100x18" }, WatchDrops(main, () => main.Dungeon.CurrentRoom.RoomID == "1001012"));
             Assert.Contains(main.TreasurePool.GetComponentsInChildren<TreasureObject>(true), t => t.name == "drop_money");
-            // They flew to the hero before he left the room: the collection holds the room's gold.
+            // They flew to the hero before he left the room: the collection holds the room's gold, and the
+            // reward board counts no more than it.
             Assert.Equal(50, main.DropDataManager.collectedItems[DropManager.GoldID]);
+            Assert.InRange(int.Parse(main.GameUI.m_ctrl.HUD_Rewards.qualityLevel[0].GetComponentInChildren<UILabel>(true).text), 0, 50);
 
             // The second room's two share the other 50, the first of them to die the level's item.
             Assert.Equal(new[] { "100x25", "100x25 30001x1" }, WatchDrops(main, () => main.manager.eResult == FightingBehavior.Manager.EResult.Win));
