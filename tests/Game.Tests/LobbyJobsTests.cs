@@ -214,6 +214,22 @@ public class LobbyJobsTests
     }
 
     [Fact]
+    public void A_promo_code_whose_request_fails_offers_to_send_it_again()
+    {
+        string folder = HostRun.ServerCopy();
+        System.IO.File.Delete(System.IO.Path.Combine(folder, "replies", "game", "player", "promocode.json"));
+        using (HostRun run = HostRun.InLobby(serverFolder: folder))
+        {
+            run.Tap("MenuPanel/PromoCode");
+            run.Type("PromoCodeInput", "CODE1");
+            run.Tap("PromoCodeBtn");
+            // The reconnect dialog of any failed request, which the server list's failure shows too.
+            HostRun.RunUntil(() => run.Screen().Contains("Text \"" + Localization.Get("LS12") + "\""));
+            Assert.DoesNotContain("server list", Localization.Get("LS12"));
+        }
+    }
+
+    [Fact]
     public void The_VIP_post_lists_each_service_of_the_next_level_in_words()
     {
         using (HostRun run = HostRun.InLobby())
@@ -223,7 +239,7 @@ public class LobbyJobsTests
             string screen = run.Screen();
             Assert.Contains("VIPlb \"VIP 2\"", screen);
             // vip's EndlessLevelCount: 3 at VIP 2, 1 at VIP 0.
-            Assert.Contains("Label \"Buy 3 infinite dungeon resets a day\"", screen);
+            Assert.Contains("Label \"" + Localization.Get("VIPEndlessLevelCount_post").Replace("%value", "3") + "\"", screen);
         }
     }
 

@@ -169,6 +169,8 @@ public class ShopTests
             player.Gem = 100;
             run.Tap("_confirm_Btn");
             HostRun.RunUntil(() => !IsOpen(run, "UIGachaHero"));
+            // gacha/checkdailyhero names the gem draw's bonus item.
+            Assert.Contains(Localization.Get("UI90027").Replace("%item", Localization.Get("ITEM60001")).Replace("%amount", "1"), run.Screen());
             run.Tap("gem_CheckDown_Btn");
             run.Tap("_newten_Btn");
             HostRun.Frames(5);
@@ -328,7 +330,7 @@ public class ShopTests
             HostRun.Frames(5);
             Assert.Contains("Lb_ItemName \"Daily Pack\"", run.Screen());
             // The time left keeps a space between the days and the clock.
-            Assert.Matches("TimeLabelServer \"[^\"]* days \\d\\d:", run.Screen());
+            Assert.Matches("TimeLabelServer \"[^\"]*\\d" + Localization.Get("UI160008") + "\\d\\d:", run.Screen());
             run.Tap("_wrap/Cell1");
             run.Tap("btn_BuyLocal");
             Assert.Contains(Localization.Get("UI160007").Replace("%cost", "50"), run.Screen());

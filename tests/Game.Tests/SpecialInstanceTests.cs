@@ -180,6 +180,11 @@ public class SpecialInstanceTests
 
             run.Tap("Expedition_00/Level_2");
             Assert.Null(GameObject.Find("UILevelInfo"));
+            // The expedition levels carry no daily tries: neither the tries row nor the ten-raid button shows.
+            run.Tap("Expedition_00/Level_1");
+            HostRun.Frames(2);
+            Assert.Null(GameObject.Find("UILevelInfo/DailyRow"));
+            Assert.Null(GameObject.Find("UILevelInfo/RaidsRow/Raids10Btn"));
             SendTeamToLevel(run, "Expedition_00/Level_1", "The Frozen Pass");
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -94,6 +95,25 @@ public class TableTests
 
         Singleton<Main>.Instance.SwitchLanguage("fr-FR");
         Assert.Equal("\u9023\u7dda\u5931\u6557", Localization.Get("LS12"));
+        Engine.Reset();
+    }
+
+    [Fact]
+    public void The_texts_that_put_a_count_before_a_word_read_right_for_one()
+    {
+        Engine.Reset();
+        Engine.ResourcesFolder = Path.Combine(HostRun.Root, "src", "Resources");
+        LocalizationEx.LoadResourceTable(string.Empty, true);
+        // The rows that src fills with a count (a time's parts, tries, points, items) that can be 1.
+        string[] keys = { "UI20221", "UI20222", "UI20223", "UI20224", "UI20831", "UI20832", "UI20713", "UI20252",
+            "UI20746", "UI250032", "UI3016", "UI20693", "UI170001", "UI120024", "UI164001", "UI170003", "UI20007",
+            "UI20048", "UI260004", "UI20731", "UI174004", "UI174008", "UI20239", "UI250037",
+            "UI310010", "UI310020", "VIPEndlessLevelCount_post" };
+        foreach (string key in keys)
+        {
+            Assert.DoesNotMatch(@"\b1 [a-z]+s\b", Regex.Replace(Localization.Get(key), @"%[A-Za-z]+|\{\d\}", "1"));
+        }
+        Assert.DoesNotMatch(@"^1 [a-z]+s\b", "1" + Localization.Get("UI160008"));
         Engine.Reset();
     }
 }
