@@ -79,13 +79,16 @@ public class AramTests
 
             // At the time limit the higher score wins; the result (fighting/clearinstance for a win)
             // shows the score the fight ended on, then the lobby.
+            // (a hero's fall in the finale after the time limit still scores, so the scores are read at the limit).
             FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
+            HostRun.RunUntil(() => aram.eResult != FightingBehavior.Manager.EResult.Undefine);
+            int pcScore = aram.pcScore[0], enemyScore = aram.enemyScore[0];
             HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null);
             Assert.Equal(UIARAMResult.Result.Score, Singleton<BattleInfo>.Instance.aramresult);
             UIARAMResult result = Object.FindObjectOfType<UIARAMResult>();
             Assert.Equal(aram.pcScore[0].ToString(), result.m_LeftResult.m_Score.text);
-            if (aram.pcScore[0] != aram.enemyScore[0])
-                Assert.Equal(aram.pcScore[0] > aram.enemyScore[0], result.m_LeftResult.m_Win.activeSelf);
+            if (pcScore != enemyScore)
+                Assert.Equal(pcScore > enemyScore, result.m_LeftResult.m_Win.activeSelf);
             run.Tap("m_CloseButton");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
         }
