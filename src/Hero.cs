@@ -237,12 +237,12 @@ public class Hero : IComparable<Hero>
 
     public int HP
     {
-        get { return (int)GetOneTypeHeroAttrbute(ItemAttribute.HP, false); }
+        get { return Mathf.RoundToInt(GetOneTypeHeroAttrbute(ItemAttribute.HP, false) * 100); }
     }
 
     public int MP
     {
-        get { return (int)GetOneTypeHeroAttrbute(ItemAttribute.MP, false); }
+        get { return Mathf.RoundToInt(GetOneTypeHeroAttrbute(ItemAttribute.MP, false) * 100); }
     }
 
     /// <summary>
@@ -542,13 +542,14 @@ public class Hero : IComparable<Hero>
 
     /// <summary>
     /// One attribute as the hero has it: the raw attributes (GetAttrbuteDict) with what STR, AGI,
-    /// INT and VIT add to the derived ones (CalculateAttr).
+    /// INT and VIT add to the derived ones (CalculateAttr), in whole units (the dictionary's
+    /// hundredths over 100).
     /// </summary>
     public float GetOneTypeHeroAttrbute(ItemAttribute type, bool withOtherAdd = true)
     {
         int value;
         GetFixedAttrForPower(m_HeroData.m_eMainAttr, GetAttrbuteDict(withOtherAdd)).TryGetValue(type, out value);
-        return value;
+        return value / 100f;
     }
 
     /// <summary>

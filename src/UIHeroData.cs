@@ -173,7 +173,7 @@ public class UIHeroData : CUIWindow
         foreach (ItemAttribute type in new[] { ItemAttribute.Str, ItemAttribute.Dex, ItemAttribute.Int, ItemAttribute.Vit, ItemAttribute.HP,
             ItemAttribute.MP, ItemAttribute.AD, ItemAttribute.AP, ItemAttribute.AR, ItemAttribute.MR, ItemAttribute.Crit, ItemAttribute.AS })
         {
-            attr.Add(type, (int)hero.GetOneTypeHeroAttrbute(type));
+            attr.Add(type, Mathf.RoundToInt(hero.GetOneTypeHeroAttrbute(type) * 100));
         }
         return Singleton<MainPlayer>.Instance.relicRecord.getAttrString(attr);
     }

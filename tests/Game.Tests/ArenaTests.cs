@@ -168,11 +168,11 @@ public class ArenaTests
             Assert.Equal(coin - 2000, Singleton<MainPlayer>.Instance.Coin);
             Assert.Equal("ATK+1", Object.FindObjectOfType<UIChessBoard>().objectlist[1]._name_Text.text);
 
-            // The hero on the first place (HP) gives its share; the second place holds none (AD).
+            // The hero on the first place (HP) gives its 2% of his HP 851.60; the second place holds none (AD).
             run.Tap("_total_Btn");
             string screen = run.Screen();
             Assert.Contains("m_Attr \"ATK\"\n          m_Value \"+0\"", screen);
-            Assert.DoesNotContain("m_Attr \"HP\"\n          m_Value \"+0\"", screen);
+            Assert.Contains("m_Attr \"HP\"\n          m_Value \"+17.03\"", screen);
 
             // The hero choice lists the heroes; the second takes the first place (chess_board/setherochessboard).
             // With frames between the taps, as a run fed from a file has: the wrap's own start keeps the rows shown.

@@ -68,6 +68,9 @@ public class HeroTests
             Assert.Contains("TitleText \"[00FF00]Knight[-]\"", screen);
             Assert.Contains("[FFFFFF]" + knight.Power + "[00FF00]+", screen);
             Assert.Contains("StarUpLabel \"10/50\"", screen);
+            // His HP 851.60 with the HP place's 2% (17.03), the relic's 2.00 and the Mage's 2.5% bond (21.29).
+            run.Tap("DetailButton");
+            Assert.Contains("[FFFFFF] 891.92\n", run.Screen());
         }
     }
 
@@ -464,7 +467,7 @@ public class HeroTests
 
             hero.m_listEquipment[0].m_bEquip = true;
             // Its AD 10.00 counts one for one in the ATK power.
-            Assert.Equal(ad + 1000, hero.GetOneTypeHeroAttrbute(ItemAttribute.AD, false));
+            Assert.Equal(ad + 10, hero.GetOneTypeHeroAttrbute(ItemAttribute.AD, false));
             Assert.Equal(power + 10, hero.Power);
             hero.m_iSkillLevel[0] += 2;
             Assert.Equal(power + 10 + 2 * CommonData.Instance.AddHeroSkillPower, hero.Power);
