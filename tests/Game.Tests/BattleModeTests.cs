@@ -68,11 +68,11 @@ public class BattleModeTests
             Assert.Equal(68u, Singleton<MainPlayer>.Instance.Stamina);
 
             run.Tap("AutoBtn");
-            UILabel gold = main.GameUI.m_ctrl.HUD_Rewards.qualityLevel[0].GetComponentInChildren<UILabel>(true);
+            DropManager drops = main.DropDataManager;
             UIBattleReward reward = Reward();
             Assert.Equal("***", reward.RankLabel.text);
-            // The reward's gold is what the fight's board counted: the level's 200.
-            Assert.Equal(gold.text, reward.GoldLabel.text);
+            // The reward's gold is the gold the fight picked up (its board's count): the level's 200.
+            Assert.Equal(drops.moneyCount.ToString(), reward.GoldLabel.text);
             Assert.Equal("200", reward.GoldLabel.text);
             Assert.Equal(1, Singleton<MainPlayer>.Instance.GetStageRecordData(200101, "Clear"));
             BackToLobby(run, reward);
