@@ -407,6 +407,8 @@ public class GuildTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftRequest>() != null);
             string gifts = run.Screen();
             Assert.Contains("_item_Name \"[FFCC22]" + Localization.Get("ITEM400001") + "[-]\"", gifts);
+            // The reply's Count: how many of the item are left.
+            Assert.Contains("_item_Count_Zero \"0 left\"", gifts);
             // A row not in the line shows its request's button alone, with its label.
             Assert.DoesNotMatch("_detail_Button_Text|_haveRequest_Button_Text", gifts);
 
@@ -445,6 +447,7 @@ public class GuildTests
             run.Tap("_wrapcontent/0/_detail_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildGiftDetail>() != null);
             Assert.NotNull(GameObject.Find("UIGuildGiftDetail/_scrollview/_wrapcontent/1/_second"));
+            Assert.Contains("_count \"0 left\"", run.Screen());
             run.Tap("_cutline_Btn");
             run.Tap("OKBtn");
             HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2990);

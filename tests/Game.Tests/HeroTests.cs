@@ -264,6 +264,9 @@ public class HeroTests
             // The Warrior's row: not owned, in words.
             Assert.DoesNotContain("UI80133", run.Screen());
             Assert.Contains(Localization.Get("UI80133"), run.Screen());
+            // Rank 3 needs the Mage (1 star) at 2 stars: the colour green and its level 2.
+            run.Tap("_grid/UIHeroFetterItem/rankUpBtn");
+            Assert.Contains("Label \"The hero needs star level [00FF00]Green2 first.\"", run.Screen());
 
             // Level 3 needs the Mage (rank 1, "+0" on its card) at rank 2, which its card names "+1".
             run.Tap("_grid/UIHeroFetterItem/levelUpBtn");

@@ -116,4 +116,25 @@ public class TableTests
         Assert.DoesNotMatch(@"^1 [a-z]+s\b", "1" + Localization.Get("UI160008"));
         Engine.Reset();
     }
+
+    [Fact]
+    public void The_rank_titles_name_their_colour_and_the_first_rank_of_a_colour_its_bare_name()
+    {
+        Engine.Reset();
+        Engine.ResourcesFolder = Path.Combine(HostRun.Root, "src", "Resources");
+        LocalizationEx.LoadResourceTable(string.Empty, true);
+        // UIHeroRankItem shows them as titles; the fetter's star refusal names a colour by its first rank's.
+        for (int rank = 1; rank <= 12; rank++)
+        {
+            string colour = CommonData.Instance.GetHeroRankColorString(rank);
+            string name = char.ToUpper(colour[0]) + colour.Substring(1);
+            string title = Localization.Get("UI40" + rank.ToString("00"));
+            Assert.StartsWith(name, title);
+            if (CommonData.Instance.GetHeroRankColorString(rank - 1) != colour)
+            {
+                Assert.Equal(name, title);
+            }
+        }
+        Engine.Reset();
+    }
 }
