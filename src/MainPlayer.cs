@@ -248,6 +248,8 @@ public class MainPlayer : Singleton<MainPlayer>
             }
         }
         _Read(data, "ExpeditionDifficulty", ref expeditionManager.exDifficulty);
+        _Read(data, "FirstLevelPower", ref expeditionManager.powerBase);
+        _Read(data, "PowerAdd", ref expeditionManager.powerAdd);
         if (data.ContainsKey("Stamina"))
         {
             int timer = data.ContainsKey("Staminatimer") ? Convert.ToInt32(data["Staminatimer"]) : 0;
@@ -591,6 +593,10 @@ public class MainPlayer : Singleton<MainPlayer>
             case EMoney.eGachaCoin: GachaCoin = value; break;
             case EMoney.eDust: Dust = value; break;
             case EMoney.eMelting: MeltingMoney = value; break;
+        }
+        if (fnUpdateUI != null)
+        {
+            fnUpdateUI();
         }
     }
 

@@ -197,7 +197,7 @@ public class UISelectServer : CUIWindow
             }
         }
         LeftButton.gameObject.SetActiveSafe(ServerPageIndex - 1 >= 0);
-        RightButton.gameObject.SetActiveSafe(ServerPageIndex + 1 <= m_ServerList.Count / ServerButtonCount);
+        RightButton.gameObject.SetActiveSafe(ServerPageIndex + 1 <= (m_ServerList.Count - 1) / ServerButtonCount);
     }
 
     private void SetServerButton(int index, ServerInfo info)
@@ -249,7 +249,7 @@ public class UISelectServer : CUIWindow
             }
         }
         LeftButton.gameObject.SetActiveSafe(AreaPageIndex - 1 >= 0);
-        RightButton.gameObject.SetActiveSafe(AreaPageIndex + 1 <= m_AreaList.Count / AreaButtonCount);
+        RightButton.gameObject.SetActiveSafe(AreaPageIndex + 1 <= (m_AreaList.Count - 1) / AreaButtonCount);
     }
 
     private void SetAreaButton(int index, AreaInfo info)

@@ -198,6 +198,8 @@ public class SpecialInstanceTests
             HostRun.Frames(2);
             Assert.Null(GameObject.Find("UILevelInfo/DailyRow"));
             Assert.Null(GameObject.Find("UILevelInfo/RaidsRow/Raids10Btn"));
+            // The login's FirstLevelPower, at record 0.
+            Assert.Equal("[FFFFFF]Suggested power: 1000", Label("UILevelInfo/Power"));
             SendTeamToLevel(run, "Expedition_00/Level_1", "The Frozen Pass");
         }
     }

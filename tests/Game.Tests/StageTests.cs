@@ -129,6 +129,7 @@ public class StageTests
             run.Tap("OKBtn");
             HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
             Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
+            Assert.Equal((gem + 50).ToString(), UILobby.Instance.Gem.text);
             Assert.Equal(2, Singleton<MainPlayer>.Instance.MailList.Count);
         }
     }

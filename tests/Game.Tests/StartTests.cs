@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -31,6 +32,28 @@ public class StartTests
         using (HostRun run = new HostRun())
         {
             Assert.Contains("version \"Version 1.0.0\"", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void The_server_list_shows_its_right_arrow_only_where_a_tap_moves_to_a_next_page()
+    {
+        // Two servers and two areas fill the 2-slot grids' first pages: no page follows.
+        string folder = HostRun.ServerCopy();
+        string list = Path.Combine(folder, "replies", "portal", "serverlist.json");
+        string text = File.ReadAllText(list);
+        int from = text.IndexOf('{', 1), to = text.IndexOf(']');
+        File.WriteAllText(list, text.Insert(to, ", " + text.Substring(from, to - from).Replace("\"server_id\": 1", "\"server_id\": 2")));
+        string areas = Path.Combine(folder, "area", "AreaVersionServer.txt");
+        File.AppendAllText(areas, File.ReadAllLines(areas)[1].Replace(",local,", ",second,") + "\r\n");
+        using (HostRun run = new HostRun(folder))
+        {
+            run.Tap("SelectButton");
+            Assert.NotNull(GameObject.Find("ServerGrid/1"));
+            Assert.Null(GameObject.Find("UISelectServer/RightButton"));
+            run.Tap("AreaButton");
+            Assert.NotNull(GameObject.Find("AreaGrid/1"));
+            Assert.Null(GameObject.Find("UISelectServer/RightButton"));
         }
     }
 }
