@@ -221,6 +221,11 @@ public static class Prefabs
                     Build(free._grid.gameObject, "Cell" + i, typeof(UIGuildList)).transform.localPosition = new Vector3(0f, -i * free._grid.itemSize, 0f);
                 }
                 Clip(view, free._grid, 4);
+                // Each tab's page holds its parts.
+                Under(free._choice_UI, free._scrollview.transform, free._guild1.transform, free._guild2.transform, free._guild3.transform, free._guild4.transform, free._gridView);
+                Under(free._create_UI, free._create_CreateGuild_Btn, free._create_GuildIcon_Btn, free._create_GuildIcon, free._create_Guild, free._create_Input, free._create_Icon,
+                    free._create_Cost_Text, free._create_Cost, free._create_ButtonCrate, free._create_ButtonIcon, free.create_guild_Icon, free.create_guild_Rank);
+                Under(free._search_UI, free._search_Search_Btn, free._search_GuildID, free._search_Input, free._search_Result.transform);
             }
         },
         { "UILocal/Prefabs/Shop/UIGift", go =>
@@ -817,8 +822,12 @@ public static class Prefabs
         { typeof(UIGuildTalkSlot), new[] { ("_request_UI", new[] { "_tip_Btn", "_beg_Btn", "_amount_Text" }), ("_tip_UI", new[] { "_tipclose_Btn", "_chip_Count" }),
             ("_chip_UI", new[] { "_chipname", "_chiptime", "_item_Text", "_item_Object", "_givechip_Name", "_request_UI", "_tip_UI" }) } },
         { typeof(UIGuildMercenaryHero), new[] { ("_have_Use", new[] { "_use_Text" }) } },
+        // The double kill's label, which the HUD fills at its start, stands in its hidden holder; each dig state's text in its state.
+        { typeof(HUDARAMInfo), new[] { ("thirdKillLabelObject", new[] { "thirdKillLabel" }) } },
+        { typeof(UIRunesWar), new[] { ("SingleState2", new[] { "CoinTextState2" }), ("SingleState3", new[] { "CoinTextState3" }) } },
         { typeof(UIGuildInstanceList), new[] { ("_goTo_Btn", new[] { "_goTo_Button_Text" }), ("_choice_Btn", new[] { "_choice_Button_Text" }),
-            ("_limit_Btn", new[] { "_limit_Btn_Text" }), ("_open_Btn", new[] { "_open_Btn_Text" }) } },
+            ("_limit_Btn", new[] { "_limit_Btn_Text" }), ("_open_Btn", new[] { "_open_Btn_Text" }),
+            ("_bottom_gameobject1", new[] { "_bottom_Title2" }), ("_bottom_gameobject2", new[] { "_bottom_Title1_1", "_bottom_Title1_2" }) } },
         { typeof(UIGuildGiftRequestChip), new[] { ("_detail_Btn", new[] { "_detail_Button_Text" }), ("_haveRequest_Btn", new[] { "_haveRequest_Button_Text" }),
             ("_notRequest_Btn", new[] { "_notRequest_Button_Text" }) } },
         { typeof(UIGuildMember), new[] { ("_god_Btn", new[] { "God_Btn_Label" }) } },

@@ -70,6 +70,8 @@ public class AramTests
             Assert.Equal(Game.BattleType.ARAMStory, main.eBattleType);
             // The level's computer team (ARAMLevelEnemyHero) stands at the enemy's base.
             Assert.Equal(new[] { 10301, 10401 }, main.iCtrlManager.EnemyTeam.ConvertAll(e => e.CharAttr.HeroID));
+            // The double kill's label, filled in advance, stays hidden with its holder.
+            Assert.DoesNotContain("thirdKillLabel", run.Screen());
             run.Tap("AutoBtn");
 
             // The heroes fight on the ARAM AI, and the fight's falls move the scores.

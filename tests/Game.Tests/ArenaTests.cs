@@ -201,6 +201,13 @@ public class ArenaTests
             HostRun.RunUntil(() => mines.m_MinePerson.m_bUsing);
             Assert.InRange(mines.m_MinePerson.MineTimeCountDown(), 2990, 3000);
             HostRun.RunUntil(() => Object.FindObjectOfType<UITeam>() == null);
+            // At the dig's end its state's text shows alone, and after the collect neither.
+            mines.m_MinePerson.m_EndTime = System.DateTime.UtcNow;
+            HostRun.RunUntil(() => run.Screen().Contains("CoinTextState3"));
+            Assert.DoesNotContain("CoinTextState2", run.Screen());
+            run.Tap("SingleDoBtn");
+            HostRun.RunUntil(() => !mines.m_MinePerson.m_bUsing);
+            Assert.DoesNotContain("CoinTextState", run.Screen());
 
             run.Tap("MenuPanel/RuneFight");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);

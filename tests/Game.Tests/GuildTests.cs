@@ -53,7 +53,10 @@ public class GuildTests
             {
                 Assert.Contains("_guild_Name \"" + name + "\"", list);
             }
+            // Each tab shows its own page alone.
+            Assert.DoesNotMatch("_create_CreateGuild_Btn|_search_Search_Btn", list);
             run.Tap("_create_Btn");
+            Assert.DoesNotContain("_guild_Name", run.Screen());
             run.Tap("_create_CreateGuild_Btn");
             run.Tap("OKBtn");
             Assert.Contains("Label \"" + Localization.Get("UI20648") + "\"", run.Screen());
@@ -357,7 +360,7 @@ public class GuildTests
             // The opened dungeon shows its one button with its label.
             string list = run.Screen();
             Assert.Contains("_goTo_Button_Text \"" + Localization.Get("UI20735") + "\"", list);
-            Assert.DoesNotMatch("_open_Btn_Text|_choice_Button_Text|_limit_Btn_Text", list);
+            Assert.DoesNotMatch("_open_Btn_Text|_choice_Button_Text|_limit_Btn_Text|_bottom_Title1", list);
             run.Tap("_goTo_Btn");
             HostRun.RunUntil(() => run.Screen().Contains("_grade_Rate \"0/100\""));
             run.Tap("_ready_Btn");
