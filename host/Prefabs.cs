@@ -240,6 +240,8 @@ public static class Prefabs
                 }
                 gift.btn_BuyLocal.transform.parent = gift.AmountLabelLocal.transform.parent = gift.localPack.transform;
                 gift.btn_BuyServer.transform.parent = gift.AmountLabelServer.transform.parent = gift.TimeLabelServer.transform.parent = gift.serverPack.transform;
+                // The wrap culls nothing: CheckCount hides the slots past the packs.
+                gift._wrap.cullContent = false;
             }
         },
         { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
@@ -250,6 +252,14 @@ public static class Prefabs
         { "UILocal/Prefabs/Expedition/UIExpedition", go => SpecialPrefabs.DoorEffect(go.GetComponent<UIExpedition>().LevelStartSfx) },
         { "UILocal/Prefabs/Expedition/sfx_Loop_Level", SpecialPrefabs.DoorEffect },
         { "UILocal/Prefabs/UITraceBack", SpecialPrefabs.TraceBack },
+        // The chess bonus line is a prefab of its own, which the window copies into its grid.
+        { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", go =>
+            {
+                GameObject line = go.GetComponent<UIChessBoardAdd>().chessAddObject;
+                Fill(line, line.AddComponent<ChessAttrObject>());
+                line.transform.parent = null;
+            }
+        },
         { "UILocal/Prefabs/Battle/UISelectDifficult", SpecialPrefabs.SelectDifficult },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
@@ -455,6 +465,8 @@ public static class Prefabs
             }
         },
         { "UILocal/Prefabs/UIHeroView", go => go.GetComponent<UIHeroView>().m_Wrap.cullContent = false },
+        // The fetter stages' wrap culls nothing either: its filling hides the cards past the filtered list.
+        { "UILocal/Prefabs/UIFetterView", go => go.GetComponent<UIFetterView>().m_Wrap.cullContent = false },
         // The log is a vertical wrap (indices 0 down) in its scroll view, around its two slots.
         { "UILocal/Prefabs/PVP/UIPVPLog", go =>
             {
@@ -589,7 +601,6 @@ public static class Prefabs
             ("m_TargetParent/ItemSlot", typeof(ItemSlot)) } },
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
-        { "UILocal/Prefabs/ChessBoard/UIChessBoardAdd", new[] { ("chessAddObject", typeof(ChessAttrObject)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
         { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null) } },
         { "UILocal/Prefabs/Relic/UIRelicOnRune", new[] { ("scrollviewer", typeof(UIPanel)), ("RightScroll/p", typeof(SpringPanel)) } },

@@ -158,5 +158,15 @@ public static class SpecialPrefabs
         back.m_RewardReceiveButton.transform.parent = back.m_RewardReceive.transform;
         back.m_RewardBuyButton.transform.parent = back.m_RewardBuy.transform;
         back.m_RewardBuyPrice.transform.parent = back.m_RewardBuy.transform;
+        // The gifts page holds its reward places, the take and the bundle (its old price, and its button's
+        // label on the button); the quests page holds its panel and list. src shows one page a tab.
+        back.m_RewardBuyFakePrice.transform.parent = back.m_RewardBuy.transform;
+        back.m_RewardBuyButtonLabel.transform.parent = back.m_RewardBuyButton.transform;
+        foreach (UILoadCommon place in back.m_RewardItemParent)
+        {
+            place.transform.parent = back.m_Reward.transform;
+        }
+        back.m_RewardReceive.transform.parent = back.m_RewardBuy.transform.parent = back.m_Reward.transform;
+        back.m_QuestPanel.transform.parent = back.m_QuestScroll.transform.parent = back.m_Quest.transform;
     }
 }

@@ -173,6 +173,8 @@ public class ArenaTests
             string screen = run.Screen();
             Assert.Contains("m_Attr \"ATK\"\n          m_Value \"+0\"", screen);
             Assert.Contains("m_Attr \"HP\"\n          m_Value \"+17.03\"", screen);
+            // The line that the window copies shows no blank row of its own.
+            Assert.DoesNotContain("m_Attr \"\"", screen);
 
             // The hero choice lists the heroes; the second takes the first place (chess_board/setherochessboard).
             // With frames between the taps, as a run fed from a file has: the wrap's own start keeps the rows shown.

@@ -237,6 +237,10 @@ public class HeroTests
             Assert.Contains("m_NoOpen", screen);
             run.Tap("Cell0");
             Assert.DoesNotContain("UISelectDifficult", run.Screen().Split('\n')[1]);
+            // Intelligence leaves the Mage alone: the cells past him stay hidden.
+            run.Tap("m_Classification3");
+            HostRun.Frames(60);
+            Assert.Equal(new[] { "Trial of the Mage" }, Regex.Matches(run.Screen(), "m_LevelName \"([^\"]*)\"").Select(m => m.Groups[1].Value));
         }
     }
 

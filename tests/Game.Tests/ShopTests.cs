@@ -341,6 +341,15 @@ public class ShopTests
             run.Tap("ItemRewardDialog/OKBtn");
             Assert.Equal(1, player.giftManager.Gift_record[0]);
             Assert.Equal(2, player.giftManager.GiftCount);
+            // The starter pack (one in stock) leaves the list once bought: the Daily Pack is listed once.
+            HostRun.RunUntil(() => !IsOpen(run, "ItemRewardDialog"));
+            run.Tap("_wrap/Cell0");
+            run.Tap("btn_BuyServer");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.Frames(10);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Screen(), "Lb_ItemName "));
         }
     }
 }

@@ -212,6 +212,7 @@ public class SpecialInstanceTests
             HostRun.Frames(3);
             Assert.StartsWith("Ends in 143:", Label("UITraceBack/m_CountDown"));
             Assert.Equal("x30", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
+            Assert.Null(GameObject.Find("m_QuestWrap/Row0"));
 
             run.Tap("m_RewardReceiveButton");
             HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
@@ -226,6 +227,7 @@ public class SpecialInstanceTests
             // The login and charge tabs list their quests.
             run.Tap("Tab1");
             Assert.NotNull(GameObject.Find("m_QuestWrap/Row0"));
+            Assert.Null(GameObject.Find("m_RewardBuy"));
             run.Tap("Tab2");
             Assert.Equal("(0/0)", Label("m_QuestWrap/Row0/Progress"));
         }
