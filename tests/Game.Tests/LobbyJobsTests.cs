@@ -129,14 +129,23 @@ public class LobbyJobsTests
             Assert.Contains("buyCount \"9 / 10\"", run.Screen());
             run.Tap("UIBuyStaminaDialog/CancelBtn");
             HostRun.Frames(30);
-            MainPlayer.Instance.stamina_recovery_count = 7;
+            // buy_stamina has a row for each of the top VIP level's buys.
+            MainPlayer.Instance.stamina_recovery_count = 4;
             run.Tap("MenuPanel/BuyStamina");
             HostRun.Frames(5);
-            Assert.Contains("for 200 gems", run.Screen());
+            Assert.Contains("for 200 gems? Bought today: [5DFF00]4 / 10[-]", run.Screen());
 
             MainPlayer.Instance.Gem = 10;
             run.Tap("UIBuyStaminaDialog/OKBtn");
             Assert.Contains(Localization.Get("UI3002"), run.Screen());
+            run.Tap("UIBuyStaminaDialog/CancelBtn");
+            HostRun.Frames(30);
+            // VIP 1's ten buys used up: the VIP dialog instead, as higher levels buy more.
+            MainPlayer.Instance.stamina_recovery_count = 10;
+            run.Tap("MenuPanel/BuyStamina");
+            HostRun.Frames(5);
+            Assert.Contains(Localization.Get("UI10005"), run.Screen());
+            Assert.DoesNotContain("UIBuyStaminaDialog", run.Screen());
         }
     }
 

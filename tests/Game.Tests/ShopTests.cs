@@ -62,7 +62,7 @@ public class ShopTests
             Assert.Equal(0, UIStore.VIPLevelByCharge(99));
             Assert.Equal(1, UIStore.VIPLevelByCharge(100));
             Assert.Equal(2, UIStore.VIPLevelByCharge(999));
-            Assert.Equal(3, UIStore.VIPLevelByCharge(5000));
+            Assert.Equal(15, UIStore.VIPLevelByCharge(150000));
         }
     }
 
@@ -86,6 +86,16 @@ public class ShopTests
             run.Tap("m_btnStart");
             HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
             Assert.Equal(black - 20, player.BlackCoin);
+
+            // VIP 1 buys black coins once a day (vip's CoinRecoveryTime9), at buy_money's row.
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => !IsOpen(run, "ItemRewardDialog"));
+            run.Tap("Btn_BuyMoney");
+            HostRun.RunUntil(() => IsOpen(run, "WindowDialog"));
+            uint gem = player.Gem;
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.BlackCoin == black + 80);
+            Assert.Equal(gem - 20, player.Gem);
         }
     }
 

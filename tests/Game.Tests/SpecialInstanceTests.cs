@@ -74,6 +74,8 @@ public class SpecialInstanceTests
                 Assert.Equal(level == 40, GameObject.Find("UILevelInfo") != null);
             }
             Assert.Equal("Cave 2 The Depths", Label("UILevelInfo/LevelTitle"));
+            // user has level 40's row: the top frame's stamina reads its MaxStamina.
+            Assert.EndsWith("/100[-]", Label("UITopFrame/Stamina"));
             run.Tap("BackButton");
             HostRun.Frames(10);
 
@@ -187,8 +189,9 @@ public class SpecialInstanceTests
             run.Tap("MenuPanel/Expedition");
             HostRun.Frames(30);
             run.Tap("RestartBtn");
-            Assert.NotNull(GameObject.Find("WindowDialog"));
-            run.Tap("WindowDialog/OKBtn");
+            // VIP 1 has no resets (vip's ResetExpeditionCount): the VIP dialog names the level that has.
+            Assert.Contains("VIP 2 unlocks expedition resets.", run.Screen());
+            run.Tap("WindowDialog/CancelBtn");
             HostRun.Frames(2);
 
             run.Tap("Expedition_00/Level_2");

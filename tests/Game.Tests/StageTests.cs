@@ -217,6 +217,17 @@ public class StageTests
             Assert.Equal(74u, Singleton<MainPlayer>.Instance.Stamina);
             Assert.Equal(9, Singleton<MainPlayer>.Instance.GetItemAmountByID("50001"));
             Assert.Equal(2, Singleton<MainPlayer>.Instance.GetStageRecordData(100101, "Clear"));
+
+            // The ten-raid is VIP 1's (vip's RaidsCount); VIP 0 is told the level that has it.
+            run.Tap("RaidsAdditionalReward/OKBtn");
+            HostRun.Frames(10);
+            run.Tap("Raids10Btn");
+            HostRun.RunUntil(() => GameObject.Find("RaidsAdditionalReward") != null);
+            run.Tap("RaidsAdditionalReward/OKBtn");
+            HostRun.Frames(10);
+            Singleton<MainPlayer>.Instance.VIP = 0;
+            run.Tap("Raids10Btn");
+            Assert.Contains("VIP 1 unlocks ten raids at once.", run.Screen());
         }
     }
 
