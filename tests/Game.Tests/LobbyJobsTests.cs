@@ -129,6 +129,14 @@ public class LobbyJobsTests
             Assert.Contains("buyCount \"9 / 10\"", run.Screen());
             run.Tap("UIBuyStaminaDialog/CancelBtn");
             HostRun.Frames(30);
+            // VIP 1's ten buys used up: the VIP dialog instead, as higher levels buy more.
+            MainPlayer.Instance.stamina_recovery_count = 10;
+            run.Tap("MenuPanel/BuyStamina");
+            HostRun.Frames(5);
+            Assert.Contains(Localization.Get("UI10005"), run.Screen());
+            Assert.DoesNotContain("UIBuyStaminaDialog", run.Screen());
+            run.Tap("WindowDialog/CancelBtn");
+            HostRun.Frames(30);
             // buy_stamina has a row for each of the top VIP level's buys.
             MainPlayer.Instance.stamina_recovery_count = 4;
             run.Tap("MenuPanel/BuyStamina");
@@ -138,14 +146,6 @@ public class LobbyJobsTests
             MainPlayer.Instance.Gem = 10;
             run.Tap("UIBuyStaminaDialog/OKBtn");
             Assert.Contains(Localization.Get("UI3002"), run.Screen());
-            run.Tap("UIBuyStaminaDialog/CancelBtn");
-            HostRun.Frames(30);
-            // VIP 1's ten buys used up: the VIP dialog instead, as higher levels buy more.
-            MainPlayer.Instance.stamina_recovery_count = 10;
-            run.Tap("MenuPanel/BuyStamina");
-            HostRun.Frames(5);
-            Assert.Contains(Localization.Get("UI10005"), run.Screen());
-            Assert.DoesNotContain("UIBuyStaminaDialog", run.Screen());
         }
     }
 
