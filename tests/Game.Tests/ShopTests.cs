@@ -92,6 +92,8 @@ public class ShopTests
             HostRun.RunUntil(() => !IsOpen(run, "ItemRewardDialog"));
             run.Tap("Btn_BuyMoney");
             HostRun.RunUntil(() => IsOpen(run, "WindowDialog"));
+            // The black coins' name (item 9) turns into their icon: the text splits around it.
+            Assert.Contains("Text \" for \"", run.Screen());
             uint gem = player.Gem;
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => player.BlackCoin == black + 80);
