@@ -1,7 +1,7 @@
 // Stand-in for the game server and its portal: an HTTP server on 127.0.0.1 that serves files and knows no game rules.
 // A GET of /area/NAME answers with the file area/NAME (the area, time-zone and language lists);
 // a POST of /PATH answers with the file replies/PATH.json (the portal under /portal/, the game server under /game/),
-// or, where the request's params name a levelID and replies/PATH/LEVELID.json exists, with that file.
+// or, where the request's params name a levelID (else a count) and replies/PATH/LEVELID.json (COUNT.json) exists, with that file.
 // A path with no file gets 404.
 using System;
 using System.IO;
@@ -83,7 +83,7 @@ public sealed class GameServer : IDisposable
         response.Close();
     }
 
-    // The levelID in the form field params: the JSON that the client sends as hex, after an 18-byte header
+    // The levelID, else the count, in the form field params: the JSON that the client sends as hex, after an 18-byte header
     // (its XOR keys are zero, so the text is plain).
     private static string LevelID(HttpListenerRequest request)
     {
@@ -99,6 +99,10 @@ public sealed class GameServer : IDisposable
         }
         string json = Encoding.UTF8.GetString(Convert.FromHexString(hex.Groups[1].Value.Substring(36)));
         Match level = Regex.Match(json, "\"levelID\":\\s*\"?(\\d+)");
+        if (!level.Success)
+        {
+            level = Regex.Match(json, "\"count\":\\s*\"?(\\d+)");
+        }
         return level.Success ? level.Groups[1].Value : null;
     }
 }
