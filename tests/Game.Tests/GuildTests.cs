@@ -176,6 +176,11 @@ public class GuildTests
             HostRun.RunUntil(() => guild.GuildInfor.post == "Hello");
 
             run.Tap("UIGuildManager/_manager_Btn");
+            // Each member row tells when the member was last seen: since the game was made, not 1970.
+            foreach (Match seen in Regex.Matches(run.Screen(), "_last_Online \"(\\d+)d ago\""))
+            {
+                Assert.True(int.Parse(seen.Groups[1].Value) < (System.DateTime.Now - new System.DateTime(2015, 1, 1)).Days);
+            }
             run.Tap("_manager_grid/1/_main_Btn");
             run.Tap("_manager_Cadre_Btn");
             run.Tap("OKBtn");
@@ -310,6 +315,18 @@ public class GuildTests
             run.Tap("_Guild_Talk_Btn");
             HostRun.RunUntil(() => talk.GuildTalkList.Count == 3);
             Assert.Equal("Hi all", talk.TempTalkList[talk.TempTalkList.Count - 1].TalkText);
+
+            // Begging for a card from the chat: its price taken, the window closed and the request in the chat.
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("_request_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBegging>() != null);
+            HostRun.Frames(2);
+            run.Tap("_wrapcontent/0/0/_main_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem < gem);
+            HostRun.Frames(30);
+            Assert.Null(Object.FindObjectOfType<UIGuildBegging>());
+            Assert.Contains(talk.TempTalkList, line => line.Type == TalkType.GiveChip && line.AccountID == Singleton<MainPlayer>.Instance.AccountID);
         }
     }
 

@@ -158,6 +158,7 @@ public class ShopTests
         using (HostRun run = HostRun.InLobby())
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
+            int chips = player.GetItemAmountByID(60001);
             run.Tap("MenuPanel/Gacha");
             HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
             run.Tap("gem_CheckDown_Btn");
@@ -166,11 +167,20 @@ public class ShopTests
             // The reply's first card is hero 10201's card: its model stands in the hero window.
             Assert.Contains("A10201", run.Screen());
 
+            run.Tap("_confirm_Btn");
+            HostRun.RunUntil(() => !IsOpen(run, "UIGachaHero"));
+            // gacha/checkdailyhero names the gem draw's bonus item, and the draw puts it in the bag.
+            Assert.Contains(Localization.Get("UI90027").Replace("%item", Localization.Get("ITEM60001")).Replace("%amount", "1"), run.Screen());
+            Assert.Equal(chips + 1, player.GetItemAmountByID(60001));
+            // The ten draw's bonus is ten of them.
+            run.Tap("gem_CheckDown_Btn");
+            run.Tap("_newten_Btn");
+            HostRun.RunUntil(() => IsOpen(run, "UIGachaHero"));
+            Assert.Equal(chips + 11, player.GetItemAmountByID(60001));
+
             player.Gem = 100;
             run.Tap("_confirm_Btn");
             HostRun.RunUntil(() => !IsOpen(run, "UIGachaHero"));
-            // gacha/checkdailyhero names the gem draw's bonus item.
-            Assert.Contains(Localization.Get("UI90027").Replace("%item", Localization.Get("ITEM60001")).Replace("%amount", "1"), run.Screen());
             run.Tap("gem_CheckDown_Btn");
             run.Tap("_newten_Btn");
             HostRun.Frames(5);
