@@ -191,7 +191,8 @@ public class BattleModeTests
             MainPlayer player = Singleton<MainPlayer>.Instance;
             player.endlessLevel = 2;
             player.bestendlesslevel = 2;
-            // Level 3's Ogre fells the whole team: the run is lost, left (fighting/leaveinstance) without a reward.
+            // Level 3's Ogre fells a team that it beats: the run is lost, left (fighting/leaveinstance) without a reward.
+            DeadTests.TakeOutHero10101();
             TELRIRELMainController main = Enter(800103);
             run.Tap("AutoBtn");
             HostRun.RunUntil(() => main.manager.eResult == FightingBehavior.Manager.EResult.Lose);

@@ -57,6 +57,44 @@ public class BattleTests
     }
 
     [Fact]
+    public void Stage_1_2_is_won_on_auto_by_the_starting_team_each_monster_playing_either_pop_and_1_3_opens()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            List<string> log = new List<string>();
+            Application.RegisterLogCallback((condition, stackTrace, type) => log.Add(condition));
+            StageTests.OpenTeamChoice(run);
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            TELRIRELMainController main = TELRIRELMainController.Instance;
+            HostRun.RunUntil(() => GameObject.Find("AutoBtn") != null);
+            run.Tap("AutoBtn");
+            // A monster comes in with either pop that GetRandomPop gives: a slime (pose 1), then the Ogre (pose 2).
+            HostRun.RunUntil(() => main.MonstersStillAlive.Count > 0);
+            CharAnimation slime = main.MonstersStillAlive[0].CharAnimation;
+            slime.PlayMonsterPoP(AnimationHandler.AnimationID.POP_02);
+            Assert.True(slime.IsPlaying(AnimationHandler.AnimationID.POP_02));
+            HostRun.RunUntil(() => main.Round == 10010202 && main.MonstersStillAlive.Count > 0);
+            CharAnimation ogre = main.MonstersStillAlive[0].CharAnimation;
+            ogre.PlayMonsterPoP(AnimationHandler.AnimationID.POP_02);
+            Assert.True(ogre.IsPlaying(AnimationHandler.AnimationID.POP_02));
+
+            // The Ogre falls to the team, and the stage's clear opens 1-3 on the stage map.
+            HostRun.RunUntil(() => main.manager.eResult != FightingBehavior.Manager.EResult.None || main.IsAllPlayersDead);
+            Assert.Equal(FightingBehavior.Manager.EResult.Win, main.manager.eResult);
+            Assert.DoesNotContain(log, line => line.StartsWith("No POP Animation"));
+            UIBattleReward reward = BattleModeTests.Reward();
+            run.Tap(reward.name + "/OKBtn");
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+            run.Tap("MenuPanel/Battle");
+            HostRun.Frames(2);
+            run.Tap("Level_3");
+            HostRun.Frames(2);
+            Assert.Equal("1-3 The Gate", GameObject.Find("UILevelInfo/LevelTitle").GetComponent<UILabel>().text);
+        }
+    }
+
+    [Fact]
     public void The_level_drops_are_shared_over_the_rooms_and_what_is_picked_up_is_counted()
     {
         DropManager drops = new DropManager();

@@ -5,7 +5,8 @@ using Xunit;
 
 // Losing a stage as the host wires it: the dead dialog, its revive and giving up; the pause dialog's
 // continue; quitting mid-stage and resuming on the next start; then the rules of the save and its restore.
-// Stage 1-2 (100102) is the one whose second round's Ogre beats the team.
+// Stage 1-2 (100102)'s second round holds an Ogre that the starting team beats (BattleTests); without its
+// Hero10101, whose blows go through the Ogre's armour, the team's two casters are beaten by it.
 [Collection("Engine")]
 public class DeadTests
 {
@@ -18,6 +19,12 @@ public class DeadTests
         battle.EnterInstance(levelID, () => battle.ToFightingScene(true), false);
         HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
         return TELRIRELMainController.Instance;
+    }
+
+    // The team that the Ogre beats: the starting team (group 1) without Hero10101, as the team window takes him out.
+    internal static void TakeOutHero10101()
+    {
+        Singleton<MainPlayer>.Instance.HeroTeam.m_GroupList[1].m_Group.Remove(0);
     }
 
     // Once the fight's controls are up, auto-battle on: the heroes fight on their own.
@@ -57,8 +64,9 @@ public class DeadTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            // Stage 1-2 from the stage map, as a player enters it.
+            // Stage 1-2 from the stage map, as a player enters it, with Hero10101 out of the team.
             StageTests.OpenTeamChoice(run);
+            run.Tap("TeamGrid/Hero10101/m_Button");
             run.Tap("FightButton");
             HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
             TELRIRELMainController main = TELRIRELMainController.Instance;

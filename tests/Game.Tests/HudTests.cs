@@ -52,7 +52,8 @@ public class HudTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            // Stage 1-2's Ogre fells the leader on auto, and the next hero comes in.
+            // Stage 1-2's Ogre fells the leader of a team that it beats on auto, and the next hero comes in.
+            DeadTests.TakeOutHero10101();
             TELRIRELMainController main = DeadTests.EnterStage(100102);
             PCController leader = main.MainPC;
             HostRun.RunUntil(() => GameObject.Find("AutoBtn") != null);
