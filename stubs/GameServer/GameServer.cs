@@ -68,6 +68,9 @@ public sealed class GameServer : IDisposable
             file = Path.Combine(m_folder, "replies", path, level + ".json");
         }
         HttpListenerResponse response = context.Response;
+        // Each answer closes its connection: the listener drops a kept-alive connection once it idles, and a request
+        // sent on it just then failed with "Connection reset by peer" (the reconnect dialog, in about one run of four).
+        response.KeepAlive = false;
         if (file != null && File.Exists(file))
         {
             byte[] body = File.ReadAllBytes(file);
