@@ -833,9 +833,9 @@ public static class Prefabs
         { typeof(UIGuildTalkSlot), new[] { ("_request_UI", new[] { "_tip_Btn", "_beg_Btn", "_amount_Text" }), ("_tip_UI", new[] { "_tipclose_Btn", "_chip_Count" }),
             ("_chip_UI", new[] { "_chipname", "_chiptime", "_item_Text", "_item_Object", "_givechip_Name", "_request_UI", "_tip_UI" }) } },
         { typeof(UIGuildMercenaryHero), new[] { ("_have_Use", new[] { "_use_Text" }) } },
-        // The double kill's label, which the HUD fills at its start, stands in its hidden holder; each dig state's text in its state.
+        // The double kill's label, which the HUD fills at its start, stands in its hidden holder; each dig state's parts in its state.
         { typeof(HUDARAMInfo), new[] { ("thirdKillLabelObject", new[] { "thirdKillLabel" }) } },
-        { typeof(UIRunesWar), new[] { ("SingleState2", new[] { "CoinTextState2" }), ("SingleState3", new[] { "CoinTextState3" }) } },
+        { typeof(UIRunesWar), new[] { ("SingleState1", new[] { "SingleState1Grid", "SingleState1ItemSlot" }), ("SingleState2", new[] { "CoinTextState2" }), ("SingleState3", new[] { "CoinTextState3" }) } },
         { typeof(UIGuildInstanceList), new[] { ("_goTo_Btn", new[] { "_goTo_Button_Text" }), ("_choice_Btn", new[] { "_choice_Button_Text" }),
             ("_limit_Btn", new[] { "_limit_Btn_Text" }), ("_open_Btn", new[] { "_open_Btn_Text" }),
             ("_bottom_gameobject1", new[] { "_bottom_Title2" }), ("_bottom_gameobject2", new[] { "_bottom_Title1_1", "_bottom_Title1_2" }) } },

@@ -207,6 +207,7 @@ public class ArenaTests
             mines.m_MinePerson.m_EndTime = System.DateTime.UtcNow;
             HostRun.RunUntil(() => run.Screen().Contains("CoinTextState3"));
             Assert.DoesNotContain("CoinTextState2", run.Screen());
+            Assert.DoesNotContain("SingleState1ItemSlot", run.Screen());
             run.Tap("SingleDoBtn");
             HostRun.RunUntil(() => !mines.m_MinePerson.m_bUsing);
             Assert.DoesNotContain("CoinTextState", run.Screen());
