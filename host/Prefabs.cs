@@ -829,8 +829,8 @@ public static class Prefabs
     // component: that object's field with its parts' fields (a button's label stands on its button).
     private static readonly Dictionary<Type, (string, string[])[]> s_holders = new Dictionary<Type, (string, string[])[]>
     {
-        // A chat line's part request: the request's buttons, its tip and the item stand in the chip's part.
-        { typeof(UIGuildTalkSlot), new[] { ("_request_UI", new[] { "_tip_Btn", "_beg_Btn", "_amount_Text" }), ("_tip_UI", new[] { "_tipclose_Btn", "_chip_Count" }),
+        // A chat line's part request: the request's buttons, its tip and the item stand in the chip's part; a talk line's text and time in the talk's.
+        { typeof(UIGuildTalkSlot), new[] { ("_talk_UI", new[] { "_text", "_time" }), ("_request_UI", new[] { "_tip_Btn", "_beg_Btn", "_amount_Text" }), ("_tip_UI", new[] { "_tipclose_Btn", "_chip_Count" }),
             ("_chip_UI", new[] { "_chipname", "_chiptime", "_item_Text", "_item_Object", "_givechip_Name", "_request_UI", "_tip_UI" }) } },
         { typeof(UIGuildMercenaryHero), new[] { ("_have_Use", new[] { "_use_Text" }) } },
         // The double kill's label, which the HUD fills at its start, stands in its hidden holder; each dig state's parts in its state.

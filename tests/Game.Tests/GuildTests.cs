@@ -313,12 +313,6 @@ public class GuildTests
 
             run.Tap("_Guild_Talk_Btn");
             Assert.Contains("Label \"" + Localization.Get("UI20648") + "\"", run.Screen());
-            HostRun.Frames(330);
-            run.Type("_guildinput", "Hi all");
-            run.Tap("_Guild_Talk_Btn");
-            HostRun.RunUntil(() => talk.GuildTalkList.Count == 3);
-            Assert.Equal("Hi all", talk.TempTalkList[talk.TempTalkList.Count - 1].TalkText);
-
             // Begging for a card from the chat: its price taken, the window closed and the request in the chat.
             uint gem = Singleton<MainPlayer>.Instance.Gem;
             run.Tap("_request_Btn");
@@ -330,6 +324,17 @@ public class GuildTests
             HostRun.Frames(30);
             Assert.Null(Object.FindObjectOfType<UIGuildBegging>());
             Assert.Contains(talk.TempTalkList, line => line.Type == TalkType.GiveChip && line.AccountID == Singleton<MainPlayer>.Instance.AccountID);
+            // A part request's line shows its own time alone: a talk line's text and time stand in its talk part.
+            string screen = run.Screen();
+            Assert.Contains("_chipname", screen);
+            Assert.Equal(Regex.Matches(screen, "_talk_UI").Count, Regex.Matches(screen, @"\b_text ").Count);
+            Assert.Equal(Regex.Matches(screen, "_talk_UI").Count, Regex.Matches(screen, @"\b_time ").Count);
+
+            HostRun.Frames(330);
+            run.Type("_guildinput", "Hi all");
+            run.Tap("_Guild_Talk_Btn");
+            HostRun.RunUntil(() => talk.GuildTalkList.Count == 3);
+            Assert.Contains("_text \"Hi all\"", run.Screen());
         }
     }
 
