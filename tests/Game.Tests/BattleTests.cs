@@ -67,8 +67,7 @@ public class BattleTests
             run.Tap("FightButton");
             HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
             TELRIRELMainController main = TELRIRELMainController.Instance;
-            HostRun.RunUntil(() => GameObject.Find("AutoBtn") != null);
-            run.Tap("AutoBtn");
+            DeadTests.FightOnAuto(run);
             // A monster comes in with either pop that GetRandomPop gives: a slime (pose 1), then the Ogre (pose 2).
             HostRun.RunUntil(() => main.MonstersStillAlive.Count > 0);
             CharAnimation slime = main.MonstersStillAlive[0].CharAnimation;

@@ -28,7 +28,7 @@ public class DeadTests
     }
 
     // Once the fight's controls are up, auto-battle on: the heroes fight on their own.
-    static void FightOnAuto(HostRun run)
+    internal static void FightOnAuto(HostRun run)
     {
         HostRun.RunUntil(() => GameObject.Find("AutoBtn") != null);
         run.Tap("AutoBtn");
