@@ -249,6 +249,22 @@ public static class Prefabs
                 gift._wrap.cullContent = false;
             }
         },
+        { "UILocal/Prefabs/Shop/UIActivityShop", go =>
+            {
+                // The item list is a vertical wrap (indices 0 down) in the scroll view, six rows (a screen of
+                // them: the list scrolls past six), each cell holding an item row.
+                UIActivityShop shop = go.GetComponent<UIActivityShop>();
+                shop.m_Scroll.movement = UIScrollView.Movement.Vertical;
+                shop.m_Wrap.transform.parent = shop.m_Scroll.transform;
+                for (int i = 0; i < 6; i++)
+                {
+                    GameObject cell = Build(shop.m_Wrap.gameObject, "Cell" + i);
+                    cell.transform.localPosition = new Vector3(0f, -i * shop.m_Wrap.itemSize, 0f);
+                    Build(cell, "Item", typeof(UIActivityShopItem));
+                }
+                Clip(shop.m_Scroll, shop.m_Wrap, 6);
+            }
+        },
         { "UILocal/Prefabs/Boss/UIBossMain", StagePrefabs.BossMain },
         { "UILocal/Prefabs/Battle/UICaveInstance", SpecialPrefabs.CaveInstance },
         { "UILocal/Prefabs/ActivityQuest/UIActivityQuest", SpecialPrefabs.ActivityQuest },
@@ -327,6 +343,13 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_EnemyPlayerStats", go => s_setup["UILocal/Prefabs/HUD_PlayerStats"](go) },
         // The leader's arrow places itself by the signpost's own projection.
         { "UILocal/Prefabs/HUD_Signpost", go => go.GetComponent<LeaderArrow2>().worldToScreenTrans = go.GetComponent<WorldToScreenTrans>() },
+        // The ARAM league badges wait hidden: SettingUI shows the group's own.
+        { "UILocal/Prefabs/PVP/UIAramRank", go =>
+            {
+                UIAramRank rank = go.GetComponent<UIAramRank>();
+                Hide(rank._rankCopper, rank._rankSilver, rank._rankGold, rank._rankDiamond);
+            }
+        },
         // The combine's badges, each with its message, wait hidden until a combine shows one.
         { "UILocal/Prefabs/BackPack/UIItemOnCombine", go =>
             {
@@ -536,9 +559,9 @@ public static class Prefabs
     // Children that the loading code finds by name (transform.Find), with the component it asks of them.
     private static readonly Dictionary<string, (string, Type)[]> s_children = new Dictionary<string, (string, Type)[]>
     {
-        // The activity shop's tab template stands in its grid; each cell of its list holds an item row.
+        // The activity shop's tab template stands in its grid.
         { "UILocal/Prefabs/Shop/UIActivityShop", new[] { ("m_Grid/m_ShopButton", typeof(UIButton)), ("m_Grid/m_ShopButton/Label", typeof(UILabel)),
-            ("m_Grid/m_ShopButton/Notify", typeof(CUIHint)), ("m_Wrap/Cell0/Item", typeof(UIActivityShopItem)) } },
+            ("m_Grid/m_ShopButton/Notify", typeof(CUIHint)) } },
         // The ARAM result's two sides, each with its two heroes' scores, and the share button's label.
         { "UILocal/Prefabs/UIARAMResult", new[] { ("m_LeftResult", typeof(UIARAMPlayerResult)), ("m_RightResult", typeof(UIARAMPlayerResult)),
             ("m_LeftResult/m_CharScore1", typeof(UIARAMCharScore)), ("m_LeftResult/m_CharScore2", typeof(UIARAMCharScore)),

@@ -119,6 +119,9 @@ public class ArenaTests
             run.Tap("RankBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRank>() != null);
             Assert.True(Singleton<MainPlayer>.Instance.aramManger.aramRankHeroDict.ContainsKey(10101));
+            // Only the badge of the player's league (group 1, silver) shows.
+            UIAramRank rank = Object.FindObjectOfType<UIAramRank>();
+            Assert.Equal(new[] { false, true, false, false }, new[] { rank._rankCopper.activeSelf, rank._rankSilver.activeSelf, rank._rankGold.activeSelf, rank._rankDiamond.activeSelf });
             run.Tap("_Enter_Fight_Btn");
             Assert.Contains(Localization.Get("UI20253"), run.Screen());
 

@@ -316,6 +316,14 @@ public class ShopTests
             Assert.Equal(potions + 2, player.GetItemAmountByID("50001"));
             Assert.Equal(gem - 50, player.Gem);
             Assert.True(player.m_ActivityShop.IsBuyed(1, 1));
+            // Each of the reply's three rows has its cell: the second's button buys it, the third shows.
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.Frames(10);
+            run.Tap("m_Wrap/Cell1/Item/Button");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Contains("Small_Name \"[FFFFFF]EXP Potion[-]\"", run.Screen());
+            Assert.Equal(gem - 70, player.Gem);
+            Assert.Contains("ItemName \"[000000]Iron Chip[-]\"", run.Screen());
         }
     }
 
