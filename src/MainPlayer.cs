@@ -1617,11 +1617,13 @@ public class MainPlayer : Singleton<MainPlayer>
     public void QuestAddRecord(int type, int param, int value)
     {
         questrecord.AddRecord(type, param, value);
+        activityQuestRecord.AddRecord(type, param, value);
     }
 
     public void QuestRefresh()
     {
         questrecord.Refresh();
+        activityQuestRecord.Refresh();
     }
     #endregion
 

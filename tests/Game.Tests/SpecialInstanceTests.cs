@@ -164,6 +164,15 @@ public class SpecialInstanceTests
             // The fund's buy panel stays hidden with its button.
             Assert.Null(GameObject.Find("BuyBtn"));
 
+            // At level 40 the window's QuestRefresh raises the reply's value (30) from the player's level.
+            run.Tap("UIActivityQuest/CloseBtn");
+            HostRun.RunUntil(() => GameObject.Find("UIActivityQuest") == null);
+            Singleton<MainPlayer>.Instance.Level = 40;
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            Assert.Equal("40/40", Label("QuestWrap/Cell1/m_value"));
+            Assert.NotNull(GameObject.Find("QuestWrap/Cell1/showgo/m_btn"));
+
             run.Tap("QuestWrap/Cell0/showgo/m_btn");
             HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
             run.Tap("ItemRewardDialog/OKBtn");
