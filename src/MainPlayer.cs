@@ -497,7 +497,7 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// The lowest VIP level whose service value is over value, or MaxVIPLevel + 1 when none is.
+    /// The lowest VIP level whose service value is over value, or -1 when none is.
     /// </summary>
     public int GetVIPServiceLevel(string service, int value)
     {
@@ -510,7 +510,7 @@ public class MainPlayer : Singleton<MainPlayer>
                 return level;
             }
         }
-        return MaxVIPLevel + 1;
+        return -1;
     }
 
     /// <summary>

@@ -178,6 +178,20 @@ public class HudTests
             Assert.Equal(1f, main.VIPspeedReal);
             Assert.False(Singleton<Option>.Instance.autoFightingEnabled);
             Assert.Equal(1f, Time.timeScale);
+
+            // At VIP 2 (its AutoSpeed 3, set as a fight is entered) speed 3 is the top: no VIP level offers
+            // a fourth, so the next tap goes back to speed 1 with no notice.
+            HostRun.Frames(40);
+            Singleton<MainPlayer>.Instance.VIP = 2;
+            Singleton<BattleInfo>.Instance.MaxAutoSpeed = Singleton<MainPlayer>.Instance.GetVIPService<int>("AutoSpeed");
+            run.Tap("AutoBtn");
+            run.Tap("AutoBtn");
+            run.Tap("AutoBtn");
+            Assert.Equal(3, Singleton<Option>.Instance.autoFightingSpeed);
+            run.Tap("AutoBtn");
+            Assert.Null(GameObject.Find("UIauto_finish"));
+            Assert.Equal(1, Singleton<Option>.Instance.autoFightingSpeed);
+            Assert.False(Singleton<Option>.Instance.autoFightingEnabled);
         }
     }
 
