@@ -497,7 +497,7 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// The lowest VIP level whose service value is over value, or MaxVIPLevel + 1 when none is.
+    /// The lowest VIP level whose service value is over value, or -1 when none is.
     /// </summary>
     public int GetVIPServiceLevel(string service, int value)
     {
@@ -510,7 +510,7 @@ public class MainPlayer : Singleton<MainPlayer>
                 return level;
             }
         }
-        return MaxVIPLevel + 1;
+        return -1;
     }
 
     /// <summary>
@@ -1617,11 +1617,13 @@ public class MainPlayer : Singleton<MainPlayer>
     public void QuestAddRecord(int type, int param, int value)
     {
         questrecord.AddRecord(type, param, value);
+        activityQuestRecord.AddRecord(type, param, value);
     }
 
     public void QuestRefresh()
     {
         questrecord.Refresh();
+        activityQuestRecord.Refresh();
     }
     #endregion
 
