@@ -2295,7 +2295,7 @@ public class UIGacha : CUIWindow
         }
         else if (Convert.ToString(titledata["State"]) == "A Big Error")
         {
-            Singleton<CUIManager>.Instance.ShowAlertMessage("UI20658");
+            Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI20658"));
             return false;
         }
 

@@ -251,9 +251,10 @@ public class ShopTests
     }
 
     [Fact]
-    public void A_vip_draw_shows_the_hero_the_reply_gives_and_a_vip_level_without_the_legend_draw_service_is_refused()
+    public void A_vip_draw_shows_the_hero_the_reply_gives_and_a_vip_level_without_the_legend_draw_service_is_refused_and_a_server_error_shows_its_text()
     {
-        using (HostRun run = HostRun.InLobby())
+        string folder = HostRun.ServerCopy();
+        using (HostRun run = HostRun.InLobby(serverFolder: folder))
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
             uint gem = player.Gem;
@@ -276,6 +277,14 @@ public class ShopTests
             run.Tap("vip_CheckDown_Btn");
             run.Tap("_newvipone_Btn");
             Assert.Contains("VIP 1 unlocks the legend draw.", run.Screen());
+            Assert.Equal(gem - 500, player.Gem);
+
+            // The server's "A Big Error" alerts the text of UI20658, not its key, and nothing is drawn.
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "replies", "game", "gacha", "usevipgacha.json"), "[{\"State\": \"A Big Error\"}]");
+            player.VIP = 1;
+            run.Tap("_newvipone_Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIAlertMessage") != null);
+            Assert.Contains("Label \"Your VIP level is too low. Top up to raise it?\"", run.Screen());
             Assert.Equal(gem - 500, player.Gem);
         }
     }
