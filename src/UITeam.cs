@@ -127,7 +127,7 @@ public class UITeam : CUIWindow
         }
         else if (_IsLimited(hero))
         {
-            Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI20018").Replace("%hero", Localization.Get(CommonData.Instance.mHeroTable.GetValue<string>(hero.m_iHeroID, "HeroNameID"))));
+            Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UITeamPowerLimit").Replace("%hero", Localization.Get(CommonData.Instance.mHeroTable.GetValue<string>(hero.m_iHeroID, "HeroNameID"))));
             return;
         }
         else if (Singleton<MainPlayer>.Instance.GetTeamCount(m_iGroupID) < HeroGroup.GROUP_SIZE)

@@ -20,8 +20,26 @@ public class StageTests
         HostRun.Frames(2);
     }
 
+    // Runs the steps with stage 1-2 (100102) holding an entry condition in the Level table's first limit
+    // columns (LevellimitType_01, LevellimitSet_01), which the shipped rows leave at 0; then reads the
+    // table's file again.
+    private static void WithStageLimit(int type, int set, System.Action steps)
+    {
+        string text = System.IO.File.ReadAllText(System.IO.Path.Combine(HostRun.Root, "src", "Resources", "Table", "Level.txt"));
+        try
+        {
+            CommonData.Instance.mLevelTable.ParseText(System.Text.RegularExpressions.Regex.Replace(text,
+                "^(100102(?:,[^,\n]*){15}),0,0,", "${1}," + type + "," + set + ",", System.Text.RegularExpressions.RegexOptions.Multiline));
+            steps();
+        }
+        finally
+        {
+            CommonData.Instance.mLevelTable.ParseText(text);
+        }
+    }
+
     [Fact]
-    public void The_stage_map_shows_the_newest_stage_refuses_a_locked_level_and_opens_an_open_one()
+    public void The_stage_map_shows_the_newest_stage_refuses_a_locked_level_and_one_needing_a_hero_not_owned_and_opens_an_open_one()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -34,6 +52,14 @@ public class StageTests
             run.Tap("Level_3");
             HostRun.Frames(2);
             Assert.Null(GameObject.Find("UILevelInfo"));
+
+            // A level that needs a hero the player does not own (limit type 4, the Warrior) names the hero.
+            WithStageLimit(4, 10501, () =>
+            {
+                run.Tap("Level_2");
+                Assert.Contains("Label \"You need Warrior to enter this level.\"", run.Screen());
+                Assert.Null(GameObject.Find("UILevelInfo"));
+            });
 
             run.Tap("Level_2");
             HostRun.Frames(2);
@@ -85,11 +111,12 @@ public class StageTests
     }
 
     [Fact]
-    public void The_team_choice_refuses_an_empty_team_and_a_team_enters_the_stage()
+    public void The_team_choice_refuses_an_empty_team_and_a_hero_over_the_power_limit_and_a_team_enters_the_stage()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            OpenTeamChoice(run);
+            // The level's hero power limit (limit type 1) at the Priest's power: the Knight is over it.
+            WithStageLimit(1, Singleton<MainPlayer>.Instance.GetHeroByID(10401).Power, () => OpenTeamChoice(run));
             foreach (string hero in new[] { "Hero10101", "Hero10201", "Hero10301" })
             {
                 run.Tap("TeamGrid/" + hero + "/m_Button");
@@ -97,6 +124,9 @@ public class StageTests
             run.Tap("FightButton");
             Assert.Contains("Put a hero in the team first.", run.Screen());
 
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            Assert.Contains("Label \"Knight's power is over this level's limit.\"", run.Screen());
+            Assert.Equal(0, Singleton<MainPlayer>.Instance.GetTeamCount(1));
             run.Tap("HeroGrid/Hero10401/m_Button");
             Assert.Equal(1, Singleton<MainPlayer>.Instance.GetTeamCount(1));
             run.Tap("FightButton");
