@@ -217,17 +217,26 @@ public class LobbyJobsTests
     }
 
     [Fact]
-    public void A_new_player_s_world_line_is_sent_and_shows()
+    public void A_new_player_s_world_line_is_sent_and_shows_and_past_the_free_ones_a_line_asks_for_its_gem()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            // A new player has never opened the guild chat, whose read time the send reads too.
+            // A new player has never opened the guild chat, whose read time the send reads too. Four of
+            // the day's five free lines (DailyFreeTalk) are used: this send is the last free one.
+            Singleton<MainPlayer>.Instance.usedFreeTalk = 4;
             run.Tap("TalkButton");
             HostRun.RunUntil(() => run.Screen().Contains("_text \"Count me in\""));
             run.Type("_input", "Hi all");
             run.Tap("_Talk_Btn");
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => run.Screen().Contains("_text \"Hi all\""));
+
+            // The next line, after the 10 s between lines, costs WorldTalkCostGem's 1 gem.
+            Assert.Equal("Gem cost a message: 1", GameObject.Find("_input").GetComponent<UIInput>().defaultText);
+            HostRun.Frames(310);
+            run.Type("_input", "Again");
+            run.Tap("_Talk_Btn");
+            Assert.Contains("Text \"Send to the world? Gem cost: 1\"", run.Screen());
         }
     }
 
