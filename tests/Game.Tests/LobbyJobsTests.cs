@@ -232,7 +232,7 @@ public class LobbyJobsTests
             HostRun.RunUntil(() => run.Screen().Contains("_text \"Hi all\""));
 
             // The next line, after the 10 s between lines, costs WorldTalkCostGem's 1 gem.
-            Assert.Equal("Gem cost a message: 1", GameObject.Find("_input").GetComponent<UIInput>().defaultText);
+            Assert.Equal("Gem cost per message: 1", GameObject.Find("_input").GetComponent<UIInput>().defaultText);
             HostRun.Frames(310);
             run.Type("_input", "Again");
             run.Tap("_Talk_Btn");
