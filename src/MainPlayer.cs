@@ -139,7 +139,7 @@ public class MainPlayer : Singleton<MainPlayer>
 
     #region Stages
     /// <summary>
-    /// Level ID to its record: "Clear", "DailyClear" and "Rank".
+    /// Level ID to its record: "Clear", "DailyClear", "DailyReset" (today's bought resets) and "Rank".
     /// </summary>
     private Dictionary<int, Dictionary<string, int>> m_StageRecord = new Dictionary<int, Dictionary<string, int>>();
     /// <summary>
@@ -195,7 +195,7 @@ public class MainPlayer : Singleton<MainPlayer>
     /// "ExpeditionRecord", the expedition's levels "ExpeditionLevel" (a list, three a map) and its
     /// "ExpeditionDifficulty", "TeamPowerLevel", "Items" (list of {"itemID", "amount"}), "Heros"
     /// (list of hero maps, see Hero), "Teams" (map of team group ID to a list of hero IDs by
-    /// slot), "Stages" (map of level ID to {"Clear", "DailyClear", "Rank"}), "GamePost" (list of
+    /// slot), "Stages" (map of level ID to {"Clear", "DailyClear", "DailyReset", "Rank"}), "GamePost" (list of
     /// post maps, see GamePost, shown in their "Order") and, for a returning player, "TraceBack" (the
     /// trace back event: "Open", "Receive" and "Buy" as 0 or 1, the "Charge" baseline, the "Day"s away,
     /// the "Level" at leaving, the seconds since its start "Elapsed", and its "Record", tab to reward
@@ -310,7 +310,7 @@ public class MainPlayer : Singleton<MainPlayer>
             stageindex = _NewStageIndex();
             foreach (KeyValuePair<string, object> pair in stages)
             {
-                Dictionary<string, int> record = new Dictionary<string, int>();
+                Dictionary<string, int> record = new Dictionary<string, int> { { "DailyReset", 0 } };
                 foreach (KeyValuePair<string, object> value in pair.Value as Dictionary<string, object>)
                 {
                     record[value.Key] = Convert.ToInt32(value.Value);
@@ -1675,7 +1675,7 @@ public class MainPlayer : Singleton<MainPlayer>
         Dictionary<string, int> record = GetStageRecord(levelID);
         if (record == null)
         {
-            record = new Dictionary<string, int>();
+            record = new Dictionary<string, int> { { "DailyReset", 0 } };
             m_StageRecord.Add(levelID, record);
         }
         record["Clear"] = GetStageRecordData(levelID, "Clear") + count;
@@ -1691,18 +1691,22 @@ public class MainPlayer : Singleton<MainPlayer>
         Dictionary<string, int> record = GetStageRecord(levelID);
         if (record == null)
         {
-            record = new Dictionary<string, int>();
+            record = new Dictionary<string, int> { { "DailyReset", 0 } };
             m_StageRecord.Add(levelID, record);
         }
         record["Rank"] = Math.Max(GetStageRecordData(levelID, "Rank"), rank);
     }
 
+    /// <summary>
+    /// A bought reset of the level's tries: today's clears start again and the reset counts in "DailyReset".
+    /// </summary>
     public void ResetDailyStageRecord(int levelID)
     {
         Dictionary<string, int> record = GetStageRecord(levelID);
         if (record != null)
         {
             record["DailyClear"] = 0;
+            record["DailyReset"] += 1;
         }
     }
 

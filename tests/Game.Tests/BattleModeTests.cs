@@ -76,6 +76,30 @@ public class BattleModeTests
             Assert.Equal("200", reward.GoldLabel.text);
             Assert.Equal(1, Singleton<MainPlayer>.Instance.GetStageRecordData(200101, "Clear"));
             BackToLobby(run, reward);
+
+            // The day's tries used up (its LevelTime 300), VIP 2 buys its one reset (vip's EliteStageCount),
+            // which counts: used up again, the buy opens the VIP dialog.
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.VIP = 2;
+            player.GetStageRecord(200101)["DailyClear"] = 300;
+            run.Tap("MenuPanel/Battle_Elite");
+            HostRun.Frames(2);
+            run.Tap("Level_1");
+            HostRun.Frames(2);
+            run.Tap("BuyTimesBtn");
+            Assert.Contains("Text \"Reset for 0 gems: [5DFF00]0/1[-] today\"", run.Screen());
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.GetStageRecordData(200101, "DailyClear") == 0);
+            Assert.Equal(1, player.GetStageRecordData(200101, "DailyReset"));
+            Assert.Contains("DailyTimes \"[5DFF00]300/300[-]\"", run.Screen());
+            player.GetStageRecord(200101)["DailyClear"] = 300;
+            HostRun.Frames(10);
+            run.Tap("BackButton");
+            HostRun.Frames(10);
+            run.Tap("Level_1");
+            HostRun.Frames(2);
+            run.Tap("BuyTimesBtn");
+            Assert.Contains("Text \"Raise your VIP level to buy more. Top up now?\"", run.Screen());
         }
     }
 

@@ -104,22 +104,29 @@ public class SpecialInstanceTests
             HostRun.Frames(3);
             Assert.Equal("Holy Night", Label("UISelectDifficult/Title"));
             Assert.Equal("[FF0000]" + Localization.Get("UI1014"), Label("UISelectDifficult/Timescount"));
+            // With too few gems the purchase opens the gem dialog and sends nothing.
+            player.Gem = 10;
+            run.Tap("BuyTimesBtn");
+            run.Tap("WindowDialog/OKBtn");
+            Assert.Contains("Text \"Not enough gems\"", run.Screen());
+            Assert.Equal(2, player.GetStageRecordData(900201, "DailyClear"));
+            player.Gem = 3000;
             run.Tap("BuyTimesBtn");
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => player.Gem == 2950);
             Assert.Equal(Localization.Get("UI20004") + "[5DFF00]2", Label("UISelectDifficult/Timescount"));
             Assert.Equal(0, player.GetStageRecordData(900201, "DailyClear"));
+            Assert.Equal(1, player.GetStageRecordData(900201, "DailyReset"));
 
             // With a try left, its level is fought.
             SendTeamToLevel(run, "Level_1", "Holy Night 1 The Square");
             FightToReward(run, 900201, "9002011", "130");
 
-            // Used up again, the level's window counts the festival's tries and its Ready offers to buy
-            // them instead of the team; with too few gems the purchase opens the gem dialog and sends nothing.
+            // Used up again, the level's window counts the festival's tries, and its Ready opens the VIP dialog
+            // instead of the team: the day's one reset (CaveResetTimes) is bought.
             run.Tap("UIBattleReward/OKBtn");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
             player.GetStageRecord(900201)["DailyClear"] = 2;
-            player.Gem = 10;
             run.Tap("MenuPanel/HolyNight");
             HostRun.Frames(3);
             run.Tap("Level_1");
@@ -127,9 +134,7 @@ public class SpecialInstanceTests
             Assert.Equal("[FF0000]0/2[-]", Label("DailyTimes"));
             run.Tap("ReadyBtn");
             Assert.Null(GameObject.Find("UITeam"));
-            run.Tap("WindowDialog/OKBtn");
-            Assert.Contains("Text \"Not enough gems\"", run.Screen());
-            Assert.Equal(2, player.GetStageRecordData(900201, "DailyClear"));
+            Assert.Contains("Text \"VIP 2 gives more cave tries.\"", run.Screen());
         }
     }
 
