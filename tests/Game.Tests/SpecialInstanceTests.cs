@@ -182,17 +182,19 @@ public class SpecialInstanceTests
     }
 
     [Fact]
-    public void The_expedition_map_opens_only_the_current_door_and_a_team_enters_its_level()
+    public void The_expedition_map_opens_only_the_current_door_is_raided_and_reset_and_a_team_enters_its_level()
     {
         using (HostRun run = HostRun.InLobby())
         {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
             run.Tap("MenuPanel/Expedition");
             HostRun.Frames(30);
             run.Tap("RestartBtn");
+            HostRun.Frames(2);
             // VIP 1 has no resets (vip's ResetExpeditionCount): the VIP dialog names the level that has.
             Assert.Contains("VIP 2 unlocks expedition resets.", run.Screen());
             run.Tap("WindowDialog/CancelBtn");
-            HostRun.Frames(2);
+            HostRun.Frames(30);
 
             run.Tap("Expedition_00/Level_2");
             Assert.Null(GameObject.Find("UILevelInfo"));
@@ -203,6 +205,35 @@ public class SpecialInstanceTests
             Assert.Null(GameObject.Find("UILevelInfo/RaidsRow/Raids10Btn"));
             // The login's FirstLevelPower, at record 0.
             Assert.Equal("[FFFFFF]Suggested power: 1000", Label("UILevelInfo/Power"));
+
+            // The raid takes RaidsExpeditionCost's first 10 raid tickets once fighting/raidsexpedition's reward
+            // is shown, and clears the level; the Knight is over the level's hero power.
+            run.Tap("RaidsRow/RaidsBtn");
+            HostRun.Frames(2);
+            Assert.Contains("Text \"Raid for 10 raid tickets?\"", run.Screen());
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.Frames(2);
+            foreach (string hero in new[] { "Hero10201", "Hero10301", "Hero10401" })
+            {
+                run.Tap("HeroGrid/" + hero + "/m_Button");
+            }
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Contains("ItemAmount \"x [FFFF00]80[-]\"", run.Screen());
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.RunUntil(() => GameObject.Find("Expedition_00/Level_1/ClearSprite") != null);
+            Assert.Equal(1, player.ExpeditionRecord);
+            Assert.Equal(0, player.GetItemAmountByID(50001));
+
+            // VIP 2 resets once a day: fighting/resetexpeditioncount takes the map back to its first door.
+            player.VIP = 2;
+            run.Tap("RestartBtn");
+            HostRun.Frames(2);
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.ResetExpeditionCount == 1);
+            Assert.Equal(0, player.ExpeditionRecord);
+            Assert.Equal("Resets left today: [FF0000]0", Label("UIExpedition/resetCount"));
+            Assert.Null(GameObject.Find("Expedition_00/Level_1/ClearSprite"));
             SendTeamToLevel(run, "Expedition_00/Level_1", "The Frozen Pass");
         }
     }
