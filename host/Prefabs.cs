@@ -282,6 +282,14 @@ public static class Prefabs
             }
         },
         { "UILocal/Prefabs/Battle/UISelectDifficult", SpecialPrefabs.SelectDifficult },
+        // The language button is a prefab of its own (not in the window), which the window copies into its grid.
+        { "UILocal/Prefabs/UILanguageSelector", go =>
+            {
+                GameObject button = go.GetComponent<UILanguageSelector>().languageBtnPrefab;
+                Build(button, "Label", typeof(UILabel));
+                button.transform.parent = null;
+            }
+        },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
@@ -289,7 +297,7 @@ public static class Prefabs
                 HUDLevelOption option = go.GetComponent<HUDLevelOption>();
                 option.AutoBtn.gameObject.AddComponent<UIButton>();
                 option.PauseBtn.gameObject.AddComponent<UIButton>();
-                Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground);
+                Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground, option.AutoAttackObject);
                 // The pause dialog's continue button.
                 Message(option.PauseDialog, "ContinueBtn", "OnContinueClick");
             }
@@ -591,7 +599,6 @@ public static class Prefabs
         { "UILocal/Prefabs/UILoading", new[] { ("Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAlertMessage", new[] { ("Label", typeof(UILabel)), ("Sprite", typeof(UISprite)), ("DialogMask", typeof(UISprite)) } },
         { "UILocal/Prefabs/UIBuyStaminaDialog", new[] { ("StaminaItems0", typeof(UIButton)) } },
-        { "UILocal/Prefabs/UILanguageSelector", new[] { ("languageBtnPrefab/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIAVG", new[] { ("_confirm_Btn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/UIVIPPost", new[] { ("content/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/PlayerInfoSetting", new[] { ("BindBtn/Label", typeof(UILabel)) } },

@@ -32,6 +32,9 @@ public static class SpecialPrefabs
         // The stamina cost stands in a row of its own, which hides while no try is left.
         select.staminaCost.transform.parent = Prefabs.Build(go, "StaminaRow").transform;
         select.staminaCost2.transform.parent = Prefabs.Build(go, "StaminaRow2").transform;
+        // An activity's tries and buy button stand in its part, hidden until IsActiveQuest shows it.
+        select.Timescount2.transform.parent = select.BuyTimesBtn2.transform.parent = select.spriteObject2.transform;
+        select.spriteObject2.SetActive(false);
         for (int i = 0; i < 3; i++)
         {
             UILevel level = LevelNode(select.panel.transform, i, new Vector3(i * 200f, 0f, 0f));

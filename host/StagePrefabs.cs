@@ -83,6 +83,8 @@ public static class StagePrefabs
         info.DailyTimes.transform.parent = daily.transform;
         info.BuyTimesBtn.transform.parent = daily.transform.parent;
         info.RaidsTicket.transform.parent = Prefabs.Build(go, "TicketRow").transform;
+        // The expedition raids through RaidsBtn: this button stays hidden.
+        info.raidsExpeditionBtn.gameObject.SetActive(false);
     }
 
     // The mail box: its vertical scroll view holding four reused mail cells.

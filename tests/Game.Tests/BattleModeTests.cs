@@ -67,7 +67,10 @@ public class BattleModeTests
             Assert.IsType<FightingBehavior.Default>(main.manager);
             Assert.Equal(68u, Singleton<MainPlayer>.Instance.Stamina);
 
+            // The auto mark shows only once auto is turned on.
+            Assert.Null(GameObject.Find("AutoAttackObject"));
             run.Tap("AutoBtn");
+            Assert.NotNull(GameObject.Find("AutoAttackObject"));
             DropManager drops = main.DropDataManager;
             UIBattleReward reward = Reward();
             Assert.Equal("***", reward.RankLabel.text);

@@ -358,6 +358,8 @@ public class LobbyJobsTests
         using (HostRun run = new HostRun())
         {
             run.Tap("languageBtn");
+            // The window lists the copies of its button template, not the template itself.
+            Assert.Null(GameObject.Find("languageBtnPrefab"));
             run.Tap("languageGrid/zh-TW");
             Assert.Equal("zh-TW", Localization.language);
             Assert.Contains("logo_cht", run.Screen());

@@ -54,6 +54,8 @@ public class SpecialInstanceTests
             run.Tap("Stage9001");
             HostRun.Frames(3);
             Assert.Equal(Localization.Get("UI20004") + "[5DFF00]3", Label("UISelectDifficult/Timescount"));
+            // An activity's tries, buy button and part show only for an activity (IsActiveQuest).
+            Assert.All(new[] { "BuyTimesBtn2", "Timescount2", "spriteObject2" }, name => Assert.Null(GameObject.Find(name)));
             Assert.Null(GameObject.Find("Level_3"));
             run.Tap("Level_2");
             Assert.Contains("Label \"Opens at level 40.\"", run.Screen());

@@ -67,6 +67,7 @@ public class StageTests
             Assert.Contains("5/5", Label("DailyTimes"));
             // A text followed by its value (UI20031 + the level's power / 3).
             Assert.Equal("Hero power: 33", Label("UILevelInfo/HeroPower"));
+            Assert.Null(GameObject.Find("raidsExpeditionBtn"));
         }
     }
 
