@@ -46,7 +46,7 @@ public class UIAramChoice : CUIWindow
         RankLock.SetActiveSafe(dict == null);
         Dictionary<string, object> aram = dict != null ? dict["Aram"] as Dictionary<string, object> : null;
         Dictionary<string, object> guild = dict != null ? dict["Guild"] as Dictionary<string, object> : null;
-        Ranklb.text = aram != null && aram.ContainsKey("Rank") ? System.Convert.ToString(aram["Rank"]) : string.Empty;
+        Ranklb.text = aram != null && aram.ContainsKey("Rank") ? (System.Convert.ToInt32(aram["Rank"]) != 0 ? System.Convert.ToString(aram["Rank"]) : Localization.Get("UI20255")) : string.Empty;
         Scorelb.text = aram != null && aram.ContainsKey("Score") ? System.Convert.ToString(aram["Score"]) : string.Empty;
         GuildScorelb.text = guild != null && guild.ContainsKey("Score") ? System.Convert.ToString(guild["Score"]) : string.Empty;
     }

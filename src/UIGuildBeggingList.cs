@@ -48,14 +48,13 @@ public class UIGuildBeggingList : MonoBehaviour {
 		}
 		// If begtime lies in the future, the label keeps whatever text it had before.
 		if (TS.TotalSeconds >0){
-			// Hours text starts at two full hours. Below that the Minutes part is used, e.g. 1 h
-			// 30 m gives 30.
-			if (TS.Hours >1){
-				_time_Text.text = Localization.Get("UI20832").Replace("%hour", Convert.ToString(TS.Hours));
+			// Hours text starts at two full hours; below that the whole minutes, e.g. 1 h 30 m gives 90.
+			if (TS.TotalHours >= 2){
+				_time_Text.text = Localization.Get("UI20832").Replace("%hour", Convert.ToString((int)TS.TotalHours));
 			}
 			else
 			{
-				_time_Text.text = Localization.Get("UI20831").Replace("%min", Convert.ToString(TS.Minutes));
+				_time_Text.text = Localization.Get("UI20831").Replace("%min", Convert.ToString((int)TS.TotalMinutes));
 			}
 		}
 		

@@ -545,9 +545,10 @@ public class UIGuildTalk : CUIWindow
                 }
                 if (!isGuildTalk)
                 {
-                    // This counts every successful world send, paid ones included. ChangeInputText
-                    // then recomputes the remaining free count and the placeholder.
-                    Singleton<MainPlayer>.Instance.usedFreeTalk += 1;
+                    // A free world send is counted, a paid one not. ChangeInputText then recomputes
+                    // the remaining free count and the placeholder.
+                    if (!isLimitTalk)
+                        Singleton<MainPlayer>.Instance.usedFreeTalk += 1;
                     ChangeInputText();
                 }
 

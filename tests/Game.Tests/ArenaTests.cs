@@ -114,7 +114,12 @@ public class ArenaTests
         {
             run.Tap("MenuPanel/AramChoice");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
-            Assert.Equal("340", Object.FindObjectOfType<UIAramChoice>().Scorelb.text);
+            UIAramChoice choice = Object.FindObjectOfType<UIAramChoice>();
+            Assert.Equal("340", choice.Scorelb.text);
+            Assert.Equal("12", choice.Ranklb.text);
+            // An unranked player (Rank 0) reads "Unranked", as UIAramRank shows it.
+            choice.SettingUI(new System.Collections.Generic.Dictionary<string, object> { { "Aram", new System.Collections.Generic.Dictionary<string, object> { { "Rank", 0 } } }, { "Guild", null } });
+            Assert.Equal(Localization.Get("UI20255"), choice.Ranklb.text);
 
             run.Tap("RankBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRank>() != null);

@@ -282,6 +282,13 @@ public class GuildTests
             run.Tap("_battle_market_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBattleMarket>() != null);
             Assert.Contains("_item_Text \"Archer Card\"", run.Screen());
+            // Each row shows how long ago it begged: whole minutes below two hours, else whole hours.
+            UIGuildBeggingList[] rows = Object.FindObjectsOfType<UIGuildBeggingList>();
+            Assert.All(rows, row => Assert.Matches(@"^\d+[mh] ago$", row._time_Text.text));
+            rows[0].SettingUI(20201, 2, null, System.DateTime.UtcNow.AddMinutes(-90), 0, index => { });
+            Assert.Equal("90m ago", rows[0]._time_Text.text);
+            rows[0].SettingUI(20201, 2, null, System.DateTime.UtcNow.AddHours(-27), 0, index => { });
+            Assert.Equal("27h ago", rows[0]._time_Text.text);
             run.Tap("UIGuildBattleMarket/_main_Btn");
             HostRun.Frames(2);
 

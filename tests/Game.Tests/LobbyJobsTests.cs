@@ -237,6 +237,11 @@ public class LobbyJobsTests
             run.Type("_input", "Again");
             run.Tap("_Talk_Btn");
             Assert.Contains("Text \"Send to the world? Gem cost: 1\"", run.Screen());
+            // A paid line is no free one: none are left, not fewer than none.
+            uint gem = Singleton<MainPlayer>.Instance.Gem;
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == gem - 1);
+            Assert.Contains("_TalkText \"Free messages left today: 0\"", run.Screen());
         }
     }
 
