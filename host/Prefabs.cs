@@ -678,12 +678,12 @@ public static class Prefabs
         return children.ToArray();
     }
 
-    // The equip window: its panels slide (TweenPosition), the item's slot, and the icons of the combine path
-    // and the material cell (Icon, Frame, IsChip, Amount) that it copies.
+    // The equip window: its panels slide (TweenPosition), the item's slot, the icons of the combine path
+    // and the material cell (Icon, Frame, IsChip, Amount) that it copies, the combine's Animation (its clips in s_clips).
     private static (string, Type)[] HeroEquipChildren()
     {
         List<(string, Type)> children = new List<(string, Type)> { ("MainPanel", typeof(TweenPosition)), ("SubPanel", typeof(TweenPosition)),
-("m_MainButton", typeof(UIButtonScale)), ("ItemMaterial", typeof(UIButton)),
+("m_MainButton", typeof(UIButtonScale)), ("ItemMaterial", typeof(UIButton)), ("CombineObj", typeof(Animation)),
             ("ItemMaterial", typeof(UIButtonSoundPlayer)) };
         foreach (string cell in new[] { "ItemMaterial", "SubItemIcons0", "SubItemIcons1", "SubItemIcons2", "SubItemIcons3" })
         {
@@ -693,6 +693,12 @@ public static class Prefabs
             }
             children.AddRange(new[] { (cell + "/Icon", typeof(UITexture)), (cell + "/Frame", typeof(UISprite)), (cell + "/IsChip", typeof(UISprite)),
                 (cell + "/Amount", typeof(UILabel)) });
+        }
+        // The sub window's parts stand in its panel, which shows them while it is out.
+        foreach (string part in new[] { "SubItemIcons0", "SubItemIcons1", "SubItemIcons2", "SubItemIcons3", "SubArrow0", "SubArrow1", "SubArrow2", "SubItemName",
+            "SubCombineButton", "SubCombineLabel", "SubBackButton", "ApproachObj", "UIApproach", "CombineObj", "ItemMaterial", "Grid", "MainIcon", "MainFrame", "MainChip", "Line", "CombineCost" })
+        {
+            children.Add(("SubPanel/" + part, null));
         }
         return children.ToArray();
     }
@@ -992,7 +998,7 @@ public static class Prefabs
         {
             foreach (string clip in clips)
             {
-                go.GetComponent<Animation>().AddClip(new AnimationClip(), clip);
+                go.GetComponentInChildren<Animation>(true).AddClip(new AnimationClip(), clip);
             }
         }
         (string, Action<GameObject>)[] opens;
@@ -1007,12 +1013,14 @@ public static class Prefabs
         return go;
     }
 
-    // The clips a prefab's Animation plays by name (blank: they end at once).
+    // The clips a prefab's Animation (its own, else its child's) plays by name (blank: they end at once).
     private static readonly Dictionary<string, string[]> s_clips = new Dictionary<string, string[]>
     {
         { "UILocal/Prefabs/UIHeroData", new[] { "UI_hero_rankup" } },
         { "UILocal/Prefabs/UIMelting", new[] { "UIMelting_motion" } },
         { "UILocal/Prefabs/UIARAMResult", new[] { "UIARAMResult_lift", "UIARAMResult_right" } },
+        // The gem window's combine, by its number of materials (the item table's four).
+        { "UILocal/Prefabs/UIHeroEquip", new[] { "icon_combine_big01", "icon_combine_big02", "icon_combine_big03", "icon_combine_big04" } },
     };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type

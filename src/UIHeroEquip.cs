@@ -588,6 +588,7 @@ public class UIHeroEquip : CUIWindow {
 
 	// Use this for initialization
 	public override void Initialize () {
+		CloseButton.onClick.Add(new EventDelegate(OnClose));
 		this.MainPanel.gameObject.SetActiveSafe(true);
 		this.SubPanel.gameObject.SetActiveSafe(false);
 		for (int i = 0; i < this.SubItemIcons.Length; ++i) {

@@ -104,6 +104,8 @@ public class HeroTests
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
             Hero knight = player.GetHeroByID(10101);
+            // With the last gem gone, quick equip combines it from two chips for its price.
+            player.DeleteItem(30006, 5);
             run.Tap("MenuPanel/Hero");
             HostRun.Frames(10);
             run.Tap("Cell1");
@@ -125,12 +127,45 @@ public class HeroTests
 
             run.Tap("RankUpButton");
             HostRun.RunUntil(() => knight.m_listEquipment.TrueForAll(e => e.m_bEquip));
-            Assert.Equal(4, player.GetItemAmountByID(30006));
+            Assert.Equal(4, player.GetItemAmountByID(30005));
+            Assert.Equal(0, player.GetItemAmountByID(30006));
+            Assert.Equal(48, player.GetItemAmountByID(60001));
+            Assert.Equal(500000u - 100, player.Coin);
             run.Tap("RankUpButton");
             HostRun.RunUntil(() => knight.m_iRank == 3);
             HostRun.Frames(5);
             Assert.False(knight.m_listEquipment.Exists(e => e.m_bEquip));
             Assert.Contains("UIHeroRankUp", run.Screen().Split('\n')[1]);
+        }
+    }
+
+    [Fact]
+    public void The_gem_window_combines_a_missing_gem_from_chips_and_its_close_button_closes_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.DeleteItem(30001, 5);
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            run.Tap("LoadEquipments0/Equipment/m_Button");
+            HostRun.Frames(10);
+            run.Tap("m_MainButton");
+            HostRun.Frames(30);
+            run.Tap("SubCombineButton");
+            HostRun.RunUntil(() => player.GetItemAmountByID(30001) == 1);
+            HostRun.Frames(30);
+            Assert.Equal(48, player.GetItemAmountByID(60001));
+            Assert.Equal(500000u - 100, player.Coin);
+            // The sub window, with its count of chips before the combine, has slid away.
+            string screen = run.Screen();
+            Assert.Contains("m_ItemAmount \"Held: 1\"", screen);
+            Assert.DoesNotContain("[EDCFA0]50[EDCFA0]/2", screen);
+            run.Tap("UIHeroEquip/CloseButton");
+            HostRun.Frames(30);
+            Assert.Null(Object.FindObjectOfType<UIHeroEquip>());
         }
     }
 
