@@ -109,6 +109,7 @@ public class DebugMain : MonoBehaviour
 
     private int frames = 0;
     private float timePassed = 0f;
+    private float startTime = 0f;
     [SerializeField]
     private int fps = 0;
 
@@ -289,12 +290,12 @@ public class DebugMain : MonoBehaviour
 
         // The frames per second, counted over at least a second of real time.
         frames++;
-        timePassed += Time.unscaledDeltaTime;
+        timePassed = Time.realtimeSinceStartup - startTime;
         if (timePassed >= 1f)
         {
             fps = Mathf.RoundToInt(frames / timePassed);
             frames = 0;
-            timePassed = 0f;
+            startTime = Time.realtimeSinceStartup;
         }
     }
 

@@ -646,17 +646,19 @@ public class MainPlayer : Singleton<MainPlayer>
     }
 
     /// <summary>
-    /// Seconds until the next point. A point whose time has passed is added while the stamina is
-    /// below the level's MaxStamina, and the next one falls StaminaRecoveryTime seconds later.
+    /// Seconds until the next point (0 at full stamina, when none is on its way). A point whose time
+    /// has passed is added while the stamina is below the level's MaxStamina, and the next one falls
+    /// StaminaRecoveryTime seconds later.
     /// </summary>
     public int StaminaCountDown()
     {
-        while (m_StaminaTime <= DateTime.UtcNow && m_Stamina < CommonData.Instance.mUserLevelTable.GetValue<int>(Level, "MaxStamina"))
+        int max = CommonData.Instance.mUserLevelTable.GetValue<int>(Level, "MaxStamina");
+        while (m_StaminaTime <= DateTime.UtcNow && m_Stamina < max)
         {
             m_Stamina++;
             m_StaminaTime = m_StaminaTime.AddSeconds(int.Parse(CommonData.Instance.GetSetting("StaminaRecoveryTime")));
         }
-        return _SecondsTo(m_StaminaTime);
+        return m_Stamina < max ? _SecondsTo(m_StaminaTime) : 0;
     }
 
     /// <summary>

@@ -154,7 +154,7 @@ public class UIItemOnFastSell2 : CUIWindow
         if (totalprice == 0)
         {
             string ok = Localization.Get("UI1003");
-            Singleton<CUIManager>.Instance.ShowMessage(Localization.Get("UI1003"),
+            Singleton<CUIManager>.Instance.ShowMessage(Localization.Get("UI20635"),
                 ok,
                 ok);
             return;

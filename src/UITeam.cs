@@ -107,12 +107,17 @@ public class UITeam : CUIWindow
     }
 
     /// <summary>
-    /// A hero whose power passes the level's HeroPower limit may not join.
+    /// A hero whose power passes the level's HeroPower limit may not join or fight; the player is told.
     /// </summary>
     private bool _IsLimited(Hero hero)
     {
         int power;
-        return m_Limits.TryGetValue(Game.LevelLimitType.HeroPower, out power) && power > 0 && hero.Power > power;
+        if (!m_Limits.TryGetValue(Game.LevelLimitType.HeroPower, out power) || power <= 0 || hero.Power <= power)
+        {
+            return false;
+        }
+        Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UITeamPowerLimit").Replace("%hero", Localization.Get(CommonData.Instance.mHeroTable.GetValue<string>(hero.m_iHeroID, "HeroNameID"))));
+        return true;
     }
 
     /// <summary>
@@ -127,7 +132,6 @@ public class UITeam : CUIWindow
         }
         else if (_IsLimited(hero))
         {
-            Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UITeamPowerLimit").Replace("%hero", Localization.Get(CommonData.Instance.mHeroTable.GetValue<string>(hero.m_iHeroID, "HeroNameID"))));
             return;
         }
         else if (Singleton<MainPlayer>.Instance.GetTeamCount(m_iGroupID) < HeroGroup.GROUP_SIZE)
@@ -186,8 +190,8 @@ public class UITeam : CUIWindow
     }
 
     /// <summary>
-    /// An empty team may not go; otherwise the window closes and onConfirm runs, the lobby music
-    /// fading first when the team goes to fight.
+    /// An empty team, or a saved one with a hero over the power limit, may not go; otherwise the
+    /// window closes and onConfirm runs, the lobby music fading first when the team goes to fight.
     /// </summary>
     private void _OnConfirm()
     {
@@ -195,6 +199,14 @@ public class UITeam : CUIWindow
         {
             Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI20012"));
             return;
+        }
+        for (int i = 0, max = Singleton<MainPlayer>.Instance.GetTeamCount(m_iGroupID); i < max; i++)
+        {
+            Hero hero = Singleton<MainPlayer>.Instance.GetTeamMember(m_iGroupID, i);
+            if (hero != null && _IsLimited(hero))
+            {
+                return;
+            }
         }
         if (m_eType != UIType.SetGroup && isShowFightWindow && m_bFadeOutBGM)
         {

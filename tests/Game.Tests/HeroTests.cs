@@ -297,6 +297,13 @@ public class HeroTests
             HostRun.RunUntil(() => player.Coin == 500000 + 10);
             Assert.Equal(0, player.GetItemAmountByID("04000601"));
             Assert.Equal(1, player.GetItemAmountByID("04000200"));
+            // A second fast sell has nothing to sell: the refusal's button reads "Confirm".
+            HostRun.Frames(10);
+            run.Tap("Btn_FastSell");
+            run.Tap("UIItemOnFastSell/Btn_OK");
+            HostRun.Frames(5);
+            run.Tap("UIItemOnFastSell2/Btn_OK");
+            Assert.Contains("OKText \"Confirm\"", run.Screen());
         }
     }
 

@@ -118,6 +118,9 @@ public class LobbyJobsTests
             MainPlayer.Instance.SetStamina(89, -400);
             HostRun.Frames(40);
             Assert.Contains("Stamina \"[5DFF00]90[-]/[FF8200]90[-]\"", run.Screen());
+            // At full stamina no point is on its way, however near the next one was.
+            MainPlayer.Instance.SetStamina(89, -1);
+            Assert.Equal(0, MainPlayer.Instance.StaminaCountDown());
             run.Tap("UIBuyStaminaDialog/OKBtn");
             HostRun.RunUntil(() => MainPlayer.Instance.Stamina == 140);
             Assert.Equal(2950u, MainPlayer.Instance.Gem);

@@ -117,6 +117,9 @@ public class StageTests
         {
             // The level's hero power limit (limit type 1) at the Priest's power: the Knight is over it.
             WithStageLimit(1, Singleton<MainPlayer>.Instance.GetHeroByID(10401).Power, () => OpenTeamChoice(run));
+            // The saved team (Knight, Mage, Archer) holds the Knight: it does not go.
+            run.Tap("FightButton");
+            Assert.Contains("Label \"Knight's power is over this level's limit.\"", run.Screen());
             foreach (string hero in new[] { "Hero10101", "Hero10201", "Hero10301" })
             {
                 run.Tap("TeamGrid/" + hero + "/m_Button");
@@ -256,6 +259,11 @@ public class StageTests
             HostRun.RunUntil(() => GameObject.Find("RaidsAdditionalReward") != null);
             run.Tap("RaidsAdditionalReward/OKBtn");
             HostRun.Frames(10);
+            // With no sweep tickets VIP 1 (vip's GemCost) raids for gems: a count of one reads singular.
+            Singleton<MainPlayer>.Instance.SetItem("50001", 0);
+            run.Tap("RaidsBtn");
+            Assert.Contains("Text \"Raid x1? Gem cost: 1\"", run.Screen());
+            run.Tap("WindowDialog/CancelBtn");
             Singleton<MainPlayer>.Instance.VIP = 0;
             run.Tap("Raids10Btn");
             Assert.Contains("VIP 1 unlocks ten raids at once.", run.Screen());

@@ -161,10 +161,14 @@ public class ToolsTests
         using (HostRun run = new HostRun())
         {
             run.Commands.Execute("load DebugMain");
-            HostRun.Frames(2);
-            // Its corner label counts the frames a second over the time passed (a frame is 1/30 s here).
-            HostRun.Frames(31);
-            Assert.Contains("\"30\"", run.Screen());
+            // Its corner label counts the frames against real time, not the 1/30 s the host hands each
+            // frame: a frame each 100 ms reads 10 at most.
+            for (int i = 0; i < 25; i++)
+            {
+                HostRun.Frames(1);
+                System.Threading.Thread.Sleep(100);
+            }
+            Assert.Matches("\"([1-9]|10)\"", run.Screen());
             Debug.LogWarning("overlay warning");
             Debug.Log("overlay log");
             HostRun.Frames(1);
