@@ -58,6 +58,8 @@ public static class Prefabs
         { "Model/Dobject/Rune", typeof(RuneSetting) },
         { "UILocal/Prefabs/HUD_ARAM", typeof(HUDARAMInfo) },
         { "UILocal/Prefabs/HUD_Mine", typeof(HUDARAMInfo) },
+        // The rune wars' reward window, which both open at this path.
+        { "UILocal/Prefabs/Runes/UIRunesWorldWarReward_2", typeof(UIRunesWorldWarReward) },
         // The cave's window carries the special instances' window that its slots look for.
         { "UILocal/Prefabs/Battle/UICaveInstance", typeof(UISpeciaInstance) },
     };
@@ -82,6 +84,7 @@ public static class Prefabs
         { "UILocal/SFX/sfx_copperrReward", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
         { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
+        { "UILocal/Prefabs/Relic/UIRelicStarR", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/ItemSlot", new[] { typeof(ItemSlot), typeof(BoxCollider), typeof(UIDragScrollView) } },
         { "UILocal/Prefabs/Battle/Trophy", new[] { typeof(RaidsRewardCtrl), typeof(UIWidget), typeof(BoxCollider) } },
         { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { typeof(UIWidget), typeof(BoxCollider) } },
@@ -153,6 +156,19 @@ public static class Prefabs
                     {
                         Build(war.teamGrid[i], "HeroIcon" + icon, typeof(UIHeroIcon));
                     }
+                }
+            }
+        },
+        { "UILocal/Prefabs/Runes/UIRunesWorldWarReward_2", go =>
+            {
+                // Each mode's parts stand in its page, and each world mine's in its reward slot, which the window hides.
+                UIRunesWorldWarReward reward = go.GetComponent<UIRunesWorldWarReward>();
+                Under(reward.singleObject, reward.singleCoinLabel, reward.singleWinObject.transform, reward.singleStillObject.transform, reward.singleGrid, reward.singleBackGroundSprite);
+                for (int i = 0; i < 3; i++)
+                {
+                    Under(reward.rewardSlot[i], reward.worldCoinLabel[i], reward.isShowObject[i].transform, reward.isRobObject[i].transform, reward.mineStateLabel[i],
+                        reward.backGroundSprite[i], reward.itemGrid[i]);
+                    reward.rewardSlot[i].transform.parent = reward.worldObject.transform;
                 }
             }
         },
@@ -630,7 +646,9 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
-        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null) } },
+        // The relic panels' effects, and each cost in a row of its own, which the top level and star hide.
+        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null), ("Cost/LevelCost", typeof(UILabel)) } },
+        { "UILocal/Prefabs/Relic/UIRelicStarR", new[] { ("StarUP/sfx_StarUP_success", (Type)null), ("StarUP/sfx_StarUP_faill", null), ("Cost/StarCost", typeof(UILabel)) } },
         { "UILocal/Prefabs/Relic/UIRelicOnRune", new[] { ("scrollviewer", typeof(UIPanel)), ("RightScroll/p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/Relic/UIRelicEquipR", new[] { ("p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
@@ -754,6 +772,8 @@ public static class Prefabs
         { "UIFormationPvPHeroSelect.eSelectsp", 3 }, { "UIFormationPvPHeroSelect.eSelectspArrow", 3 },
         { "UIAram_loading.listhero", 4 },
         { "UIActivityQuest.TabBtnList", 3 }, { "UITraceBack.m_RewardItemParent", 3 }, { "UIGrowingStamp.StampSlot", 4 }, { "UIStamp.slotList", 2 }, { "UIBossRewardSlot.itemSlot", 3 },
+        { "UIRunesWorldWarReward.worldCoinLabel", 3 }, { "UIRunesWorldWarReward.isShowObject", 3 }, { "UIRunesWorldWarReward.isRobObject", 3 }, { "UIRunesWorldWarReward.rewardSlot", 3 },
+        { "UIRunesWorldWarReward.mineStateLabel", 3 }, { "UIRunesWorldWarReward.backGroundSprite", 3 }, { "UIRunesWorldWarReward.itemGrid", 3 },
         { "UIRelicAttrAll.m_title", 11 }, { "UIRelicAttrAll.m_str", 11 }, { "UIRelicAttrAll.m_dex", 11 }, { "UIRelicAttrAll.m_int", 11 }, { "UIRelicAttrAll.m_vit", 11 },
     };
 
@@ -1013,6 +1033,8 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroData", new[] { "UI_hero_rankup" } },
         { "UILocal/Prefabs/UIMelting", new[] { "UIMelting_motion" } },
         { "UILocal/Prefabs/UIARAMResult", new[] { "UIARAMResult_lift", "UIARAMResult_right" } },
+        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { "UIRelicLV_success_motion", "UIRelicLV_fail_motion", "UIRelicLvBreak_motion" } },
+        { "UILocal/Prefabs/Relic/UIRelicStarR", new[] { "UIRelicStarup_success_motion", "UIRelicStarup_fail_motion", "UIRelicStarBreak_motion" } },
     };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type
@@ -1109,9 +1131,10 @@ public static class Prefabs
                         {
                             continue;
                         }
-                        // A child built under the field's name (s_children) is the one it holds.
+                        // A child built under the field's name (s_children) is the one it holds; a field of s_own
+                        // holds the object's own.
                         Transform named = FindDeep(go.transform, f.Name);
-                        GameObject child = named != null ? named.gameObject : Build(go, f.Name);
+                        GameObject child = s_own.Contains(t.Name + "." + f.Name) ? go : named != null ? named.gameObject : Build(go, f.Name);
                         Component part = child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType);
                         f.SetValue(c, part);
                         if (part is UINumberAnimation && child.GetComponent<UILabel>() == null)
@@ -1244,6 +1267,9 @@ public static class Prefabs
         { "UIHeroItem.ItemIconParent", "UILocal/Common/UIEquipment" }, { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
         { "UIGuildAllMercenary._load", "UILocal/Common/HeroIcon" },
     };
+
+    // Fields holding a component on the object itself: a relic slot is its own button.
+    private static readonly HashSet<string> s_own = new HashSet<string> { "RelicSlot.Btn" };
 
     // Fields hidden in the inspector whose value the prefab still holds.
     private static readonly HashSet<string> s_hidden = new HashSet<string> { "UIHeroDataGem.RankUpButton", "UIGifts.lBtn", "UIGifts.rBtn" };

@@ -214,6 +214,9 @@ public class ArenaTests
             run.Tap("SingleDoBtn");
             HostRun.RunUntil(() => !mines.m_MinePerson.m_bUsing);
             Assert.DoesNotContain("CoinTextState", run.Screen());
+            // The rewards button opens the reward window on the own mine's page: nothing dug now.
+            run.Tap("topBtn1");
+            Assert.Equal("0", Object.FindObjectOfType<UIRunesWorldWarReward>().singleCoinLabel.text);
 
             run.Tap("MenuPanel/RuneFight");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
@@ -267,6 +270,35 @@ public class ArenaTests
     }
 
     [Fact]
+    public void A_relic_at_its_top_level_stars_up_and_its_slot_opens_its_level_panel()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // At its top level (+3) the level panel hides its cost row alone.
+            Relic relic = Singleton<MainPlayer>.Instance.relicRecord.record[1];
+            relic.level = relic.getMaxLevel();
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelic>() != null);
+            UIRelicLvR lvR = Object.FindObjectOfType<UIRelic>().GetComponentInChildren<UIRelicLvR>(true);
+            Assert.True(lvR.gameObject.activeInHierarchy);
+            Assert.False(lvR.LevelCost.gameObject.activeInHierarchy);
+
+            // The star-up (relic/upgradeRelicStar) reaches the top star; after its clip the panel shows it and the
+            // window takes taps again: from the equip panel the relic's slot opens its level panel.
+            run.Tap("StarBtn");
+            UIRelicStarR starR = Object.FindObjectOfType<UIRelicStarR>();
+            run.Tap("UIRelicStarR/oneUPBtn");
+            HostRun.RunUntil(() => starR.Rate.text == Localization.Get("UI290013"));
+            Assert.Equal(2, relic.star);
+            Assert.Equal(999u, Singleton<MainPlayer>.Instance.Dust);
+            Assert.True(starR.gameObject.activeInHierarchy);
+            run.Tap("EquipBtn");
+            run.Tap("relicList0/slot");
+            Assert.True(lvR.gameObject.activeInHierarchy);
+        }
+    }
+
+    [Fact]
     public void The_relic_resonance_page_shows_the_resonance_level()
     {
         using (HostRun run = HostRun.InLobby())
@@ -297,7 +329,7 @@ public class ArenaTests
     }
 
     [Fact]
-    public void Pressing_a_rune_of_the_list_shows_its_tip()
+    public void Pressing_a_rune_of_the_list_shows_its_tip_and_its_combine_makes_the_next_rune()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -308,6 +340,10 @@ public class ArenaTests
             Assert.Equal(new Item("81001", 1).ColorName, Object.FindObjectOfType<UIBattleTip>().Name.text);
             run.Tap("r_Wrap/0/Relics0");
             Assert.NotNull(Object.FindObjectOfType<UIRuneOnClick>());
+            // Its Combine (relic/runecombine) turns 3 of the 7 into one of the next level.
+            run.Tap("Btn_OnClick");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GetItemAmountByID(81002) == 1);
+            Assert.Equal(4, Singleton<MainPlayer>.Instance.GetItemAmountByID(81001));
         }
     }
 
