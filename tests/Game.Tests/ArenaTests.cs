@@ -300,6 +300,9 @@ public class ArenaTests
             run.Tap("EquipBtn");
             run.Tap("relicList0/slot");
             Assert.True(lvR.gameObject.activeInHierarchy);
+            // An empty slot shows where its relic is had (RelicApproach's entry for the slot).
+            run.Tap("relicList1/slot");
+            Assert.Equal(new Item(60001, 1).Name, Object.FindObjectOfType<UIRelicApproach>().itemNamelb.text);
         }
     }
 
