@@ -152,6 +152,8 @@ public class PlayerPrefController : MonoBehaviour {
         if (m_Fight.IsUsingServer)
         {
             m_Fight.DropDataManager.SaveDropData(this);
+            // The drops still queued in the room's treasure managers (taken out of its shares) go into the collection.
+            m_Fight.Dungeon.CurrentRoom.SaveTreasures(true);
             m_Fight.DropDataManager.SaveDropCollection(this);
         }
         Saved = true;

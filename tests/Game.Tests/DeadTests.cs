@@ -186,20 +186,21 @@ public class DeadTests
         {
             TELRIRELMainController main = EnterStage();
             FightOnAuto(run);
-            // The quit comes as the second room's monsters come, with the first room's gold picked up.
+            // The second room's monsters come, with the first room's gold picked up.
             HostRun.RunUntil(() => main.Dungeon.CurrentRoom.RoomID == "1001012" && main.MonstersStillAlive.Count > 0);
-            // With auto off, two seconds into the room's fight, the quit saves where it is, not where the
-            // room was entered.
-            run.Tap("AutoBtn");
-            HostRun.Frames(60);
+            // The quit comes as the first of them falls, a second into the room's fight: it saves the timer
+            // where it is, not where the room was entered, and the monster's gold and item, taken out of the
+            // room's share, wait in the room's treasure queue.
+            HostRun.RunUntil(() => main.DropDataManager.itemLeft[1] == 0);
             second = main.GameUI.m_ctrl.HUD_LevelInfo.Second;
             run.Commands.Execute("quit");
         }
         Resume(prefs, 100101, (run, main) =>
         {
             Assert.InRange(main.GameUI.m_ctrl.HUD_LevelInfo.Second, second - 1, second);
-            // The reward board starts from the first room's gold, picked up before the quit.
-            Assert.Equal("50", main.GameUI.m_ctrl.HUD_Rewards.qualityLevel[0].GetComponentInChildren<UILabel>(true).text);
+            // The reward board starts from the first room's gold and the queued drop, kept by the quit.
+            Assert.Equal("75", main.GameUI.m_ctrl.HUD_Rewards.qualityLevel[0].GetComponentInChildren<UILabel>(true).text);
+            Assert.Equal("1", main.GameUI.m_ctrl.HUD_Rewards.qualityLevel[1].GetComponentInChildren<UILabel>(true).text);
             // Fought again, the room's monsters drop its share: the stage's gold and item are all collected.
             DropManager drops = main.DropDataManager;
             FightOnAuto(run);
