@@ -78,4 +78,18 @@ public class LobbyTests
             Assert.Null(GameObject.Find("BackButton"));
         }
     }
+
+    [Fact]
+    public void The_back_key_with_no_window_open_asks_whether_to_quit_and_its_ok_quits()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Commands.Execute("key Escape");
+            HostRun.Frames(10);
+            Assert.Contains("Text \"Quit the game?\"", run.Screen());
+
+            run.Tap("WindowDialog/OKBtn");
+            Assert.True(Engine.QuitRequested);
+        }
+    }
 }
