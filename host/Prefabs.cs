@@ -653,9 +653,12 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
-        // The relic panels' effects, and each cost in a row of its own, which the top level and star hide.
-        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null), ("Cost/LevelCost", typeof(UILabel)) } },
-        { "UILocal/Prefabs/Relic/UIRelicStarR", new[] { ("StarUP/sfx_StarUP_success", (Type)null), ("StarUP/sfx_StarUP_faill", null), ("Cost/StarCost", typeof(UILabel)) } },
+        // The relic panels' effects, and each cost in a row of its own, which the top level and star hide (the break cost's
+        // row stands in the break view, which a break without a currency keeps).
+        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null), ("Cost/LevelCost", typeof(UILabel)),
+            ("BreakGo/Cost/BreakCost", typeof(UILabel)) } },
+        { "UILocal/Prefabs/Relic/UIRelicStarR", new[] { ("StarUP/sfx_StarUP_success", (Type)null), ("StarUP/sfx_StarUP_faill", null), ("Cost/StarCost", typeof(UILabel)),
+            ("BreakGo/Cost/BreakCost", typeof(UILabel)) } },
         { "UILocal/Prefabs/Relic/UIRelicOnRune", new[] { ("scrollviewer", typeof(UIPanel)), ("RightScroll/p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/Relic/UIRelicEquipR", new[] { ("p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
@@ -898,6 +901,9 @@ public static class Prefabs
         { typeof(UIGuildGiftRequestChip), new[] { ("_detail_Btn", new[] { "_detail_Button_Text" }), ("_haveRequest_Btn", new[] { "_haveRequest_Button_Text" }),
             ("_notRequest_Btn", new[] { "_notRequest_Button_Text" }) } },
         { typeof(UIGuildMember), new[] { ("_god_Btn", new[] { "God_Btn_Label" }) } },
+        // The relic panels' break parts stand in the break view, which each panel hides in its normal view.
+        { typeof(UIRelicLvR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid", "newMaxBreak" }) } },
+        { typeof(UIRelicStarR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid" }) } },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with

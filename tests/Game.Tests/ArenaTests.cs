@@ -250,6 +250,7 @@ public class ArenaTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
             // Each level adds its row of the level table: attack 0.20 and HP 1.00 at +1, 0.22 and 1.10 at +2.
             UIRelicLvR lvR = Object.FindObjectOfType<UIRelicLvR>();
+            Assert.False(lvR.BreakBtn.gameObject.activeInHierarchy);
             Assert.Equal("[FFE300]Attack[FFFFFF] 0.20\n[FFE300]HP[FFFFFF] 1.00", lvR.oldLvattr.text);
             Assert.Equal("[FFFFFF] 0.22\n[FFFFFF] 1.10", lvR.newLvattr.text);
             run.Tap("oneUPBtn");
@@ -266,9 +267,11 @@ public class ArenaTests
             HostRun.RunUntil(() => lvR.NowLv.text == "+2");
             Assert.Equal("[FFFFFF] 0.24\n[FFFFFF] 1.20", lvR.newLvattr.text);
 
-            // The star panel likewise adds star 2's row to the +2 relic.
+            // The star panel likewise adds star 2's row to the +2 relic; neither panel shows its break view's parts.
             run.Tap("StarBtn");
             UIRelicStarR starR = Object.FindObjectOfType<UIRelicStarR>();
+            Assert.False(starR.BreakBtn.gameObject.activeInHierarchy);
+            Assert.False(starR.BreakCost.gameObject.activeInHierarchy);
             Assert.Equal("[FFE300]Attack[FFFFFF] 0.22\n[FFE300]HP[FFFFFF] 1.10", starR.oldattr.text);
             Assert.Equal("[FFFFFF] 0.32\n[FFFFFF] 1.60", starR.newattr.text);
         }
