@@ -385,6 +385,8 @@ public static class Prefabs
         },
         // The backpack lists chips under its Scroll tab and has no Chip tab of its own.
         { "UILocal/Prefabs/BackPack/UIBackpack", go => Hide(go.GetComponent<UIBackpackSetting>().Btn_Chip, go.GetComponent<UIBackpackSetting>().Lb_Chip) },
+        // The equip window's material cell, which SetCombineMaterial copies into the grid, waits hidden.
+        { "UILocal/Prefabs/UIHeroEquip", go => Hide(go.GetComponent<UIHeroEquip>().ItemMaterial) },
         { "Table/BscJsonContainer", go =>
             {
                 // The container lists the BSC texts of the poses, Table/Bsc/*.

@@ -31,8 +31,8 @@ public static class SpecialPrefabs
         UISelectDifficult select = go.GetComponent<UISelectDifficult>();
         // The stamina cost stands in a row of its own, which hides while no try is left.
         select.staminaCost.transform.parent = Prefabs.Build(go, "StaminaRow").transform;
-        select.staminaCost2.transform.parent = Prefabs.Build(go, "StaminaRow2").transform;
-        // An activity's tries and buy button stand in its part, hidden until IsActiveQuest shows it.
+        // An activity's stamina row, tries and buy button stand in its part, hidden until IsActiveQuest shows it.
+        select.staminaCost2.transform.parent = Prefabs.Build(select.spriteObject2, "StaminaRow2").transform;
         select.Timescount2.transform.parent = select.BuyTimesBtn2.transform.parent = select.spriteObject2.transform;
         select.spriteObject2.SetActive(false);
         for (int i = 0; i < 3; i++)

@@ -82,7 +82,7 @@ public static class StagePrefabs
         GameObject daily = Prefabs.Build(Prefabs.Build(go, "DailyRow"), "DailyTimesBg");
         info.DailyTimes.transform.parent = daily.transform;
         info.BuyTimesBtn.transform.parent = daily.transform.parent;
-        info.RaidsTicket.transform.parent = Prefabs.Build(go, "TicketRow").transform;
+        info.RaidsTicket.transform.parent = info.raidsCurrencylb.transform.parent = Prefabs.Build(go, "TicketRow").transform;
         // The expedition raids through RaidsBtn: this button stays hidden.
         info.raidsExpeditionBtn.gameObject.SetActive(false);
     }

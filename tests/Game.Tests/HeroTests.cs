@@ -154,6 +154,9 @@ public class HeroTests
             HostRun.Frames(10);
             run.Tap("m_MainButton");
             HostRun.Frames(30);
+            // The sub window's one material row is the chips' copy; the cell it copies stays hidden.
+            Assert.Equal("[EDCFA0]50[EDCFA0]/2", GameObject.Find("SubPanel/Grid/ItemMaterial/Amount").GetComponent<UILabel>().text);
+            Assert.Null(GameObject.Find("SubPanel/ItemMaterial"));
             run.Tap("SubCombineButton");
             HostRun.RunUntil(() => player.GetItemAmountByID(30001) == 1);
             HostRun.Frames(30);

@@ -54,8 +54,8 @@ public class SpecialInstanceTests
             run.Tap("Stage9001");
             HostRun.Frames(3);
             Assert.Equal(Localization.Get("UI20004") + "[5DFF00]3", Label("UISelectDifficult/Timescount"));
-            // An activity's tries, buy button and part show only for an activity (IsActiveQuest).
-            Assert.All(new[] { "BuyTimesBtn2", "Timescount2", "spriteObject2" }, name => Assert.Null(GameObject.Find(name)));
+            // An activity's stamina row, tries, buy button and part show only for an activity (IsActiveQuest).
+            Assert.All(new[] { "StaminaRow2", "BuyTimesBtn2", "Timescount2", "spriteObject2" }, name => Assert.Null(GameObject.Find(name)));
             Assert.Null(GameObject.Find("Level_3"));
             run.Tap("Level_2");
             Assert.Contains("Label \"Opens at level 40.\"", run.Screen());
@@ -76,6 +76,8 @@ public class SpecialInstanceTests
                 Assert.Equal(level == 40, GameObject.Find("UILevelInfo") != null);
             }
             Assert.Equal("Cave 2 The Depths", Label("UILevelInfo/LevelTitle"));
+            // A cave takes no raid tickets: their row hides with its label.
+            Assert.Null(GameObject.Find("raidsCurrencylb"));
             // user has level 40's row: the top frame's stamina reads its MaxStamina.
             Assert.EndsWith("/100[-]", Label("UITopFrame/Stamina"));
             run.Tap("BackButton");

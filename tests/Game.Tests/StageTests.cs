@@ -68,6 +68,8 @@ public class StageTests
             // A text followed by its value (UI20031 + the level's power / 3).
             Assert.Equal("Hero power: 33", Label("UILevelInfo/HeroPower"));
             Assert.Null(GameObject.Find("raidsExpeditionBtn"));
+            // The raid tickets' label stands in their row, which a cave's level info hides.
+            Assert.Equal("Raid tickets:", Label("UILevelInfo/TicketRow/raidsCurrencylb"));
         }
     }
 
