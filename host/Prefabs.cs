@@ -374,6 +374,20 @@ public static class Prefabs
                 Hide(rank._rankCopper, rank._rankSilver, rank._rankGold, rank._rankDiamond);
             }
         },
+        // The story's level cell: SettingsUI shows the part of the level's state, SetNormal (an open level) only _Normal_UI.
+        { "UILocal/Prefabs/PVP/UIAramStoryMode", go =>
+            {
+                UIBattleAramSlot cell = Build(go.GetComponent<UIAramStoryMode>()._grid.gameObject, "Cell0", typeof(UIBattleAramSlot)).GetComponent<UIBattleAramSlot>();
+                Hide(cell._Clear_UI, cell._Limit_UI);
+            }
+        },
+        // A row's arrows wait hidden: only the player's own row (SetSelf) shows one, by the change since yesterday.
+        { "UILocal/Prefabs/Ranking/UIRanking", go =>
+            {
+                UIRanking ranking = go.GetComponent<UIRanking>();
+                ranking.Blocks.Append(ranking.selfblock).ToList().ForEach(block => Hide(block.S_Up, block.S_Down));
+            }
+        },
         // The combine's badges, each with its message, wait hidden until a combine shows one.
         { "UILocal/Prefabs/BackPack/UIItemOnCombine", go =>
             {
@@ -637,7 +651,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroPartList", new[] { ("ItemIconParent/Equipment", typeof(UIEquipment)), ("m_Wrap/Cell0/Item", typeof(UIHeroItem)),
             ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
             ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
-        { "UILocal/Prefabs/PVP/UIAramStoryMode", new[] { ("scrollview", typeof(UIPanel)), ("_grid/Cell0", typeof(UIBattleAramSlot)) } },
+        { "UILocal/Prefabs/PVP/UIAramStoryMode", new[] { ("scrollview", typeof(UIPanel)) } },
         // The fight's four finish banners (the first, shown when a mode is lost, and three more).
         { "UILocal/Prefabs/FinishText", new[] { ("Finish0", (Type)null), ("Finish1", (Type)null), ("Finish2", (Type)null), ("Finish3", (Type)null) } },
         // The activities' lists scroll.

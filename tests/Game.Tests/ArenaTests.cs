@@ -72,7 +72,11 @@ public class ArenaTests
             run.Tap("MenuPanel/Ranking");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRanking>() != null);
             Assert.Contains("L_PlayerName \"Rook\"", run.Screen());
-            Assert.Equal("150", Object.FindObjectOfType<UIRanking>().selfblock.L_PlayerRank1.text);
+            UIRanking ranking = Object.FindObjectOfType<UIRanking>();
+            Assert.Equal("150", ranking.selfblock.L_PlayerRank1.text);
+            // Another player's row shows no arrow (only the player's own row shows its change).
+            Assert.Equal("Rook", ranking.Blocks[0].L_PlayerName.text);
+            Assert.False(ranking.Blocks[0].S_Up.gameObject.activeSelf || ranking.Blocks[0].S_Down.gameObject.activeSelf);
 
             // The kinds' names are the server's (UI140010, UI140020), not the rank format UI140001.
             Assert.DoesNotContain("%rank", run.Screen());
@@ -152,7 +156,11 @@ public class ArenaTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
             run.Tap("StoryBtn");
             HostRun.Frames(2);
-            Assert.Equal(Localization.Get("LEVEL600101"), Object.FindObjectOfType<UIBattleAramSlot>()._Level_Name.text);
+            UIBattleAramSlot cell = Object.FindObjectOfType<UIBattleAramSlot>();
+            Assert.Equal(Localization.Get("LEVEL600101"), cell._Level_Name.text);
+            // The open, uncleared level shows its normal part alone.
+            Assert.True(cell._Normal_UI.activeSelf);
+            Assert.False(cell._Clear_UI.activeSelf || cell._Limit_UI.activeSelf);
             run.Tap("Cell0/_Main_Btn");
             run.Tap("HeroGrid/Hero10101/m_Button");
             run.Tap("FightButton");
