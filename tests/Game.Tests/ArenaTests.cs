@@ -209,8 +209,16 @@ public class ArenaTests
             run.Tap("HeroGrid/Hero10101/m_Button");
             run.Tap("FightButton");
             HostRun.RunUntil(() => mines.m_MinePerson.m_bUsing);
-            Assert.InRange(mines.m_MinePerson.MineTimeCountDown(), 2990, 3000);
+            // The dig lasts the team's MineTime (the Knight's power 382: 3600 - 191 seconds), so a fresh dig has dug
+            // next to nothing on the rewards' own mine page.
+            Assert.Equal(3409, mines.m_MinePerson.MineTime(mines.m_MinePerson.TeamPower()));
+            Assert.InRange(mines.m_MinePerson.MineTimeCountDown(), 3400, 3409);
             HostRun.RunUntil(() => Object.FindObjectOfType<UITeam>() == null);
+            run.Tap("topBtn1");
+            Assert.InRange(int.Parse(Object.FindObjectOfType<UIRunesWorldWarReward>().singleCoinLabel.text), 0, 60);
+            HostRun.Frames(10);
+            run.Tap("BackButton");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWarReward>() == null);
             // At the dig's end its state's text shows alone, and after the collect neither.
             mines.m_MinePerson.m_EndTime = System.DateTime.UtcNow;
             HostRun.RunUntil(() => run.Screen().Contains("CoinTextState3"));

@@ -299,6 +299,16 @@ public class GuildTests
             HostRun.RunUntil(() => player.Gem == gem - 20);
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBegging>() == null);
             Assert.Contains("_item_Text \"Mage Card\"", run.Screen());
+            // Each row then shows its own request's time (guild/setchip: member2's Mage Card begged at 2026-12-14
+            // 22:55 UTC, the player's Knight Card at 2026-12-15 01:00), not the time of the row shown there before.
+            rows = Object.FindObjectsOfType<UIGuildBeggingList>();
+            Assert.Equal(2, rows.Length);
+            foreach (UIGuildBeggingList row in rows)
+            {
+                long begTime = row._item_Text.text == "Mage Card" ? 1797288900 : 1797296400;
+                System.TimeSpan ago = System.DateTime.UtcNow - GLib.GUtTime.UnixTimeToDateTime(begTime);
+                Assert.Equal(ago.TotalHours >= 2 ? (int)ago.TotalHours + "h ago" : (int)ago.TotalMinutes + "m ago", row._time_Text.text);
+            }
         }
     }
 
