@@ -125,6 +125,7 @@ namespace UnityEngine
             s_pendingLoad = null;
             QuitRequested = false;
             Application.Reset();
+            Input.Reset();
             PlayerPrefs.Reset();
             Time.Reset();
         }

@@ -15,6 +15,13 @@ namespace UnityEngine
             s_releasedFrame = Time.frameCount + 1;
         }
 
+        // Not a Unity API: a reset engine (tests) has no key pending.
+        internal static void Reset()
+        {
+            s_released = KeyCode.None;
+            s_releasedFrame = -1;
+        }
+
         private static bool Released(KeyCode key)
         {
             return key == s_released && Time.frameCount == s_releasedFrame;
