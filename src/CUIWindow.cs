@@ -505,7 +505,8 @@ public abstract class CUIWindow : MonoBehaviour
 
     /// <summary>
     /// Gets or adds a TweenScale. Both tweens destroy it when they finish, so each tween starts on
-    /// a fresh component without earlier finish callbacks.
+    /// a fresh component without earlier finish callbacks; a finished one, destroyed at the frame's
+    /// end, is not taken again.
     /// </summary>
     protected TweenScale tweenScale
     {
@@ -513,7 +514,7 @@ public abstract class CUIWindow : MonoBehaviour
         {
             TweenScale ts = this.gameObject.GetComponent<TweenScale>();
 
-            if (ts == null)
+            if (ts == null || !ts.enabled)
             {
                 ts = this.gameObject.AddComponent<TweenScale>();
             }
