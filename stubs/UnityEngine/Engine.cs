@@ -101,11 +101,15 @@ namespace UnityEngine
         // Destroys every object and clears the running state (for tests); the registered scenes, PrefabResolver and folders stay.
         public static void Reset()
         {
-            foreach (GameObject go in s_objects.ToArray())
+            // An object made by another's OnDestroy (a singleton asked for again) is destroyed in the next pass.
+            for (int pass = 0; pass < 10 && s_objects.Count > 0; pass++)
             {
-                if (go.transform.parent == null)
+                foreach (GameObject go in s_objects.ToArray())
                 {
-                    go.DestroyNow();
+                    if (go.transform.parent == null)
+                    {
+                        go.DestroyNow();
+                    }
                 }
             }
             foreach (Object asset in s_assets.Values)

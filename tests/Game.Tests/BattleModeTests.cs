@@ -164,9 +164,6 @@ public class BattleModeTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            // The player object outlives a run here: this one starts the endless levels afresh.
-            Singleton<MainPlayer>.Instance.endlessLevel = 0;
-            Singleton<MainPlayer>.Instance.bestendlesslevel = 0;
             run.Tap("MenuPanel/Endless");
             HostRun.RunUntil(() => GameObject.Find("Cell0/_data_UI/main_Btn") != null);
             HostRun.Frames(60);

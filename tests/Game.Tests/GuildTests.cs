@@ -10,8 +10,6 @@ public class GuildTests
     // The lobby's Guild entry for a player in no guild: the guild list (guild/getguildlist).
     private static void OpenGuildList(HostRun run)
     {
-        // The player object outlives a run here, as a new start of the game would not: each run starts in no guild.
-        Singleton<MainPlayer>.Instance.GuildInformation = new GuildManager();
         run.Tap("MenuPanel/Guild");
         HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildFree>() != null);
     }

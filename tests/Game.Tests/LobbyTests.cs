@@ -84,8 +84,9 @@ public class LobbyTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            // The back key's action (CUIManager.Update calls it on Escape while no connecting box shows).
-            Singleton<CUIManager>.Instance.UndoLastWindow();
+            // The back key waits while the lobby's requests show the connecting box.
+            HostRun.RunUntil(() => Object.FindObjectOfType<UILoadingBox>() == null);
+            run.Commands.Execute("key Escape");
             HostRun.Frames(10);
             Assert.Contains("Text \"Quit the game?\"", run.Screen());
 

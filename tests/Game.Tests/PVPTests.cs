@@ -129,8 +129,6 @@ public class PVPTests
             Assert.Equal(1025, Singleton<MainPlayer>.Instance.FormationPVPInfor.Score);
             run.Tap(reward.name + "/OKBtn");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
-            // The player outlives the run here: the next test's player has no lineups yet.
-            Singleton<MainPlayer>.Instance.FormationPVPInfor = new FormationPVPManager();
         }
     }
 

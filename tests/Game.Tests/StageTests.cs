@@ -93,8 +93,7 @@ public class StageTests
             run.Tap("RewardDialog/CloseButton");
             run.Tap("StarReward/Box2");
             run.Tap("RewardDialog/Button");
-            HostRun.Frames(10);
-            Assert.True(Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 2));
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 2));
             Assert.Equal(70, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
 
             // The elite stage has its own chests (StarReward's row): at none of its stars, none is claimed.

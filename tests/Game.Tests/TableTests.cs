@@ -84,16 +84,18 @@ public class TableTests
     public void The_language_setting_picks_english_off_device_and_the_texts_follow_the_language()
     {
         Engine.Reset();
+        // Main's start loads the shipped texts, so it starts before the test's table is set.
+        Main main = Singleton<Main>.Instance;
         LocalizationEx.SetResourceTable("Table/Localization/LocalString",
             "Table,zh-TW,en-US\nLS12,\u9023\u7dda\u5931\u6557,\"Connection failed\"\n");
         GUtTableKey2<string, string> languages = new GUtTableKey2<string, string>(string.Empty);
         languages.ParseText("Table,Locale,Language\nen,\"\",en-US\nzh,tw,zh-TW\n");
 
-        Singleton<Main>.Instance.AutoSwitchLanguageFrom(languages);
+        main.AutoSwitchLanguageFrom(languages);
         Assert.Equal("en-US", Localization.language);
         Assert.Equal("Connection failed", Localization.Get("LS12"));
 
-        Singleton<Main>.Instance.SwitchLanguage("fr-FR");
+        main.SwitchLanguage("fr-FR");
         Assert.Equal("\u9023\u7dda\u5931\u6557", Localization.Get("LS12"));
         Engine.Reset();
     }
