@@ -276,7 +276,7 @@ public class ArenaTests
             Assert.False(Singleton<MainPlayer>.Instance.IsRelicHint());
 
             // The button comes back after the level-up's animation; now the dust is too little.
-            HostRun.Frames(60);
+            HostRun.RunUntil(() => lvR.oneUPBtn.isEnabled);
             run.Tap("oneUPBtn");
             Assert.NotNull(Object.FindObjectOfType<UIRelicMatApproach>());
             Assert.Equal(2, relic.level);
