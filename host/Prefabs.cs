@@ -870,6 +870,7 @@ public static class Prefabs
         { (typeof(UIGuildRankIcon), "_buy_UI"), typeof(UIPanel) },
         { (typeof(HUDLevelOption), "PauseDialog"), typeof(HUDOptionDialog) },
         { (typeof(UIGuildMercenary), "_merceny_Prefab"), typeof(UIGuildMercenymy) },
+        { (typeof(UIGuildInstanceRank), "_no_People"), typeof(UIPanel) },
     };
 
     // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
@@ -890,6 +891,8 @@ public static class Prefabs
         { (typeof(UIGuildMercenaryList), "_grid"), ("_scrollview", typeof(UIGuildMercenaryHero), 2, 6) },
         { (typeof(UIBossReward), "wrapPlayer"), ("scrollview", typeof(UIBossRewardSlot), 3, 0) },
         { (typeof(UIGuildGiftDetail), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftAssignListItem), 3, 0) },
+        { (typeof(UIGuildItemLog), "_wrapcontent"), ("_scrollView", typeof(UIGuildInstanceItemList), 3, 0) },
+        { (typeof(UIGuildInstanceRank), "_wrapcontent"), ("_scrollview", typeof(UIGuildRankSlot), 4, 0) },
     };
 
     // Components whose parts stand under one of their own objects, by component: that object's field.

@@ -406,6 +406,70 @@ public class GuildTests
     }
 
     [Fact]
+    public void The_dungeons_gift_log_tells_how_each_gift_was_given()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            run.Tap("_teamfight_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
+            run.Tap("_assignLog_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildItemLog>() != null);
+            string log = run.Screen();
+            Assert.Contains("_type_Text \"" + Localization.Get("UI20744") + "\"", log);
+            Assert.Contains("_type_Text \"Given to member2\"", log);
+            // The assignment's Unix time in the local time, as month/day hour:minute.
+            Assert.Contains("_date_Text \"" + System.DateTimeOffset.FromUnixTimeSeconds(1797238800).LocalDateTime.ToString("MM'/'dd HH:mm") + "\"", log);
+        }
+    }
+
+    [Fact]
+    public void A_dungeons_ranking_lists_the_members_by_their_best_score()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            OpenGuildDungeon(run);
+            run.Tap("_rank_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildInstanceRank>() != null);
+            Assert.Contains("_name \"member2\"", run.Screen());
+            Assert.NotNull(GameObject.Find("UIGuildInstanceRank/_scrollview/_wrapcontent/0/_first"));
+            Assert.NotNull(GameObject.Find("UIGuildInstanceRank/_scrollview/_wrapcontent/1/_my_UI"));
+            Assert.Null(GameObject.Find("UIGuildInstanceRank/_no_People"));
+        }
+    }
+
+    [Fact]
+    public void A_cleared_dungeon_is_opened_again_for_guild_stamina()
+    {
+        // A copy of the stand-in whose guild has cleared its first dungeon (its points at BrokenNeedGrade).
+        string folder = HostRun.ServerCopy();
+        File.WriteAllText(Path.Combine(folder, "replies", "game", "guild", "getguildinstancelist.json"),
+            "[{\"State\": \"OK\"}, [{\"InstanceID\": 500101, \"StartTime\": 1797152400, \"InstancePoint\": 100, \"FirstEndTime\": 1797238800}], [{\"LevelID\": 500101, \"Count\": 0}]]");
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                CreateGuild(run);
+                run.Tap("_teamfight_Btn");
+                HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildnewInstance>() != null);
+                HostRun.Frames(2);
+                Assert.Contains("_scrollbar_Text \"" + Localization.Get("UI20738") + "\"", run.Screen());
+                run.Tap("_choice_Btn");
+                HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
+                HostRun.Frames(2);
+                string list = run.Screen();
+                Assert.Contains("_scrollbar_Text \"0/100\"", list);
+                Assert.Contains("_goTo_Btn [button]", list);
+                Assert.DoesNotContain("_choice_Btn", list);
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void The_leader_assigns_a_dungeon_gift_to_the_queued_member_once_a_day()
     {
         using (HostRun run = HostRun.InLobby())
