@@ -33,6 +33,8 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
+        // The arena's rules, which UIPVP opens at this path.
+        { "UILocal/Prefabs/PVP/PVPExplain", typeof(UIPVPExplain) },
         { "UILocal/Prefabs/UIMineTeamSingle", typeof(UITeam) },
         { "UILocal/Prefabs/UIMineWorldTeam", typeof(UITeam) },
         { "UILocal/HUD/HUD_HPBar", typeof(HUDHPBarSprite) },

@@ -50,6 +50,24 @@ public class ArenaTests
     }
 
     [Fact]
+    public void The_arena_s_rules_show_the_best_and_current_rank_and_the_rank_s_rewards()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            run.Tap("RuluBtn");
+            UIPVPExplain rules = Object.FindObjectOfType<UIPVPExplain>();
+            Assert.Equal("150", rules.historyRanklb.text);
+            Assert.Equal("Your rank: 150", rules.nowRanklb.text);
+            string screen = run.Screen();
+            Assert.True(screen.IndexOf("Name \"Iron Chip\"") < screen.IndexOf("Name \"Stamina Potion\""));
+            run.Tap("ColseBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVPExplain>() == null);
+        }
+    }
+
+    [Fact]
     public void A_challenge_with_no_count_left_offers_the_vip_count_instead()
     {
         using (HostRun run = HostRun.InLobby())
