@@ -42,6 +42,10 @@ public static class Prefabs
         { "UILocal/HUD/HUD_TargetRadarSprite", typeof(UISprite) },
         { "UILocal/HUD/HUD_ChestRadarSprite", typeof(UISprite) },
         { "UILocal/Prefabs/WindowDialog2", typeof(WindowDialog) },
+        // The level gifts' windows at the paths that their openers name (UILimitGift, PlayerLevelGift).
+        { "UILocal/Prefabs/UILevelGiftNew", typeof(UILevelGift) },
+        { "UILocal/Prefabs/UILevelGiftNew2", typeof(UILevelGift) },
+        { "UILocal/Prefabs/UILimitGiftNew", typeof(UILimitGift) },
         { "UILocal/SFX/sfx_diamondReward", typeof(UIPanel) },
         { "UILocal/SFX/sfx_copperrReward", typeof(UIPanel) },
         { "UILocal/Prefabs/Gacha/summon_sliver", typeof(Animation) },
@@ -246,6 +250,8 @@ public static class Prefabs
                 Under(free._search_UI, free._search_Search_Btn, free._search_GuildID, free._search_Input, free._search_Result.transform);
             }
         },
+        { "UILocal/Prefabs/UILimitGift", LimitGifts },
+        { "UILocal/Prefabs/UILimitGiftNew", LimitGifts },
         { "UILocal/Prefabs/Shop/UIGift", go =>
             {
                 // The gift list is a vertical wrap in the scroll view (indices 0 down) whose ten cells are the
@@ -1062,6 +1068,21 @@ public static class Prefabs
             }
         }
         return go;
+    }
+
+    // The limit gifts' list: a horizontal wrap in the scroll view of three cells (a screen of them), each holding
+    // the gift block that the window finds by name.
+    private static void LimitGifts(GameObject go)
+    {
+        UILimitGift gifts = go.GetComponent<UILimitGift>();
+        gifts.WrapContent.transform.parent = gifts.scrollview.transform;
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject cell = Build(gifts.WrapContent.gameObject, "Cell" + i);
+            cell.transform.localPosition = new Vector3(i * gifts.WrapContent.itemSize, 0f, 0f);
+            // The locked gift's text waits hidden.
+            Build(cell, "UIBlock_Gift", typeof(UIBlock_Gift)).GetComponent<UIBlock_Gift>().m_Label_Limit.gameObject.SetActive(false);
+        }
     }
 
     // The clips a prefab's Animation (its own, else its child's) plays by name (blank: they end at once).

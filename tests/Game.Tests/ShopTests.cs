@@ -251,6 +251,43 @@ public class ShopTests
     }
 
     [Fact]
+    public void A_level_gift_whose_price_the_store_gives_is_listed_opens_its_window_and_its_buy_answers_unpaid()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            try
+            {
+                // The platform's store answers the price query (its plugin does so on a device; here the test).
+                AndroidStoreManger.Instance.QueryProducts();
+                AndroidStoreManger.Instance.QueryProductSuccess(Platforms.GooglePlay, "level_gift_1:US$4.99:US$@level_gift_2:US$9.99:US$");
+                MainPlayer player = Singleton<MainPlayer>.Instance;
+                uint gem = player.Gem;
+                // Gift 1 was bought before; gift 2, reached at login, is listed with its price.
+                run.Tap("MenuPanel/LevelGift");
+                HostRun.RunUntil(() => IsOpen(run, "UILimitGift"));
+                Assert.Contains("m_Lb_Name \"Level 30 Pack\"", run.Screen());
+                Assert.DoesNotContain("Level 10 Pack", run.Screen());
+                run.Tap("Cell0/UIBlock_Gift/m_Button");
+                HostRun.RunUntil(() => IsOpen(run, "UILevelGiftNew"));
+                UILevelGift window = UnityEngine.Object.FindObjectOfType<UILevelGift>();
+                Assert.Equal("$9.99", window.price.text);
+                Assert.Equal("Level 30 Pack", window.titleText.text);
+                // The store answers unpaid: nothing is granted and the gift stays on sale.
+                run.Tap("btn_buy");
+                HostRun.Frames(10);
+                Assert.Equal(gem, player.Gem);
+                Assert.False(player.PlayerLevelGiftData.LevelGiftRecord[2].isLimit);
+                Assert.False(IsOpen(run, "ItemRewardDialog"));
+            }
+            finally
+            {
+                AndroidStoreManger.Instance.ProductList = new List<AppStore.Product>();
+                AndroidStoreManger.Instance.firsttimeget = true;
+            }
+        }
+    }
+
+    [Fact]
     public void A_vip_draw_shows_the_hero_the_reply_gives_and_a_vip_level_without_the_legend_draw_service_is_refused_and_a_server_error_shows_its_text()
     {
         string folder = HostRun.ServerCopy();
