@@ -374,6 +374,19 @@ public static class Prefabs
                 Hide(rank._rankCopper, rank._rankSilver, rank._rankGold, rank._rankDiamond);
             }
         },
+        // The guild mode's cheer countdown, each ranking place's parts, the opponent's and the search's stand in the part
+        // that shows them.
+        { "UILocal/Prefabs/PVP/UIAramGuild", go =>
+            {
+                UIAramGuild guild = go.GetComponent<UIAramGuild>();
+                Under(guild._cheer_Time_UI, guild._cheer_Time);
+                Under(guild._get_Ranking1, guild._rank_Name1, guild._rank_Point1, guild._guild_Icon1, guild._player_Icon1);
+                Under(guild._get_Ranking2, guild._rank_Name2, guild._rank_Point2, guild._guild_Icon2, guild._player_Icon2);
+                Under(guild._get_Ranking3, guild._rank_Name3, guild._rank_Point3, guild._guild_Icon3, guild._player_Icon3);
+                Under(guild._enemy_UI, guild._enemy_Level_Text, guild._enemy_Icon);
+                Under(guild._onSearchUI, guild._CanCel_Fight_Btn);
+            }
+        },
         // The story's level cell: SettingsUI shows the part of the level's state, SetNormal (an open level) only _Normal_UI.
         { "UILocal/Prefabs/PVP/UIAramStoryMode", go =>
             {
@@ -504,6 +517,8 @@ public static class Prefabs
                     m._manager_SortBattleBtn_Text, m._manager_Manager_UI.transform, m._manager_scrollview);
                 // The member list culls nothing, as the home's: its filling hides the rows past the list.
                 m._manager_grid.cullContent = false;
+                // The running cheer's countdown and its button to extend it stand in the part shown in the buy button's place.
+                Under(m._cheer_Time_UI, m._keep_Cheer_Btn, m._cheer_Time_Text);
             }
         },
         // The gift list's, the members' and the hero cards' wraps cull nothing: their filling hides the cells past the list.

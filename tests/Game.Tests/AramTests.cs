@@ -52,6 +52,34 @@ public class AramTests
     }
 
     [Fact]
+    public void A_guild_aram_fight_is_entered_in_a_guild_and_its_result_sent()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/AramGuild");
+            Assert.Contains("Label \"" + Localization.Get("UI20722") + "\"", run.Screen());
+            GuildTests.CreateGuild(run);
+            run.Tap("BackButton");
+            HostRun.Frames(30);
+            run.Tap("MenuPanel/AramGuild");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramGuild>() != null);
+            Assert.Contains("_my_Point \"Points: 100\"", run.Screen());
+            run.Tap("_choice1/m_ChoiceBtn");
+            PutInTeam(run, 5, 10101);
+            PutInTeam(run, 5, 10201);
+            run.Tap("FightButton");
+            // The search sends arena/enterGuildAram, the fight is the ranked one's, its end arena/clearGuildAram.
+            run.Tap("_Enter_Fight_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null && Object.FindObjectOfType<ItemRewardDialog>() != null);
+            Assert.Equal(2, Singleton<BattleInfo>.Instance._aramType);
+            Assert.Equal(Singleton<BattleInfo>.Instance.pvptype == BattleInfo.PVPtype.win ? "+20" : "-10", Object.FindObjectOfType<UIARAMResult>().m_Score.text);
+            run.Tap("ItemRewardDialog/OKBtn");
+            run.Tap("m_CloseButton");
+            HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+        }
+    }
+
+    [Fact]
     public void An_aram_story_level_is_fought_on_the_ai_to_the_score_of_its_fight()
     {
         using (HostRun run = HostRun.InLobby())

@@ -15,7 +15,7 @@ public class GuildTests
     }
 
     // Creates the stand-in's guild and waits for its home (UIGuild).
-    private static void CreateGuild(HostRun run)
+    internal static void CreateGuild(HostRun run)
     {
         OpenGuildList(run);
         run.Tap("_create_Btn");
@@ -246,6 +246,32 @@ public class GuildTests
             HostRun.Frames(2);
             UIGuildMember own = System.Array.Find(Object.FindObjectsOfType<UIGuildMember>(), m => m._accountid == Singleton<MainPlayer>.Instance.AccountID);
             Assert.False(own.God_Btn_Label.gameObject.activeInHierarchy);
+        }
+    }
+
+    [Fact]
+    public void The_guild_cheer_is_bought_for_gems_then_its_countdown_offers_to_keep_it_going()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            run.Tap("UIGuild/_manager_Btn");
+            Assert.DoesNotContain("_keep_Cheer_Btn", run.Screen());
+            run.Tap("_cheer_Btn");
+            Assert.Contains("Text \"Cheer the guild for 50 gems? Every member's power rises by 10%.\"", run.Screen());
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2450 && Object.FindObjectOfType<WindowDialog>() == null);
+            string screen = run.Screen();
+            Assert.DoesNotContain("_cheer_Btn", screen);
+            Assert.Matches("_keep_Cheer_Btn \\[button\\]\\s+_cheer_Time_Text \"00:59:5\\d\"", screen);
+            // Keeping it going adds its hours to the running cheer; without the gems it offers the gem store.
+            run.Tap("_keep_Cheer_Btn");
+            run.Tap("OKBtn");
+            HostRun.RunUntil(() => run.Screen().Contains("_cheer_Time_Text \"01:59:5"));
+            Singleton<MainPlayer>.Instance.Gem = 49;
+            run.Tap("_keep_Cheer_Btn");
+            run.Tap("OKBtn");
+            Assert.Contains("Text \"" + Localization.Get("UI3002") + "\"", run.Screen());
         }
     }
 
