@@ -136,6 +136,30 @@ public static class Prefabs
                 }
             }
         },
+        { "UILocal/Prefabs/Relic/UIRuneOnRune", go =>
+            {
+                // Each rune block's rune (its slot, name, attribute rows and button) stands in its board, which an empty block hides.
+                UIRuneOnRune rune = go.GetComponent<UIRuneOnRune>();
+                foreach (UIBlock_Rune block in new[] { rune.m_LeftTop, rune.m_LeftDown })
+                {
+                    foreach (Component part in new Component[] { block.m_MainItem, block.m_LbItemName, block.m_Btn }.Concat(block.m_LbItemAttr))
+                    {
+                        part.transform.parent = block.broad.transform;
+                    }
+                }
+                // The slot's rune list: rows of four item slot buttons, two rows.
+                for (int i = 0; i < 2; i++)
+                {
+                    GameObject row = Build(rune.RightScroll.r_Wrap.gameObject, i.ToString(), typeof(RelicWrapSlot));
+                    List<ItemSlot> cells = row.GetComponent<RelicWrapSlot>().Relics;
+                    while (cells.Count < 4)
+                    {
+                        cells.Add(Build(row, "Relics" + cells.Count, typeof(ItemSlot)).GetComponent<ItemSlot>());
+                    }
+                    cells.ForEach(slot => Fill(slot.gameObject, slot.gameObject.AddComponent<UIButton>()));
+                }
+            }
+        },
         { "UILocal/Prefabs/Runes/UIRunesWorldWar", go =>
             {
                 // Each world mine's four state panels (the second with its time label), its take, and its
@@ -790,6 +814,7 @@ public static class Prefabs
         { "HUDPlayerRewards.qualityLevel", 2 },
         { "UIRelic.relicList", 8 }, { "UIRelic.HintList", 8 },
         { "UIRelicOnRune._RelicSlot", 9 }, { "RelicWrapSlot.Relics", 3 }, { "UIRelicOnRune.Sp_slotlock", 4 }, { "UIRelicOnRune.Lb_slotlock", 4 }, { "UIRelicOnRune.Btn_Menu", 4 }, { "UIRelicOnRune.Lb_RelicAttr", 6 },
+        { "UIBlock_Rune.m_LbItemAttr", 4 },
         { "UIRunesWorldWar.worldMineObject", 3 }, { "UIRunesWorldWar.mineButton", 3 },
         { "UIRunesWorldWar.mineButtonLabel", 3 }, { "UIRunesWorldWar.mineButtonSprite", 3 },
         { "UIRunesWorldWar.mineStoneTexture", 3 }, { "UIRunesWorldWar.teamGrid", 3 },
@@ -815,6 +840,8 @@ public static class Prefabs
         typeof(UIHeroTeamPower), typeof(UIInfiniteScrollBar), typeof(UIHeroDataCard), typeof(UIHeroDataDetail), typeof(UIHeroDataGem),
         typeof(UIHeroDataFetter), typeof(UIHeroApproach), typeof(UILevel), typeof(ItemSlot), typeof(HeadIcon), typeof(UIBlock_Store), typeof(UIBlock_Ranking), typeof(ChainUISpriteLabel), typeof(UIAramChoiceHero),
         typeof(ChessBoardChoiceSlot), typeof(ChessAttrObject), typeof(UIHeroIcon), typeof(HeroExpGridCtrl), typeof(UIBlock_HeroExp), typeof(UIEquipment), typeof(UIGuildTalkSlot), typeof(RelicSlot), typeof(UIRelicSlot), typeof(UIRelicEquipR),
+        // The rune window's two rune blocks.
+        typeof(UIBlock_Rune),
         // The fight HUD's dialogue box (HUDGameUI.pUILive2D), which the tutorial's talks fill.
         typeof(UIAVG),
         // The guild dungeon's round banner in the fight HUD.

@@ -396,6 +396,88 @@ public class ArenaTests
     }
 
     [Fact]
+    public void Equipping_all_runes_puts_a_rune_of_each_slot_s_type_in_it_with_its_attack_and_power()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Relic relic = player.relicRecord.record[1];
+            int power = player.relicRecord.getPower(relic, HeroData.EMainAttr.None);
+            run.Tap("MenuPanel/Rune");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
+
+            // relic/runeequipall: the first slot (RelicList's Rune1 of item 80001, type 101) takes a rune 81001 from
+            // the bag; the bag holds no rune of the other slots' types.
+            run.Tap("Btn_FullSlot");
+            HostRun.RunUntil(() => relic.Slot[0] == 81001);
+            Assert.Equal(new[] { 81001, 0, 0, 0 }, relic.Slot);
+            Assert.Equal(6, player.GetItemAmountByID(81001));
+            UIRelicOnRune window = Object.FindObjectOfType<UIRelicOnRune>();
+            Assert.Equal("LV: 1", window.Lb_slotlock[0].text);
+            Assert.Equal("[FFE300]Attack[-][FFFFFF]1[-] ", window.Lb_RelicAttr[0].text);
+            Assert.Equal(power + 1, player.relicRecord.getPower(relic, HeroData.EMainAttr.None));
+        }
+    }
+
+    [Fact]
+    public void A_rune_in_a_slot_shows_in_the_slot_s_window_and_its_unequip_gives_it_back()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Relic relic = player.relicRecord.record[1];
+            run.Tap("MenuPanel/Rune");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
+            run.Tap("Btn_FullSlot");
+            HostRun.RunUntil(() => relic.Slot[0] == 81001);
+
+            run.Tap("_RelicSlot0");
+            UIRuneOnRune window = Object.FindObjectOfType<UIRuneOnRune>();
+            Assert.Equal(new Item(81001, 1).Name, window.m_LeftTop.m_LbItemName.text);
+            Assert.Equal("[FFE300]Attack[-] +[FFFFFF]1[-] ", window.m_LeftTop.m_LbItemAttr[0].text);
+            // relic/runeunequip (the block's button, wired at its start) empties the slot and gives the rune back; the
+            // window closes.
+            HostRun.Frames(5);
+            run.Tap("m_LeftTop/broad/m_Btn");
+            HostRun.RunUntil(() => relic.Slot[0] == 0);
+            Assert.Equal(7, player.GetItemAmountByID(81001));
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRuneOnRune>() == null);
+        }
+    }
+
+    [Fact]
+    public void A_slot_s_rune_switches_for_the_rune_picked_from_its_list()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Relic relic = player.relicRecord.record[1];
+            run.Tap("MenuPanel/Rune");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
+            run.Tap("Btn_FullSlot");
+            HostRun.RunUntil(() => relic.Slot[0] == 81001);
+            run.Tap("Btn_CombineAll");
+            HostRun.RunUntil(() => player.GetItemAmountByID(81002) == 2);
+
+            // Nothing picked: the switch asks for a rune and sends nothing.
+            run.Tap("_RelicSlot0");
+            run.Tap("UIRuneOnRune/Btn_Switch");
+            Assert.Equal(Localization.Get("UI40007"), Object.FindObjectOfType<WindowDialog>().Text.text);
+            run.Tap("WindowDialog/OKBtn");
+            // The slot's list holds the runes of its type: 81002 first, beside the slot's rune with the difference.
+            run.Tap("UIRuneOnRune/RightScroll/r_Wrap/0/Relics0");
+            UIRuneOnRune window = Object.FindObjectOfType<UIRuneOnRune>();
+            Assert.Equal(new Item(81002, 1).Name, window.m_LeftDown.m_LbItemName.text);
+            Assert.Equal(" [00FF00]+2", window.m_LeftDown.m_LbItemAttr[2].text);
+            // relic/runeswitch: 81002 goes in, the slot's 81001 back to the bag.
+            run.Tap("UIRuneOnRune/Btn_Switch");
+            HostRun.RunUntil(() => relic.Slot[0] == 81002);
+            Assert.Equal(1, player.GetItemAmountByID(81002));
+            Assert.Equal(1, player.GetItemAmountByID(81001));
+        }
+    }
+
+    [Fact]
     public void An_aram_level_s_scores_go_to_fighters_of_the_two_camps_only()
     {
         using (HostRun run = HostRun.InLobby())
