@@ -920,6 +920,10 @@ public static class Prefabs
         // The relic panels' break parts stand in the break view, which each panel hides in its normal view.
         { typeof(UIRelicLvR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid", "newMaxBreak" }) } },
         { typeof(UIRelicStarR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid" }) } },
+        // A formation chest's rank, price and time stand in the states that show them; the chest window's buttons in their panels.
+        { typeof(FormationGiftSlot), new[] { ("Unlock_UI", new[] { "Rank_Text" }), ("Open_UI", new[] { "Cost_Text" }), ("Bot_UI", new[] { "Bot_Text" }) } },
+        { typeof(UIFormationPVPGiftDetail), new[] { ("Start_UI", new[] { "StartMain_Btn", "StartMainBtn_Text" }), ("Open_UI", new[] { "OpenMain_Btn", "OpenTime_Text", "OpenCost_Text" }),
+            ("Lock_UI", new[] { "LockMain_Btn", "LockCost_Text" }) } },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with

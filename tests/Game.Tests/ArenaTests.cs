@@ -112,6 +112,49 @@ public class ArenaTests
     }
 
     [Fact]
+    public void A_formation_chest_won_is_started_and_opened_for_gems_or_when_its_time_is_up()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // A fight's clear (arena/clearformationpvp) gives a chest of the group (2) in the first place.
+            FormationPVPManager pvp = Singleton<MainPlayer>.Instance.FormationPVPInfor;
+            Singleton<BattleInfo>.Instance.ClearFormationPVP(BattleInfo.PVPtype.win);
+            HostRun.RunUntil(() => pvp.GetGiftData(1) != null);
+            run.Tap("MenuPanel/FormationPVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIFormationPVP>() != null);
+            FormationGiftSlot slot = Object.FindObjectOfType<UIFormationPVP>().Gifts[0];
+            Assert.Equal("Opens every 3h", slot.Bot_Text.text);
+            // Its start (arena/unlockformationgift) counts down its 3 hours, which may be paid at 12 gems an hour.
+            run.Tap("Gifts0/Main_Btn");
+            Assert.Equal("Silver Chest", Object.FindObjectOfType<UIFormationPVPGiftDetail>().Gift_Name.text);
+            run.Tap("StartMain_Btn");
+            HostRun.RunUntil(() => pvp.CheckGiftIsOpenING() && slot.Cost_Text.text == "36" && Object.FindObjectOfType<UIFormationPVPGiftDetail>() == null);
+            run.Tap("Gifts0/Main_Btn");
+            run.Tap("LockMain_Btn");
+            HostRun.Frames(10);
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            run.Tap("ItemRewardDialog/OKBtn");
+            Assert.Null(pvp.GetGiftData(1));
+            Assert.Equal(2964u, Singleton<MainPlayer>.Instance.Gem);
+
+            // A chest whose time is up opens with its own button (arena/openformationgift).
+            run.Tap("UIFormationPVP/CloseBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIFormationPVP>() == null);
+            Singleton<BattleInfo>.Instance.ClearFormationPVP(BattleInfo.PVPtype.win);
+            HostRun.RunUntil(() => pvp.GetGiftData(1) != null);
+            pvp.SetGiftUnlock(1, Singleton<Main>.Instance.ServerTime);
+            int chips = Singleton<MainPlayer>.Instance.GetItemAmountByID("60001");
+            run.Tap("MenuPanel/FormationPVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIFormationPVP>() != null);
+            Assert.Equal("Open", Object.FindObjectOfType<UIFormationPVP>().Gifts[0].Bot_Text.text);
+            run.Tap("Gifts0/Main_Btn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(chips + 3, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+        }
+    }
+
+    [Fact]
     public void The_aram_choice_shows_the_ranked_mode_whose_fight_wants_a_hero_and_enters_the_battle()
     {
         using (HostRun run = HostRun.InLobby())
@@ -252,6 +295,29 @@ public class ArenaTests
             HostRun.RunUntil(() => Application.loadedLevelName == "FightingScene");
             Assert.Equal(Game.BattleType.Mine, Singleton<BattleInfo>.Instance.BattleType);
             Assert.Equal(38, Singleton<BattleInfo>.Instance._enemyLevel);
+        }
+    }
+
+    [Fact]
+    public void An_empty_world_mine_is_taken_and_dug_for_its_team_s_mine_time()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/RuneFight");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
+            run.Tap("mineButton1");
+            HostRun.Frames(2);
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            // The mine taken (mine/getemptymine) digs for the Knight's MineTime, so nothing much is dug yet.
+            MineManager mines = Singleton<MainPlayer>.Instance.mineManager;
+            HostRun.RunUntil(() => mines.m_MineWorld[2].m_bUsing);
+            MineWorld mine = mines.m_MineWorld[2];
+            Assert.Equal(3409, mine.MineTime(mine.TeamPower()));
+            Assert.InRange(mine.MineTimeCountDown(), 3400, 3409);
+            HostRun.RunUntil(() => Object.FindObjectOfType<UITeam>() == null);
+            run.Tap("topBtn1");
+            Assert.InRange(int.Parse(Object.FindObjectOfType<UIRunesWorldWarReward>().worldCoinLabel[1].text), 0, 60);
         }
     }
 

@@ -257,7 +257,7 @@ public class SpecialInstanceTests
     }
 
     [Fact]
-    public void A_returning_player_takes_the_trace_back_gift_once_and_its_bundle_needs_the_gems()
+    public void A_returning_player_takes_the_trace_back_gift_once_and_buys_its_bundle_with_the_gems()
     {
         using (HostRun run = HostRun.InLobby())
         {
@@ -274,16 +274,45 @@ public class SpecialInstanceTests
             Assert.True(Singleton<MainPlayer>.Instance.traceBackReceive);
             run.Tap("ItemRewardDialog/OKBtn");
             Assert.Equal("x60", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
+            // Short of the bundle's 2000 gems the buy sends nothing; with them it is bought (player/tracebackbuy).
+            Singleton<MainPlayer>.Instance.Gem = 1999;
             run.Tap("m_RewardBuyButton");
             Assert.Contains("Text \"Not enough gems\"", run.Screen());
             Assert.False(Singleton<MainPlayer>.Instance.traceBackBuy);
+            HostRun.Frames(10);
+            run.Tap("WindowDialog/CancelBtn");
+            Singleton<MainPlayer>.Instance.Gem = 3000;
+            run.Tap("m_RewardBuyButton");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.traceBackBuy);
+            Assert.Equal(1000u, Singleton<MainPlayer>.Instance.Gem);
+            Assert.Equal(before + 90, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
+            Assert.Equal("Bought", Label("m_RewardBuyButtonLabel"));
+        }
+    }
 
-            // The login and charge tabs list their quests.
-            run.Tap("Tab1");
-            Assert.NotNull(GameObject.Find("m_QuestWrap/Row0"));
-            Assert.Null(GameObject.Find("m_RewardBuy"));
-            run.Tap("Tab2");
-            Assert.Equal("(0/0)", Label("m_QuestWrap/Row0/Progress"));
+    [Fact]
+    public void The_trace_back_s_login_and_top_up_rewards_are_claimed_once()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("TraceBackButton");
+            HostRun.Frames(3);
+            int before = Singleton<MainPlayer>.Instance.GetItemAmountByID("50001");
+            // The login tab's reward is claimable (the login's record); the top-up tab's is reached by the 50 topped up since.
+            foreach (string tab in new[] { "Tab1", "Tab2" })
+            {
+                run.Tap(tab);
+                Assert.Null(GameObject.Find("m_RewardBuy"));
+                run.Tap("m_QuestWrap/Row0/Button");
+                HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+                Assert.Equal("Claimed", Label("m_QuestWrap/Row0/State"));
+                Assert.Null(GameObject.Find("m_QuestWrap/Row0/Button"));
+                run.Tap("ItemRewardDialog/OKBtn");
+                HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") == null);
+            }
+            Assert.Equal("Top up 50", Label("m_QuestWrap/Row0/Name"));
+            Assert.Equal("(50/50)", Label("m_QuestWrap/Row0/Progress"));
+            Assert.Equal(before + 2, Singleton<MainPlayer>.Instance.GetItemAmountByID("50001"));
         }
     }
 
