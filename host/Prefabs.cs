@@ -204,12 +204,13 @@ public static class Prefabs
         },
         { "UILocal/Prefabs/Battle/UIEndlessInstance", go =>
             {
-                // The endless levels are a vertical wrap (indices 0 down) in the scroll view, four rows.
+                // The endless levels are a vertical wrap (indices 0 down) in the scroll view, six rows: the list's two
+                // end rows and its four levels.
                 UIEndlessInstance endless = go.GetComponent<UIEndlessInstance>();
                 endless._scrollview.movement = UIScrollView.Movement.Vertical;
                 endless._scrollview.gameObject.AddComponent<UIPanel>();
                 endless._grid.transform.parent = endless._scrollview.transform;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < 6; i++)
                 {
                     GameObject cell = Build(endless._grid.gameObject, "Cell" + i, typeof(EndlessInstanceSlot));
                     cell.transform.localPosition = new Vector3(0f, -i * endless._grid.itemSize, 0f);
@@ -223,6 +224,21 @@ public static class Prefabs
                         }
                     }
                 }
+                Clip(endless._scrollview, endless._grid, 6);
+                // The chests' panel holds its chests, their prices and texts.
+                Under(endless.reward_UI, endless._reward1_Btn, endless._reward2_Btn, endless._reward3_Btn, endless._reward_confirm_Btn,
+                    endless._normal_Text, endless._sliver_Text, endless._gold_Text, endless._reward_rule_Text, endless._reward_score);
+                Under(endless.reward_UI, endless._normalreward_up.transform, endless._normalreward_open.transform, endless._sliverreward_up.transform,
+                    endless._sliverreward_open.transform, endless._goldreward_up.transform, endless._goldreward_open.transform);
+            }
+        },
+        { "UILocal/Prefabs/Battle/UIEndlessReward", go =>
+            {
+                // Each of the top three's places holds its guild's name, points, icon and frame.
+                UIEndlessReward rank = go.GetComponent<UIEndlessReward>();
+                Under(rank._rankui1, rank._rank_Name1, rank._rank_Point1, rank._guild_Icon1, rank._guild_Frame1);
+                Under(rank._rankui2, rank._rank_Name2, rank._rank_Point2, rank._guild_Icon2, rank._guild_Frame2);
+                Under(rank._rankui3, rank._rank_Name3, rank._rank_Point3, rank._guild_Icon3, rank._guild_Frame3);
             }
         },
         { "UILocal/Prefabs/Guild/UIGuildFree", go =>

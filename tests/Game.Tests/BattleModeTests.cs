@@ -165,15 +165,15 @@ public class BattleModeTests
         using (HostRun run = HostRun.InLobby())
         {
             run.Tap("MenuPanel/Endless");
-            HostRun.RunUntil(() => GameObject.Find("Cell0/_data_UI/main_Btn") != null);
+            HostRun.RunUntil(() => GameObject.Find("Cell1/_data_UI/main_Btn") != null);
             HostRun.Frames(60);
             // The list's end row (its cap) shows no level of its own: each level stands once.
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Screen(), "level_Text \"Level 1\""));
             // A level past the next one is refused.
-            run.Tap("Cell1/_data_UI/main_Btn");
+            run.Tap("Cell2/_data_UI/main_Btn");
             Assert.Contains("Label \"" + Localization.Get("UI250006") + "\"", run.Screen());
 
-            run.Tap("Cell0/_data_UI/main_Btn");
+            run.Tap("Cell1/_data_UI/main_Btn");
             run.Tap("FightButton");
             TELRIRELMainController main = Fight();
             Assert.IsType<FightingBehavior.Unlimited>(main.manager);
@@ -184,10 +184,10 @@ public class BattleModeTests
             Assert.Equal(0, Singleton<MainPlayer>.Instance.bestendlesslevel);
             BackToLobby(run, reward);
 
-            // Level 2 is next.
+            // Level 2, a reward floor, is next.
             run.Tap("MenuPanel/Endless");
-            HostRun.RunUntil(() => GameObject.Find("Cell1/_data_UI/enterFight") != null);
-            Assert.Equal("Level 2", GameObject.Find("Cell1/_data_UI/level_Text").GetComponent<UILabel>().text);
+            HostRun.RunUntil(() => GameObject.Find("Cell2/_data_UI/getReward") != null);
+            Assert.Equal("Level 2", GameObject.Find("Cell2/_data_UI/level_Text").GetComponent<UILabel>().text);
         }
     }
 
@@ -197,13 +197,13 @@ public class BattleModeTests
         using (HostRun run = HostRun.InLobby())
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
-            player.endlessLevel = 1;
+            player.endlessLevel = 2;
             player.bestendlesslevel = 0;
             Enter(800102);
             run.Tap("AutoBtn");
             UIBattleReward reward = Reward();
-            Assert.Equal("2", reward.ScoreLabel.text);
-            Assert.Equal(2, player.bestendlesslevel);
+            Assert.Equal("3", reward.ScoreLabel.text);
+            Assert.Equal(3, player.bestendlesslevel);
         }
     }
 
@@ -213,16 +213,16 @@ public class BattleModeTests
         using (HostRun run = HostRun.InLobby())
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
-            player.endlessLevel = 2;
-            player.bestendlesslevel = 2;
-            // Level 3's Ogre fells a team that it beats: the run is lost, left (fighting/leaveinstance) without a reward.
+            player.endlessLevel = 3;
+            player.bestendlesslevel = 3;
+            // Level 4's Ogre fells a team that it beats: the run is lost, left (fighting/leaveinstance) without a reward.
             DeadTests.TakeOutHero10101();
             TELRIRELMainController main = Enter(800103);
             run.Tap("AutoBtn");
             HostRun.RunUntil(() => main.manager.eResult == FightingBehavior.Manager.EResult.Lose);
             Assert.True(main.IsAllPlayersDead);
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
-            Assert.Equal(2, player.endlessLevel);
+            Assert.Equal(3, player.endlessLevel);
         }
     }
 
@@ -231,10 +231,10 @@ public class BattleModeTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            // As after fighting levels 1 and 2; a reset is bought, then used: back at level 0.
+            // As after the record level 3; a reset is bought, then used: back at level 0.
             MainPlayer player = Singleton<MainPlayer>.Instance;
-            player.endlessLevel = 2;
-            player.bestendlesslevel = 2;
+            player.endlessLevel = 3;
+            player.bestendlesslevel = 3;
             uint gem = player.Gem;
             run.Tap("MenuPanel/Endless");
             HostRun.RunUntil(() => GameObject.Find("_fast_Btn") != null);
@@ -251,14 +251,68 @@ public class BattleModeTests
             HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);
             run.Tap("WindowDialog/OKBtn");
             HostRun.Frames(5);
-            run.Tap("_reward1_Btn");
+            // The silver chests of the reward floors up to the record (floor 2) cost their gems with the jump's.
+            Assert.Contains("_sliver_Text \"50\"", run.Screen());
+            run.Tap("_reward2_Btn");
             HostRun.Frames(5);
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() != null);
             run.Tap("ItemRewardDialog/OKBtn");
             HostRun.Frames(2);
+            Assert.Equal(3, player.endlessLevel);
+            Assert.Equal(gem + 40 - 50 - 50, player.Gem);
+        }
+    }
+
+    [Fact]
+    public void An_endless_reward_floor_gives_its_chest_and_counts_as_passed()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // As after level 1: level 2 is a reward floor (LevelID 0), its silver chest for gems.
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.endlessLevel = 1;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/Endless");
+            HostRun.RunUntil(() => GameObject.Find("Cell2/_data_UI/getReward") != null);
+            HostRun.Frames(10);
+            run.Tap("Cell2/_data_UI/main_Btn");
+            run.Tap("_reward2_Btn");
+            HostRun.Frames(5);
+            Assert.Contains("Text \"" + Localization.Get("UI250010").Replace("%gem", "50") + "\"", run.Screen());
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<ItemRewardDialog>() != null);
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.RunUntil(() => GameObject.Find("Cell3/_data_UI/enterFight") != null);
             Assert.Equal(2, player.endlessLevel);
-            Assert.Equal(gem + 40 - 50, player.Gem);
+            Assert.Equal(gem - 50, player.Gem);
+            Assert.NotNull(GameObject.Find("Cell2/_data_UI/clearText"));
+        }
+    }
+
+    [Fact]
+    public void The_endless_ranking_shows_the_top_three_guilds_and_the_players_guild()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Endless");
+            HostRun.RunUntil(() => GameObject.Find("Cell1/_data_UI/enterFight") != null);
+            HostRun.Frames(10);
+            // Outside a guild the ranking is not asked for.
+            run.Tap("_reward_Btn");
+            Assert.Contains("Label \"" + Localization.Get("UI250031") + "\"", run.Screen());
+            // In the stand-in's guild Knights, as creating it (GuildTests) makes the player.
+            Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.guildid = 1001;
+            run.Tap("_reward_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIEndlessReward>() != null);
+            HostRun.Frames(2);
+            string screen = run.Screen();
+            Assert.Contains("_rank_Name1 \"Dragons\"", screen);
+            Assert.Contains("_rank_Point3 \"Points: 600\"", screen);
+            Assert.Contains("_guild_rank \"4\"", screen);
+            Assert.Contains("_guild_score \"300\"", screen);
+            Assert.Contains("_my_score \"30\"", screen);
+            Assert.Contains("_closetime_Text \"Ends in 2d 3h", screen);
         }
     }
 
