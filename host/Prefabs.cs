@@ -152,6 +152,8 @@ public static class Prefabs
                         }
                     }
                     war.worldMineObject[i].AddComponent<Animation>();
+                    // A mine's label stands on its button, which hides on the player's own mine.
+                    war.mineButtonLabel[i].transform.parent = war.mineButton[i].transform;
                     for (int icon = 0; icon < 3; icon++)
                     {
                         Build(war.teamGrid[i], "HeroIcon" + icon, typeof(UIHeroIcon));
@@ -740,9 +742,15 @@ public static class Prefabs
         }
         // The sub window's parts stand in its panel, which shows them while it is out.
         foreach (string part in new[] { "SubItemIcons0", "SubItemIcons1", "SubItemIcons2", "SubItemIcons3", "SubArrow0", "SubArrow1", "SubArrow2", "SubItemName",
-            "SubCombineButton", "SubCombineLabel", "SubBackButton", "ApproachObj", "UIApproach", "CombineObj", "ItemMaterial", "Grid", "MainIcon", "MainFrame", "MainChip", "Line", "CombineCost" })
+            "SubCombineButton", "SubCombineLabel", "SubBackButton", "ApproachObj", "CombineObj", "ItemMaterial" })
         {
             children.Add(("SubPanel/" + part, null));
+        }
+        // The where-to-get rows stand in ApproachObj and the combine's parts in CombineObj, which the window switches.
+        children.Add(("SubPanel/ApproachObj/UIApproach", null));
+        foreach (string part in new[] { "Grid", "MainIcon", "MainFrame", "MainChip", "Line", "CombineCost" })
+        {
+            children.Add(("SubPanel/CombineObj/" + part, null));
         }
         return children.ToArray();
     }
@@ -917,6 +925,7 @@ public static class Prefabs
         { typeof(UIGuildGiftRequestChip), new[] { ("_detail_Btn", new[] { "_detail_Button_Text" }), ("_haveRequest_Btn", new[] { "_haveRequest_Button_Text" }),
             ("_notRequest_Btn", new[] { "_notRequest_Button_Text" }) } },
         { typeof(UIGuildMember), new[] { ("_god_Btn", new[] { "God_Btn_Label" }) } },
+        { typeof(UIHeroItem), new[] { ("EquipButton", new[] { "ButtonText" }) } },
         // The relic panels' break parts stand in the break view, which each panel hides in its normal view.
         { typeof(UIRelicLvR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid", "newMaxBreak" }) } },
         { typeof(UIRelicStarR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid" }) } },

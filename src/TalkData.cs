@@ -32,8 +32,7 @@ public class TalkData
 			AccountID = System.Convert.ToInt32(dict["AccountID"]);
 			Gift = System.Convert.ToInt32(dict["Gift"]);
 			Name = Singleton<MainPlayer>.Instance.GuildInformation.FindMemberName(AccountID);
-			// Times arrive as seconds added to the server time.
-			TalkTime = Singleton<Main>.Instance.ServerTime.AddSeconds(Convert.ToInt64(dict["BegTime"]));
+			TalkTime = GLib.GUtTime.UnixTimeToDateTime(Convert.ToInt64(dict["BegTime"]));
 			if (Singleton<MainPlayer>.Instance.TalkInformation.isNowGuildTalk)
 				State = Singleton<MainPlayer>.Instance.GuildInformation.FindmemberState(AccountID);
 			Icon = Singleton<MainPlayer>.Instance.GuildInformation.FindmemberIcon(AccountID);

@@ -256,6 +256,24 @@ public class ArenaTests
     }
 
     [Fact]
+    public void A_world_mine_occupied_hides_its_button_with_the_buttons_label()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/RuneFight");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
+            Assert.Contains("mineButtonLabel1 \"Occupy\"", run.Screen());
+            // The empty mine 2's team window (UIMineTeamSingle): a hero, then its button occupies it (mine/getemptymine).
+            run.Tap("mineButton1");
+            HostRun.Frames(2);
+            run.Tap("HeroGrid/Hero10101/m_Button");
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => !run.Screen().Contains("mineButton1"));
+            Assert.DoesNotContain("mineButtonLabel1", run.Screen());
+        }
+    }
+
+    [Fact]
     public void A_relic_levels_up_for_its_dust_and_without_it_shows_where_to_get_it()
     {
         using (HostRun run = HostRun.InLobby())

@@ -344,12 +344,19 @@ public class GuildTests
             Assert.Contains("_chipname", screen);
             Assert.Equal(Regex.Matches(screen, "_talk_UI").Count, Regex.Matches(screen, @"\b_text ").Count);
             Assert.Equal(Regex.Matches(screen, "_talk_UI").Count, Regex.Matches(screen, @"\b_time ").Count);
+            // The requests come first, at their own beg times (guild/setchip's Unix times, as the market reads them):
+            // member2's Mage Card at 2026-12-14 22:55 UTC, the first cell, showing its age.
+            Assert.Equal(1797288900, GLib.GUtTime.DataTimeToUnixTime(talk.TempTalkList[0].TalkTime));
+            Assert.Equal(1797296400, GLib.GUtTime.DataTimeToUnixTime(talk.TempTalkList[1].TalkTime));
+            System.TimeSpan ago = System.DateTime.Now - talk.TempTalkList[0].TalkTime;
+            Assert.Contains("_chiptime \"" + (ago.Days >= 1 ? ago.Days + "d" : ago.Hours + "h") + " ago\"", screen);
 
             HostRun.Frames(330);
             run.Type("_guildinput", "Hi all");
             run.Tap("_Guild_Talk_Btn");
             HostRun.RunUntil(() => talk.GuildTalkList.Count == 3);
-            Assert.Contains("_text \"Hi all\"", run.Screen());
+            // The line sent is the newest, last in the chat, below the three cells shown.
+            Assert.Equal("Hi all", talk.TempTalkList[talk.TempTalkList.Count - 1].TalkText);
         }
     }
 

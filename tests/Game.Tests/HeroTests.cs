@@ -54,6 +54,24 @@ public class HeroTests
     }
 
     [Fact]
+    public void A_worn_parts_row_shows_no_equip_button_nor_its_label()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            run.Tap("ShowEquipmentButton");
+            HostRun.Frames(10);
+            // The Knight wears the Bronze Part 1: its row hides EquipButton, with the label that stands on it.
+            string screen = run.Screen();
+            Assert.Contains("ItemPower \"Power 0\"", screen);
+            Assert.DoesNotMatch("EquipButton|ButtonText", screen);
+        }
+    }
+
+    [Fact]
     public void The_hero_detail_shows_the_card_gems_and_power_of_an_owned_hero()
     {
         using (HostRun run = HostRun.InLobby())
@@ -155,7 +173,7 @@ public class HeroTests
             run.Tap("m_MainButton");
             HostRun.Frames(30);
             // The sub window's one material row is the chips' copy; the cell it copies stays hidden.
-            Assert.Equal("[EDCFA0]50[EDCFA0]/2", GameObject.Find("SubPanel/Grid/ItemMaterial/Amount").GetComponent<UILabel>().text);
+            Assert.Equal("[EDCFA0]50[EDCFA0]/2", GameObject.Find("CombineObj/Grid/ItemMaterial/Amount").GetComponent<UILabel>().text);
             Assert.Null(GameObject.Find("SubPanel/ItemMaterial"));
             run.Tap("SubCombineButton");
             HostRun.RunUntil(() => player.GetItemAmountByID(30001) == 1);
@@ -169,6 +187,33 @@ public class HeroTests
             run.Tap("UIHeroEquip/CloseButton");
             HostRun.Frames(30);
             Assert.Null(Object.FindObjectOfType<UIHeroEquip>());
+        }
+    }
+
+    [Fact]
+    public void A_gems_material_shows_where_to_get_it_in_place_of_the_combine_and_the_gem_its_combine_again()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            Singleton<MainPlayer>.Instance.DeleteItem(30001, 5);
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            run.Tap("LoadEquipments0/Equipment/m_Button");
+            HostRun.Frames(10);
+            run.Tap("m_MainButton");
+            HostRun.Frames(30);
+            run.Tap("Grid/ItemMaterial");
+            HostRun.Frames(10);
+            string screen = run.Screen();
+            Assert.Contains("StageName \"1-1\"", screen);
+            Assert.DoesNotMatch("CombineCost|ItemMaterial", screen);
+            run.Tap("SubItemIcons0");
+            HostRun.Frames(10);
+            screen = run.Screen();
+            Assert.Contains("CombineCost \"Combine cost: 100\"", screen);
+            Assert.DoesNotContain("StageName \"1-1\"", screen);
         }
     }
 
