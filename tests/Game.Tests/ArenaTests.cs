@@ -317,12 +317,14 @@ public class ArenaTests
     }
 
     [Fact]
-    public void An_empty_world_mine_is_taken_and_dug_for_its_team_s_mine_time()
+    public void An_empty_world_mine_is_taken_hiding_its_button_and_dug_for_its_team_s_mine_time()
     {
         using (HostRun run = HostRun.InLobby())
         {
             run.Tap("MenuPanel/RuneFight");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
+            Assert.Contains("mineButtonLabel1 \"Occupy\"", run.Screen());
+            // The empty mine 2's team window (UIMineTeamSingle): a hero, then its button occupies it (mine/getemptymine).
             run.Tap("mineButton1");
             HostRun.Frames(2);
             run.Tap("HeroGrid/Hero10101/m_Button");
@@ -334,6 +336,8 @@ public class ArenaTests
             Assert.Equal(3409, mine.MineTime(mine.TeamPower()));
             Assert.InRange(mine.MineTimeCountDown(), 3400, 3409);
             HostRun.RunUntil(() => Object.FindObjectOfType<UITeam>() == null);
+            HostRun.RunUntil(() => !run.Screen().Contains("mineButton1"));
+            Assert.DoesNotContain("mineButtonLabel1", run.Screen());
             run.Tap("topBtn1");
             Assert.InRange(int.Parse(Object.FindObjectOfType<UIRunesWorldWarReward>().worldCoinLabel[1].text), 0, 60);
         }
