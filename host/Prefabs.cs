@@ -85,6 +85,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UIQuestData", new[] { typeof(UIQuestData), typeof(UISprite) } },
         { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/Relic/UIRelicStarR", new[] { typeof(Animation) } },
+        { "UILocal/Prefabs/Relic/UIRelicRankUPR", new[] { typeof(Animation) } },
         { "UILocal/Prefabs/ItemSlot", new[] { typeof(ItemSlot), typeof(BoxCollider), typeof(UIDragScrollView) } },
         { "UILocal/Prefabs/Battle/Trophy", new[] { typeof(RaidsRewardCtrl), typeof(UIWidget), typeof(BoxCollider) } },
         { "UILocal/Prefabs/Battle/RaidsSuccess", new[] { typeof(UIWidget), typeof(BoxCollider) } },
@@ -116,6 +117,24 @@ public static class Prefabs
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
         { "UILocal/Prefabs/Mail/UIMail", StagePrefabs.Mail },
         { "UILocal/Prefabs/UIQuest", StagePrefabs.Quest },
+        { "UILocal/Prefabs/Relic/UIRelicEquipR", go =>
+            {
+                // The bag's relics: a vertical wrap (indices 0 down) in the scroll view p, rows of four item slot buttons, three rows.
+                UIRelicEquipR equip = go.GetComponent<UIRelicEquipR>();
+                UIScrollView view = equip.p.gameObject.AddComponent<UIScrollView>();
+                view.movement = UIScrollView.Movement.Vertical;
+                equip.r_Wrap.transform.parent = equip.p.transform;
+                for (int i = 0; i < 3; i++)
+                {
+                    GameObject row = Build(equip.r_Wrap.gameObject, i.ToString(), typeof(RelicWrapSlot));
+                    row.transform.localPosition = new Vector3(0f, -i * 100f, 0f);
+                    RelicWrapSlot slots = row.GetComponent<RelicWrapSlot>();
+                    slots.Relics.Add(Build(row, "Relics3", typeof(ItemSlot)).GetComponent<ItemSlot>());
+                    slots.Relics.ForEach(slot => Fill(slot.gameObject, slot.gameObject.AddComponent<UIButton>()));
+                }
+                Clip(view, equip.r_Wrap, 3);
+            }
+        },
         { "UILocal/Prefabs/Relic/UIRelicOnRune", go =>
             {
                 // The four relic places, then the five relics of the bottom row, cells of its wrap named 0-4.
@@ -669,14 +688,15 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroIntro", new[] { ("SkillTips0/Sprite", typeof(UISprite)), ("SkillTips1/Sprite", typeof(UISprite)),
             ("SkillTips2/Sprite", typeof(UISprite)), ("SkillTips3/Sprite", typeof(UISprite)) } },
         { "UILocal/Prefabs/ChessBoard/UIChessBoardChoice", new[] { ("_grid/Row0", typeof(ChssBoardChoiceGrid)) } },
-        // The relic panels' effects, and each cost in a row of its own, which the top level and star hide (the break cost's
-        // row stands in the break view, which a break without a currency keeps).
-        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null), ("Cost/LevelCost", typeof(UILabel)),
+        // The relic panels' effects, and each cost in a row of its own, which the top level and star hide (the level and star
+        // costs' rows stand in the normal view, the break cost's in the break view, which a break without a currency keeps).
+        { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { ("LvUP/sfx_LV_success", (Type)null), ("LvUP/sfx_LV_fail", null), ("LvGo/Cost/LevelCost", typeof(UILabel)),
             ("BreakGo/Cost/BreakCost", typeof(UILabel)) } },
-        { "UILocal/Prefabs/Relic/UIRelicStarR", new[] { ("StarUP/sfx_StarUP_success", (Type)null), ("StarUP/sfx_StarUP_faill", null), ("Cost/StarCost", typeof(UILabel)),
+        { "UILocal/Prefabs/Relic/UIRelicStarR", new[] { ("StarUP/sfx_StarUP_success", (Type)null), ("StarUP/sfx_StarUP_faill", null), ("StarGo/Cost/StarCost", typeof(UILabel)),
             ("BreakGo/Cost/BreakCost", typeof(UILabel)) } },
         { "UILocal/Prefabs/Relic/UIRelicOnRune", new[] { ("scrollviewer", typeof(UIPanel)), ("RightScroll/p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/Relic/UIRelicEquipR", new[] { ("p", typeof(SpringPanel)) } },
+        { "UILocal/Prefabs/Relic/UIRelicRankUPR", new[] { ("RankUpO/Cost/upCost", typeof(UILabel)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
         { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
@@ -847,7 +867,10 @@ public static class Prefabs
         // A chat line's item slot, made under its item's object when the line first shows a part request.
         "UIGuildTalkSlot._main_Item",
         // A building of the fight is synchronised only in a networked fight, which makes its copy.
-        "IController.networking" };
+        "IController.networking",
+        // The relic window hands its panels and the windows they open itself (and its equip panel).
+        "UIRelicEquipR.m_UIRelic", "UIRelicLvR.m_UIRelic", "UIRelicStarR.m_UIRelic", "UIRelicRankUPR.m_UIRelic", "UIRelicEquip.m_UIRelic", "UIRelicEquip.equipR",
+        "UIRelicBreak.m_UIRelic", "UIRelicBreak.equipR" };
 
     // Inspector-set GameObject fields whose object carries a component the code asks of it, by window and field.
     private static readonly Dictionary<(Type, string), Type> s_fieldComponents = new Dictionary<(Type, string), Type>
@@ -917,9 +940,15 @@ public static class Prefabs
         { typeof(UIGuildGiftRequestChip), new[] { ("_detail_Btn", new[] { "_detail_Button_Text" }), ("_haveRequest_Btn", new[] { "_haveRequest_Button_Text" }),
             ("_notRequest_Btn", new[] { "_notRequest_Button_Text" }) } },
         { typeof(UIGuildMember), new[] { ("_god_Btn", new[] { "God_Btn_Label" }) } },
-        // The relic panels' break parts stand in the break view, which each panel hides in its normal view.
-        { typeof(UIRelicLvR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid", "newMaxBreak" }) } },
-        { typeof(UIRelicStarR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid" }) } },
+        // The relic panels' break parts stand in the break view, which each panel hides in its normal view, and the normal
+        // view's parts in that view, which the break view hides.
+        { typeof(UIRelicLvR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid", "newMaxBreak" }),
+            ("LvGo", new[] { "Lvslot", "LvName", "NowLv", "Newlv", "LvEffetc", "Rate", "oneCost", "oneUPBtn", "tenUPBtn", "oldLvattr", "newLvattr" }) } },
+        { typeof(UIRelicStarR), new[] { ("BreakGo", new[] { "Breakslot", "BreakName", "NowBreak", "NewBreak", "BreakEffect", "BreakBtn", "oldbreakattr", "newbreakattr", "MatGrid" }),
+            ("StarGo", new[] { "Starslot", "StarName", "NowStarRank", "NowStar", "StarEffetc", "Rate", "oneCost", "oneUPBtn", "tenUPBtn", "oldattr", "newattr" }) } },
+        // The rank-up panel's parts stand in its rank-up view and its top-rank view, which it shows in turn.
+        { typeof(UIRelicRankUPR), new[] { ("RankUpO", new[] { "Nowslot", "Newslot", "upName", "upEffect", "upBtn", "MatGrid", "nowattr", "newattr" }),
+            ("MaxO", new[] { "maxName", "maxSlot", "maxEffect", "maxAttr" }) } },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
@@ -1072,6 +1101,7 @@ public static class Prefabs
         { "UILocal/Prefabs/UIHeroEquip", new[] { "icon_combine_big01", "icon_combine_big02", "icon_combine_big03", "icon_combine_big04" } },
         { "UILocal/Prefabs/Relic/UIRelicLvR", new[] { "UIRelicLV_success_motion", "UIRelicLV_fail_motion", "UIRelicLvBreak_motion" } },
         { "UILocal/Prefabs/Relic/UIRelicStarR", new[] { "UIRelicStarup_success_motion", "UIRelicStarup_fail_motion", "UIRelicStarBreak_motion" } },
+        { "UILocal/Prefabs/Relic/UIRelicRankUPR", new[] { "UIRelicRankUPR_motion", "UIRelicRankUPRMAX_motion" } },
     };
 
     // A GameObject carrying the components, whose inspector-set fields of a GameObject or Component type

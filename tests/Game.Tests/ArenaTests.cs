@@ -256,12 +256,13 @@ public class ArenaTests
     }
 
     [Fact]
-    public void A_relic_levels_up_for_its_dust_and_without_it_shows_where_to_get_it()
+    public void A_relic_levels_up_for_its_dust_breaks_at_level_2_and_without_dust_shows_where_to_get_it()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            Relic relic = Singleton<MainPlayer>.Instance.relicRecord.record[1];
-            Assert.True(Singleton<MainPlayer>.Instance.IsRelicHint());
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Relic relic = player.relicRecord.record[1];
+            Assert.True(player.IsRelicHint());
             run.Tap("MenuPanel/Relic");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
             // Each level adds its row of the level table: attack 0.20 and HP 1.00 at +1, 0.22 and 1.10 at +2.
@@ -271,19 +272,32 @@ public class ArenaTests
             Assert.Equal("[FFFFFF] 0.22\n[FFFFFF] 1.10", lvR.newLvattr.text);
             run.Tap("oneUPBtn");
             HostRun.RunUntil(() => relic.level == 2);
-            Assert.Equal(700u, Singleton<MainPlayer>.Instance.Dust);
-            Assert.Equal(5000, relic.getLevelCost());
-            Assert.False(Singleton<MainPlayer>.Instance.IsRelicHint());
+            Assert.Equal(700u, player.Dust);
+            Assert.False(player.IsRelicHint());
 
-            // The button comes back after the level-up's animation; now the dust is too little.
-            HostRun.RunUntil(() => lvR.oneUPBtn.isEnabled);
+            // Level 2's row names break material 1: the break view shows it (5 Iron Chips and 1000 coins) instead
+            // of the level view; the break (relic/relicLvBreak) takes them and opens the way to +3.
+            HostRun.RunUntil(() => lvR.BreakBtn.gameObject.activeInHierarchy);
+            Assert.False(lvR.oneUPBtn.gameObject.activeInHierarchy);
+            Assert.Equal("1000", lvR.BreakCost.text);
+            run.Tap("BreakBtn");
+            HostRun.RunUntil(() => relic.levelBreakLv == 1);
+            Assert.Equal(45, player.GetItemAmountByID(60001));
+            Assert.Equal(499000u, player.GetMoney(MainPlayer.EMoney.eCoin));
+            HostRun.RunUntil(() => lvR.oneUPBtn.gameObject.activeInHierarchy);
+            Assert.Equal("[FF0000]5000", lvR.LevelCost.text);
+            Assert.Equal("[FFFFFF] 0.24\n[FFFFFF] 1.20", lvR.newLvattr.text);
+
+            // Now the dust is too little (in the window opened again: this one's buttons stay locked).
+            run.Tap("BackButton");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelic>() == null);
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
             run.Tap("oneUPBtn");
             Assert.NotNull(Object.FindObjectOfType<UIRelicMatApproach>());
             Assert.Equal(2, relic.level);
-            HostRun.RunUntil(() => lvR.NowLv.text == "+2");
-            Assert.Equal("[FFFFFF] 0.24\n[FFFFFF] 1.20", lvR.newLvattr.text);
 
-            // The star panel likewise adds star 2's row to the +2 relic; neither panel shows its break view's parts.
+            // The star panel likewise adds star 2's row to the +2 relic; its break view waits.
             run.Tap("StarBtn");
             UIRelicStarR starR = Object.FindObjectOfType<UIRelicStarR>();
             Assert.False(starR.BreakBtn.gameObject.activeInHierarchy);
@@ -307,21 +321,127 @@ public class ArenaTests
             Assert.True(lvR.gameObject.activeInHierarchy);
             Assert.False(lvR.LevelCost.gameObject.activeInHierarchy);
 
-            // The star-up (relic/upgradeRelicStar) reaches the top star; after its clip the panel shows it and the
-            // window takes taps again: from the equip panel the relic's slot opens its level panel.
+            // The star-up (relic/upgradeRelicStar) reaches the top star, whose row names break material 1: after its
+            // clip the break view; the star break (relic/relicStarBreak) raises the star rank and the panel shows the
+            // top star. The window takes taps again: from the equip panel the relic's slot opens its level panel.
             run.Tap("StarBtn");
             UIRelicStarR starR = Object.FindObjectOfType<UIRelicStarR>();
-            run.Tap("UIRelicStarR/oneUPBtn");
-            HostRun.RunUntil(() => starR.Rate.text == Localization.Get("UI290013"));
+            run.Tap("StarGo/oneUPBtn");
+            HostRun.RunUntil(() => starR.BreakBtn.gameObject.activeInHierarchy);
             Assert.Equal(2, relic.star);
             Assert.Equal(999u, Singleton<MainPlayer>.Instance.Dust);
+            run.Tap("UIRelicStarR/BreakGo/BreakBtn");
+            HostRun.RunUntil(() => starR.Rate.text == Localization.Get("UI290013") && starR.Rate.gameObject.activeInHierarchy);
+            Assert.Equal(1, relic.starBreakLv);
+            Assert.Equal(45, Singleton<MainPlayer>.Instance.GetItemAmountByID(60001));
             Assert.True(starR.gameObject.activeInHierarchy);
             run.Tap("EquipBtn");
             run.Tap("relicList0/slot");
             Assert.True(lvR.gameObject.activeInHierarchy);
-            // An empty slot shows where its relic is had (RelicApproach's entry for the slot).
-            run.Tap("relicList1/slot");
+            // An empty slot shows where its relic is had (RelicApproach's entry for the slot), where the bag holds
+            // none for it (it holds one for slot 2).
+            run.Tap("relicList2/slot");
             Assert.Equal(new Item(60001, 1).Name, Object.FindObjectOfType<UIRelicApproach>().itemNamelb.text);
+        }
+    }
+
+    [Fact]
+    public void The_relics_equip_all_puts_the_bag_s_relic_in_its_empty_slot()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            RelicRecord record = Singleton<MainPlayer>.Instance.relicRecord;
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
+            run.Tap("EquipBtn");
+            Assert.NotNull(GameObject.Find("r_Wrap/0/Relics0"));
+            // The bag's Bronze Relic (80002) goes to slot 2, at level 1 and star 1 (relic/equipAllRelic).
+            run.Tap("OneClickEquip");
+            HostRun.RunUntil(() => record.record.ContainsKey(2));
+            Assert.Equal(80002, record.record[2].itemID);
+            Assert.Equal(1, record.record[2].star);
+            Assert.Equal(0, Singleton<MainPlayer>.Instance.GetItemAmountByID(80002));
+            Assert.Equal("2/8", Object.FindObjectOfType<UIRelic>().LevelLinkPhase.text);
+            Assert.Null(GameObject.Find("r_Wrap/0/Relics0"));
+        }
+    }
+
+    [Fact]
+    public void Breaking_all_relics_of_a_ticked_rank_shows_the_dust_gained()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
+            run.Tap("EquipBtn");
+            run.Tap("OneClickBreak");
+            run.Tap("blueT");
+            run.Tap("oneBreak");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicBreakResult>() != null);
+            // The reply's dust total (1010) less the player's 1000.
+            Assert.Equal("10", Object.FindObjectOfType<UIRelicBreakResult>().coin.text);
+            Assert.Equal(0, Singleton<MainPlayer>.Instance.GetItemAmountByID(80002));
+            run.Tap("UIRelicBreakResult/closeBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicBreak>() == null);
+            Assert.Equal("1010", Object.FindObjectOfType<UIRelic>().Dustlb.text);
+        }
+    }
+
+    [Fact]
+    public void A_bag_relic_s_window_equips_it_and_breaks_another_that_outranks_nothing()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.AddItem(80002, 1);
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
+            run.Tap("EquipBtn");
+            run.Tap("r_Wrap/0/Relics0");
+            UIRelicEquip window = Object.FindObjectOfType<UIRelicEquip>();
+            Assert.Equal(Localization.Get("ITEM80002"), window.relic_name.text);
+            Assert.Equal(Localization.Get("UI290002"), window.equiplb.text);
+            // Equip (relic/changeRelic) fills slot 2 and takes one of the two from the bag.
+            run.Tap("equipBtn");
+            HostRun.RunUntil(() => player.relicRecord.record.ContainsKey(2));
+            Assert.Equal(1, player.GetItemAmountByID(80002));
+
+            // The other is of the equipped one's rank: it may not replace it, and its break (relic/breakRelic)
+            // shows the dust gained; the bag loses it as that closes.
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicEquip>() == null);
+            run.Tap("r_Wrap/0/Relics0");
+            window = Object.FindObjectOfType<UIRelicEquip>();
+            Assert.Equal(Localization.Get("UI290041"), window.equiplb.text);
+            Assert.False(window.equipBtn.isEnabled);
+            run.Tap("breakBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicBreakResult>() != null);
+            Assert.Equal("10", Object.FindObjectOfType<UIRelicBreakResult>().coin.text);
+            run.Tap("UIRelicBreakResult/closeBtn");
+            Assert.Equal(0, player.GetItemAmountByID(80002));
+        }
+    }
+
+    [Fact]
+    public void A_relic_ranks_up_for_its_combine_materials_to_the_top_rank()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            run.Tap("MenuPanel/Relic");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
+            // Item 80001's next rank is 80101 (RelicList's row 2: attack 0.30, HP 1.50), for 10 Iron Chips and 2000 coins.
+            run.Tap("RankBtn");
+            UIRelicRankUPR rankR = Object.FindObjectOfType<UIRelicRankUPR>();
+            Assert.False(rankR.MaxO.activeInHierarchy);
+            Assert.Equal("2000", rankR.upCost.text);
+            Assert.Equal("[FFFFFF] 0.30\n[FFFFFF] 1.50", rankR.newattr.text);
+            run.Tap("RankUpO/upBtn");
+            HostRun.RunUntil(() => rankR.MaxO.activeInHierarchy);
+            Assert.Equal(80101, player.relicRecord.record[1].itemID);
+            Assert.Equal(40, player.GetItemAmountByID(60001));
+            Assert.Equal(498000u, player.GetMoney(MainPlayer.EMoney.eCoin));
+            Assert.Equal(Localization.Get("ITEM80101"), rankR.maxName.text);
+            Assert.False(rankR.upBtn.gameObject.activeInHierarchy);
         }
     }
 
