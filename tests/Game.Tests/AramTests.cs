@@ -107,17 +107,20 @@ public class AramTests
             Assert.IsType<ARAMCharAI>(((CharController)main.MainPC).AI);
             HostRun.RunUntil(() => hud.leftScoreLabel.text != "0" || hud.rightScoreLabel.text != "0");
 
-            // At the time limit the higher score wins; the result (fighting/clearinstance for a win)
-            // shows the score the fight ended on, then the lobby.
+            // At the time limit the higher score wins, and a core destroyed before it (the AI sometimes pushes
+            // through) wins for its destroyer; the result (fighting/clearinstance for a win) shows the score the
+            // fight ended on, then the lobby.
             // (a hero's fall in the finale after the time limit still scores, so the scores are read at the limit).
             FightingBehavior.ARAM aram = (FightingBehavior.ARAM)main.manager;
             HostRun.RunUntil(() => aram.eResult != FightingBehavior.Manager.EResult.Undefine);
             int pcScore = aram.pcScore[0], enemyScore = aram.enemyScore[0];
+            bool won = aram.eResult == FightingBehavior.Manager.EResult.Win;
             HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null);
-            Assert.Equal(UIARAMResult.Result.Score, Singleton<BattleInfo>.Instance.aramresult);
             UIARAMResult result = Object.FindObjectOfType<UIARAMResult>();
             Assert.Equal(aram.pcScore[0].ToString(), result.m_LeftResult.m_Score.text);
-            if (pcScore != enemyScore)
+            if (Singleton<BattleInfo>.Instance.aramresult == UIARAMResult.Result.Destroy)
+                Assert.Equal(won, result.m_LeftResult.m_Win.activeSelf);
+            else if (pcScore != enemyScore)
                 Assert.Equal(pcScore > enemyScore, result.m_LeftResult.m_Win.activeSelf);
             run.Tap("m_CloseButton");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
