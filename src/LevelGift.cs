@@ -65,6 +65,7 @@ public class LevelGift
         TipID = CommonData.Instance.mLevelGiftTable.GetValue<string>(ID, "TipID", null);
         VIPAdd = CommonData.Instance.mLevelGiftTable.GetValue<int>(ID, "AddVip", 0);
         Discount = CommonData.Instance.mLevelGiftTable.GetValue<float>(ID, "Discount", 0);
+        Price_Real = CommonData.Instance.mLevelGiftTable.GetValue<float>(ID, "Price_Real", 0);
         // The cast truncates before the 10 is added. For example, Price_Real 4.99 with Discount
         // 0.5 gives (int)9.98 + 10 = 19.
         OriginPrice = (int)(Price_Real / Discount) + 10;

@@ -236,54 +236,29 @@ public class ShopTests
     }
 
     [Fact]
-    public void A_level_gift_reached_at_login_opens_the_limit_gifts_but_with_no_store_price_none_is_offered()
+    public void A_level_gift_reached_is_listed_at_its_table_price_opens_its_window_and_its_buy_answers_unpaid()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            LevelGift gift = Singleton<MainPlayer>.Instance.PlayerLevelGiftData.LevelGiftRecord[1];
-            Assert.True(gift.IsCanBuy);
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            // Gift 1 was bought before; gift 2, reached at login, is listed at level_gift's price (no store answers here).
+            Assert.True(player.PlayerLevelGiftData.LevelGiftRecord[2].IsCanBuy);
             run.Tap("MenuPanel/LevelGift");
-            HostRun.Frames(5);
-            Assert.True(IsOpen(run, "UILimitGift"));
-            Assert.Equal(0f, gift.Price_Real);
-            Assert.Null(AppStoreManager.Instance.GetProductByProductID(gift.GoogleID));
-        }
-    }
-
-    [Fact]
-    public void A_level_gift_whose_price_the_store_gives_is_listed_opens_its_window_and_its_buy_answers_unpaid()
-    {
-        using (HostRun run = HostRun.InLobby())
-        {
-            try
-            {
-                // The platform's store answers the price query (its plugin does so on a device; here the test).
-                AndroidStoreManger.Instance.QueryProducts();
-                AndroidStoreManger.Instance.QueryProductSuccess(Platforms.GooglePlay, "level_gift_1:US$4.99:US$@level_gift_2:US$9.99:US$");
-                MainPlayer player = Singleton<MainPlayer>.Instance;
-                uint gem = player.Gem;
-                // Gift 1 was bought before; gift 2, reached at login, is listed with its price.
-                run.Tap("MenuPanel/LevelGift");
-                HostRun.RunUntil(() => IsOpen(run, "UILimitGift"));
-                Assert.Contains("m_Lb_Name \"Level 30 Pack\"", run.Screen());
-                Assert.DoesNotContain("Level 10 Pack", run.Screen());
-                run.Tap("Cell0/UIBlock_Gift/m_Button");
-                HostRun.RunUntil(() => IsOpen(run, "UILevelGiftNew"));
-                UILevelGift window = UnityEngine.Object.FindObjectOfType<UILevelGift>();
-                Assert.Equal("$9.99", window.price.text);
-                Assert.Equal("Level 30 Pack", window.titleText.text);
-                // The store answers unpaid: nothing is granted and the gift stays on sale.
-                run.Tap("btn_buy");
-                HostRun.Frames(10);
-                Assert.Equal(gem, player.Gem);
-                Assert.False(player.PlayerLevelGiftData.LevelGiftRecord[2].isLimit);
-                Assert.False(IsOpen(run, "ItemRewardDialog"));
-            }
-            finally
-            {
-                AndroidStoreManger.Instance.ProductList = new List<AppStore.Product>();
-                AndroidStoreManger.Instance.firsttimeget = true;
-            }
+            HostRun.RunUntil(() => IsOpen(run, "UILimitGift"));
+            Assert.Contains("m_Lb_Name \"Level 30 Pack\"", run.Screen());
+            Assert.DoesNotContain("Level 10 Pack", run.Screen());
+            run.Tap("Cell0/UIBlock_Gift/m_Button");
+            HostRun.RunUntil(() => IsOpen(run, "UILevelGiftNew"));
+            UILevelGift window = UnityEngine.Object.FindObjectOfType<UILevelGift>();
+            Assert.Equal("$9.99", window.price.text);
+            Assert.Equal("Level 30 Pack", window.titleText.text);
+            // The store answers unpaid: nothing is granted and the gift stays on sale.
+            run.Tap("btn_buy");
+            HostRun.Frames(10);
+            Assert.Equal(gem, player.Gem);
+            Assert.False(player.PlayerLevelGiftData.LevelGiftRecord[2].isLimit);
+            Assert.False(IsOpen(run, "ItemRewardDialog"));
         }
     }
 
