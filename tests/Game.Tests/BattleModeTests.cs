@@ -243,9 +243,9 @@ public class BattleModeTests
                 run.Tap("_reset_Btn");
                 HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);
                 run.Tap("WindowDialog/OKBtn");
-                HostRun.Frames(30);
+                // Its reply (the bought reset, fighting/buyendlesscount, then the reset used: back at level 0), the dialog gone.
+                HostRun.RunUntil(() => (i == 0 ? player.endlesscount > 0 : player.endlessLevel == 0) && GameObject.Find("WindowDialog") == null);
             }
-            Assert.Equal(0, player.endlessLevel);
             Assert.Contains("_rule_Text \"Resets left today: 0\"", run.Screen());
             run.Tap("_fast_Btn");
             HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);

@@ -260,7 +260,9 @@ public class GuildTests
             run.Tap("_cheer_Btn");
             Assert.Contains("Text \"Cheer the guild for 50 gems? Every member's power rises by 10%.\"", run.Screen());
             run.Tap("OKBtn");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2450 && Object.FindObjectOfType<WindowDialog>() == null);
+            // The reply, then the countdown's first second.
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem == 2450 && Object.FindObjectOfType<WindowDialog>() == null
+                && run.Screen().Contains("_cheer_Time_Text \"00:59:"));
             string screen = run.Screen();
             Assert.DoesNotContain("_cheer_Btn", screen);
             Assert.Matches("_keep_Cheer_Btn \\[button\\]\\s+_cheer_Time_Text \"00:59:5\\d\"", screen);
