@@ -627,6 +627,15 @@ public class ArenaTests
         }
     }
 
+    // The rune window, and its equip all (the relic's first slot takes a rune 81001), as the test above.
+    private static void EquipAllRunes(HostRun run, Relic relic)
+    {
+            run.Tap("MenuPanel/Rune");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
+            run.Tap("Btn_FullSlot");
+            HostRun.RunUntil(() => relic.Slot[0] == 81001);
+    }
+
     [Fact]
     public void A_rune_in_a_slot_shows_in_the_slot_s_window_and_its_unequip_gives_it_back()
     {
@@ -634,10 +643,7 @@ public class ArenaTests
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
             Relic relic = player.relicRecord.record[1];
-            run.Tap("MenuPanel/Rune");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
-            run.Tap("Btn_FullSlot");
-            HostRun.RunUntil(() => relic.Slot[0] == 81001);
+            EquipAllRunes(run, relic);
 
             run.Tap("_RelicSlot0");
             UIRuneOnRune window = Object.FindObjectOfType<UIRuneOnRune>();
@@ -660,10 +666,7 @@ public class ArenaTests
         {
             MainPlayer player = Singleton<MainPlayer>.Instance;
             Relic relic = player.relicRecord.record[1];
-            run.Tap("MenuPanel/Rune");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
-            run.Tap("Btn_FullSlot");
-            HostRun.RunUntil(() => relic.Slot[0] == 81001);
+            EquipAllRunes(run, relic);
             run.Tap("Btn_CombineAll");
             HostRun.RunUntil(() => player.GetItemAmountByID(81002) == 2);
 

@@ -157,13 +157,9 @@ public class HeroTests
         }
     }
 
-    [Fact]
-    public void The_gem_window_combines_a_missing_gem_from_chips_and_its_close_button_closes_it()
+    // The Knight's first gem slot, its gem window, and the gem's combine in the sub window.
+    private static void OpenGemCombine(HostRun run)
     {
-        using (HostRun run = HostRun.InLobby())
-        {
-            MainPlayer player = Singleton<MainPlayer>.Instance;
-            player.DeleteItem(30001, 5);
             run.Tap("MenuPanel/Hero");
             HostRun.Frames(10);
             run.Tap("Cell1");
@@ -172,6 +168,16 @@ public class HeroTests
             HostRun.Frames(10);
             run.Tap("m_MainButton");
             HostRun.Frames(30);
+    }
+
+    [Fact]
+    public void The_gem_window_combines_a_missing_gem_from_chips_and_its_close_button_closes_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.DeleteItem(30001, 5);
+            OpenGemCombine(run);
             // The sub window's one material row is the chips' copy; the cell it copies stays hidden.
             Assert.Equal("[EDCFA0]50[EDCFA0]/2", GameObject.Find("CombineObj/Grid/ItemMaterial/Amount").GetComponent<UILabel>().text);
             Assert.Null(GameObject.Find("SubPanel/ItemMaterial"));
@@ -196,14 +202,7 @@ public class HeroTests
         using (HostRun run = HostRun.InLobby())
         {
             Singleton<MainPlayer>.Instance.DeleteItem(30001, 5);
-            run.Tap("MenuPanel/Hero");
-            HostRun.Frames(10);
-            run.Tap("Cell1");
-            HostRun.Frames(10);
-            run.Tap("LoadEquipments0/Equipment/m_Button");
-            HostRun.Frames(10);
-            run.Tap("m_MainButton");
-            HostRun.Frames(30);
+            OpenGemCombine(run);
             run.Tap("Grid/ItemMaterial");
             HostRun.Frames(10);
             string screen = run.Screen();
