@@ -66,6 +66,8 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_Mine", typeof(HUDARAMInfo) },
         // The rune wars' reward window, which both open at this path.
         { "UILocal/Prefabs/Runes/UIRunesWorldWarReward_2", typeof(UIRunesWorldWarReward) },
+        // The rune help, which UIRelicOnRune opens at the path UIRelicRule gives for its rune type.
+        { "UILocal/Prefabs/Relic/UIRuneRule", typeof(UIRelicRule) },
         // The cave's window carries the special instances' window that its slots look for.
         { "UILocal/Prefabs/Battle/UICaveInstance", typeof(UISpeciaInstance) },
     };
@@ -100,6 +102,8 @@ public static class Prefabs
         { "Model/Dobject/ARAM_Nexus", new[] { typeof(BoxCollider) } },
         { "Model/Dobject/Rune", new[] { typeof(BoxCollider) } },
         { "UILocal/Prefabs/UIARAMResult", new[] { typeof(UIARAMResult), typeof(Animation) } },
+        // The rune wars' guide carries its two pages on the log's class, which its openers ask for them.
+        { "UILocal/Prefabs/Runes/UIRunesWorldWarExplan", new[] { typeof(UIRunesWorldWarLog) } },
     };
 
     // Prefabs whose children the inspector sets up further: buttons that carry a UIButton, and
@@ -118,6 +122,8 @@ public static class Prefabs
         { "Model/Dobject/ARAM_Nexus", go => go.GetComponent<DObjectController>().VesselIndexs = new List<int>() },
         // The mine battle's rune: its monster's numbers, and how far a hit moves the occupation.
         { "Model/Dobject/Rune", go => { go.GetComponent<RuneSetting>().monsterID = 1000001; go.GetComponent<RuneSetting>().conversionRate = 100; } },
+        // The rune help's prefab is of the rune type.
+        { "UILocal/Prefabs/Relic/UIRuneRule", go => go.GetComponent<UIRelicRule>().m_eRuleType = RuleEnum.Rune },
         { "UILocal/Prefabs/Battle/UIBattle", StagePrefabs.StarReward },
         { "UILocal/Prefabs/Battle/UILevelInfo", StagePrefabs.LevelInfo },
         { "UILocal/Prefabs/Mail/UIMailBox", StagePrefabs.MailBox },
@@ -762,6 +768,10 @@ public static class Prefabs
         { "UILocal/Prefabs/Relic/UIRelicOnRune", new[] { ("scrollviewer", typeof(UIPanel)), ("RightScroll/p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/Relic/UIRelicEquipR", new[] { ("p", typeof(SpringPanel)) } },
         { "UILocal/Prefabs/Relic/UIRelicRankUPR", new[] { ("RankUpO/Cost/upCost", typeof(UILabel)) } },
+        // The rune war's log: its list's four cells in the scroll view's grid.
+        { "UILocal/Prefabs/Runes/UIRunesWorldWarLog", new[] { ("scrollview", typeof(UIScrollView)), ("scrollview/Grid", typeof(UIGrid)), ("scrollview/Grid", typeof(UIWrapContent)),
+            ("scrollview/Grid/UIRunesWorldLogSlot0", typeof(UIRunesWorldLogSlot)), ("scrollview/Grid/UIRunesWorldLogSlot1", typeof(UIRunesWorldLogSlot)),
+            ("scrollview/Grid/UIRunesWorldLogSlot2", typeof(UIRunesWorldLogSlot)), ("scrollview/Grid/UIRunesWorldLogSlot3", typeof(UIRunesWorldLogSlot)) } },
         { "UILocal/Prefabs/PVP/UIPVPLog", new[] { ("wrap/Slot0", typeof(PVPLogSlot)), ("wrap/Slot1", typeof(PVPLogSlot)) } },
         { "UILocal/Prefabs/PVP/UIPVP", new[] { ("Center/Top/Team", typeof(UIGrid)), ("Cost/Costlb", typeof(UILabel)), ("ResetBtn", typeof(BoxCollider)) } },
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },

@@ -317,6 +317,39 @@ public class ArenaTests
     }
 
     [Fact]
+    public void The_rune_war_s_guide_shows_its_own_mine_s_page()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/RuneGather");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWar>() != null);
+            run.Tap("topBtn3");
+            UIRunesWorldWarLog guide = Object.FindObjectOfType<UIRunesWorldWarExplan>().GetComponent<UIRunesWorldWarLog>();
+            Assert.True(guide.single.activeSelf);
+            Assert.False(guide.world.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void The_world_rune_war_s_log_lists_the_fights_of_mine_getminelog()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/RuneFight");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldWar>() != null);
+            run.Tap("topBtn2");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldLogSlot>() != null);
+            HostRun.Frames(5);
+            // The reply's one fight fills the first cell (lost against Rook at mine 1); the other three cells go.
+            UIRunesWorldLogSlot[] slots = Object.FindObjectsOfType<UIRunesWorldLogSlot>();
+            Assert.Single(slots);
+            Assert.Equal("Rook", slots[0].enemyName.text);
+            Assert.Equal("LV.38", slots[0].enemyLevel.text);
+            Assert.True(slots[0].loseObject.activeSelf);
+        }
+    }
+
+    [Fact]
     public void An_empty_world_mine_is_taken_hiding_its_button_and_dug_for_its_team_s_mine_time()
     {
         using (HostRun run = HostRun.InLobby())
@@ -364,9 +397,11 @@ public class ArenaTests
             Assert.False(player.IsRelicHint());
 
             // Level 2's row names break material 1: the break view shows it (5 Iron Chips and 1000 coins) instead
-            // of the level view; the break (relic/relicLvBreak) takes them and opens the way to +3.
+            // of the level view, and the first break's bonus (Resonance's row under RelicList's LvBreak 101);
+            // the break (relic/relicLvBreak) takes them and opens the way to +3, its bonus kept.
             HostRun.RunUntil(() => lvR.BreakBtn.gameObject.activeInHierarchy);
             Assert.False(lvR.oneUPBtn.gameObject.activeInHierarchy);
+            Assert.Equal("[FFFFFF] 0.26\n[FFFFFF] 1.30", lvR.newbreakattr.text);
             Assert.Equal("1000", lvR.BreakCost.text);
             run.Tap("BreakBtn");
             HostRun.RunUntil(() => relic.levelBreakLv == 1);
@@ -374,7 +409,7 @@ public class ArenaTests
             Assert.Equal(499000u, player.GetMoney(MainPlayer.EMoney.eCoin));
             HostRun.RunUntil(() => lvR.oneUPBtn.gameObject.activeInHierarchy);
             Assert.Equal("[FF0000]5000", lvR.LevelCost.text);
-            Assert.Equal("[FFFFFF] 0.24\n[FFFFFF] 1.20", lvR.newLvattr.text);
+            Assert.Equal("[FFFFFF] 0.28\n[FFFFFF] 1.40", lvR.newLvattr.text);
 
             // Now the dust is too little (in the window opened again: this one's buttons stay locked).
             run.Tap("BackButton");
@@ -385,13 +420,13 @@ public class ArenaTests
             Assert.NotNull(Object.FindObjectOfType<UIRelicMatApproach>());
             Assert.Equal(2, relic.level);
 
-            // The star panel likewise adds star 2's row to the +2 relic; its break view waits.
+            // The star panel likewise adds star 2's row to the +2 relic and its level break; its break view waits.
             run.Tap("StarBtn");
             UIRelicStarR starR = Object.FindObjectOfType<UIRelicStarR>();
             Assert.False(starR.BreakBtn.gameObject.activeInHierarchy);
             Assert.False(starR.BreakCost.gameObject.activeInHierarchy);
-            Assert.Equal("[FFE300]Attack[FFFFFF] 0.22\n[FFE300]HP[FFFFFF] 1.10", starR.oldattr.text);
-            Assert.Equal("[FFFFFF] 0.32\n[FFFFFF] 1.60", starR.newattr.text);
+            Assert.Equal("[FFE300]Attack[FFFFFF] 0.26\n[FFE300]HP[FFFFFF] 1.30", starR.oldattr.text);
+            Assert.Equal("[FFFFFF] 0.36\n[FFFFFF] 1.80", starR.newattr.text);
         }
     }
 
@@ -421,6 +456,8 @@ public class ArenaTests
             run.Tap("UIRelicStarR/BreakGo/BreakBtn");
             HostRun.RunUntil(() => starR.Rate.text == Localization.Get("UI290013") && starR.Rate.gameObject.activeInHierarchy);
             Assert.Equal(1, relic.starBreakLv);
+            // The first star break adds its bonus (Resonance's row under RelicList's StarBreak 201) to +3's 0.34 and 1.70.
+            Assert.Equal("[FFE300]Attack[FFFFFF] 0.40\n[FFE300]HP[FFFFFF] 2.00", starR.oldattr.text);
             Assert.Equal(45, Singleton<MainPlayer>.Instance.GetItemAmountByID(60001));
             Assert.True(starR.gameObject.activeInHierarchy);
             run.Tap("EquipBtn");
@@ -449,7 +486,8 @@ public class ArenaTests
             Assert.Equal(80002, record.record[2].itemID);
             Assert.Equal(1, record.record[2].star);
             Assert.Equal(0, Singleton<MainPlayer>.Instance.GetItemAmountByID(80002));
-            Assert.Equal("2/8", Object.FindObjectOfType<UIRelic>().LevelLinkPhase.text);
+            // The resonance counts the relics at its next tier's level (2): none yet.
+            Assert.Equal("0/8", Object.FindObjectOfType<UIRelic>().LevelLinkPhase.text);
             Assert.Null(GameObject.Find("r_Wrap/0/Relics0"));
         }
     }
@@ -534,16 +572,51 @@ public class ArenaTests
     }
 
     [Fact]
-    public void The_relic_resonance_page_shows_the_resonance_level()
+    public void The_relic_resonance_names_the_next_tier_and_eight_relics_raised_to_it_reach_it()
     {
         using (HostRun run = HostRun.InLobby())
         {
+            RelicRecord record = Singleton<MainPlayer>.Instance.relicRecord;
             run.Tap("MenuPanel/Relic");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>() != null);
             HostRun.Frames(5);
             run.Tap("LevelLinkBtn");
-            // A text filled by string.Format (UI290028): no relic has reached a resonance tier.
-            Assert.Equal("Resonance level 0", Object.FindObjectOfType<UIRelicLink>().NowLevel.text);
+            // Resonance's rows under RelicLvResonance (10): tier 1 at relic level 2, tier 2 at level 3.
+            UIRelicLink link = Object.FindObjectOfType<UIRelicLink>();
+            Assert.Equal("Resonance level 0", link.NowLevel.text);
+            Assert.Equal("Resonance level 1", link.NewLevel.text);
+            Assert.Equal("[FFE300]Attack[-][FFFFFF]0.12[-] ", link.NewAttr.text);
+            Assert.Equal("Next resonance at relic level 2", link.nextLevel.text);
+            run.Tap("UIRelicLink/CloseBtn");
+
+            // With all eight slots filled, the others at level 2, the first relic's level-up reaches tier 1.
+            for (int id = 2; id <= 8; id++)
+            {
+                record.record[id] = new Relic { id = id, itemID = 80001, level = 2, star = 1 };
+            }
+            run.Tap("oneUPBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicLvR>().BreakBtn.gameObject.activeInHierarchy);
+            Assert.Equal("1", Object.FindObjectOfType<UIRelic>().LevelLinkLevel.text);
+            run.Tap("LevelLinkBtn");
+            link = Object.FindObjectOfType<UIRelicLink>();
+            Assert.Equal("Resonance level 1", link.NowLevel.text);
+            Assert.Equal("[FFE300]Attack[-][FFFFFF]0.12[-] ", link.NowAttr.text);
+            Assert.Equal("Next resonance at relic level 3", link.nextLevel.text);
+        }
+    }
+
+    [Fact]
+    public void The_rune_help_opens_the_rune_rules_whose_back_closes_them()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Rune");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicOnRune>() != null);
+            run.Tap("Btn_Help");
+            Assert.Equal("UILocal/Prefabs/Relic/UIRuneRule", Object.FindObjectOfType<UIRelicRule>().GetPath());
+            run.Tap("backBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRelicRule>() == null);
+            Assert.NotNull(Object.FindObjectOfType<UIRelicOnRune>());
         }
     }
 
