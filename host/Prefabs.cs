@@ -376,6 +376,8 @@ public static class Prefabs
             }
         },
         { "UILocal/Prefabs/Battle/Raids", go => go.GetComponent<UIRaids>().scroll.gameObject.AddComponent<UIPanel>() },
+        // A head's boss mark waits hidden: UILevelInfo shows it on the boss's head alone.
+        { "UILocal/Prefabs/HeadIcon", go => Hide(go.GetComponent<HeadIcon>().BossSprite) },
         { "UILocal/Prefabs/Battle/RaidsAdditionalReward", StagePrefabs.RaidsExAdd },
         { "UILocal/Prefabs/HUD_LevelOption", go =>
             {

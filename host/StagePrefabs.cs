@@ -1,6 +1,6 @@
 // The stage windows' prefab content that the code reads from arrays or from children of its fields'
 // objects: the stage map (UIBattleStageInfo: its level nodes, and the level node prefab with the
-// children UILevel.setUP finds) and the stage window's star chests (UIBattleStarReward).
+// children UILevel.setUP finds, its target item's slot among them) and the stage window's star chests (UIBattleStarReward).
 using UnityEngine;
 
 public static class StagePrefabs
@@ -15,6 +15,8 @@ public static class StagePrefabs
         map.LastLevel = null;
         GameObject levelObj = map.LevelObj;
         Prefabs.Build(levelObj, "sfx_LoopPoints_Big");
+        // The level's target item (Level's DropTargetFirst, DropTarget), filled by UIBattleStageInfo.
+        Prefabs.Build(levelObj, "ItemSlot", typeof(ItemSlot));
         Prefabs.Build(Prefabs.Build(levelObj, "Level"), "Label", typeof(UILabel));
         GameObject star = Prefabs.Build(levelObj, "Star");
         for (int i = 0; i < 3; i++)

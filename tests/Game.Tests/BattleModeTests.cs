@@ -90,9 +90,10 @@ public class BattleModeTests
             run.Tap("Level_1");
             HostRun.Frames(2);
             run.Tap("BuyTimesBtn");
-            Assert.Contains("Text \"Reset for 0 gems: [5DFF00]0/1[-] today\"", run.Screen());
+            Assert.Contains("Text \"Reset for 20 gems: [5DFF00]0/1[-] today\"", run.Screen());
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => player.GetStageRecordData(200101, "DailyClear") == 0);
+            Assert.Equal(2980u, player.Gem);
             Assert.Equal(1, player.GetStageRecordData(200101, "DailyReset"));
             Assert.Contains("DailyTimes \"[5DFF00]300/300[-]\"", run.Screen());
             player.GetStageRecord(200101)["DailyClear"] = 300;
@@ -122,6 +123,7 @@ public class BattleModeTests
             run.Tap("Level_1");
             HostRun.RunUntil(() => GameObject.Find("UILevelInfo/LevelTitle") != null);
             Assert.Equal("Harvest Festival: Normal", GameObject.Find("UILevelInfo/LevelTitle").GetComponent<UILabel>().text);
+            Assert.Equal(new[] { "30003", "50001" }, StageTests.Items("UILevelInfo/Itemslot"));
             run.Tap("ReadyBtn");
             run.Tap("FightButton");
             TELRIRELMainController main = Fight();

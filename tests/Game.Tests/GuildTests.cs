@@ -435,6 +435,8 @@ public class GuildTests
             Assert.DoesNotMatch("_open_Btn_Text|_choice_Button_Text|_limit_Btn_Text|_bottom_Title1", list);
             run.Tap("_goTo_Btn");
             HostRun.RunUntil(() => run.Screen().Contains("_grade_Rate \"0/100\""));
+            // The level's drops (LevelDrop's GoldChestID), each id with its quality.
+            Assert.Equal(new[] { "40000104", "40000105" }, StageTests.Items("UIGuildInstanceInfor"));
             run.Tap("_ready_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UITeam>() != null);
         }

@@ -207,6 +207,8 @@ public class HeroTests
             HostRun.Frames(10);
             string screen = run.Screen();
             Assert.Contains("StageName \"1-1\"", screen);
+            // Each stage row shows its boss's monster icon (the enemy in slot 5).
+            Assert.All(System.Array.FindAll(Object.FindObjectsOfType<UIBlock_Level>(), row => row.StageName.text.Contains("1-")), row => Assert.Equal("Monster_1", row.HeroIcon.mainTexture.name));
             Assert.DoesNotMatch("CombineCost|ItemMaterial", screen);
             run.Tap("SubItemIcons0");
             HostRun.Frames(10);

@@ -16,13 +16,14 @@ public class SpecialInstanceTests
         return System.Array.ConvertAll(System.Array.FindAll(Object.FindObjectsOfType<ActivityQuestSubBtn>(), s => s.m_btn.gameObject.activeInHierarchy), s => s.m_label.text);
     }
 
-    // Taps a level, checks its window's title and sends the team in: the stamina is paid, the battle loads.
-    private static void SendTeamToLevel(HostRun run, string level, string title)
+    // Taps a level, checks its window's title and drops and sends the team in: the stamina is paid, the battle loads.
+    private static void SendTeamToLevel(HostRun run, string level, string title, params string[] drops)
     {
         uint stamina = Singleton<MainPlayer>.Instance.Stamina;
         run.Tap(level);
         HostRun.Frames(2);
         Assert.Equal(title, Label("UILevelInfo/LevelTitle"));
+        Assert.Equal(drops, StageTests.Items("UILevelInfo/Itemslot"));
         run.Tap("ReadyBtn");
         HostRun.Frames(2);
         run.Tap("FightButton");
@@ -83,7 +84,7 @@ public class SpecialInstanceTests
             run.Tap("BackButton");
             HostRun.Frames(10);
 
-            SendTeamToLevel(run, "Level_1", "Cave 1 The Mouth");
+            SendTeamToLevel(run, "Level_1", "Cave 1 The Mouth", "30002", "60001");
             FightToReward(run, 900101, "9001011", "110");
 
             // Cave 2 is fought as itself in the caves' dungeon, to its own reward.
@@ -93,7 +94,7 @@ public class SpecialInstanceTests
             HostRun.Frames(3);
             run.Tap("Stage9001");
             HostRun.Frames(3);
-            SendTeamToLevel(run, "Level_2", "Cave 2 The Depths");
+            SendTeamToLevel(run, "Level_2", "Cave 2 The Depths", "30002", "60001");
             FightToReward(run, 900102, "9001011", "120");
         }
     }
@@ -123,7 +124,7 @@ public class SpecialInstanceTests
             Assert.Equal(1, player.GetStageRecordData(900201, "DailyReset"));
 
             // With a try left, its level is fought.
-            SendTeamToLevel(run, "Level_1", "Holy Night 1 The Square");
+            SendTeamToLevel(run, "Level_1", "Holy Night 1 The Square", "30003", "50001");
             FightToReward(run, 900201, "9002011", "130");
 
             // Used up again, the level's window counts the festival's tries, and its Ready opens the VIP dialog
@@ -223,6 +224,8 @@ public class SpecialInstanceTests
             Assert.Null(GameObject.Find("UILevelInfo/RaidsRow/Raids10Btn"));
             // The login's FirstLevelPower, at record 0.
             Assert.Equal("[FFFFFF]Suggested power: 1000", Label("UILevelInfo/Power"));
+            // The enemies' heads by their expedition icons (MonsterIcon_expedition).
+            Assert.Equal(2, GameObject.Find("UILevelInfo/Headslot").GetComponentsInChildren<HeadIcon>().Length);
 
             // The raid takes RaidsExpeditionCost's first 10 raid tickets once fighting/raidsexpedition's reward
             // is shown, and clears the level; the Knight is over the level's hero power.
@@ -252,7 +255,7 @@ public class SpecialInstanceTests
             Assert.Equal(0, player.ExpeditionRecord);
             Assert.Equal("Resets left today: [FF0000]0", Label("UIExpedition/resetCount"));
             Assert.Null(GameObject.Find("Expedition_00/Level_1/ClearSprite"));
-            SendTeamToLevel(run, "Expedition_00/Level_1", "The Frozen Pass");
+            SendTeamToLevel(run, "Expedition_00/Level_1", "The Frozen Pass", "40001", "60001");
         }
     }
 
@@ -291,12 +294,16 @@ public class SpecialInstanceTests
     }
 
     [Fact]
-    public void The_trace_back_s_login_and_top_up_rewards_are_claimed_once()
+    public void The_trace_back_s_login_and_top_up_rewards_are_claimed_once_and_a_player_back_below_level_20_gets_the_first_gift_rows()
     {
         using (HostRun run = HostRun.InLobby())
         {
+            // A player back below level 20 gets the first rows of TraceBackGift and TraceBackBuy.
+            Singleton<MainPlayer>.Instance.traceBackLevel = 10;
             run.Tap("TraceBackButton");
             HostRun.Frames(3);
+            Assert.Equal("x15", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
+            Assert.Equal(Localization.Get("TRACEBACKTIP1"), Label("UITraceBack/m_Tip"));
             int before = Singleton<MainPlayer>.Instance.GetItemAmountByID("50001");
             // The login tab's reward is claimable (the login's record); the top-up tab's is reached by the 50 topped up since.
             foreach (string tab in new[] { "Tab1", "Tab2" })
@@ -313,6 +320,12 @@ public class SpecialInstanceTests
             Assert.Equal("Top up 50", Label("m_QuestWrap/Row0/Name"));
             Assert.Equal("(50/50)", Label("m_QuestWrap/Row0/Progress"));
             Assert.Equal(before + 2, Singleton<MainPlayer>.Instance.GetItemAmountByID("50001"));
+            run.Tap("Tab0");
+            run.Tap("m_RewardReceiveButton");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            run.Tap("ItemRewardDialog/OKBtn");
+            Assert.Equal("1000", Label("m_RewardBuyPrice"));
+            Assert.Equal("x30", Label("m_RewardItemParent0/ItemSlot/ItemAmount"));
         }
     }
 

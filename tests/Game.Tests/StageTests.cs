@@ -10,6 +10,12 @@ public class StageTests
         return GameObject.Find(path).GetComponent<UILabel>().text;
     }
 
+    // The item ids in the slots under a window's part (a level info's drops), in their order.
+    internal static string[] Items(string path)
+    {
+        return System.Array.ConvertAll(GameObject.Find(path).GetComponentsInChildren<ItemSlot>(), slot => slot.ItemID);
+    }
+
     // Stage 1-2 (Level_2) from the stage map, as a player opens it, and its team choice.
     internal static void OpenTeamChoice(HostRun run)
     {
@@ -47,6 +53,9 @@ public class StageTests
             HostRun.Frames(5);
             Assert.Equal("Town Outskirts", Label("UIBattle/StageTitle"));
             Assert.Equal("03/03", Label("StarReward/MainButtonLabel"));
+            // Each level's target item: the cleared 1-1's DropTarget, the uncleared 1-2's DropTargetFirst.
+            Assert.Equal(new[] { "60001" }, Items("Level_1/LevelObj"));
+            Assert.Equal(new[] { "30001" }, Items("Level_2/LevelObj"));
 
             // 1-3 opens after 1-2, which is not cleared: its node takes no tap.
             run.Tap("Level_3");
@@ -70,6 +79,11 @@ public class StageTests
             Assert.Null(GameObject.Find("raidsExpeditionBtn"));
             // The raid tickets' label stands in their row, which a cave's level info hides.
             Assert.Equal("Raid tickets:", Label("UILevelInfo/TicketRow/raidsCurrencylb"));
+            // The enemies' heads, the slimes' and the Ogre's in the boss's place (slot 5, marked), and the drops.
+            HeadIcon[] heads = GameObject.Find("UILevelInfo/Headslot").GetComponentsInChildren<HeadIcon>();
+            Assert.Equal(new[] { "Monster_1", "Monster_1" }, System.Array.ConvertAll(heads, head => head.m_Texture.mainTexture.name));
+            Assert.Equal(new[] { false, true }, System.Array.ConvertAll(heads, head => head.BossSprite.gameObject.activeSelf));
+            Assert.Equal(new[] { "60001", "30001" }, Items("UILevelInfo/Itemslot"));
         }
     }
 
