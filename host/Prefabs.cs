@@ -464,12 +464,21 @@ public static class Prefabs
             }
         },
         // A row's arrows wait hidden: only the player's own row (SetSelf) shows one, by the change since yesterday.
+        // The rows are buttons, the cells of a vertical wrap (indices 0 down) in the scroll view.
         { "UILocal/Prefabs/Ranking/UIRanking", go =>
             {
                 UIRanking ranking = go.GetComponent<UIRanking>();
                 ranking.Blocks.Append(ranking.selfblock).ToList().ForEach(block => Hide(block.S_Up, block.S_Down));
+                ranking.scrollview.movement = UIScrollView.Movement.Vertical;
+                ranking.WrapContent.transform.parent = ranking.scrollview.transform;
+                ranking.Blocks.ForEach(block => Fill(block.gameObject, block.gameObject.AddComponent<UIButton>()));
+                Clip(ranking.scrollview, ranking.WrapContent, ranking.Blocks.Count);
             }
         },
+        // A ranked player's hero places wait hidden: SetHero shows those the player has.
+        { "UILocal/Prefabs/Ranking/UIRankingOnDetail", go => Hide(go.GetComponent<UIRankingOnDetail>()._HeroList.ToArray()) },
+        // The rules' reward item, which the window copies into its grids, waits hidden.
+        { "UILocal/Prefabs/PVP/UIAramRule", go => Hide(go.GetComponent<UIAramRule>()._reward_Prefab) },
         // The combine's badges, each with its message, wait hidden until a combine shows one.
         { "UILocal/Prefabs/BackPack/UIItemOnCombine", go =>
             {
@@ -770,6 +779,9 @@ public static class Prefabs
         // A boss reward row shows its part named GameObject while it holds a rank.
         { "UILocal/Prefabs/Boss/UIBossReward", new[] { ("scrollview/wrapPlayer/0/GameObject", (Type)null), ("scrollview/wrapPlayer/1/GameObject", null),
             ("scrollview/wrapPlayer/2/GameObject", null) } },
+        // An ARAM reward row likewise.
+        { "UILocal/Prefabs/PVP/UIAramReward", new[] { ("rule_Scroll/wrap/0/GameObject", (Type)null), ("rule_Scroll/wrap/1/GameObject", null),
+            ("rule_Scroll/wrap/2/GameObject", null), ("rule_Scroll/wrap/3/GameObject", null) } },
         // The revive countdown shows on its label.
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { ("DeadMessageCountdown/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
@@ -876,7 +888,7 @@ public static class Prefabs
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },
-        { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 },
+        { "UIRanking.OutButton", 8 }, { "UIRanking.InButton", 10 }, { "UIRanking.Blocks", 4 }, { "UIRankingOnDetail._HeroList", 3 },
         { "UIChessBoard.objectlist", 2 },
         { "HUDPlayerRewards.qualityLevel", 2 },
         { "UIRelic.relicList", 8 }, { "UIRelic.HintList", 8 },
@@ -895,7 +907,7 @@ public static class Prefabs
         { "UIFormationPvPHeroSelect.eHeroIcon", 3 }, { "UIFormationPvPHeroSelect.eFType", 3 }, { "UIFormationPvPHeroSelect.eSelectlb", 3 },
         { "UIFormationPvPHeroSelect.eSelectsp", 3 }, { "UIFormationPvPHeroSelect.eSelectspArrow", 3 },
         { "UIAram_loading.listhero", 4 },
-        { "UIActivityQuest.TabBtnList", 3 }, { "UITraceBack.m_RewardItemParent", 3 }, { "UIGrowingStamp.StampSlot", 4 }, { "UIStamp.slotList", 2 }, { "UIBossRewardSlot.itemSlot", 3 },
+        { "UIActivityQuest.TabBtnList", 3 }, { "UITraceBack.m_RewardItemParent", 3 }, { "UIGrowingStamp.StampSlot", 4 }, { "UIStamp.slotList", 2 }, { "UIBossRewardSlot.itemSlot", 3 }, { "UIAramRewardSlot.itemSlot", 3 },
         { "UIRunesWorldWarReward.worldCoinLabel", 3 }, { "UIRunesWorldWarReward.isShowObject", 3 }, { "UIRunesWorldWarReward.isRobObject", 3 }, { "UIRunesWorldWarReward.rewardSlot", 3 },
         { "UIRunesWorldWarReward.mineStateLabel", 3 }, { "UIRunesWorldWarReward.backGroundSprite", 3 }, { "UIRunesWorldWarReward.itemGrid", 3 },
         { "UIRelicAttrAll.m_title", 11 }, { "UIRelicAttrAll.m_str", 11 }, { "UIRelicAttrAll.m_dex", 11 }, { "UIRelicAttrAll.m_int", 11 }, { "UIRelicAttrAll.m_vit", 11 },
@@ -934,6 +946,8 @@ public static class Prefabs
         { "UIItemOnExp.HeroExpGridCtrls", "WrapContent" },
         // A stamp's material row, which it hides at the last level.
         { "UIStamp.slotList", "Materials" },
+        // The ranking's rows, the cells of its wrap.
+        { "UIRanking.Blocks", "WrapContent" },
     };
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
@@ -968,6 +982,7 @@ public static class Prefabs
         { (typeof(HUDLevelOption), "PauseDialog"), typeof(HUDOptionDialog) },
         { (typeof(UIGuildMercenary), "_merceny_Prefab"), typeof(UIGuildMercenymy) },
         { (typeof(UIGuildInstanceRank), "_no_People"), typeof(UIPanel) },
+        { (typeof(UIAramRule), "_reward_Prefab"), typeof(RewardItemPrefab) },
     };
 
     // Wrap contents holding cells on the prefab, by window and field: the vertical scroll view field they lie
@@ -987,6 +1002,7 @@ public static class Prefabs
         { (typeof(UIGuildMercenary), "_guildmerceny_Grid"), ("_guildmerceny_ScrollView", typeof(UIGuildAllMercenary), 2, 3) },
         { (typeof(UIGuildMercenaryList), "_grid"), ("_scrollview", typeof(UIGuildMercenaryHero), 2, 6) },
         { (typeof(UIBossReward), "wrapPlayer"), ("scrollview", typeof(UIBossRewardSlot), 3, 0) },
+        { (typeof(UIAramReward), "wrap"), ("rule_Scroll", typeof(UIAramRewardSlot), 4, 0) },
         { (typeof(UIGuildGiftDetail), "_wrapcontent"), ("_scrollview", typeof(UIGuildGiftAssignListItem), 3, 0) },
         { (typeof(UIGuildItemLog), "_wrapcontent"), ("_scrollView", typeof(UIGuildInstanceItemList), 3, 0) },
         { (typeof(UIGuildInstanceRank), "_wrapcontent"), ("_scrollview", typeof(UIGuildRankSlot), 4, 0) },
@@ -1027,6 +1043,8 @@ public static class Prefabs
         { typeof(UIRelicRankUPR), new[] { ("RankUpO", new[] { "Nowslot", "Newslot", "upName", "upEffect", "upBtn", "MatGrid", "nowattr", "newattr" }),
             ("MaxO", new[] { "maxName", "maxSlot", "maxEffect", "maxAttr" }) } },
         { typeof(UIHeroItem), new[] { ("EquipButton", new[] { "ButtonText" }) } },
+        // An arena opponent's gem count stands on its reward marker, which a card without gems hides.
+        { typeof(PVPOpponent), new[] { ("reward", new[] { "rewaedlb" }) } },
         // A formation chest's rank, price and time stand in the states that show them; the chest window's buttons in their panels.
         { typeof(FormationGiftSlot), new[] { ("Unlock_UI", new[] { "Rank_Text" }), ("Open_UI", new[] { "Cost_Text" }), ("Bot_UI", new[] { "Bot_Text" }) } },
         { typeof(UIFormationPVPGiftDetail), new[] { ("Start_UI", new[] { "StartMain_Btn", "StartMainBtn_Text" }), ("Open_UI", new[] { "OpenMain_Btn", "OpenTime_Text", "OpenCost_Text" }),

@@ -15,6 +15,9 @@ public class ArenaTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
             Assert.Contains("Namelb \"Rook\"", run.Screen());
             Assert.Equal("150", Object.FindObjectOfType<UIPVP>().Ranklb.text);
+            // A card's gems: one per ten ranks above the best rank (150), and the milestones passed (140: 10 gems).
+            Assert.Equal("x13", Object.FindObjectOfType<UIPVP>().OpponentList[0].rewaedlb.text);
+            Assert.DoesNotContain("rewaedlb \"x0\"", run.Screen());
 
             // The team window (team 2) with a hero picked enters the fight.
             run.Tap("OpponentList0/StartBtn");
@@ -68,6 +71,44 @@ public class ArenaTests
     }
 
     [Fact]
+    public void The_arena_s_rewards_list_each_rank_with_its_items()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            run.Tap("RewardBtn");
+            HostRun.Frames(2);
+            UIAramRewardSlot[] rows = Object.FindObjectOfType<UIAramReward>().wrap.GetComponentsInChildren<UIAramRewardSlot>();
+            Assert.Equal(new[] { "Rank 1", "Rank 10 and below", "Rank 200 and below" }, System.Array.ConvertAll(rows, row => row.groupRank.text));
+            Assert.Equal("x50", rows[0].itemSlot[0].ItemAmount.text);
+            Assert.False(rows[1].itemSlot[1].gameObject.activeSelf);
+            run.Tap("UIAramReward/Btn_Close");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramReward>() == null);
+        }
+    }
+
+    [Fact]
+    public void The_aram_rules_show_the_player_s_reward_and_the_best_reward()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/AramChoice");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
+            run.Tap("RankBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRank>() != null);
+            run.Tap("_rule_Btn");
+            UIAramRule rule = Object.FindObjectOfType<UIAramRule>();
+            // Rank 12 of silver: the row up to rank 50 (reward 1); the best, rank 1's (reward 102).
+            System.Func<UIGrid, string[]> amounts = grid => System.Array.ConvertAll(grid.GetComponentsInChildren<RewardItemPrefab>(), item => item._amount_Text.text);
+            Assert.Equal(new[] { "x1", "x1" }, amounts(rule.topgrid1));
+            Assert.Equal(new[] { "x50", "x5" }, amounts(rule.botgrid1));
+            run.Tap("_close_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRule>() == null);
+        }
+    }
+
+    [Fact]
     public void A_challenge_with_no_count_left_offers_the_vip_count_instead()
     {
         using (HostRun run = HostRun.InLobby())
@@ -103,6 +144,24 @@ public class ArenaTests
             run.Tap("OutButton0/Btn");
             run.Tap("InButton1/Btn");
             Assert.Contains("L_PlayerName \"player1\"", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void A_ranking_row_opens_its_player_s_detail()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Ranking");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRanking>() != null);
+            run.Tap("WrapContent/Blocks0");
+            UIRankingOnDetail detail = Object.FindObjectOfType<UIRankingOnDetail>();
+            Assert.Equal("Rook", detail.L_PlayerName.text);
+            Assert.Equal("Guild: Owls", detail.L_GuildName.text);
+            Assert.Equal(10201, detail._HeroData[0].m_iHeroID);
+            Assert.False(detail._HeroList[1].gameObject.activeSelf);
+            run.Tap("Btn_Broad");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRankingOnDetail>() == null);
         }
     }
 

@@ -313,6 +313,12 @@ public class BattleModeTests
             Assert.Contains("_guild_score \"300\"", screen);
             Assert.Contains("_my_score \"30\"", screen);
             Assert.Contains("_closetime_Text \"Ends in 2d 3h", screen);
+            // Its reward list: the guild ranks of EndlessReward.
+            run.Tap("UIEndlessReward/_reward_Btn");
+            HostRun.Frames(2);
+            UIAramRewardSlot[] rows = Object.FindObjectOfType<UIAramReward>().wrap.GetComponentsInChildren<UIAramRewardSlot>();
+            Assert.Equal(new[] { "Rank 1", "Rank 3 and below", "Rank 10 and below" }, System.Array.ConvertAll(rows, row => row.groupRank.text));
+            Assert.True(rows[0].Endlessgo.activeSelf);
         }
     }
 
