@@ -97,9 +97,10 @@ public class UIGuildIconList : CUIWindow
 		_grid.onInitializeItem = delegate(GameObject go, int Wrap, int index) {
 
 			// Each row prefab must hold at least five UIGuildIcon children, because ctrl[0] to
-			// ctrl[4] are indexed directly. Slots at or past listCount are hidden.
+			// ctrl[4] are indexed directly, taken hidden ones too: a row is filled again after
+			// its slots at or past listCount were hidden.
 			List<UIGuildIcon> ctrl = new List<UIGuildIcon> ();
-			go.GetComponentsInChildren<UIGuildIcon> (ctrl);
+			go.GetComponentsInChildren<UIGuildIcon> (true, ctrl);
 			int Index = 0;
 			Index = Mathf.Abs(index * 5);
 			//[0]
@@ -230,7 +231,7 @@ public class UIGuildIconList : CUIWindow
 		_grid.onInitializeItem = delegate(GameObject go, int Wrap, int index) {
 			
 			List<UIGuildIcon> ctrl = new List<UIGuildIcon> ();
-			go.GetComponentsInChildren<UIGuildIcon> (ctrl);
+			go.GetComponentsInChildren<UIGuildIcon> (true, ctrl);
 			int Index = 0;
 			Index = Mathf.Abs(index * 5);
 			//[0]
