@@ -373,6 +373,7 @@ public class UIGuildSetting : CUIWindow
             if (_gift_Input2.value == "00")
             {
                 Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI20725"));
+                return;
             }
             _newdata.giftcount = Convert.ToInt32(_gift_Input2.value);
 
