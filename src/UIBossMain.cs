@@ -145,7 +145,10 @@ public class UIBossMain : CUIWindow
 
     private void OnLeaderBoardBtn()
     {
-        Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Ranking/UIRanking", true, true, false, false);
+        Singleton<MainPlayer>.Instance.GetRanking(1, true, true, () =>
+        {
+            Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Ranking/UIRanking", true, true, false, false);
+        }, string.Empty);
     }
 
     private void OnRewardBtn()
