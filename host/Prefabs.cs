@@ -537,10 +537,12 @@ public static class Prefabs
             }
         },
         // The mercenary window's slot, which the window copies once a slot (the prefab's own stays hidden): a
-        // sent hero's icon and recall under _have_Set, the send button under _not_Set.
+        // sent hero's icon and recall under _have_Set, the send button under _not_Set; the about page's text on its page.
         { "UILocal/Prefabs/Guild/UIGuildMercenary", go =>
             {
-                UIGuildMercenymy slot = go.GetComponent<UIGuildMercenary>()._merceny_Prefab.GetComponent<UIGuildMercenymy>();
+                UIGuildMercenary window = go.GetComponent<UIGuildMercenary>();
+                Under(window._explainMerceny_UI, window._merceny_Explain);
+                UIGuildMercenymy slot = window._merceny_Prefab.GetComponent<UIGuildMercenymy>();
                 foreach (Component part in new Component[] { slot._comeBack_Btn, slot._comeBack_Btn_Text, slot._hero_father.transform, slot._time_text, slot._coin, slot._gain_text, slot._back_Hint })
                 {
                     part.transform.parent = slot._have_Set.transform;
@@ -550,6 +552,27 @@ public static class Prefabs
                     part.transform.parent = slot._not_Set.transform;
                 }
                 slot.gameObject.SetActive(false);
+            }
+        },
+        // A boss reward row's parts stand in its part named GameObject, which the row shows while it holds a rank.
+        { "UILocal/Prefabs/Boss/UIBossReward", go =>
+            {
+                foreach (Transform row in go.GetComponent<UIBossReward>().wrapPlayer.transform)
+                {
+                    Transform shown = Build(row.gameObject, "GameObject").transform;
+                    foreach (Transform part in row.Cast<Transform>().Where(part => part != shown).ToArray())
+                    {
+                        part.parent = shown;
+                    }
+                }
+            }
+        },
+        // The begging window's rule waits hidden, holding its close button.
+        { "UILocal/Prefabs/Guild/UIGuildBegging", go =>
+            {
+                UIGuildBegging begging = go.GetComponent<UIGuildBegging>();
+                Under(begging._rule_UI, begging._close_Btn);
+                Hide(begging._rule_UI);
             }
         },
         // The icon shops' buy popups hold their buttons and texts; the gift list's slot and line templates stay hidden.
@@ -767,9 +790,6 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
-        // A boss reward row shows its part named GameObject while it holds a rank.
-        { "UILocal/Prefabs/Boss/UIBossReward", new[] { ("scrollview/wrapPlayer/0/GameObject", (Type)null), ("scrollview/wrapPlayer/1/GameObject", null),
-            ("scrollview/wrapPlayer/2/GameObject", null) } },
         // The revive countdown shows on its label.
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { ("DeadMessageCountdown/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
