@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -74,6 +75,26 @@ public class GuildTests
             Assert.Contains("_guild_Name \"Knights\"", run.Screen());
             Assert.Equal(gem - 500, Singleton<MainPlayer>.Instance.Gem);
             Assert.Equal(1001, Singleton<MainPlayer>.Instance.NowGuildID());
+        }
+    }
+
+    [Fact]
+    public void The_create_pages_icon_picker_lists_the_free_icons_and_shows_the_one_picked()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            OpenGuildList(run);
+            run.Tap("_create_Btn");
+            List<string> exceptions = new List<string>();
+            Application.RegisterLogCallback((condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); });
+            run.Tap("_create_GuildIcon");
+            HostRun.Frames(5);
+            // The five free icons (guildicon's Condition1 0); the row after them, filled again hidden, throws nothing.
+            Assert.Equal(5, Object.FindObjectsOfType<UIGuildIcon>().Length);
+            Assert.Empty(exceptions);
+            run.Tap("_grid/0/2/_main_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildIconList>() == null);
+            Assert.Equal("guild_icon_03", Object.FindObjectOfType<UIGuildFree>().create_guild_Icon.mainTexture.name);
         }
     }
 
@@ -228,6 +249,74 @@ public class GuildTests
     }
 
     [Fact]
+    public void A_declined_request_leaves_the_list_and_the_members_stay()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            run.Tap("UIGuild/_manager_Btn");
+            run.Tap("_join_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("_name \"newcomer3\""));
+            run.Tap("_grid/0/_child/_canel_Btn");
+            HostRun.RunUntil(() => run.Screen().Contains("_nopeople_Text \"" + Localization.Get("UI20625") + "\""));
+            Assert.DoesNotContain("newcomer3", run.Screen());
+            Assert.Equal(2, Singleton<MainPlayer>.Instance.GuildInformation.GuildMemberList.Count);
+        }
+    }
+
+    [Fact]
+    public void A_gift_line_limit_of_00_is_refused_and_the_old_limit_kept()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            run.Tap("UIGuild/_manager_Btn");
+            run.Tap("_setting_Btn");
+            run.Tap("_main_UI/_gift_Btn");
+            run.Type("_gift_Input2", "00");
+            run.Tap("_gift_UI_Btn");
+            string screen = run.Screen();
+            Assert.Contains("Label \"" + Localization.Get("UI20725") + "\"", screen);
+            Assert.Contains("_gift_Text4 \"3\"", screen);
+            Assert.Contains("_gift_UI_Btn", screen);
+        }
+    }
+
+    [Fact]
+    public void The_guild_stamina_info_shows_the_days_activity_up_to_its_limit()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            Singleton<MainPlayer>.Instance.TodayGuildActive = 750;
+            run.Tap("UIGuild/_active_Btn");
+            Assert.Contains("_text \"600/600\"", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void The_begging_windows_rule_starts_hidden_and_back_hides_it_before_the_window()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            CreateGuild(run);
+            run.Tap("_begging_chip_Btn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildBegging>() != null);
+            HostRun.Frames(10);
+            UIGuildBegging begging = Object.FindObjectOfType<UIGuildBegging>();
+            Assert.False(begging._rule_UI.activeInHierarchy);
+            run.Tap("_rule_Btn");
+            Assert.True(begging._rule_UI.activeInHierarchy);
+            run.Tap("BackButton");
+            Assert.False(begging._rule_UI.activeInHierarchy);
+            Assert.NotNull(Object.FindObjectOfType<UIGuildBegging>());
+            run.Tap("_rule_Btn");
+            run.Tap("_close_Btn");
+            Assert.False(begging._rule_UI.activeInHierarchy);
+        }
+    }
+
+    [Fact]
     public void The_leader_hands_the_lead_to_a_member_and_becomes_a_member()
     {
         using (HostRun run = HostRun.InLobby())
@@ -295,6 +384,9 @@ public class GuildTests
             {
                 Assert.False(row._main_Btn.isEnabled);
             }
+            // The dungeons' sort shows each member's dungeons.
+            run.Tap("_manager_Sort_Battle_Btn");
+            Assert.Contains("_yesterday_Active \"Dungeons yesterday: 1\"", run.Screen());
         }
     }
 
@@ -452,7 +544,7 @@ public class GuildTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildItemLog>() != null);
             string log = run.Screen();
             Assert.Contains("_type_Text \"" + Localization.Get("UI20744") + "\"", log);
-            Assert.Contains("_type_Text \"Given to member2\"", log);
+            Assert.Contains("_type_Text \"Given by member2\"", log);
             // The assignment's Unix time in the local time, as month/day hour:minute.
             Assert.Contains("_date_Text \"" + System.DateTimeOffset.FromUnixTimeSeconds(1797238800).LocalDateTime.ToString("MM'/'dd HH:mm") + "\"", log);
         }
@@ -612,6 +704,10 @@ public class GuildTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIGuildMercenary>() != null);
             run.Tap("_guildMerceny_Btn");
             Assert.Contains("_playername \"member2\"", run.Screen());
+            // The about text stands on its own page alone.
+            Assert.DoesNotContain("_merceny_Explain", run.Screen());
+            run.Tap("_explainMerceny_Btn");
+            Assert.Contains("_merceny_Explain \"" + Localization.Get("UI20707") + "\"", run.Screen());
 
             // Slot 1 was sent a day ago (guild/loadmercenary): recalled for the server's money.
             uint coin = Singleton<MainPlayer>.Instance.Coin;

@@ -386,8 +386,32 @@ public class SpecialInstanceTests
             HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
             run.Tap("rewardBtn");
             HostRun.Frames(2);
-            Assert.Equal("10" + Localization.Get("UI321018"), Label("wrapPlayer/2/rankLabel"));
-            Assert.Equal("x1", Label("wrapPlayer/0/itemSlot1/ItemAmount"));
+            Assert.Equal("10" + Localization.Get("UI321018"), Label("wrapPlayer/2/GameObject/rankLabel"));
+            Assert.Equal("x1", Label("wrapPlayer/0/GameObject/itemSlot1/ItemAmount"));
+
+            // The guild ranks' tab (GuildRankReward), then the final blow's (DamageBossReward's row 0): each shows its
+            // own rows alone.
+            run.Tap("Btn_GuildReward");
+            HostRun.RunUntil(() => Label("wrapPlayer/1/GameObject/rankLabel") == "Rank 2");
+            Assert.Equal("x5000", Label("wrapPlayer/0/GameObject/itemSlot1/ItemAmount"));
+            run.Tap("Btn_FinalAttackReward");
+            HostRun.RunUntil(() => Label("wrapPlayer/0/GameObject/rankLabel") == Localization.Get("UI321016"));
+            Assert.Equal("x3", Label("wrapPlayer/0/GameObject/itemSlot0/ItemAmount"));
+            Assert.Null(GameObject.Find("wrapPlayer/1/GameObject"));
+            Assert.Null(GameObject.Find("wrapPlayer/2/GameObject"));
+        }
+    }
+
+    [Fact]
+    public void The_boss_hubs_leaderboard_loads_the_rankings_it_shows()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/WorldBoss");
+            HostRun.RunUntil(() => GameObject.Find("UIBossMain") != null);
+            run.Tap("leaderBoardBtn");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIRanking>() != null);
+            Assert.Contains("L_PlayerName \"Rook\"", run.Screen());
         }
     }
 }
