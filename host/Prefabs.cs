@@ -554,10 +554,12 @@ public static class Prefabs
             }
         },
         // The mercenary window's slot, which the window copies once a slot (the prefab's own stays hidden): a
-        // sent hero's icon and recall under _have_Set, the send button under _not_Set.
+        // sent hero's icon and recall under _have_Set, the send button under _not_Set; the about page's text on its page.
         { "UILocal/Prefabs/Guild/UIGuildMercenary", go =>
             {
-                UIGuildMercenymy slot = go.GetComponent<UIGuildMercenary>()._merceny_Prefab.GetComponent<UIGuildMercenymy>();
+                UIGuildMercenary window = go.GetComponent<UIGuildMercenary>();
+                Under(window._explainMerceny_UI, window._merceny_Explain);
+                UIGuildMercenymy slot = window._merceny_Prefab.GetComponent<UIGuildMercenymy>();
                 foreach (Component part in new Component[] { slot._comeBack_Btn, slot._comeBack_Btn_Text, slot._hero_father.transform, slot._time_text, slot._coin, slot._gain_text, slot._back_Hint })
                 {
                     part.transform.parent = slot._have_Set.transform;
@@ -567,6 +569,17 @@ public static class Prefabs
                     part.transform.parent = slot._not_Set.transform;
                 }
                 slot.gameObject.SetActive(false);
+            }
+        },
+        // A boss or ARAM reward row's parts stand in its part named GameObject, which the row shows while it holds a rank.
+        { "UILocal/Prefabs/Boss/UIBossReward", go => PartsInGameObject(go.GetComponent<UIBossReward>().wrapPlayer.transform) },
+        { "UILocal/Prefabs/PVP/UIAramReward", go => PartsInGameObject(go.GetComponent<UIAramReward>().wrap.transform) },
+        // The begging window's rule waits hidden, holding its close button.
+        { "UILocal/Prefabs/Guild/UIGuildBegging", go =>
+            {
+                UIGuildBegging begging = go.GetComponent<UIGuildBegging>();
+                Under(begging._rule_UI, begging._close_Btn);
+                Hide(begging._rule_UI);
             }
         },
         // The icon shops' buy popups hold their buttons and texts; the gift list's slot and line templates stay hidden.
@@ -685,6 +698,19 @@ public static class Prefabs
         }
     }
 
+    // Each row of a reward list moves its parts into its child named GameObject, which the window hides for rows past its list.
+    private static void PartsInGameObject(Transform list)
+    {
+        foreach (Transform row in list)
+        {
+            Transform shown = Build(row.gameObject, "GameObject").transform;
+            foreach (Transform part in row.Cast<Transform>().Where(part => part != shown).ToArray())
+            {
+                part.parent = shown;
+            }
+        }
+    }
+
     private static void Hide(params UnityEngine.Object[] objects)
     {
         foreach (UnityEngine.Object o in objects)
@@ -788,12 +814,6 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading01", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading02", new[] { ("Tip", typeof(UILabel)) } },
         { "UILocal/Prefabs/LobbyUILoading03", new[] { ("Tip", typeof(UILabel)) } },
-        // A boss reward row shows its part named GameObject while it holds a rank.
-        { "UILocal/Prefabs/Boss/UIBossReward", new[] { ("scrollview/wrapPlayer/0/GameObject", (Type)null), ("scrollview/wrapPlayer/1/GameObject", null),
-            ("scrollview/wrapPlayer/2/GameObject", null) } },
-        // An ARAM reward row likewise.
-        { "UILocal/Prefabs/PVP/UIAramReward", new[] { ("rule_Scroll/wrap/0/GameObject", (Type)null), ("rule_Scroll/wrap/1/GameObject", null),
-            ("rule_Scroll/wrap/2/GameObject", null), ("rule_Scroll/wrap/3/GameObject", null) } },
         // The revive countdown shows on its label.
         { "UILocal/Prefabs/HUD_BasePagePanel", new[] { ("DeadMessageCountdown/Label", typeof(UILabel)) } },
         { "UILocal/Prefabs/UIauto_finish", new[] { ("Label", typeof(UILabel)) } },
