@@ -31,6 +31,8 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_LevelInfo", typeof(HUDLevelInfo) },
         { "UILocal/Prefabs/HUD_Rewards", typeof(HUDPlayerRewards) },
         { "UILocal/Prefabs/HUD_LevelOption", typeof(HUDLevelOption) },
+        { "UILocal/Prefabs/HUD_ARAM_PauseDialog", typeof(HUDARAMDialog) },
+        { "UILocal/Prefabs/HUD_Rune_PauseDialog", typeof(HUDRunePauseDialog) },
         { "UILocal/Prefabs/HUD_ComboTip", typeof(HUDCombo) },
         { "PvpSyncObj", typeof(NetworkRemoteCharacter) },
         // The arena's rules, which UIPVP opens at this path.
@@ -385,6 +387,43 @@ public static class Prefabs
                 Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground, option.AutoAttackObject);
                 // The pause dialog's continue button.
                 Message(option.PauseDialog, "ContinueBtn", "OnContinueClick");
+            }
+        },
+        // The ARAM pause: its buttons, labels and the four heroes' places (each a struct of parts) stand in its Dialog.
+        { "UILocal/Prefabs/HUD_ARAM_PauseDialog", go =>
+            {
+                HUDARAMDialog dialog = go.GetComponent<HUDARAMDialog>();
+                GameObject panel = (GameObject)typeof(HUDARAMDialog).GetField("Dialog", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                foreach (Transform part in go.transform.Cast<Transform>().ToArray())
+                {
+                    if (part != panel.transform && part != dialog.recheckQuit.transform)
+                    {
+                        part.parent = panel.transform;
+                    }
+                }
+                foreach (string place in new[] { "LT", "LB", "RT", "RB" })
+                {
+                    FieldInfo field = typeof(HUDARAMDialog).GetField(place, BindingFlags.Instance | BindingFlags.NonPublic);
+                    object state = field.GetValue(dialog);
+                    GameObject hero = Build(panel, place);
+                    foreach (FieldInfo part in field.FieldType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        if (part.FieldType == typeof(GameObject))
+                        {
+                            part.SetValue(state, hero);
+                        }
+                        else if (typeof(Component).IsAssignableFrom(part.FieldType))
+                        {
+                            part.SetValue(state, Build(hero, part.Name, part.FieldType).GetComponent(part.FieldType));
+                        }
+                    }
+                    field.SetValue(dialog, state);
+                }
+                foreach (string button in new[] { "OptionBtn", "SurrenderBtn", "ContinueBtn" })
+                {
+                    panel.transform.Find(button).gameObject.AddComponent<UIButton>();
+                }
+                Hide(dialog.recheckQuit);
             }
         },
         { "UILocal/Prefabs/HUD_PlayerStats", go =>
@@ -938,6 +977,8 @@ public static class Prefabs
 
     // Inspector-set fields the prefab leaves empty (the code builds them when empty).
     private static readonly HashSet<string> s_unset = new HashSet<string> { "UIBlock_HeroExp.HeroIcon", "UIGuildGiftAssignItemChip._item_Clone", "HUDGameUI.m_GamePad", "HUDGameUI.QTEEvent", "LeaderArrow2.worldToScreenTrans", "HUDButton.uiButton",
+        // The pause's dialogs and options page, which the level option makes as a fight first pauses.
+        "HUDLevelOption.ARAMDialog", "HUDLevelOption.uiOption", "HUDARAMDialog.uiOption",
         // A chat line's item slot, made under its item's object when the line first shows a part request.
         "UIGuildTalkSlot._main_Item",
         // A building of the fight is synchronised only in a networked fight, which makes its copy.

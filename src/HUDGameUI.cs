@@ -210,6 +210,8 @@ public class HUDGameUI : UIPageManager
         m_ctrl.HUD_PlayerStats.gameObject.SetActive(true);
         m_ctrl.HUD_LevelOption.gameObject.SetActive(true);
         m_GamePad.gameObject.SetActive(true);
+        // The enemy's portraits show in the fights that made them (HUDCharacterState.PVPInit).
+        m_ctrl.HUD_EnemyPlayerStats.gameObject.SetActive(m_ctrl.HUD_EnemyPlayerStats.character.Count > 0);
     }
 
     public void Add_ARAMInfo(string prefabPath)
@@ -361,16 +363,23 @@ public class HUDGameUI : UIPageManager
         EnableCharacterMove = canMove;
     }
 
+    /// <summary>
+    /// A part of the HUD by the index its callers name: 0 the gamepad's buttons, 1 the joystick, 2 the level
+    /// info (its clock runs on), 3 the team's portraits, 4 the auto button, 5 the pause button, 6 the enemy's
+    /// portraits, 7 the mission banner, 8 the rewards board. A part shown lets the main PC move again; a
+    /// part hidden stops it unless canMove.
+    /// </summary>
     public void ToggleHUDByIndex(int index, bool show = true, bool canMove = true, bool immediately = true)
     {
         if (m_bNeverCanToggle)
             return;
-        Transform contents = m_ctrl.contents.transform;
-        if (index < contents.childCount)
+        Component[] parts = { m_GamePad, m_ctrl.HUD_Joystick.transform, m_ctrl.HUD_LevelInfo, m_ctrl.HUD_PlayerStats, m_ctrl.HUD_LevelOption.AutoBtn,
+            m_ctrl.HUD_LevelOption.PauseBtn, m_ctrl.HUD_EnemyPlayerStats, m_ctrl.HUD_Bottom, m_ctrl.HUD_Rewards };
+        if (index < parts.Length && parts[index] != null)
         {
-            contents.GetChild(index).gameObject.SetActive(show);
+            parts[index].gameObject.SetActive(show);
         }
-        EnableCharacterMove = canMove;
+        EnableCharacterMove = show || canMove;
     }
 
     public void ToggleHUDTimer(bool yes, int countDown, float delayCountDown, Action onTimesUp, HUDLevelInfo.ETimeType eTimeType)

@@ -86,15 +86,7 @@ public class AramTests
         {
             // Entered from the story list (its team group, then fighting/enterinstance), fought on
             // auto-battle: the player's taps and frames alone.
-            run.Tap("MenuPanel/AramChoice");
-            HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
-            run.Tap("StoryBtn");
-            HostRun.Frames(2);
-            run.Tap("Cell0/_Main_Btn");
-            run.Tap("HeroGrid/Hero10101/m_Button");
-            run.Tap("FightButton");
-            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
-            TELRIRELMainController main = TELRIRELMainController.Instance;
+            TELRIRELMainController main = EnterAramStory(run);
             Assert.Equal(Game.BattleType.ARAMStory, main.eBattleType);
             // The level's computer team (ARAMLevelEnemyHero) stands at the enemy's base.
             Assert.Equal(new[] { 10301, 10401 }, main.iCtrlManager.EnemyTeam.ConvertAll(e => e.CharAttr.HeroID));
@@ -124,6 +116,66 @@ public class AramTests
                 Assert.Equal(pcScore > enemyScore, result.m_LeftResult.m_Win.activeSelf);
             run.Tap("m_CloseButton");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+        }
+    }
+
+    [Fact]
+    public void The_aram_pause_shows_the_four_heroes_and_its_continue_brings_the_hud_back()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterAramStory(run);
+            UILabel clock = main.GameUI.m_ctrl.HUD_LevelInfo.labTimeValue2;
+            HostRun.RunUntil(() => main.GameUI.m_ctrl.HUD_LevelOption.PauseBtn.gameObject.activeInHierarchy && clock.text.StartsWith("00:5"));
+            // The pause's dialog (loaded in place of the plain one) names both sides' heroes over the level's
+            // clock, which stands in a story level; the controls and portraits go.
+            run.Tap("PauseBtn");
+            HUDARAMDialog dialog = main.GameUI.m_ctrl.HUD_LevelOption.ARAMDialog;
+            Assert.True(dialog.gameObject.activeInHierarchy);
+            string screen = run.Screen();
+            Assert.Contains("HeroName \"Mage\"", screen);
+            Assert.Contains("HeroName \"Priest\"", screen);
+            Assert.False(main.GameUI.m_GamePad.gameObject.activeInHierarchy);
+            Assert.False(main.GameUI.m_ctrl.HUD_LevelOption.PauseBtn.gameObject.activeInHierarchy);
+            Assert.True(main.GameUI.m_ctrl.HUD_LevelInfo.gameObject.activeInHierarchy);
+            string time = clock.text;
+            HostRun.Frames(60);
+            Assert.Equal(time, clock.text);
+
+            // Continue: the dialog goes, the controls and both sides' portraits come back, and the clock runs on.
+            run.Tap("ContinueBtn");
+            Assert.False(dialog.gameObject.activeSelf);
+            Assert.True(main.GameUI.m_ctrl.HUD_LevelOption.PauseBtn.gameObject.activeInHierarchy);
+            Assert.True(main.GameUI.m_ctrl.HUD_EnemyPlayerStats.gameObject.activeInHierarchy);
+            HostRun.RunUntil(() => clock.text != time);
+        }
+    }
+
+    [Fact]
+    public void The_rune_war_s_pause_leaves_the_fight_running_and_each_of_its_buttons_answers()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterMine(run);
+            HUDLevelOption option = main.GameUI.m_ctrl.HUD_LevelOption;
+            HostRun.RunUntil(() => option.PauseBtn.gameObject.activeInHierarchy);
+            run.Tap("PauseBtn");
+            Assert.IsType<HUDRunePauseDialog>(option.iDialog);
+            Assert.True(option.PauseDialog.activeInHierarchy);
+            Assert.False(option.PauseBtn.gameObject.activeInHierarchy);
+            // Back closes it and gives the pause button back; the options page returns to it; quit asks to give up.
+            run.Tap("BackBtn");
+            Assert.False(option.PauseDialog.activeSelf);
+            Assert.True(option.PauseBtn.gameObject.activeInHierarchy);
+            run.Tap("PauseBtn");
+            run.Tap("OptionBtn");
+            Assert.True(option.uiOption.gameObject.activeInHierarchy);
+            Assert.False(option.PauseDialog.activeSelf);
+            run.Tap("CloseBtn");
+            Assert.True(option.PauseDialog.activeSelf);
+            run.Tap("QuitBtn");
+            Assert.True(option.GiveUpDialog.activeInHierarchy);
+            Assert.Equal(1f, Time.timeScale);
         }
     }
 
@@ -186,6 +238,20 @@ public class AramTests
             Assert.NotEqual("0", hud.rightScoreLabel.text);
             Assert.True(main.MainPC.CharAttr.HP < main.MainPC.CharAttr.MaxHP);
         }
+    }
+
+    // The first ARAM story level entered from its list with the Mage and the Archer, up to the loaded fight.
+    private static TELRIRELMainController EnterAramStory(HostRun run)
+    {
+        run.Tap("MenuPanel/AramChoice");
+        HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
+        run.Tap("StoryBtn");
+        HostRun.Frames(2);
+        run.Tap("Cell0/_Main_Btn");
+        run.Tap("HeroGrid/Hero10101/m_Button");
+        run.Tap("FightButton");
+        HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+        return TELRIRELMainController.Instance;
     }
 
     // The rune war's first mine challenged from its window with the Knight, up to the loaded fight.
