@@ -225,9 +225,11 @@ public class CommonData
     private Dictionary<int, bool> m_VersionDict = new Dictionary<int, bool>();
     // Formation PVP gifts: their type and level are the keys of formationgiftdata, both from 1.
     public enum GIFTTYPE { COPPER = 1, SILVER, GOLD, DIAMOND }
-    public enum GIFTLEVEL { NORMAL = 1, GOOD, GREAT, EPIC, PERFECT }
+    // Numbered as UIFormationPVPGiftDetail.SettingUI reads a chest's level and the place's button (1 start,
+    // 2 the full price, 3 the countdown's price).
+    public enum GIFTLEVEL { NORMAL, GOOD, GREAT, EPIC, PERFECT }
     public enum GIFTSTATUS { CLOSE, OPENING }
-    public enum GIFTBUTTON { NONE, OPEN, OPEN12DIAMOND, OPEN24DIAMOND }
+    public enum GIFTBUTTON { NONE, OPEN, OPEN24DIAMOND, OPEN12DIAMOND }
     // Formation team slots
     public enum FTTYPE { BLANK, NORMAL, FIGHTING, OTHER }
     /// <summary>

@@ -316,6 +316,8 @@ public class FormationGiftSlot : MonoBehaviour
 
     private void SetNoUI()
     {
+        // The emptied place's countdown stops with its chest.
+        starttime = false;
         GiftIcon.gameObject.SetActiveSafe(false);
         Bot_UI.SetActiveSafe(false);
         Open_UI.SetActiveSafe(false);

@@ -142,19 +142,31 @@ public class ArenaTests
             HostRun.RunUntil(() => Object.FindObjectOfType<UIFormationPVP>() != null);
             FormationGiftSlot slot = Object.FindObjectOfType<UIFormationPVP>().Gifts[0];
             Assert.Equal("Opens every 3h", slot.Bot_Text.text);
+            // The place and its window name the chest's rank (GiftRank 3) alike.
+            Assert.Equal("Epic", slot.Rank_Text.text);
             // Its start (arena/unlockformationgift) counts down its 3 hours, which may be paid at 12 gems an hour.
             run.Tap("Gifts0/Main_Btn");
             Assert.Equal("Silver Chest", Object.FindObjectOfType<UIFormationPVPGiftDetail>().Gift_Name.text);
+            Assert.Equal("Epic", Object.FindObjectOfType<UIFormationPVPGiftDetail>().Rank_Text.text);
             run.Tap("StartMain_Btn");
             HostRun.RunUntil(() => pvp.CheckGiftIsOpenING() && slot.Cost_Text.text == "36" && Object.FindObjectOfType<UIFormationPVPGiftDetail>() == null);
+            // The running countdown's window prices what is left of it.
             run.Tap("Gifts0/Main_Btn");
-            run.Tap("LockMain_Btn");
+            HostRun.Frames(2);
+            Assert.Equal("36", Object.FindObjectOfType<UIFormationPVPGiftDetail>().OpenCost_Text.text);
+            run.Tap("OpenMain_Btn");
             HostRun.Frames(10);
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
             run.Tap("ItemRewardDialog/OKBtn");
             Assert.Null(pvp.GetGiftData(1));
             Assert.Equal(2964u, Singleton<MainPlayer>.Instance.Gem);
+            // The emptied place's countdown has stopped: its frames log nothing.
+            int errors = 0;
+            Application.RegisterLogCallback((condition, trace, type) => errors += type == LogType.Exception ? 1 : 0);
+            HostRun.Frames(5);
+            Application.RegisterLogCallback(null);
+            Assert.Equal(0, errors);
 
             // A chest whose time is up opens with its own button (arena/openformationgift).
             run.Tap("UIFormationPVP/CloseBtn");

@@ -36,6 +36,10 @@ public class PVPTests
             Assert.Equal(10201, enemy.CharAttr.HeroID);
             HostRun.RunUntil(() => main.MainPC.AI.enabled && main.MainPC.AI.Target == (IController)enemy);
             Assert.Equal(main.MainPC, ((PCController)enemy).AI.Target);
+            // The opponent's portrait shows beside the player's, with his HP.
+            HUDCharacter portrait = main.GameUI.m_ctrl.HUD_EnemyPlayerStats.character[0];
+            Assert.True(portrait.gameObject.activeInHierarchy);
+            Assert.EndsWith("/" + enemy.CharAttr.MaxHP, portrait.hpLabel.text);
             HostRun.RunUntil(() => enemy.IsDead);
 
             // The won fight is cleared (arena/clearpvp): the rank before and after it and its daily reward.
@@ -113,6 +117,8 @@ public class PVPTests
             Assert.IsType<FightingBehavior.PVP3>(main.manager);
             Assert.Equal(3, main.iCtrlManager.PlayerTeam.Count);
             Assert.Equal(3, main.iCtrlManager.EnemyTeam.Count);
+            // The Knight's lineup is of the HP type (formationattribute row 1): his HP with its bonus (89192 without).
+            Assert.Equal(108158, main.iCtrlManager.PlayerTeam[0].CharAttr.MaxHP);
 
             // The relay: the first of each side fights alone, the second of each comes in together 5 seconds on,
             // and only heroes already in may take the focus.
