@@ -223,10 +223,9 @@ public class CommonData
     public List<Store> StoreList = new List<Store>();
     // Version Control
     private Dictionary<int, bool> m_VersionDict = new Dictionary<int, bool>();
-    // Formation PVP gifts: their type and level are the keys of formationgiftdata, both from 1.
+    // Formation PVP gifts: their type is the key of formationgiftdata, from 1; their level (from 0) and the
+    // place's button (1 start, 2 the full price, 3 the countdown's price) as UIFormationPVPGiftDetail reads them.
     public enum GIFTTYPE { COPPER = 1, SILVER, GOLD, DIAMOND }
-    // Numbered as UIFormationPVPGiftDetail.SettingUI reads a chest's level and the place's button (1 start,
-    // 2 the full price, 3 the countdown's price).
     public enum GIFTLEVEL { NORMAL, GOOD, GREAT, EPIC, PERFECT }
     public enum GIFTSTATUS { CLOSE, OPENING }
     public enum GIFTBUTTON { NONE, OPEN, OPEN24DIAMOND, OPEN12DIAMOND }

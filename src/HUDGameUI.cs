@@ -375,7 +375,7 @@ public class HUDGameUI : UIPageManager
             return;
         Component[] parts = { m_GamePad, m_ctrl.HUD_Joystick.transform, m_ctrl.HUD_LevelInfo, m_ctrl.HUD_PlayerStats, m_ctrl.HUD_LevelOption.AutoBtn,
             m_ctrl.HUD_LevelOption.PauseBtn, m_ctrl.HUD_EnemyPlayerStats, m_ctrl.HUD_Bottom, m_ctrl.HUD_Rewards };
-        if (index < parts.Length && parts[index] != null)
+        if (index < parts.Length)
         {
             parts[index].gameObject.SetActive(show);
         }
