@@ -7,7 +7,12 @@ public static class Scenes
 {
     public static void Register()
     {
-        Engine.RegisterScene("LoginScene", () => { Prefabs.Build(BuildCameras(), "LoginPanel", typeof(LoginPanel)); });
+        Engine.RegisterScene("LoginScene", () =>
+        {
+            GameObject login = Prefabs.Build(BuildCameras(), "LoginPanel", typeof(LoginPanel));
+            // The customer service button's caption.
+            Prefabs.Build(login.GetComponent<LoginPanel>().QABtn.gameObject, "Label", typeof(UILabel));
+        });
         Engine.RegisterScene("LobbyScene3D", () =>
         {
             GameObject uiCamera = BuildCameras();

@@ -478,10 +478,6 @@ public class LoginPanel : MonoBehaviour {
                 tempuser = user;
                 temppass = pw;
                 logintype = LoginKind.Account;
-                enterGameObj.SetActiveSafe(true);
-                SetupLanguageBtnState(true);
-                SetupQABtnState(true);
-                SetLicenseState(true);
             });
         }));
 
@@ -1232,6 +1228,14 @@ public class LoginPanel : MonoBehaviour {
         {
             LoginScreen loginScreen = obj.GetComponent<LoginScreen>();
             loginScreen.Init(Username, Password, true, onFinished);
+            // Confirmed or cancelled, the closed window gives the login panel back its buttons and the licence part.
+            loginScreen.onClose.Add(() =>
+            {
+                enterGameObj.SetActiveSafe(true);
+                SetupLanguageBtnState(true);
+                SetupQABtnState(true);
+                SetLicenseState(true);
+            });
         }
     }
     void DisplayLoginStart()

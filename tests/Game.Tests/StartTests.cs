@@ -24,6 +24,25 @@ public class StartTests
     }
 
     [Fact]
+    public void A_cancelled_account_login_gives_back_the_login_panel_and_enter_still_asks_for_the_licence()
+    {
+        using (HostRun run = new HostRun())
+        {
+            run.Tap("ISGameLogin");
+            HostRun.Frames(5);
+            Assert.Null(GameObject.Find("LicenseObj"));
+            run.Tap("CancelBtn");
+            HostRun.Frames(5);
+            Assert.NotNull(GameObject.Find("LicenseObj"));
+            Assert.NotNull(GameObject.Find("enterGameObj"));
+            Assert.NotNull(GameObject.Find("QABtn"));
+            run.Tap("EnterGame");
+            Assert.Contains(Localization.Get("LS29"), run.Screen());
+            Assert.Equal("LoginScene", Application.loadedLevelName);
+        }
+    }
+
+    [Fact]
     public void A_first_start_shows_the_version_in_words_on_the_login_screen()
     {
         // A first start of the program: no Main (an earlier run's teardown may leave one) and no text yet.
@@ -32,6 +51,8 @@ public class StartTests
         using (HostRun run = new HostRun())
         {
             Assert.Contains("version \"Version 1.0.0\"", run.Screen());
+            // The customer service button's caption (LS132).
+            Assert.Equal("Customer service", GameObject.Find("QABtn/Label").GetComponent<UILabel>().text);
         }
     }
 
