@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Event: an IMGUI event. set to a Repaint event while the engine's IMGUI pass calls OnGUI, null outside it, as in Unity.
+// Stand-in for UnityEngine.Event: an IMGUI event. Set to the event of each pass while the engine's IMGUI passes call OnGUI, null outside them, as in Unity.
 
 namespace UnityEngine
 {

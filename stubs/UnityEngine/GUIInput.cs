@@ -1,7 +1,9 @@
-// Not a Unity API: the IMGUI pass of the UnityEngine stand-in. Each frame the engine calls OnGUI once (a
-// Repaint event) on the active behaviours that have it; the controls drawn are kept for the host's
-// screen print. The host's tap of a caption presses the next pass's button or toggle with that caption,
-// and its typing fills the next pass's text field of that name (GUI.SetNextControlName, else fieldN, counted in each script's OnGUI).
+// Not a Unity API: the IMGUI passes of the UnityEngine stand-in. Each frame the engine calls OnGUI on the active
+// behaviours that have it once an event, as Unity does within a frame: a Layout event, the input's event (a
+// MouseUp) where the host tapped or typed since the last frame, then a Repaint event; the controls drawn in the
+// Repaint are kept for the host's screen print. The host's tap of a caption presses the next input pass's button
+// or toggle with that caption, and its typing fills that pass's text field of that name (GUI.SetNextControlName,
+// else fieldN, counted in each script's OnGUI).
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
@@ -39,16 +41,20 @@ namespace UnityEngine
 
         internal static void Pass(Behaviour[] behaviours)
         {
-            s_drawn.Clear();
-            foreach (Behaviour b in behaviours)
+            bool input = s_pressed.Count > 0 || s_typed.Count > 0;
+            foreach (EventType type in input ? new[] { EventType.Layout, EventType.MouseUp, EventType.Repaint } : new[] { EventType.Layout, EventType.Repaint })
             {
-                MonoBehaviour mb = b as MonoBehaviour;
-                System.Reflection.MethodInfo onGUI = mb != null && mb.m_started && mb.isActiveAndEnabled ? Messages.Find(mb.GetType(), "OnGUI") : null;
-                if (onGUI != null)
+                s_drawn.Clear();
+                foreach (Behaviour b in behaviours)
                 {
-                    Event.current = new Event { type = EventType.Repaint };
-                    s_fields = 0;
-                    Messages.Invoke(mb, onGUI, null);
+                    MonoBehaviour mb = b as MonoBehaviour;
+                    System.Reflection.MethodInfo onGUI = mb != null && mb.m_started && mb.isActiveAndEnabled ? Messages.Find(mb.GetType(), "OnGUI") : null;
+                    if (onGUI != null)
+                    {
+                        Event.current = new Event { type = type };
+                        s_fields = 0;
+                        Messages.Invoke(mb, onGUI, null);
+                    }
                 }
             }
             Event.current = null;
@@ -77,7 +83,7 @@ namespace UnityEngine
             nextControlName = null;
             string caption = Plain(text);
             s_drawn.Add("[button] " + caption);
-            if (s_pressed.Remove(caption))
+            if (Event.current.type == EventType.MouseUp && s_pressed.Remove(caption))
             {
                 return true;
             }
@@ -88,7 +94,7 @@ namespace UnityEngine
         {
             nextControlName = null;
             string caption = Plain(text);
-            if (s_pressed.Remove(caption))
+            if (Event.current.type == EventType.MouseUp && s_pressed.Remove(caption))
             {
                 value = !value;
             }
@@ -101,7 +107,7 @@ namespace UnityEngine
             string name = nextControlName ?? "field" + (++s_fields);
             nextControlName = null;
             string typed;
-            if (s_typed.Remove(name, out typed))
+            if (Event.current.type == EventType.MouseUp && s_typed.Remove(name, out typed))
             {
                 text = typed;
             }

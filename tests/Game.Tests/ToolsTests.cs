@@ -59,6 +59,23 @@ public class ToolsTests
     }
 
     [Fact]
+    public void A_tapped_suggestion_of_the_command_line_fills_it_as_tab_does()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Commands.Execute("daemon CommandLineUI");
+            HostRun.Frames(2);
+            run.Commands.Execute("key F12");
+            HostRun.Frames(10);
+            run.Type("CommandField", "call MainPlayer.G");
+            HostRun.Frames(3);
+            run.Tap("MainPlayer.Gem__");
+            HostRun.Frames(2);
+            Assert.Contains("[field CommandField: call MainPlayer.Gem]", run.Screen());
+        }
+    }
+
+    [Fact]
     public void The_web_service_test_logs_in_then_posts_an_action_through_the_picked_implementation()
     {
         using (HostRun run = HostRun.InLobby())
