@@ -109,6 +109,12 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
         // The story box's text is as wide as the box, so its typed lines wrap at that width, not at each word.
         { "UILocal/Prefabs/UIAVG", go => go.GetComponent<UIAVG>()._main_Text2.width = 800 },
+        // The dialog's coin icons (one a currency, WindowDialog.ShowCoinIcon) wait hidden until a spend shows its coin.
+        // The enhance window's and the melting choice's lists scroll down (their wraps stand in the scroll views).
+        { "UILocal/Prefabs/UIEnchance", go => WrapRows(go.GetComponent<UIEnchance>().m_Scroll, go.GetComponent<UIEnchance>().m_Wrap) },
+        { "UILocal/Prefabs/UIMeltingSelect", go => WrapRows(go.GetComponent<UIMeltingSelect>().m_Scroll, go.GetComponent<UIMeltingSelect>().m_Wrap) },
+        { "UILocal/Prefabs/WindowDialog", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
+        { "UILocal/Prefabs/WindowDialog2", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
         { "Model/drop/drop_money", WorldPrefabs.DropModel },
         { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
         { "Model/drop/drop_money_loop", WorldPrefabs.DropModel },
@@ -696,7 +702,7 @@ public static class Prefabs
         { "UILocal/Prefabs/Gacha/summon_sliver", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
         { "UILocal/Prefabs/Gacha/summon_gold", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
         { "UILocal/Prefabs/Gacha/summon_Soul", new[] { ("sfx_Flash", (Type)null), ("sfx_Flash/sfx_loop", null) } },
-        { "UILocal/Prefabs/Gacha/UIGacha", new[] { ("_break_Black", typeof(UISprite)), ("card_White/ItemSlot", typeof(ItemSlot)),
+        { "UILocal/Prefabs/Gacha/UIGacha", new[] { ("_break_Black", typeof(UISprite)), ("_break_Black/_break_Btn", typeof(UIButton)), ("card_White/ItemSlot", typeof(ItemSlot)),
             ("card_Green/ItemSlot", typeof(ItemSlot)), ("card_Blue/ItemSlot", typeof(ItemSlot)), ("card_Purple/ItemSlot01", typeof(ItemSlot)),
             ("card_Purple/ItemSlot02", typeof(ItemSlot)), ("card_Gold/ItemSlot01", typeof(ItemSlot)), ("card_Gold/ItemSlot02", typeof(ItemSlot)),
             ("card_White", typeof(TweenPosition)), ("card_Green", typeof(TweenPosition)), ("card_Blue", typeof(TweenPosition)),
@@ -734,6 +740,7 @@ public static class Prefabs
             ("GemUI/LoadEquipments5/Equipment", typeof(UIEquipment)), ("GemUI/RankUpButton", typeof(TweenScale)) } },
         { "UILocal/Prefabs/UIHeroEquip", HeroEquipChildren() },
         { "UILocal/Prefabs/UIEnchance", EnchanceChildren() },
+        { "UILocal/Prefabs/UIMeltingSelect", MeltingSelectChildren() },
         { "UILocal/Prefabs/UIHeroPartList", new[] { ("ItemIconParent/Equipment", typeof(UIEquipment)), ("m_Wrap/Cell0/Item", typeof(UIHeroItem)),
             ("m_Wrap/Cell1/Item", typeof(UIHeroItem)), ("m_Wrap/Cell2/Item", typeof(UIHeroItem)), ("m_Wrap/Cell0/Item", typeof(UIButton)),
             ("m_Wrap/Cell1/Item", typeof(UIButton)), ("m_Wrap/Cell2/Item", typeof(UIButton)) } },
@@ -825,7 +832,7 @@ public static class Prefabs
         }
         // The sub window's parts stand in its panel, which shows them while it is out.
         foreach (string part in new[] { "SubItemIcons0", "SubItemIcons1", "SubItemIcons2", "SubItemIcons3", "SubArrow0", "SubArrow1", "SubArrow2", "SubItemName",
-            "SubCombineButton", "SubCombineLabel", "SubBackButton", "ApproachObj", "CombineObj", "ItemMaterial" })
+            "SubCombineButton", "SubCombineButton/SubCombineLabel", "SubBackButton", "ApproachObj", "CombineObj", "ItemMaterial" })
         {
             children.Add(("SubPanel/" + part, null));
         }
@@ -838,21 +845,51 @@ public static class Prefabs
         return children.ToArray();
     }
 
-    // The enhance window: its talk bubble fades in, the hero grid's rows ("0", "-1", ...) hold two cells ("0", "1")
+    // The enhance window: its talk bubble fades in, the hero grid's rows ("0", "-1", ...; in its scroll view) hold two cells ("0", "1")
     // each with a hero icon, and each equipment place an icon.
     private static (string, Type)[] EnchanceChildren()
     {
-        List<(string, Type)> children = new List<(string, Type)> { ("m_TalkSprite", typeof(TweenAlpha)), ("m_TalkContent", typeof(TweenAlpha)) };
+        List<(string, Type)> children = new List<(string, Type)> { ("m_TalkSprite", typeof(TweenAlpha)), ("m_TalkContent", typeof(TweenAlpha)),
+            ("m_Scroll/m_Wrap", null) };
         for (int row = 0; row < 3; row++)
         {
             for (int cell = 0; cell < 2; cell++)
             {
-                children.Add(("m_Wrap/" + (-row) + "/" + cell + "/HeroIcon", typeof(UIHeroIcon)));
+                children.Add(("m_Scroll/m_Wrap/" + (-row) + "/" + cell + "/HeroIcon", typeof(UIHeroIcon)));
             }
         }
         for (int i = 0; i < 6; i++)
         {
             children.Add(("EquipmentParent" + i + "/Equipment", typeof(UIEquipment)));
+        }
+        return children.ToArray();
+    }
+
+    // A vertical list's three rows, one below the other in the wrap's order ("0", "-1", "-2").
+    private static void WrapRows(UIScrollView view, UIWrapContent wrap)
+    {
+        view.movement = UIScrollView.Movement.Vertical;
+        for (int row = 0; row < 3; row++)
+        {
+            Build(wrap.gameObject, (-row).ToString()).transform.localPosition = new Vector3(0f, -row * wrap.itemSize, 0f);
+        }
+    }
+
+    // The melting choice: the four chosen parts, and the list's rows of six cells, each a part with its count.
+    private static (string, Type)[] MeltingSelectChildren()
+    {
+        List<(string, Type)> children = new List<(string, Type)> { ("m_Scroll/m_Wrap", null) };
+        for (int i = 0; i < 4; i++)
+        {
+            children.Add(("m_IconParents" + i + "/Equipment", typeof(UIEquipment)));
+        }
+        for (int row = 0; row < 3; row++)
+        {
+            for (int cell = 0; cell < 6; cell++)
+            {
+                children.Add(("m_Scroll/m_Wrap/" + (-row) + "/" + cell + "/Equipment", typeof(UIEquipment)));
+                children.Add(("m_Scroll/m_Wrap/" + (-row) + "/" + cell + "/Amount/Label", typeof(UILabel)));
+            }
         }
         return children.ToArray();
     }
@@ -869,10 +906,11 @@ public static class Prefabs
     private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
     {
         { "BuyStaminaDialog.StaminaItems", 1 },
+        { "WindowDialog.CoinIcon", 7 },
         { "CUITabWindow.m_Buttons", 3 },
         { "UIShopOnBuyItem.ItemAttr", 12 },
-        { "UIHeroView.m_Classification", 5 }, { "UIHero.m_Equipments", 6 },
-        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIMelting.m_IconParents", 4 }, { "UIFetterView.m_Classification", 5 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
+        { "UIHeroView.m_Classification", 5 }, { "UIHeroSort.m_SortButtons", 8 }, { "UIHero.m_Equipments", 6 },
+        { "UIItemOnExp.HeroExpGridCtrls", 3 }, { "UIEnchance.EquipmentParent", 6 }, { "UIMelting.m_IconParents", 4 }, { "UIMeltingSelect.m_IconParents", 4 }, { "UIFetterView.m_Classification", 5 }, { "UIEnchance.EquipmentHints", 6 }, { "UIBackpackSetting.MenuList", 5 }, { "UIBackpackSetting.ItemGridCtrls", 4 }, { "UIBackpackSetting.ItemAttr", 12 },
         { "UIHeroDataGem.LoadEquipments", 6 }, { "UIHeroDataGem.EquipRankUpSFXParent", 6 }, { "UIHeroDataGem.EquipBackgroundCircle", 6 },
         { "UIHeroEquip.SubItemIcons", 4 }, { "UIHeroEquip.SubArrow", 3 }, { "UIHeroIntro.AttrStars", 4 }, { "UIHeroIntro.SkillButtons", 4 }, { "UIHeroIntro.SkillIcons", 4 }, { "UIHeroIntro.SkillTips", 4 },
         { "UIPVP.OpponentList", 3 }, { "PVPOpponent.IconList", 3 }, { "PVPOpponentInfo.TeamIcons", 3 },

@@ -757,12 +757,12 @@ public class Item : System.IComparable<Item>
         }
         if (ismin)
         {
-            MinAttr.Add(enchance, addAttr);
+            MinAttr[enchance] = addAttr;
             return MinAttr[enchance];
         }
         else
         {
-            MaxAttr.Add(enchance, addAttr);
+            MaxAttr[enchance] = addAttr;
             return MaxAttr[enchance];
         }
     }

@@ -204,7 +204,7 @@ public class UIBattleTip : CUIWindow {
                         else
                         {
                             item.GetAttrMinorMax(0);
-                            item.GetAttrMinorMax(0, true);
+                            item.GetAttrMinorMax(0, false);
                             Tip.text = Item.ParseMinMAxAttrString(item.MinAttr, item.MaxAttr, string.Empty, string.Empty, string.Empty, false);
                         }
                     }

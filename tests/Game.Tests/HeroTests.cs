@@ -109,6 +109,22 @@ public class HeroTests
         }
     }
 
+    [Fact]
+    public void The_sort_window_sorts_the_hero_list_by_the_button_tapped()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("m_SortButton");
+            HostRun.Frames(10);
+            // Intelligence first: the owned Knight, of strength, after the three (the Warrior to summon leads).
+            run.Tap("m_SortButtons" + (int)UIHeroSort.HeroSortType.eINT);
+            HostRun.Frames(10);
+            Assert.Equal(new[] { "Warrior", "Mage", "Archer", "Priest", "Knight", "Monk" }, CardNames(run));
+        }
+    }
+
     // The names on the hero cards shown.
     private static IEnumerable<string> CardNames(HostRun run)
     {
@@ -207,7 +223,7 @@ public class HeroTests
             HostRun.Frames(10);
             string screen = run.Screen();
             Assert.Contains("StageName \"1-1\"", screen);
-            Assert.DoesNotMatch("CombineCost|ItemMaterial", screen);
+            Assert.DoesNotMatch("CombineCost|ItemMaterial|SubCombineLabel", screen);
             run.Tap("SubItemIcons0");
             HostRun.Frames(10);
             screen = run.Screen();
@@ -285,6 +301,46 @@ public class HeroTests
             HostRun.RunUntil(() => knight.m_listParts[0].m_iLevel == 1);
             HostRun.Frames(5);
             Assert.Contains("EquipmentPlus \"[FF00ED]+1", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void Enhance_marks_the_hero_chosen_alone()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Enchance");
+            HostRun.Frames(10);
+            run.Tap("m_Wrap/-1/0/HeroIcon/m_Button");
+            HostRun.Frames(5);
+            Assert.NotNull(GameObject.Find("m_Wrap/-1/0/HeroIcon/m_Select"));
+            run.Tap("m_Wrap/0/0/HeroIcon/m_Button");
+            HostRun.Frames(5);
+            Assert.Null(GameObject.Find("m_Wrap/-1/0/HeroIcon/m_Select"));
+            Assert.NotNull(GameObject.Find("m_Wrap/0/0/HeroIcon/m_Select"));
+        }
+    }
+
+    [Fact]
+    public void A_melting_slot_offers_the_bags_parts_and_the_one_picked_fills_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Item");
+            HostRun.Frames(10);
+            run.Tap("UIMelting");
+            HostRun.Frames(5);
+            run.Tap("m_IconParents0/ItemSlot");
+            HostRun.Frames(5);
+            Assert.Equal(Singleton<MainPlayer>.Instance.GetItemLists().Count(item => item.Type == ItemType.NewEquip),
+                Object.FindObjectsOfType<UIEquipment>().Count(icon => icon.transform.parent.Find("Amount") != null && icon.Equipment != null));
+            // The first slot's part is taken out, and the sixth of the list goes in.
+            run.Tap("m_IconParents0/Equipment/m_Button");
+            run.Tap("m_Wrap/0/5/Equipment/m_Button");
+            string picked = GameObject.Find("m_Wrap/0/5/Equipment").GetComponent<UIEquipment>().Equipment.ID;
+            run.Tap("UIMeltingSelect/m_ConfirmButton");
+            HostRun.Frames(10);
+            Assert.Equal(picked, ((UIMelting)Object.FindObjectOfType(typeof(UIMelting))).GetComponentInChildren<ItemSlot>().ItemID);
         }
     }
 

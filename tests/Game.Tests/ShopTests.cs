@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -98,6 +99,59 @@ public class ShopTests
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => player.BlackCoin == black + 80);
             Assert.Equal(gem - 20, player.Gem);
+
+            // The spins reached BlackShopReward's Require: Btn_Reward gives its item. The first refresh is free, its
+            // dialog showing the shop's own coin.
+            potions = player.GetItemAmountByID("50001");
+            run.Tap("Btn_Reward");
+            HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
+            Assert.Equal(potions + 1, player.GetItemAmountByID("50001"));
+            run.Tap("ItemRewardDialog/OKBtn");
+            HostRun.RunUntil(() => !IsOpen(run, "ItemRewardDialog"));
+            HostRun.Frames(30);
+            run.Tap("Btn_Refrash");
+            HostRun.RunUntil(() => IsOpen(run, "WindowDialog"));
+            Assert.NotNull(GameObject.Find("WindowDialog/CoinIcon1"));
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => !IsOpen(run, "WindowDialog"));
+            Assert.Equal(gem - 20, player.Gem);
+        }
+    }
+
+    [Fact]
+    public void A_shop_refresh_asks_its_gems_beside_the_gem_icon_and_OK_takes_them()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/Shop_Normal");
+            HostRun.RunUntil(() => GameObject.Find("m_Grid/ShopGridCtrl/UIBlock_Shop") != null);
+            run.Tap("Btn_Refresh");
+            HostRun.RunUntil(() => IsOpen(run, "WindowDialog"));
+            Assert.Equal(new[] { "CoinIcon" + ((int)RssType.GEM - 1) },
+                UnityEngine.Object.FindObjectOfType<WindowDialog>().CoinIcon.Where(icon => icon.gameObject.activeSelf).Select(icon => icon.name));
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.Gem == gem - 10);
+        }
+    }
+
+    [Fact]
+    public void The_gacha_skip_answers_on_its_overlay_during_the_reveal_and_the_draws_left_to_a_hero_fall()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Gacha");
+            HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
+            run.Tap("gem_CheckDown_Btn");
+            // Money_OneDraw's first step: a hero within 10 single gem draws, then 9.
+            Assert.Contains(Localization.Get("UI90034").Replace("%count", "10"), run.Screen());
+            run.Tap("_newone_Btn");
+            HostRun.RunUntil(() => GameObject.Find("_break_Black/_break_Btn") != null);
+            run.Tap("_break_Btn");
+            HostRun.RunUntil(() => IsOpen(run, "UIGachaHero"));
+            Assert.Null(GameObject.Find("_break_Btn"));
+            Assert.Contains(Localization.Get("UI90034").Replace("%count", "9"), run.Screen());
         }
     }
 
