@@ -109,10 +109,10 @@ public static class Prefabs
         { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
         // The story box's text is as wide as the box, so its typed lines wrap at that width, not at each word.
         { "UILocal/Prefabs/UIAVG", go => go.GetComponent<UIAVG>()._main_Text2.width = 800 },
-        // The dialog's coin icons (one a currency, WindowDialog.ShowCoinIcon) wait hidden until a spend shows its coin.
         // The enhance window's and the melting choice's lists scroll down (their wraps stand in the scroll views).
         { "UILocal/Prefabs/UIEnchance", go => WrapRows(go.GetComponent<UIEnchance>().m_Scroll, go.GetComponent<UIEnchance>().m_Wrap) },
         { "UILocal/Prefabs/UIMeltingSelect", go => WrapRows(go.GetComponent<UIMeltingSelect>().m_Scroll, go.GetComponent<UIMeltingSelect>().m_Wrap) },
+        // The dialog's coin icons (one a currency, WindowDialog.ShowCoinIcon) wait hidden until a spend shows its coin.
         { "UILocal/Prefabs/WindowDialog", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
         { "UILocal/Prefabs/WindowDialog2", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
         { "Model/drop/drop_money", WorldPrefabs.DropModel },
