@@ -382,6 +382,8 @@ public static class Prefabs
                 HUDLevelOption option = go.GetComponent<HUDLevelOption>();
                 option.AutoBtn.gameObject.AddComponent<UIButton>();
                 option.PauseBtn.gameObject.AddComponent<UIButton>();
+                // The auto mark's label stands on the mark, which shows with auto-battle on.
+                Under(option.AutoAttackObject, option.AutoAttackLabel);
                 Hide(option.ARAMDialog, option.PauseDialog, option.DeadDialog, option.GiveUpDialog, option.uiOption, option.DialogBackground, option.AutoAttackObject);
                 // The pause dialog's continue button.
                 Message(option.PauseDialog, "ContinueBtn", "OnContinueClick");
@@ -628,8 +630,27 @@ public static class Prefabs
                 Clip(view, wrap, 2);
             }
         },
-        // A stamp's upgrade label stands on its button, which it hides at the last level.
-        { "UILocal/Prefabs/GrowingStamp/UIGrowingStamp", go => go.GetComponent<UIGrowingStamp>().StampSlot.ForEach(stamp => Under(stamp.Btn.gameObject, stamp.BtnLb)) },
+        // An event's slot in the events window is its own button (its click reads the slot on the button).
+        { "UILocal/Prefabs/Activity/UIActivitySlot", go =>
+            {
+                UIActivitySlot slot = go.GetComponent<UIActivitySlot>();
+                UnityEngine.Object.DestroyImmediate(slot.SlotBtn.gameObject);
+                slot.SlotBtn = go.AddComponent<UIButton>();
+            }
+        },
+        // A stamp's upgrade label stands on its button, which it hides at the last level; its turn button
+        // stands on its icon, and the stamp carries the turn's animation (in and out).
+        { "UILocal/Prefabs/GrowingStamp/UIGrowingStamp", go => go.GetComponent<UIGrowingStamp>().StampSlot.ForEach(stamp =>
+            {
+                Under(stamp.Btn.gameObject, stamp.BtnLb);
+                Under(stamp.Icon.gameObject, stamp.tweenBtn);
+                AnimationClip clip = new AnimationClip();
+                clip.SetCurve(string.Empty, typeof(Transform), "localScale.x", AnimationCurve.Linear(0f, 1f, 0.5f, 1f));
+                Animation turn = stamp.gameObject.AddComponent<Animation>();
+                turn.AddClip(clip, "UI_growing_in");
+                turn.AddClip(clip, "UI_growing_out");
+            })
+        },
         { "UILocal/Prefabs/Guild/UIGuildGiftAssignList", go =>
             {
                 GameObject slot = go.GetComponent<UIGuildGiftAssignList>()._object_prefab;

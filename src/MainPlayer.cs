@@ -1672,7 +1672,7 @@ public class MainPlayer : Singleton<MainPlayer>
 
     /// <summary>
     /// Counts count more clears, in all and today; isRaids tells they come from raiding a level
-    /// cleared before, which counts the same.
+    /// cleared before, which also counts them in the day's raids (DailyRaids, priced by CaveRaidsCost).
     /// </summary>
     public void AddStageRecord(int levelID, int count, bool isRaids = false)
     {
@@ -1684,6 +1684,10 @@ public class MainPlayer : Singleton<MainPlayer>
         }
         record["Clear"] = GetStageRecordData(levelID, "Clear") + count;
         record["DailyClear"] = GetStageRecordData(levelID, "DailyClear") + count;
+        if (isRaids)
+        {
+            record["DailyRaids"] = GetStageRecordData(levelID, "DailyRaids") + count;
+        }
         _AddStageIndex(levelID);
     }
 

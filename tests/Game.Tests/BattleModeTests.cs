@@ -69,8 +69,9 @@ public class BattleModeTests
 
             // The auto mark shows only once auto is turned on.
             Assert.Null(GameObject.Find("AutoAttackObject"));
+            Assert.Null(GameObject.Find("AutoAttackLabel"));
             run.Tap("AutoBtn");
-            Assert.NotNull(GameObject.Find("AutoAttackObject"));
+            Assert.Equal("Auto", GameObject.Find("AutoAttackObject/AutoAttackLabel").GetComponent<UILabel>().text);
             DropManager drops = main.DropDataManager;
             UIBattleReward reward = Reward();
             Assert.Equal("***", reward.RankLabel.text);
@@ -242,6 +243,7 @@ public class BattleModeTests
             {
                 run.Tap("_reset_Btn");
                 HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);
+                Assert.True(i == 1 || run.Screen().Contains("Buy a reset for 20 gems? (bought 0 of 2)"));
                 run.Tap("WindowDialog/OKBtn");
                 // Its reply (the bought reset, fighting/buyendlesscount, then the reset used: back at level 0), the dialog gone.
                 HostRun.RunUntil(() => (i == 0 ? player.endlesscount > 0 : player.endlessLevel == 0) && GameObject.Find("WindowDialog") == null);
@@ -260,7 +262,7 @@ public class BattleModeTests
             run.Tap("ItemRewardDialog/OKBtn");
             HostRun.Frames(2);
             Assert.Equal(3, player.endlessLevel);
-            Assert.Equal(gem + 40 - 50 - 50, player.Gem);
+            Assert.Equal(gem - 20 + 40 - 50 - 50, player.Gem);
         }
     }
 

@@ -99,6 +99,32 @@ public class SpecialInstanceTests
     }
 
     [Fact]
+    public void A_three_star_cave_level_is_raided_for_gems_each_raid_of_the_day_dearer()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.UpdateRank(900101, 3);
+            run.Tap("MenuPanel/Cave");
+            HostRun.Frames(3);
+            run.Tap("Stage9001");
+            HostRun.Frames(3);
+            run.Tap("Level_1");
+            HostRun.Frames(10);
+            // CaveRaidsCost prices the day's raids 10, 20, 30; the reply holds the gems left.
+            for (int raids = 1; raids <= 2; raids++)
+            {
+                run.Tap("RaidsBtn");
+                HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);
+                Assert.Contains("Text \"Raid the cave x1 for " + raids * 10 + " gems?\"", run.Screen());
+                run.Tap("WindowDialog/OKBtn");
+                HostRun.RunUntil(() => player.GetStageRecordData(900101, "DailyRaids") == raids);
+                Assert.Equal(2990u, player.Gem);
+            }
+        }
+    }
+
+    [Fact]
     public void The_festivals_used_tries_are_bought_back_with_the_gems_and_its_stage_opens()
     {
         using (HostRun run = HostRun.InLobby())
@@ -155,6 +181,26 @@ public class SpecialInstanceTests
             // Quitting the fight keeps it for the next start.
             run.Commands.Execute("quit");
             Assert.True(main.SaveController.Saved);
+        }
+    }
+
+    [Fact]
+    public void The_events_window_names_each_running_event_and_its_go_opens_the_events_window()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // After the festival, activityInfo names the stage event and the gacha event, with their texts.
+            foreach ((string title, string content, string window) in new[] { ("Stage Bonus", "Normal stages give 50% more gold.", "UIBattle"),
+                ("Gold Draw Event", "Gold draws give heroes of purple quality or better.", "UIGacha") })
+            {
+                run.Tap("MenuPanel/Activity");
+                HostRun.RunUntil(() => GameObject.Find("UIActivity") != null);
+                System.Array.Find(Object.FindObjectsOfType<UIActivitySlot>(), s => s.Title.text == title).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                Assert.Equal(title, Label("UIActivity/Title"));
+                Assert.Equal(content, Label("UIActivity/ActivityContent"));
+                run.Tap("GoBtn");
+                HostRun.RunUntil(() => GameObject.Find(window) != null);
+            }
         }
     }
 
@@ -353,6 +399,23 @@ public class SpecialInstanceTests
             HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") == null);
             Assert.Equal("Stamp of Strength LV: 60", Label("StampSlot0/Title"));
             Assert.Null(GameObject.Find("StampSlot0/Btn"));
+        }
+    }
+
+    [Fact]
+    public void A_growing_stamps_turn_button_plays_its_animation_in_and_out()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/UIGrowingStamp");
+            HostRun.Frames(3);
+            // The button's grandparent, the stamp, turns in; another stamp's tap turns the first out.
+            Animation first = GameObject.Find("StampSlot0").GetComponent<Animation>();
+            run.Tap("StampSlot0/Icon/tweenBtn");
+            Assert.True(first.IsPlaying("UI_growing_in"));
+            run.Tap("StampSlot1/Icon/tweenBtn");
+            Assert.True(first.IsPlaying("UI_growing_out"));
+            Assert.True(GameObject.Find("StampSlot1").GetComponent<Animation>().IsPlaying("UI_growing_in"));
         }
     }
 
