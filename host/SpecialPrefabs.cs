@@ -58,7 +58,7 @@ public static class SpecialPrefabs
         return level;
     }
 
-    // The activity quests' subs and quest rows are cells of vertical wraps (indices 0 down), two each; a
+    // The activity quests' subs and quest rows are cells of vertical wraps (indices 0 down), four each; a
     // row's reward slots are copies of the item slot prefab.
     public static void ActivityQuest(GameObject go)
     {
@@ -70,7 +70,7 @@ public static class SpecialPrefabs
         quest.BuyBtn.transform.parent = quest.BuyText.transform.parent = quest.BuyTexture.transform.parent = quest.Buy_UI.transform;
         foreach ((UIWrapContent wrap, System.Type cell) in new[] { (quest.SubWrap, typeof(ActivityQuestSubBtn)), (quest.QuestWrap, typeof(ActivityQuestSlot)) })
         {
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < 4; i++)
             {
                 GameObject row = Prefabs.Build(wrap.gameObject, "Cell" + i, cell);
                 row.transform.localPosition = new Vector3(0f, -i * wrap.itemSize, 0f);

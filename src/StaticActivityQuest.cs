@@ -81,6 +81,7 @@ public class StaticActivityQuest
 				Singleton<MainPlayer>.Instance.staticactivituquest.staticactivitylist.Add(sub, subList);
 			}
 			GetNextProcess();
+			GetOnlineTime();
 			comparetime = DateTime.Now;
 			loadend = true;
 			if (onLoaded != null)
@@ -434,8 +435,9 @@ public class StaticActivityQuest
 				}
 			case StaticActivityTargetType.OnlineTime:
 				{
-					// A negative difference is clamped so the total never drops below the stored
-					// time.
+					// The time online since the load (or the day's reset); a negative difference is
+					// clamped so the total never drops below the stored time.
+					difftime = (DateTime.Now - comparetime).TotalSeconds;
 					if (difftime < 0)
 						difftime = 0;
 					return onlinetime + difftime;

@@ -213,7 +213,10 @@ public class SpecialInstanceTests
             run.Tap("MenuPanel/ActivityQuest");
             HostRun.Frames(3);
             Assert.Equal("Festival Trials", Label("UIActivityQuest/MainContent"));
-            Assert.Equal(new[] { "Grow Strong" }, SubButtons());
+            // The static activities' subs (StaticAcivitySub) come before the server's.
+            Assert.Equal(new[] { "Online Gifts", "Growth Fund", "Free Stamina", "Grow Strong" }, SubButtons());
+            run.Tap("SubWrap/Cell3/m_btn");
+            HostRun.Frames(2);
             Assert.Equal("30/40", Label("QuestWrap/Cell1/m_value"));
             Assert.Null(GameObject.Find("QuestWrap/Cell1/showgo/m_btn"));
             // The fund's buy panel stays hidden with its button.
@@ -225,6 +228,8 @@ public class SpecialInstanceTests
             Singleton<MainPlayer>.Instance.Level = 40;
             run.Tap("MenuPanel/ActivityQuest");
             HostRun.Frames(3);
+            run.Tap("SubWrap/Cell3/m_btn");
+            HostRun.Frames(2);
             Assert.Equal("40/40", Label("QuestWrap/Cell1/m_value"));
             Assert.NotNull(GameObject.Find("QuestWrap/Cell1/showgo/m_btn"));
 
@@ -234,14 +239,96 @@ public class SpecialInstanceTests
             HostRun.Frames(3);
             Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
             Assert.Equal(Localization.Get("UI220003"), Label("QuestWrap/Cell1/notBtnLabel"));
-            // The one sub still shows once, with no blank button beside it.
-            Assert.Equal(new[] { "Grow Strong" }, SubButtons());
+            // Each sub still shows once, with no blank button beside them.
+            Assert.Equal(new[] { "Online Gifts", "Growth Fund", "Free Stamina", "Grow Strong" }, SubButtons());
 
             // The event's full rewards: the record (4) has reached phase 3, not 6.
             run.Tap("FullBtn");
             HostRun.Frames(2);
             Assert.NotNull(GameObject.Find("Phase3/Reached"));
             Assert.Null(GameObject.Find("Phase6/Reached"));
+        }
+    }
+
+    [Fact]
+    public void The_online_gift_is_taken_after_its_time_online()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            player.staticactivituquest.comparetime = System.DateTime.Now;
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            Assert.Equal("Online for 30 seconds", Label("QuestWrap/Cell0/m_content"));
+            Assert.Equal(Localization.Get("UI220002"), Label("QuestWrap/Cell0/notBtnLabel"));
+
+            // After 30 seconds online (counted from the static activities' load) the gift is taken (activity/setonlinetime).
+            run.Tap("UIActivityQuest/CloseBtn");
+            HostRun.RunUntil(() => GameObject.Find("UIActivityQuest") == null);
+            player.staticactivituquest.comparetime = System.DateTime.Now.AddSeconds(-30);
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            run.Tap("QuestWrap/Cell0/showgo/m_btn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(gem + 20, player.Gem);
+            // Taken, it moves last; the next gift (10 minutes) is not reached.
+            Assert.Equal("Online for 30 seconds", Label("QuestWrap/Cell2/m_content"));
+            Assert.Equal(Localization.Get("UI220003"), Label("QuestWrap/Cell2/notBtnLabel"));
+            Assert.Equal(Localization.Get("UI220002"), Label("QuestWrap/Cell0/notBtnLabel"));
+        }
+    }
+
+    [Fact]
+    public void The_growth_fund_offers_its_unpaid_buy_and_once_bought_gives_its_level_gifts()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            run.Tap("SubWrap/Cell1/m_btn");
+            HostRun.Frames(2);
+            Assert.Equal("Buy the fund", Label("Buy_UI/BuyText"));
+            Assert.Null(GameObject.Find("QuestWrap"));
+            // Its buy leads to the store's fund (a product of version 10041), which the platform's store leaves unpaid.
+            run.Tap("BuyBtn");
+            HostRun.RunUntil(() => GameObject.Find("UIStore") != null);
+            StoreGridCtrl row = System.Array.Find(Object.FindObjectsOfType<StoreGridCtrl>(), r => r.Item0.Lb_Name.text == "Growth Fund");
+            row.button0.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            HostRun.Frames(5);
+            Assert.Contains(Localization.Get("UI60010"), run.Screen());
+            Assert.Empty(player.Storecontent);
+
+            // Bought (as a verified purchase records it), the fund lists its level gifts: level 10's is taken (activity/setgrowmoney).
+            player.Storecontent.Add("growth_fund");
+            run.Tap("WindowDialog/OKBtn");
+            run.Tap("BackButton");
+            HostRun.Frames(5);
+            run.Tap("SubWrap/Cell0/m_btn");
+            run.Tap("SubWrap/Cell1/m_btn");
+            HostRun.Frames(2);
+            Assert.Equal("Reach level 10", Label("QuestWrap/Cell0/m_content"));
+            run.Tap("QuestWrap/Cell0/showgo/m_btn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(gem + 100, player.Gem);
+        }
+    }
+
+    [Fact]
+    public void The_free_stamina_tab_holds_the_meals_window()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            run.Tap("SubWrap/Cell2/m_btn");
+            HostRun.Frames(2);
+            // The meals' window in the quest panel, without its own frame.
+            Assert.NotNull(GameObject.Find("QuestPanel/UIFreeStamina/Meal"));
+            Assert.Null(GameObject.Find("QuestPanel/UIFreeStamina/CloseBtn"));
+            Assert.Null(GameObject.Find("QuestWrap"));
         }
     }
 
