@@ -100,6 +100,32 @@ public class SpecialInstanceTests
     }
 
     [Fact]
+    public void A_three_star_cave_level_is_raided_for_gems_each_raid_of_the_day_dearer()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.UpdateRank(900101, 3);
+            run.Tap("MenuPanel/Cave");
+            HostRun.Frames(3);
+            run.Tap("Stage9001");
+            HostRun.Frames(3);
+            run.Tap("Level_1");
+            HostRun.Frames(10);
+            // CaveRaidsCost prices the day's raids 10, 20, 30; the reply holds the gems left.
+            for (int raids = 1; raids <= 2; raids++)
+            {
+                run.Tap("RaidsBtn");
+                HostRun.RunUntil(() => GameObject.Find("WindowDialog") != null);
+                Assert.Contains("Text \"Raid the cave x1 for " + raids * 10 + " gems?\"", run.Screen());
+                run.Tap("WindowDialog/OKBtn");
+                HostRun.RunUntil(() => player.GetStageRecordData(900101, "DailyRaids") == raids);
+                Assert.Equal(2990u, player.Gem);
+            }
+        }
+    }
+
+    [Fact]
     public void The_festivals_used_tries_are_bought_back_with_the_gems_and_its_stage_opens()
     {
         using (HostRun run = HostRun.InLobby())
@@ -160,6 +186,26 @@ public class SpecialInstanceTests
     }
 
     [Fact]
+    public void The_events_window_names_each_running_event_and_its_go_opens_the_events_window()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // After the festival, activityInfo names the stage event and the gacha event, with their texts.
+            foreach ((string title, string content, string window) in new[] { ("Stage Bonus", "Normal stages give 50% more gold.", "UIBattle"),
+                ("Gold Draw Event", "Gold draws give heroes of purple quality or better.", "UIGacha") })
+            {
+                run.Tap("MenuPanel/Activity");
+                HostRun.RunUntil(() => GameObject.Find("UIActivity") != null);
+                System.Array.Find(Object.FindObjectsOfType<UIActivitySlot>(), s => s.Title.text == title).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                Assert.Equal(title, Label("UIActivity/Title"));
+                Assert.Equal(content, Label("UIActivity/ActivityContent"));
+                run.Tap("GoBtn");
+                HostRun.RunUntil(() => GameObject.Find(window) != null);
+            }
+        }
+    }
+
+    [Fact]
     public void The_activity_quests_loaded_at_login_give_a_finished_quests_reward_once()
     {
         using (HostRun run = HostRun.InLobby())
@@ -168,7 +214,10 @@ public class SpecialInstanceTests
             run.Tap("MenuPanel/ActivityQuest");
             HostRun.Frames(3);
             Assert.Equal("Festival Trials", Label("UIActivityQuest/MainContent"));
-            Assert.Equal(new[] { "Grow Strong" }, SubButtons());
+            // The static activities' subs (StaticAcivitySub) come before the server's.
+            Assert.Equal(new[] { "Online Gifts", "Growth Fund", "Free Stamina", "Grow Strong" }, SubButtons());
+            run.Tap("SubWrap/Cell3/m_btn");
+            HostRun.Frames(2);
             Assert.Equal("30/40", Label("QuestWrap/Cell1/m_value"));
             Assert.Null(GameObject.Find("QuestWrap/Cell1/showgo/m_btn"));
             // The fund's buy panel stays hidden with its button.
@@ -180,6 +229,8 @@ public class SpecialInstanceTests
             Singleton<MainPlayer>.Instance.Level = 40;
             run.Tap("MenuPanel/ActivityQuest");
             HostRun.Frames(3);
+            run.Tap("SubWrap/Cell3/m_btn");
+            HostRun.Frames(2);
             Assert.Equal("40/40", Label("QuestWrap/Cell1/m_value"));
             Assert.NotNull(GameObject.Find("QuestWrap/Cell1/showgo/m_btn"));
 
@@ -189,14 +240,96 @@ public class SpecialInstanceTests
             HostRun.Frames(3);
             Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
             Assert.Equal(Localization.Get("UI220003"), Label("QuestWrap/Cell1/notBtnLabel"));
-            // The one sub still shows once, with no blank button beside it.
-            Assert.Equal(new[] { "Grow Strong" }, SubButtons());
+            // Each sub still shows once, with no blank button beside them.
+            Assert.Equal(new[] { "Online Gifts", "Growth Fund", "Free Stamina", "Grow Strong" }, SubButtons());
 
             // The event's full rewards: the record (4) has reached phase 3, not 6.
             run.Tap("FullBtn");
             HostRun.Frames(2);
             Assert.NotNull(GameObject.Find("Phase3/Reached"));
             Assert.Null(GameObject.Find("Phase6/Reached"));
+        }
+    }
+
+    [Fact]
+    public void The_online_gift_is_taken_after_its_time_online()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            player.staticactivituquest.comparetime = System.DateTime.Now;
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            Assert.Equal("Online for 30 seconds", Label("QuestWrap/Cell0/m_content"));
+            Assert.Equal(Localization.Get("UI220002"), Label("QuestWrap/Cell0/notBtnLabel"));
+
+            // After 30 seconds online (counted from the static activities' load) the gift is taken (activity/setonlinetime).
+            run.Tap("UIActivityQuest/CloseBtn");
+            HostRun.RunUntil(() => GameObject.Find("UIActivityQuest") == null);
+            player.staticactivituquest.comparetime = System.DateTime.Now.AddSeconds(-30);
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            run.Tap("QuestWrap/Cell0/showgo/m_btn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(gem + 20, player.Gem);
+            // Taken, it moves last; the next gift (10 minutes) is not reached.
+            Assert.Equal("Online for 30 seconds", Label("QuestWrap/Cell2/m_content"));
+            Assert.Equal(Localization.Get("UI220003"), Label("QuestWrap/Cell2/notBtnLabel"));
+            Assert.Equal(Localization.Get("UI220002"), Label("QuestWrap/Cell0/notBtnLabel"));
+        }
+    }
+
+    [Fact]
+    public void The_growth_fund_offers_its_unpaid_buy_and_once_bought_gives_its_level_gifts()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint gem = player.Gem;
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            run.Tap("SubWrap/Cell1/m_btn");
+            HostRun.Frames(2);
+            Assert.Equal("Buy the fund", Label("Buy_UI/BuyText"));
+            Assert.Null(GameObject.Find("QuestWrap"));
+            // Its buy leads to the store's fund (a product of version 10041), which the platform's store leaves unpaid.
+            run.Tap("BuyBtn");
+            HostRun.RunUntil(() => GameObject.Find("UIStore") != null);
+            StoreGridCtrl row = System.Array.Find(Object.FindObjectsOfType<StoreGridCtrl>(), r => r.Item0.Lb_Name.text == "Growth Fund");
+            row.button0.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            HostRun.Frames(5);
+            Assert.Contains(Localization.Get("UI60010"), run.Screen());
+            Assert.Empty(player.Storecontent);
+
+            // Bought (as a verified purchase records it), the fund lists its level gifts: level 10's is taken (activity/setgrowmoney).
+            player.Storecontent.Add("growth_fund");
+            run.Tap("WindowDialog/OKBtn");
+            run.Tap("BackButton");
+            HostRun.Frames(5);
+            run.Tap("SubWrap/Cell0/m_btn");
+            run.Tap("SubWrap/Cell1/m_btn");
+            HostRun.Frames(2);
+            Assert.Equal("Reach level 10", Label("QuestWrap/Cell0/m_content"));
+            run.Tap("QuestWrap/Cell0/showgo/m_btn");
+            HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
+            Assert.Equal(gem + 100, player.Gem);
+        }
+    }
+
+    [Fact]
+    public void The_free_stamina_tab_holds_the_meals_window()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/ActivityQuest");
+            HostRun.Frames(3);
+            run.Tap("SubWrap/Cell2/m_btn");
+            HostRun.Frames(2);
+            // The meals' window in the quest panel, without its own frame.
+            Assert.NotNull(GameObject.Find("QuestPanel/UIFreeStamina/Meal"));
+            Assert.Null(GameObject.Find("QuestPanel/UIFreeStamina/CloseBtn"));
+            Assert.Null(GameObject.Find("QuestWrap"));
         }
     }
 
@@ -366,6 +499,23 @@ public class SpecialInstanceTests
             HostRun.RunUntil(() => GameObject.Find("UIGrowingStsmpLevelUp") == null);
             Assert.Equal("Stamp of Strength LV: 60", Label("StampSlot0/Title"));
             Assert.Null(GameObject.Find("StampSlot0/Btn"));
+        }
+    }
+
+    [Fact]
+    public void A_growing_stamps_turn_button_plays_its_animation_in_and_out()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/UIGrowingStamp");
+            HostRun.Frames(3);
+            // The button's grandparent, the stamp, turns in; another stamp's tap turns the first out.
+            Animation first = GameObject.Find("StampSlot0").GetComponent<Animation>();
+            run.Tap("StampSlot0/Icon/tweenBtn");
+            Assert.True(first.IsPlaying("UI_growing_in"));
+            run.Tap("StampSlot1/Icon/tweenBtn");
+            Assert.True(first.IsPlaying("UI_growing_out"));
+            Assert.True(GameObject.Find("StampSlot1").GetComponent<Animation>().IsPlaying("UI_growing_in"));
         }
     }
 
