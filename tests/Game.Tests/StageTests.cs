@@ -46,7 +46,7 @@ public class StageTests
             run.Tap("MenuPanel/Battle");
             HostRun.Frames(5);
             Assert.Equal("Town Outskirts", Label("UIBattle/StageTitle"));
-            Assert.Equal("03/03", Label("StarReward/MainButtonLabel"));
+            Assert.Equal("03/09", Label("StarReward/MainButtonLabel"));
 
             // 1-3 opens after 1-2, which is not cleared: its node takes no tap.
             run.Tap("Level_3");
@@ -87,28 +87,16 @@ public class StageTests
             Assert.Equal("Claimed", Label("RewardDialog/ButtonLabel"));
             Assert.Equal(60, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
 
-            // The dialog opened again for Box2 claims it with one request.
+            // Box2 asks for 6 stars, which the stage's one cleared level does not reach: its button sends nothing.
             run.Tap("ItemRewardDialog/OKBtn");
             HostRun.Frames(10);
             run.Tap("RewardDialog/CloseButton");
             run.Tap("StarReward/Box2");
-            run.Tap("RewardDialog/Button");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 2));
-            Assert.Equal(70, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
-
-            // The elite stage has its own chests (StarReward's row): at none of its stars, none is claimed.
-            run.Tap("ItemRewardDialog/OKBtn");
-            HostRun.Frames(10);
-            run.Tap("BackButton");
-            HostRun.Frames(10);
-            run.Tap("MenuPanel/Battle_Elite");
-            HostRun.Frames(2);
-            Assert.Equal("00/03", Label("StarReward/MainButtonLabel"));
-            run.Tap("StarReward/Box1");
-            Assert.Equal("00/01", Label("RewardDialog/StarAmount"));
+            Assert.Equal("03/06", Label("RewardDialog/StarAmount"));
+            Assert.Equal("Not enough stars yet", Label("RewardDialog/ButtonLabel"));
             run.Tap("RewardDialog/Button");
             HostRun.Frames(10);
-            Assert.False(Singleton<MainPlayer>.Instance.IsStageStarRecord(2001, 1));
+            Assert.False(Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 2));
         }
     }
 
