@@ -257,6 +257,23 @@ public class SpecialInstanceTests
     }
 
     [Fact]
+    public void An_expedition_level_past_the_second_shows_its_name_and_text_from_the_expedition_content()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // At record 2 (the map already shown there) the third door is open: its info reads ExpeditionContent's row 3.
+            Singleton<MainPlayer>.Instance.ExpeditionRecord = 2;
+            Singleton<MainPlayer>.Instance.expeditionManager.oldRecord = 2;
+            run.Tap("MenuPanel/Expedition");
+            HostRun.Frames(30);
+            run.Tap("Expedition_00/Level_3");
+            HostRun.Frames(2);
+            Assert.Equal("The Snow Field", Label("UILevelInfo/LevelTitle"));
+            Assert.Equal("Cross the snow field.", Label("UILevelInfo/LevelContent"));
+        }
+    }
+
+    [Fact]
     public void A_returning_player_takes_the_trace_back_gift_once_and_buys_its_bundle_with_the_gems()
     {
         using (HostRun run = HostRun.InLobby())
