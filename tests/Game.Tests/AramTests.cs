@@ -52,6 +52,37 @@ public class AramTests
     }
 
     [Fact]
+    public void A_ranked_aram_opponent_sent_with_no_name_shows_a_name_joined_from_the_system_names()
+    {
+        // A copy of the stand-in whose opponent comes with an empty name.
+        string folder = HostRun.ServerCopy();
+        string enter = System.IO.Path.Combine(folder, "replies", "game", "arena", "enterAram.json");
+        System.IO.File.WriteAllText(enter, System.IO.File.ReadAllText(enter).Replace("\"Name\": \"Rook\"", "\"Name\": \"\""));
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                run.Tap("MenuPanel/AramChoice");
+                HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
+                run.Tap("RankBtn");
+                HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRank>() != null);
+                run.Tap("_choice1/m_ChoiceBtn");
+                PutInTeam(run, 4, 10101);
+                PutInTeam(run, 4, 10201);
+                run.Tap("FightButton");
+                run.Tap("_Enter_Fight_Btn");
+                HostRun.RunUntil(() => Singleton<BattleInfo>.Instance._enemyName != string.Empty);
+                // One name of system_name's key 1, then one of key 2.
+                Assert.Matches("^(Swift|Brave)(Fox|Bear)$", Singleton<BattleInfo>.Instance._enemyName);
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void A_guild_aram_fight_is_entered_in_a_guild_and_its_result_sent()
     {
         using (HostRun run = HostRun.InLobby())
