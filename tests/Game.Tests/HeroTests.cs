@@ -363,6 +363,41 @@ public class HeroTests
     }
 
     [Fact]
+    public void A_fetter_past_level_and_rank_2_reads_its_rows_up_to_the_limits()
+    {
+        // A copy of the stand-in whose bond is at level 3 and rank 3.
+        string folder = HostRun.ServerCopy();
+        string data = System.IO.Path.Combine(folder, "replies", "game", "player", "getfetterdata.json");
+        System.IO.File.WriteAllText(data, System.IO.File.ReadAllText(data).Replace("\"Rank\": 1, \"Level\": 1", "\"Rank\": 3, \"Level\": 3"));
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                // Level 3's HP 10.5%; with the Mage at rank 3 a level-up costs 15 of the Knight's 10 soul
+                // items; the rank-up needs the Mage (1 star) at 3 stars.
+                run.Tap("MenuPanel/Hero");
+                HostRun.Frames(10);
+                run.Tap("Cell1");
+                HostRun.Frames(10);
+                Singleton<MainPlayer>.Instance.GetHeroByID(10201).m_iRank = 3;
+                run.Tap("FetterButton");
+                HostRun.Frames(10);
+                Assert.Contains("mfetterLvAttr \"10.5%\"", run.Screen());
+                run.Tap("_grid/UIHeroFetterItem/levelUpBtn");
+                Assert.Contains("Level up the fetter for 15 of", run.Screen());
+                run.Tap("OKBtn");
+                Assert.Contains("Label \"Not enough materials.\"", run.Screen());
+                run.Tap("_grid/UIHeroFetterItem/rankUpBtn");
+                Assert.Contains("Label \"The hero needs star level [00BBFF]Blue3 first.\"", run.Screen());
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void Fast_sell_sells_the_equipment_of_the_chosen_colours_for_their_price()
     {
         using (HostRun run = HostRun.InLobby())
