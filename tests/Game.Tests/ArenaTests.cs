@@ -245,11 +245,11 @@ public class ArenaTests
             Assert.Equal(coin - 2000, Singleton<MainPlayer>.Instance.Coin);
             Assert.Equal("ATK+1", Object.FindObjectOfType<UIChessBoard>().objectlist[1]._name_Text.text);
 
-            // The hero on the first place (HP) gives its 2% of his HP 851.60; the second place holds none (AD).
+            // The hero on the first place (HP) gives its 2% of his HP 907.60; the second place holds none (AD).
             run.Tap("_total_Btn");
             string screen = run.Screen();
             Assert.Contains("m_Attr \"ATK\"\n          m_Value \"+0\"", screen);
-            Assert.Contains("m_Attr \"HP\"\n          m_Value \"+17.03\"", screen);
+            Assert.Contains("m_Attr \"HP\"\n          m_Value \"+18.15\"", screen);
             // The line that the window copies shows no blank row of its own.
             Assert.DoesNotContain("m_Attr \"\"", screen);
 
@@ -278,10 +278,10 @@ public class ArenaTests
             run.Tap("HeroGrid/Hero10101/m_Button");
             run.Tap("FightButton");
             HostRun.RunUntil(() => mines.m_MinePerson.m_bUsing);
-            // The dig lasts the team's MineTime (the Knight's power 382: 3600 - 191 seconds), so a fresh dig has dug
+            // The dig lasts the team's MineTime (the Knight's power 410: 3600 - 205 seconds), so a fresh dig has dug
             // next to nothing on the rewards' own mine page.
-            Assert.Equal(3409, mines.m_MinePerson.MineTime(mines.m_MinePerson.TeamPower()));
-            Assert.InRange(mines.m_MinePerson.MineTimeCountDown(), 3400, 3409);
+            Assert.Equal(3395, mines.m_MinePerson.MineTime(mines.m_MinePerson.TeamPower()));
+            Assert.InRange(mines.m_MinePerson.MineTimeCountDown(), 3386, 3395);
             HostRun.RunUntil(() => Object.FindObjectOfType<UITeam>() == null);
             run.Tap("topBtn1");
             Assert.InRange(int.Parse(Object.FindObjectOfType<UIRunesWorldWarReward>().singleCoinLabel.text), 0, 60);
@@ -333,8 +333,8 @@ public class ArenaTests
             MineManager mines = Singleton<MainPlayer>.Instance.mineManager;
             HostRun.RunUntil(() => mines.m_MineWorld[2].m_bUsing);
             MineWorld mine = mines.m_MineWorld[2];
-            Assert.Equal(3409, mine.MineTime(mine.TeamPower()));
-            Assert.InRange(mine.MineTimeCountDown(), 3400, 3409);
+            Assert.Equal(3395, mine.MineTime(mine.TeamPower()));
+            Assert.InRange(mine.MineTimeCountDown(), 3386, 3395);
             HostRun.RunUntil(() => Object.FindObjectOfType<UITeam>() == null);
             HostRun.RunUntil(() => !run.Screen().Contains("mineButton1"));
             Assert.DoesNotContain("mineButtonLabel1", run.Screen());

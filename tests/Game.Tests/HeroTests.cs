@@ -64,9 +64,10 @@ public class HeroTests
             HostRun.Frames(10);
             run.Tap("ShowEquipmentButton");
             HostRun.Frames(10);
-            // The Knight wears the Bronze Part 1: its row hides EquipButton, with the label that stands on it.
+            // The Knight wears the Bronze Part 1, its power from its rolls (equipattr2's columns 1 and 2): its row hides
+            // EquipButton, with the label that stands on it.
             string screen = run.Screen();
-            Assert.Contains("ItemPower \"Power 0\"", screen);
+            Assert.Contains("ItemPower \"Power 27\"", screen);
             Assert.DoesNotMatch("EquipButton|ButtonText", screen);
         }
     }
@@ -86,9 +87,9 @@ public class HeroTests
             Assert.Contains("TitleText \"[00FF00]Knight[-]\"", screen);
             Assert.Contains("[FFFFFF]" + knight.Power + "[00FF00]+", screen);
             Assert.Contains("StarUpLabel \"10/50\"", screen);
-            // His HP 851.60 with the HP place's 2% (17.03), the relic's 2.00 and the Mage's 2.5% bond (21.29).
+            // His HP 907.60 (his part's among it) with the HP place's 2% (18.15), the relic's 2.00 and the Mage's 2.5% bond (22.69).
             run.Tap("DetailButton");
-            Assert.Contains("[FFFFFF] 891.92\n", run.Screen());
+            Assert.Contains("[FFFFFF] 950.44\n", run.Screen());
         }
     }
 
@@ -280,11 +281,14 @@ public class HeroTests
             HostRun.Frames(5);
             run.Tap("EnchanceButton");
             Assert.Contains("Label \"Choose the materials first\"", run.Screen());
+            // The part's rolled strength and agility rise by enchance's 10% at +1, then 20% at +2.
+            Assert.Contains("Strength[ff8328]+6\n[5DFF00](+0)→(+0.5)", run.Screen());
             run.Tap("Material0");
             run.Tap("EnchanceButton");
             HostRun.RunUntil(() => knight.m_listParts[0].m_iLevel == 1);
             HostRun.Frames(5);
             Assert.Contains("EquipmentPlus \"[FF00ED]+1", run.Screen());
+            Assert.Contains("Strength[ff8328]+6\n[5DFF00](+0.5)→(+1)", run.Screen());
         }
     }
 
