@@ -64,9 +64,10 @@ public class HeroTests
             HostRun.Frames(10);
             run.Tap("ShowEquipmentButton");
             HostRun.Frames(10);
-            // The Knight wears the Bronze Part 1: its row hides EquipButton, with the label that stands on it.
+            // The Knight wears the Bronze Part 1, its power from its rolls (equipattr2's columns 1 and 2): its row hides
+            // EquipButton, with the label that stands on it.
             string screen = run.Screen();
-            Assert.Contains("ItemPower \"Power 0\"", screen);
+            Assert.Contains("ItemPower \"Power 27\"", screen);
             Assert.DoesNotMatch("EquipButton|ButtonText", screen);
         }
     }
@@ -86,9 +87,9 @@ public class HeroTests
             Assert.Contains("TitleText \"[00FF00]Knight[-]\"", screen);
             Assert.Contains("[FFFFFF]" + knight.Power + "[00FF00]+", screen);
             Assert.Contains("StarUpLabel \"10/50\"", screen);
-            // His HP 851.60 with the HP place's 2% (17.03), the relic's 2.00 and the Mage's 2.5% bond (21.29).
+            // His HP 907.60 (his part's among it) with the HP place's 2% (18.15), the relic's 2.00 and the Mage's 2.5% bond (22.69).
             run.Tap("DetailButton");
-            Assert.Contains("[FFFFFF] 891.92\n", run.Screen());
+            Assert.Contains("[FFFFFF] 950.44\n", run.Screen());
         }
     }
 
@@ -298,11 +299,14 @@ public class HeroTests
             HostRun.Frames(5);
             run.Tap("EnchanceButton");
             Assert.Contains("Label \"Choose the materials first\"", run.Screen());
+            // The part's rolled strength and agility rise by enchance's 10% at +1, then 20% at +2.
+            Assert.Contains("Strength[ff8328]+6\n[5DFF00](+0)→(+0.5)", run.Screen());
             run.Tap("Material0");
             run.Tap("EnchanceButton");
             HostRun.RunUntil(() => knight.m_listParts[0].m_iLevel == 1);
             HostRun.Frames(5);
             Assert.Contains("EquipmentPlus \"[FF00ED]+1", run.Screen());
+            Assert.Contains("Strength[ff8328]+6\n[5DFF00](+0.5)→(+1)", run.Screen());
         }
     }
 
@@ -417,6 +421,41 @@ public class HeroTests
             Assert.Contains("mheroRank \"+0\"", run.Screen());
             Assert.Contains("Label \"" + string.Format(Localization.Get("UI80138"), 1) + "\"", run.Screen());
             Assert.Contains("+1", string.Format(Localization.Get("UI80138"), 1));
+        }
+    }
+
+    [Fact]
+    public void A_fetter_past_level_and_rank_2_reads_its_rows_up_to_the_limits()
+    {
+        // A copy of the stand-in whose bond is at level 3 and rank 3.
+        string folder = HostRun.ServerCopy();
+        string data = System.IO.Path.Combine(folder, "replies", "game", "player", "getfetterdata.json");
+        System.IO.File.WriteAllText(data, System.IO.File.ReadAllText(data).Replace("\"Rank\": 1, \"Level\": 1", "\"Rank\": 3, \"Level\": 3"));
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                // Level 3's HP 10.5%; with the Mage at rank 3 a level-up costs 15 of the Knight's 10 soul
+                // items; the rank-up needs the Mage (1 star) at 3 stars.
+                run.Tap("MenuPanel/Hero");
+                HostRun.Frames(10);
+                run.Tap("Cell1");
+                HostRun.Frames(10);
+                Singleton<MainPlayer>.Instance.GetHeroByID(10201).m_iRank = 3;
+                run.Tap("FetterButton");
+                HostRun.Frames(10);
+                Assert.Contains("mfetterLvAttr \"10.5%\"", run.Screen());
+                run.Tap("_grid/UIHeroFetterItem/levelUpBtn");
+                Assert.Contains("Level up the fetter for 15 of", run.Screen());
+                run.Tap("OKBtn");
+                Assert.Contains("Label \"Not enough materials.\"", run.Screen());
+                run.Tap("_grid/UIHeroFetterItem/rankUpBtn");
+                Assert.Contains("Label \"The hero needs star level [00BBFF]Blue3 first.\"", run.Screen());
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(folder, true);
         }
     }
 

@@ -117,8 +117,8 @@ public class PVPTests
             Assert.IsType<FightingBehavior.PVP3>(main.manager);
             Assert.Equal(3, main.iCtrlManager.PlayerTeam.Count);
             Assert.Equal(3, main.iCtrlManager.EnemyTeam.Count);
-            // The Knight's lineup is of the HP type (formationattribute row 1): his HP with its bonus (89192 without).
-            Assert.Equal(108158, main.iCtrlManager.PlayerTeam[0].CharAttr.MaxHP);
+            // The Knight's lineup is of the HP type (formationattribute row 1): his HP with its bonus (95044 without).
+            Assert.Equal(115261, main.iCtrlManager.PlayerTeam[0].CharAttr.MaxHP);
 
             // The relay: the first of each side fights alone, the second of each comes in together 5 seconds on,
             // and only heroes already in may take the focus.

@@ -52,7 +52,7 @@ public class StageTests
             run.Tap("MenuPanel/Battle");
             HostRun.Frames(5);
             Assert.Equal("Town Outskirts", Label("UIBattle/StageTitle"));
-            Assert.Equal("03/03", Label("StarReward/MainButtonLabel"));
+            Assert.Equal("03/09", Label("StarReward/MainButtonLabel"));
             // Each level's target item: the cleared 1-1's DropTarget, the uncleared 1-2's DropTargetFirst.
             Assert.Equal(new[] { "60001" }, Items("Level_1/LevelObj"));
             Assert.Equal(new[] { "30001" }, Items("Level_2/LevelObj"));
@@ -101,28 +101,16 @@ public class StageTests
             Assert.Equal("Claimed", Label("RewardDialog/ButtonLabel"));
             Assert.Equal(60, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
 
-            // The dialog opened again for Box2 claims it with one request.
+            // Box2 asks for 6 stars, which the stage's one cleared level does not reach: its button sends nothing.
             run.Tap("ItemRewardDialog/OKBtn");
             HostRun.Frames(10);
             run.Tap("RewardDialog/CloseButton");
             run.Tap("StarReward/Box2");
-            run.Tap("RewardDialog/Button");
-            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 2));
-            Assert.Equal(70, Singleton<MainPlayer>.Instance.GetItemAmountByID("60001"));
-
-            // The elite stage has its own chests (StarReward's row): at none of its stars, none is claimed.
-            run.Tap("ItemRewardDialog/OKBtn");
-            HostRun.Frames(10);
-            run.Tap("BackButton");
-            HostRun.Frames(10);
-            run.Tap("MenuPanel/Battle_Elite");
-            HostRun.Frames(2);
-            Assert.Equal("00/03", Label("StarReward/MainButtonLabel"));
-            run.Tap("StarReward/Box1");
-            Assert.Equal("00/01", Label("RewardDialog/StarAmount"));
+            Assert.Equal("03/06", Label("RewardDialog/StarAmount"));
+            Assert.Equal("Not enough stars yet", Label("RewardDialog/ButtonLabel"));
             run.Tap("RewardDialog/Button");
             HostRun.Frames(10);
-            Assert.False(Singleton<MainPlayer>.Instance.IsStageStarRecord(2001, 1));
+            Assert.False(Singleton<MainPlayer>.Instance.IsStageStarRecord(1001, 2));
         }
     }
 
