@@ -7,11 +7,9 @@ using Xunit;
 [Collection("Engine")]
 public class AramTests
 {
-    [Fact]
-    public void A_ranked_aram_fight_is_fought_to_its_score_and_its_result_sent()
+    // The ranked ARAM from the lobby: the choice, the rank window, a team of the Knight and the Mage, and the search.
+    private static void EnterRankedAram(HostRun run)
     {
-        using (HostRun run = HostRun.InLobby())
-        {
             run.Tap("MenuPanel/AramChoice");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
             run.Tap("RankBtn");
@@ -21,6 +19,14 @@ public class AramTests
             PutInTeam(run, 4, 10201);
             run.Tap("FightButton");
             run.Tap("_Enter_Fight_Btn");
+    }
+
+    [Fact]
+    public void A_ranked_aram_fight_is_fought_to_its_score_and_its_result_sent()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            EnterRankedAram(run);
             HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
             TELRIRELMainController main = TELRIRELMainController.Instance;
             Assert.IsType<FightingBehavior.ARAM>(main.manager);
@@ -62,15 +68,7 @@ public class AramTests
         {
             using (HostRun run = HostRun.InLobby(serverFolder: folder))
             {
-                run.Tap("MenuPanel/AramChoice");
-                HostRun.RunUntil(() => Object.FindObjectOfType<UIAramChoice>() != null);
-                run.Tap("RankBtn");
-                HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRank>() != null);
-                run.Tap("_choice1/m_ChoiceBtn");
-                PutInTeam(run, 4, 10101);
-                PutInTeam(run, 4, 10201);
-                run.Tap("FightButton");
-                run.Tap("_Enter_Fight_Btn");
+                EnterRankedAram(run);
                 HostRun.RunUntil(() => Singleton<BattleInfo>.Instance._enemyName != string.Empty);
                 // One name of system_name's key 1, then one of key 2.
                 Assert.Matches("^(Swift|Brave)(Fox|Bear)$", Singleton<BattleInfo>.Instance._enemyName);
