@@ -1,8 +1,8 @@
 // Stand-in for the game server and its portal: an HTTP server on 127.0.0.1 that serves files and knows no game rules.
 // A GET of /area/NAME answers with the file area/NAME (the area, time-zone and language lists);
 // a POST of /PATH answers with the file replies/PATH.json (the portal under /portal/, the game server under /game/),
-// or, where the request's params name a levelID (else a count, else a state) and replies/PATH/LEVELID.json (COUNT.json,
-// STATE.json) exists, with that file.
+// or, where the request's params name a levelID (else a count, a state, a doupdate) and replies/PATH/LEVELID.json (COUNT.json,
+// STATE.json, DOUPDATE.json) exists, with that file.
 // A path with no file gets 404.
 using System;
 using System.IO;
@@ -87,7 +87,7 @@ public sealed class GameServer : IDisposable
         response.Close();
     }
 
-    // The levelID, else the count, else the state, in the form field params: the JSON that the client sends as hex, after an 18-byte header
+    // The levelID, else the count, the state or the doupdate, in the form field params: the JSON that the client sends as hex, after an 18-byte header
     // (its XOR keys are zero, so the text is plain).
     private static string LevelID(HttpListenerRequest request)
     {
@@ -110,6 +110,10 @@ public sealed class GameServer : IDisposable
         if (!level.Success)
         {
             level = Regex.Match(json, "\"state\":\\s*\"?(\\d+)");
+        }
+        if (!level.Success)
+        {
+            level = Regex.Match(json, "\"doupdate\":\\s*\"?(\\d+)");
         }
         return level.Success ? level.Groups[1].Value : null;
     }

@@ -133,6 +133,11 @@ public class ShopTests
                 UnityEngine.Object.FindObjectOfType<WindowDialog>().CoinIcon.Where(icon => icon.gameObject.activeSelf).Select(icon => icon.name));
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => player.Gem == gem - 10);
+            // The refresh's goods (blackshop/RefreshBlackShop with doupdate 1), and its count prices the next one.
+            HostRun.RunUntil(() => run.Screen().Contains("Iron Gear 1"));
+            run.Tap("Btn_Refresh");
+            HostRun.RunUntil(() => IsOpen(run, "WindowDialog"));
+            Assert.Contains(Localization.Get("UI60031").Replace("%amount", "20"), run.Screen());
         }
     }
 
