@@ -102,19 +102,14 @@ public sealed class GameServer : IDisposable
             return null;
         }
         string json = Encoding.UTF8.GetString(Convert.FromHexString(hex.Groups[1].Value.Substring(36)));
-        Match level = Regex.Match(json, "\"levelID\":\\s*\"?(\\d+)");
-        if (!level.Success)
+        foreach (string field in new[] { "levelID", "count", "state", "doupdate" })
         {
-            level = Regex.Match(json, "\"count\":\\s*\"?(\\d+)");
+            Match level = Regex.Match(json, "\"" + field + "\":\\s*\"?(\\d+)");
+            if (level.Success)
+            {
+                return level.Groups[1].Value;
+            }
         }
-        if (!level.Success)
-        {
-            level = Regex.Match(json, "\"state\":\\s*\"?(\\d+)");
-        }
-        if (!level.Success)
-        {
-            level = Regex.Match(json, "\"doupdate\":\\s*\"?(\\d+)");
-        }
-        return level.Success ? level.Groups[1].Value : null;
+        return null;
     }
 }

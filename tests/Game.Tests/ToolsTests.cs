@@ -30,15 +30,21 @@ public class ToolsTests
         }
     }
 
+    // The console as a player opens it: its daemon made, then F12.
+    private static void OpenConsole(HostRun run)
+    {
+            run.Commands.Execute("daemon CommandLineUI");
+            HostRun.Frames(2);
+            run.Commands.Execute("key F12");
+            HostRun.Frames(10);
+    }
+
     [Fact]
     public void The_command_line_runs_its_own_commands_and_the_web_service_ones_and_names_an_unknown_one()
     {
         using (HostRun run = HostRun.InLobby())
         {
-            run.Commands.Execute("daemon CommandLineUI");
-            HostRun.Frames(2);
-            run.Commands.Execute("key F12");
-            HostRun.Frames(10);
+            OpenConsole(run);
             foreach (string command in new[] { "webinfo", "setweburl", "fps", "nosuch" })
             {
                 run.Type("CommandField", command);
@@ -63,10 +69,7 @@ public class ToolsTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            run.Commands.Execute("daemon CommandLineUI");
-            HostRun.Frames(2);
-            run.Commands.Execute("key F12");
-            HostRun.Frames(10);
+            OpenConsole(run);
             run.Type("CommandField", "call MainPlayer.G");
             HostRun.Frames(3);
             run.Tap("MainPlayer.Gem__");
