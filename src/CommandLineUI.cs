@@ -673,7 +673,7 @@ public class CommandLineUI : CDaemon<CommandLineUI>
 
             if (Event.current.keyCode == KeyCode.F12 || Event.current.keyCode == KeyCode.F13)
             {
-                if (Event.current.type == EventType.KeyUp)
+                if (Event.current.type == EventType.KeyUp && !opened)
                 {
                     Toggle();
                 }

@@ -1,9 +1,10 @@
 // Not a Unity API: the IMGUI passes of the UnityEngine stand-in. Each frame the engine calls OnGUI on the active
 // behaviours that have it once an event, as Unity does within a frame: a Layout event, the input's event (a
-// MouseUp) where the host tapped or typed since the last frame, then a Repaint event; the controls drawn in the
-// Repaint are kept for the host's screen print. The host's tap of a caption presses the next input pass's button
-// or toggle with that caption, and its typing fills that pass's text field of that name (GUI.SetNextControlName,
-// else fieldN, counted in each script's OnGUI).
+// MouseUp) where the host tapped or typed since the last frame, a KeyDown and a KeyUp of the key that Input
+// presses in this frame, then a Repaint event; the controls drawn in the Repaint are kept for the host's screen
+// print. The host's tap of a caption presses the next input pass's button or toggle with that caption, and its
+// typing fills that pass's text field of that name (GUI.SetNextControlName, else fieldN, counted in each
+// script's OnGUI), which takes the keyboard focus with the caret after the text.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
@@ -41,8 +42,19 @@ namespace UnityEngine
 
         internal static void Pass(Behaviour[] behaviours)
         {
-            bool input = s_pressed.Count > 0 || s_typed.Count > 0;
-            foreach (EventType type in input ? new[] { EventType.Layout, EventType.MouseUp, EventType.Repaint } : new[] { EventType.Layout, EventType.Repaint })
+            KeyCode key = Input.released;
+            List<EventType> types = new List<EventType> { EventType.Layout };
+            if (s_pressed.Count > 0 || s_typed.Count > 0)
+            {
+                types.Add(EventType.MouseUp);
+            }
+            if (key != KeyCode.None)
+            {
+                types.Add(EventType.KeyDown);
+                types.Add(EventType.KeyUp);
+            }
+            types.Add(EventType.Repaint);
+            foreach (EventType type in types)
             {
                 s_drawn.Clear();
                 foreach (Behaviour b in behaviours)
@@ -51,7 +63,7 @@ namespace UnityEngine
                     System.Reflection.MethodInfo onGUI = mb != null && mb.m_started && mb.isActiveAndEnabled ? Messages.Find(mb.GetType(), "OnGUI") : null;
                     if (onGUI != null)
                     {
-                        Event.current = new Event { type = type };
+                        Event.current = new Event { type = type, keyCode = type == EventType.KeyDown || type == EventType.KeyUp ? key : KeyCode.None };
                         s_fields = 0;
                         Messages.Invoke(mb, onGUI, null);
                     }
@@ -104,12 +116,22 @@ namespace UnityEngine
 
         internal static string TextField(string text)
         {
-            string name = nextControlName ?? "field" + (++s_fields);
+            string given = nextControlName;
+            string name = given ?? "field" + (++s_fields);
             nextControlName = null;
             string typed;
+            bool isTyped = false;
             if (Event.current.type == EventType.MouseUp && s_typed.Remove(name, out typed))
             {
+                isTyped = true;
                 text = typed;
+                GUI.FocusControl(given);
+            }
+            if (given != null && given == GUI.GetNameOfFocusedControl())
+            {
+                // The focused field's caret: after the typed text, else kept within the text.
+                TextEditor editor = (TextEditor)GUIUtility.GetStateObject(typeof(TextEditor), GUIUtility.keyboardControl);
+                editor.pos = editor.selectPos = isTyped ? text.Length : System.Math.Min(editor.pos, text.Length);
             }
             s_drawn.Add("[field " + name + ": " + text + "]");
             return text;

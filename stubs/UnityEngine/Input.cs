@@ -22,6 +22,12 @@ namespace UnityEngine
             s_releasedFrame = -1;
         }
 
+        // Not a Unity API: the key going down and up in this frame, else None (the IMGUI passes hand it to OnGUI).
+        internal static KeyCode released
+        {
+            get { return Time.frameCount == s_releasedFrame ? s_released : KeyCode.None; }
+        }
+
         private static bool Released(KeyCode key)
         {
             return key == s_released && Time.frameCount == s_releasedFrame;

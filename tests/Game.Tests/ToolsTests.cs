@@ -79,6 +79,41 @@ public class ToolsTests
     }
 
     [Fact]
+    public void The_command_line_keys_pick_a_suggestion_take_it_run_the_line_and_f12_closes_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            OpenConsole(run);
+            run.Type("CommandField", "call MainPlayer.G");
+            HostRun.Frames(3);
+            run.Commands.Execute("key DownArrow");
+            HostRun.Frames(2);
+            run.Commands.Execute("key Tab");
+            HostRun.Frames(2);
+            Assert.Contains("[field CommandField: call MainPlayer.gachaFree]", run.Screen());
+            run.Commands.Execute("key Return");
+            HostRun.Frames(3);
+            Assert.Contains("> call MainPlayer.gachaFree", CommandLine.log);
+            run.Commands.Execute("key F12");
+            HostRun.RunUntil(() => !run.Screen().Contains("CommandField"));
+        }
+    }
+
+    [Fact]
+    public void Enter_in_the_web_service_test_s_api_field_posts_the_action()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Commands.Execute("load WebServiceTest");
+            HostRun.RunUntil(() => run.Screen().Contains("\"Account: [ 1, \"test\" ]\""));
+            run.Type("input", "masterserver/requesthostlist");
+            HostRun.Frames(2);
+            run.Commands.Execute("key Return");
+            HostRun.RunUntil(() => run.Screen().Contains("\"gameName\": \"player1\""));
+        }
+    }
+
+    [Fact]
     public void The_web_service_test_logs_in_then_posts_an_action_through_the_picked_implementation()
     {
         using (HostRun run = HostRun.InLobby())
@@ -116,6 +151,28 @@ public class ToolsTests
             Assert.Contains("Connecting via GUID (facilitator)...", log);
             Assert.Equal(2, log.Count(line => line == "NetworkConnectionError: ConnectionFailed"));
             Assert.DoesNotContain("Connecting", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void The_network_prompt_answers_return_as_ok_and_escape_as_cancel()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            List<string> log = CaptureLog();
+            run.Tap("createNetworking");
+            HostRun.Frames(2);
+            run.Tap("Create a Game");
+            HostRun.Frames(2);
+            run.Commands.Execute("key Return");
+            HostRun.Frames(3);
+            Assert.Contains("Network: no server can be started here (port 25000).", log);
+            run.Tap("Join a Game");
+            HostRun.Frames(2);
+            run.Commands.Execute("key Escape");
+            HostRun.Frames(3);
+            Assert.DoesNotContain("Enter IP address or GUID", run.Screen());
+            Assert.DoesNotContain("NetworkConnectionError: ConnectionFailed", log);
         }
     }
 
