@@ -256,6 +256,8 @@ public static class Prefabs
                         {
                             ChargePlusSlot slot = row.GetComponent<ChargePlusSlot>();
                             slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
+                            // The row's button holds its sprite and label, which hide with it on a done row.
+                            Under(slot.m_btn.gameObject, slot.m_btnSprite, slot.m_btnLabel);
                         }
                         else
                         {
@@ -346,8 +348,19 @@ public static class Prefabs
                 }
                 gift.btn_BuyLocal.transform.parent = gift.AmountLabelLocal.transform.parent = gift.localPack.transform;
                 gift.btn_BuyServer.transform.parent = gift.AmountLabelServer.transform.parent = gift.TimeLabelServer.transform.parent = gift.serverPack.transform;
+                // btn_Buy is no button of its own: it points at the server layout's, the guide gift's (ChangeServerLocal swaps it).
+                UnityEngine.Object.DestroyImmediate(gift.btn_Buy.gameObject);
+                gift.btn_Buy = gift.btn_BuyServer;
                 // The wrap culls nothing: CheckCount hides the slots past the packs.
                 gift._wrap.cullContent = false;
+            }
+        },
+        // The sell button's caption stands on it, carrying its key as its text (UIShopOnSell translates it).
+        { "UILocal/Prefabs/Shop/UIShopOnSell", go =>
+            {
+                UIShopOnSell sell = go.GetComponent<UIShopOnSell>();
+                Under(sell.Btn_Sell.gameObject, sell.Label_Sell);
+                sell.Label_Sell.text = "UI60033";
             }
         },
         { "UILocal/Prefabs/Shop/UIActivityShop", go =>

@@ -9,9 +9,15 @@ public static class Scenes
     {
         Engine.RegisterScene("LoginScene", () =>
         {
-            GameObject login = Prefabs.Build(BuildCameras(), "LoginPanel", typeof(LoginPanel));
-            // The customer service button's caption.
-            Prefabs.Build(login.GetComponent<LoginPanel>().QABtn.gameObject, "Label", typeof(UILabel));
+            LoginPanel login = Prefabs.Build(BuildCameras(), "LoginPanel", typeof(LoginPanel)).GetComponent<LoginPanel>();
+            // The customer service and language buttons' captions.
+            Prefabs.Build(login.QABtn.gameObject, "Label", typeof(UILabel));
+            Prefabs.Build(login.languageBtn.gameObject, "Label", typeof(UILabel));
+            // The sign-in choices stand in GoogleLogin, hidden until a first start shows it; each caption on its button.
+            login.btn_googlelogin.transform.parent = login.btn_fastlogin.transform.parent = login.GoogleLogin.transform;
+            login.sp_googlelogin.transform.parent = login.lb_googlelogin.transform.parent = login.btn_googlelogin.transform;
+            login.lb_fastlogin.transform.parent = login.btn_fastlogin.transform;
+            login.GoogleLogin.SetActive(false);
         });
         Engine.RegisterScene("LobbyScene3D", () =>
         {
@@ -77,9 +83,9 @@ public static class Scenes
                 Prefabs.Build(main.UIlobby.MenuPanel.gameObject, window.Name, typeof(UIButton)).GetComponent<UIButton>().onClick
                     .Add(new EventDelegate(() => Singleton<CUIManager>.Instance.ShowWindow(path)));
             }
-            // The name label prefab carries LobbyHUDName with its labels.
+            // The name label prefab, an asset (not in the scene), carries LobbyHUDName with its labels.
             UnityEngine.Object.DestroyImmediate(main.UIlobby.LobbyHUDNamePrefab);
-            main.UIlobby.LobbyHUDNamePrefab = Prefabs.Build(main.UIlobby.gameObject, "LobbyHUDNamePrefab", typeof(LobbyHUDName));
+            main.UIlobby.LobbyHUDNamePrefab = Resources.Load("UILocal/Prefabs/LobbyHUDName") as GameObject;
             // The 3D camera follows the main character (Scene3D.MainCameraCtrl, set in the scene).
             main.MainCameraCtrl = main.Camera3D.gameObject.AddComponent<SmoothFollow>();
             // The joystick prefab carries its adapter, which Scene3D.CreateJoystick asks of it.

@@ -77,10 +77,14 @@ public static class SpecialPrefabs
                 ActivityQuestSlot slot = row.GetComponent<ActivityQuestSlot>();
                 if (slot != null)
                 {
-                    // A row's button (with its label) sits under its shown part, its VIP label in a frame of its own.
+                    // A row's button (with its sprite and label) sits under its shown part, the VIP charge's label on its
+                    // button, its VIP label in a frame of its own.
                     slot.m_btn.transform.parent = slot.showgo.transform;
-                    slot.m_btnLabel.transform.parent = slot.m_btn.transform;
+                    slot.m_btnLabel.transform.parent = slot.m_btnSprite.transform.parent = slot.m_btn.transform;
+                    slot.VipChargelb.transform.parent = slot.VipChargeBtn.transform;
+                    // The frame waits hidden until a row with a VIP bonus shows it.
                     slot.Vip.transform.parent = Prefabs.Build(slot.showgo, "VipFrame").transform;
+                    slot.Vip.transform.parent.gameObject.SetActive(false);
                     slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
                 }
                 ActivityQuestSubBtn sub = row.GetComponent<ActivityQuestSubBtn>();

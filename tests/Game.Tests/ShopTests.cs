@@ -171,6 +171,7 @@ public class ShopTests
             HostRun.RunUntil(() => GameObject.Find("UIShop/UIShopOnSell") != null);
             run.Tap("UIShop/UIShopOnSell");
             Assert.Contains("x [FCE630]150", run.Screen());
+            Assert.Equal("Sell all", GameObject.Find("Btn_Sell/Label_Sell").GetComponent<UILabel>().text);
             run.Tap("Btn_Sell");
             HostRun.RunUntil(() => !IsOpen(run, "UIShopOnSell"));
             Assert.Equal(coin + 150, player.Coin);
@@ -421,6 +422,9 @@ public class ShopTests
             // One group, one tab: the second tab's label and button are hidden with its sprite.
             UIChargePlusSubBtn tab = GameObject.Find("SubWrap/Cell1").GetComponent<UIChargePlusSubBtn>();
             Assert.False(tab.m_label.gameObject.activeInHierarchy || tab.m_btn.gameObject.activeInHierarchy);
+            // The done task shows "Done" alone: its button's sprite and label hide with the button.
+            ChargePlusSlot done = GameObject.Find("QuestWrap/Cell1").GetComponent<ChargePlusSlot>();
+            Assert.False(done.m_btnSprite.gameObject.activeInHierarchy || done.m_btnLabel.gameObject.activeInHierarchy);
             run.Tap("QuestWrap/Cell0/m_btn");
             HostRun.Frames(5);
             Assert.True(IsOpen(run, "UIStore"));
@@ -439,6 +443,8 @@ public class ShopTests
             run.Tap("UIStore/VIPGift");
             HostRun.Frames(5);
             Assert.Contains("Lb_ItemName \"Daily Pack\"", run.Screen());
+            // The buy button is the layout's own: no stray btn_Buy.
+            Assert.DoesNotContain("btn_Buy [", run.Screen());
             // The time left keeps a space between the days and the clock.
             Assert.Matches("TimeLabelServer \"[^\"]*\\d" + Localization.Get("UI160008") + "\\d\\d:", run.Screen());
             run.Tap("_wrap/Cell1");

@@ -270,6 +270,8 @@ public class SpecialInstanceTests
             player.staticactivituquest.comparetime = System.DateTime.Now.AddSeconds(-30);
             run.Tap("MenuPanel/ActivityQuest");
             HostRun.Frames(3);
+            // The claimable gift, with no VIP bonus, shows no VIP frame.
+            Assert.Null(GameObject.Find("QuestWrap/Cell0/showgo/VipFrame"));
             run.Tap("QuestWrap/Cell0/showgo/m_btn");
             HostRun.RunUntil(() => GameObject.Find("ItemRewardDialog") != null);
             Assert.Equal(gem + 20, player.Gem);

@@ -57,6 +57,32 @@ public class StartTests
     }
 
     [Fact]
+    public void The_sign_in_choices_show_on_a_first_start_alone_and_the_lobby_shows_no_blank_name_plate()
+    {
+        string prefs = Path.GetTempFileName();
+        using (HostRun run = new HostRun(null, prefs))
+        {
+            // The choices stand in GoogleLogin; the guest caption hides with its button; the language button has its caption.
+            Assert.NotNull(GameObject.Find("GoogleLogin/btn_googlelogin/lb_googlelogin"));
+            Assert.Null(GameObject.Find("lb_fastlogin"));
+            Assert.Equal("Language: English", GameObject.Find("languageBtn/Label").GetComponent<UILabel>().text);
+            run.Tap("AgreeButton");
+            run.Tap("EnterGame");
+            HostRun.RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
+            Assert.DoesNotContain("m_Name \"\"", run.Screen());
+        }
+        using (HostRun run = new HostRun(null, prefs))
+        {
+            // A start with the saved login offers the server choice and no sign-in choices.
+            Assert.NotNull(GameObject.Find("SubUI"));
+            Assert.Null(GameObject.Find("GoogleLogin"));
+            run.Tap("EnterGame");
+            HostRun.RunUntil(() => UILobby.Instance != null && UILobby.Instance.Gem.text != string.Empty);
+        }
+        File.Delete(prefs);
+    }
+
+    [Fact]
     public void The_server_list_shows_its_right_arrow_only_where_a_tap_moves_to_a_next_page()
     {
         // Two servers and two areas fill the 2-slot grids' first pages: no page follows.
