@@ -411,6 +411,29 @@ public class BattleModeTests
     }
 
     [Fact]
+    public void An_expedition_door_past_the_second_fights_its_own_level_to_its_reward()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.ExpeditionRecord = 2;
+            player.expeditionManager.oldRecord = 2;
+            run.Tap("MenuPanel/Expedition");
+            HostRun.Frames(30);
+            TELRIRELMainController main = EnterExpeditionLevel(run, "Expedition_00/Level_3");
+            // Its own level in the expedition's dungeon, with no time limit (none saved as it changes room).
+            Assert.Equal(900503, main.LevelID);
+            Assert.Equal("900501", main.Dungeon.DungeonID);
+            Assert.False(main.manager.haveTiming);
+
+            run.Tap("AutoBtn");
+            UIBattleReward reward = Reward();
+            Assert.Equal("3", reward.ScoreLabel.text);
+            Assert.Equal("80", reward.GoldLabel.text);
+        }
+    }
+
+    [Fact]
     public void A_pyramid_level_entered_from_its_launcher_is_fought_to_its_reward()
     {
         using (HostRun run = HostRun.InLobby())

@@ -535,6 +535,31 @@ public class GuildTests
     }
 
     [Fact]
+    public void A_guild_dungeons_tries_a_day_are_its_levels_three_and_none_left_refuses_the_fight()
+    {
+        // A copy of the stand-in whose player has fought the first dungeon three times today.
+        string folder = HostRun.ServerCopy();
+        File.WriteAllText(Path.Combine(folder, "replies", "game", "guild", "getguildinstancelist.json"),
+            "[{\"State\": \"OK\"}, [], [{\"LevelID\": 500101, \"Count\": 3}]]");
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                OpenGuildDungeon(run);
+                HostRun.Frames(2);
+                Assert.Contains("_useCount \"[FF0000]0/3\"", run.Screen());
+                run.Tap("_ready_Btn");
+                Assert.Contains("Label \"" + Localization.Get("UI20777") + "\"", run.Screen());
+                Assert.Null(Object.FindObjectOfType<UITeam>());
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void The_dungeons_gift_log_tells_how_each_gift_was_given()
     {
         using (HostRun run = HostRun.InLobby())
