@@ -441,6 +441,9 @@ public static class Prefabs
                 {
                     panel.transform.Find(button).gameObject.AddComponent<UIButton>();
                 }
+                // The surrender's question with its buttons; its Cancel shows the dialog's page again.
+                dialog.recheckQuit.PauseDialog = panel;
+                Fill(dialog.recheckQuit.gameObject, dialog.recheckQuit);
                 Hide(dialog.recheckQuit);
             }
         },

@@ -230,6 +230,8 @@ public class HUDARAMDialog : MonoBehaviour, IDialog
             newUIOption.transform.localScale = originalScale;
             newUIOption.transform.localPosition = Vector3.zero;
             this.uiOption = newUIOption.GetComponent<UIOption>();
+            // Filled and wired as the lobby's options window is (its labels and toggles).
+            this.uiOption.Initialize();
             // Clearing the prefab's close handlers makes closing return to this dialog.
             uiOption.CloseBtn.onClick.Clear();
             uiOption.CloseBtn.onClick.Add(new EventDelegate(() => OnBackBtn()));

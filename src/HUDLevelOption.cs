@@ -405,6 +405,8 @@ public class HUDLevelOption : MonoBehaviour
             _UIOption.transform.localPosition = Vector3.zero;
 
             uiOption = _UIOption.GetComponent<UIOption>();
+            // Filled and wired as the lobby's options window is (its labels and toggles).
+            uiOption.Initialize();
             // Cleared so that the close button runs only OnBackBtn.
             uiOption.CloseBtn.onClick.Clear();
             uiOption.CloseBtn.onClick.Add(new EventDelegate(() =>

@@ -157,6 +157,21 @@ namespace FightingBehavior
             Invoke("ExplodeNexusByResult", 2f);
         }
 
+        /// <summary>
+        /// The player surrenders (the pause's recheck): the fight ends as lost, the player's core
+        /// falls as at a time-out's loss. A result already set stays.
+        /// </summary>
+        public void Surrender()
+        {
+            if (eResult != EResult.Undefine)
+                return;
+
+            Singleton<BattleInfo>.Instance.aramresult = UIARAMResult.Result.Destroy;
+            eResult = EResult.Lose;
+            mainCtrl.StopSomeGameLogic();
+            ExplodeNexusByResult();
+        }
+
         System.Collections.IEnumerator IEWin(DObjectController dCtrl)
         {
             if (PauseController.Instance.UIPause)

@@ -170,6 +170,11 @@ public class AramTests
             string time = clock.text;
             HostRun.Frames(60);
             Assert.Equal(time, clock.text);
+            // The options page is the lobby's, filled; its close comes back to the dialog.
+            run.Tap("OptionBtn");
+            Assert.Contains("ModelLabel \"" + Localization.Get("Option" + Option.Instance.currentModel) + "\"", run.Screen());
+            run.Tap("CloseBtn");
+            Assert.True(dialog.recheckQuit.PauseDialog.activeSelf);
 
             // Continue: the dialog goes, the controls and both sides' portraits come back, and the clock runs on.
             run.Tap("ContinueBtn");
@@ -177,6 +182,33 @@ public class AramTests
             Assert.True(main.GameUI.m_ctrl.HUD_LevelOption.PauseBtn.gameObject.activeInHierarchy);
             Assert.True(main.GameUI.m_ctrl.HUD_EnemyPlayerStats.gameObject.activeInHierarchy);
             HostRun.RunUntil(() => clock.text != time);
+        }
+    }
+
+    [Fact]
+    public void The_aram_surrender_asks_first_and_its_ok_ends_the_fight_as_lost()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            TELRIRELMainController main = EnterAramStory(run);
+            HUDLevelOption option = main.GameUI.m_ctrl.HUD_LevelOption;
+            HostRun.RunUntil(() => option.PauseBtn.gameObject.activeInHierarchy);
+            run.Tap("PauseBtn");
+            HUDRecheckQuitGame recheck = option.ARAMDialog.recheckQuit;
+            // The question stands in the pause's page; its cancel brings the page back.
+            run.Tap("SurrenderBtn");
+            Assert.Contains("Text \"" + Localization.Get("QuitBattle") + "\"", run.Screen());
+            Assert.False(recheck.PauseDialog.activeSelf);
+            run.Tap("CancelBtn");
+            Assert.False(recheck.gameObject.activeSelf);
+            Assert.True(recheck.PauseDialog.activeSelf);
+            // OK ends the ARAM as lost through its own end: the player's core falls, then the result.
+            run.Tap("SurrenderBtn");
+            run.Tap("OKBtn");
+            Assert.Equal(FightingBehavior.Manager.EResult.Lose, main.manager.eResult);
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIARAMResult>() != null);
+            Assert.True(Object.FindObjectOfType<UIARAMResult>().m_RightResult.m_Win.activeSelf);
+            Assert.False(Object.FindObjectOfType<UIARAMResult>().m_LeftResult.m_Win.activeSelf);
         }
     }
 
@@ -200,6 +232,11 @@ public class AramTests
             run.Tap("OptionBtn");
             Assert.True(option.uiOption.gameObject.activeInHierarchy);
             Assert.False(option.PauseDialog.activeSelf);
+            // The page is the lobby's: its toggles answer and are kept.
+            Assert.Contains("PowerSavingLabel \"Off\"", run.Screen());
+            run.Tap("PowerSavingBtn");
+            Assert.Contains("PowerSavingLabel \"On\"", run.Screen());
+            Assert.Equal(1, PlayerPrefs.GetInt("Option_savePowerSet"));
             run.Tap("CloseBtn");
             Assert.True(option.PauseDialog.activeSelf);
             run.Tap("QuitBtn");
