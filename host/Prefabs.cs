@@ -123,6 +123,9 @@ public static class Prefabs
         // The dialog's coin icons (one a currency, WindowDialog.ShowCoinIcon) wait hidden until a spend shows its coin.
         { "UILocal/Prefabs/WindowDialog", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
         { "UILocal/Prefabs/WindowDialog2", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
+        // The gacha's card templates wait hidden: a reveal shows each card's copy in its turn (UIGacha.CardAction).
+        { "UILocal/Prefabs/Gacha/UIGacha", go => Hide(go.GetComponent<UIGacha>().card_White, go.GetComponent<UIGacha>().card_Green,
+            go.GetComponent<UIGacha>().card_Blue, go.GetComponent<UIGacha>().card_Purple, go.GetComponent<UIGacha>().card_Gold) },
         { "Model/drop/drop_money", WorldPrefabs.DropModel },
         { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
         { "Model/drop/drop_money_loop", WorldPrefabs.DropModel },

@@ -161,6 +161,37 @@ public class ShopTests
     }
 
     [Fact]
+    public void A_ten_draw_and_a_coin_draws_item_card_reveal_their_cards_in_turn_end_on_the_end_page_and_end_Btn_leaves_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Gacha");
+            HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
+            run.Tap("gem_CheckDown_Btn");
+            run.Tap("_newten_Btn");
+            HostRun.RunUntil(() => IsOpen(run, "UIGachaHero"));
+            run.Tap("_confirm_Btn");
+            // The cards after the hero's come one after another, and the last one ends the reveal.
+            HostRun.RunUntil(() => GameObject.Find("card_Set/card2/card_White") != null);
+            Assert.Null(GameObject.Find("card_Set/card10/card_White"));
+            HostRun.RunUntil(() => GameObject.Find("UIGacha/card_end_UI") != null);
+            Assert.NotNull(GameObject.Find("card_Set/card10/card_White"));
+            Assert.Null(GameObject.Find("_break_Black"));
+            run.Tap("end_Btn");
+            HostRun.Frames(5);
+            Assert.NotNull(GameObject.Find("UIGacha/window"));
+            Assert.Null(GameObject.Find("card_Set/card1/card_White"));
+
+            // A coin draw's one card, an item, flies in alone and ends its reveal too.
+            run.Tap("normal_CheckDown_Btn");
+            run.Tap("_newone_Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIGacha/card_end_UI") != null);
+            Assert.NotNull(GameObject.Find("card_Set/card1/card_White"));
+            Assert.Null(GameObject.Find("_break_Black"));
+        }
+    }
+
+    [Fact]
     public void The_on_sale_items_sell_all_for_their_price_in_coins()
     {
         using (HostRun run = HostRun.InLobby())
@@ -285,12 +316,17 @@ public class ShopTests
             Assert.Equal(2, player.giftManager.GiftCount);
             run.Tap("MenuPanel/Gift");
             HostRun.Frames(5);
+            // Each pack's banner is the picture its reply names (the stand-in's area/gift1.png, then gift0.png).
+            UIGifts gifts = UnityEngine.Object.FindObjectOfType<UIGifts>();
+            HostRun.RunUntil(() => gifts.m_Texture.enabled);
             run.Tap("UIGifts/Btn");
             Assert.Contains(Localization.Get("UI160007").Replace("%cost", "100"), run.Screen());
             run.Tap("OKBtn");
             HostRun.RunUntil(() => IsOpen(run, "ItemRewardDialog"));
             Assert.Equal(gem - 100, player.Gem);
             Assert.Equal(0, player.giftManager.GiftList[0].FakeAmount);
+            run.Tap("UIGifts/rBtn");
+            HostRun.RunUntil(() => gifts.m_Texture.enabled);
         }
     }
 
@@ -339,7 +375,9 @@ public class ShopTests
             Assert.Contains("A10201", run.Screen());
             Assert.Equal(gem - 500, player.Gem);
             run.Tap("_confirm_Btn");
-            HostRun.RunUntil(() => GameObject.Find("vip_card_Set/card6/card_White") != null);
+            HostRun.RunUntil(() => GameObject.Find("UIGacha/card_end_UI") != null);
+            Assert.NotNull(GameObject.Find("vip_card_Set/card6/card_White"));
+            Assert.Null(GameObject.Find("_break_Black"));
             run.Tap("end_Btn");
             HostRun.RunUntil(() => GameObject.Find("vip_card_Set/card6/card_White") == null);
 
