@@ -226,6 +226,14 @@ public static class Prefabs
                 }
             }
         },
+        // The log's rows run down its scroll view (the wrap's indices 0 down), four cells tall.
+        { "UILocal/Prefabs/Runes/UIRunesWorldWarLog", go =>
+            {
+                UIScrollView view = Build(go, "scrollview", typeof(UIScrollView)).GetComponent<UIScrollView>();
+                view.movement = UIScrollView.Movement.Vertical;
+                Clip(view, Build(view.gameObject, "Grid", typeof(UIGrid), typeof(UIWrapContent)).GetComponent<UIWrapContent>(), 4);
+            }
+        },
         { "UILocal/Prefabs/Runes/UIRunesWorldWarReward_2", go =>
             {
                 // Each mode's parts stand in its page, and each world mine's in its reward slot, which the window hides.

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -103,6 +104,9 @@ public class ArenaTests
             System.Func<UIGrid, string[]> amounts = grid => System.Array.ConvertAll(grid.GetComponentsInChildren<RewardItemPrefab>(), item => item._amount_Text.text);
             Assert.Equal(new[] { "x1", "x1" }, amounts(rule.topgrid1));
             Assert.Equal(new[] { "x50", "x5" }, amounts(rule.botgrid1));
+            // The guild ARAM's rules (group -1, as UIAramGuild's _rule_Btn opens them) name the guild's rank.
+            rule.SettingUI(-1, 100, 3);
+            Assert.Equal("Guild ARAM, rank 3", rule._diamond_text.text);
             run.Tap("_close_Btn");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIAramRule>() == null);
         }
@@ -411,12 +415,13 @@ public class ArenaTests
             run.Tap("topBtn2");
             HostRun.RunUntil(() => Object.FindObjectOfType<UIRunesWorldLogSlot>() != null);
             HostRun.Frames(5);
-            // The reply's one fight fills the first cell (lost against Rook at mine 1); the other three cells go.
-            UIRunesWorldLogSlot[] slots = Object.FindObjectsOfType<UIRunesWorldLogSlot>();
-            Assert.Single(slots);
-            Assert.Equal("Rook", slots[0].enemyName.text);
+            // The reply's two fights fill the first two cells down the list, the latest first (lost against Rook at
+            // mine 1, then won against Wren at mine 2); the other two cells go.
+            UIRunesWorldLogSlot[] slots = Object.FindObjectsOfType<UIRunesWorldLogSlot>().OrderBy(slot => slot.name).ToArray();
+            Assert.Equal(new[] { "Rook", "Wren" }, slots.Select(slot => slot.enemyName.text));
             Assert.Equal("LV.38", slots[0].enemyLevel.text);
             Assert.True(slots[0].loseObject.activeSelf);
+            Assert.True(slots[1].winObject.activeSelf);
         }
     }
 

@@ -190,8 +190,10 @@ public class SpecialInstanceTests
     {
         using (HostRun run = HostRun.InLobby())
         {
-            // After the festival, activityInfo names the stage event and the gacha event, with their texts.
-            foreach ((string title, string content, string window) in new[] { ("Stage Bonus", "Normal stages give 50% more gold.", "UIBattle"),
+            // activityInfo names the festival, the stage event and the gacha event, with their texts.
+            foreach ((string title, string content, string window) in new[] {
+                ("Harvest Festival", "The Harvest Festival is on: gather the harvest in its stages for festival drops.", "UISelectDifficult"),
+                ("Stage Bonus", "Normal stages give 50% more gold.", "UIBattle"),
                 ("Gold Draw Event", "Gold draws give heroes of purple quality or better.", "UIGacha") })
             {
                 run.Tap("MenuPanel/Activity");
