@@ -529,7 +529,7 @@ public partial class TELRIRELMainController : Scene3D
     public FormationType[] eFormationType = new FormationType[3];
 
     /// <summary>
-    /// The living boss (m_Boss 3) among the monsters, or null.
+    /// The boss (m_Boss 3) among the monsters, also once it is down (the opening dragon's end reads it), or null.
     /// </summary>
     public CharController Boss
     {
@@ -538,7 +538,7 @@ public partial class TELRIRELMainController : Scene3D
             List<IController> monsters = iCtrlManager.Monster;
             for (int i = 0; i < monsters.Count; ++i)
             {
-                if (!monsters[i].IsDead && monsters[i].CharAttr.Boss == 3)
+                if (monsters[i].CharAttr.Boss == 3)
                     return monsters[i] as CharController;
             }
             return null;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -50,9 +51,14 @@ public class TutorialTests
             Assert.Same(main.Boss, Influence.GetNearestTarget(main, 0, main.MainPC));
             Assert.Same(main.MainPC, Influence.GetNearestTarget(main, 0, main.Boss));
 
-            // The hero strikes the dragon; under 80% of its HP the opening ends, and the lobby follows.
+            // The hero strikes the dragon; under 80% of its HP the opening ends, and the lobby follows, with no
+            // exception from the ending's later starts (each hit under 80% starts it, the last once the dragon is down).
+            List<string> exceptions = new List<string>();
+            Application.RegisterLogCallback((condition, trace, type) => { if (type == LogType.Exception) exceptions.Add(condition); });
             HostRun.RunUntil(() => main.Boss != null && main.Boss.CharAttr.HP < main.Boss.CharAttr.MaxHP * 0.8f);
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+            Application.RegisterLogCallback(null);
+            Assert.Empty(exceptions);
         }
         // The dialog's OK skips the tutorial: the player is no new one any more (player/newguidetype).
         using (HostRun run = new HostRun(server))
