@@ -450,6 +450,7 @@ public class BattleInfo : Singleton<BattleInfo>
             exitID = string.Empty;
 
             MercenaryUseCount = 0;
+            Singleton<MainPlayer>.Instance.ReviveCount = 0;
 
             MaxAutoSpeed = Singleton<MainPlayer>.Instance.GetVIPService<int>("AutoSpeed");
 

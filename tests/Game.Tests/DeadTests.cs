@@ -109,6 +109,15 @@ public class DeadTests
             Assert.Contains("Text \"Gem cost x100\"", run.Screen());
             run.Tap("WindowDialog/CancelBtn");
             HostRun.RunUntil(() => Application.loadedLevelName == "LobbyScene3D" && UILobby.Instance != null);
+
+            // The next fight counts its own revives: beaten again (the team kept without Hero10101), its first asks 50.
+            StageTests.OpenTeamChoice(run);
+            run.Tap("FightButton");
+            HostRun.RunUntil(() => TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.isLoadingCompleted);
+            main = TELRIRELMainController.Instance;
+            FightOnAuto(run);
+            HostRun.RunUntil(() => main.IsAllPlayersDead && GameObject.Find("WindowDialog") != null);
+            Assert.Contains("Text \"Gem cost x50\"", run.Screen());
         }
     }
 
