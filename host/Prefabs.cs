@@ -120,6 +120,20 @@ public static class Prefabs
         // The enhance window's and the melting choice's lists scroll down (their wraps stand in the scroll views).
         { "UILocal/Prefabs/UIEnchance", go => WrapRows(go.GetComponent<UIEnchance>().m_Scroll, go.GetComponent<UIEnchance>().m_Wrap) },
         { "UILocal/Prefabs/UIMeltingSelect", go => WrapRows(go.GetComponent<UIMeltingSelect>().m_Scroll, go.GetComponent<UIMeltingSelect>().m_Wrap) },
+        // The hero card's part buttons, one a part of HeroParts (Head ... Accessories), each handing its key to its window's ShowPartList.
+        { "UILocal/Prefabs/UIHeroData", go =>
+            {
+                string[] parts = { "Head", "Body", "Shoes", "RightHand", "LeftHand", "Accessories" };
+                for (int i = 0; i < parts.Length; i++)
+                {
+                    int part = i;
+                    Build(go.GetComponent<UIHeroData>().HeroCardUI.gameObject, parts[i], typeof(UIButton)).GetComponent<UIButton>().onClick
+                        .Add(new EventDelegate(() => UIButton.current.GetComponentInParent<UIHeroData>().ShowPartList(part)));
+                }
+            }
+        },
+        // The swap's worn side shows plain values: its arrows, which the code leaves alone, wait hidden.
+        { "UILocal/Prefabs/UIHeroItemConfirm", go => { UIHeroItemConfirm c = go.GetComponent<UIHeroItemConfirm>(); Hide(c.NowATKArrow, c.NowDEFArrow, c.NowHEALArrow); } },
         // The dialog's coin icons (one a currency, WindowDialog.ShowCoinIcon) wait hidden until a spend shows its coin.
         { "UILocal/Prefabs/WindowDialog", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
         { "UILocal/Prefabs/WindowDialog2", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
@@ -1581,6 +1595,7 @@ public static class Prefabs
     {
         { "UIHero.m_uiLoadIcon", "UILocal/Common/HeroIcon" }, { "UIHeroEquip.m_ItemLoader", "UILocal/Prefabs/ItemSlot" },
         { "UIHeroItem.ItemIconParent", "UILocal/Common/UIEquipment" }, { "UIHeroStarUp.OldHeroLoad", "UILocal/Common/HeroIcon" }, { "UIHeroStarUp.NewHeroLoad", "UILocal/Common/HeroIcon" },
+        { "UIHeroItemConfirm.NowIconParent", "UILocal/Common/UIEquipment" }, { "UIHeroItemConfirm.NewIconParent", "UILocal/Common/UIEquipment" },
         { "UIGuildAllMercenary._load", "UILocal/Common/HeroIcon" },
     };
 

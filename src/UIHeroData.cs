@@ -65,7 +65,7 @@ public class UIHeroData : CUIWindow
         m_Hero = hero;
         m_onClose = onClose;
         m_bReadOnly = readOnly || demo;
-        HeroCardUI.Init(Depth + 1, null, _ShowPartList, m_bReadOnly, noteampower);
+        HeroCardUI.Init(Depth + 1, null, () => ShowPartList(0), m_bReadOnly, noteampower);
         GemUI.Init(this, hero, m_bReadOnly);
         DetailUI.Init(Localization.Get(hero.m_HeroData.m_iInfoID), _AbilityText(hero), _AttrText(hero), Depth + 1);
         FetterUI.RefreshUIHeroData = Refresh;
@@ -109,12 +109,17 @@ public class UIHeroData : CUIWindow
         FetterUI.gameObject.SetActiveSafe(page == FetterUI.gameObject);
     }
 
-    private void _ShowPartList()
+    /// <summary>
+    /// The part list of one of the hero's parts (HeroParts' keys, 0 the head): the card's
+    /// equipment button opens the head's, the prefab's part buttons each their own. A hero not the
+    /// player's opens none, as the card's button.
+    /// </summary>
+    public void ShowPartList(int part)
     {
-        GameObject go = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIHeroPartList", ShowWindowParam.eMask);
+        GameObject go = m_bReadOnly ? null : Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UIHeroPartList", ShowWindowParam.eMask);
         if (go != null)
         {
-            go.GetComponent<UIHeroPartList>().Init(m_Hero, 0, Refresh);
+            go.GetComponent<UIHeroPartList>().Init(m_Hero, part, Refresh);
         }
     }
 

@@ -64,11 +64,85 @@ public class HeroTests
             HostRun.Frames(10);
             run.Tap("ShowEquipmentButton");
             HostRun.Frames(10);
-            // The Knight wears the Bronze Part 1, its power from its rolls (equipattr2's columns 1 and 2): its row hides
-            // EquipButton, with the label that stands on it.
+            // The Knight wears the Bronze Part 1, its power from its rolls (equipattr2's columns 1 and 2): its row, the
+            // first, hides EquipButton, with the label that stands on it.
+            UIHeroItem worn = Object.FindObjectOfType<UIHeroPartList>().m_Wrap.GetComponentInChildren<UIHeroItem>();
+            Assert.Equal("Power 27", worn.ItemPower.text);
+            Assert.False(worn.EquipButton.gameObject.activeInHierarchy);
+            Assert.False(worn.ButtonText.gameObject.activeInHierarchy);
+        }
+    }
+
+    [Fact]
+    public void A_worn_part_is_swapped_for_the_bags_other_one_through_the_confirm_whose_cancel_keeps_it()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            Hero knight = player.GetHeroByID(10101);
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            run.Tap("ShowEquipmentButton");
+            HostRun.Frames(10);
+            // The bag's other head part: the confirm shows the worn one's numbers beside its own.
+            run.Tap("EquipButton");
+            HostRun.Frames(10);
             string screen = run.Screen();
-            Assert.Contains("ItemPower \"Power 27\"", screen);
-            Assert.DoesNotMatch("EquipButton|ButtonText", screen);
+            Assert.Contains("NowPower \"27\"", screen);
+            Assert.Contains("NewPower \"32\"", screen);
+            run.Tap("CancelButton");
+            HostRun.Frames(10);
+            Assert.Equal("040001050000050005", knight.m_listParts[0].ID);
+            int power = knight.Power;
+            run.Tap("EquipButton");
+            HostRun.Frames(10);
+            run.Tap("ConfirmButton");
+            HostRun.RunUntil(() => knight.m_listParts[0].ID == "040001050000020009");
+            Assert.Equal(power + 6, knight.Power);
+            Assert.Equal(2, player.GetItemAmountByID("040001050000050005"));
+            Assert.Equal(0, player.GetItemAmountByID("040001050000020009"));
+        }
+    }
+
+    [Fact]
+    public void Each_part_button_of_the_hero_detail_opens_its_parts_list()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Hero");
+            HostRun.Frames(10);
+            run.Tap("Cell1");
+            HostRun.Frames(10);
+            // HeroParts' keys 0-5, each listing the bag's parts of its equip type (Bronze Part 1 to 6).
+            string[] parts = { "Head", "Body", "Shoes", "RightHand", "LeftHand", "Accessories" };
+            for (int i = 0; i < parts.Length; i++)
+            {
+                run.Tap("HeroCardUI/" + parts[i]);
+                HostRun.Frames(10);
+                Assert.Contains(Localization.Get("ITEM" + (40001 + i)) + "[-]\"", run.Screen());
+                run.Tap("UIHeroPartList/CloseButton");
+                HostRun.Frames(10);
+            }
+        }
+    }
+
+    [Fact]
+    public void Another_players_hero_opens_no_parts_list()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // Rook's hero from the ranking's detail: read only, as its card's equipment button.
+            run.Tap("MenuPanel/Ranking");
+            HostRun.Frames(30);
+            run.Tap("WrapContent/Blocks0");
+            HostRun.Frames(10);
+            run.Tap("_HeroList0/m_Button");
+            HostRun.Frames(10);
+            run.Tap("HeroCardUI/Body");
+            HostRun.Frames(10);
+            Assert.EndsWith(" UIHeroData", run.Screen().Split('\n')[1]);
         }
     }
 
