@@ -409,6 +409,8 @@ public static class Prefabs
         { "UILocal/Prefabs/ActivityQuest/UIActivityQuest", SpecialPrefabs.ActivityQuest },
         { "UILocal/Prefabs/Expedition/Expedition_00", SpecialPrefabs.ExpeditionMap },
         { "UILocal/Prefabs/Expedition/Expedition_01", SpecialPrefabs.ExpeditionMap },
+        { "UILocal/Prefabs/Expedition/Expedition_02", SpecialPrefabs.ExpeditionMap },
+        { "UILocal/Prefabs/Expedition/Expedition_03", SpecialPrefabs.ExpeditionMap },
         { "UILocal/Prefabs/Expedition/UIExpedition", go => SpecialPrefabs.DoorEffect(go.GetComponent<UIExpedition>().LevelStartSfx) },
         { "UILocal/Prefabs/Expedition/sfx_Loop_Level", SpecialPrefabs.DoorEffect },
         { "UILocal/Prefabs/UITraceBack", SpecialPrefabs.TraceBack },

@@ -430,6 +430,16 @@ public class BattleModeTests
             UIBattleReward reward = Reward();
             Assert.Equal("3", reward.ScoreLabel.text);
             Assert.Equal("80", reward.GoldLabel.text);
+
+            // Past the second map's last door the third map holds the login's levels 7 to 9.
+            BackToLobby(run, reward);
+            player.ExpeditionRecord = 6;
+            player.expeditionManager.oldRecord = 6;
+            run.Tap("MenuPanel/Expedition");
+            HostRun.Frames(30);
+            List<ExpeditionStage> doors = new List<ExpeditionStage>();
+            GameObject.Find("Expedition_02").GetComponentsInChildren<ExpeditionStage>(doors);
+            Assert.Equal(new[] { 900507, 900508, 900509 }, doors.ConvertAll(door => door.uiLevel.LevelID));
         }
     }
 
