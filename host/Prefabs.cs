@@ -138,8 +138,7 @@ public static class Prefabs
         { "UILocal/Prefabs/WindowDialog", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
         { "UILocal/Prefabs/WindowDialog2", go => Hide(go.GetComponent<WindowDialog>().CoinIcon.ToArray()) },
         // The gacha's card templates wait hidden: a reveal shows each card's copy in its turn (UIGacha.CardAction).
-        { "UILocal/Prefabs/Gacha/UIGacha", go => Hide(go.GetComponent<UIGacha>().card_White, go.GetComponent<UIGacha>().card_Green,
-            go.GetComponent<UIGacha>().card_Blue, go.GetComponent<UIGacha>().card_Purple, go.GetComponent<UIGacha>().card_Gold) },
+        { "UILocal/Prefabs/Gacha/UIGacha", go => { UIGacha g = go.GetComponent<UIGacha>(); Hide(g.card_White, g.card_Green, g.card_Blue, g.card_Purple, g.card_Gold); } },
         { "Model/drop/drop_money", WorldPrefabs.DropModel },
         { "Model/drop/drop_equip_white", WorldPrefabs.DropModel },
         { "Model/drop/drop_money_loop", WorldPrefabs.DropModel },
