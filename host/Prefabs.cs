@@ -57,6 +57,7 @@ public static class Prefabs
         { "UILocal/Prefabs/LobbyUILoading02", typeof(UIPanel) },
         { "UILocal/Prefabs/LobbyUILoading03", typeof(UIPanel) },
         { "UILocal/Prefabs/Battle/Stage_1001", typeof(UIBattleStageInfo) },
+        { "UILocal/Prefabs/Battle/Stage_2001", typeof(UIBattleStageInfo) },
         { "UILocal/HUD/HUD_QTE_2S", typeof(HUDQTE) },
         { "UILocal/HUD/HUD_QTE_combo", typeof(HUDQTE) },
         { "UILocal/HUD/HUD_QTE_Slash", typeof(HUDQTE) },
@@ -114,7 +115,8 @@ public static class Prefabs
     // dialogs and overlays that wait hidden until the code shows them.
     private static readonly Dictionary<string, Action<GameObject>> s_setup = new Dictionary<string, Action<GameObject>>
     {
-        { "UILocal/Prefabs/Battle/Stage_1001", StagePrefabs.StageMap },
+        { "UILocal/Prefabs/Battle/Stage_1001", go => StagePrefabs.StageMap(go, 3) },
+        { "UILocal/Prefabs/Battle/Stage_2001", go => StagePrefabs.StageMap(go, 1) },
         // The story box's text is as wide as the box, so its typed lines wrap at that width, not at each word.
         { "UILocal/Prefabs/UIAVG", go => go.GetComponent<UIAVG>()._main_Text2.width = 800 },
         // The enhance window's and the melting choice's lists scroll down (their wraps stand in the scroll views).
@@ -607,7 +609,13 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_GamePadButton", go =>
             {
                 HUDGamepadButton pad = go.GetComponent<HUDGamepadButton>();
-                Hide(pad.cutsceneBtnPosCtrl);
+                // The cutscene button waits hidden until ToggleCutsceneButton shows it; it carries its HUDFightingButton
+                // (Init takes it from the button) and the positioner that moves it to the point the toggle gives.
+                UnityEngine.Object.DestroyImmediate(pad.CutsceneBtn.gameObject);
+                UnityEngine.Object.DestroyImmediate(pad.cutsceneBtnPosCtrl.gameObject);
+                pad.CutsceneBtn = pad.cutSceneBtn.gameObject.AddComponent<HUDFightingButton>();
+                pad.cutsceneBtnPosCtrl = pad.cutSceneBtn.gameObject.AddComponent<WorldToScreenPoint>();
+                Hide(pad.cutSceneBtn);
                 // The attack, skill and dodge buttons are rapid-fire buttons, each with its cooldown's slider,
                 // mask and seconds label.
                 foreach (string field in new[] { "_pMusoBtn", "_pSkillBtn", "_pSkill2Btn", "_pSkill3Btn", "_pDodgeBtn" })

@@ -5,8 +5,9 @@ using UnityEngine;
 
 public static class StagePrefabs
 {
-    // A map of three levels joined by two lines, as the stage map prefabs are laid out.
-    public static void StageMap(GameObject go)
+    // A map of its levels joined by lines, as the stage map prefabs are laid out: Stage_1001 holds three,
+    // the elite Stage_2001 one.
+    public static void StageMap(GameObject go, int levels)
     {
         UIBattleStageInfo map = go.GetComponent<UIBattleStageInfo>();
         Prefabs.Build(go, "stage");
@@ -23,7 +24,10 @@ public static class StagePrefabs
         {
             Prefabs.Build(star, "Star" + i, typeof(UISprite));
         }
-        map.LevelList = new UILevel[5];
+        // The level and CP nodes are prefabs of their own (not in the map), which UILevel.setUP copies into each node.
+        levelObj.transform.parent = null;
+        map.CpObj.transform.parent = null;
+        map.LevelList = new UILevel[levels * 2 - 1];
         for (int i = 0; i < map.LevelList.Length; i++)
         {
             bool line = i % 2 == 1;
