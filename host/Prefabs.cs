@@ -700,8 +700,12 @@ public static class Prefabs
                 UIGuildManager m = go.GetComponent<UIGuildManager>();
                 Under(m._post_UI, m._post_Change_Btn, m._post_Close_Btn, m._post_Title_Label, m._post_Button_Label, m._post_Input, m._post_Input_Main);
                 Under(m._manager_Manager_UI, m._manager_Normal_Icon, m._manager_Creater_Btn, m._manager_Cancel_Btn, m._manager_Cadre_Btn, m._manager_Kick_Btn,
-                    m._manager_Manager_Close_Btn, m._manager_Name_Text, m._manager_Level_Text, m._manager_CreaterBtn_Text, m._manager_CancelBtn_Text,
-                    m._manager_CadreBtn_Text, m._manager_KickBtn_Text);
+                    m._manager_Manager_Close_Btn, m._manager_Name_Text, m._manager_Level_Text);
+                // Each of the member's buttons carries its caption, which its button hides with it.
+                Under(m._manager_Creater_Btn.gameObject, m._manager_CreaterBtn_Text);
+                Under(m._manager_Cancel_Btn.gameObject, m._manager_CancelBtn_Text);
+                Under(m._manager_Cadre_Btn.gameObject, m._manager_CadreBtn_Text);
+                Under(m._manager_Kick_Btn.gameObject, m._manager_KickBtn_Text);
                 Under(m._managerlist_UI, m._manager_Close_Btn, m._manager_Sort_Time_Btn, m._manager_Sort_Active_Btn, m._manager_Sort_Battle_Btn,
                     m._manager_Title_Text, m._manager_Member_Text, m._manager_SortTimeBtn_Text, m._manager_SortActiveBtn_Text,
                     m._manager_SortBattleBtn_Text, m._manager_Manager_UI.transform, m._manager_scrollview);
@@ -1199,6 +1203,9 @@ public static class Prefabs
         // A chat line's part request: the request's buttons, its tip and the item stand in the chip's part; a talk line's text and time in the talk's.
         { typeof(UIGuildTalkSlot), new[] { ("_talk_UI", new[] { "_text", "_time" }), ("_request_UI", new[] { "_tip_Btn", "_beg_Btn", "_amount_Text" }), ("_tip_UI", new[] { "_tipclose_Btn", "_chip_Count" }),
             ("_chip_UI", new[] { "_chipname", "_chiptime", "_item_Text", "_item_Object", "_givechip_Name", "_request_UI", "_tip_UI" }) } },
+        // The chat's world and guild tabs: each tab's input, send button and texts stand in its top, which the other tab hides.
+        { typeof(UIGuildTalk), new[] { ("_WorldTop", new[] { "_Talk_Btn", "_input", "_TalkText" }),
+            ("_GuildTop", new[] { "_Guild_Talk_Btn", "_guildinput", "_request_Btn", "_request_Time", "_chip_Count_Mid", "_ChipHint" }) } },
         { typeof(UIGuildMercenaryHero), new[] { ("_have_Use", new[] { "_use_Text" }) } },
         // The double kill's label, which the HUD fills at its start, stands in its hidden holder; each dig state's parts in its state.
         { typeof(HUDARAMInfo), new[] { ("thirdKillLabelObject", new[] { "thirdKillLabel" }) } },
@@ -1208,6 +1215,7 @@ public static class Prefabs
             ("_bottom_gameobject1", new[] { "_bottom_Title2" }), ("_bottom_gameobject2", new[] { "_bottom_Title1_1", "_bottom_Title1_2" }) } },
         { typeof(UIGuildGiftRequestChip), new[] { ("_detail_Btn", new[] { "_detail_Button_Text" }), ("_haveRequest_Btn", new[] { "_haveRequest_Button_Text" }),
             ("_notRequest_Btn", new[] { "_notRequest_Button_Text" }) } },
+        { typeof(UIGuildGiftDetail), new[] { ("_haveRequest_Btn", new[] { "_haveRequest_Button_Text" }), ("_notRequest_Btn", new[] { "_notRequest_Button_Text" }) } },
         { typeof(UIGuildMember), new[] { ("_god_Btn", new[] { "God_Btn_Label" }) } },
         // The relic panels' break parts stand in the break view, which each panel hides in its normal view, and the normal
         // view's parts in that view, which the break view hides.
@@ -1219,6 +1227,8 @@ public static class Prefabs
         { typeof(UIRelicRankUPR), new[] { ("RankUpO", new[] { "Nowslot", "Newslot", "upName", "upEffect", "upBtn", "MatGrid", "nowattr", "newattr" }),
             ("MaxO", new[] { "maxName", "maxSlot", "maxEffect", "maxAttr" }) } },
         { typeof(UIHeroItem), new[] { ("EquipButton", new[] { "ButtonText" }) } },
+        // The enhance window's chosen part (its name, plus, rate and attributes) stands in its information, which choosing another hero hides.
+        { typeof(UIEnchance), new[] { ("ItemInformation", new[] { "EquipmentName", "EquipmentPlus", "EquipmentRate", "EquipmentAttr" }) } },
         // An arena opponent's gem count stands on its reward marker, which a card without gems hides.
         { typeof(PVPOpponent), new[] { ("reward", new[] { "rewaedlb" }) } },
         // A formation chest's rank, price and time stand in the states that show them; the chest window's buttons in their panels.
