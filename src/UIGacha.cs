@@ -185,7 +185,7 @@ public class UIGacha : CUIWindow
 
     /// <summary>
     /// Opens the purchase pop-up: 1 for coin, 2 for gem (with the item-draw panel), 3 for VIP. The
-    /// one and ten buttons are cleared before new handlers go on, so reopening doesn't stack them.
+    /// buttons are cleared before new handlers go on, so reopening doesn't stack them.
     /// Purchase handlers refuse once server time reaches _settingend and close the window instead.
     /// </summary>
     private void SetNewUI(int _type)
@@ -316,6 +316,7 @@ public class UIGacha : CUIWindow
                         gem_buy_ten();
                     }
                 }));
+                _new_Gem_Btn.onClick.Clear();
                 _new_Gem_Btn.onClick.Add(new EventDelegate(delegate ()
                 {
                     if (Singleton<Main>.Instance.ServerTime >= _settingend)
@@ -357,6 +358,7 @@ public class UIGacha : CUIWindow
                     vip_buy();
                 }));
 
+                _new_Vip_Btn.onClick.Clear();
                 _new_Vip_Btn.onClick.Add(new EventDelegate(delegate ()
                 {
                     if (Singleton<Main>.Instance.ServerTime >= _settingend)

@@ -293,6 +293,35 @@ public class ShopTests
     }
 
     [Fact]
+    public void An_item_draw_takes_one_ticket_and_draws_once_a_tap_after_its_page_was_opened_twice()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            int tickets = player.GetItemAmountByID(60001);
+            run.Tap("MenuPanel/Gacha");
+            HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
+            run.Tap("vip_CheckDown_Btn");
+            run.Commands.Execute("key Escape");
+            HostRun.Frames(5);
+            run.Tap("vip_CheckDown_Btn");
+            run.Tap("_new_Vip_Btn");
+            HostRun.RunUntil(() => player.GetItemAmountByID(60001) < tickets);
+            HostRun.Frames(30);
+            Assert.Equal(tickets - 1, player.GetItemAmountByID(60001));
+
+            // The gem page's item draw plays one summon, not one for each opening.
+            run.Tap("gem_CheckDown_Btn");
+            run.Commands.Execute("key Escape");
+            HostRun.Frames(5);
+            run.Tap("gem_CheckDown_Btn");
+            run.Tap("_new_Gem_Btn");
+            HostRun.RunUntil(() => IsOpen(run, "UIGachaHero"));
+            Assert.Single(run.Screen().Split('\n'), line => line.Trim() == "summon_gold");
+        }
+    }
+
+    [Fact]
     public void Free_gems_offer_a_video_that_the_ad_stand_in_never_shows_so_nothing_is_given()
     {
         using (HostRun run = HostRun.InLobby())
