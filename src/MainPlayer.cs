@@ -248,6 +248,14 @@ public class MainPlayer : Singleton<MainPlayer>
             }
         }
         _Read(data, "ExpeditionDifficulty", ref expeditionManager.exDifficulty);
+        if (data.ContainsKey("Force"))
+        {
+            expeditionManager.exForce.Clear();
+            foreach (object force in data["Force"] as List<object>)
+            {
+                expeditionManager.exForce.Add(Convert.ToInt32(force));
+            }
+        }
         _Read(data, "FirstLevelPower", ref expeditionManager.powerBase);
         _Read(data, "PowerAdd", ref expeditionManager.powerAdd);
         if (data.ContainsKey("Stamina"))

@@ -444,6 +444,27 @@ public class BattleModeTests
     }
 
     [Fact]
+    public void Before_any_reset_the_login_force_makes_the_door_enemy_power_and_the_fight()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            run.Tap("MenuPanel/Expedition");
+            HostRun.Frames(30);
+            run.Tap("Expedition_00/Level_1");
+            HostRun.Frames(2);
+            // The enemy's tip computes its power from the login's Force at record 0.
+            run.Tap("UILevelInfo/Headslot/HeadIcon/button");
+            Assert.Contains("ContentNumber \"156\"", run.Screen());
+            HostRun.Frames(10);
+            run.Tap("ReadyBtn");
+            HostRun.Frames(2);
+            run.Tap("FightButton");
+            Fight();
+            Assert.Equal(1, Singleton<BattleInfo>.Instance.exForce);
+        }
+    }
+
+    [Fact]
     public void A_pyramid_level_entered_from_its_launcher_is_fought_to_its_reward()
     {
         using (HostRun run = HostRun.InLobby())
