@@ -1225,6 +1225,11 @@ public static class Prefabs
         { typeof(FormationGiftSlot), new[] { ("Unlock_UI", new[] { "Rank_Text" }), ("Open_UI", new[] { "Cost_Text" }), ("Bot_UI", new[] { "Bot_Text" }) } },
         { typeof(UIFormationPVPGiftDetail), new[] { ("Start_UI", new[] { "StartMain_Btn", "StartMainBtn_Text" }), ("Open_UI", new[] { "OpenMain_Btn", "OpenTime_Text", "OpenCost_Text" }),
             ("Lock_UI", new[] { "LockMain_Btn", "LockCost_Text" }) } },
+        // The login panel's server choice and enter buttons stand in enterGameObj, the licence parts in LicenseObj, which it
+        // hides under LoginScreen and the loading; the talk's bubble text in its bubble.
+        { typeof(LoginPanel), new[] { ("enterGameObj", new[] { "SelectButton", "ServerName", "Status", "EnterGame", "ISGameLogin", "AccountID" }),
+            ("LicenseObj", new[] { "LicenseButton", "PrivateButton", "AgreeButton", "AgreeSpriteObj", "AgreeLabel" }) } },
+        { typeof(UIAVG), new[] { ("_message_UI", new[] { "_message_Text" }) } },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
