@@ -1244,10 +1244,10 @@ public static class Prefabs
         { typeof(UIFormationPVPGiftDetail), new[] { ("Start_UI", new[] { "StartMain_Btn", "StartMainBtn_Text" }), ("Open_UI", new[] { "OpenMain_Btn", "OpenTime_Text", "OpenCost_Text" }),
             ("Lock_UI", new[] { "LockMain_Btn", "LockCost_Text" }) } },
         // The login panel's server choice and enter buttons stand in enterGameObj, the licence parts in LicenseObj, which it
-        // hides under LoginScreen and the loading; the talk's bubble text in its bubble.
+        // hides under LoginScreen and the loading; the talk's bubble text in its bubble, its speaker and lines in its text box.
         { typeof(LoginPanel), new[] { ("enterGameObj", new[] { "SelectButton", "ServerName", "Status", "EnterGame", "ISGameLogin", "AccountID" }),
             ("LicenseObj", new[] { "LicenseButton", "PrivateButton", "AgreeButton", "AgreeSpriteObj", "AgreeLabel" }) } },
-        { typeof(UIAVG), new[] { ("_message_UI", new[] { "_message_Text" }) } },
+        { typeof(UIAVG), new[] { ("_message_UI", new[] { "_message_Text" }), ("_text_UI", new[] { "_main_Name", "_main_Text1", "_main_Text2" }) } },
     };
 
     // Labels that are an input field's label on the prefab (typing shows there), by window and label field, with
