@@ -266,8 +266,9 @@ public static class Prefabs
         { "UILocal/Prefabs/Activity/UIChargePlus", go =>
             {
                 // The tabs and the quest rows are cells of vertical wraps (indices 0 down), two each; a tab is a
-                // sprite button holding its label and hint, which the code hides past the groups; a row's reward
-                // slots are copies of the item slot prefab.
+                // sprite button holding its label and hint, which the code hides past the groups; a row's parts stand
+                // in its showgo, which the code hides past the group's tasks; its reward slots are copies of the item
+                // slot prefab.
                 UIChargePlus plus = go.GetComponent<UIChargePlus>();
                 foreach ((UIWrapContent wrap, Type cell) in new[] { (plus.SubWrap, typeof(UIChargePlusSubBtn)), (plus.QuestWrap, typeof(ChargePlusSlot)) })
                 {
@@ -282,6 +283,7 @@ public static class Prefabs
                             slot.itemPrefab = Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject;
                             // The row's button holds its sprite and label, which hide with it on a done row.
                             Under(slot.m_btn.gameObject, slot.m_btnSprite, slot.m_btnLabel);
+                            Under(slot.showgo, slot.m_grid, slot.m_content, slot.m_value, slot.m_max, slot.m_btn, slot.notBtnLabel);
                         }
                         else
                         {
@@ -535,11 +537,17 @@ public static class Prefabs
         { "UILocal/Prefabs/HUD_EnemyPlayerStats", go => s_setup["UILocal/Prefabs/HUD_PlayerStats"](go) },
         // The leader's arrow places itself by the signpost's own projection.
         { "UILocal/Prefabs/HUD_Signpost", go => go.GetComponent<LeaderArrow2>().worldToScreenTrans = go.GetComponent<WorldToScreenTrans>() },
-        // The ARAM league badges wait hidden: SettingUI shows the group's own.
+        // The ARAM league badges wait hidden: SettingUI shows the group's own. Each ranking place's parts, the opponent's
+        // and the search's stand in the part that shows them, as in the guild mode.
         { "UILocal/Prefabs/PVP/UIAramRank", go =>
             {
                 UIAramRank rank = go.GetComponent<UIAramRank>();
                 Hide(rank._rankCopper, rank._rankSilver, rank._rankGold, rank._rankDiamond);
+                Under(rank._get_Ranking1, rank._rank_Name1, rank._rank_Level1, rank._rank_Point1, rank._player_Icon1);
+                Under(rank._get_Ranking2, rank._rank_Name2, rank._rank_Level2, rank._rank_Point2, rank._player_Icon2);
+                Under(rank._get_Ranking3, rank._rank_Name3, rank._rank_Level3, rank._rank_Point3, rank._player_Icon3);
+                Under(rank._enemy_UI, rank._enemy_Level_Text, rank._enemy_Icon);
+                Under(rank._onSearchUI, rank._CanCel_Fight_Btn);
             }
         },
         // The guild mode's cheer countdown, each ranking place's parts, the opponent's and the search's stand in the part

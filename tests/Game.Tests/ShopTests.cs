@@ -463,7 +463,7 @@ public class ShopTests
             // The done task shows "Done" alone: its button's sprite and label hide with the button.
             ChargePlusSlot done = GameObject.Find("QuestWrap/Cell1").GetComponent<ChargePlusSlot>();
             Assert.False(done.m_btnSprite.gameObject.activeInHierarchy || done.m_btnLabel.gameObject.activeInHierarchy);
-            run.Tap("QuestWrap/Cell0/m_btn");
+            run.Tap("QuestWrap/Cell0/showgo/m_btn");
             HostRun.Frames(5);
             Assert.True(IsOpen(run, "UIStore"));
         }
