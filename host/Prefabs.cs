@@ -1219,9 +1219,11 @@ public static class Prefabs
         // A chat line's part request: the request's buttons, its tip and the item stand in the chip's part; a talk line's text and time in the talk's.
         { typeof(UIGuildTalkSlot), new[] { ("_talk_UI", new[] { "_text", "_time" }), ("_request_UI", new[] { "_tip_Btn", "_beg_Btn", "_amount_Text" }), ("_tip_UI", new[] { "_tipclose_Btn", "_chip_Count" }),
             ("_chip_UI", new[] { "_chipname", "_chiptime", "_item_Text", "_item_Object", "_givechip_Name", "_request_UI", "_tip_UI" }) } },
-        // The chat's world and guild tabs: each tab's input, send button and texts stand in its top, which the other tab hides.
+        // The chat's world and guild tabs: each tab's input, send button and texts stand in its top, which the other tab hides;
+        // the contribution tip's parts in the tip, the notice's in the notice, each hidden until it shows.
         { typeof(UIGuildTalk), new[] { ("_WorldTop", new[] { "_Talk_Btn", "_input", "_TalkText" }),
-            ("_GuildTop", new[] { "_Guild_Talk_Btn", "_guildinput", "_request_Btn", "_request_Time", "_chip_Count_Mid", "_ChipHint" }) } },
+            ("_GuildTop", new[] { "_Guild_Talk_Btn", "_guildinput", "_request_Btn", "_request_Time", "_chip_Count_Mid", "_ChipHint" }),
+            ("_Tip_UI", new[] { "_tip_Up", "_chip_Count", "_tip_Close_Btn" }), ("_top_Post", new[] { "_Top_BackGround", "_Top_Name", "_Top_Talk" }) } },
         { typeof(UIGuildMercenaryHero), new[] { ("_have_Use", new[] { "_use_Text" }) } },
         // The double kill's label, which the HUD fills at its start, stands in its hidden holder; each dig state's parts in its state.
         { typeof(HUDARAMInfo), new[] { ("thirdKillLabelObject", new[] { "thirdKillLabel" }) } },
