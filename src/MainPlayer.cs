@@ -237,25 +237,10 @@ public class MainPlayer : Singleton<MainPlayer>
         _Read(data, "PVPHighestRank", ref PVPHighestRank);
         _Read(data, "ExpeditionRecord", ref ExpeditionRecord);
         _Read(data, "TeamPowerLevel", ref teamPowerLevel);
-        List<object> expeditionLevels = data.ContainsKey("ExpeditionLevel") ? data["ExpeditionLevel"] as List<object> : null;
-        if (expeditionLevels != null)
-        {
-            // As the expedition's reset reply gives them (UIExpedition.RestCount).
-            expeditionManager.exLevel.Clear();
-            foreach (object level in expeditionLevels)
-            {
-                expeditionManager.exLevel.Add(Convert.ToInt32(level));
-            }
-        }
+        // The expedition's levels and their force, as the expedition's reset reply gives them (UIExpedition.RestCount).
+        _Read(data, "ExpeditionLevel", expeditionManager.exLevel);
         _Read(data, "ExpeditionDifficulty", ref expeditionManager.exDifficulty);
-        if (data.ContainsKey("Force"))
-        {
-            expeditionManager.exForce.Clear();
-            foreach (object force in data["Force"] as List<object>)
-            {
-                expeditionManager.exForce.Add(Convert.ToInt32(force));
-            }
-        }
+        _Read(data, "Force", expeditionManager.exForce);
         _Read(data, "FirstLevelPower", ref expeditionManager.powerBase);
         _Read(data, "PowerAdd", ref expeditionManager.powerAdd);
         if (data.ContainsKey("Stamina"))
@@ -393,6 +378,19 @@ public class MainPlayer : Singleton<MainPlayer>
         if (data.ContainsKey(key))
         {
             value = Convert.ToString(data[key]);
+        }
+    }
+
+    // A list of whole numbers, in place of the one held.
+    private static void _Read(Dictionary<string, object> data, string key, List<int> values)
+    {
+        if (data.ContainsKey(key))
+        {
+            values.Clear();
+            foreach (object value in data[key] as List<object>)
+            {
+                values.Add(Convert.ToInt32(value));
+            }
         }
     }
     #endregion
