@@ -595,13 +595,15 @@ public class ARAMCharAI : CharAI
 
         #region killme=true情況下需要返回時
         // Kill-me handling applies only to non-computer heroes. Once killme is set, every later
-        // call returns early with a random enemy tower as the target.
+        // call returns early, keeping the kill-me target until it dies, then picking a random
+        // enemy tower.
         if (!IsComputerAI)
         {
             //killme时随机挑选自杀位置
             if (killme)
             {
-                DefaultTarget = GetRandomKillMeTarget(m_CharControl);
+                if (DefaultTarget == null || DefaultTarget.IsDead)
+                    DefaultTarget = GetRandomKillMeTarget(m_CharControl);
                 Target = DefaultTarget;
                 if (showLog) GoBackString = "Kill myself by Tower = " + Target.name;
                 if (showLog) pc.Update_ARAM_Type_Name("Kill me ," + Target.name);
@@ -1077,7 +1079,7 @@ public class ARAMCharAI : CharAI
                 ResetAttackRange();
             }
 
-            Target = DefaultTarget;
+            if (Target == null) Target = DefaultTarget;
         }
 
         if (Target == null && !TELRIRELMainController.Instance.IsAllMonstersDead)
