@@ -497,9 +497,10 @@ public class ActivityList
             var content = string.Empty;
 
             int activityIndex = -1;
-            // Every row sets activityIndex, so it stays -1 only when the type has no rows. A row
-            // matching both Param2 and a non-zero Param stops the scan; otherwise the last row
-            // wins. int.Parse throws on a non-numeric Param.
+            // A row whose Param2 differs sets activityIndex only while no Param2 match is held, so
+            // it stays -1 only when the type has no rows. A row matching both Param2 and a non-zero
+            // Param stops the scan; otherwise the last matching row wins, or the last row when none
+            // match. int.Parse throws on a non-numeric Param.
             for (int j = 0, jmax = CommonData.Instance.mActivityInfo.GetIDCount(mActivity.m_iType); j < jmax; j++)
             {
                 if (mActivity.m_iParam2.ToString() == CommonData.Instance.mActivityInfo.GetValue<string>(mActivity.m_iType, j, "Param2"))
@@ -518,7 +519,7 @@ public class ActivityList
                         activityIndex = j;
                     }
                 }
-                else
+                else if (activityIndex == -1 || mActivity.m_iParam2.ToString() != CommonData.Instance.mActivityInfo.GetValue<string>(mActivity.m_iType, activityIndex, "Param2"))
                 {
                     activityIndex = j;
                 }
