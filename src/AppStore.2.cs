@@ -448,6 +448,8 @@ public class VersionCheck : MonoBehaviour
                     string strLastVersion = (string)lastContents["version"];
                     Debug.Log("Last Version: " + strLastVersion);
                 }
+                Result(true);
+                Clear();
             }
             else
             {
