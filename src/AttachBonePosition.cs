@@ -51,6 +51,9 @@ public class AttachBonePosition : UnityEngine.MonoBehaviour {
             BoneName = BoneName.ToLower();
         }
         _transform = transform;
+        if (Target != null && (transforms == null || transformNames == null)) {
+            _InitBone();
+        }
         Attach(projectileComponent != null, (string)null);
     }
 
