@@ -906,6 +906,7 @@ public class BattleInfo : Singleton<BattleInfo>
                             levelID = 0;
                             if(action != null)
                                 action();
+                            return;
                         }
 
                         Singleton<CUIManager>.Instance.ShowDialog(string.Empty, string.Empty, Localization.Get("UI20027"), Localization.Get("UI20028"),
@@ -1857,7 +1858,10 @@ public class BattleInfo : Singleton<BattleInfo>
         {
             if (result.jsonValue.Get<int>("errorcode") > 0)
             {
+                // The loading picture goes, so the message shows over the arena again.
+                GameObject.Destroy(go);
                 Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, result.jsonValue.Get<string>("msg"));
+                return;
             }
 			Singleton<MainPlayer>.Instance.QuestAddRecord(7, 9, 1);
 			Singleton<MainPlayer>.Instance.QuestAddRecord(33, 9, 1);
