@@ -204,7 +204,8 @@ public class ButtonManager
             case EButton.AttackBtn:
             case EButton.SkillBtn1:
             case EButton.SkillBtn2:
-                this.rapidFire[(int)eButton].SetRapidFire(value);
+                if (this.rapidFire[(int)eButton] != null)
+                    this.rapidFire[(int)eButton].SetRapidFire(value);
                 break;
         }
 	}
@@ -338,10 +339,12 @@ public class ButtonManager
 		switch (this.currentEArrowPriority)
 		{
 		case EArrowPriority.KeyBtn:
-			this.BtnArrow.transform.position = this.buttons[(int)EButton.KeyBtn].transform.position;
+			if (this.buttons[(int)EButton.KeyBtn] != null)
+				this.BtnArrow.transform.position = this.buttons[(int)EButton.KeyBtn].transform.position;
 			break;
 		case EArrowPriority.CutsceneBtn:
-			this.BtnArrow.transform.position = this.buttons[(int)EButton.CutsceneBtn].transform.position;
+			if (this.buttons[(int)EButton.CutsceneBtn] != null)
+				this.BtnArrow.transform.position = this.buttons[(int)EButton.CutsceneBtn].transform.position;
 			break;
 		}
 	}
