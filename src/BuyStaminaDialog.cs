@@ -10,6 +10,7 @@ public class BuyStaminaDialog : CUIWindow
 	public UILabel OKText;
 	public UILabel CancelText;
     private List<GameObject> GameObjectList;
+    private int m_iAppliedExtraHeight = 0;
     public UIGrid StaminaItemGrid;
     public ItemSlot[] StaminaItems;
 
@@ -194,10 +195,12 @@ public class BuyStaminaDialog : CUIWindow
 		if(Text.height > 102)
 			extraHeight = Text.height - 102;
 
-		Background.height += extraHeight;
-		this.transform.localPosition += new Vector3(0, extraHeight/2, 0);
-		OKBtn.transform.localPosition -= new Vector3(0,extraHeight,0);
-		CancelBtn.transform.localPosition -= new Vector3(0,extraHeight,0);
+		int deltaHeight = extraHeight - m_iAppliedExtraHeight;
+		Background.height += deltaHeight;
+		this.transform.localPosition += new Vector3(0, extraHeight/2 - m_iAppliedExtraHeight/2, 0);
+		OKBtn.transform.localPosition -= new Vector3(0,deltaHeight,0);
+		CancelBtn.transform.localPosition -= new Vector3(0,deltaHeight,0);
+		m_iAppliedExtraHeight = extraHeight;
 		
 		// Destroy objects parsed from the previous text before parsing the new text.
 		if (GameObjectList != null) {
