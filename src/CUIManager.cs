@@ -488,8 +488,11 @@ public class CUIManager : Singleton<CUIManager>
 					param = ShowWindowParam.eMask | ShowWindowParam.eBack;
 				}
                 go = ShowWindow("UILocal/Prefabs/Shop/UIShop",param);
-                UIShop uiShop = go.GetComponent<UIShop>();
-                uiShop.Init(1);
+                if (go != null)
+                {
+                    UIShop uiShop = go.GetComponent<UIShop>();
+                    uiShop.Init(1);
+                }
             }
         }
         else if (type == UIWindowType.Shop_PVP)
@@ -507,8 +510,11 @@ public class CUIManager : Singleton<CUIManager>
 					param = ShowWindowParam.eMask | ShowWindowParam.eBack;
 				}
                 go = ShowWindow("UILocal/Prefabs/Shop/UIShop",param);
-                UIShop uiShop = go.GetComponent<UIShop>();
-                uiShop.Init(4);
+                if (go != null)
+                {
+                    UIShop uiShop = go.GetComponent<UIShop>();
+                    uiShop.Init(4);
+                }
             }
         }
         else if (type == UIWindowType.Shop_Guild)
@@ -526,8 +532,11 @@ public class CUIManager : Singleton<CUIManager>
 					param = ShowWindowParam.eMask | ShowWindowParam.eBack;
 				}
                 go = ShowWindow("UILocal/Prefabs/Shop/UIShop",param);
-                UIShop uiShop = go.GetComponent<UIShop>();
-                uiShop.Init(6);
+                if (go != null)
+                {
+                    UIShop uiShop = go.GetComponent<UIShop>();
+                    uiShop.Init(6);
+                }
             }
         }
         else if (type == UIWindowType.Shop_Expedition)
@@ -545,8 +554,11 @@ public class CUIManager : Singleton<CUIManager>
 					param = ShowWindowParam.eMask | ShowWindowParam.eBack;
 				}
                 go = ShowWindow("UILocal/Prefabs/Shop/UIShop",param);
-                UIShop uiShop = go.GetComponent<UIShop>();
-                uiShop.Init(5);
+                if (go != null)
+                {
+                    UIShop uiShop = go.GetComponent<UIShop>();
+                    uiShop.Init(5);
+                }
             }
         }
         else if (type == UIWindowType.Shop_Black)
@@ -564,8 +576,11 @@ public class CUIManager : Singleton<CUIManager>
 					param = ShowWindowParam.eMask | ShowWindowParam.eBack;
 				}
                 go = ShowWindow("UILocal/Prefabs/Shop/UIShopLowPower",param);
-                UIShopLowPower uiShop = go.GetComponent<UIShopLowPower>();
-                uiShop.SetShopID(2, 1, 3);
+                if (go != null)
+                {
+                    UIShopLowPower uiShop = go.GetComponent<UIShopLowPower>();
+                    uiShop.SetShopID(2, 1, 3);
+                }
             }
         }
         else if (type == UIWindowType.Shop_Gacha)
@@ -1846,7 +1861,7 @@ public class CUIManager : Singleton<CUIManager>
         {
             //英雄id
             int beginIndex = sText.IndexOf("<$");
-            int endIndex = sText.IndexOf(">");
+            int endIndex = beginIndex != -1 ? sText.IndexOf(">", beginIndex) : -1;
             if (beginIndex != -1 && endIndex != -1)
             {
                 string tempText = sText.Substring(beginIndex, endIndex - beginIndex + 1);
@@ -1863,7 +1878,7 @@ public class CUIManager : Singleton<CUIManager>
         {
             //需求等級
             int beginIndex = sText.IndexOf("<~");
-            int endIndex = sText.IndexOf(">");
+            int endIndex = beginIndex != -1 ? sText.IndexOf(">", beginIndex) : -1;
             if (beginIndex != -1 && endIndex != -1)
             {
                 string tempText = sText.Substring(beginIndex, endIndex - beginIndex + 1);
@@ -1881,7 +1896,7 @@ public class CUIManager : Singleton<CUIManager>
         {
             //姓名
             int beginIndex = sText.IndexOf("<#");
-            int endIndex = sText.IndexOf(">");
+            int endIndex = beginIndex != -1 ? sText.IndexOf(">", beginIndex) : -1;
             if (beginIndex != -1 && endIndex != -1)
             {
                 string tempText = sText.Substring(beginIndex, endIndex - beginIndex + 1);
@@ -1896,7 +1911,7 @@ public class CUIManager : Singleton<CUIManager>
         {
             //公會姓名
             int beginIndex = sText.IndexOf("<@");
-            int endIndex = sText.IndexOf(">");
+            int endIndex = beginIndex != -1 ? sText.IndexOf(">", beginIndex) : -1;
             if (beginIndex != -1 && endIndex != -1)
             {
                 string tempText = sText.Substring(beginIndex, endIndex - beginIndex + 1);
@@ -1911,7 +1926,7 @@ public class CUIManager : Singleton<CUIManager>
         {
             //等級
             int beginIndex = sText.IndexOf("<^");
-            int endIndex = sText.IndexOf(">");
+            int endIndex = beginIndex != -1 ? sText.IndexOf(">", beginIndex) : -1;
             if (beginIndex != -1 && endIndex != -1)
             {
                 string tempText = sText.Substring(beginIndex, endIndex - beginIndex + 1);
@@ -1929,7 +1944,7 @@ public class CUIManager : Singleton<CUIManager>
         {
             //文字
             int beginIndex = sText.IndexOf("<*");
-            int endIndex = sText.IndexOf(">");
+            int endIndex = beginIndex != -1 ? sText.IndexOf(">", beginIndex) : -1;
             if (beginIndex != -1 && endIndex != -1)
             {
                 string tempText = sText.Substring(beginIndex, endIndex - beginIndex + 1);
