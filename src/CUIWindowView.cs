@@ -20,6 +20,8 @@ public class CUIWindowView : CUIWindow
     
     protected Dictionary<int, NewGuideButton> m_NewGuideButton = new Dictionary<int, NewGuideButton>();
 
+    private Dictionary<UIButton, EventDelegate> m_ClickDelegates = new Dictionary<UIButton, EventDelegate>();
+
     public virtual bool IsButtonActive(int index)
     {
         return true;
@@ -68,6 +70,8 @@ public class CUIWindowView : CUIWindow
 
             if (IsButtonActive(i))
             {
+                child.gameObject.SetActiveSafe(true);
+
                 SetButton(i, child);
 
                 // Every active child must carry a NewGuideButton.
@@ -131,6 +135,11 @@ public class CUIWindowView : CUIWindow
                 index = maxCount - maxCell;
             }
 
+            if (index < 0)
+            {
+                index = 0;
+            }
+
             if (m_Spring != null)
             {
                 // Shifts the content left by index cells from the saved start.
@@ -151,8 +160,14 @@ public class CUIWindowView : CUIWindow
 
         UIButton button = tf.GetComponent<UIButton>();
 
-        // Handlers are added without clearing, so each Initialize call adds one more per button.
-        button.onClick.Add(new EventDelegate(() => 
+        // The handler this window added at an earlier Initialize is removed, so each button keeps one.
+        EventDelegate oldDelegate;
+        if (m_ClickDelegates.TryGetValue(button, out oldDelegate))
+        {
+            button.onClick.Remove(oldDelegate);
+        }
+
+        EventDelegate clickDelegate = new EventDelegate(() => 
         {
             // Open state is checked at click time, not when the button is wired.
             if (IsButtonOpen(index))
@@ -163,7 +178,10 @@ public class CUIWindowView : CUIWindow
             {
                 ButtonError(index);
             }
-        }));
+        });
+
+        button.onClick.Add(clickDelegate);
+        m_ClickDelegates[button] = clickDelegate;
     }
 
     public override string GetPath ()
