@@ -9,7 +9,7 @@ public class CValueTimer : MonoBehaviour
     void Update()
     {
         // The count is read once, so timers added during a callback first run on the next frame.
-        for (int i = 0, vCount = m_listTimer.Count; i < vCount; ++i)
+        for (int i = 0, vCount = m_listTimer.Count; i < vCount && i < m_listTimer.Count; ++i)
         {
             if (m_listTimer[i].Active)
                 m_listTimer[i].Update(Time.deltaTime);
@@ -105,7 +105,7 @@ public class CValueTimer : MonoBehaviour
 			{
 				// Folds the progress so far into m_UsedValue and restarts the clock on what is
 				// left plus add. E.g. 100 over 1s, at 0.5s: used 50, remaining 50 + add.
-				int v = (int)((float)(m_Value) * m_fTimer / m_fSeconds);
+				int v = m_fSeconds > 0f ? (int)((float)(m_Value) * Mathf.Min(m_fTimer / m_fSeconds, 1f)) : m_Value;
 				m_UsedValue += v;
 				m_Value -= v;
 				m_Value += add;
@@ -209,7 +209,7 @@ public class CValueTimer : MonoBehaviour
 			else
 			{
 				// Same carry-over as the int timer, without truncation.
-				float v = (float)(m_Value) * m_fTimer / m_fSeconds;
+				float v = m_fSeconds > 0f ? (float)(m_Value) * Mathf.Min(m_fTimer / m_fSeconds, 1f) : m_Value;
 				m_UsedValue += v;
 				m_Value -= v;
 				m_Value += add;
