@@ -1621,7 +1621,7 @@ public class CharAnimation : AnimationHandler
 		if (count == 0)
 			return -1;
 
-		int index = Random.Range(0, count);
+		int index = Random.Range(min, min + count);
 		while (string.IsNullOrEmpty(m_TakeNames[offset + index]))
 			index++;
 		return index;
