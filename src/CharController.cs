@@ -1449,7 +1449,7 @@ public abstract class CharController : IController
                 // record all use the post-shield damage.
                 info.m_iDamage = Influence.ProcessShieldBuff(info.m_iDamage);
 
-                if (TELRIRELMainController.Instance.IsARAMmode)
+                if (TELRIRELMainController.Instance != null && TELRIRELMainController.Instance.IsARAMmode)
                 {
                     InterAct_ARAMHeros(info);
                 }
