@@ -236,15 +236,15 @@ public class CombineMesh : MonoBehaviour
         Vector2[] combineuv2 = new Vector2[decomuv2.Length];
         Vector2[] combineuv3 = new Vector2[decomuv3.Length];
 
-        // Build an atlas only when the parts use more than one distinct main texture. Otherwise
-        // the UVs and the first material's texture stay unchanged.
-        if (t2dHash.Count > 1 && textureList.Count > 0)
+        // Build an atlas only when the parts use more than one distinct main texture and each
+        // part has one. Otherwise the UVs and the first material's texture stay unchanged.
+        if (t2dHash.Count > 1 && textureList.Count == smeshs.Length)
         {
             combineTexture = new Texture2D(512, 512);
             // PackTextures resizes combineTexture, with no padding and at most 512 pixels. The
             // returned rects are normalized and follow the order of the input array.
             Rect[] uvs = combineTexture.PackTextures(textureList.ToArray(), 0, 512, false);
-            Rect[] uvs2 = combineTexture.PackTextures(textureList2.ToArray(), 0, 512, false);
+            Rect[] uvs2 = new Texture2D(512, 512).PackTextures(textureList2.ToArray(), 0, 512, false);
 
             int index = 0;
             int vertexIndex = 0;
@@ -330,8 +330,16 @@ public class CombineMesh : MonoBehaviour
         obj.transform.localScale = tempScale;
         for (int i = 0; i < smeshs.Length; i++)
         {
-            // The whole GameObject of each source renderer is removed, including its children.
-            DestroyImmediate(smeshs[i].gameObject);
+            // The whole GameObject of each source renderer is removed, including its children,
+            // except the root object, which only loses its renderer.
+            if (smeshs[i].gameObject == obj)
+            {
+                DestroyImmediate(smeshs[i]);
+            }
+            else
+            {
+                DestroyImmediate(smeshs[i].gameObject);
+            }
         }
     }
 
@@ -440,9 +448,9 @@ public class CombineMesh : MonoBehaviour
                 boneweights[i].boneIndex2 += bonesCount;
                 boneweights[i].boneIndex3 += bonesCount;
                 boneweights[i].weight0 = 1;
-                boneweights[i].weight1 = 1;
-                boneweights[i].weight2 = 1;
-                boneweights[i].weight3 = 1;
+                boneweights[i].weight1 = 0;
+                boneweights[i].weight2 = 0;
+                boneweights[i].weight3 = 0;
                 boneWeights.Add(boneweights[i]);
             }
 
@@ -482,7 +490,7 @@ public class CombineMesh : MonoBehaviour
         Texture2D t = new Texture2D(128, 128);
         // The atlas is limited to 128 pixels.
         Rect[] uvs = t.PackTextures(textureList.ToArray(), 0, 128);
-        Rect[] uvs2 = t.PackTextures(textureList2.ToArray(), 0, 128);
+        Rect[] uvs2 = new Texture2D(128, 128).PackTextures(textureList2.ToArray(), 0, 128);
 
         Vector2[] decomuv = r2.sharedMesh.uv;
         Vector2[] decomuv2 = r2.sharedMesh.uv1;
@@ -532,8 +540,9 @@ public class CombineMesh : MonoBehaviour
             }
         }
 
-        Material mat = new Material(mfs[0].renderer.sharedMaterials[0].shader);
-        mat.CopyPropertiesFromMaterial(mfs[0].renderer.sharedMaterials[0]);
+        Material srcMat = mfs.Length > 0 ? mfs[0].renderer.sharedMaterials[0] : smeshs[0].sharedMaterials[0];
+        Material mat = new Material(srcMat.shader);
+        mat.CopyPropertiesFromMaterial(srcMat);
         mat.mainTexture = t;
         r2.sharedMesh.uv = comuv;
         r2.sharedMesh.uv1 = combineuv2;
@@ -550,7 +559,14 @@ public class CombineMesh : MonoBehaviour
         obj.transform.position = tempPos;
         for (int i = 0; i < smeshs.Length; i++)
         {
-            DestroyImmediate(smeshs[i].gameObject);
+            if (smeshs[i].gameObject == obj)
+            {
+                DestroyImmediate(smeshs[i]);
+            }
+            else
+            {
+                DestroyImmediate(smeshs[i].gameObject);
+            }
         }
         for (int i = 0; i < mfs.Length; i++)
         {
