@@ -3183,9 +3183,9 @@ public class CommonData
     {
 
         // Records the positions of plain item names (Item_Type 0) and of newlines in the content.
-        // Each recursive call searches only the text after the previous match, so every key after
-        // the first is an offset from the end of the previous match, not from the start. Example:
-        // "ab\nc\nd" gives newline keys 2 and 1. Two matches landing on the same key make Add
+        // Each search resumes after the previous match, and every key is a position counted from
+        // the start of the content. Example:
+        // "ab\nc\nd" gives newline keys 2 and 4. Two matches landing on the same key make Add
         // throw.
         foreach (int id in mItemTable.GetIDList())
         {
@@ -3205,10 +3205,10 @@ public class CommonData
             return;
         }
         int index = content.IndexOf(key);
-        if (index != -1)
+        while (index != -1)
         {
             SplitInfoDict.Add(index, new SplitInfo(key.Length, mItemTable.GetValue<string>(itemID, "Item_Icon")));
-            _GetIconDict(content.Substring(index + key.Length, content.Length - (index + key.Length)), itemID, key, ref SplitInfoDict);
+            index = content.IndexOf(key, index + key.Length);
         }
     }
     
@@ -3219,10 +3219,10 @@ public class CommonData
             return;
         }
         int index = content.IndexOf(key);
-        if (-1 != index)
+        while (-1 != index)
         {
             SplitInfoDict.Add(index, new SplitInfo(true, key.Length));
-            _GetChangeLineDict(content.Substring(index + key.Length, content.Length - (index + key.Length)), key, ref SplitInfoDict);
+            index = content.IndexOf(key, index + key.Length);
         }
     }
 
