@@ -28,6 +28,11 @@ public class CustomBscPoseController : MonoBehaviour
 
     private void InitModel(FightEffect fEffect)
     {
+        if (model != null)
+        {
+            Destroy(model);
+            model = null;
+        }
         Object asset = TELRIRELMainController.Instance.loader.GetAsset(fEffect.StringAttr2, true);
         if (asset == null)
         {
