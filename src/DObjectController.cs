@@ -652,6 +652,7 @@ public class DObjectController : IController
         {
             ModelController._UnityTransform = ModelController.transform;
             ModelController.initPos = initPos;
+            ModelController.initRotation = initRotation;
             ModelController.isDynamicModel = true;
             ModelController.parentController = this;
             if (ModelController.shape == null)
