@@ -25,6 +25,16 @@ public class DoubleClickPreventer : MonoBehaviour {
 				btn.GetComponent<UIButtonMessageEx>().enabled = false;
 		}
 		yield return new WaitForSeconds(0.3f);
+		if (btn != null) {
+			if( btn.GetComponent<BoxCollider>() != null ) 
+				btn.GetComponent<BoxCollider>().enabled = true;
+			if( btn.GetComponent<UIKeyBinding>() != null ) 
+				btn.GetComponent<UIKeyBinding>().enabled = true;
+			if( btn.GetComponent<UIButtonMessage>() != null ) 
+				btn.GetComponent<UIButtonMessage>().enabled = true;
+			if( btn.GetComponent<UIButtonMessageEx>() != null ) 
+				btn.GetComponent<UIButtonMessageEx>().enabled = true;
+		}
 	}
 	
 	void OnDestroy()
