@@ -546,7 +546,9 @@ public class DungeonRoomExit : MonoBehaviour
         if (IsAIDoingNeverExit) return false;
 
         if (hasTarget == false) return false;
-        return true;
+        Vector3 dif = transform.position - ic.Position;
+        dif.y = 0;
+        return dif.sqrMagnitude < (isCutsceneObject ? cutsceneSqrExitRadus : SqrExitRadus);
     }
 
 
@@ -565,7 +567,7 @@ public class DungeonRoomExit : MonoBehaviour
     }
 
     /// <summary>
-    /// Above the exit, the radius applies. At or below it, any distance passes.
+    /// Above the exit, the radius applies. At or below it, the radius applies to the horizontal distance only.
     /// </summary>
     public bool CheckExit(IController ic)
     {
