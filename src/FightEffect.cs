@@ -515,9 +515,9 @@ public class FightEffect
                         return false;
                     break;
                 case (int)ConditionType.BuffNoExsist:
-                    // With no Influence the buff cannot exist, so this returns true at once.
+                    // With no Influence the buff cannot exist, so this check passes.
                     if (iCtrl.Influence == null)
-                        return true;
+                        break;
                     if (iCtrl.Influence.CheckBuff(conValue[i]))
                         return false;
                     break;
