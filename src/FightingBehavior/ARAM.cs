@@ -552,7 +552,7 @@ namespace FightingBehavior
                 CommonData.Instance.TryGetArenaScoreTables(90021, out ArenaScoreTables);
             }
 
-            if (mainCtrl.GameMode(Game.BattleType.ARAM))
+            if (mainCtrl != null && mainCtrl.GameMode(Game.BattleType.ARAM))
             {
                 var ctrl = gameObject.AddComponent<SpecialPauseCtrl>();
                 ctrl.Init(mainCtrl);
