@@ -30,12 +30,17 @@ namespace FightingBehavior
             {
                 // Durations add up, so resuming again before the catch-up ends extends it rather
                 // than restarting it.
+                if(pauseTime == default(DateTime))
+                    return;
+                bool catchingUp = pauseDuration > 0d;
                 pauseDuration += (DateTime.Now - pauseTime).TotalSeconds;
+                pauseTime = default(DateTime);
                 if(mainCtrl != null)
                 {
                     // The speed is saved before the override so Update can restore it when the
                     // missed time runs out.
-                    VIPspeedReal = mainCtrl.VIPspeedReal;
+                    if(!catchingUp)
+                        VIPspeedReal = mainCtrl.VIPspeedReal;
                     mainCtrl.VIPspeedReal = forwardSpeed;
                 }
 
