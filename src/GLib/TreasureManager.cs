@@ -201,13 +201,14 @@ public class TreasureManager : MonoBehaviour {
                 }
             }
         }
-        else if (delayFinalOpenDoor == true)
+        else if (treasureIDCount >= m_qTreasureID.size && delayFinalOpenDoor == true)
         {
             // This only happens after every queued item has popped. The chest's finish is reported
             // 2.5 s later.
             Invoke("SetChestDropFinished", 2.5f);
+            delayFinalOpenDoor = false;
         }
-        else if (delayChestIn && TELRIRELMainController.Instance.MainCameraCtrl.transform.parent == null)
+        else if (treasureIDCount >= m_qTreasureID.size && delayChestIn && TELRIRELMainController.Instance.MainCameraCtrl.transform.parent == null)
         {
             Invoke("SetDropFinished", 1.5f);
         }
@@ -1300,11 +1301,18 @@ namespace GLib
                 }
             }
 
-            // The last token is kept only if a name was already set. A command with no space or
-            // comma therefore keeps an empty name.
-            if(sBuf != string.Empty && bEmptyCmd == false)
+            // The last token becomes the name if none was set yet, otherwise it is kept as an
+            // argument.
+            if(sBuf != string.Empty)
             {
-                cmd.m_arArgs.Add(sBuf);
+                if(bEmptyCmd == true)
+                {
+                    cmd.m_sCommand = sBuf;
+                }
+                else
+                {
+                    cmd.m_arArgs.Add(sBuf);
+                }
             }
 
             m_sCmds.Add(cmd);
