@@ -836,6 +836,8 @@ namespace Game
         {
             base.Active(iConValue);
             IsActived = true;
+            _SetupFlags();
+            Owner.CharAnimation.RefreshSpeed();
             // Starting the counter at the limit makes the first damage tick land on the first
             // Update after activation, not one interval later. The interval is ActiveTimeLimit, 1
             // second of scaled time.
@@ -874,7 +876,7 @@ namespace Game
         }
 
         /// <summary>
-        /// Runs once, from the constructor. A flag not listed here leaves every limit false and
+        /// Runs from the constructor and on each Active. A flag not listed here leaves every limit false and
         /// both speeds at the array default of 0.
         /// </summary>
         private void _SetupFlags()
