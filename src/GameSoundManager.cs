@@ -322,6 +322,11 @@ public class GameSoundManager : Singleton<GameSoundManager>
 
     private bool IsSoundPlaying(string inSoundFileName, string path)
     {
+        // The same audio ID that PlaySound used: the bare name in battle, else path plus file name.
+        if (Singleton<BattleInfo>.Instance.inBattle && TELRIRELMainController.Instance != null)
+        {
+            return AudioController.IsPlaying(inSoundFileName);
+        }
         return AudioController.IsPlaying(path + inSoundFileName);
     }
 
@@ -423,9 +428,10 @@ public class GameSoundManager : Singleton<GameSoundManager>
     
     public AudioObject PlaySoundSystemVoice(string inSoundFileName, float inDelay = 0)
     {
+        AudioObject audioObject = this.PlaySound(inSoundFileName, VoiceFolderPath, "system", inDelay, false, 5, 1.0f);
         FadeNonSystemSound(inSoundFileName, inDelay);
         // Ducking waits the same delay as the voice, so other sounds drop when the voice begins.
-        return this.PlaySound(inSoundFileName, VoiceFolderPath, "system", inDelay, false, 5, 1.0f);
+        return audioObject;
     }
 
     void FadeNonSystemSound(string inSoundFileName, float inDelay = 0)
@@ -483,7 +489,6 @@ public class GameSoundManager : Singleton<GameSoundManager>
         AudioController.SetCategoryVolume("LoopBuffSE", Singleton<Option>.Instance.seVolume * buffSEfadeVolum * fadeVol);
         AudioController.SetCategoryVolume("UI", Singleton<Option>.Instance.seVolume * fadeVol);
 
-        // Waits on the voice folder path plus file name, the key used outside battle.
         while (IsPlaySoundVoice(inSoundFileName))
         {
             yield return null;
@@ -543,8 +548,7 @@ public class GameSoundManager : Singleton<GameSoundManager>
             return;
         }
 
-        string s = UIFolderPath + fileName;
-        AudioController.Stop(s, fadeOutLength);
+        StopSound(fileName, UIFolderPath, fadeOutLength);
     }
 
     private MString fullPathTemp = new MString(64, 64);
