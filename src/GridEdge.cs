@@ -102,12 +102,13 @@ public class GridEdge
     public void UpdateBlock()
     {
         // Reset first, so blocking from shapes no longer present does not linger. The early
-        // returns below also skip the grid refresh at the end.
+        // returns below also refresh the neighbouring grids before leaving.
         this.pathfindPos = this.position;
         _blockedType = Grid.BlockedType.NoBlocked;
 
         if (v1.m_shapes == null && v2.m_shapes == null)
         {
+            RecalcGrids();
             return;
         }
 
@@ -115,6 +116,7 @@ public class GridEdge
         // edges.
         if (v1.blockedType == Grid.BlockedType.NoBlocked && v2.blockedType == Grid.BlockedType.NoBlocked)
         {
+            RecalcGrids();
             return;
         }
 
@@ -265,6 +267,14 @@ public class GridEdge
         for (int i = 0, j = m_grids.Count; i < j; ++i)
         {
             // Neighbouring grids depend on this edge's state, so they are refreshed last.
+            m_grids[i].RecalcEdgeBlock();
+        }
+    }
+
+    private void RecalcGrids()
+    {
+        for (int i = 0, j = m_grids.Count; i < j; ++i)
+        {
             m_grids[i].RecalcEdgeBlock();
         }
     }
