@@ -256,12 +256,12 @@ public class GridSystem : MonoBehaviour
             bottom = m_Grids[temp];
         }
         temp = index + 1;
-	    if (temp >= 0 && temp < lenth)
+	    if (temp >= 0 && temp < lenth && index % XGridSize != XGridSize - 1)
         {
             right = m_Grids[temp];
         }
         temp = index - 1;
-	    if (temp >= 0 && temp < lenth)
+	    if (temp >= 0 && temp < lenth && index % XGridSize != 0)
         {
             left = m_Grids[temp];
         }
@@ -444,7 +444,7 @@ public class GridSystem : MonoBehaviour
         // them.
         for (int i = 0; i < DoorsGrid.Count; i++)
         {
-            if (MCalculations.Contains(gridIndexBaseOnDoorZone, DoorsGrid[i].Index))
+            if (DoorsGrid[i] != null && MCalculations.Contains(gridIndexBaseOnDoorZone, DoorsGrid[i].Index))
             {
                 int index = gridIndexBaseOnDoorZone.IndexOf(DoorsGrid[i].Index);
                 gridIndexBaseOnDoorZone[index] = -1;
@@ -505,6 +505,14 @@ public class GridSystem : MonoBehaviour
         if (mainZone != -1)
         {
             int length = totalGridBaseOnDoorZones[mainZone].Count;
+            if (m_CurrentZone != null)
+            {
+                for (int i = 0; i < m_CurrentZone.Count; i++)
+                {
+                    if (m_CurrentZone[i] != null)
+                        m_CurrentZone[i].IsCurrentZone = false;
+                }
+            }
             m_CurrentZone = totalGridBaseOnDoorZones[mainZone];
             for (int i = 0; i < length; i++)
             {
@@ -2049,27 +2057,27 @@ public class GridSystem : MonoBehaviour
         int xRowTo = to.Index % XGridSize;
         int yColTo = to.Index / XGridSize;
 
-        // Where the ends differ on an axis, the range grows by one cell on each side. Example:
-        // columns 2 to 5 scan 1 to 6, while equal columns are not widened.
+        // Where the ends differ on an axis, the range grows by one cell on each side, within the
+        // room. Example: columns 2 to 5 scan 1 to 6, while equal columns are not widened.
         if (xRowFrom > xRowTo)
         {
-            xRowFrom++;
-            xRowTo--;
+            xRowFrom = Mathf.Min(xRowFrom + 1, XGridSize - 1);
+            xRowTo = Mathf.Max(xRowTo - 1, 0);
         }
         else if (xRowTo > xRowFrom)
         {
-            xRowTo++;
-            xRowFrom--;
+            xRowTo = Mathf.Min(xRowTo + 1, XGridSize - 1);
+            xRowFrom = Mathf.Max(xRowFrom - 1, 0);
         }
         if (yColFrom > yColTo)
         {
-            yColFrom++;
-            yColTo--;
+            yColFrom = Mathf.Min(yColFrom + 1, YGridSize - 1);
+            yColTo = Mathf.Max(yColTo - 1, 0);
         }
         else if (yColTo > yColFrom)
         {
-            yColTo++;
-            yColFrom--;
+            yColTo = Mathf.Min(yColTo + 1, YGridSize - 1);
+            yColFrom = Mathf.Max(yColFrom - 1, 0);
         }
 
 
