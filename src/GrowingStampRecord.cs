@@ -51,8 +51,8 @@ public class GrowingStampRecord
 
     private Dictionary<BuildID, Dictionary<ItemAttribute, int>> _buildAttr = new Dictionary<BuildID, Dictionary<ItemAttribute, int>>();
     /// <summary>
-    /// Built once, on the first read that finds the cache empty while the system is open; after
-    /// that only upgrade refreshes it, so a new load leaves old bonuses in place.
+    /// Built on the first read that finds the cache empty while the system is open; after that
+    /// upgrade refreshes it, and a completed load empties it so the next read rebuilds it.
     /// </summary>
     public Dictionary<BuildID, Dictionary<ItemAttribute, int>> attributeDict
     {
@@ -66,8 +66,8 @@ public class GrowingStampRecord
 	public void load(System.Action onFinish)
 	{
         // Cleared before the request so stale stamps are gone even if the reply is slow. Until the
-        // callback runs, the record getter may fill the empty record with level-1 stamps, and then
-        // the Add below throws on a duplicate id.
+        // callback runs, the record getter may fill the empty record with level-1 stamps, which
+        // the stamps in the reply then overwrite.
         _record.Clear();
 
 		CUIWebService.RequestWithConnectUI("stamp/getStamp", string.Empty, true, Localization.Get("LS2006"), true, (result)=>
@@ -75,13 +75,14 @@ public class GrowingStampRecord
             Dictionary<string, object> m = (Dictionary<string, object>)result.jsonValue.GetMap();
             Dictionary<string, object> record = m["record"] as Dictionary<string, object>;
 
-            // The map keys in the reply are ignored; each stamp is keyed by its own id, so two
-            // entries with the same id make Add throw.
+            // The map keys in the reply are ignored; each stamp is keyed by its own id, so a later
+            // entry with the same id replaces an earlier one.
             foreach (KeyValuePair<string, object> keyValue in record) 
             {
                 GrowingStamp gs = new GrowingStamp(keyValue.Value as Dictionary<string, object>);
-                _record.Add(gs.id, gs);
+                _record[gs.id] = gs;
             }
+            _buildAttr.Clear();
 
             if (onFinish != null)
                 onFinish();
@@ -276,17 +277,17 @@ public class GrowingStampRecord
 
         foreach (KeyValuePair<int, GrowingStamp> keyValue in Record)
         {
-            updateAttr(keyValue.Key, ref attr);
+            updateAttr(keyValue.Key, ref attr, Record);
         }
     }
 
     /// <summary>
-    /// Replaces the bonuses of one stamp. The level always comes from this.record, because the
-    /// Record argument passed to getEffectID is null.
+    /// Replaces the bonuses of one stamp. The level comes from Record, or from this.record when
+    /// none is given.
     /// </summary>
-    private void updateAttr(int id, ref Dictionary<BuildID, Dictionary<ItemAttribute, int>> attr)
+    private void updateAttr(int id, ref Dictionary<BuildID, Dictionary<ItemAttribute, int>> attr, Dictionary<int, GrowingStamp> Record = null)
     {
-        int effectId = getEffectID(id, null);
+        int effectId = getEffectID(id, Record);
 
         // With no effect row the previous bonuses for this stamp are kept rather than cleared.
         if (effectId == 0)
