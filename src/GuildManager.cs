@@ -264,10 +264,10 @@ public class GuildManager
         if (isLobbyOpen)
         {
             var uiguildTalk = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Guild/UITalk");
-            uiguildTalk.transform.parent = talkBtn.transform;
             GameObjectExtensions.SetActiveSafe(talkBtn.gameObject, true);
             if (uiguildTalk != null)
             {
+                uiguildTalk.transform.parent = talkBtn.transform;
                 Singleton<MainPlayer>.Instance.TalkInformation.SetGuildRecord();
                 var tweenposition = uiguildTalk.GetComponent<TweenPosition>();
                 if (tweenposition == null)
@@ -297,7 +297,7 @@ public class GuildManager
 
     public void CheckTalkHint(Action onLoaded = null)
     {
-        Singleton<MainPlayer>.Instance.TalkInformation.CheckTalkHint(null);
+        Singleton<MainPlayer>.Instance.TalkInformation.CheckTalkHint(onLoaded);
     }
 
     /// <summary>
