@@ -668,6 +668,18 @@ public class HUDARAMInfo : MonoBehaviour
 				currentPanel.alpha = 1;
 				yield break;
 			}
+			
+			if (tempCampIndex != -1)
+			{
+				if (secondPlayerLeftTexObject.activeSelf)
+					secondPlayerLeftTexObject.SetActive(false);
+				
+				SetCurrentInfo(ARAMInfos.ALL_MPLAYER_DEAD, tempCampIndex);
+				tempCampIndex = -1;
+				
+				StartCoroutine(_SKillInfo());
+				yield break;
+			}
 		}
 		currentPanel.alpha = 0f;
 		currentPanel.enabled = false;
