@@ -140,7 +140,7 @@ public class HUDBossHPBarSprite : HUDHPBarSprite
         float topFill = perBar - (int)(max - value) % perBar;
         float barsLeft = value / perBar;
         float colorIndex = barCount - barsLeft;
-        this._TopBar.fillAmount = topFill / perBar;
+        this._TopBar.fillAmount = value <= 0f ? 0f : topFill / perBar;
         // The colour index is clamped to the last entry of hpColors.
         int index = Mathf.Min((int)colorIndex, this.hpColors.Length - 1);
         this._TopBar.color = this.hpColors[index];
