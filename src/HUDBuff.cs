@@ -100,7 +100,7 @@ public class HUDBuff : MonoBehaviour
                 {
                     break;
                 }
-                this.buffs[used].spriteName = this.spriteName[flag];
+                this.buffs[used].spriteName = (flag < this.spriteName.Length) ? this.spriteName[flag] : string.Empty;
                 used++;
             }
             flag++;
