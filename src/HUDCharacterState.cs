@@ -409,13 +409,13 @@ public class HUDCharacterState : MonoBehaviour
 			character[index + i].Initialize(this, Panel, false);
 
 			// 設置陣型icon
-			character[i].SetTvTIcon(tvtIconName[(int)TELRIRELMainController.Instance.eFormationType[i]]);
+			character[index + i].SetTvTIcon(tvtIconName[(int)TELRIRELMainController.Instance.eFormationType[i]]);
 
 			character[index + i].SetTexture(EnemyTeam[i].CharAttr.HeadTexture, -1, -1);
 
 			if (Scene3DInstance.GameMode(Game.BattleType.PVP3))
 			{
-				character[i].gameObject.SetActiveSafe(false);
+				character[index + i].gameObject.SetActiveSafe(false);
 			}
 
 			(EnemyTeam[i] as PCController).UpdateCurrentHUDStatus();
@@ -527,7 +527,7 @@ public class HUDCharacterState : MonoBehaviour
 
 		// 設定CD時間
 		character[index].ResetCD();
-		if ((Scene3DInstance.iCtrlManager != null && (Scene3DInstance.iCtrlManager.PlayerTeam[index] as PCController).IsUCPlusBuffEnable) || (Scene3DInstance.iCtrlManager.PlayerTeam[0] as PCController).IsUCPlusBuffEnable)
+		if (Scene3DInstance.iCtrlManager != null && ((Scene3DInstance.iCtrlManager.PlayerTeam[index] as PCController).IsUCPlusBuffEnable || (Scene3DInstance.iCtrlManager.PlayerTeam[0] as PCController).IsUCPlusBuffEnable))
 		{
 			// The plus effect moves to slot 0 whenever either character has the buff.
 			character[0].ToggleUCPlusEffect(true);
@@ -602,7 +602,7 @@ public class HUDCharacterState : MonoBehaviour
 
 		// 設定CD時間
 		character[index2].ResetCD();
-		if ((Scene3DInstance.iCtrlManager != null && (Scene3DInstance.iCtrlManager.PlayerTeam[index2] as PCController).IsUCPlusBuffEnable) || (Scene3DInstance.iCtrlManager.PlayerTeam[index1] as PCController).IsUCPlusBuffEnable)
+		if (Scene3DInstance.iCtrlManager != null && ((Scene3DInstance.iCtrlManager.PlayerTeam[index2] as PCController).IsUCPlusBuffEnable || (Scene3DInstance.iCtrlManager.PlayerTeam[index1] as PCController).IsUCPlusBuffEnable))
 		{
 			character[index1].ToggleUCPlusEffect(true);
 			character[index2].ToggleUCPlusEffect(false);
