@@ -44,6 +44,7 @@ public class HUDCombo : MonoBehaviour
 	const int shakeAmount = 50;
 	private float shareOffsetX;
 	private float shareOffsetY;
+	private Vector3 shakeOrigin;
 
 	bool breakAction = false;
 	/// <summary>
@@ -174,6 +175,7 @@ public class HUDCombo : MonoBehaviour
 		Singleton<GameSoundManager>.Instance.PlaySoundUI("Battle_Combo", 0.0f, false);
 
 		float timer = PauseController.Instance.CtrlTime + ActionWaitTime;
+		shakeOrigin = m_transform.localPosition;
 		// Cleared here so an earlier ShowCombo does not end this run at once.
 		breakAction = false;
 		while (timer > PauseController.Instance.CtrlTime)
@@ -202,6 +204,8 @@ public class HUDCombo : MonoBehaviour
 		// ugui place.
 		_pPanel.alpha = 0.0f;
 		m_transform.localScale = Vector3.one;
+		m_transform.localPosition = shakeOrigin;
+		anchor.enabled = true;
 		_bStartComboAction = false;
 	}
 
@@ -209,7 +213,7 @@ public class HUDCombo : MonoBehaviour
 	{
 		float duration = 0.2f;
 		// PingPong gives 0 to 0.2, and halving gives t 0 to 0.1, so each offset is at most 5 of
-		// shakeAmount 50. Offsets add to the current position every call.
+		// shakeAmount 50. Offsets are applied to the position held when the shake started.
 		float t = Mathf.PingPong(Time.time * Random.value, duration) / 2.0f;
 		shareOffsetX = Mathf.Lerp(0f, shakeAmount, t);
 
@@ -217,8 +221,8 @@ public class HUDCombo : MonoBehaviour
 		shareOffsetY = Mathf.Lerp(0f, shakeAmount, t);
 
 		m_transform.localPosition = new Vector3(
-			m_transform.localPosition.x + shareOffsetX, m_transform.localPosition.y + shareOffsetY,
-			m_transform.localPosition.z);
+			shakeOrigin.x + shareOffsetX, shakeOrigin.y + shareOffsetY,
+			shakeOrigin.z);
 	}
 
 	/// <summary>
