@@ -67,6 +67,7 @@ public class HUDFrontPage : UIPageManager.UIPage
 	{
 		Destroy(contents);
 		contents = null;
+		FinishUIs = null;
 	}
 
     public void PushUILoading(HUDLoadingPage loading)
