@@ -92,7 +92,8 @@ public class HUDGamepadButton : MonoBehaviour {
 	{
 		for (int i = 0; i < _pButtonsRapidFire.Length; ++i)
 		{
-			_pButtonsRapidFire[i].SceneToggleButtonEnabled(yes);
+			if (_pButtonsRapidFire[i] != null)
+				_pButtonsRapidFire[i].SceneToggleButtonEnabled(yes);
 		}
 		_bChangeEnabled = yes;
 	}
@@ -101,7 +102,8 @@ public class HUDGamepadButton : MonoBehaviour {
 	{
 		for (int i = 0; i < _pButtonsRapidFire.Length; ++i)
 		{
-			_pButtonsRapidFire[i].SceneToggleButtonVisable(yes);
+			if (_pButtonsRapidFire[i] != null)
+				_pButtonsRapidFire[i].SceneToggleButtonVisable(yes);
 		}
 		_bChangeEnabled = yes;
 	}
@@ -122,7 +124,7 @@ public class HUDGamepadButton : MonoBehaviour {
         }
 
 		// One slot per ButtonName, indexed by the enum value. A slot stays null when its
-		// serialized button is unassigned, and the loops that walk this array do not skip nulls.
+		// serialized button is unassigned, and some loops that walk this array do not skip nulls.
 		_pButtonsRapidFire = new HUDPadRapidFire[(int)ButtonName.COUNT];
 
 		if (_pMusoBtn != null)
@@ -228,7 +230,8 @@ public class HUDGamepadButton : MonoBehaviour {
         }
 		for (int i = 0; i < _pButtonsRapidFire.Length; ++i)
 		{
-			_pButtonsRapidFire[i].StopRapidFire();
+			if (_pButtonsRapidFire[i] != null)
+				_pButtonsRapidFire[i].StopRapidFire();
 		}
 
 		Scene3D.Scene3DInstance.GameUI.Joystick.ResetMove();
@@ -286,12 +289,12 @@ public class HUDGamepadButton : MonoBehaviour {
                     }
                 }
             
-                if (Input.GetButtonDown(m_pad.dodgeName))
+                if (!string.IsNullOrEmpty(m_pad.dodgeName) && Input.GetButtonDown(m_pad.dodgeName))
                 {
                     _pButtonsRapidFire[(int)ButtonName.DODGE].SendOnce();
                     KeyTouched = true;
                 }
-                else if (Input.GetButtonUp(m_pad.dodgeName))
+                else if (!string.IsNullOrEmpty(m_pad.dodgeName) && Input.GetButtonUp(m_pad.dodgeName))
                 {
                     _pButtonsRapidFire[(int)ButtonName.DODGE].StopRapidFire();
                 }
@@ -399,7 +402,7 @@ public class HUDGamepadButton : MonoBehaviour {
             if (TELRIRELMainController.Instance.GameUI.buttonManager != null)
             {
                 if (TELRIRELMainController.Instance.SelectedChest != null &&
-                    OpenChestBtn.Visable)
+                    OpenChestBtn != null && OpenChestBtn.Visable)
                 {
                     TELRIRELMainController.Instance.GameUI.buttonManager.ShowBtnArrow(EButton.KeyBtn, EDirection.Down);
                 }
@@ -445,7 +448,8 @@ public class HUDGamepadButton : MonoBehaviour {
             {
                 m_padInitialized = true;
                 // Loading or learning a layout forces D-pad mode on.
-                TELRIRELMainController.Instance.Use_D_Pad = true;
+                if (TELRIRELMainController.Instance != null)
+                    TELRIRELMainController.Instance.Use_D_Pad = true;
             }
             else
             {
@@ -500,7 +504,8 @@ public class HUDGamepadButton : MonoBehaviour {
         // walk.
         m_padInitialized = true;
         m_padInitializing = false;
-        TELRIRELMainController.Instance.Use_D_Pad = true;
+        if (TELRIRELMainController.Instance != null)
+            TELRIRELMainController.Instance.Use_D_Pad = true;
 
         Singleton<Option>.Instance.SetDPad();
     }
