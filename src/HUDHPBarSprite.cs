@@ -304,7 +304,7 @@ public class HUDHPBarSprite : MonoBehaviour
 
 			currentCount = 0;
 
-			for (int i = 0; i < current.size; i++)
+			for (int i = current.size; i > 0; i--)
 			{
 				PoolObject(current.buffer[0], 0);
 			}
