@@ -55,8 +55,8 @@ public class HUDLevelInfo : MonoBehaviour
     private float _fDelayCountDown = -1f;
 
     /// <summary>
-    /// Created only by ToggleHUDTimer with a non-negative countDown. Reading or writing _Seconds
-    /// before that dereferences null.
+    /// Created by ToggleHUDTimer with a non-negative countDown, or by SyncTimer. Reading or writing
+    /// _Seconds before that dereferences null.
     /// </summary>
     private AntiCheat_IntArray _iSeconds;
 
@@ -616,6 +616,10 @@ public class HUDLevelInfo : MonoBehaviour
     /// </summary>
     public void SyncTimer(BitStream stream, NetworkMessageInfo info)
     {
+        if (this._iSeconds == null)
+        {
+            this._iSeconds = new AntiCheat_IntArray(new int[1]);
+        }
         int num = this._Seconds;
         stream.Serialize(ref num);
         if (stream.isReading)
