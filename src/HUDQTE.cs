@@ -23,6 +23,7 @@ public class HUDQTE : MonoBehaviour
 
     public float TouchHeight = 100f;
     public float TouchWidth = 100f;
+    bool touchScaled = false;
 
     public GameObject TouchHitPrefabs;
     public int Score { get; private set; }
@@ -55,8 +56,12 @@ public class HUDQTE : MonoBehaviour
 
     void Awake()
     {
-        TouchHeight /= UIAutoResize.UIScale;
-        TouchWidth /= UIAutoResize.UIScale;
+        if (!touchScaled)
+        {
+            TouchHeight /= UIAutoResize.UIScale;
+            TouchWidth /= UIAutoResize.UIScale;
+            touchScaled = true;
+        }
         checkHeight = TouchHeight * 0.5f;
         checkWidth = TouchWidth * 0.5f;
         Pos2D = new Vector3(HUDQTEEvent.ScreenCentre.x, HUDQTEEvent.ScreenCentre.y) + transform.localPosition;
@@ -73,8 +78,12 @@ public class HUDQTE : MonoBehaviour
             return false;
         }
 
-        TouchHeight /= UIAutoResize.UIScale;
-        TouchWidth /= UIAutoResize.UIScale;
+        if (!touchScaled)
+        {
+            TouchHeight /= UIAutoResize.UIScale;
+            TouchWidth /= UIAutoResize.UIScale;
+            touchScaled = true;
+        }
         checkHeight = TouchHeight * 0.5f;
         checkWidth = TouchWidth * 0.5f;
         Pos2D = eventParent.camera2D.WorldToScreenPoint(transform.position);
