@@ -66,8 +66,8 @@ public class HUDQuickResume : MonoBehaviour
                 if (Singleton<MainPlayer>.Instance.GetItemAmountByID(itemID) >= resumeItemCost)
                 {
                     Singleton<MainPlayer>.Instance.DeleteItem(itemID, resumeItemCost, false);
-                    ++itemResumeCount;
-                    // The count written is this instance's counter, which starts at zero.
+                    itemResumeCount = PlayerPrefs.GetInt(ItemResumeCountKey, 0) + 1;
+                    // The count written is the stored count plus one.
                     PlayerPrefs.SetInt(ItemResumeCountKey, itemResumeCount);
                     mainCtrl.ResumeMainPC();
                 }
@@ -76,7 +76,7 @@ public class HUDQuickResume : MonoBehaviour
                 if (Singleton<MainPlayer>.Instance.Gem >= resumeGemCost)
                 {
                     Singleton<MainPlayer>.Instance.Gem -= resumeGemCost;
-                    ++gemResumeCount;
+                    gemResumeCount = PlayerPrefs.GetInt(GemResumeCountKey, 0) + 1;
                     PlayerPrefs.SetInt(GemResumeCountKey, gemResumeCount);
                     mainCtrl.ResumeMainPC();
                 }
