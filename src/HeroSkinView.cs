@@ -204,6 +204,12 @@ public class HeroSkinView : MonoBehaviour {
     private void Setthree()
     {
         bool had = false;
+        for (int i = 0; i < oblist.Count; i++)
+        {
+            oblist[i].gameObject.SetActiveSafe(true);
+        }
+        _scrollview.enabled = true;
+        _wrapcontent.enabled = true;
         _wrapcontent.scaleRate = 0.8f;
 
         _wrapcontent.onInitializeItem = delegate (GameObject go, int Wrap, int index)
