@@ -198,8 +198,8 @@ public class LightingEffect : MonoBehaviour
 	
 	/// <summary>
 	/// Excluded nodes go to Default first, then in-range ones to Lighting. With check, in-range
-	/// renderers that are not visible keep their layer. Nodes in subtrees the search pruned are not
-	/// touched.
+	/// renderers that are not visible keep their layer. Nodes in subtrees the search pruned are
+	/// excluded too.
 	/// </summary>
 	private void SetTargets(bool check)
 	{
@@ -512,6 +512,19 @@ public class MeshRenderer3DTree
 		return rangeSearchExclude;
 	}
 	
+	private void ExcludeSubtree(MeshRendererTreeNode leaf, MeshRendererTreeNode parent, List<MeshRendererNode> exclude)
+	{
+		if (leaf == null)
+			return;
+		exclude.Add(leaf.node);
+		if (leaf.Up != parent) ExcludeSubtree(leaf.Up, leaf, exclude);
+		if (leaf.Down != parent) ExcludeSubtree(leaf.Down, leaf, exclude);
+		if (leaf.Right != parent) ExcludeSubtree(leaf.Right, leaf, exclude);
+		if (leaf.Left != parent) ExcludeSubtree(leaf.Left, leaf, exclude);
+		if (leaf.Front != parent) ExcludeSubtree(leaf.Front, leaf, exclude);
+		if (leaf.Back != parent) ExcludeSubtree(leaf.Back, leaf, exclude);
+	}
+	
 	private void RangeSearchX(MeshRendererTreeNode leaf, List<MeshRendererNode> output,List<MeshRendererNode> exclude)
 	{
 		float dis = Vector3.Distance(leaf.node.position,comparePos);
@@ -526,9 +539,9 @@ public class MeshRenderer3DTree
 			exclude.Add(leaf.node);
 		}
 
-		// Left is skipped only when the node lies below min, as all of Left is smaller still: x 10
-		// and distance 5 give min 5, so a node at x 3 prunes its Left. Otherwise both sides are
-		// walked.
+		// Left is not searched, and all of it goes to exclude, only when the node lies below min, as
+		// all of Left is smaller still: x 10 and distance 5 give min 5, so a node at x 3 prunes its
+		// Left. Otherwise both sides are walked.
 		float min = comparePos.x - compareDistance;
 		float max = comparePos.x + compareDistance;
 		if (min < leaf.node.position.x)
@@ -542,6 +555,7 @@ public class MeshRenderer3DTree
 		{
 			if (leaf.Right != null)
 				RangeSearchY(leaf.Right, output,exclude);
+			ExcludeSubtree(leaf.Left, leaf, exclude);
 		}
 		else if (max < leaf.node.position.x)
 		{
@@ -583,6 +597,7 @@ public class MeshRenderer3DTree
 		{
 			if (leaf.Up != null)
 				RangeSearchZ(leaf.Up, output,exclude);
+			ExcludeSubtree(leaf.Down, leaf, exclude);
 		}
 		else if (max < leaf.node.position.y)
 		{
@@ -624,6 +639,7 @@ public class MeshRenderer3DTree
 		{
 			if (leaf.Front != null)
 				RangeSearchX(leaf.Front, output,exclude);
+			ExcludeSubtree(leaf.Back, leaf, exclude);
 		}
 		else if (max < leaf.node.position.z)
 		{
