@@ -50,7 +50,7 @@ public class LobbyCharacterAI : iAI {
         searchRange = 1.7f;
         // Compared with squared horizontal distance, y is ignored; point targets use 0.1 units,
         // i.e. 0.01.
-        sqrSearchRange = 4.31f;
+        sqrSearchRange = searchRange * searchRange;
         sqrSearchPntRange = 0.1f * 0.1f;
 
         stateMachine = new StateMachine();
