@@ -241,13 +241,16 @@ public class LobbyCharacterAnimation : AnimationHandlerBase
     }
 
     #region Animation
+    private bool m_MotionInitialized;
+
     /// <summary>
     /// A repeat call with the same motion ID does nothing, so the playing ID, wrap mode and Enable
     /// flags reset only when the motion changes.
     /// </summary>
     public override void _Init(int iMotionID)
     {
-        if (MotionID == iMotionID) { return; }
+        if (m_MotionInitialized && MotionID == iMotionID) { return; }
+        m_MotionInitialized = true;
 
         MotionID = iMotionID;
         PlayingAnimationID = AnimationID.NONE;
@@ -360,6 +363,12 @@ public class LobbyCharacterAnimation : AnimationHandlerBase
                 }
 
                 m_Animation.AddClip(clip, fullData.TakeName);
+            }
+            else
+            {
+                clip = AnimationHandler.CreateFakeAnimationClip(fullData.CustomPoseLength);
+                m_Animation.AddClip(clip, fullData.TakeName);
+                AnimationHandler.SetDefaultSetting(m_Animation[fullData.TakeName] as AnimationState);
             }
         }
         else
