@@ -385,7 +385,7 @@ public class LobbyMain : Scene3D
 
     public void SyncMainCharacterToOther()
     {
-        if (Singleton<NetworkController>.Instance.connecting)
+        if (!Singleton<NetworkController>.Instance.connecting)
         {
             SyncMainCharacter();
         }
