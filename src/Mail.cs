@@ -77,7 +77,7 @@ public class Mail
 		{
 			hasEndTime=true;
 			GLib.GUtTime.CTimeToLocalTime(Convert.ToInt64(obj["endTime"]), ref EndTime);
-			DeleteTime=SendTime.AddSeconds(span.TotalSeconds);
+			EndTime=EndTime.AddSeconds(span.TotalSeconds);
 		}
 
 		// Each item must be a Dictionary<string, object>. Its values are kept as their ToString
