@@ -25,6 +25,8 @@ public class UIRuneOnClick : CUIWindow
 	private int m_iSlotID = -1;
 
 	private RuneType mode = RuneType.Combine;
+	private Vector3 m_vBtnBasePos;
+	private bool m_bBtnBasePosSet = false;
 	string Url = string.Empty;
 
 	public override void Initialize()
@@ -126,6 +128,7 @@ public class UIRuneOnClick : CUIWindow
 			m_MainSlot.Init(_item);
 			ItemName.text = _item.Name;
 			data.text =  _item.AttrString();
+			Btn_OnClick.gameObject.SetActiveSafe(true);
 		}
 		else
 		{
@@ -168,7 +171,12 @@ public class UIRuneOnClick : CUIWindow
 			Lb_Hint.gameObject.SetActiveSafe(true);
 			Url = "relic/runecombine";
 
-			((Component)Btn_OnClick).transform.localPosition = new Vector3(((Component)Btn_OnClick).transform.localPosition.x ,((Component)Btn_OnClick).transform.localPosition.y - 57);
+			if( !m_bBtnBasePosSet )
+			{
+				m_vBtnBasePos = ((Component)Btn_OnClick).transform.localPosition;
+				m_bBtnBasePosSet = true;
+			}
+			((Component)Btn_OnClick).transform.localPosition = new Vector3(m_vBtnBasePos.x ,m_vBtnBasePos.y - 57);
 			break;
 		}
 	}
