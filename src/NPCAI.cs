@@ -913,7 +913,7 @@ public class NPCAI : iAI
         }
 
         // Only enemy-camp NPCs that still hold a behaviour decide on retreating here.
-        if (_pNpcController.Camp == CampType.EnemyCamp && _pCurrentBehavior != null)
+        if (_pNpcController.Camp == CampType.EnemyCamp && _pCurrentBehavior != null && Target != null)
         {
             IController ictrl = Target;
             Vector3 toTarget = ictrl.FindTargetPosition(_pNpcController);
