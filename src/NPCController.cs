@@ -135,6 +135,7 @@ public class NPCController : CharController
             // Escape deadline 15 s after spawn. Example: spawned at Time.time 100, it flees once
             // Time.time passes 115 while still alive.
             intoGoblinRetreatTimer = (Time.time + 15f);
+            isIntoGoblinRetreat = false;
             TELRIRELMainController.Instance.Dungeon.intoGoblinNow = true;
         }
         UnityTransform.parent = TELRIRELMainController.Instance.NPCCollecter.transform;
