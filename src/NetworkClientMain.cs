@@ -749,11 +749,11 @@ public class NetworkClientMain : Scene3D, NetworkMain
         {
             player3 = MiniJSON.Json.Serialize(teamMember[2].ToData());
         }
-        else if (teamMember.Count > 1 && teamMember[1] != null)
+        if (teamMember.Count > 1 && teamMember[1] != null)
         {
             player2 = MiniJSON.Json.Serialize(teamMember[1].ToData());
         }
-        else if (teamMember.Count > 0 && teamMember[0] != null)
+        if (teamMember.Count > 0 && teamMember[0] != null)
         {
             player1 = MiniJSON.Json.Serialize(teamMember[0].ToData());
         }
