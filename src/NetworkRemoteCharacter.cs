@@ -975,7 +975,7 @@ public class NetworkRemoteCharacter : MonoBehaviour {
     {
         if (NetworkController.debug)
             Debug.Log(("DObject Explode().").Colored(NetworkController.ClientColor));
-        if (pc != null && dobj != null)
+        if (dobj != null)
         {
             int attr_Hp = dobj.CharAttr.MaxHP;
             //court 宣告在 EmptyHit(), return 
