@@ -161,7 +161,10 @@ public class NewGuideButton : MonoBehaviour
         }
         if (m_ButtonCollider != null)
         {
-            m_bButtonEnable = m_ButtonCollider.enabled;
+            if (!m_bLock)
+            {
+                m_bButtonEnable = m_ButtonCollider.enabled;
+            }
             if (!m_bUnLockCollider)
             {
                 m_ButtonCollider.enabled = false;
