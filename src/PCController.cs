@@ -589,7 +589,7 @@ public class PCController : CharController
             // smaller of the angle and the rate, times frame time: with angle 90, rate 720 and dt
             // 0.02, the step is 1.8.
             float idealRotate = Mathf.Clamp(angle, -rotateAnglePerSec, rotateAnglePerSec) * Time.deltaTime;
-            Face = Vector3.RotateTowards(Face, dir, idealRotate, 0f);
+            Face = Vector3.RotateTowards(Face, dir, idealRotate * Mathf.Deg2Rad, 0f);
         }
         else
         {
