@@ -69,6 +69,10 @@ public class ParticleOptionControl : MonoBehaviour
 
     void OnEnable()
     {
+        if(particle == null)
+        {
+            return;
+        }
         _OnOptionChanged();
         if(!list.Contains(this))
         {
