@@ -154,6 +154,7 @@ public class PermissionCheckMediator : CDaemon<PermissionCheckMediator>
         }
         checkonly = onlycheck;
         checknum = 0;
+        needrequest = false;
         foreach (string permission in permissionlist)
         {
             PermissionCheckMediator.Instance.CheckPermission(permission);
