@@ -315,7 +315,7 @@ public class QuestRecord
                         item.m_Progress.Add(cur);
                     else
                     {
-                        if (item.m_Progress[i] > cur || item.m_Progress[i] == 0)
+                        if (cur != 0 && (item.m_Progress[i] > cur || item.m_Progress[i] == 0))
                             item.m_Progress[i] = cur;
                     }
                 }
