@@ -117,8 +117,6 @@ public class Rectangle
 		float h = col.bounds.size.z;
 		float angle = col.transform.eulerAngles.y;
 
-		w *= col.transform.lossyScale.x;
-		h *= col.transform.lossyScale.z;
 		_Rectangle (centerPos, w, h, angle);
 	}
 
@@ -148,7 +146,7 @@ public class Rectangle
 		m_vertices[3] = new Vector2(-w / 2.0f,  h / 2.0f);
 		
 		//calc normals [0]
-		if (Mathf.Sign (Width) >= 0f)
+		if (Mathf.Sign (Height) >= 0f)
 		{
 			m_normals[0] = new Vector2(0.0f, -1.0f);
 			m_normals[2] = new Vector2(0.0f, 1.0f);
@@ -159,7 +157,7 @@ public class Rectangle
 
 		
 		// Mathf.Sign returns 1 for zero, so a zero size takes the first branch.
-		if (Mathf.Sign (Height) >= 0f) {
+		if (Mathf.Sign (Width) >= 0f) {
 			m_normals[1] = new Vector2 (1.0f, 0.0f);
 	        m_normals[3] = new Vector2 (-1.0f, 0.0f);
 		}
@@ -191,8 +189,6 @@ public class Rectangle
 		float h = col.bounds.size.z;
 		float angle = col.transform.eulerAngles.y;
 
-		w *= col.transform.lossyScale.x;
-		h *= col.transform.lossyScale.z;
 		UpdateValue (centerPos, w, h, angle);
 	}
 
@@ -297,6 +293,7 @@ public class Rectangle
 
 	public void UpdateValue(Rectangle other)
 	{
+		recalc = true;
 		m_position = other.m_position;
 		u = other.u;
 		u_transpose = other.u_transpose;
@@ -322,9 +319,9 @@ public class Rectangle
 		w *= col.transform.lossyScale.x;
 		h *= col.transform.lossyScale.z;
 
-		// Unlike the BoxCollider constructor, any tilt above 5 degrees takes the rotated path
-		// here, including 355 to 360.
-		if (MCalculations.Abs(euler.x) > 5 || MCalculations.Abs(euler.y) > 5)
+		// As in the BoxCollider constructor, a tilt within 5 degrees either side of zero (0 to 5
+		// or 355 to 360) counts as flat.
+		if ((MCalculations.Abs(euler.x) > 5 && MCalculations.Abs(euler.x) < 355) || (MCalculations.Abs(euler.y) > 5 && MCalculations.Abs(euler.y) < 355))
 		{
 			CalcRotatedBox(col, euler, ref w, ref h, ref angle);
 		}
@@ -560,7 +557,7 @@ public class Rectangle
 	/// </summary>
 	public Vector3 rectWorldPosition
 	{
-		get { return  u.RotateXZ(Position); }
+		get { return  Position; }
 	}
 
 	private const int verticesCount = 4;
