@@ -56,6 +56,7 @@ public class RelicRecord
 
           int id = int.Parse(CommonData.Instance.GetSetting("RelicLvResonance"));
           int tmplevel;
+          LevelResonancLv.Clear();
           for (int r = 0, cnt = CommonData.Instance.mRelicResonanceAttr.GetIDCount(id); r < cnt; r++)
           {
            tmplevel = CommonData.Instance.mRelicResonanceAttr.GetValue<int>(id, r, "ResLV");
@@ -70,6 +71,7 @@ public class RelicRecord
 
           id = int.Parse(CommonData.Instance.GetSetting("RelicStarResonance"));
           int tmpstar;
+          StarResonancLV.Clear();
           for (int r = 0, cnt = CommonData.Instance.mRelicResonanceAttr.GetIDCount(id); r < cnt; r++)
           {
            tmpstar = CommonData.Instance.mRelicResonanceAttr.GetValue<int>(id, r, "ResLV");
