@@ -28,10 +28,11 @@ public class Renderable{
 		int rendererCount = renderers.Count;
 		for (int i = 0, iMax = renderers.Count; i < iMax; i++){
 			string rendererName = renderers[i].name;
-			if (rendererNames.Contains(rendererName)){
+			string suffix = toLowQuality ? "_ToLow" : string.Empty;
+			if (rendererNames.Contains(rendererName + suffix)){
 				// Each pass prepends one "_" until the name is unused, so a third "Body" becomes
 				// "__Body".
-				while (rendererNames.Contains(rendererName)){
+				while (rendererNames.Contains(rendererName + suffix)){
 					rendererName = "_" + rendererName;
 				}
 				renderers[i].name = rendererName;
