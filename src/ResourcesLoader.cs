@@ -81,14 +81,15 @@ public class ResourcesLoader : MonoBehaviour{
 				yield return null;
 
 			int threadID = threadQueue.Dequeue();
-			DebugFight.Log("<Thread" + threadID + " Start, Load : " + list[i] + " ...");
+			string file = i < list.Count ? list[i] : soundData[i - list.Count];
+			DebugFight.Log("<Thread" + threadID + " Start, Load : " + file + " ...");
 
-			StartCoroutine(_LoadFile(threadID, list[i], (pFile, pThread) => {
+			StartCoroutine(_LoadFile(threadID, file, (pFile, pThread) => {
 				threadQueue.Enqueue(pThread);
 				DebugFight.Log("Thread" + pThread + " Returned>, End Load : " + pFile + " ");
 				_threshold--;
 				listener.onLoadProgress(++progress, TotalCount);
-				if (progress == list.Count)
+				if (progress == TotalCount)
 					listener.onLoadComplete(startTime);
 			}));
 			_threshold++;
@@ -96,7 +97,7 @@ public class ResourcesLoader : MonoBehaviour{
 
 		// With an empty list the loop never runs, and completion is reported here. onLoadComplete
 		// receives the start time, not the elapsed time.
-		if (progress == list.Count)
+		if (TotalCount == 0)
 			listener.onLoadComplete(startTime);
 	}
 
