@@ -543,6 +543,14 @@ public abstract class Scene3D : MonoBehaviour
                     CommonData.Instance.LoadLocalTables();
                     CommonData.Instance.LoadDataFromCache(true);
                 }
+                else
+                {
+                    if (!Main.Instance.IsTableDataParsed)
+                    {
+                        Main.Instance.ParseTableDatas();
+                    }
+                    Initialize();
+                }
                 // Localization loading and MakeAssociation start right after the table loads are
                 // requested, without waiting for them to finish.
                 LocalizationEx.LoadResourceTable(string.Empty, false);
