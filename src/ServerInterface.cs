@@ -102,6 +102,6 @@ public class ServerInterface
 
     public static string BundleVersion()
     {
-        return AndroidCommonMethod.GetPackageName();
+        return AndroidCommonMethod.GetVersionName();
     }
 }
