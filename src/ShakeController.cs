@@ -37,6 +37,7 @@ public class ShakeController : MonoBehaviour
 	private float m_fShakeTimeCount; //震動時間計數
 	private float m_fShakeTimeFadeInCountDown; //震動時間淡入計數
 	private float m_fShakeTimeFadeOutCountDown; //震動時間淡出計數
+	private Vector3 m_vLastShakeOffset; //上一次套用的震動位移
 
 	/// <summary>
 	/// Thirty rows of x, y, z offsets, roughly within -1..1, scaled by the amplitude. The row index
@@ -97,6 +98,7 @@ public class ShakeController : MonoBehaviour
 		{
 			m_bEnableShake = true;
 			m_vOriginalPos = this.transform.position;
+			m_vLastShakeOffset = Vector3.zero;
 			// The int is cast without a range check. 0..6 map to the enum in order, so the default
 			// 3 is SHAKE_XY. Any other value matches no case and gives a zero offset.
 			m_eShakeMode = (EShakeMode)eShakeMode;
@@ -132,9 +134,9 @@ public class ShakeController : MonoBehaviour
 
 		if (m_bEnableShake)
 		{
-			// The base is re-read from the current position every frame, so this frame's offset is
-			// added on top of wherever the object now is.
-			m_vOriginalPos = this.transform.position;
+			// The base is re-read every frame from the current position minus last frame's offset,
+			// so this frame's offset is added on top of wherever the object now is.
+			m_vOriginalPos = this.transform.position - m_vLastShakeOffset;
 			// 看-1代表一直震動。
 			if (m_fTimePerShake >= -1f)
 			{
@@ -204,8 +206,9 @@ public class ShakeController : MonoBehaviour
 					break;
 			}
 
-			// An offset is applied only while a fade-in, hold or fade-out countdown remains. After
-			// that, a one-shot shake restores the position and stops.
+			m_vLastShakeOffset = vShakeMovent;
+			// An offset is applied while a fade-in, hold or fade-out countdown remains, and always
+			// for a loop. After that, a one-shot shake restores the position and stops.
 			if (m_fShakeTimeFadeInCountDown > 0 && m_bEnableShake)
 			{
 				vShakeMovent = m_vOriginalPos + vShakeMovent;
@@ -223,6 +226,10 @@ public class ShakeController : MonoBehaviour
 				this.StopShake();
 				
 				return;
+			}
+			else
+			{
+				vShakeMovent = m_vOriginalPos + vShakeMovent;
 			}
 			this.transform.position = vShakeMovent;
 		}
