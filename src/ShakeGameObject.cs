@@ -22,7 +22,7 @@ public class ShakeGameObject : MonoBehaviour {
     public float m_LerpTimer;						// Lerp时间
     float m_fLerpTimer;								// Lerp控制器
     float m_fAlterNag = 1f;							// 振幅因子
-    float m_fTampOffset;							// 临时偏移量
+    float m_fTampOffset = -1;						// 临时偏移量
 
     private bool isUI;
 
@@ -157,12 +157,13 @@ public class ShakeGameObject : MonoBehaviour {
             if (m_fTampOffset >= 0)
             {
                 // The offset is added every frame, not assigned, so movement builds up. Once idle
-                // the position snaps back to oriPos, which is taken in Start or SetIsUI.
+                // the position snaps back once to oriPos, which is taken when the shake starts.
                 controlTransform.position += m_vOffset * PauseController.Instance.TimeFlowSpeed;
             }
             else
             {
                 controlTransform.position = oriPos;
+                m_needUpdatePos = false;
             }
         }
     }
@@ -191,6 +192,10 @@ public class ShakeGameObject : MonoBehaviour {
 			
 			_xyzShakeMode = (xyzShakeMode)pMode;
             m_needUpdatePos = pNeedUpdatePos;
+            if (controlTransform != null)
+            {
+                oriPos = controlTransform.position;
+            }
             m_useGravity = pUseGravity;
             m_fTampOffset = pOffset;
             m_OffsetMax = pOffset;
