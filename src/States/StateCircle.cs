@@ -86,7 +86,7 @@ namespace States {
 			for (int i = 0; i < ang; i += 5) {
 				point = center + Quaternion.AngleAxis(i, n) * edVec * (edMag + step * i);
 				grid = TELRIRELMainController.Instance.GridSystem.GetGrid(point);
-				if (prev.zone == grid.zone && grid.IsEmpty) {
+				if (grid != null && prev.zone == grid.zone && grid.IsEmpty) {
 					vRoute.Add(point);
 				}
 			}
