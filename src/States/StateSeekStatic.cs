@@ -103,9 +103,9 @@ namespace States {
 		#region getEd
 
 		/// <summary>
-		/// If the target tile is missing, blocked or in another zone, this tries neighbour 2 and
-		/// then its neighbour 0, then neighbour 0 and then its neighbour 2. The result can still be
-		/// blocked, so callers check IsEmpty.
+		/// If the target tile is missing, this gives null. If it is blocked or in another zone, this
+		/// tries neighbour 2 and then its neighbour 0, then neighbour 0 and then its neighbour 2.
+		/// The result can still be blocked, so callers check IsEmpty.
 		/// </summary>
 		Grid GetEdGrid(int stZone) {
 			if (targetGrid != null)
@@ -113,6 +113,8 @@ namespace States {
 
 			Grid tmp = null;
 			var edTmp = tmp = TELRIRELMainController.Instance.GridSystem.GetGrid(target);
+			if (edTmp == null)
+				return null;
 			if (tmp == null || !tmp.IsEmpty || ((tmp.zone != stZone) && edTmp.NeighboursIndex[2] != -1)) {
 				tmp = edTmp.Neighbours[2];
 				if (!tmp.IsEmpty || ((tmp.zone != stZone) && tmp.NeighboursIndex[0] != -1))
