@@ -414,6 +414,11 @@ public partial class TELRIRELMainController : Scene3D, IHUDControllerActor
 		if (ic.IsDead || _StopResistBreak)
 		{
 			DebugFight.LogTemp("(Resist) Cancel _ResistBreakAction");
+			if (!_StopResistBreak)
+			{
+				_isResistBreakActioning = false;
+				_ResistIC = null;
+			}
 			yield break;
 		}
 
