@@ -746,8 +746,8 @@ public partial class TELRIRELMainController : Scene3D
 
     public Grid FromDoorGrid {
         get {
-            // The scan is skipped once fromDoor is set, including when FromExit set it.
-            if (fromDoor == null) {
+            // The scan is skipped once fromDoorGrid is set.
+            if (this.fromDoorGrid == null) {
                 DungeonRoomExit[] exits = Dungeon.CurrentRoom.Exits;
                 IEnumerator enumerator = exits.GetEnumerator();
                 while (enumerator.MoveNext()) {
