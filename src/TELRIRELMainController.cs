@@ -881,11 +881,11 @@ public partial class TELRIRELMainController : Scene3D
             // random position with a 3f range.
             ChangePCRandomPosition(iCtrlManager.FriendTeam[index] as CharController ,3f);
             pc.PCIn();
-            if (ai.IsLongAttacker)
+            if (ai != null && ai.IsLongAttacker)
             {
                 ai.ChangeAIChoose(AutoCharAI.AIChooseType.Ranged);
             }
-            else
+            else if (ai != null)
             {
                 ai.ChangeAIChoose(AutoCharAI.AIChooseType.Closed);
             }
