@@ -1297,6 +1297,16 @@ public class TELRIRELTutorialState : MonoBehaviour
         // helper actor hidden and removed, and progress rebuilt from the saved list.
         StopAllCoroutines();
         WaitTaskWalk = false;
+        if (WaitClickButton != EButton.None)
+        {
+            mainCtrl.GameUI.buttonManager.EnableButtonRapidFire(WaitClickButton, true);
+        }
+        WaitClickButton = EButton.None;
+        isWaitButtonDoSomething = false;
+        pressBtnLock = false;
+        moveLock = false;
+        WaitCompleteDisplay = false;
+        WaitTaskTalk = false;
         if (SFX != null)
         {
             SFX.m_DestoryWhenStop = true;
