@@ -779,7 +779,8 @@ public class TreasureObject : IController
 			yield return null;
 		}
 		
-		DestroyTreasure();
+		if (!IsInvoking("DestroyTreasure"))
+			DestroyTreasure();
 	}
 
 	float fWaitForPickUpTime = 0.5f;
@@ -917,7 +918,8 @@ public class TreasureObject : IController
 			{
 				grid = tempGrid;
 			}
-			fHeightOffset = tempGrid.GridHeight + 0.1f;
+			if (tempGrid != null)
+				fHeightOffset = tempGrid.GridHeight + 0.1f;
 
 			if (IsHealBall)
 			{
