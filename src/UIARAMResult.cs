@@ -56,16 +56,16 @@ public class UIARAMResult : CUIWindow
 		if (null != onFinished)
 		    fnFinished = onFinished;
 		
-		m_CloseButton.onClick.Add(new EventDelegate(() =>
+		EventDelegate.Set(m_CloseButton.onClick, () =>
 		{
 			if (null != fnFinished)
 				fnFinished();
 			else
 				OnClose();
-		}));
+		});
 		
 		m_ShareButton.GetComponentInChildren<UILabel>().text = Localization.Get(Singleton<Main>.Instance.GetShareButtonID());
-		m_ShareButton.onClick.Add(new EventDelegate( () => {
+		EventDelegate.Set(m_ShareButton.onClick, () => {
 			// FB login if needed, otherwise share a screenshot
 			if(!FacebookManager.IsLoggedIn)
 			{
@@ -88,7 +88,7 @@ public class UIARAMResult : CUIWindow
 					Singleton<Main>.Instance.ShareFBPhoto(info.TextureFile, null);
 				}, null, true);
 			}
-		}));
+		});
 		// Hidden by default and shown only after a win in an ARAM battle with FBShare enabled.
 		m_ShareButton.gameObject.SetActive(false);
 		if(win 
