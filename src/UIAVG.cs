@@ -424,6 +424,10 @@ public class UIAVG : MonoBehaviour
 		_text_Data.Clear();
 		voicelist.Clear();
 		_realnumber = 0;
+		_stringnumber = 0;
+		text = string.Empty;
+		_pluschangelinecount = 0;
+		actionState = false;
 		_type = type;
 
 		voicetext = string.Empty;
