@@ -424,6 +424,7 @@ public class UIActivity : CUIWindow
             {
                 if (i < itemslots.Length)
                 {
+                    itemslots[i].gameObject.SetActiveSafe(true);
                     itemslots[i].SetItem(itemlist[i],true,ItemSlotType.None,true);
                 }
                 else
@@ -519,6 +520,7 @@ public class UIActivity : CUIWindow
             ActivityTimeContent.text = (string.Format("{0:yyyy/MM/dd/HH:mm:ss}", info.StartTime) + "  ~\n" + string.Format("{0:yyyy/MM/dd/HH:mm:ss}", info.EndTime));
             Chargelb.gameObject.SetActiveSafe(false);
             ChargeValue.gameObject.SetActiveSafe(false);
+            ActivityReward.SetActiveSafe(true);
 
             setActivityReward(info.activity.m_RewardList);
         }
@@ -551,6 +553,8 @@ public class UIActivity : CUIWindow
 				ActivityTimeContent.text = (string.Format("{0:yyyy/MM/dd/HH:mm:ss}", info.StartTime) + "  ~\n" + string.Format("{0:yyyy/MM/dd/HH:mm:ss}", info.EndTime));
             }
             
+            Chargelb.gameObject.SetActiveSafe(true);
+            ChargeValue.gameObject.SetActiveSafe(true);
             ChargeValue.text = Localization.Get("UI174007").Replace("%Value",info.chargeActivity.m_iHeapValue.ToString());
             GoLabel.text = Localization.Get("UI170005");
 
