@@ -90,9 +90,12 @@ public class UIActivityShop : CUIWindow {
 			m_Grid.Reposition();
 		}
 
-		// m_iIndex keeps the previous selection, which assumes it is still below the shop count
-		// after pruning.
+		// m_iIndex keeps the previous selection, and is pulled back to the last shop if pruning
+		// left it past the end.
 		m_ButtonList [m_iIndex].normalSprite = "ID_button_p08a";
+		if (m_iIndex >= activityCount) {
+			m_iIndex = activityCount - 1;
+		}
 		ChangeShop (m_iIndex);
 		
 		for ( int iCount = 0; iCount < m_Grid.transform .childCount; iCount++ ) {
@@ -114,11 +117,11 @@ public class UIActivityShop : CUIWindow {
 	}
 
 	/// <summary>
-	/// Indexes the shop list by button count, so it relies on there being no more buttons than
-	/// shops.
+	/// Indexes the shop list only for buttons that have a matching shop; surplus buttons stay
+	/// hidden.
 	/// </summary>
 	void RefreshButtonHint() {
-		for(int i = 0, l = m_ButtonList.Count; i < l; i++) {
+		for(int i = 0, l = Mathf.Min (m_ButtonList.Count, Singleton<MainPlayer>.Instance.m_ActivityShop.m_ActivityShopList.Count); i < l; i++) {
 			int shopID = Singleton<MainPlayer>.Instance.m_ActivityShop.m_ActivityShopList[i].m_iParam;
 			CUIHint hint = m_ButtonList[i].transform.Find ("Notify").GetComponent<CUIHint> ();
 			hint.SetActiveType (Singleton<MainPlayer>.Instance.m_ActivityShop.IsActivityShopHint (shopID));
