@@ -173,7 +173,7 @@ public class UIAramGuild : CUIWindow
 		// Runs once per search, as soon as the elapsed time reaches half the rolled wait; integer
 		// division means a wait of 61 s fires at 30 s. canEnter keeps later frames from sending
 		// the request again. Hiding the cancel button and setting cannotcancel here makes
-		// back-navigation do nothing from this point on.
+		// back-navigation do nothing from this point on, unless the server answers with an error.
 		if (timeSpan4.TotalSeconds >= (double)(waittime / 2) && !canEnter)
 		{
 			canEnter = true;
@@ -197,6 +197,7 @@ public class UIAramGuild : CUIWindow
 			{
 				if (result.jsonValue.Get<int>("errorcode") == 8)
 				{
+					ResetSearch();
 					Singleton<CUIManager>.Instance.ShowMessage(Localization.Get("UI20698"), string.Empty, Localization.Get("UI20820"), new EventDelegate(delegate
 					{
 						Singleton<MainPlayer>.Instance.Mercenarys.LoadMercenary(string.Empty, null);
@@ -206,6 +207,7 @@ public class UIAramGuild : CUIWindow
 				{
 					if (result.jsonValue.Get<int>("errorcode") > 0)
 					{
+						ResetSearch();
 						Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, result.jsonValue.Get<string>("msg"), null);
 						return;
 					}
@@ -341,6 +343,18 @@ public class UIAramGuild : CUIWindow
 		yield return new WaitForSeconds(1.4f);
 		Singleton<BattleInfo>.Instance.teamGroupID = 5;
 		Singleton<BattleInfo>.Instance.EnterARAM();
+	}
+
+	private void ResetSearch()
+	{
+		Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
+		_onSearchUI.SetActiveSafe(isActived: false);
+		_CanCel_Fight_Btn.gameObject.SetActiveSafe(isActived: true);
+		Singleton<CUIManager>.Instance.ShowTopZshift();
+		canEnter = false;
+		cannotcancel = false;
+		startwait = false;
+		searchstate = true;
 	}
 
 	/// <summary>
