@@ -137,10 +137,18 @@ public class UIAramRank : CUIWindow
 
                 CUIWebService.RequestWithConnectUI("arena/enterAram", MiniJSON.Json.Serialize(acts), false, true, (result) =>
                 {
-                    // On an error the message is shown and the search UI is left as it is.
+                    // On an error the message is shown and the search is reset so it can be started again.
                     if (result.jsonValue.Get<int>("errorcode") > 0)
                     {
                         Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, result.jsonValue.Get<string>("msg"), null);
+                        Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
+                        _onSearchUI.SetActiveSafe(false);
+                        _CanCel_Fight_Btn.gameObject.SetActiveSafe(true);
+                        Singleton<CUIManager>.Instance.ShowTopZshift();
+                        startwait = false;
+                        canEnter = false;
+                        cannotcancel = false;
+                        searchstate = true;
                         return;
                     }
                     Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
@@ -588,8 +596,9 @@ public class UIAramRank : CUIWindow
         return "UILocal/Prefabs/PVP/UIAramRank";
     }
     /// <summary>
-    /// Always returns true. Once the enter request has gone out, the window stays open. Otherwise
-    /// it closes only while searchstate is true, which a successful match clears.
+    /// Always returns true. Once the enter request has gone out, the window stays open unless the
+    /// server answers with an error. Otherwise it closes only while searchstate is true, which a
+    /// successful match clears.
     /// </summary>
     public override bool OnUndo()
     {
