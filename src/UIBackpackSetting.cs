@@ -432,6 +432,9 @@ public class UIBackpackSetting : CUIWindow {
 			if(_itemtype == ItemType.Consumables){
 				_nowButton = MenuList[4];
 			}
+			if(_itemtype == ItemType.Chip){
+				_nowButton = Btn_Chip;
+			}
 			_nowButton.normalSprite = "ID_button_p07a_1";
 			
 			UISprite _nowsp = _nowButton.GetComponent<UISprite>();
