@@ -77,6 +77,9 @@ public class UIBattleStarReward : MonoBehaviour
 	{
 		// Always checks boxes 1 to 3, whatever BoxButtons holds.
 		for(int boxIndex = 1; boxIndex <= 3; boxIndex++) {
+			if(!CommonData.Instance.mStarRewardTable.HasLabel("Star" + boxIndex.ToString()) || !CommonData.Instance.mStarRewardTable.HasLabel("RewardID" + boxIndex.ToString())) {
+				continue;
+			}
 			int star = CommonData.Instance.mStarRewardTable.GetValue<int>(StageID, "Star" + boxIndex.ToString(), 0);
 			if(GotStar >= star && !Singleton<MainPlayer>.Instance.IsStageStarRecord(StageID, boxIndex)) {
 				return true;
@@ -105,6 +108,9 @@ public class UIBattleStarReward : MonoBehaviour
 		bool get = true;
 
 		for(int boxIndex = 1; boxIndex <= 3; boxIndex++) {
+			if(!CommonData.Instance.mStarRewardTable.HasLabel("Star" + boxIndex.ToString()) || !CommonData.Instance.mStarRewardTable.HasLabel("RewardID" + boxIndex.ToString())) {
+				continue;
+			}
 			if(!Singleton<MainPlayer>.Instance.IsStageStarRecord(StageID, boxIndex)) {
 				get = false;
 				break;
