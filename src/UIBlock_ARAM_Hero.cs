@@ -66,11 +66,13 @@ public class UIBlock_ARAM_Hero : MonoBehaviour {
                 tempGb = Resources.Load(HeroPath + _hero.m_iNowskin.ToString() + "_ARAM") as GameObject;
             }
 
-            tempGb.SetActiveSafe(true);
-            Transform tt = tempGb.transform;
-            GameObject GO = NGUITools.AddChild(charpanel.gameObject, tempGb);
-            GO.transform.localPosition = tt.localPosition;
-            GO.transform.localScale = tt.localScale;
+            if (tempGb != null) {
+                tempGb.SetActiveSafe(true);
+                Transform tt = tempGb.transform;
+                GameObject GO = NGUITools.AddChild(charpanel.gameObject, tempGb);
+                GO.transform.localPosition = tt.localPosition;
+                GO.transform.localScale = tt.localScale;
+            }
 
             Sp_HeroFrame1.spriteName = Hero.GetHeroStarTextureName(_hero.m_iStar);
             Sp_HeroFrame2.spriteName = Hero.GetHeroStarTopRightName(_hero.m_iStar);
