@@ -55,10 +55,15 @@ public class UIBlock_Rune : MonoBehaviour
                 int n = 0;
                 foreach (var kvp in _item.GetAttr(0, false))
                 {
-                    // Zero-valued stats are skipped and do not advance n, so the diff rows can
-                    // fall out of line with the stat rows when a zero comes first.
+                    // Zero-valued stats get a blank diff row and still advance n, so the diff rows
+                    // stay in line with the stat rows.
                     if (kvp.Value==0)
+                    {
+                        if (m_LbItemAttr.Count > n + 2)
+                            m_LbItemAttr[n + 2].text = string.Empty;
+                        n++;
                         continue;
+                    }
                     int jc = kvp.Value;
                     
                     if (_compareitem.GetAttr(0, false).ContainsKey(kvp.Key))
