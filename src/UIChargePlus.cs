@@ -358,7 +358,14 @@ public class UIChargePlus : CUIWindow
 	{
 		setActivityDict();
 		makeSub();
-		OnSub(nowGroup, true);
+		if (getGroupIdx(nowGroup) >= 0)
+		{
+			OnSub(nowGroup, true);
+		}
+		else if (activityDict.Count > 0)
+		{
+			OnSub(getGroup(activityDict[0]), true);
+		}
 		if (UILobby.Instance != null)
 		{
 			UILobby.Instance.MissionDirect(true);
