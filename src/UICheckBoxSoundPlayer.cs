@@ -36,15 +36,15 @@ public class UICheckBoxSoundPlayer : MonoBehaviour
 
 	void Update()
 	{
-		// Re-adds the sound handler whenever it is missing from onClick, for example after another
+		// Re-adds the sound handler whenever it is missing from its trigger list, for example after another
 		// script calls onClick.Clear().
-		if(soundEvent != null && ! button.onClick.Contains(soundEvent))
+		if(soundEvent != null)
 		{
 			switch(trigger)
 			{
-				case Trigger.OnClick:		button.onClick.Add(soundEvent); break;
-				case Trigger.OnPress:		button.onPress.Add(soundEvent); break;
-				case Trigger.OnPressOut:	button.onPressOut.Add(soundEvent); break;
+				case Trigger.OnClick:		if(! button.onClick.Contains(soundEvent)) button.onClick.Add(soundEvent); break;
+				case Trigger.OnPress:		if(! button.onPress.Contains(soundEvent)) button.onPress.Add(soundEvent); break;
+				case Trigger.OnPressOut:	if(! button.onPressOut.Contains(soundEvent)) button.onPressOut.Add(soundEvent); break;
 			}
 		}
 	}
