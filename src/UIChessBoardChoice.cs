@@ -76,6 +76,8 @@ public class UIChessBoardChoice : CUIWindow
         posID = _posID;
         hlist = dictdata;
         _main_text.text = Localization.Get("UI262054").Replace("%type", attrText);
+        power = 0;
+        choiceheroID = 0;
         // A hero ID of 0 means the slot is empty, so the loop below is skipped.
         heroID = Singleton<MainPlayer>.Instance.ChessBoardList.GetChessBoardPosHero(posID);
         if (heroID != 0)
