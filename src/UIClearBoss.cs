@@ -82,10 +82,11 @@ public class UIClearBoss : CUIWindow
             {
 
                 // Each frame adds frame time × (Damage + 1), cast to int, so the increment is
-                // Damage + 1 per second scaled by frame time, with fractions dropped each frame.
+                // Damage + 1 per second scaled by frame time, with fractions dropped each frame
+                // and never less than 1.
                 if (tempDamage < manager.ClearData.Damage)
                 {
-                    tempDamage += (int)(Time.deltaTime * (1 + manager.ClearData.Damage));
+                    tempDamage += Mathf.Max(1, (int)(Time.deltaTime * (1 + manager.ClearData.Damage)));
                     damageLabel.text = tempDamage.ToString();
                 }
                 else
