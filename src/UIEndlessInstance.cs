@@ -260,7 +260,7 @@ public class UIEndlessInstance : CUIWindow {
 				}, Singleton<MainPlayer>.Instance.endlessLevel);
 			}
 		}else if(_type == 1){
-			if(Singleton<MainPlayer>.Instance.endlessLevel + 1 > CommonData.Instance.mEndlessLevelTable.Count()){Singleton<MainPlayer>.Instance.endlessLevel += 1;}
+			if(Singleton<MainPlayer>.Instance.endlessLevel + 1 > CommonData.Instance.mEndlessLevelTable.Count()){Singleton<MainPlayer>.Instance.endlessLevel = CommonData.Instance.mEndlessLevelTable.Count();}
 				for (int i = 0; i < this.uislot.Count; i++)
 					{
 						this.uislot[i].setAction(false);
