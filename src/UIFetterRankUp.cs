@@ -91,16 +91,22 @@ public class UIFetterRankUp : CUIWindow
 		}
 
 		mFetterName = fetterName;
-		mfetterName.text = CommonData.Instance.GetColorString(CommonData.Instance.GetItemRankColorString(mfetter.Rank))  + mFetterName;
+		mfetterName.text = (mfetter != null ? CommonData.Instance.GetColorString(CommonData.Instance.GetItemRankColorString(mfetter.Rank)) : string.Empty)  + mFetterName;
 
 		mheroIcon.mainTexture = Resources.Load("Texture/Icon/" + CommonData.Instance.mHeroTable.GetValue<string>(fetterID, "HeroDataCardIconName", null), typeof(Texture)) as Texture;
 
 		mheroName.text = Localization.Get(CommonData.Instance.mHeroTable.GetValue<string>(fetterID, "HeroNameID", null));
 
 		h = Singleton<MainPlayer>.Instance.GetHeroByID(fetterID);
-		mheroFrame.spriteName = Hero.GetHeroStarTextureName(h.m_iStar);
-		// The rank label shows m_iRank minus one, so rank 1 is displayed as +0.
-		mheroRank.text = String.Format("+{0}", h.m_iRank -1);
+		if (h != null)
+		{
+			mheroFrame.spriteName = Hero.GetHeroStarTextureName(h.m_iStar);
+			// The rank label shows m_iRank minus one, so rank 1 is displayed as +0.
+			mheroRank.text = String.Format("+{0}", h.m_iRank -1);
+		}
+
+		if (mfetter == null)
+			return;
 
 		string fetterType = CommonData.Instance.mFetterEffect.GetValue<string>(mainID, fetterID, mfetter.Level, "FetterType", null);
 
