@@ -106,6 +106,7 @@ public class UIFormationPVPGiftDetail : CUIWindow
         Start_UI.SetActiveSafe(false);
         Open_UI.SetActiveSafe(false);
         Lock_UI.SetActiveSafe(false);
+        starttime = false;
 
         string iconName = string.Empty;
         // data.type picks both the icon and the gift-name row. Unknown types use the type-0 icon.
