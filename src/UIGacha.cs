@@ -1971,8 +1971,8 @@ public class UIGacha : CUIWindow
             Singleton<MainPlayer>.Instance.SetNormalGachaCountDown(Convert.ToInt32(checkdata["Time"]));
             Singleton<CUIManager>.Instance.UpdateHintUI(HintType.eGacha);
             Singleton<MainPlayer>.Instance.gachaFree = Convert.ToInt32(checkdata["Free"]);
-            // RefreshTimer only ever sets _normalfree, and this callback is where it is cleared.
-            // Timergo then recomputes it from the new countdown.
+            // RefreshTimer only ever sets _normalfree; it is cleared here after a free draw, and in
+            // CheckError when the server refuses one. Timergo then recomputes it from the new countdown.
             if (_normalfree)
             {
                 _normalfree = false;
@@ -2105,7 +2105,7 @@ public class UIGacha : CUIWindow
             Singleton<MainPlayer>.Instance.SetGemGachaCountDown(Convert.ToInt32(checkdata["Time"]));
             Singleton<CUIManager>.Instance.UpdateHintUI(HintType.eGacha);
             Singleton<MainPlayer>.Instance.gachaFree = Convert.ToInt32(checkdata["Free"]);
-            // As with _normalfree, the flag is cleared only after a free draw succeeds.
+            // As with _normalfree, the flag is cleared after a free draw succeeds or is refused.
             if (_gemfree)
             {
                 _gemfree = false;
@@ -2242,12 +2242,12 @@ public class UIGacha : CUIWindow
                 Singleton<MainPlayer>.Instance.fnUpdateUI();
 
             //Quest count 
-            Singleton<MainPlayer>.Instance.QuestAddRecord(7, 2, 10);//gem summon
-            Singleton<MainPlayer>.Instance.QuestAddRecord(7, 3, 10);
-            Singleton<MainPlayer>.Instance.QuestAddRecord(7, 15, 10);
-            Singleton<MainPlayer>.Instance.QuestAddRecord(33, 3, 10);
-            Singleton<MainPlayer>.Instance.QuestAddRecord(33, 2, 10);
-            Singleton<MainPlayer>.Instance.QuestAddRecord(33, 15, 10);
+            Singleton<MainPlayer>.Instance.QuestAddRecord(7, 2, 1);//gem summon
+            Singleton<MainPlayer>.Instance.QuestAddRecord(7, 3, 1);
+            Singleton<MainPlayer>.Instance.QuestAddRecord(7, 15, 1);
+            Singleton<MainPlayer>.Instance.QuestAddRecord(33, 3, 1);
+            Singleton<MainPlayer>.Instance.QuestAddRecord(33, 2, 1);
+            Singleton<MainPlayer>.Instance.QuestAddRecord(33, 15, 1);
             return;
         }, null);
     }
@@ -2277,10 +2277,12 @@ public class UIGacha : CUIWindow
         else if (Convert.ToString(titledata["State"]) == "FreeNormal Error")
         {
             Singleton<MainPlayer>.Instance.gachaFree = 5;
+            _normalfree = false;
             return false;
         }
         else if (Convert.ToString(titledata["State"]) == "FreeNormal TimeError")
         {
+            _normalfree = false;
             if (titledata.ContainsKey("Timer"))
             {
                 Singleton<MainPlayer>.Instance.SetNormalGachaCountDown(Convert.ToInt32(titledata["Timer"]));
@@ -2289,6 +2291,7 @@ public class UIGacha : CUIWindow
         }
         else if (Convert.ToString(titledata["State"]) == "FreeGem TimeError")
         {
+            _gemfree = false;
             if (titledata.ContainsKey("Timer"))
             {
                 Singleton<MainPlayer>.Instance.SetGemGachaCountDown(Convert.ToInt32(titledata["Timer"]));
