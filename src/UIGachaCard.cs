@@ -180,6 +180,7 @@ public class UIGachaCard : MonoBehaviour
         card_btn.onPress.Add(new EventDelegate(() =>
             {
                 opentip = true;
+                ShowTip();
             }));
         card_btn.onPressOut.Add(new EventDelegate(() =>
         {
