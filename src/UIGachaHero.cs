@@ -394,8 +394,8 @@ public class UIGachaHero : CUIWindow
 				}
 			}
 
-			// Ends early once nothing is active and nothing is left waiting.
-			if (activePS.Count == 0 && count == 0)
+			// With no clip to play, ends once nothing is active and nothing is left waiting.
+			if (state == null && activePS.Count == 0 && count == 0)
 				break;
 
 			yield return null;
