@@ -254,6 +254,8 @@ public class UIGifts : CUIWindow
     }
     void updatetimer()
     {
+        if (gift == null)
+            return;
         if (gift.NewGuide)
         {
             Times.text = gift.Amount.ToString();
@@ -323,7 +325,7 @@ public class UIGifts : CUIWindow
             BtnSprite.spriteName = open;
             BtnLabel.text = Localization.Get("UI160004");
             span = gift.EndTime - DateTime.Now;
-            if (span.Days > 1)
+            if (span.Days > 0)
             {
                 Times.text = span.Days.ToString() + Localization.Get("UI160008");
             }
@@ -348,7 +350,7 @@ public class UIGifts : CUIWindow
 
     protected override void OnDestroy()
     {
-        if (!gift.NewGuide)
+        if (gift != null && !gift.NewGuide)
         CommonData.Instance.RemoveWebTexture(m_Texture.mainTexture);
         base.OnDestroy();
     }
