@@ -439,7 +439,7 @@ public class UIGuildFree : CUIWindow
         _grid.maxIndex = 0;
 
         // The four fixed slots are enabled by list count. Only _guild4 is filled here, from entry
-        // 3, with index argument 4.
+        // 3, with index argument 3.
         if (_guildlist.Count() >= 1)
             _guild1.SetActiveSafe(true);
         if (_guildlist.Count() >= 2)
@@ -451,8 +451,8 @@ public class UIGuildFree : CUIWindow
             _guild4.SetActiveSafe(true);
             UIGuildList ctrl = _guild4.GetComponent<UIGuildList>();
             var tempdata = _guildlist[3] as Dictionary<string, object>;
-            // pic and btntext are shared with the item callback above. For a WhoCanJoin value
-            // other than 0 or 1, they keep whatever was last assigned.
+            // pic and btntext are shared with the item callback above. Any WhoCanJoin value
+            // other than 0 or 1 gets the same button as in the item callback.
             if (System.Convert.ToInt32(tempdata["WhoCanJoin"]) == 0)
             {
                 pic = "ID_button_p01";
@@ -463,6 +463,11 @@ public class UIGuildFree : CUIWindow
                 pic = "ID_button_p03b";
                 btntext = Localization.Get("UI20616");
             }
+            else
+            {
+                pic = "ID_button_p02";
+                btntext = Localization.Get("UI20638");
+            }
             ctrl.SetUI(System.Convert.ToString(tempdata["GuildName"])
            , System.Convert.ToString(tempdata["Post"])
            , System.Convert.ToInt32(tempdata["MemberCount"])
@@ -472,7 +477,7 @@ public class UIGuildFree : CUIWindow
            , System.Convert.ToInt32(tempdata["GuildID"])
            , pic
            , System.Convert.ToInt32(tempdata["State"])
-           , 4,System.Convert.ToString(tempdata["Rank"]));
+           , 3,System.Convert.ToString(tempdata["Rank"]));
 
             ctrl._close = delegate()
                 {
