@@ -57,7 +57,11 @@ public class UIGuildGiftAssignList : CUIWindow
 		{
 			list.Add(first);
 		}
-		list.AddRange(MiniJSON.Json.Deserialize(line) as List<object>);
+		List<object> lineEntries = MiniJSON.Json.Deserialize(line) as List<object>;
+		if (lineEntries != null)
+		{
+			list.AddRange(lineEntries);
+		}
 		// Fills listtop and listbottom, and removes the queued members' entries from the caller's
 		// datalist as a side effect.
 		this.gettwolist(datalist, list, levelID);
@@ -117,7 +121,7 @@ public class UIGuildGiftAssignList : CUIWindow
 		for (int k = 0; k < datalist.Count; k++)
 		{
 			Dictionary<string, object> dictionary3 = datalist[k] as Dictionary<string, object>;
-			if (!linelist.Contains(Convert.ToInt32(dictionary3["AccountID"])))
+			if (!linelist.Exists((object id) => Convert.ToInt64(id) == Convert.ToInt64(dictionary3["AccountID"])))
 			{
 				this.listbottom.Add(dictionary3);
 			}
