@@ -277,6 +277,17 @@ public class UIGuildGiftDetail : CUIWindow
 							this._rank.gameObject.SetActiveSafe(true);
 							this._notRequest_Btn.gameObject.SetActive(false);
 							this._newlist = (list3[1] as Dictionary<string, object>);
+							this.linelist.Clear();
+							if (Convert.ToInt32(this._newlist["FirstLine"]) != 0)
+							{
+								this.linelist.Add(Convert.ToInt32(this._newlist["FirstLine"]));
+							}
+							List<object> list4 = (MiniJSON.Json.Deserialize(Convert.ToString(this._newlist["Line"])) as List<object>) ?? new List<object>();
+							for (int j = 0; j < list4.Count; j++)
+							{
+								this.linelist.Add(Convert.ToInt32(list4[j]));
+							}
+							this._rank.text = Localization.Get("UI20770").Replace("%number", Convert.ToString(this.linelist.FindIndex(x => Convert.ToInt32(x) == Singleton<MainPlayer>.Instance.AccountID) + 1));
 							this._oncancel();
 							// Rows are rebuilt from linelist as it stands, with the same index
 							// mapping as SetWarp, but the scroll view's enabled state is left
