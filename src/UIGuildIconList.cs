@@ -91,7 +91,7 @@ public class UIGuildIconList : CUIWindow
 
 		// UIWrapContent gives rows 0, -1, -2 and so on going down. Mathf.Abs(index * 5) turns
 		// these into first-icon positions 0, 5, 10.
-		_grid.minIndex = -listCount/5 + 1;
+		_grid.minIndex = -((listCount + 4)/5) + 1;
 		_grid.maxIndex = 0;
 		
 		_grid.onInitializeItem = delegate(GameObject go, int Wrap, int index) {
@@ -225,7 +225,7 @@ public class UIGuildIconList : CUIWindow
 			}
 		}
 		
-		_grid.minIndex = -listCount/5 + 1;
+		_grid.minIndex = -((listCount + 4)/5) + 1;
 		_grid.maxIndex = 0;
 		
 		_grid.onInitializeItem = delegate(GameObject go, int Wrap, int index) {
