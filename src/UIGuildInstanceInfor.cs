@@ -220,7 +220,7 @@ public class UIGuildInstanceInfor : CUIWindow
                 {
                     dictionaryLimit.Add((LevelLimitType)CommonData.Instance.mLevelTable.GetValue<int>(_levelid, "LevellimitType_01", 0), CommonData.Instance.mLevelTable.GetValue<int>(_levelid, "LevellimitSet_01", 0));
                 }
-                if (CommonData.Instance.mGuildLevelTable.GetValue<int>(_levelid, "LevellimitType_02", 0) > 0)
+                if (CommonData.Instance.mLevelTable.GetValue<int>(_levelid, "LevellimitType_02", 0) > 0)
                 {
                     dictionaryLimit.Add((LevelLimitType)CommonData.Instance.mLevelTable.GetValue<int>(_levelid, "LevellimitType_02", 0), CommonData.Instance.mLevelTable.GetValue<int>(_levelid, "LevellimitSet_02", 0));
                 }
