@@ -209,9 +209,9 @@ public class UIGuildList : MonoBehaviour
 					Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI20692").Replace("%time" , 
 					            Convert.ToString(newstring)));
 				}
-				
-				return false;
 			}
+
+			return false;
 		}
 		else if(state == "Guild Not Have")
 		{
