@@ -767,7 +767,8 @@ public class UIGuildManager : CUIWindow {
 
 
         _manager_Kick_Btn.onClick.Clear();
-
+        _manager_Kick_Btn.gameObject.SetActiveSafe(true);
+        _manager_Creater_Btn.gameObject.SetActiveSafe(true);
 
 
         // Only state 0 may transfer, promote or demote. For anyone else these three buttons are
@@ -883,9 +884,15 @@ public class UIGuildManager : CUIWindow {
                             temp.state = 0;
                             _manager_memberdata[num] = temp;
 
-                            // This relies on the current leader being at index 0, where SortMember
-                            // places state 0. The old leader becomes state 2.
-                            _manager_memberdata[0].state = 2;
+                            // Any other member still holding state 0 is the old leader, who
+                            // becomes state 2.
+                            for (int i = 0; i < _manager_memberdata.Count; i++)
+                            {
+                                if (i != num && Convert.ToInt32(_manager_memberdata[i].state) == 0)
+                                {
+                                    _manager_memberdata[i].state = 2;
+                                }
+                            }
 
                             Singleton<MainPlayer>.Instance.GuildInformation.ChangePower(temp.account, 2, 0);
 
