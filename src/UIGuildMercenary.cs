@@ -167,6 +167,10 @@ public class UIGuildMercenary : CUIWindow {
 		{
 			_guildmerceny_ScrollView.enabled = false;
 		}
+		else
+		{
+			_guildmerceny_ScrollView.enabled = true;
+		}
 		
 		// Rows are indexed 0 downward. With 7 entries, minIndex is -2 and rows 0, -1 and -2 start
 		// at list indexes 0, 3 and 6.
