@@ -208,11 +208,11 @@ public class UIGuildnewInstance : CUIWindow
 
 						if (Convert.ToInt32(info["Open"]) == 0)
 						{
-							res.SettingUI(state, DateTime.MinValue, 0, Convert.ToInt32(info["InstanceID"]), Convert.ToInt32(tempdict["Limit"]));
+							res.SettingUI(state, DateTime.MinValue, 0, Convert.ToInt32(info["InstanceID"]), Convert.ToInt32(info["Limit"]));
 						}
 						else
 						{
-							res.SettingUI(state, Convert.ToInt64(tempres["StartTime"]).TimeStampToLocalTime(), Convert.ToInt32(tempres["InstancePoint"]), Convert.ToInt32(tempres["InstanceID"]), Convert.ToInt32(tempdict["Limit"]));
+							res.SettingUI(state, Convert.ToInt64(tempres["StartTime"]).TimeStampToLocalTime(), Convert.ToInt32(tempres["InstancePoint"]), Convert.ToInt32(tempres["InstanceID"]), Convert.ToInt32(info["Limit"]));
 						}
 
 					}
