@@ -43,6 +43,7 @@ public class UIHeroItem : MonoBehaviour
     public CUIHint Hint;
 
     EventDelegate OnEquip;
+    EventDelegate OnRowClick;
     #endregion
 
     // 设置
@@ -73,6 +74,9 @@ public class UIHeroItem : MonoBehaviour
 
         ItemIcon.SetEquipment(thisItem, hero.m_iLevel, click);
         UIButton btn = GetComponent<UIButton>();
+        if (OnRowClick != null)
+            btn.onClick.Remove(OnRowClick);
+        OnRowClick = click;
         btn.onClick.Add(click);
         // 物品名
         ItemName.text = thisItem.ColorName;
@@ -153,7 +157,9 @@ public class UIHeroItem : MonoBehaviour
             Equiped.gameObject.SetActiveSafe(false);
             foreach (var label in EquipLevelLower)
                 label.gameObject.SetActiveSafe(false);
-            EquipButton.onClick.Add(new EventDelegate(() =>
+            if (OnEquip != null)
+                EquipButton.onClick.Remove(OnEquip);
+            OnEquip = new EventDelegate(() =>
             {
                 GameObject window = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/BackPack/UIItemOnDetail", true);
                 if (window != null)
@@ -161,7 +167,8 @@ public class UIHeroItem : MonoBehaviour
                     UIItemOnDetail detail = window.GetComponent<UIItemOnDetail>();
                     detail.SetMainItem(thisItem);
                 }
-            }));
+            });
+            EquipButton.onClick.Add(OnEquip);
         }
         else if (state == State.Equiped)  // 已装备
         {
