@@ -357,6 +357,7 @@ public class UIHeroSkinSlot : MonoBehaviour {
         // A missing table value reads as 0 for both the VIP limit and the cost.
         _limitvip = CommonData.Instance.mHeroWingAttribute.GetValue<int>(_wingID, "WingVIPLimit", 0);
         _cost = CommonData.Instance.mHeroWingAttribute.GetValue<int>(_wingID, "Cost", 0);
+        conditionfinish = false;
         _cancelwing.gameObject.SetActiveSafe(false);
         _title_name.gameObject.SetActiveSafe(true);
         if(Singleton<MainPlayer>.Instance == null) {
