@@ -89,7 +89,7 @@ public class UIItemOnCombine : CUIWindow
             return;
         }
 
-        if (_item.Amount >= Need_Amount)
+        if (_item.CombineMaterial.Count > 0 && _item.Amount >= Need_Amount)
         {
             Label_Error.gameObject.SetActiveSafe(false);
             // ShowSuccess runs as soon as CombineItem returns.
