@@ -432,7 +432,7 @@ public class UILevelInfo : CUIWindow
                 uiManager.ShowMessage("", "", result.jsonValue.Get<string>("msg"));
                 return;
             }
-            if (result.jsonValue.Get<int>("errorcode") == (int)WebServiceErrorCode.NET_ERRCODE_NOT_ENOUGH_GEM)
+            if (result.jsonValue.Get<int>("errorcode") > 0)
             {
                 uiManager.ShowMessage("", "", result.jsonValue.Get<string>("msg"));
                 return;
