@@ -78,7 +78,7 @@ public class UILimitGift : CUIWindow
 
                 }
             }
-            else
+            if (Singleton<MainPlayer>.Instance.PlayerLevelGiftData.LevelGiftRecord[id].Price_Real == 0f)
             {
                 Debug.Log("can't find product" + pair.Value.ID);
                 if (isQuerryed == false)
@@ -214,6 +214,11 @@ public class UILimitGift : CUIWindow
         {
             scrollview.enabled = false;
             (WrapContent).enabled = false;
+        }
+        else
+        {
+            scrollview.enabled = true;
+            (WrapContent).enabled = true;
         }
         // The wrap content reuses blocks. Slots whose index is outside the list are hidden so that
         // stale content from an earlier use does not show.
