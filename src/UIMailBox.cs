@@ -148,6 +148,8 @@ public class UIMailBox : CUIWindow
         {
             if (result.jsonValue.Get<int>("errorcode") > 0)
             {
+                maillist.Clear();
+                ids.Clear();
                 CUIManager.Instance.ShowMessage(string.Empty, string.Empty, result.jsonValue.Get<string>("msg"), null);
             }
             else
