@@ -125,6 +125,7 @@ public class UIMelting : CUIWindow {
                 CUIWebService.CheckConnect(() => {
                     Singleton<NewGuide>.Instance.LockAll();
                     Connecting = true;
+                    m_MeltingResultDict = null;
                     // The request and the three-second effect run side by side. OnEnd finishes
                     // only once both flags are false, so the work happens after whichever ends
                     // last.
@@ -184,9 +185,9 @@ public class UIMelting : CUIWindow {
                         connect = false;
                         OnEnd();
                     }, () => {
-                        // On timeout only the flag is cleared. The reconnect prompt in
-                        // SendMeltingItem may resend with these same callbacks.
-                        connect = false;
+                        // On timeout the flag stays set, so OnEnd waits for a reply. The reconnect
+                        // prompt in SendMeltingItem may resend with these same callbacks.
+                        connect = true;
                     });
 
                     StartCoroutine(ShowSFX(() => {
