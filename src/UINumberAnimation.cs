@@ -38,6 +38,7 @@ public class UINumberAnimation : MonoBehaviour {
     /// play.
     /// </summary>
     public void Skip(int end) {
+        m_EndNumber = end;
         m_fTimeStamp = m_Duration;
         m_uiLabel = gameObject.GetComponent<UILabel>();
         m_uiLabel.text = end.ToString();
