@@ -295,13 +295,14 @@ public class UIPVP : CUIWindow
     public void resetOpponent()
     {
         // The collider is turned off so the button cannot send a second request while one is
-        // pending. It is turned back on only in the success branch.
+        // pending. It is turned back on once the request completes.
         this.ResetBtn.collider.enabled = false;
         CUIWebService.RequestWithConnectUI("arena/getopponent", string.Empty, true, true, (Action<WebService.CWebServiceResult>)(result =>
         {
             if (result.jsonValue.Get<int>("errorcode") > 0)
             {
                 Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, result.jsonValue.Get<string>("msg"));
+                this.ResetBtn.collider.enabled = true;
             }
             else
             {
@@ -309,7 +310,7 @@ public class UIPVP : CUIWindow
                 this.setOpponentData(data);
                 this.ResetBtn.collider.enabled = true;
             }
-        }), (Action<int>)null, new object[0]);
+        }), (Action<int>)(code => this.ResetBtn.collider.enabled = true), new object[0]);
     }
 
     /// <summary>
@@ -488,6 +489,7 @@ public class UIPVP : CUIWindow
                         {
                             ++Singleton<MainPlayer>.Instance.pvpResetCDCount;
                             Singleton<MainPlayer>.Instance.ChangeGem(0, Convert.ToUInt32(this.buyResetCDCost));
+                            this.buyResetCDCost = Convert.ToInt16(this.resetCDCostlist[Math.Min(Singleton<MainPlayer>.Instance.pvpResetCDCount, this.resetCDCostlist.Count - 1)]);
                             Singleton<MainPlayer>.Instance.fnUpdateUI();
                             // Ends the cooldown locally and stores the current time under a
                             // per-player key.
@@ -544,6 +546,7 @@ public class UIPVP : CUIWindow
                             // count again.
                             Singleton<MainPlayer>.Instance.PVPCount = 0;
                             Singleton<MainPlayer>.Instance.ChangeGem(0, Convert.ToUInt32(this.buyTimesCost));
+                            this.buyTimesCost = Convert.ToInt16(this.buyTimesCostlist[Math.Min(Singleton<MainPlayer>.Instance.pvpResetCount, this.buyTimesCostlist.Count - 1)]);
                             Singleton<MainPlayer>.Instance.fnUpdateUI();
                             this.setCdTime(0);
                             this.setTimes();
