@@ -66,7 +66,7 @@ public class UIPVPLog : CUIWindow
                 Dictionary<string, object> dictionary = obj as Dictionary<string, object>;
                 DateTime result = new DateTime();
                 GLib.GUtTime.CTimeToLocalTime(Convert.ToInt64(dictionary["time"]), ref result);
-                TimeSpan timeSpan = DateTime.UtcNow - result;
+                TimeSpan timeSpan = DateTime.Now - result;
                 string text = string.Empty;
                 // Only the largest whole unit is shown, e.g. 1 day 5 hours shows as 1 day.
                 if (timeSpan.Days >= 1)
