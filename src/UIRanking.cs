@@ -231,7 +231,7 @@ public class UIRanking : CUIWindow
 			subclick = 0;
 		// Any sub row after the first needs its list cached already, otherwise the click does
 		// nothing.
-		if(subclick > 0 && MainPlayer.Instance.RankList.TryGetValue(InButton[subclick].mFunctionName, out _RankList) == false)
+		if(subclick > 0 && MainPlayer.Instance.RankList.ContainsKey(InButton[subclick].mFunctionName) == false)
 			return;
 		if(!issame)
 		{
@@ -361,11 +361,13 @@ public class UIRanking : CUIWindow
 			UI2.transform.localPosition = new Vector3(1000,0);
 		}
 		// When the list is not cached, a request is sent and nothing is drawn now.
-		if(MainPlayer.Instance.RankList.TryGetValue(functionname , out _RankList) == false)
+		Dictionary<int, RankBlock> cachedList;
+		if(MainPlayer.Instance.RankList.TryGetValue(functionname , out cachedList) == false)
 		{
-			MainPlayer.Instance.GetRanking(OutClickBtnNum, isCareCache:true, showBlockScreen:true);
+			MainPlayer.Instance.GetRanking(OutClickBtnNum + 1, isCareCache:true, showBlockScreen:true);
 			return;
 		}
+		_RankList = cachedList;
 
 		// These categories show no hint line.
 		if(nowfunctionname.Equals ("aramday") == true
@@ -522,8 +524,10 @@ public class UIRanking : CUIWindow
 	/// </summary>
 	void MakeRightBroad2(string functionname = "herotop1")
 	{
-		if(MainPlayer.Instance.RankList.TryGetValue(functionname , out _RankList) == false)
+		Dictionary<int, RankBlock> cachedList;
+		if(MainPlayer.Instance.RankList.TryGetValue(functionname , out cachedList) == false)
 			return;
+		_RankList = cachedList;
 		int loadindex = 0;
 		foreach(var child in Blocks2)
 		{
