@@ -63,12 +63,16 @@ public class UIRankingOnDetail : CUIWindow
 		L_Ranking.transform.localPosition = new Vector3(L_Rank.transform.localPosition.x + L_Rank.width , L_Rank.transform.localPosition.y);
 	}
 	/// <summary>
-	/// Slots are only switched on here, never off. A null hero leaves its slot as it was.
+	/// All slots are switched off first. A null hero leaves its slot hidden.
 	/// </summary>
 	public void SetHero(Hero _hero1 , Hero _hero2 , Hero _hero3)
 	{
 		
 		_HeroData = new List<Hero>();
+		foreach(UIHeroIcon _icon in _HeroList)
+		{
+			_icon.gameObject.SetActive(false);
+		}
 		if(_hero1 != null)
 		{
 			_hero1.RefreshPower();
