@@ -87,7 +87,7 @@ public class UIRelicEquipR : MonoBehaviour
 					UIButton component2 = component.Relics[i].GetComponent<UIButton>();
 					if (component2 != null)
 					{
-						component2.onClick.Add(new EventDelegate(new EventDelegate.Callback(this.onClick)));
+						EventDelegate.Add(component2.onClick, new EventDelegate.Callback(this.onClick));
 					}
 				}
 				else

@@ -39,11 +39,17 @@ public class EventDelegate
         }
     }
 
+    // A callback already in the list is not added again; its delegate is given back.
     public static EventDelegate Add(List<EventDelegate> list, Callback callback)
     {
         if (list == null)
         {
             return null;
+        }
+        EventDelegate found = list.Find(d => d != null && d.m_Callback == callback);
+        if (found != null)
+        {
+            return found;
         }
         EventDelegate del = new EventDelegate(callback);
         list.Add(del);
