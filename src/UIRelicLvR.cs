@@ -267,6 +267,7 @@ public class UIRelicLvR : MonoBehaviour
                 StartCoroutine(waitAni(0f, delegate()
                 {
                     Init(m_relic);
+                    isAni = false;
                     m_UIRelic.Refresh();
                 }));
             }, delegate() {
@@ -322,7 +323,10 @@ public class UIRelicLvR : MonoBehaviour
                 else
                 {
                     if (i < slotList.Count)
+                    {
+                        slotList[i].gameObject.SetActiveSafe(true);
                         slotList[i].SetItem(itemlist[i]);
+                    }
                     else
                     {
                         ItemSlot newslot = NGUITools.AddChild<ItemSlot>(MatGrid.gameObject, itemslotPrefab as GameObject);
