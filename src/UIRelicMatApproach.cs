@@ -66,6 +66,7 @@ public class UIRelicMatApproach : CUIWindow
             {
                 if(i < slotList.Count)
                 {
+                    slotList[i].gameObject.SetActiveSafe(true);
                     slotList[i].SetItem(itemlist[i]);
                 }
                 else
