@@ -490,6 +490,10 @@ public class UIRelicOnRune : CUIWindow
 		{
 			scrollviewer.enabled = false;
 		}
+		else
+		{
+			scrollviewer.enabled = true;
+		}
 		WrapContent.onInitializeItem = delegate(GameObject go, int Wrap, int index)
 		{
 			RelicWrapSlot component = go.GetComponent<RelicWrapSlot>();
