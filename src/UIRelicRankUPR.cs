@@ -186,6 +186,14 @@ public class UIRelicRankUPR : MonoBehaviour
                     }
                     upCost.text += itemlist[i].Amount;
                     isMoney = true;
+                    if (i >= slotList.Count)
+                    {
+                        // A hidden slot keeps slot indices aligned with list indices.
+                        ItemSlot pad = NGUITools.AddChild<ItemSlot>(MatGrid.gameObject, prefab as GameObject);
+                        pad.gameObject.transform.localScale = new Vector3(0.7f, 0.7f);
+                        slotList.Add(pad);
+                    }
+                    slotList[i].gameObject.SetActiveSafe(false);
                     continue;
                 }
                 if (i < slotList.Count)
