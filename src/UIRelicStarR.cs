@@ -326,6 +326,17 @@ public class UIRelicStarR : MonoBehaviour
                     }
                     BreakCost.text += itemlist[i].Amount;
                     isMoney = true;
+                    if (i < slotList.Count)
+                    {
+                        slotList[i].gameObject.SetActiveSafe(false);
+                    }
+                    else
+                    {
+                        ItemSlot moneySlot = NGUITools.AddChild<ItemSlot>(MatGrid.gameObject, prefab as GameObject);
+                        moneySlot.gameObject.transform.localScale = new Vector3(0.7f, 0.7f);
+                        moneySlot.gameObject.SetActiveSafe(false);
+                        slotList.Add(moneySlot);
+                    }
                     continue;
                 }
                 if (i < slotList.Count)
