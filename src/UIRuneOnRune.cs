@@ -201,9 +201,9 @@ public class UIRuneOnRune : CUIWindow
         int count = _tempRune.Count;
 
         WrapContent.minIndex = 0;
-        // Rows run from 0 down to a negative index. Integer division drops a partial last row: 6
-        // entries give 6/4 = 1, so maxIndex is 0 and only one row of four is reachable.
-        WrapContent.maxIndex = System.Convert.ToInt32(-1 * (count / 4 - 1));
+        // Rows run from 0 down to a negative index. The row count rounds up so a partial last row
+        // stays reachable: 6 entries give 2 rows, so maxIndex is -1.
+        WrapContent.maxIndex = System.Convert.ToInt32(-1 * ((count + 3) / 4 - 1));
         WrapContent.onInitializeItem = delegate(GameObject go, int Wrap, int index)
         {
 
