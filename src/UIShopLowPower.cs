@@ -405,7 +405,7 @@ public class UIShopLowPower : CUIWindow {
 			Ani_coin.gameObject.SetActiveSafe(false);
 			// A spin needs either enough coins for the next prize or a free spin left whose
 			// cooldown has run out. Otherwise the coin purchase flow opens.
-			if(Singleton<MainPlayer>.Instance.BlackCoin >= costs[giveItemNum] || (Singleton<MainPlayer>.Instance.blackshipFree < int.Parse(CommonData.Instance.GetSetting("BlackShipNormalFree")) && Singleton<MainPlayer>.Instance.BlackshipCountDown() <= 0))
+			if(Singleton<MainPlayer>.Instance.BlackCoin >= costs[Math.Min(giveItemNum, costs.Count-1)] || (Singleton<MainPlayer>.Instance.blackshipFree < int.Parse(CommonData.Instance.GetSetting("BlackShipNormalFree")) && Singleton<MainPlayer>.Instance.BlackshipCountDown() <= 0))
 			{
 				checkItem(StartBtnClick);
 			}
@@ -984,6 +984,7 @@ public class UIShopLowPower : CUIWindow {
 			if(!result.jsonValue.Get<bool>("bResult"))
 			{
 				Singleton<MainPlayer>.Instance.GetBlackShop(string.Empty,refreshblackshop);
+				setbuttom(true);
 			}else
 			{
 				if(fn != null) fn();
@@ -1032,7 +1033,7 @@ public class UIShopLowPower : CUIWindow {
 			{
 				// BlackCoin is unsigned, so this subtraction relies on the coin check made before
 				// the spin.
-				Singleton<MainPlayer>.Instance.BlackCoin -= (uint)(costs[giveItemNum]);
+				Singleton<MainPlayer>.Instance.BlackCoin -= (uint)(costs[Math.Min(giveItemNum, costs.Count-1)]);
 				m_LbNowMoney.text = Singleton<MainPlayer>.Instance.BlackCoin.ToString();
 			}
 		});
