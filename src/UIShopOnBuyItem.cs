@@ -308,9 +308,9 @@ public class UIShopOnBuyItem : CUIWindow
             BuyItem();
         else
         {
-            // Only a code of at most three characters is parsed as a currency number for the
+            // Only a code of at most two characters is parsed as a currency number for the
             // no-money dialog. Longer codes get no dialog.
-            if (MoneyType.Length <= 3)
+            if (MoneyType.Length <= 2)
                 Singleton<CUIManager>.Instance.ShowNoMoneyDialog(null, int.Parse(MoneyType)); 
         }
     }
