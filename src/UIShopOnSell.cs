@@ -142,12 +142,20 @@ public class UIShopOnSell : CUIWindow
 
         CUIWebService.RequestWithConnectUI("shop/sellallonsell", Json.Serialize(args), true, true, (result) =>
         {
-            // On reply, removes the listed items and adds the summed price to coins locally.
-            foreach (Item each in SellItem)
+            // On reply, removes every OnSell item and adds their summed price to coins locally.
+            List<Item> sold = new List<Item>();
+            foreach (Item each in Singleton<MainPlayer>.Instance.GetItemLists())
             {
+                if (each.Type == ItemType.OnSell)
+                    sold.Add(each);
+            }
+            int earned = 0;
+            foreach (Item each in sold)
+            {
+                earned += (each.Price * each.Amount);
                 Singleton<MainPlayer>.Instance.DeleteItem(each.ID, each.Amount, false);
             }
-            Singleton<MainPlayer>.Instance.Coin = Singleton<MainPlayer>.Instance.Coin + (uint)price;
+            Singleton<MainPlayer>.Instance.Coin = Singleton<MainPlayer>.Instance.Coin + (uint)earned;
             Singleton<MainPlayer>.Instance.fnUpdateUI();
             OnUndo();
         });
