@@ -16,7 +16,7 @@ namespace Web
 
             Http.Create();
             string requestID = Guid.NewGuid().ToString();
-            requestList.Add( requestID, this );
+            lock( requestList ) { requestList.Add( requestID, this ); }
             string _async = async ? "true" : "false";
 
             string jsCode = @"
@@ -36,8 +36,8 @@ namespace Web
             jsCode = string.Format( jsCode, Json.Serialize( url ), method, Json.Serialize( headers ), Json.Serialize( data ), _async, timeout, requestID );
 
             Timeout( ( object state ) => {
+                lock( requestList ) { if( !requestList.Remove( requestID ) ) return; }
                 OnResponse( "Timeout" );
-                requestList.Remove( requestID );
             } );
 
             Application.ExternalEval( jsCode );
@@ -47,10 +47,17 @@ namespace Web
         {
             var jsonValue = new CJsonValue( msg );
             string requestId = jsonValue.Get< string >( "requestID" );
-            if( requestList.ContainsKey( requestId ) )
+            BrowserHttp request = null;
+            lock( requestList )
             {
-                requestList[requestId].OnResponse( jsonValue );
-                requestList.Remove( requestId );
+                if( requestList.TryGetValue( requestId, out request ) )
+                {
+                    requestList.Remove( requestId );
+                }
+            }
+            if( request != null )
+            {
+                request.OnResponse( jsonValue );
             }
         }
 
