@@ -28,17 +28,19 @@ namespace Web
                     else if( obj.Value is byte[] ) form.AddBinaryData( obj.Key, obj.Value as byte[] );
                 }
 
-                www = new WWW( url, form.data, new Hashtable( headers ) );
+                var requestHeaders = new Hashtable( headers );
+                foreach( var key in form.headers.Keys ) requestHeaders[ key ] = form.headers[ key ];
+                www = new WWW( url, form.data, requestHeaders );
             }
             else
             {
                 if( data.Count > 0 )
                 {
                     string queryString = Utils.BuildQueryString( data );
-                    url = url + "?" + queryString;
+                    url = url + ( url.Contains( "?" ) ? "&" : "?" ) + queryString;
                 }
 
-                www = new WWW( url );
+                www = new WWW( url, null, new Hashtable( headers ) );
             }
 
             Timeout( ( object state ) =>{

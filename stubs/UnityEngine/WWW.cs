@@ -29,10 +29,10 @@ namespace UnityEngine
         {
         }
 
-        // A POST of the bytes, with the given request headers (x-www-form-urlencoded unless they name a Content-Type).
+        // A POST of the bytes (a GET when there are none), with the given request headers (x-www-form-urlencoded unless they name a Content-Type).
         public WWW(string url, byte[] postData, Hashtable headers)
         {
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
+            HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
             ByteArrayContent content = new ByteArrayContent(postData ?? new byte[0]);
             string contentType = "application/x-www-form-urlencoded";
             foreach (DictionaryEntry entry in headers)
@@ -49,7 +49,10 @@ namespace UnityEngine
                 }
             }
             content.Headers.TryAddWithoutValidation("Content-Type", contentType);
-            request.Content = content;
+            if (postData != null)
+            {
+                request.Content = content;
+            }
             m_task = Send(request);
         }
 
