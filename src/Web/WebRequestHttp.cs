@@ -88,18 +88,26 @@ namespace Web
 				if( @async )
 				{
 					Timeout( delegate(object state) {
+						// Aborting makes the pending request end with a WebException, which
+						// completes through OnResponse.
 						request.Abort();
-						request = null;
-						throw new System.TimeoutException( "Web request timed out" );
 					} );
 					if( isPost )
 					{
 						// The POST body is written and its stream closed before the response is
 						// requested.
 						request.BeginGetRequestStream(delegate(IAsyncResult strmResult) {
-							using( Stream stream = request.EndGetRequestStream(strmResult) )
+							try
 							{
-								stream.Write( byteArray, 0, byteArray.Length );
+								using( Stream stream = request.EndGetRequestStream(strmResult) )
+								{
+									stream.Write( byteArray, 0, byteArray.Length );
+								}
+							}
+							catch( Exception ex )
+							{
+								OnResponse( ex );
+								return;
 							}
 							request.BeginGetResponse(delegate(IAsyncResult result){
 								OnResponse( request, result );
@@ -174,6 +182,10 @@ namespace Web
 					if( ex.Status == WebExceptionStatus.ProtocolError )
 					{
 						response = ex.Response as HttpWebResponse;
+					}
+					else
+					{
+						this.exception = ex;
 					}
 					this.message = ex.Message;
 				}
