@@ -169,10 +169,13 @@ namespace WebService
                 string sVersionRequired = result.jsonValue.Get< string >( "VersionRequired" );
                 if( !string.IsNullOrEmpty( sVersionRequired ) )
                 {
-                    evtType = eEvent.VersionRequired;
                     m_versionRequired = new Version( sVersionRequired );
-                    if( isNewVersionRequired && eventHandler != null )
-                        eventHandler( eEvent.VersionRequired, url, result.jsonValue.Get< string >( "UpdateUrl", string.Empty ) );
+                    if( isNewVersionRequired )
+                    {
+                        evtType = eEvent.VersionRequired;
+                        if( eventHandler != null )
+                            eventHandler( eEvent.VersionRequired, url, result.jsonValue.Get< string >( "UpdateUrl", string.Empty ) );
+                    }
                 }
             }
             catch( Exception e )

@@ -51,7 +51,9 @@ public class WebServiceTests
             Assert.Equal("1.0.10", CWebService.versionRequired);
             Respond("{\"VersionRequired\":\"not a version\"}", answers.Add);
 
-            Assert.Single(answers);
+            // A required version that is not newer, or no version at all, still answers the caller.
+            Assert.Equal(new[] { "{\"error\":0}", "{\"VersionRequired\":\"1.0.0\"}", "{\"VersionRequired\":\"not a version\"}" },
+                answers.ConvertAll(a => a.jsonValue.ToString()));
             Assert.Equal(new[] { "AuthFail game/player AuthFail", "VersionRequired game/player http://store/" }, events);
         }
         finally
