@@ -84,10 +84,10 @@ public class WebServiceTest : MonoBehaviour
 			{ "password", string.Empty }
 		};
 		CWebService.Request( url, post, System.Guid.NewGuid().ToString(), delegate(CWebServiceResult result){
-			// A negative account_id counts as failure, and the login is retried every 3 seconds.
+			// A missing, zero or negative account_id counts as failure, and the login is retried every 3 seconds.
 			// Cancel is checked only when a reply arrives, so a retry already waiting still sends
 			// once more.
-			if( (accountID = result.jsonValue.Get<int>("account_id")) >= 0 )
+			if( (accountID = result.jsonValue.Get<int>("account_id")) > 0 )
 			{
 				isLoggedIn = true;
 			}
