@@ -142,8 +142,8 @@ public class WorldBossManager
             Dictionary<string, object> jsonDic = result.jsonValue.GetMap();
 
             // Assumes BossData was already loaded by GetWorldBoss; the value goes through
-            // Convert.ToInt32, so it must fit in an int.
-            BossData.BossHP = jsonDic.ContainsKey("BossHP") ? Convert.ToInt32(jsonDic["BossHP"]) : 0;
+            // Convert.ToInt64, so it must fit in a long.
+            BossData.BossHP = jsonDic.ContainsKey("BossHP") ? Convert.ToInt64(jsonDic["BossHP"]) : 0;
 
             // Resets the per-battle damage accumulator before the battle scene starts.
             Singleton<MainPlayer>.Instance.worldBossManager.PlayerDamage = 0;
