@@ -32,6 +32,35 @@ public class ArenaTests
     }
 
     [Fact]
+    public void A_challenge_that_the_server_refuses_shows_its_message_and_leaves_the_count_as_it_was()
+    {
+        string folder = HostRun.ServerCopy();
+        try
+        {
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "replies", "game", "arena", "enterpvp.json"),
+                "{\"errorcode\": 1, \"msg\": \"Rook is in another fight.\"}");
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                int count = Singleton<MainPlayer>.Instance.PVPCount;
+                run.Tap("MenuPanel/PVP");
+                HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+                run.Tap("OpponentList0/StartBtn");
+                run.Tap("HeroGrid/Hero10101/m_Button");
+                run.Tap("FightButton");
+                HostRun.RunUntil(() => run.Screen().Contains("Rook is in another fight."));
+                HostRun.Frames(30);
+                Assert.Null(GameObject.Find("LobbyUILoading0" + LobbyMain.PVPLoadIng));
+                Assert.Equal(count, Singleton<MainPlayer>.Instance.PVPCount);
+                Assert.Equal("LobbyScene3D", Application.loadedLevelName);
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void A_lost_fight_in_the_log_offers_revenge_and_its_card_the_revenge_fight()
     {
         using (HostRun run = HostRun.InLobby())
