@@ -168,6 +168,9 @@ public class StageTests
             Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
             Assert.Equal((gem + 50).ToString(), UILobby.Instance.Gem.text);
             Assert.Equal(2, Singleton<MainPlayer>.Instance.MailList.Count);
+
+            // A mail's tags are each read up to their own '>', whatever tag comes before them.
+            Assert.Equal("Rook thanks the Knight.", Singleton<CUIManager>.Instance.ParseUIContentTag("<#Rook>%playername thanks the <$HERO10101>."));
         }
     }
 
