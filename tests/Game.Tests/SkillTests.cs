@@ -58,9 +58,12 @@ public class SkillTests
         Assert.Empty(next.m_Buffs);
         Assert.Equal(0f, next.GetComponent<CharacterAttribute>().m_bonusFloatAttr.GetValue(Game.CharFloatAttr.AttrType.AtkSpeed), 3);
 
-        // A debuff goes with the debuffs and binds as its flag says; a special buff waits for its
-        // skill; an attack's effect is no buff.
-        influence.AddBuff(null, Effect(200, (int)Game.BuffFlag.FREEZE, 1));
+        // A debuff goes with the debuffs and binds as its flag says, still when it stacks; a
+        // special buff waits for its skill; an attack's effect is no buff.
+        FightEffect freeze = Effect(200, (int)Game.BuffFlag.FREEZE, 2);
+        influence.AddBuff(null, freeze);
+        Assert.True(influence.GetDebuffLimit(Game.DeBuff.ELimitType.Move));
+        influence.AddBuff(null, freeze);
         Assert.True(influence.GetDebuffLimit(Game.DeBuff.ELimitType.Move));
         influence.PassiveAddBuff(Effect(300, (int)Game.BuffFlag.SUMMON, 1));
         influence.PassiveAddBuff(Effect(1, 0, 1));
