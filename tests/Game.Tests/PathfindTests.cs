@@ -3,8 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // A* over a room grid of six by three one-unit cells, with a wall across the middle column. The
-// last column is rock, as a room's rim is: GridSystem links a row's last cell to the next row's
-// first.
+// last column is rock, as a room's rim is.
 [Collection("Engine")]
 public class PathfindTests
 {
@@ -31,6 +30,8 @@ public class PathfindTests
             gridSystem.Botton = Marker(0f, 0f);
             gridSystem.Top = Marker(0f, 3f);
             gridSystem.Init();
+            // A row's last cell has no neighbour to its right: the next row's first cell is far off.
+            Assert.Null(gridSystem.GetGrid(new Vector3(5.5f, 0f, 0.5f)).Neighbours[3]);
             CollisionShape wall = new GameObject().AddComponent<CollisionShape>();
             wall.gameObjectType = GameObjectType.SceneObjects;
             Block(gridSystem, wall, 2.5f, 0.5f);
