@@ -956,7 +956,7 @@ public class NPCController : CharController
             // scales with frame time and animation speed. ViewMode 1 without a set rate is capped
             // at 5, and other cases snap at once.
             float rotThatFrame = Mathf.Clamp(angles, -RotPerSec, RotPerSec) * Time.deltaTime * CharAnimation.AnimationSpeed;
-            Face = Vector3.RotateTowards(Face, dir, rotThatFrame, 0f);
+            Face = Vector3.RotateTowards(Face, dir, rotThatFrame * Mathf.Deg2Rad, 0f);
         }
         else if (CharAttr.ViewMode == 1)
         {
