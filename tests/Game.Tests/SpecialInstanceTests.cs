@@ -208,6 +208,33 @@ public class SpecialInstanceTests
     }
 
     [Fact]
+    public void An_event_s_rewards_show_when_it_is_picked_after_an_event_with_none()
+    {
+        // A copy of the stand-in whose stage event gives a reward.
+        string folder = HostRun.ServerCopy();
+        string all = System.IO.Path.Combine(folder, "replies", "game", "activity", "activityall.json");
+        System.IO.File.WriteAllText(all, System.IO.File.ReadAllText(all).Replace("\"Param2\": 3, \"Value\": 50}", "\"Param2\": 3, \"Value\": 50, \"Reward\": [{\"AttachmentID\": \"50001\", \"Amount\": 5}]}"));
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                run.Tap("MenuPanel/Activity");
+                HostRun.RunUntil(() => GameObject.Find("UIActivity") != null);
+                // The festival, shown as the window opens, gives none, so its reward block is hidden.
+                UIActivity window = Object.FindObjectOfType<UIActivity>();
+                Assert.False(window.ActivityReward.activeSelf);
+                System.Array.Find(Object.FindObjectsOfType<UIActivitySlot>(), s => s.Title.text == "Stage Bonus").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                Assert.True(window.ActivityReward.activeInHierarchy);
+                Assert.Single(window.RewardGrid.GetComponentsInChildren<ItemSlot>());
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void The_activity_quests_loaded_at_login_give_a_finished_quests_reward_once()
     {
         using (HostRun run = HostRun.InLobby())
