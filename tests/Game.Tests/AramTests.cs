@@ -81,6 +81,31 @@ public class AramTests
     }
 
     [Fact]
+    public void A_ranked_aram_search_the_server_refuses_shows_its_message_and_the_back_key_closes_the_window()
+    {
+        string folder = HostRun.ServerCopy();
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "replies", "game", "arena", "enterAram.json"), "{\"errorcode\": 1, \"msg\": \"No opponent found.\"}");
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                EnterRankedAram(run);
+                HostRun.RunUntil(() => run.Screen().Contains("Text \"No opponent found.\""));
+                run.Tap("WindowDialog/OKBtn");
+                HostRun.Frames(30);
+                // The search is over: the back key closes the window as before the search.
+                run.Commands.Execute("key Escape");
+                HostRun.Frames(60);
+                Assert.Null(Object.FindObjectOfType<UIAramRank>());
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void A_guild_aram_fight_is_entered_in_a_guild_and_its_result_sent()
     {
         using (HostRun run = HostRun.InLobby())
