@@ -75,7 +75,7 @@ public class UIGuildGiftDetail : CUIWindow
 		{
 			this.linelist.Add(Convert.ToInt32(itemlist["FirstLine"]));
 		}
-		List<object> list = MiniJSON.Json.Deserialize(Convert.ToString(itemlist["Line"])) as List<object>;
+		List<object> list = (MiniJSON.Json.Deserialize(Convert.ToString(itemlist["Line"])) as List<object>) ?? new List<object>();
 		for (int i = 0; i < list.Count; i++)
 		{
 			this.linelist.Add(Convert.ToInt32(list[i]));
