@@ -157,6 +157,32 @@ public class ArenaTests
     }
 
     [Fact]
+    public void Fights_bought_twice_in_one_visit_cost_the_second_price_the_second_time()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.VIP = 2;
+            player.PVPCount = int.Parse(CommonData.Instance.GetSetting("PVPCount"));
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            HostRun.Frames(2);
+            uint gem = player.Gem;
+            run.Tap("ResetBtn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.pvpResetCount == 1);
+            Assert.Equal(gem - 10, player.Gem);
+
+            // Spent again: PVPResetCountCost's second price, [10,20,50].
+            Object.FindObjectOfType<UIPVP>().FunctionBtn(UIPVP.Btntype.resetTimes);
+            Assert.Contains("for 20 gems", run.Screen());
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.pvpResetCount == 2);
+            Assert.Equal(gem - 30, player.Gem);
+        }
+    }
+
+    [Fact]
     public void The_rankings_list_each_kind_of_the_menu_and_its_sub_lists()
     {
         using (HostRun run = HostRun.InLobby())
