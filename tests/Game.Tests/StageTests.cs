@@ -278,6 +278,32 @@ public class StageTests
     }
 
     [Fact]
+    public void A_sweep_the_server_refuses_shows_its_message_and_adds_no_guild_activity()
+    {
+        string folder = HostRun.ServerCopy();
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "replies", "game", "fighting", "getraids.json"), "{\"errorcode\": 5, \"msg\": \"No raids left today\"}");
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                run.Tap("MenuPanel/Battle");
+                HostRun.Frames(2);
+                run.Tap("Level_1");
+                MainPlayer player = Singleton<MainPlayer>.Instance;
+                player.SetStamina(60, 0);
+                int active = player.TodayGuildActive;
+                run.Tap("RaidsBtn");
+                HostRun.RunUntil(() => run.Screen().Contains("No raids left today"));
+                Assert.Equal(active, player.TodayGuildActive);
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void The_full_reward_window_marks_the_phases_the_record_reached_and_counts_down_to_the_end()
     {
         using (HostRun run = HostRun.InLobby())
