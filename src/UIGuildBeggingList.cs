@@ -30,7 +30,7 @@ public class UIGuildBeggingList : MonoBehaviour {
 		_index=index;
 		_begtime=begtime;
         // TS is the time elapsed since the request was made.
-        TimeSpan TS = DateTime.UtcNow - begtime;
+        TimeSpan TS = DateTime.Now - begtime;
 
 		Item temp = new Item(itemID, 1);
 		
@@ -74,7 +74,7 @@ public class UIGuildBeggingList : MonoBehaviour {
 			_Main_Btn.onClick.Add(new EventDelegate(delegate {
 				// A request older than GuildChipLimitTime seconds is not sent; after the message,
 				// the row is just removed.
-				if((DateTime.UtcNow - _begtime).TotalSeconds > Convert.ToInt32(CommonData.Instance.GetSetting("GuildChipLimitTime"))){
+				if((DateTime.Now - _begtime).TotalSeconds > Convert.ToInt32(CommonData.Instance.GetSetting("GuildChipLimitTime"))){
 					Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, Localization.Get("UI20835"), new EventDelegate(delegate {
 						_givechip(_index);
 					}));

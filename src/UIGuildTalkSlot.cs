@@ -283,9 +283,9 @@ public class UIGuildTalkSlot : MonoBehaviour
 			_beg_Btn.onClick.Clear();
 			_beg_Btn.onClick.Add(new EventDelegate(delegate
 			{
-				// Age here is measured on the device UTC clock. An expired request makes no server
-				// call; confirming only reports the index through givechip.
-				if ((DateTime.UtcNow - data.TalkTime).TotalSeconds > Convert.ToInt32(CommonData.Instance.GetSetting("GuildChipLimitTime")))	//時間超過
+				// Age here is measured on the device clock, in local time as TalkTime is. An expired
+				// request makes no server call; confirming only reports the index through givechip.
+				if ((DateTime.Now - data.TalkTime).TotalSeconds > Convert.ToInt32(CommonData.Instance.GetSetting("GuildChipLimitTime")))	//時間超過
 				{
 					Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, Localization.Get("UI20835"), new EventDelegate(delegate
 					{
