@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -355,6 +356,26 @@ public class BattleModeTests
             // The answer's reward is listed in the dialog's grid.
             Assert.Contains("ItemAmount \"x [FFFF00]20[-]\"", run.Screen());
             BackToLobby(run, reward);
+        }
+    }
+
+    [Fact]
+    public void A_world_boss_whose_hp_passes_the_int_range_is_still_entered()
+    {
+        string folder = HostRun.ServerCopy();
+        File.WriteAllText(Path.Combine(folder, "replies", "game", "fighting", "enterWorldBoss.json"),
+            "{\"errorcode\": 0, \"boss_stamina\": 4, \"boss_stamina_time\": 300, \"BossHP\": 3000000000}");
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                Assert.IsType<FightingBehavior.WorldBoss>(EnterWorldBoss(run).manager);
+                Assert.Equal(3000000000L, Singleton<MainPlayer>.Instance.worldBossManager.BossData.BossHP);
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
         }
     }
 
