@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -115,6 +116,31 @@ public class ShopTests
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => !IsOpen(run, "WindowDialog"));
             Assert.Equal(gem - 20, player.Gem);
+        }
+    }
+
+    [Fact]
+    public void A_black_market_prize_that_the_server_refuses_spins_nothing_and_gives_the_buttons_back()
+    {
+        string folder = HostRun.ServerCopy();
+        File.WriteAllText(Path.Combine(folder, "replies", "game", "blackshop", "checkitem.json"), "{\"bResult\": false}");
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                int potions = Singleton<MainPlayer>.Instance.GetItemAmountByID("50001");
+                run.Tap("MenuPanel/Shop_Black");
+                HostRun.RunUntil(() => GameObject.Find("m_ItemBroad/UIShopLowPowerItem") != null);
+                UIShopLowPower shop = UnityEngine.Object.FindObjectOfType<UIShopLowPower>();
+                run.Tap("m_btnStart");
+                HostRun.RunUntil(() => shop.m_btnStart.isEnabled);
+                Assert.False(IsOpen(run, "ItemRewardDialog"));
+                Assert.Equal(potions, Singleton<MainPlayer>.Instance.GetItemAmountByID("50001"));
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
         }
     }
 
