@@ -357,6 +357,15 @@ public class LobbyJobsTests
             Assert.Contains("Count \"1 / 1\"", run.Screen());
             Assert.Equal(0, NewGuide.Instance.GetCurTypeID());
             Assert.True(NewGuide.Instance.IsInFinishList(1));
+
+            // A second lock before the unlock (a combine's while a rank-up's holds) leaves the buttons
+            // working once the unlock comes.
+            Collider heroes = GameObject.Find("MenuPanel/Hero").GetComponent<Collider>();
+            NewGuide.Instance.LockAll();
+            NewGuide.Instance.LockAll();
+            Assert.False(heroes.enabled);
+            NewGuide.Instance.UnlockAll();
+            Assert.True(heroes.enabled);
         }
     }
 
