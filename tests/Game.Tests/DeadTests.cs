@@ -78,6 +78,9 @@ public class DeadTests
             HostRun.RunUntil(() => main.GameUI.QTEEvent != null && main.GameUI.QTEEvent.currentQTE != null && main.GameUI.QTEEvent.currentQTE.gameObject.activeSelf);
             HUDQTE qte = main.GameUI.QTEEvent.currentQTE;
             Assert.Equal(HUDQTE.QTE_Type.MutiPress, qte.Type);
+            // Its touch area is its 100 UI units in screen pixels, counted once though the pooled prompt
+            // was set up before (UIScale UI units a pixel).
+            Assert.Equal(50f / UIAutoResize.UIScale, qte.checkWidth, 3);
             Assert.Equal(0.5f, Time.timeScale);
             HostRun.RunUntil(() => Time.timeScale == scale);
             Assert.False(qte.Succeed);
