@@ -32,6 +32,35 @@ public class ArenaTests
     }
 
     [Fact]
+    public void A_challenge_that_the_server_refuses_shows_its_message_and_leaves_the_count_as_it_was()
+    {
+        string folder = HostRun.ServerCopy();
+        try
+        {
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "replies", "game", "arena", "enterpvp.json"),
+                "{\"errorcode\": 1, \"msg\": \"Rook is in another fight.\"}");
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                int count = Singleton<MainPlayer>.Instance.PVPCount;
+                run.Tap("MenuPanel/PVP");
+                HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+                run.Tap("OpponentList0/StartBtn");
+                run.Tap("HeroGrid/Hero10101/m_Button");
+                run.Tap("FightButton");
+                HostRun.RunUntil(() => run.Screen().Contains("Rook is in another fight."));
+                HostRun.Frames(30);
+                Assert.Null(GameObject.Find("LobbyUILoading0" + LobbyMain.PVPLoadIng));
+                Assert.Equal(count, Singleton<MainPlayer>.Instance.PVPCount);
+                Assert.Equal("LobbyScene3D", Application.loadedLevelName);
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void A_lost_fight_in_the_log_offers_revenge_and_its_card_the_revenge_fight()
     {
         using (HostRun run = HostRun.InLobby())
@@ -124,6 +153,32 @@ public class ArenaTests
             HostRun.Frames(5);
             Assert.Null(Object.FindObjectOfType<UITeam>());
             Assert.Contains("WindowDialog", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void Fights_bought_twice_in_one_visit_cost_the_second_price_the_second_time()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            player.VIP = 2;
+            player.PVPCount = int.Parse(CommonData.Instance.GetSetting("PVPCount"));
+            run.Tap("MenuPanel/PVP");
+            HostRun.RunUntil(() => Object.FindObjectOfType<UIPVP>() != null);
+            HostRun.Frames(2);
+            uint gem = player.Gem;
+            run.Tap("ResetBtn");
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.pvpResetCount == 1);
+            Assert.Equal(gem - 10, player.Gem);
+
+            // Spent again: PVPResetCountCost's second price, [10,20,50].
+            Object.FindObjectOfType<UIPVP>().FunctionBtn(UIPVP.Btntype.resetTimes);
+            Assert.Contains("for 20 gems", run.Screen());
+            run.Tap("WindowDialog/OKBtn");
+            HostRun.RunUntil(() => player.pvpResetCount == 2);
+            Assert.Equal(gem - 30, player.Gem);
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -115,6 +116,31 @@ public class ShopTests
             run.Tap("WindowDialog/OKBtn");
             HostRun.RunUntil(() => !IsOpen(run, "WindowDialog"));
             Assert.Equal(gem - 20, player.Gem);
+        }
+    }
+
+    [Fact]
+    public void A_black_market_prize_that_the_server_refuses_spins_nothing_and_gives_the_buttons_back()
+    {
+        string folder = HostRun.ServerCopy();
+        File.WriteAllText(Path.Combine(folder, "replies", "game", "blackshop", "checkitem.json"), "{\"bResult\": false}");
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                int potions = Singleton<MainPlayer>.Instance.GetItemAmountByID("50001");
+                run.Tap("MenuPanel/Shop_Black");
+                HostRun.RunUntil(() => GameObject.Find("m_ItemBroad/UIShopLowPowerItem") != null);
+                UIShopLowPower shop = UnityEngine.Object.FindObjectOfType<UIShopLowPower>();
+                run.Tap("m_btnStart");
+                HostRun.RunUntil(() => shop.m_btnStart.isEnabled);
+                Assert.False(IsOpen(run, "ItemRewardDialog"));
+                Assert.Equal(potions, Singleton<MainPlayer>.Instance.GetItemAmountByID("50001"));
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
         }
     }
 
@@ -318,6 +344,30 @@ public class ShopTests
             run.Tap("_new_Gem_Btn");
             HostRun.RunUntil(() => IsOpen(run, "UIGachaHero"));
             Assert.Single(run.Screen().Split('\n'), line => line.Trim() == "summon_gold");
+        }
+    }
+
+    [Fact]
+    public void A_free_coin_draw_the_server_refuses_for_its_time_leaves_the_next_coin_draw_paid()
+    {
+        string folder = HostRun.ServerCopy();
+        string one = System.IO.Path.Combine(folder, "replies", "game", "gacha", "usenormalgacha", "1.json");
+        string reply = System.IO.File.ReadAllText(one);
+        System.IO.File.WriteAllText(one, "[{\"State\": \"FreeNormal TimeError\", \"Timer\": 600}]");
+        using (HostRun run = HostRun.InLobby(serverFolder: folder))
+        {
+            MainPlayer player = Singleton<MainPlayer>.Instance;
+            uint coin = player.Coin;
+            run.Tap("MenuPanel/Gacha");
+            HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
+            run.Tap("normal_CheckDown_Btn");
+            run.Tap("_newone_Btn");
+            HostRun.RunUntil(() => player.NormalGachaCountDown() > 0);
+            // The refusal ends the free draw: the next coin draw is paid.
+            System.IO.File.WriteAllText(one, reply);
+            run.Tap("_newone_Btn");
+            HostRun.RunUntil(() => GameObject.Find("UIGacha/card_end_UI") != null);
+            Assert.Equal(coin - 1000, player.Coin);
         }
     }
 

@@ -168,6 +168,9 @@ public class StageTests
             Assert.Equal(gem + 50, Singleton<MainPlayer>.Instance.Gem);
             Assert.Equal((gem + 50).ToString(), UILobby.Instance.Gem.text);
             Assert.Equal(2, Singleton<MainPlayer>.Instance.MailList.Count);
+
+            // A mail's tags are each read up to their own '>', whatever tag comes before them.
+            Assert.Equal("Rook thanks the Knight.", Singleton<CUIManager>.Instance.ParseUIContentTag("<#Rook>%playername thanks the <$HERO10101>."));
         }
     }
 
@@ -271,6 +274,32 @@ public class StageTests
             Singleton<MainPlayer>.Instance.VIP = 0;
             run.Tap("Raids10Btn");
             Assert.Contains("VIP 1 unlocks ten raids at once.", run.Screen());
+        }
+    }
+
+    [Fact]
+    public void A_sweep_the_server_refuses_shows_its_message_and_adds_no_guild_activity()
+    {
+        string folder = HostRun.ServerCopy();
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "replies", "game", "fighting", "getraids.json"), "{\"errorcode\": 5, \"msg\": \"No raids left today\"}");
+        try
+        {
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                run.Tap("MenuPanel/Battle");
+                HostRun.Frames(2);
+                run.Tap("Level_1");
+                MainPlayer player = Singleton<MainPlayer>.Instance;
+                player.SetStamina(60, 0);
+                int active = player.TodayGuildActive;
+                run.Tap("RaidsBtn");
+                HostRun.RunUntil(() => run.Screen().Contains("No raids left today"));
+                Assert.Equal(active, player.TodayGuildActive);
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(folder, true);
         }
     }
 
