@@ -621,7 +621,7 @@ public class UIHeroDataGem : MonoBehaviour
                 // beyond the planned slots.
                 if (newguide && m_Hero.m_iHeroID == 10101 && m_Hero.m_iRank == 1)
                 {
-                    for (int i = 0; i < 6; ++i)
+                    for (int i = 0; i < HeroEquipment.EQUIPMENT_COUNT; ++i)
                     {
                         Singleton<MainPlayer>.Instance.GetHeroByID(m_Hero.m_iHeroID).m_listEquipment[i].m_bEquip = true;
                     }

@@ -61,7 +61,7 @@ public class UIHeroRankItem : MonoBehaviour
 
         // There are six gear slots per rank, read from table columns HeroEQItemID_1 to
         // HeroEQItemID_6 for this hero and rank.
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < HeroEquipment.EQUIPMENT_COUNT; i++)
         {
             //根据当前的排名和i取得装备
             string sKey = "HeroEQItemID_" + (i + 1).ToString();
