@@ -84,7 +84,7 @@ public override void Initialize()
 			WrapContent_B.maxIndex = itemlist.Count -1;
 			WrapContent_B.minIndex = 0 ;
 			WrapContent_B.onInitializeItem =  delegate(GameObject go, int Wrap, int index) {
-				RewardItem _itemslot = (RewardItem)go.transform.GetComponentInChildren<RewardItem>();
+				RewardItem _itemslot = go.transform.GetComponentInChildren<RewardItem>();
 				if(_itemslot != null){
 					// Wrap content can pass negative indices, so the absolute value is used.
 					// Indices past the list hide the slot instead of reading out of range.

@@ -763,7 +763,7 @@ public class LobbyMain : Scene3D
 
             for (int i = 0; i < MotionCharacterCollecter.transform.childCount; i++)
             {
-                Transform child = (Transform)MotionCharacterCollecter.transform.GetChild(i);
+                Transform child = MotionCharacterCollecter.transform.GetChild(i);
                 child.transform.position = rotate.RotateXZ(child.transform.position);
                 child.transform.forward = rotate.RotateXZ(child.transform.forward);
 

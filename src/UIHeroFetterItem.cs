@@ -68,7 +68,7 @@ public class UIHeroFetterItem : MonoBehaviour {
 
 		h = Singleton<MainPlayer>.Instance.GetHeroByID (id);
 
-		((GameObject)mfetterName.transform.parent.gameObject).SetActiveSafe (true);
+		mfetterName.transform.parent.gameObject.SetActiveSafe (true);
 		levelHint.SetActiveType (false);
 		rankHint.SetActiveType (false);
 
@@ -95,7 +95,7 @@ public class UIHeroFetterItem : MonoBehaviour {
 			mheroRank.text = "+0";
 			mDisableGo.SetActiveSafe (true);
 			mDiablelb.text = "[999999]" + Localization.Get ("UI80133");
-			((GameObject)mfetterName.transform.parent.gameObject).SetActiveSafe (false);
+			mfetterName.transform.parent.gameObject.SetActiveSafe (false);
 			unlockHint.SetActiveType(false);
 		}
 
