@@ -331,31 +331,23 @@ public class FetterManager
     }
     public int getRankMatID(int mainID, int fetterID, int rank)
     {
-        int ID = 0;
-        ID = CommonData.Instance.mFetterRankCondition.GetValue<int>(mainID, fetterID, rank, "FetterMatID");
-        return ID;
+        return CommonData.Instance.mFetterRankCondition.GetValue<int>(mainID, fetterID, rank, "FetterMatID");
     }
 
     public int getRankCondition(int mainID, int fetterID, int rank)
     {
-        int condition = 0;
-        condition = CommonData.Instance.mFetterRankCondition.GetValue<int>(mainID, fetterID, rank, "FetterConditionParameter");
-        return condition;
+        return CommonData.Instance.mFetterRankCondition.GetValue<int>(mainID, fetterID, rank, "FetterConditionParameter");
     }
 
     public int getLevelCost(int mainID, int fetterID, int level)
     {
-        int cost = 0;
         // Reads the FetterMatID column of the level table as the soul-item cost for this level.
-        cost = CommonData.Instance.mFetterLevelCondition.GetValue<int>(mainID, fetterID, level, "FetterMatID");
-        return cost;
+        return CommonData.Instance.mFetterLevelCondition.GetValue<int>(mainID, fetterID, level, "FetterMatID");
     }
 
     public int getLevelCondition(int mainID, int fetterID, int level)
     {
-        int condition = 0;
-        condition = CommonData.Instance.mFetterLevelCondition.GetValue<int>(mainID, fetterID, level, "FetterCondition");
-        return condition;
+        return CommonData.Instance.mFetterLevelCondition.GetValue<int>(mainID, fetterID, level, "FetterCondition");
     }
 
     /// <summary>

@@ -1150,29 +1150,21 @@ public class RelicRecord
  /// </summary>
  public int getRelicTableID(int itemID)
  {
-  int rid = 0;
-  rid = CommonData.Instance.mItemTable.GetValue<int>(itemID, "Item_ExtentionValue");
-  return rid;
+  return CommonData.Instance.mItemTable.GetValue<int>(itemID, "Item_ExtentionValue");
  }
 
  public int getAttrID(int rid)
  {
-  int attrid = 0;
-  attrid = CommonData.Instance.mRelic.GetValue<int>(rid, "RelicAttr");
-  return attrid;
+  return CommonData.Instance.mRelic.GetValue<int>(rid, "RelicAttr");
  }
 
  public int getLevelBreakID(int rid)
  {
-  int attrid = 0;
-  attrid = CommonData.Instance.mRelic.GetValue<int>(rid, "LvBreak");
-  return attrid;
+  return CommonData.Instance.mRelic.GetValue<int>(rid, "LvBreak");
  }
 
  public int getStarBreakID(int rid)
  {
-  int attrid = 0;
-  attrid = CommonData.Instance.mRelic.GetValue<int>(rid, "StarBreak");
-  return attrid;
+  return CommonData.Instance.mRelic.GetValue<int>(rid, "StarBreak");
  }
 }
