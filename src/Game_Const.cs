@@ -411,7 +411,7 @@ public enum EPortalPath
     FGT,
 }
 
-public static class GPGSlds
+public static class GPGSIds
 {
     public const string leaderboard_test = "LEADERBOARD_ID_PLACEHOLDER";
 }
