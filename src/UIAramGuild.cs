@@ -345,6 +345,7 @@ public class UIAramGuild : CUIWindow
 		Singleton<BattleInfo>.Instance.EnterARAM();
 	}
 
+	// Ends a search, from the cancel button or a refused enter request, so another can start.
 	private void ResetSearch()
 	{
 		Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
@@ -528,15 +529,7 @@ public class UIAramGuild : CUIWindow
 				Singleton<CUIManager>.Instance.ShowAlertMessage(Localization.Get("UI20253"));
 			}
 		}));
-		_CanCel_Fight_Btn.onClick.Add(new EventDelegate(delegate
-		{
-			Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
-			_onSearchUI.SetActiveSafe(isActived: false);
-			Singleton<CUIManager>.Instance.ShowTopZshift();
-			cannotcancel = false;
-			startwait = false;
-			searchstate = true;
-		}));
+		_CanCel_Fight_Btn.onClick.Add(new EventDelegate(ResetSearch));
 		_store_Btn.onClick.Add(new EventDelegate(delegate
 		{
 			GameObject gameObject = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/Shop/UIShop", true, true, false, false);

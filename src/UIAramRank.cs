@@ -141,14 +141,7 @@ public class UIAramRank : CUIWindow
                     if (result.jsonValue.Get<int>("errorcode") > 0)
                     {
                         Singleton<CUIManager>.Instance.ShowMessage(string.Empty, string.Empty, result.jsonValue.Get<string>("msg"), null);
-                        Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
-                        _onSearchUI.SetActiveSafe(false);
-                        _CanCel_Fight_Btn.gameObject.SetActiveSafe(true);
-                        Singleton<CUIManager>.Instance.ShowTopZshift();
-                        startwait = false;
-                        canEnter = false;
-                        cannotcancel = false;
-                        searchstate = true;
+                        ResetSearch();
                         return;
                     }
                     Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
@@ -494,17 +487,22 @@ public class UIAramRank : CUIWindow
                 Singleton<CUIManager>.Instance.ShowAlertMessage(( Localization.Get("UI20253") ));
             }
         }));
-        _CanCel_Fight_Btn.onClick.Add(new EventDelegate(() =>
-        {
-            Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
-            _onSearchUI.SetActiveSafe(false);
-            Singleton<CUIManager>.Instance.ShowTopZshift();
-            startwait = false;
-            cannotcancel = false;
-            searchstate = true;
-        }));
+        _CanCel_Fight_Btn.onClick.Add(new EventDelegate(ResetSearch));
         _choice1.Init(RefreshChoice1, Game.UseTeamIndex.RankARAM);
         _choice2.Init(RefreshChoice2, Game.UseTeamIndex.RankARAM);
+    }
+
+    // Ends a search, from the cancel button or a refused enter request, so another can start.
+    private void ResetSearch()
+    {
+        Singleton<GameSoundManager>.Instance.StopSound("UI_AramRank_Search", "Sound/UI/", 0f);
+        _onSearchUI.SetActiveSafe(false);
+        _CanCel_Fight_Btn.gameObject.SetActiveSafe(true);
+        Singleton<CUIManager>.Instance.ShowTopZshift();
+        startwait = false;
+        canEnter = false;
+        cannotcancel = false;
+        searchstate = true;
     }
 
     /// <summary>
