@@ -70,16 +70,8 @@ public class UIGuildGiftDetail : CUIWindow
 			this._haveRequest_Btn.gameObject.SetActiveSafe(true);
 		}
 		// linelist is only appended to here, never cleared, so this method is meant to run once
-		// per window. A FirstLine of 0 means the front spot is empty.
-		if (Convert.ToInt32(itemlist["FirstLine"]) != 0)
-		{
-			this.linelist.Add(Convert.ToInt32(itemlist["FirstLine"]));
-		}
-		List<object> list = (MiniJSON.Json.Deserialize(Convert.ToString(itemlist["Line"])) as List<object>) ?? new List<object>();
-		for (int i = 0; i < list.Count; i++)
-		{
-			this.linelist.Add(Convert.ToInt32(list[i]));
-		}
+		// per window.
+		this.ReadLine(itemlist);
 		Item item = new Item(Convert.ToString(itemlist["ItemID"]), 1);
 		GameObject gameObject = NGUITools.AddChild(this._item_Father, Resources.Load("UILocal/Prefabs/ItemSlot") as GameObject);
 		ItemSlot component = gameObject.GetComponent<ItemSlot>();
@@ -278,15 +270,7 @@ public class UIGuildGiftDetail : CUIWindow
 							this._notRequest_Btn.gameObject.SetActive(false);
 							this._newlist = (list3[1] as Dictionary<string, object>);
 							this.linelist.Clear();
-							if (Convert.ToInt32(this._newlist["FirstLine"]) != 0)
-							{
-								this.linelist.Add(Convert.ToInt32(this._newlist["FirstLine"]));
-							}
-							List<object> list4 = (MiniJSON.Json.Deserialize(Convert.ToString(this._newlist["Line"])) as List<object>) ?? new List<object>();
-							for (int j = 0; j < list4.Count; j++)
-							{
-								this.linelist.Add(Convert.ToInt32(list4[j]));
-							}
+							this.ReadLine(this._newlist);
 							this._rank.text = Localization.Get("UI20770").Replace("%number", Convert.ToString(this.linelist.FindIndex(x => Convert.ToInt32(x) == Singleton<MainPlayer>.Instance.AccountID) + 1));
 							this._oncancel();
 							// Rows are rebuilt from linelist as it stands, with the same index
@@ -327,6 +311,21 @@ public class UIGuildGiftDetail : CUIWindow
 			return;
 		}));
 		this.SetWarp();
+	}
+
+	// Appends a gift's queue to linelist: FirstLine, where it is not 0 (the front spot empty), then
+	// the Line list, which an empty string leaves empty.
+	private void ReadLine(Dictionary<string, object> gift)
+	{
+		if (Convert.ToInt32(gift["FirstLine"]) != 0)
+		{
+			this.linelist.Add(Convert.ToInt32(gift["FirstLine"]));
+		}
+		List<object> list = (MiniJSON.Json.Deserialize(Convert.ToString(gift["Line"])) as List<object>) ?? new List<object>();
+		for (int i = 0; i < list.Count; i++)
+		{
+			this.linelist.Add(Convert.ToInt32(list[i]));
+		}
 	}
 
 	/// <summary>
