@@ -351,23 +351,30 @@ public class ShopTests
     public void A_free_coin_draw_the_server_refuses_for_its_time_leaves_the_next_coin_draw_paid()
     {
         string folder = HostRun.ServerCopy();
-        string one = System.IO.Path.Combine(folder, "replies", "game", "gacha", "usenormalgacha", "1.json");
-        string reply = System.IO.File.ReadAllText(one);
-        System.IO.File.WriteAllText(one, "[{\"State\": \"FreeNormal TimeError\", \"Timer\": 600}]");
-        using (HostRun run = HostRun.InLobby(serverFolder: folder))
+        string one = Path.Combine(folder, "replies", "game", "gacha", "usenormalgacha", "1.json");
+        string reply = File.ReadAllText(one);
+        File.WriteAllText(one, "[{\"State\": \"FreeNormal TimeError\", \"Timer\": 600}]");
+        try
         {
-            MainPlayer player = Singleton<MainPlayer>.Instance;
-            uint coin = player.Coin;
-            run.Tap("MenuPanel/Gacha");
-            HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
-            run.Tap("normal_CheckDown_Btn");
-            run.Tap("_newone_Btn");
-            HostRun.RunUntil(() => player.NormalGachaCountDown() > 0);
-            // The refusal ends the free draw: the next coin draw is paid.
-            System.IO.File.WriteAllText(one, reply);
-            run.Tap("_newone_Btn");
-            HostRun.RunUntil(() => GameObject.Find("UIGacha/card_end_UI") != null);
-            Assert.Equal(coin - 1000, player.Coin);
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                MainPlayer player = Singleton<MainPlayer>.Instance;
+                uint coin = player.Coin;
+                run.Tap("MenuPanel/Gacha");
+                HostRun.RunUntil(() => IsOpen(run, "UIGacha"));
+                run.Tap("normal_CheckDown_Btn");
+                run.Tap("_newone_Btn");
+                HostRun.RunUntil(() => player.NormalGachaCountDown() > 0);
+                // The refusal ends the free draw: the next coin draw is paid.
+                File.WriteAllText(one, reply);
+                run.Tap("_newone_Btn");
+                HostRun.RunUntil(() => GameObject.Find("UIGacha/card_end_UI") != null);
+                Assert.Equal(coin - 1000, player.Coin);
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
         }
     }
 
