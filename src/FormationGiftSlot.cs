@@ -148,6 +148,8 @@ public class FormationGiftSlot : MonoBehaviour
     private void SetUIData(FormationGift data)
     {
         CHint.SetActiveSafe(false);
+        // The countdown runs again only where the OPENING branch below starts it.
+        starttime = false;
 
         var spritename = string.Empty;
 

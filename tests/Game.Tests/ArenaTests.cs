@@ -268,6 +268,17 @@ public class ArenaTests
             Assert.Equal("Epic", Object.FindObjectOfType<UIFormationPVPGiftDetail>().Rank_Text.text);
             run.Tap("StartMain_Btn");
             HostRun.RunUntil(() => pvp.CheckGiftIsOpenING() && slot.Cost_Text.text == "36" && Object.FindObjectOfType<UIFormationPVPGiftDetail>() == null);
+            // A refresh (as an edited lineup refreshes the window) that finds a closed chest in the place ends its countdown.
+            FormationGift started = pvp.GetGiftData(1);
+            pvp.AddFormationGift(1, 3, 2);
+            slot.SettingUI(0);
+            int errors = 0;
+            Application.RegisterLogCallback((condition, trace, type) => errors += type == LogType.Exception ? 1 : 0);
+            HostRun.Frames(2);
+            Application.RegisterLogCallback(null);
+            Assert.Equal(0, errors);
+            pvp.SetGiftUnlock(1, started.opentime);
+            slot.SettingUI(0);
             // The running countdown's window prices what is left of it.
             run.Tap("Gifts0/Main_Btn");
             HostRun.Frames(2);
@@ -280,7 +291,7 @@ public class ArenaTests
             Assert.Null(pvp.GetGiftData(1));
             Assert.Equal(2964u, Singleton<MainPlayer>.Instance.Gem);
             // The emptied place's countdown has stopped: its frames log nothing.
-            int errors = 0;
+            errors = 0;
             Application.RegisterLogCallback((condition, trace, type) => errors += type == LogType.Exception ? 1 : 0);
             HostRun.Frames(5);
             Application.RegisterLogCallback(null);
