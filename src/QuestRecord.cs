@@ -369,9 +369,9 @@ public class QuestRecord
                         var count = 0;
                         foreach (var hero in Singleton<MainPlayer>.Instance.Heros.GetHeroLists())
                         {
-                            // Here heroes are counted by star strictly above the param, and
-                            // progress is only raised.
-                            if (hero.m_iStar > condition.m_iParam)
+                            // Heroes are counted by rank at least the param, as ConditionValue
+                            // counts them, and progress is only raised.
+                            if (hero.m_iRank >= condition.m_iParam)
                                 count += 1;
                         }
                         if (item.m_Progress[i] < count)

@@ -206,6 +206,31 @@ public class StageTests
             HostRun.Frames(10);
             Assert.Equal(gem + 20, Singleton<MainPlayer>.Instance.Gem);
         }
+        // A rank-count target (type 13, here 1 hero of rank 3) counted again by a record (a stamina
+        // purchase's) counts ranks as the quest window's refresh does: a 4-star Knight of rank 1 is none.
+        using (HostRun run = HostRun.InLobby())
+        {
+            string text = System.IO.File.ReadAllText(System.IO.Path.Combine(HostRun.Root, "src", "Resources", "Table", "quest.txt"));
+            try
+            {
+                CommonData.Instance.mQuestTable.ParseText(text.Replace(",8,100102,1,", ",13,3,1,"));
+                bool loaded = false;
+                Singleton<MainPlayer>.Instance.questrecord.LoadQuestList(() => loaded = true);
+                HostRun.RunUntil(() => loaded);
+                Singleton<MainPlayer>.Instance.GetHeroByID(10201).m_iStar = 4;
+                run.Tap("MenuPanel/Quest");
+                HostRun.Frames(5);
+                run.Tap("MenuPanel/BuyStamina");
+                HostRun.Frames(2);
+                run.Tap("UIBuyStaminaDialog/OKBtn");
+                HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.Gem < 3000);
+                Assert.Equal(0, System.Linq.Enumerable.First(Singleton<MainPlayer>.Instance.questrecord.GetQuestLists(), q => q.m_iID == 2).m_Progress[0]);
+            }
+            finally
+            {
+                CommonData.Instance.mQuestTable.ParseText(text);
+            }
+        }
     }
 
     [Fact]
