@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using GLib;
 
 public class UIBattleGuild : MonoBehaviour
 {
@@ -38,15 +39,34 @@ public class UIBattleGuild : MonoBehaviour
             // The slot panels draw 3 and 4 above this panel.
             single.panel2.depth = basedepth + 3;
             single.panel3.depth = basedepth + 4;
-            // Replaces instancelist with the slot's updatelist.
+            // A closed dungeon gets MinValue start time and 0 points; this list has no entry limit.
+            if (Convert.ToInt32(data["Open"]) == 0)
+            {
+                single.SettingUI(state, DateTime.MinValue, 0, Convert.ToInt32(data["InstanceID"]), 0);
+            }
+            else
+            {
+                single.SettingUI(state, Convert.ToInt64(data["StartTime"]).TimeStampToLocalTime(), Convert.ToInt32(data["InstancePoint"]), Convert.ToInt32(data["InstanceID"]), 0);
+            }
+            single.GetImfor(instanceimfor);
+            // Replaces instancelist with the slot's updatelist and redraws every slot from it.
             single.updateInstanceList = () =>
             {
                 instancelist = single.updatelist;
-                for (int j = 0; j < instancelist.Count; j++)
+                getGuildInstance(instancelist);
+                for (int j = 0; j < guildLevelList.Count; j++)
                 {
                     UIBattleGuildSlot singleData = guildLevelList[j];
                     Dictionary<string, object> tdata = new Dictionary<string, object>();
                     tdata = instancedata[j] as Dictionary<string, object>;
+                    if (Convert.ToInt32(tdata["Open"]) == 0)
+                    {
+                        singleData.SettingUI(state, DateTime.MinValue, 0, Convert.ToInt32(tdata["InstanceID"]), 0);
+                    }
+                    else
+                    {
+                        singleData.SettingUI(state, Convert.ToInt64(tdata["StartTime"]).TimeStampToLocalTime(), Convert.ToInt32(tdata["InstancePoint"]), Convert.ToInt32(tdata["InstanceID"]), 0);
+                    }
                 }
             };
         }

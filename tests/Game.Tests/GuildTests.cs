@@ -593,6 +593,30 @@ public class GuildTests
     }
 
     [Fact]
+    public void The_guild_battle_list_shows_its_dungeons_state_and_redraws_a_bought_one()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // UIBattleGuild as its window holds it, under a panel, given no open dungeon.
+            GameObject window = new GameObject("UIBattleGuild");
+            window.SetActive(false);
+            window.AddComponent<UIPanel>();
+            UIBattleGuild list = window.AddComponent<UIBattleGuild>();
+            list.grid = NGUITools.AddChild(window).AddComponent<UIGrid>();
+            window.SetActive(true);
+            HostRun.Frames(2);
+            Assert.Contains("_open_Btn_Text \"" + Localization.Get("UI20742") + "\"", run.Screen());
+            Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina = 100;
+            run.Tap("_open_Btn");
+            HostRun.RunUntil(() => Singleton<MainPlayer>.Instance.GuildInformation.GuildInfor.stamina == 90);
+            string screen = run.Screen();
+            Assert.Contains("_scrollbar_Text \"0/100\"", screen);
+            Assert.Contains("_goTo_Btn [button]", screen);
+            Assert.DoesNotContain("_open_Btn", screen);
+        }
+    }
+
+    [Fact]
     public void A_cleared_dungeon_is_opened_again_for_guild_stamina()
     {
         // A copy of the stand-in whose guild has cleared its first dungeon (its points at BrokenNeedGrade).
