@@ -53,8 +53,10 @@ public class UIBlock_BestHero : MonoBehaviour {
 
     public void SetPlayer(int HeroID, RankBlock _block)
     {
-        // The block's icon name fills the guild label, and its player level picks the star frame.
-        SetHero(HeroID, _block.m_sPlayerName, _block.m_IconName, _block.m_iPlayerLevel);
+        // The block's guild name fills the guild label, and its player's hero of this id picks the
+        // star frame (0 for a block with no such hero).
+        Hero hero = _block.m_HeroData.Find(h => h.m_iHeroID == HeroID);
+        SetHero(HeroID, _block.m_sPlayerName, _block.GuildName, hero != null ? hero.m_iStar : 0);
     }
 
     public void Show()

@@ -225,6 +225,22 @@ public class ArenaTests
     }
 
     [Fact]
+    public void The_best_hero_row_shows_its_player_s_guild_and_the_hero_s_star_frame()
+    {
+        using (HostRun run = HostRun.InLobby())
+        {
+            // The hero list's row of the Knight (UIRanking.MakeButton2) given the herotop1 block of his best player.
+            RankBlock rook = new RankBlock(10201, "Rook", 38, 900, "10201");
+            rook.GuildName = "Owls";
+            rook.AddHero(new Hero(new System.Collections.Generic.Dictionary<string, object> { { "id", 10201 }, { "rk", 1 }, { "level", 30 }, { "star", 2 } }));
+            UIBlock_BestHero row = Prefabs.Build(null, "UIBlock_BestHero", typeof(UIBlock_BestHero)).GetComponent<UIBlock_BestHero>();
+            row.SetPlayer(10201, rook);
+            Assert.Equal("Owls", row.L_GuildName.text);
+            Assert.Equal(Hero.GetHeroStarTextureName(2), row.S_Hero_Frame.spriteName);
+        }
+    }
+
+    [Fact]
     public void Formation_pvp_shows_the_lineups_and_the_team_editor_saves_one()
     {
         using (HostRun run = HostRun.InLobby())
