@@ -65,9 +65,8 @@ public class UISelectServer : CUIWindow
         SetArea(Main.Instance.SelectArea, () =>
         {
             SetState(m_State);
+            RecentServerName.text = m_SelectArea.m_Name + " - " + m_SelectArea.GetDefaultServerInfo().m_sName;
         });
-
-        RecentServerName.text = m_SelectArea.m_Name + " - " + m_SelectArea.GetDefaultServerInfo().m_sName;
 
         AreaButton.onClick.Add(new EventDelegate(() =>
         {

@@ -103,4 +103,17 @@ public class StartTests
             Assert.Null(GameObject.Find("UISelectServer/RightButton"));
         }
     }
+
+    [Fact]
+    public void The_server_list_whose_area_request_answers_later_names_the_area_and_server_when_it_answers()
+    {
+        using (HostRun run = new HostRun())
+        {
+            System.Action answer = null;
+            GameObject window = Singleton<CUIManager>.Instance.ShowWindow("UILocal/Prefabs/UISelectServer", true, true, true);
+            window.GetComponent<UISelectServer>().Init("1", (act, text) => answer = act, null);
+            answer();
+            Assert.Contains("RecentServerName \"Local - Local\"", run.Screen());
+        }
+    }
 }
