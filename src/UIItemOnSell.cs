@@ -121,9 +121,8 @@ public class UIItemOnSell : CUIWindow
         {
             if (!result.jsonValue.Get<bool>("errorcode"))
             {
-
+                SellOK();
             }
-            SellOK();
         });
     }
     public void SellOK()

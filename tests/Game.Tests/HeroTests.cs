@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -651,21 +652,38 @@ public class HeroTests
     [Fact]
     public void Selling_from_the_backpack_pays_the_price_times_the_amount_chosen()
     {
-        using (HostRun run = HostRun.InLobby())
+        string folder = HostRun.ServerCopy();
+        string reply = Path.Combine(folder, "replies", "game", "player", "sellitem.json");
+        File.WriteAllText(reply, "{\"errorcode\": 1}");
+        try
         {
-            MainPlayer player = Singleton<MainPlayer>.Instance;
-            run.Tap("MenuPanel/Item");
-            HostRun.Frames(10);
-            run.Tap("Btn_Equip");
-            HostRun.Frames(5);
-            run.Tap("ItemSellButton");
-            HostRun.Frames(5);
-            // The first equipment shown is one of five; Add raises the amount to 2, Max to all five.
-            run.Tap("Btn_Add");
-            Assert.Contains("Label_Earn_Money \"20\"", run.Screen());
-            run.Tap("Btn_OK");
-            HostRun.RunUntil(() => player.Coin == 500000 + 20);
-            Assert.Equal(3, player.GetItemAmountByID(30006));
+            using (HostRun run = HostRun.InLobby(serverFolder: folder))
+            {
+                MainPlayer player = Singleton<MainPlayer>.Instance;
+                run.Tap("MenuPanel/Item");
+                HostRun.Frames(10);
+                run.Tap("Btn_Equip");
+                HostRun.Frames(5);
+                run.Tap("ItemSellButton");
+                HostRun.Frames(5);
+                // The first equipment shown is one of five; Add raises the amount to 2, Max to all five.
+                run.Tap("Btn_Add");
+                Assert.Contains("Label_Earn_Money \"20\"", run.Screen());
+                // A sale the server refuses pays nothing and keeps the items.
+                run.Tap("Btn_OK");
+                Assert.NotNull(Object.FindObjectOfType<UILoadingBox>());
+                HostRun.RunUntil(() => Object.FindObjectOfType<UILoadingBox>() == null);
+                Assert.Equal(500000u, player.Coin);
+                Assert.Equal(5, player.GetItemAmountByID(30006));
+                File.WriteAllText(reply, "{}");
+                run.Tap("Btn_OK");
+                HostRun.RunUntil(() => player.Coin == 500000 + 20);
+                Assert.Equal(3, player.GetItemAmountByID(30006));
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
         }
     }
 
