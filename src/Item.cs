@@ -625,8 +625,8 @@ public class Item : System.IComparable<Item>
         Dictionary<ItemAttribute, int> addAttr = new Dictionary<ItemAttribute, int>();
         if (level > 0)
         {
-            Dictionary<ItemAttribute, int> oneAttr = GetAttr(0);
-            Dictionary<ItemAttribute, int> nowAttr = GetAttr(level);
+            Dictionary<ItemAttribute, int> oneAttr = GetAttr(0, true);
+            Dictionary<ItemAttribute, int> nowAttr = GetAttr(level, true);
             foreach (KeyValuePair<ItemAttribute, int> pair in nowAttr)
             {
                 addAttr.Add(pair.Key, pair.Value - (oneAttr.ContainsKey(pair.Key) ? oneAttr[pair.Key] : 0));

@@ -382,6 +382,8 @@ public class HeroTests
             HostRun.Frames(5);
             Assert.Contains("EquipmentPlus \"[FF00ED]+1", run.Screen());
             Assert.Contains("Strength[ff8328]+6\n[5DFF00](+0.5)→(+1)", run.Screen());
+            // An item without attributes, a chip, gains no power at +1.
+            Assert.Equal(0, new Item(60001).GetEnchancePower(knight.MainItemAttr(), 1));
         }
     }
 
