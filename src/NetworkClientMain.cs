@@ -297,11 +297,11 @@ public class NetworkClientMain : Scene3D, NetworkMain
                 // per death with no upper limit.
                 float reviveTime = 5f + (pc.aramDeadCount - 1) * 5;
 
-                // Enemy-camp characters use the enemy stats panel, indexed by TeamIndex. Own-team
+                // Enemy-team characters use the enemy stats panel, indexed by TeamIndex. Own-team
                 // characters use the player panel, indexed by PCTeamIndex.
                 HUDCharacterState playerStats = GameUI.m_ctrl.HUD_PlayerStats;
                 int statsIndex = pc.PCTeamIndex;
-                if (pc.Camp == CampType.EnemyCamp)
+                if (pc.teamType == PCController.TeamType.Enemy)
                 {
                     playerStats = GameUI.m_ctrl.HUD_EnemyPlayerStats;
                     statsIndex = pc.TeamIndex;
