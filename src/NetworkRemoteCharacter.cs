@@ -103,9 +103,9 @@ public class NetworkRemoteCharacter : MonoBehaviour {
                 if (ictrl != null && ictrl.CharAttr != null && AttributSynced && !OwnCharacterAttribute)
                 {
                     ictrl.CharAttr.SetHP(_Hp);
-                    if (_Hp == 0)
-                        OnDead();
                 }
+                if (_Hp == 0)
+                    OnDead();
             }
         }
     }
