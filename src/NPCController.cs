@@ -962,7 +962,7 @@ public class NPCController : CharController
         {
             float angles = Vector3.Angle(Face, dir);
             float rotThatFrame = Mathf.Clamp(angles, -5f, 5f) * Time.deltaTime * CharAnimation.AnimationSpeed;
-            Face = Vector3.RotateTowards(Face, dir, rotThatFrame, 0f);
+            Face = Vector3.RotateTowards(Face, dir, rotThatFrame * Mathf.Deg2Rad, 0f);
         }
         else
         {
