@@ -39,15 +39,7 @@ public class UIBattleGuild : MonoBehaviour
             // The slot panels draw 3 and 4 above this panel.
             single.panel2.depth = basedepth + 3;
             single.panel3.depth = basedepth + 4;
-            // A closed dungeon gets MinValue start time and 0 points; this list has no entry limit.
-            if (Convert.ToInt32(data["Open"]) == 0)
-            {
-                single.SettingUI(state, DateTime.MinValue, 0, Convert.ToInt32(data["InstanceID"]), 0);
-            }
-            else
-            {
-                single.SettingUI(state, Convert.ToInt64(data["StartTime"]).TimeStampToLocalTime(), Convert.ToInt32(data["InstancePoint"]), Convert.ToInt32(data["InstanceID"]), 0);
-            }
+            SetSlot(single, data);
             single.GetImfor(instanceimfor);
             // Replaces instancelist with the slot's updatelist and redraws every slot from it.
             single.updateInstanceList = () =>
@@ -59,14 +51,7 @@ public class UIBattleGuild : MonoBehaviour
                     UIBattleGuildSlot singleData = guildLevelList[j];
                     Dictionary<string, object> tdata = new Dictionary<string, object>();
                     tdata = instancedata[j] as Dictionary<string, object>;
-                    if (Convert.ToInt32(tdata["Open"]) == 0)
-                    {
-                        singleData.SettingUI(state, DateTime.MinValue, 0, Convert.ToInt32(tdata["InstanceID"]), 0);
-                    }
-                    else
-                    {
-                        singleData.SettingUI(state, Convert.ToInt64(tdata["StartTime"]).TimeStampToLocalTime(), Convert.ToInt32(tdata["InstancePoint"]), Convert.ToInt32(tdata["InstanceID"]), 0);
-                    }
+                    SetSlot(singleData, tdata);
                 }
             };
         }
@@ -85,6 +70,22 @@ public class UIBattleGuild : MonoBehaviour
 
             Singleton<MainPlayer>.Instance.GuildInformation.GuildInstanceItem.Clear();
 
+        }
+    }
+
+    /// <summary>
+    /// Shows one dungeon's entry on its slot. A closed dungeon gets MinValue start time and 0
+    /// points; this list has no entry limit.
+    /// </summary>
+    void SetSlot(UIBattleGuildSlot slot, Dictionary<string, object> data)
+    {
+        if (Convert.ToInt32(data["Open"]) == 0)
+        {
+            slot.SettingUI(state, DateTime.MinValue, 0, Convert.ToInt32(data["InstanceID"]), 0);
+        }
+        else
+        {
+            slot.SettingUI(state, Convert.ToInt64(data["StartTime"]).TimeStampToLocalTime(), Convert.ToInt32(data["InstancePoint"]), Convert.ToInt32(data["InstanceID"]), 0);
         }
     }
 
